@@ -1,0 +1,142 @@
+namespace jkNiCOMLib
+{
+    using System;
+    using System.Collections;
+    using System.Reflection;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// TypeLibType 4288 combines the dual, nonextensible and dispatchable flags.
+    /// </summary>
+    [Guid("A2E9C7BC-8CE2-4C42-BA34-31A800E603E5"), ComImport, TypeLibType((short) 4288), DefaultMember("Item")]
+    public interface IRadioChannelCollection : IEnumerable
+    {
+        [return: MarshalAs(UnmanagedType.Interface)]
+        [DispId(0)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        Channel Item(int index);
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(-4)]
+        IEnumerator GetEnumerator();
+    }
+
+    [ComImport, Guid("3EF10A54-CAD2-498E-ABC9-FA2F4359D899"), TypeLibType((short) 4288), DefaultMember("Item")]
+    public interface IChannelCollection : IEnumerable
+    {
+        /// <summary>
+        /// Item at DispId 0 is the default member, so late-bound callers can write
+        /// collection(index). The managed side does no range check on index.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.Interface)]
+        [DispId(0)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        Channel Item([In] int index);
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(-4)]
+        IEnumerator GetEnumerator();
+    }
+
+    /// <summary>
+    /// Creatable coclass for the general channel list, since TypeLibType 2 is the can-create flag.
+    /// </summary>
+    [ComImport, Guid("A8E557A0-4D0F-4BEC-9359-EF4DBD97AE55"), ClassInterface((short) 0), DefaultMember("Item"), TypeLibType((short) 2)]
+    public class ChannelCollectionClass : IChannelCollection, ChannelCollection, IEnumerable
+    {
+        [return: MarshalAs(UnmanagedType.Interface)]
+        [DispId(0), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        public virtual extern Channel Item([In] int index);
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        [DispId(-4)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        public virtual extern IEnumerator GetEnumerator();
+    }
+
+    /// <summary>
+    /// Methods with a MarshalAs Error return hand back an HRESULT status as the int result. A call
+    /// that fails outright still throws a COMException.
+    /// </summary>
+    [ClassInterface((short) 0), ComImport, Guid("CD6175F0-E234-4652-91E9-87AED5B78865"), TypeLibType((short) 2)]
+    public class CommentWindowClass : ICommentWindow, CommentWindow
+    {
+        /// <summary>
+        /// pCh crosses as a bare IUnknown, so the compiler cannot check that a channel object is
+        /// passed.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.Error)]
+        [DispId(1)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        public virtual extern int Start([MarshalAs(UnmanagedType.IUnknown), In] object pCh);
+        [return: MarshalAs(UnmanagedType.Error)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(2)]
+        public virtual extern int Stop();
+        [return: MarshalAs(UnmanagedType.Error)]
+        [DispId(11)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        public virtual extern int AttachWindowByTitle([MarshalAs(UnmanagedType.BStr), In] string __MIDL__ICommentWindow0000);
+        /// <summary>
+        /// OLE_HANDLE is 32 bits wide, so the window handle is passed as an int.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.Error)]
+        [DispId(12)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        public virtual extern int AttachWindowByHandle([In, ComAliasName("stdole.OLE_HANDLE")] int __MIDL__ICommentWindow0001);
+        /// <summary>
+        /// Returns no status, unlike the attach methods.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(13)]
+        public virtual extern void DetachWindow();
+        [return: MarshalAs(UnmanagedType.Error)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(14)]
+        public virtual extern int AttachWindow([In, MarshalAs(UnmanagedType.BStr)] string __MIDL__ICommentWindow0002);
+    }
+
+    /// <summary>
+    /// These DispIds match those on CommentWindowClass. Keep them in step so late-bound and
+    /// early-bound calls reach the same method.
+    /// </summary>
+    [Guid("D2BB981E-B026-4557-AE68-BB758C294819"), ComImport, TypeLibType((short) 4288)]
+    public interface ICommentWindow
+    {
+        [return: MarshalAs(UnmanagedType.Error)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(1)]
+        int Start([MarshalAs(UnmanagedType.IUnknown), In] object pCh);
+        [return: MarshalAs(UnmanagedType.Error)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(2)]
+        int Stop();
+        [return: MarshalAs(UnmanagedType.Error)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(11)]
+        int AttachWindowByTitle([In, MarshalAs(UnmanagedType.BStr)] string __MIDL__ICommentWindow0000);
+        [return: MarshalAs(UnmanagedType.Error)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(12)]
+        int AttachWindowByHandle([ComAliasName("stdole.OLE_HANDLE"), In] int __MIDL__ICommentWindow0001);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(13)]
+        void DetachWindow();
+        [return: MarshalAs(UnmanagedType.Error)]
+        [DispId(14), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        int AttachWindow([MarshalAs(UnmanagedType.BStr), In] string __MIDL__ICommentWindow0002);
+    }
+
+    [Guid("09EDB78E-3DDC-491D-B030-F9969D970960"), TypeLibType((short) 4288), DefaultMember("Item"), ComImport]
+    public interface IUserChannelCollection : IEnumerable
+    {
+        [return: MarshalAs(UnmanagedType.Interface)]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0)]
+        Channel Item(int index);
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(-4)]
+        IEnumerator GetEnumerator();
+    }
+
+    /// <summary>
+    /// DispIds 6 and 8 repeat on JKNiCOMClass and must stay identical there.
+    /// </summary>
+    [Guid("65ED6487-E8BA-4339-A3AD-87546225C019"), TypeLibType((short) 4288), ComImport]
+    public interface IJKNiCOM
+    {
+        [DispId(6), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        int GetCurrentVersion();
+        [DispId(8), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        int GetLatestVersion();
+    }
+}

@@ -1,0 +1,266 @@
+namespace Obrinix.Common
+{
+    /*
+    * 備考：
+    *  独自定義のenumが必要な時は50番台を利用して追加すること。
+    *  独自に追加したものは定期的にSDK提供元に問い合わせてみてオフィシャルのSDKに反映を依頼し、
+    *  追加されたら残したものを削除して一次開発プロジェクトにてSDKを更新すること
+    */
+        /*
+         *  放送種別
+         *   放送方式を示す
+         *   番組情報テーブルにて使用
+         */
+    public enum BroadcastingType
+    {
+        /// <summary>
+        /// 地上波
+        /// </summary>
+        TA                 = 1,
+
+        /// <summary>
+        /// 地上デジタル
+        /// </summary>
+        TD                 = 2,
+
+        /// <summary>
+        /// BSデジタル
+        /// </summary>
+        BS                 = 3,
+
+        /// <summary>
+        /// CSデジタル
+        /// </summary>
+        CS                 = 4,
+
+        /// <summary>
+        /// 外部入力
+        /// </summary>
+        ExternalInput      = 100,
+
+        /// <summary>
+        /// CS（１２ＣＨ扱い）
+        /// </summary>
+        CS12x              = 5,
+
+        /// <summary>
+        /// ひかりＴＶ
+        /// </summary>
+        TalleLix           = 9,
+
+        /// <summary>
+        /// RecordersInternalContent
+        /// </summary>
+        RecordersInternalContent = 101,
+
+        /// <summary>
+        /// 無効
+        /// </summary>
+        Null               = 0,
+    };
+
+    /*
+     *  DB値タイプ定義
+     *   NamedValue型の値タイプ
+     */
+    public enum DBDataType
+    {
+        /// <summary>
+        /// 不明
+        /// </summary>
+        DT_UNKNOWN = 0,
+
+        /// <summary>
+        ///整数型
+        /// </summary>
+        DT_INTEGER = 1,
+
+        /// <summary>
+        ///浮動小数点型
+        /// </summary>
+        DT_FLOAT = 2,
+
+        /// <summary>
+        ///テキスト文字列型
+        /// </summary>
+        DT_TEXT = 3,
+
+        /// <summary>
+        ///Blob型
+        /// </summary>
+        DT_BLOB = 4,
+
+        /// <summary>
+        ///NULL型
+        /// </summary>
+        DT_NULL = 5
+    };
+
+    /// <summary>
+    /// ①ダッシュボードのデータベースに関するAPIが返すエラーコードの種類
+    /// ②ビューア(放送画面/FF)のデータベースに関するAPIが返すエラーコードの種類
+    /// ③EDCのデータベースに関するAPIが返すエラーコードの種類
+    /// </summary>
+    public enum DBERRORCODE
+    {
+        /// <summary>
+        /// 成功
+        /// </summary>
+        ERR_SUCCESS = 0,
+
+        /// <summary>
+        /// 失敗
+        /// </summary>
+        ERR_FAILURE = -1,
+
+
+        //-----------------------------
+        // sqlite result code
+        //-----------------------------
+
+        /// <summary>
+        /// 成功
+        /// </summary>
+        SQLITE_OK = 0,           /* Successful result */
+
+        /// <summary>
+        /// SQL エラーによるの失敗
+        /// </summary>
+        SQLITE_ERROR = 1,           /* SQL error or missing database */
+
+        /// <summary>
+        /// SQLite 内部の論理的エラー
+        /// </summary>
+        SQLITE_INTERNAL = 2,           /* Internal logic error in SQLite */
+
+        /// <summary>
+        /// 許可拒否によるアクセス失敗
+        /// </summary>
+        SQLITE_PERM = 3,           /* Access permission denied */
+
+        /// <summary>
+        /// Callback ルーチンの abort による命令の失敗
+        /// </summary>
+        SQLITE_ABORT = 4,           /* Callback routine requested an abort */
+
+        /// <summary>
+        /// 他プロセスの処理中によるデータベース・ファイルが、ロックされた
+        /// </summary>
+        SQLITE_BUSY = 5,           /* The database file is locked */
+
+        /// <summary>
+        /// データベース・テーブルが、他プロセスによりロックされている
+        /// </summary>
+        SQLITE_LOCKED = 6,           /* A table in the database is locked */
+
+        /// <summary>
+        /// malloc() が NULL を返した
+        /// </summary>
+        SQLITE_NOMEM = 7,           /* A malloc() failed */
+
+        /// <summary>
+        /// 書き込み不可能
+        /// </summary>
+        SQLITE_READONLY = 8,           /* Attempt to write a readonly database */
+
+        /// <summary>
+        /// プロセスによる命令中断
+        /// </summary>
+        SQLITE_INTERRUPT = 9,           /* Operation terminated by sqlite3_interrupt()*/
+
+        /// <summary>
+        /// ディスク I/O でのエラー
+        /// </summary>
+        SQLITE_IOERR = 10,           /* Some kind of disk I/O error occurred */
+
+        /// <summary>
+        /// データベース・ファイルのイメージが不正
+        /// </summary>
+        SQLITE_CORRUPT = 11,           /* The database disk image is malformed */
+
+        /// <summary>
+        /// 検索中、テーブルまたはレコードが見つからない
+        /// </summary>
+        SQLITE_NOTFOUND = 12,           /* NOT USED. Table or record not found */
+
+        /// <summary>
+        /// ディスク空き無し
+        /// </summary>
+        SQLITE_FULL = 13,           /* Insertion failed because database is full */
+
+        /// <summary>
+        /// データベース・ファイルのオープンが不可能
+        /// </summary>
+        SQLITE_CANTOPEN = 14,           /* Unable to open the database file */
+
+        /// <summary>
+        /// データベース・ロックがプロトコル処理の最後の部分でエラー
+        /// </summary>
+        SQLITE_PROTOCOL = 15,           /* Database lock protocol error */
+
+        /// <summary>
+        /// 内部使用
+        /// </summary>
+        SQLITE_EMPTY = 16,           /* Database is empty */
+
+        /// <summary>
+        /// スキーマ内の情報の変更があったため、実行中のクエリより無効と判定される
+        /// </summary>
+        SQLITE_SCHEMA = 17,           /* The database schema changed */
+
+        /// <summary>
+        /// BLOB/TEXT のサイズが 長すぎる、または文字列のくくり忘れ
+        /// </summary>
+        SQLITE_TOOBIG = 18,           /* Too much data for one row of a table */
+
+        /// <summary>
+        /// (SQL 文中の UNIQUE、CHECK、NOT NULL の類の制約条件で発生）
+        /// </summary>
+        SQLITE_CONSTRAINT = 19,           /* Abort due to constraint violation */
+
+        /// <summary>
+        /// カラムデータ型の不一致
+        /// </summary>
+        SQLITE_MISMATCH = 20,           /* Data type mismatch */
+
+        /// <summary>
+        /// ライブラリ使用法の誤り
+        /// </summary>
+        SQLITE_MISUSE = 21,           /* Library used incorrectly */
+
+        /// <summary>
+        /// Uses OS features not supported on host
+        /// </summary>
+        SQLITE_NOLFS = 22,           /* Uses OS features not supported on host */
+
+        /// <summary>
+        /// 認証の失敗
+        /// </summary>
+        SQLITE_AUTH = 23,           /* Authorization denied */
+
+#pragma warning disable 1591    // 警告CS1591を抑止
+
+        /// <summary>
+        /// These members have no XML docs, which is why CS1591 is suppressed above. Each value
+        /// equals SQLite's primary result code of the same name, so none may be renumbered.
+        /// ERR_SUCCESS and SQLITE_OK both use 0, so turning 0 back into a name cannot tell them
+        /// apart. Per the note at the top of the file, additions of your own go in the 50s, which
+        /// stays clear of -1 to 28 and of 100 and 101.
+        /// </summary>
+        SQLITE_FORMAT = 24,           /* Auxiliary database format error */
+        SQLITE_RANGE = 25,           /* 2nd parameter to sqlite3_bind out of range */
+        SQLITE_NOTADB = 26,           /* File opened that is not a database file */
+        SQLITE_NOTICE = 27,           /* Notifications from sqlite3_log() */
+        SQLITE_WARNING = 28,           /* Warnings from sqlite3_log() */
+
+        /// <summary>
+        /// SQLite3_step() が利用可能な行を返した
+        /// </summary>
+        SQLITE_ROW = 100,         /* sqlite3_step() has another row ready */
+
+        /// <summary>
+        /// SQLite3_step() が完了
+        /// </summary>
+        SQLITE_DONE = 101,         /* sqlite3_step() has finished executing */
+    };
+}

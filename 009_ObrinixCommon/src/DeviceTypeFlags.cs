@@ -1,0 +1,111 @@
+using System;
+
+namespace Obrinix.Common
+{
+    /// <summary>
+    /// デバイス種別を使役関係を含めて機械的に判断するためのフラグを格納するEnum。
+    /// </summary>
+    [Flags]
+    public enum DeviceTypeFlags : uint
+    {
+        /// <summary>
+        /// デバイス種別無し
+        /// </summary>
+        Null            = 0x00000000,
+
+        /// <summary>
+        /// Sony
+        /// </summary>
+        Sony            = 0x00000001,
+
+        /// <summary>
+        /// Panasonic
+        /// </summary>
+        Panasonic       = 0x00000002,
+
+        /// <summary>
+        /// Toshiba
+        /// </summary>
+        Toshiba         = 0x00000004,
+
+        /// <summary>
+        /// Sharp
+        /// </summary>
+        Sharp           = 0x00000008,
+
+        /// <summary>
+        /// IODATA
+        /// </summary>
+        IoData          = 0x00000010,
+
+        /// <summary>
+        /// nasne
+        /// </summary>
+        nasne           = 0x00000100,
+
+        /// <summary>
+        /// BDレコーダ
+        /// </summary>
+        BDR             = 0x00000200,
+
+        /// <summary>
+        /// StB
+        /// </summary>
+        STB             = 0x00000400,
+
+        /// <summary>
+        /// NAS
+        /// </summary>
+        NAS             = 0x00000800,
+
+        /// <summary>
+        /// TV
+        /// </summary>
+        TV              = 0x00001000,
+
+        /// <summary>
+        /// 自動割当DMS
+        /// </summary>
+        DMS             = 0x00008000,
+
+        /// <summary>
+        /// Sony BDレコーダ
+        /// </summary>
+        SonyBDR         = Sony | BDR,
+
+        /// <summary>
+        /// Panasonic BDレコーダ
+        /// </summary>
+        PanasonicBDR    = Panasonic | BDR,
+
+        /// <summary>
+        /// Toshiba BDレコーダ
+        /// </summary>
+        ToshibaBDR      = Toshiba | BDR,
+
+        /// <summary>
+        /// Sharp BDレコーダ
+        /// </summary>
+        SharpBDR        = Sharp | BDR,
+
+        /// <summary>
+        /// IODATA RECBOX
+        /// </summary>
+        RECBOX          = IoData | NAS,
+
+        /// <summary>
+        /// メーカマスク
+        /// </summary>
+        ManufactureMask = 0x000000FF,
+
+        /// <summary>
+        /// 種別マスク
+        /// </summary>
+        CategoryMask    = 0x0000FF00,
+
+        /// <summary>
+        /// アイコンマスク
+        /// </summary>
+        DeviceIconMask  = 0x0000FFFF
+    }
+}

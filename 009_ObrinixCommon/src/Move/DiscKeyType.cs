@@ -1,0 +1,23 @@
+namespace Obrinix.Common.Move
+{
+    /// <summary>
+    /// DISC鍵の種別
+    /// </summary>
+    public enum DiscKeyType
+    {
+        /// <summary>
+        /// AACS
+        /// </summary>
+        AACS,
+
+        /// <summary>
+        /// CPRM
+        /// </summary>
+        CPRM,
+
+        /// <summary>
+        /// NSM
+        /// </summary>
+        NSM
+    }
+}

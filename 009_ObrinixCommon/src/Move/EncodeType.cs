@@ -1,0 +1,23 @@
+namespace Obrinix.Common.Move
+{
+    /// <summary>
+    /// エンコード種別
+    /// </summary>
+    public enum EncodeType
+    {
+        /// <summary>
+        /// コーデック変換
+        /// </summary>
+        AvcTranscode,
+
+        /// <summary>
+        /// パススルー
+        /// </summary>
+        Through,
+
+        /// <summary>
+        /// モバイル向けにコーデック変換
+        /// </summary>
+        AvcTranscode_Mobile
+    }
+}

@@ -1,0 +1,65 @@
+namespace Obrinix.Common.Move
+{
+    /// <summary>
+    /// 移動処理状況
+    /// </summary>
+    public enum MoveEvent
+    {
+        /// <summary>未完了</summary>
+        NotYet = 0,
+
+        /// <summary>読み書きエラー(メディアエラー)</summary>
+        IoError = 1,
+
+        /// <summary>DTCP-IP鍵ではない</summary>
+        NotDtcpIpKeyError = 2,
+
+        /// <summary>ネットワークエラー</summary>
+        NetworkError = 3,
+
+        /// <summary>非セキュネットワーク</summary>
+        UnsecuredNetworkError = 4,
+
+        /// <summary>TTLエラー</summary>
+        TtlError = 5,
+
+        /// <summary>ドライバエラー</summary>
+        DriverError = 6,
+
+        /// <summary>鍵サーバエラー</summary>
+        KeyServerError = 7,
+
+        /// <summary>タイムアウト</summary>
+        TimeOutError = 8,
+
+        /// <summary>時間情報不正</summary>
+        TimeInfoIllegal = 9,
+
+        /// <summary>エラー</summary>
+        Error = 10,
+
+        /// <summary>完了</summary>
+        Done = 11,
+
+        /// <summary>試用期限切れ</summary>
+        TrialExpired = 12,
+
+        /// <summary>鍵期限切れ</summary>
+        InvalidLicense = 13,
+
+        /// <summary>アプリバージョン古い</summary>
+        OldAppVersion = 14,
+
+        /// <summary>ライセンス数超過</summary>
+        ExceedLicenseNum = 15,
+
+        /// <summary>試用期限終了</summary>
+        TrialEnd = 16,
+
+        /// <summary>BDR-nasneファイルオープンエラー</summary>
+        BdrOdekakeFileError = 17,
+
+        /// <summary>データベースアクセスエラー</summary>
+        DBAccessError = 18
+    }
+}

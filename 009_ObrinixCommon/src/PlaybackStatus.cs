@@ -1,0 +1,228 @@
+namespace Obrinix.Common
+{
+    /// <summary>
+    /// 再生状態の変更を通知する状態に関する整数のラベル。
+    /// </summary>
+    public enum PlaybackStatus
+    {
+        /// <summary>
+        /// 選択されていない。
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// 準備完了
+        /// </summary>
+        Ready = 1,
+
+        /// <summary>
+        /// 再生準備
+        /// </summary>
+        PlaySetup = 2,
+
+        /// <summary>
+        /// 再生準備中（コンテンツ切り替え直後へ遷移します）
+        /// </summary>
+        PlayLoading = 3,
+
+        /// <summary>
+        /// 再生
+        /// </summary>
+        Play = 4,
+
+        /// <summary>
+        /// ポーズ
+        /// </summary>
+        Pause = 5,
+
+        /// <summary>
+        /// 早送り
+        /// </summary>
+        FF = 6,
+
+        /// <summary>
+        /// 巻き戻し
+        /// </summary>
+        FR = 7,
+
+        /// <summary>
+        /// 早見（通常再生だが音声なし）
+        /// </summary>
+        Hayami = 8,
+
+        /// <summary>
+        /// 終了処理中（Readyが通知されるまでAPI要求不可）
+        /// </summary>
+        Stop = 9,
+
+        /// <summary>
+        /// 再生完了
+        /// </summary>
+        Completed = 10,
+
+        /// <summary>
+        /// モニタ接続異常
+        /// </summary>
+        MonitorNotFound = 11,
+
+        /// <summary>
+        /// ビデオ保護エラー
+        /// </summary>
+        VideoProtectionError = 12,
+
+        /// <summary>
+        /// 表示部エラー（ハードウェアの故障）
+        /// </summary>
+        GfxError = 13,
+
+        /// <summary>
+        /// オーディオ保護エラー
+        /// </summary>
+        AudioProtectionError = 14,
+
+        /// <summary>
+        /// コンテンツ検証エラー
+        /// </summary>
+        ContentVerificationError = 15,
+
+        /// <summary>
+        /// コンテンツが存在しない
+        /// </summary>
+        InvalidContent = 16,
+
+        /// <summary>
+        /// ドライバエラー（ハードウェアの故障）
+        /// </summary>
+        DriverError = 17,
+
+        /// <summary>
+        /// ネットワークが暗号化されていない
+        /// </summary>
+        UnsecuredNetwork = 18,
+
+        /// <summary>
+        /// ネットワークTTLエラー不転送
+        /// </summary>
+        TtlError = 19,
+
+        /// <summary>
+        /// IPアドレスがDTCP-IP機器のものではない
+        /// </summary>
+        NotDtpcpIpKeyError = 20,
+
+        /// <summary>
+        /// ローカルフォルダにコンテンツが存在しない
+        /// </summary>
+        LocalContentNotFound = 21,
+
+        /// <summary>
+        /// ローカルフォルダにあるコンテンツが異常
+        /// </summary>
+        LocalContentError = 22,
+
+        /// <summary>
+        /// 認証失敗
+        /// </summary>
+        DtcpAkeFailError = 23,
+
+        /// <summary>
+        /// ネットワークエラー
+        /// </summary>
+        NetworkError = 24,
+
+        /// <summary>
+        /// 時間に関するエラー
+        /// </summary>
+        TimeoutError = 25,
+
+        /// <summary>
+        /// ネットワークエラー
+        /// </summary>
+        SocketError = 26,
+
+        /// <summary>
+        /// サーバが存在しない
+        /// </summary>
+        ServerNotFoundError = 27,
+
+        /// <summary>
+        /// コンテンツが存在しない
+        /// </summary>
+        ContentNotFoundError = 28,
+
+        /// <summary>
+        /// サーバアクセスエラー
+        /// </summary>
+        ServerAccessError = 29,
+
+        /// <summary>
+        /// コーデック非対応エラー
+        /// </summary>
+        NotSupportCodec = 30,
+
+        /// <summary>
+        /// GPU不適合エラー
+        /// </summary>
+        CannotUseDxvaError = 31,
+
+        /// <summary>
+        /// エラー
+        /// </summary>
+        Error = 32,
+
+        /// <summary>
+        /// 内部エラー
+        /// </summary>
+        InternalError = 33,
+
+        /// <summary>
+        /// 致命的なエラー
+        /// </summary>
+        FatalError = 34,
+
+        /// <summary>
+        /// サーバ接続に必要な設定がされていない
+        /// </summary>
+        FatalErrorNeedCheckServerSetting = 35,
+
+        /// <summary>
+        /// 再生プロセスが異常な状態にあり再起動が必要
+        /// </summary>
+        FatalErrorNeedRestartProcess = 36,
+
+        /// <summary>
+        /// OSが異常な状態にあり再起動が必要
+        /// </summary>
+        FatalErrorNeedRestartOS = 37,
+
+        /// <summary>
+        /// 試用期限切れ
+        /// </summary>
+        TrialExpired = 38,
+
+        /// <summary>
+        /// お試し期間終了
+        /// </summary>
+        TrialEnd = 39,
+
+        /// <summary>
+        /// ビデオ保護内部エラー
+        /// </summary>
+        VideoProtectionInternalError = 40,
+
+        /// <summary>
+        /// レンダラのフィルターが見つからない
+        /// </summary>
+        RendererFilterConnectFailed = 41,
+
+        /// <summary>
+        /// 再生継続不可のため再生Serviceエラー
+        /// </summary>
+        RecreatePlayServiceAndPlayRequest = 42,
+
+        /// <summary>
+        /// サスペンドエラー
+        /// </summary>
+        SystemSuspendError = 43
+    }
+}

@@ -1,0 +1,17 @@
+namespace Obrinix.Common.Player
+{
+    /// <summary>
+    /// 音声のデコードモード
+    /// </summary>
+    public enum AudioDecodeMode
+    {
+        /// <summary>
+        /// デコードして再生
+        /// </summary>
+        Pcm = 0,
+        /// <summary>
+        /// デコードしない
+        /// </summary>
+        Aac = 1,
+    }
+}

@@ -1,0 +1,18 @@
+namespace Obrinix.Common.Player
+{
+    /// <summary>
+    /// ストリーム要求品質
+    /// </summary>
+    public enum ContentQuality
+    {
+        /// <summary>
+        /// 高品質
+        /// </summary>
+        High = 0,
+
+        /// <summary>
+        /// 低品質
+        /// </summary>
+        Low = 1,
+    }
+}

@@ -1,0 +1,18 @@
+namespace Obrinix.Common.Player
+{
+    /// <summary>
+    /// 動画のデコードモード
+    /// </summary>
+    public enum VideoDecodeMode
+    {
+        /// <summary>
+        /// ソフトウェアでデコード
+        /// </summary>
+        Soft = 0,
+
+        /// <summary>
+        /// DXVAでデコード
+        /// </summary>
+        Dxva = 1,
+    }
+}

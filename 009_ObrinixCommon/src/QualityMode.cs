@@ -1,0 +1,49 @@
+namespace Obrinix.Common
+{
+    /// <summary>
+    /// 再生モード
+    /// </summary>
+    public enum QualityMode
+    {
+        /// <summary>
+        /// DRなし
+        /// </summary>
+        DR = 100,
+        /// <summary>
+        /// 3倍以下
+        /// </summary>
+        Three = 101,
+        /// <summary>
+        /// XR
+        /// </summary>
+        XR = 210,
+        /// <summary>
+        /// XSR
+        /// </summary>
+        XSR = 220,
+        /// <summary>
+        /// SR
+        /// </summary>
+        SR = 230,
+        /// <summary>
+        /// LSR
+        /// </summary>
+        LSR = 240,
+        /// <summary>
+        /// LR
+        /// </summary>
+        LR = 250,
+        /// <summary>
+        /// ER
+        /// </summary>
+        ER = 260,
+        /// <summary>
+        /// EER
+        /// </summary>
+        EER = 270,
+        /// <summary>
+        /// BD-R
+        /// </summary>
+        BdrAVC = 500,
+    }
+}

@@ -1,0 +1,36 @@
+namespace Obrinix.Common.Setting.WebApi
+{
+    /// <summary>
+    /// 状態監視情報リスト取得要求パラメータ
+    /// </summary>
+    [Request("/status/boxStatusListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
+    public class BoxStatusListGetRequest
+    {
+        /// <summary>
+        /// コマンド
+        /// </summary>
+        public enum Command
+        {
+            /// <summary>
+            /// The numeric values are what goes on the wire as cmd, so existing entries must keep
+            /// their numbers.
+            /// </summary>
+            Null = 0, // なし
+            FromDevice = 1, // 端末から取得
+            Initialize = 2, // 初期化
+            FromCache = 3, // キャッシュから取得
+            CheckConnection = 4, // サーバの接続確認
+            InitCheckTitle = 5, // タイトルの初期状態取得
+            CheckTitleUpdate = 6, // タイトルの更新確認
+            InitCheckSchedule = 7, // 予約の初期状態取得
+            CheckScheduleUpdate = 8, // 予約の更新確認
+            LiveStarted = 9, // ライブ開始
+            LiveStopped = 10, // ライブ停止
+        }
+
+        /// <summary>
+        /// コマンド種別
+        /// </summary>
+        public Command cmd { get; set; }
+    }
+}

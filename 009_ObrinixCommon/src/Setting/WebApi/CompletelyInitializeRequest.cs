@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace Obrinix.Common.Setting.WebApi
+{
+    /// <summary>
+    /// No parameters and no body; the bare GET is the whole request.
+    /// </summary>
+    [Request("/config/completelyInitialize", "64210", HttpMethod.GET, DataType.None)]
+    public class CompletelyInitializeRequest
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace Obrinix.Common.Setting.WebApi
+{
+    /// <summary>
+    /// No parameters; the GET asks for the whole log list.
+    /// </summary>
+    [Request("/log/logListGet", "64210", HttpMethod.GET, DataType.None)]
+    public class LogListGetRequeset
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace Obrinix.Common.Setting.WebApi
+{
+    /// <summary>
+    /// No parameters; the GET returns the recorder's bitrate table.
+    /// </summary>
+    [Request("/schedule/reservedInfoBitrateGet", "64220", HttpMethod.GET, DataType.None)]
+    public class ReservedInfoBitrateGetRequest
+    {
+    }
+}

@@ -1,0 +1,36 @@
+namespace Obrinix.Common.Utility
+{
+    /// <summary>アプリケーションウィンドウ名</summary>
+    public enum WindowID
+    {
+        /// <summary>名前未定</summary>
+        Null = 0,
+
+        /// <summary>初回起動画面</summary>
+        Welcom,
+
+        /// <summary>初回デバイス登録画面</summary>
+        NewDeviceAdd,
+
+        /// <summary>番組表画面</summary>
+        UITopWindowObrinixCurrentEPG,
+
+        /// <summary>HDDMoveView</summary>
+        HDDMovePluginView,
+
+        /// <summary>BDDVDMoveView</summary>
+        BDDVDMoveView,
+
+        /// <summary>HDDMoveProgress</summary>
+        HDDMoveProgress,
+
+        /// <summary>BDDVDMoveProgress</summary>
+        BDDVDMoveProgress,
+
+        /// <summary>PlayController</summary>
+        PlayControllerPlugin,
+
+        /// <summary>番組一覧画面</summary>
+        TVPlugin,
+    }
+}

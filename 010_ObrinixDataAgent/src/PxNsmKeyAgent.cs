@@ -1,0 +1,119 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using Pixela.DMx;
+using Obrinix.Common;
+using PxProxyInfo = Pixela.DMx.ProxyInfo;
+using PxProtocolType = Pixela.DMx.ProtocolType;
+
+namespace Obrinix.Data.Agent
+{
+    internal sealed class PxNsmKeyAgent : Obrinix.Common.EventRaiserBase, IKeyAgent
+    {
+        private IAsyncMonitor monitor;
+
+        public PxNsmKeyAgent()
+        {
+        }
+
+        public event EventHandler<Obrinix.Common.AsyncEventWithNoDataArgs> DownloadCompleted;
+
+        public bool IsDownloading
+        {
+            get
+            {
+                return monitor != null;
+            }
+        }
+
+        public bool HasKey
+        {
+            get
+            {
+                return NsmKey.HasKey;
+            }
+        }
+
+        public void DownloadKeyAsync(Common.Proxy proxy)
+        {
+            var pxProxy = PxUtility.GetProxy(proxy);
+
+            // Only one download may run at a time; the agent counts as busy while a monitor is
+            // held.
+            if (IsDownloading)
+            {
+                throw new InvalidOperationException();
+            }
+
+            // The monitor comes back through the out parameter and is the handle that cancellation
+            // uses.
+            NsmKey.BeginDownloadKey(pxProxy, result =>
+            {
+                try
+                {
+                    NsmKey.EndDownloadKey(result);
+                }
+                catch (KeyServerException e)
+                {
+                    // Invalid time becomes InvalidTimeZoneException, Others is passed on
+                    // unchanged, and every other error type is wrapped in
+                    // InvalidOperationException.
+                    if (e.ErrorType == KeyServerErrorType.InvalidTime)
+                    {
+                        OnDownloadKeyCompletedRaised(new InvalidTimeZoneException("NsmKey.EndDownloadKey exception\n" + e.Message + " " + e.ErrorType.ToString("G")), false);
+                    }
+                    else if (e.ErrorType == KeyServerErrorType.Others)
+                    {
+                        OnDownloadKeyCompletedRaised(e, false);
+                    }
+                    else
+                    {
+                        OnDownloadKeyCompletedRaised(new InvalidOperationException("NsmKey.EndDownloadKey exception\n" + e.Message + " " + e.ErrorType.ToString("G")), false);
+                    }
+                    return;
+                }
+                catch (OperationCanceledException)
+                {
+                    // Cancellation is reported with no exception and the cancelled flag set.
+                    OnDownloadKeyCompletedRaised(null, true);
+                    return;
+                }
+                catch (Exception e)
+                {
+                    OnDownloadKeyCompletedRaised(new InvalidOperationException("NsmKey.EndDownloadKey exception\n" + e.Message), false);
+                    return;
+                }
+                finally
+                {
+                    // Clears the monitor on every path, success included, before any outcome is
+                    // reported.
+                    monitor = null;
+                }
+                // Success is reported with no exception and not cancelled.
+                OnDownloadKeyCompletedRaised(null);
+            }, null, out monitor);
+        }
+
+        public void CancelDownloadKeyAsync()
+        {
+            // Does nothing when no download is running. Clearing the monitor here makes
+            // IsDownloading false at once.
+            if (monitor != null)
+            {
+                monitor.Cancel();
+                monitor = null;
+            }
+        }
+
+        private void OnDownloadKeyCompletedRaised(Exception e, bool isCancelled = false)
+        {
+            // The event is raised on the UI context at Background priority, and the monitor is
+            // cleared there too.
+            Task.Factory.ExecuteOnUIContext(() =>
+            {
+                monitor = null;
+                this.FireEvent(DownloadCompleted, new Obrinix.Common.AsyncEventWithNoDataArgs(e, isCancelled, null));
+            }, DispatcherPriority.Background);
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Collections.Generic;
+namespace msclr
+{
+    namespace interop
+    {
+        /// <summary>
+        /// Owns the objects registered for one marshalling scope and disposes every disposable one
+        /// when the context is disposed, so native copies live exactly as long as the context.
+        /// </summary>
+        internal class marshal_context : System.IDisposable
+        {
+            internal System.Collections.Generic.LinkedList<object> _clean_up_list;
+            public marshal_context()
+            {
+                System.Collections.Generic.LinkedList<object> temporary36;
+                temporary36 = new System.Collections.Generic.LinkedList<object>();
+                this._clean_up_list = temporary36;
+            }
+            private void CleanUp()
+            {
+                System.Collections.Generic.LinkedList<object>.Enumerator enumerator;
+                System.IDisposable temporary34;
+                enumerator = this._clean_up_list.GetEnumerator();
+                if (enumerator.MoveNext())
+                {
+                    do
+                    {
+                        // Entries that are not IDisposable are skipped without error; the list
+                        // itself is never emptied here, so a second CleanUp disposes the same
+                        // objects again.
+                        temporary34 = (enumerator.Current as System.IDisposable);
+                        if (temporary34 != null)
+                        {
+                            temporary34.Dispose();
+                        }
+                    } while (enumerator.MoveNext());
+                }
+            }
+            protected virtual void Dispose(bool A_0)
+            {
+                // Only an explicit Dispose releases the list; no finalizer is declared, so an
+                // undisposed context never cleans up.
+                if (A_0)
+                {
+                    this.CleanUp();
+                }
+            }
+            public void Dispose()
+            {
+                bool temporary31;
+                temporary31 = true;
+                this.Dispose(temporary31);
+                GC.SuppressFinalize(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.CompilerServices;
+namespace msclr
+{
+    namespace interop
+    {
+        /// <summary>
+        /// Holds one native buffer pointer and releases it through Module1.ikj on dispose.
+        /// </summary>
+        internal class NativeBuffer : msclr.interop.context_node_base, System.IDisposable
+        {
+            private unsafe sbyte* _ptr;
+            private unsafe void DestroyBuffer()
+            {
+                Module1.ikj(((void*)this._ptr));
+            }
+            private unsafe void FreeBuffer()
+            {
+                Module1.ikj(((void*)this._ptr));
+            }
+            [HandleProcessCorruptedStateExceptions]
+            protected virtual unsafe void Dispose(bool A_0)
+            {
+                // Both branches pass the same pointer to Module1.ikj; the pointer is not cleared
+                // afterwards, so disposing twice passes it again.
+                if (A_0)
+                {
+                    Module1.ikj(((void*)this._ptr));
+                }
+                else
+                {
+                    this.FreeBuffer();
+                }
+            }
+            public void Dispose()
+            {
+                bool temporary16;
+                temporary16 = true;
+                this.Dispose(temporary16);
+                GC.SuppressFinalize(this);
+            }
+        }
+    }
+}

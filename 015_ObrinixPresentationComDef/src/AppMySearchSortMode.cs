@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace Obrinix.Presentation.ComDef
+{
+    /// <summary>
+    /// 应用程序设定的排序方式－我的搜索.
+    /// </summary>
+    [DataContract]
+    public class AppMySearchSortMode
+    {
+        /// <summary>
+        /// 排序方式.
+        /// </summary>
+        [DataMember]
+        public SortMode SortMode { get; set; }
+    }
+}

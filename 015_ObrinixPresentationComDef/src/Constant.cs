@@ -1,0 +1,1675 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Input;
+using Obrinix.Common;
+
+namespace Obrinix.Presentation.ComDef
+{
+    /// <summary>
+    /// AppCurrentStatus
+    /// </summary>
+    public enum AppCurrentStatus : int
+    {
+        /// <summary>
+        /// 当前录制状态-空
+        /// </summary>
+        App_None = 0,
+        /// <summary>
+        /// 当前录制状态-点击表格
+        /// </summary>
+        App_ContentsMove,
+        /// <summary>
+        /// 当前录制状态-点击节目预约编辑按钮
+        /// </summary>
+        App_Edit,
+        /// <summary>
+        /// 当前录制状态-节目导出
+        /// </summary>
+        App_Export,
+        /// <summary>
+        /// 当前录制状态-节目录制
+        /// </summary>
+        App_Record,
+        /// <summary>
+        /// 当前录制状态-节目录制
+        /// </summary>
+        App_StandbyRecord,
+    }
+
+    /// <summary>
+    /// AppInitializedAction
+    /// </summary>
+    public enum AppInitializedAction
+    {
+        /// <summary>
+        /// APP初始化用 - 通常
+        /// </summary>
+        AppInit_Normal = 0,
+
+        /// <summary>
+        /// APP初始化用 - アプリ設定情報の削除 + Win9xの場合は、クッキーの削除を行う
+        /// </summary>
+        AppInit_DeleteAllSettingData,
+
+        /// <summary>
+        /// APP初始化用 - 全デバイスの開放
+        /// </summary>
+        AppInit_RelieveAllDevice,
+
+        /// <summary>
+        /// APP初始化用 - アプリ設定情報の削除 + Win9xの場合は、クッキーの削除を行う + デバイスの開放処理
+        /// </summary>
+        AppInit_DeleteAllSettingDataAndUninstall,
+
+        /// <summary>
+        /// APP初始化用 - デバイスの開放のみ
+        /// </summary>
+        AppInit_DeleteDevice,
+    }
+
+    /// <summary>
+    /// APP Start用
+    /// </summary>
+    public enum AppStartViewID
+    {
+        /// <summary>
+        /// APP起動時最初表示されるホーム
+        /// </summary>
+        AppStart_Home = 0,
+
+        /// <summary>
+        /// APP起動時最初表示されるビデオ一覧
+        /// </summary>
+        AppStart_Video,
+
+        /// <summary>
+        /// APP起動時最初表示される番組表
+        /// </summary>
+        AppStart_ProgramTable,
+
+        /// <summary>
+        /// APP起動時最初表示される予約一覧
+        /// </summary>
+        AppStart_Reservation,
+
+        /// <summary>
+        /// APP起動時最初表示されるテレビ
+        /// </summary>
+        AppStart_TV
+    }
+
+    /// <summary>
+    /// APP record mode
+    /// </summary>
+    public enum AppSettingRecordModeEnum
+    {
+        /// <summary>
+        /// DRモード
+        /// </summary>
+        DR = 0,
+        /// <summary>
+        /// THRモード
+        /// </summary>
+        Thrid_Times,
+        /// <summary>
+        /// XRモード
+        /// </summary>
+        XR,
+        /// <summary>
+        /// XSRモード
+        /// </summary>
+        XSR,
+        /// <summary>
+        /// LSRモード
+        /// </summary>
+        LSR,
+        /// <summary>
+        /// LRモード
+        /// </summary>
+        LR,
+        /// <summary>
+        /// ERモード
+        /// </summary>
+        ER,
+        /// <summary>
+        /// EERモード
+        /// </summary>
+        EER,
+    }
+
+    /// <summary>
+    /// APP record mode
+    /// </summary>
+    public enum AppSettingBdrRecordModeEnum
+    {
+        /// <summary>
+        /// DRモード
+        /// </summary>
+        DR = 0,
+        /// <summary>
+        /// XRモード
+        /// </summary>
+        XR,
+        /// <summary>
+        /// XSRモード
+        /// </summary>
+        XSR,
+        /// <summary>
+        /// SRモード
+        /// </summary>
+        SR,
+        /// <summary>
+        /// LSRモード
+        /// </summary>
+        LSR,
+        /// <summary>
+        /// LRモード
+        /// </summary>
+        LR,
+        /// <summary>
+        /// ERモード
+        /// </summary>
+        ER,
+    }
+
+    /// <summary>
+    /// 画質エンコード方式
+    /// </summary>
+    public enum AppSettingAudioQualityEnum
+    {
+        /// <summary>
+        /// MPEG2
+        /// </summary>
+        MPEG2 = 0,
+
+        /// <summary>
+        /// H.264/AVC
+        /// </summary>
+        H264_AVC,
+
+        /// <summary>
+        /// H.264/AVC(3倍)
+        /// </summary>
+        H264_AVC_THREE,
+    }
+
+    /// <summary>
+    /// APP setting id
+    /// </summary>
+    public enum AppSettingID
+    {
+        /// <summary>
+        /// 一般
+        /// </summary>
+        APPSet_General = 0,
+
+        /// <summary>
+        /// 視聴
+        /// </summary>
+        AppSet_AudioVisUal,
+
+        /// <summary>
+        /// 表示チャンネル
+        /// </summary>
+        AppSet_DisplayChannel,
+
+        /// <summary>
+        /// 録画
+        /// </summary>
+        AppSet_Recorded,
+
+        /// <summary>
+        /// 検索
+        /// </summary>
+        AppSet_Search,
+
+        /// <summary>
+        /// 番組表
+        /// </summary>
+        AppSet_EPGList,
+
+        /// <summary>
+        /// おすすめ録画
+        /// </summary>
+        AppSet_InterestedRecord,
+
+        /// <summary>
+        /// マイ番組表
+        /// </summary>
+        AppSet_MySearch,
+
+        /// <summary>
+        /// NicoNicoプレイヤー
+        /// </summary>
+        AppSet_NicoNicoPlayer,
+
+        /// <summary>
+        /// TalleLix
+        /// </summary>
+        AppSet_TalleLix,
+
+        /// <summary>
+        /// 配信
+        /// </summary>
+        AppSet_Distribute,
+
+        /// <summary>
+        /// ビデオ
+        /// </summary>
+        AppSet_Video,
+
+        /// <summary>
+        /// エクスポート
+        /// </summary>
+        AppSet_Export,
+
+        /// <summary>
+        /// アップデート
+        /// </summary>
+        AppSet_Update,
+
+        /// <summary>
+        /// 初期化
+        /// </summary>
+        AppSet_Initialize,
+    }
+
+    /// <summary>
+    /// APP setting category id
+    /// </summary>
+    public enum AppSettingCategoryID
+    {
+        /// <summary>
+        /// 主要機器選択一覧
+        /// </summary>
+        AppSet_MainDevice = 0,
+
+        /// <summary>
+        /// 地域設定
+        /// </summary>
+        AppSet_AreaSet,
+
+        /// <summary>
+        /// PC自動起動   
+        /// </summary>
+        AppSet_AutoLaunch,
+
+        /// <summary>
+        /// APP起動時表示
+        /// </summary>
+        AppSet_StartView,
+
+        /// <summary>
+        /// ビデオ視聴画質   
+        /// </summary>
+        AppSet_ViewQuality,
+
+        /// <summary>
+        /// 視聴クライアントアンテナタイプ
+        /// </summary>
+        AppSet_AppFornt,
+
+        /// <summary>
+        /// 視聴クライアントDXVA
+        /// </summary>
+        AppSet_AppDXVA,
+
+        /// <summary>
+        /// 字幕語言
+        /// </summary>
+        AppSet_SubTitleLanguage,
+
+        /// <summary>
+        /// push再生&一時停止時間設定
+        /// </summary>
+        AppSet_ForwardTime,
+
+        /// <summary>
+        /// 戻る時間設定
+        /// </summary>
+        AppSet_RewindTime,
+
+        /// <summary>
+        /// 再生モード   
+        /// </summary>
+        AppSet_RePlay,
+
+        /// <summary>
+        /// 録画機器
+        /// </summary>
+        AppSet_RecordDevice,
+
+        /// <summary>
+        /// 保存先HDDの設定値
+        /// </summary>
+        AppSet_HDDCategory,
+
+        /// <summary>
+        /// 録画モード
+        /// </summary>
+        AppSet_RecordMode,
+
+        /// <summary>
+        /// エクスポート
+        /// </summary>
+        AppSet_ExportFilePath,
+
+        /// <summary>
+        /// BD de替DVD
+        /// </summary>
+        AppSet_BDDVDExport,
+
+        /// <summary>
+        /// 起動時自動確認UPDATE機能
+        /// </summary>
+        AppSet_StartCheckVersion,
+        /// <summary>
+        /// Members from here on carry no explicit value, so each takes the previous one plus one.
+        /// AppSet_StartCheckVersion is 16, this one is 17 and AppSet_ChannelIsDisplay is 18.
+        /// Inserting or removing any member above shifts every later number, so any int already
+        /// stored or compared would then name a different member.
+        /// </summary>
+        AppSet_3DBackGround,
+        AppSet_ChannelIsDisplay,
+
+        /// <summary>
+        /// TD放送
+        /// </summary>
+        AppSet_TDChannelChanged,
+
+        /// <summary>
+        /// BS放送
+        /// </summary>
+        AppSet_BSChannelChanged,
+
+        /// <summary>
+        /// CS東経１１０度放送
+        /// </summary>
+        AppSet_CSChannelChanged,
+        /// <summary>
+        /// Value 22, counting on from AppSet_CSChannelChanged at 21.
+        /// </summary>
+        AppSet_VoiceFormat,
+        AppSet_VideoContentSort,
+        AppSet_GenreColorChanged,
+        AppSet_ColorAreaChanged,
+        AppSet_InterestRecordContent,
+        /// <summary>
+        /// Value 27; AppSet_MySearchRecordChanged is 28 and AppSet_MySearchAndTextChanged is 29.
+        /// </summary>
+        AppSet_MySearchTabCtrlChanged,
+        AppSet_MySearchRecordChanged,
+        AppSet_MySearchAndTextChanged,
+        AppSet_LiveMouseControlChanged,
+        /// <summary>
+        /// 視聴クライアントのアンテナの種類を保存する
+        /// </summary>
+        AppSet_AppForntMini,
+        /// <summary>
+        /// 番組詳細表示再生切り替え
+        /// </summary>
+        AppSet_PlayFlickControl,
+        /// <summary>
+        /// リモコンで操作時移動
+        /// </summary>
+        AppSet_RemoteControlChanged,
+        /// <summary>
+        /// マイチャンネル変更
+        /// </summary>
+        AppSet_MyChannelChanged,
+        /// <summary>
+        /// ミニ化追加
+        /// </summary>
+        AppSet_MiniWindowSize,
+        /// <summary>
+        /// Value 36. The summaries between members do not affect numbering.
+        /// </summary>
+        AppSet_CurrentEPGChanged,
+        /// <summary>
+        /// シーン検索
+        /// </summary>
+        AppSet_SceneSearchChanged,
+        /// <summary>
+        /// Value 38; AppSet_NetOSDNoticeChanged is 39 and AppSet_MySearchTimeLengthChanged is 40.
+        /// </summary>
+        AppSet_LiveMouseControlMiniChanged,
+        AppSet_NetOSDNoticeChanged,
+        AppSet_MySearchTimeLengthChanged,
+        //字体大小设置
+        AppSet_FontSizeChanged,
+        /// <summary>
+        /// Value 42, right after AppSet_FontSizeChanged at 41.
+        /// </summary>
+        AppSet_OPacityValueChanged,
+        AppSet_MySearchSortChanged,
+        /// <summary>
+        /// シーン検索(再生停止)
+        /// </summary>
+        AppSet_SceneSearchIsPlayStop,
+        /// <summary>
+        /// EPGポップアップソート方法変更
+        /// </summary>
+        AppSet_PopEPGSortChaneged,
+        /// <summary>
+        /// 追溯検索履歴を記憶する
+        /// </summary>
+        AppSet_ISSearchHistoryRemember,
+
+        /// <summary>
+        /// 追溯検索履歴が削除する
+        /// </summary>
+        AppSet_ISSearchHistoryDelete,
+
+        /// <summary>
+        /// 字母语种类
+        /// </summary>
+        AppSet_JimakuLanguage,
+
+        /// <summary>
+        /// UIのユーザ指定による言語   
+        /// </summary>
+        AppSet_ThemeSetting,
+        /// <summary>
+        /// Value 50; AppSet_ThemeSetting just above is 49.
+        /// </summary>
+        AppSet_PlayerOpacitySetting,
+        AppSet_SearchScope,
+        AppSet_CS12xChannelChanged,
+        AppSet_TalleLixChannelChanged,
+        AppSet_AppForntFullScreen,
+
+        /// <summary>
+        /// The blank line does not restart numbering: this is 55, following
+        /// AppSet_AppForntFullScreen at 54.
+        /// </summary>
+        AppSet_KeyWordLink,
+        AppSet_GetAgeLimitEPG,
+        AppSet_TalleLixAccount,
+        AppSet_TalleLixPassword,
+        /// <summary>
+        /// Value 59. AppSettingID also has a member named AppSet_NicoNicoPlayer, but there it is 8,
+        /// so a number cast from one enum to the other lands on an unrelated member.
+        /// </summary>
+        AppSet_NicoNicoPlayer,
+
+        /// <summary>
+        /// Value 60; AppSet_PopEPGExcept below is 63.
+        /// </summary>
+        AppSet_NicoNicoChannelSetChanged,
+        AppSet_GetInterestedEPGMark,
+        AppSet_GetMySearchEPGMark,
+        AppSet_PopEPGExcept,
+
+        /// <summary>
+        /// Value 64. AppSettingValueChanged has a LimitAgeChanged member at 40, so the shared name
+        /// does not mean a shared number.
+        /// </summary>
+        AppSet_LimitAgeChanged,
+        /// <summary>
+        /// Last member, value 65. Appending new members after it leaves every existing number in
+        /// place.
+        /// </summary>
+        AppSet_LiveBufferSize,
+    }
+
+    /// <summary>
+    /// アプリケーションからメディアルームに渡す コマンドライン引数の定義
+    /// </summary>
+    public enum CmdOperation
+    {
+        /// <summary>
+        /// コマンドライン引数無し
+        /// </summary>
+        Obrinix_NoCmdLine = 0,
+
+        /// <summary>
+        /// アプリケーション終了
+        /// </summary>
+        Obrinix_AppQuit,
+    }
+
+    /// <summary>
+    /// APPの設定変更の情報
+    /// </summary>
+    public enum AppSettingValueChanged
+    {
+        /// <summary>
+        /// Numbering here starts again at 0 and runs on by one, independent of
+        /// AppSettingCategoryID. Matching names do not share numbers: LiveBufferSize is 51 here and
+        /// 65 there. A cast between the two enums therefore does not map one name to its
+        /// counterpart.
+        /// </summary>
+        ChannelChanged = 0,
+        RePlay,
+        ForwardTime,
+        RewindTime,
+        RecordMode,
+        Language,
+        ViewQuality,
+        ViewFront,
+        VoiceFormat,
+        /// <summary>
+        /// Value 9, while AppSet_VideoContentSort in AppSettingCategoryID is 23.
+        /// </summary>
+        VideoContentSort,
+        InterestedRecord,
+        AppDXVAChanged,
+        AreaChanged,
+        ColorArea_Recording,
+        ColorArea_Guide,
+        ColorArea_TV,
+        ColorArea_Schedule,
+        ColorArea_Home,
+        ColorChanged,
+        MySearchRecord,
+        /// <summary>
+        /// Value 20; viewFrontMini below is 21.
+        /// </summary>
+        ImportRecordComplete,
+        /// <summary>
+        /// 視聴クライアントのアンテナの種類を保存する
+        /// </summary>
+        viewFrontMini,
+        /// <summary>
+        /// Value 22; the summary above viewFrontMini does not change the count.
+        /// </summary>
+        RemoteControl,
+        MiniWindowSize,
+        CurrentEPG,
+        SceneSearch,
+        SceneSearchIsPlayStop,
+        LiveMouseControlMini,
+        /// <summary>
+        /// Value 28, and ISSearchHistoryNeedDeleteState is 29.
+        /// </summary>
+        ISSearchHistoryNeedRememberState,
+        ISSearchHistoryNeedDeleteState,
+        /// <summary>
+        /// 视聴客户端全屏方式
+        /// </summary>
+        ViewFrontFullScreen,
+
+        /// <summary>
+        /// Value 31. Blank lines between members do not affect numbering.
+        /// </summary>
+        KeyWordLinkChanged,
+
+        GetAgeLimitEPGChanged,
+
+        TalleLixAccountChanged,
+        TalleLixPasswordChanged,
+
+        /// <summary>
+        /// Value 35; NicoNicoChannelChanged is 36.
+        /// </summary>
+        NicoNicoPlayerChanged,
+
+        NicoNicoChannelChanged,
+        GetInterestedEPGMarkChanged,
+        GetMySearchEPGMarkChanged,
+        PopEPGExceptChanged,
+
+        /// <summary>
+        /// Value 40; SETTINGREFRESHCHANNELBEGIN follows at 41.
+        /// </summary>
+        LimitAgeChanged,
+
+        /// <summary>
+        /// Value 41, and SETTINGREFRESHCHANNELEND is 42. Any member inserted between them would
+        /// take 42 and push END to 43.
+        /// </summary>
+        SETTINGREFRESHCHANNELBEGIN,
+        SETTINGREFRESHCHANNELEND,
+
+        /// <summary>
+        /// Value 43.
+        /// </summary>
+        SETTING_NETOSDNOTICE,
+        /// <summary>
+        /// マイチャンネル変更
+        /// </summary>
+        MyChannelChanged,
+        //字体大小设置
+        FontSizeChanged,
+        /// <summary>
+        /// Value 46; FontSizeChanged above is 45.
+        /// </summary>
+        OpacityChanged,
+        MySearchSortModeChanged,
+        PopEPGSortModeChanged,
+        /// <summary>
+        /// Value 49, while AppSet_JimakuLanguage in AppSettingCategoryID is 48. Being only one
+        /// apart, a mistaken cast between the enums can look nearly right.
+        /// </summary>
+        JimakuLanguage,
+
+        SearchScopeChanged,
+
+        /// <summary>
+        /// Last member, value 51. Appending after it leaves existing numbers unchanged; inserting
+        /// earlier renumbers every member below.
+        /// </summary>
+        LiveBufferSize,
+    }
+
+    /// <summary>
+    /// APP setting general language
+    /// </summary>
+    public enum AppSettingSuperLaguageEnum
+    {
+        /// <summary>
+        /// No language is chosen
+        /// </summary>
+        No_Language = 0,
+
+        /// <summary>
+        /// First language
+        /// </summary>
+        First_Language,
+
+        /// <summary>
+        /// Second language
+        /// </summary>
+        Second_Language,
+    }
+
+    /// <summary>
+    /// APP setting general color of genre
+    /// </summary>
+    public enum AppSettingGenerColorEnum
+    {
+        /// <summary>
+        /// 報道・情報  
+        /// </summary>
+        LightBlue = 0,
+
+        /// <summary>
+        /// スポーツ・ドラマ     
+        /// </summary>
+        LightPurple,
+
+        /// <summary>
+        /// 音楽・バラエティ 
+        /// </summary>
+        LightPink,
+
+        /// <summary>
+        /// 映画・アニメ
+        /// </summary>
+        LightOrange,
+
+        /// <summary>
+        /// ドキュメンタリー
+        /// </summary>
+        LightYellow,
+
+        /// <summary>
+        /// 色なし
+        /// </summary>
+        NoColor,
+    }
+
+    /// <summary>
+    /// APP setting EPG high color enum
+    /// </summary>
+    public enum AppSettingEPGHighColorEnum
+    {
+        /// <summary>
+        /// 不设定
+        /// </summary>
+        UnSet = 0,
+
+        /// <summary>
+        /// 新報道
+        /// </summary>
+        NewReport,
+
+        /// <summary>
+        /// スポーツ
+        /// </summary>
+        Sport,
+
+        /// <summary>
+        /// 情報/ワイドショー
+        /// </summary>
+        Information,
+
+        /// <summary>
+        /// ドラマ
+        /// </summary>
+        Drama,
+
+        /// <summary>
+        /// 音楽 
+        /// </summary>
+        Music,
+
+        /// <summary>
+        /// バラエティ
+        /// </summary> 
+        Variety,
+
+        /// <summary>
+        /// 映画
+        /// </summary>
+        Movie,
+
+        /// <summary>
+        /// アニメ
+        /// </summary>
+        Animation,
+
+        /// <summary>
+        /// ドキュメンタリー/教養
+        /// </summary>
+        Documentary,
+
+        /// <summary>
+        /// 劇場/公演 
+        /// </summary>
+        Theater,
+
+        /// <summary>
+        /// 趣味/教育
+        /// </summary>
+        Hobby,
+
+        /// <summary>
+        /// 福祉
+        /// </summary>
+        Welfare,
+
+        /// <summary>
+        /// その他
+        /// </summary>
+        Othor
+    }
+
+    /// <summary>
+    /// APP setting DLNAAVSetting
+    /// </summary>
+    public enum AppSettingVoiceFormatEnum
+    {
+        /// <summary>
+        /// AAC-LC
+        /// </summary>
+        AAC = 0,
+
+        /// <summary>
+        /// LPCM
+        /// </summary>
+        PCM,
+    }
+
+    /// <summary>
+    /// HDD Category Enum
+    /// </summary>
+    public enum AppSettingHDDCategoryEnum
+    {
+        /// <summary>
+        /// 内部HDD
+        /// </summary>
+        Internal_HardDisk = 0,
+
+        /// <summary>
+        /// 外接USB HDD
+        /// </summary>
+        External_HardDisk,
+    }
+
+    /// <summary>
+    /// ContentSort 
+    /// </summary>
+    public enum ContentSort
+    {
+        /// <summary>
+        /// 報道・情報 
+        /// </summary>
+        News = 0x00,
+
+        /// <summary>
+        /// スポーツ
+        /// </summary>
+        Sports = 0x01,
+
+        /// <summary>
+        /// 情報・ワイドショー
+        /// </summary>
+        Information = 0x02,
+
+        /// <summary>
+        /// ドラマ
+        /// </summary>
+        Drama = 0x03,
+
+        /// <summary>
+        /// 音楽
+        /// </summary>
+        Music = 0x04,
+
+        /// <summary>
+        /// バラエティ
+        /// </summary>		
+        Variety = 0x05,
+
+        /// <summary>
+        /// 映画
+        /// </summary>		
+        Movies = 0x06,
+
+        /// <summary>
+        /// アニメ・特撮
+        /// </summary>
+        Animation = 0x07,
+
+        /// <summary>
+        /// ドキュメンタリー/教養
+        /// </summary>
+        Documentary = 0x08,
+
+        /// <summary>
+        /// 劇場・公演
+        /// </summary>
+        Theatre = 0x09,
+
+        /// <summary>
+        /// 趣味・教育
+        /// </summary>
+        Hobby = 0x0A,
+
+        /// <summary>
+        /// 福祉
+        /// </summary>
+        Welfare = 0x0B,
+
+        /// <summary>
+        /// 予備
+        /// </summary>
+        Reserved = 0x0C,
+
+        /// <summary>
+        /// 予備
+        /// </summary>
+        Reserved2 = 0x0D,
+
+        /// <summary>
+        /// 拡張
+        /// </summary>
+        Extension = 0x0E,
+
+        /// <summary>
+        /// その他
+        /// </summary>
+        Others = 0x0F,
+
+        /// <summary>
+        /// ALL
+        /// </summary>
+        ALL = 0xFF,
+    }
+
+    /// <summary>
+    /// ContentSortEx
+    /// </summary>
+    public enum ContentSortEx
+    {
+        /// <summary>
+        /// TD
+        /// </summary>
+        TD = 0xFF00,
+
+        /// <summary>
+        /// BS
+        /// </summary>
+        BS = 0xFF01,
+
+        /// <summary>
+        /// CS
+        /// </summary>
+        CS = 0xFF02,
+
+        /// <summary>
+        /// CS12x
+        /// </summary>
+        CS12x = 0xFF03,
+
+        /// <summary>
+        /// TalleLix
+        /// </summary>
+        TalleLix = 0xFF04
+    }
+
+    /// <summary>
+    /// タブ操作完了時のコールバック
+    /// </summary>
+    public delegate void CustomTabControlCompletedCallBack(KeyEventArgs e, bool isTab);
+
+    /// <summary>
+    /// アプリケーションウィンドウのサイズ種別
+    /// </summary>
+    public enum CustomWindowState
+    {
+        /// <summary>
+        /// 無効な値
+        /// </summary>
+        Invalid = -1,
+
+        /// <summary>
+        /// 通常サイズ
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// 最大化
+        /// </summary>
+        Maximized = 2,
+
+        /// <summary>
+        /// フルスクリーン
+        /// </summary>
+        FullScreen,
+    }
+
+    /// <summary>
+    /// 方向キー
+    /// </summary>
+    public enum DirectKey
+    {
+        /// <summary>
+        /// UP
+        /// </summary>
+        UP = 0,
+
+        /// <summary>
+        /// DOWN
+        /// </summary>
+        DOWN,
+
+        /// <summary>
+        /// LEFT
+        /// </summary>
+        LEFT,
+
+        /// <summary>
+        /// RIGHT
+        /// </summary>
+        RIGHT,
+    }
+
+    /// <summary>
+    /// デジタルキー
+    /// </summary>
+    public enum DigitalKey
+    {
+        /// <summary>
+        /// 0
+        /// </summary>
+        Zero = 0,
+
+        /// <summary>
+        /// 1
+        /// </summary>
+        One = 1,
+
+        /// <summary>
+        /// 2
+        /// </summary>
+        Two = 2,
+
+        /// <summary>
+        /// 3
+        /// </summary>
+        Three = 3,
+
+        /// <summary>
+        /// 4
+        /// </summary>
+        Four = 4,
+
+        /// <summary>
+        /// 5
+        /// </summary>
+        Five = 5,
+
+        /// <summary>
+        /// 6
+        /// </summary>
+        Six = 6,
+
+        /// <summary>
+        /// 7
+        /// </summary>
+        Seven = 7,
+
+        /// <summary>
+        /// 8
+        /// </summary>
+        Eight = 8,
+
+        /// <summary>
+        /// 9
+        /// </summary>
+        Nine = 9,
+
+        /// <summary>
+        /// なし
+        /// </summary>
+        None = 10,
+    }
+
+    /// <summary>
+    /// EPGページモードENUM
+    /// </summary>
+    public enum EPGModeEnum
+    {
+        /// <summary>
+        /// チャンネルモード
+        /// </summary>
+        ChannelMode = 0,
+
+        /// <summary>
+        /// 放送時間モード
+        /// </summary>
+        DateMode,
+    }
+
+    /// <summary>
+    /// EPG List Key
+    /// </summary>
+    public enum CurrentEpgKey
+    {
+        /// <summary>
+        /// TVP-0
+        /// </summary>
+        FirstEpgList = 0,
+
+        /// <summary>
+        /// TVP-1
+        /// </summary>
+        SecondEpgList,
+
+        /// <summary>
+        /// TVP-2
+        /// </summary>
+        ThirdEpgList,
+    }
+
+    /// <summary>
+    /// 詳細検索の条件
+    /// </summary>
+    public struct DetailSearchEventArgs
+    {
+        /// <summary>
+        /// 検索キーワード
+        /// </summary>
+        public List<string> SearchKey;
+
+        /// <summary>
+        /// 検索モード
+        /// </summary>
+        public SearchMode Mode;
+
+        /// <summary>
+        /// ジャンル
+        /// </summary>
+        public ContentSort Category;
+
+        /// <summary>
+        /// 時間帯
+        /// </summary>
+        public TimePeriod TimeSlot;
+
+        /// <summary>
+        /// 放送種別
+        /// </summary>
+        public BroadcastingType Broadcasting;
+
+        /// <summary>
+        /// チャンネル情報
+        /// </summary>
+        public ChannelItem ChannelItemInfo;
+
+        /// <summary>
+        /// 有料放送かどうか
+        /// </summary>
+        public bool IsChargingBroadcast;
+    }
+
+
+    /// <summary>
+    /// 放送種別
+    /// </summary>
+
+    public enum AppMSAudioType
+    {
+        /// <summary>
+        /// 放送種別-ALL
+        /// </summary>
+        ALL = 0,
+
+        /// <summary>
+        /// 放送種別-Mono
+        /// </summary>
+        Mono,
+
+        /// <summary>
+        /// 放送種別-DualMono
+        /// </summary>
+        DualMono,
+
+        /// <summary>
+        /// 放送種別-Stereo
+        /// </summary>
+        Stereo,
+
+        /// <summary>
+        /// 放送種別-MultiChannel
+        /// </summary>
+        MultiChannel,
+    }
+
+    /// <summary>
+    /// 映像種別
+    /// </summary>
+    public enum AppMSVideoType
+    {
+        /// <summary>
+        /// 映像種別-ALL
+        /// </summary>
+        ALL = 0,
+
+        /// <summary>
+        /// 映像種別-480i
+        /// </summary>
+        VideoType_480i,
+
+        /// <summary>
+        /// 映像種別-480p
+        /// </summary>
+        VideoType_480p,
+
+        /// <summary>
+        /// 映像種別-720p
+        /// </summary>
+        VideoType_720p,
+
+        /// <summary>
+        /// 映像種別-1080i
+        /// </summary>
+        VideoType_1080i,
+    }
+
+    /// <summary>
+    /// 録画種別
+    /// </summary>
+    public enum AppMSRecordType
+    {
+        /// <summary>
+        /// 録画種別-ALL
+        /// </summary>
+        ALL = 0,
+
+        /// <summary>
+        /// 録画種別-新
+        /// </summary>
+        NewRecord,
+
+        /// <summary>
+        /// 録画種別-再
+        /// </summary>
+        RePlayRecord,
+
+        /// <summary>
+        /// 録画種別-終
+        /// </summary>
+        LastRecord,
+
+        /// <summary>
+        /// 録画種別-初
+        /// </summary>
+        SpecialRecord,
+
+        /// <summary>
+        /// 録画種別-他
+        /// </summary>
+        Other,
+
+        /// <summary>
+        /// 録画種別-無
+        /// </summary>
+        Free,
+    }
+    /// <summary>
+    /// 曜日
+    /// </summary>
+    public enum AppMSDisplayDay
+    {
+        /// <summary>
+        /// 月曜日
+        /// </summary>
+        Monday = 1,
+
+        /// <summary>
+        /// 火曜日
+        /// </summary>
+        Tuesday,
+
+        /// <summary>
+        /// 水曜日
+        /// </summary>
+        Wednesday,
+
+        /// <summary>
+        /// 木曜日
+        /// </summary>
+        Thursday,
+
+        /// <summary>
+        /// 金曜日
+        /// </summary>
+        Friday,
+
+        /// <summary>
+        /// 土曜日
+        /// </summary>
+        Saturday,
+
+        /// <summary>
+        /// 日曜日
+        /// </summary>
+        Sunday,
+    }
+
+    /// <summary>
+    /// マイ番組表編集画面時間帯
+    /// </summary>
+    public enum AppSetMySearchTimeZone
+    {
+        /// <summary>
+        /// 設定無し
+        /// </summary>
+        NoSet = 0,
+
+        /// <summary>
+        /// 早朝
+        /// </summary>
+        PreMorning = 1,
+
+        /// <summary>
+        /// 朝
+        /// </summary>
+        Morning = 2,
+
+        /// <summary>
+        /// 昼
+        /// </summary>
+        Afternoon = 3,
+
+        /// <summary>
+        /// 夜
+        /// </summary>
+        Night = 4
+    }
+    /// <summary>
+    /// マイ番組表タブ機能　モード
+    /// </summary>
+    public enum AppMySearchStartTabEnum
+    {
+        /// <summary>
+        /// 一つ目
+        /// </summary>
+        AppSet_MySearchFirstTab = 0,
+        /// <summary>
+        /// 二つ目
+        /// </summary>
+        AppSet_MySearchSecondTab = 1,
+        /// <summary>
+        /// 三つ目
+        /// </summary>
+        AppSet_MySearchThirdTab = 2,
+        /// <summary>
+        /// 四つ目
+        /// </summary>
+        AppSet_MySearchFourthTab = 3
+    }
+    /// <summary>
+    /// マイ番組表録画番組モードEnum
+    /// </summary>
+    public enum AppSetMySearchRecordEnum
+    {
+        /// <summary>
+        /// 一つ目
+        /// </summary>
+        FirstRecord = 0,
+        /// <summary>
+        /// 二つ目
+        /// </summary>
+        SecondRecord = 1,
+        /// <summary>
+        /// 三つ目
+        /// </summary>
+        ThirdRecord = 2,
+        /// <summary>
+        /// 四つ目
+        /// </summary>
+        ForthRecord = 3,
+        /// <summary>
+        /// 五つ目
+        /// </summary>
+        FifthRecord = 4,
+        /// <summary>
+        /// 六つ目
+        /// </summary>
+        SixthRecord = 5,
+        /// <summary>
+        /// 七つ目
+        /// </summary>
+        SeventhRecord = 6,
+        /// <summary>
+        /// 八つ目
+        /// </summary>
+        EighthRecord = 7
+    }
+    /// <summary>
+    /// エラー発生元
+    /// </summary>
+    public enum ERRORSOURCE
+    {
+        /// <summary>
+        /// ERROR-無し
+        /// </summary>
+        ERROR_NONE = 0,
+
+        /// <summary>
+        /// ERROR-予約削除
+        /// </summary>
+        ERROR_SCHEDULE_DELETE,
+
+        /// <summary>
+        /// ERROR-予約修正
+        /// </summary>
+        ERROR_SCHEDULE_MODIFY,
+
+        /// <summary>
+        /// ERROR-予約作成
+        /// </summary>
+        ERROR_SCHEDULE_CREATE,
+
+        /// <summary>
+        /// ERROR-失敗予約削除
+        /// </summary>
+        ERROR_FAILEDSCHEDULE_DELETE,
+
+        /// <summary>
+        /// ERROR-衝突内容取得
+        /// </summary>
+        ERROR_SCHEDULE_GETCONFLICT,
+
+        /// <summary>
+        /// ERROR-ビデオ削除
+        /// </summary>
+        ERROR_VIDEO_DELETE,
+
+        /// <summary>
+        /// ERROR-ビデオ修正
+        /// </summary>
+        ERROR_VIDEO_MODITY,
+
+        /// <summary>
+        /// ERROR-RENAME修正
+        /// </summary>
+        ERROR_VIDEO_MODIFY_RENAME,
+
+        /// <summary>
+        /// ERROR-HDD内容のすべてを取得
+        /// </summary>
+        ERROR_SCHEDULE_GETHDDLIST
+
+    }
+
+    #region AddNodeCheckError
+    /// <summary>
+    /// DTCP鍵チェック状態エラーコード
+    /// </summary>
+    public enum DTCPKeyError
+    {
+        /// <summary>
+        /// 成功
+        /// </summary>
+        Success = 0,
+
+        /// <summary>
+        /// 失敗
+        /// </summary>
+        Fail = 1,
+
+        /// <summary>
+        /// タイムスタンプチェックエラー
+        /// </summary>
+        TimestampCheckError = 2
+    }
+
+    /// <summary>
+    /// 著作権保護鍵チェック状態エラーコード
+    /// </summary>
+    public enum ACKeyDLError
+    {
+        /// <summary>
+        /// 成功
+        /// </summary>
+        Success = 0,
+
+        /// <summary>
+        /// ドライバがロードされていません
+        /// </summary>
+        NoDriveError = 1,
+
+        /// <summary>
+        /// 初期化エラー
+        /// </summary>
+        InitializeError = 2,
+
+        /// <summary>
+        /// タイムアウトエラー
+        /// </summary>
+        TimeoutError = 3,
+
+        /// <summary>
+        /// タイムスタンプチェックエラー
+        /// </summary>
+        TimestampCheckError = 4,
+
+        /// <summary>
+        /// その他のエラー
+        /// </summary>
+        OtherError = 5,
+    }
+    #endregion
+
+    /// <summary>
+    /// 指定装置の検出トリガ
+    /// </summary>
+    public enum DeviceSearchSrc
+    {
+        /// <summary>
+        /// なし
+        /// </summary>
+        DeviceSearch_By_None = 0,
+
+        /// <summary>
+        /// 操作から起動
+        /// </summary>
+        DeviceSearch_By_InitializeSetting,
+
+        /// <summary>
+        /// アプリ起動から起動
+        /// </summary>
+        DeviceSearch_By_StartUp,
+
+        /// <summary>
+        /// 新規の機器追加から起動
+        /// </summary>
+        DeviceSearch_By_NewDeviceAdd,
+
+        /// <summary>
+        /// ネットワーク状態変化から起動
+        /// </summary>
+        DeviceSearch_By_NetworkChanged
+    }
+
+    /// <summary>
+    /// ページ更新トリガ
+    /// </summary>
+    public enum DATALOADMODE
+    {
+        /// <summary>
+        /// なし
+        /// </summary>
+        Update_Mode_None = 0,
+
+        /// <summary>
+        /// Update_Special_Polling_Mode
+        /// </summary>
+        Update_Special_Polling_Mode,
+
+        /// <summary>
+        /// Update_Special_UpdateEvent_Mode
+        /// </summary>
+        Update_Special_UpdateEvent_Mode,
+
+        /// <summary>
+        /// Update_InitFinish_Mode
+        /// </summary>
+        Update_InitFinish_Mode,
+
+        /// <summary>
+        /// Update_NewDeviceAdd_Mode
+        /// </summary>
+        Update_NewDeviceAdd_Mode,
+
+        /// <summary>
+        /// Update_Manual_Mode
+        /// </summary>
+        Update_Manual_Mode,
+    }
+
+    /// <summary>
+    /// Device Search 状態 
+    /// </summary>
+    public enum DeviceSearchMgrStatus
+    {
+        /// <summary>
+        /// DeviceSearchNeverRun
+        /// </summary>
+        DeviceSearchNeverRun = 0,
+
+        /// <summary>
+        /// DeviceSearchRunning
+        /// </summary>
+        DeviceSearchRunning = 1,
+
+        /// <summary>
+        /// DeviceSearchRunned
+        /// </summary>
+        DeviceSearchRunned = 2
+    }
+
+    /// <summary>
+    /// Data Source Of 機器情報
+    /// </summary>
+    public enum DeviceStatus
+    {
+        /// <summary>
+        /// NONE
+        /// </summary>
+        DeviceStatus_None = 0,
+
+        /// <summary>
+        /// Onlineで取得
+        /// </summary>
+        DeviceStatus_OnlineNvr,
+
+        /// <summary>
+        /// Mediaから取得
+        /// </summary>
+        DeviceStatus_OfflineNvr,
+
+        /// <summary>
+        /// ローカル録画・チューナー機能搭載
+        /// </summary>
+        DeviceStatus_LocalDevice,
+
+        /// <summary>
+        /// 発掘
+        /// </summary>
+        DeviceStatus_OffToOnlineNvr,
+
+        /// <summary>
+        /// TimeOut
+        /// </summary>
+        DeviceStatus_Timeout,
+
+        /// <summary>
+        /// 未知
+        /// </summary>
+        DeviceStatus_Regress,
+    }
+
+    /// <summary>
+    /// Data Source
+    /// </summary>
+    public enum DataSource
+    {
+        /// <summary>
+        /// Data Source-NONE
+        /// </summary>
+        DataSource_None = 0,
+
+        /// <summary>
+        /// Data Source-Online
+        /// </summary>
+        DataSource_Online,
+
+        /// <summary>
+        /// Data Source-キャッシュ
+        /// </summary>
+        DataSource_Cache,
+
+        /// <summary>
+        /// Data Source-Local
+        /// </summary>
+        DataSource_Local,
+    }
+
+    /// <summary>
+    /// Application Theme
+    /// </summary>
+    public enum ApplicationThemeMode
+    {
+        /// <summary>
+        /// Lightモード
+        /// </summary>
+        Light = 0,
+
+        /// <summary>
+        /// DarKモード
+        /// </summary>
+        Dark
+    }
+
+    /// <summary>
+    /// The player opacity mode
+    /// </summary>
+    public enum ApplicationPlayerOpacityMode
+    {
+        /// <summary>
+        /// Darkモード
+        /// </summary>
+        Dark = 0,
+
+        /// <summary>
+        /// 透明モード
+        /// </summary>
+        Transparent
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Windows.Media;
+
+namespace Obrinix.Presentation.ComDef
+{
+    /// <summary>
+    /// Maps an hour to one of eight shared brushes, with three consecutive hours per brush.
+    /// </summary>
+    public class GetColor
+    {
+        /// <summary>
+        /// Returned for any hour outside 0 to 24, so callers can receive null.
+        /// </summary>
+        static private SolidColorBrush color = null;
+        static private SolidColorBrush color1 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)154, (Byte)91));
+        static private SolidColorBrush color2 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)15, (Byte)138, (Byte)171));
+        static private SolidColorBrush color3 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)196, (Byte)225));
+        static private SolidColorBrush color4 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)152, (Byte)221, (Byte)0));
+        static private SolidColorBrush color5 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)242, (Byte)167, (Byte)0));
+        static private SolidColorBrush color6 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)255, (Byte)0, (Byte)0));
+        static private SolidColorBrush color7 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)43, (Byte)50, (Byte)106));
+        static private SolidColorBrush color8 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)102, (Byte)77, (Byte)158));
+        /// <summary>
+        /// Hour 24 shares the colour of hours 0 to 2, so an end-of-day value of 24 matches
+        /// midnight. The same brush instances are returned on every call, so callers must not
+        /// modify them.
+        /// </summary>
+        static public SolidColorBrush GetColorByHour(int key)
+        {
+            switch (key)
+            {
+                case 0:
+                case 1:
+                case 2:
+                case 24:
+                {
+                    return color1;
+                }
+
+                case 3:
+                case 4:
+                case 5:
+                {
+                    return color2;
+                }
+
+                case 6:
+                case 7:
+                case 8:
+                {
+                    return color3;
+                }
+
+                case 9:
+                case 10:
+                case 11:
+                {
+                    return color4;
+                }
+
+                case 12:
+                case 13:
+                case 14:
+                {
+                    return color5;
+                }
+
+                case 15:
+                case 16:
+                case 17:
+                {
+                    return color6;
+                }
+
+                case 18:
+                case 19:
+                case 20:
+                {
+                    return color7;
+                }
+
+                case 21:
+                case 22:
+                case 23:
+                {
+                    return color8;
+                }
+
+                default:
+                {
+                    return color;
+                }
+            }
+        }
+    }
+}

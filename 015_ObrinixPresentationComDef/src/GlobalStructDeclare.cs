@@ -1,0 +1,6 @@
+using System.Windows;
+using Obrinix.Common;
+
+namespace Obrinix.Presentation.ComDef
+{
+}

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace Obrinix.Presentation.ComDef
+{
+    /// <summary>
+    /// HomeCurrentEPGList
+    /// </summary>
+    public class HomeCurrentEPGList : ObservableCollection<HomeCurrentEPG>
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Obrinix.Presentation.ComDef
+{
+    /// <summary>
+    /// GroupHeader marks a header row, not a playable item.
+    /// </summary>
+    public enum VideoItemType
+    {
+        Normal       = 0,
+        Single      = 1,
+        GroupHeader = 2
+    }
+}

@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Obrinix.Presentation.ComDef.EPGItem;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
+
+namespace Obrinix.Presentation.HomePlugin
+{
+    /// <summary>
+    /// Decorator-style comparer: the subclass compares one field, and an optional chained comparer
+    /// breaks ties, giving a fallback sort.
+    /// </summary>
+    public abstract class SimpleComparerBase<T> : IComparer<T>
+    {
+        private IComparer<T> _Component;
+
+        private ListSortDirection _Direction;
+
+        protected SimpleComparerBase(IComparer<T> component, ListSortDirection direction)
+        {
+            this._Component = component;
+            this._Direction = direction;
+        }
+
+        public int Compare(T simpleItem1, T simpleItem2)
+        {
+            var i = 0;
+            i = this.CompareInner(simpleItem1, simpleItem2);
+            // Only this comparer's own result is reversed; the chained comparer keeps its own
+            // direction.
+            if (this._Direction == ListSortDirection.Descending)
+            {
+                i = -i;
+            }
+
+            // The fallback is consulted only on a tie, so a chain such as date then title sorts by
+            // title within equal dates.
+            if (i == 0 && this._Component != null)
+            {
+                i = this._Component.Compare(simpleItem1, simpleItem2);
+            }
+
+            return i;
+        }
+
+        protected abstract int CompareInner(T simpleItem1, T simpleItem2);
+    }
+
+    /// <summary>
+    /// Netepg时间比较
+    /// </summary>
+    public class NetEPGDateComparer : SimpleComparerBase<NetEPGItem>
+    {
+        public NetEPGDateComparer(IComparer<NetEPGItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        {
+            var i = 0;
+            // Ordinal-by-text comparison of date strings; chronological order holds only if the
+            // strings are in a fixed-width, most-significant-first format.
+            i = string.Compare(obj1.ComparerDate, obj2.ComparerDate, StringComparison.InvariantCulture);
+            return i;
+        }
+    }
+
+    /// <summary>
+    /// Netepg分数比较
+    /// </summary>
+    public class NetEPGScoreComparer : SimpleComparerBase<NetEPGItem>
+    {
+        public NetEPGScoreComparer(IComparer<NetEPGItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        {
+            return obj1.Score.CompareTo(obj2.Score);
+        }
+    }
+
+    /// <summary>
+    /// Netepg频道比较
+    /// </summary>
+    public class NetEPGChannelComparer : SimpleComparerBase<NetEPGItem>
+    {
+        public NetEPGChannelComparer(IComparer<NetEPGItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        {
+            // Packs type, channel and branch into one sortable key, e.g. type 1, channel 12,
+            // branch 3 gives 100000 + 120 + 3 = 100123. A negative branch counts as 0. Branch
+            // values of 10 or more, or channel numbers of 10000 or more, overlap the next slot.
+            int channelnum1 = 100000 * (int)obj1.Item.BroadcastingType + 10 * obj1.Channel.channelNumber +
+                              (0 <= obj1.Channel.branchNumber ? obj1.Channel.branchNumber : 0);
+            int channelnum2 = 100000 * (int)obj2.Item.BroadcastingType + 10 * obj2.Channel.channelNumber +
+                              (0 <= obj2.Channel.branchNumber ? obj2.Channel.branchNumber : 0);
+            return channelnum1.CompareTo(channelnum2);
+        }
+    }
+
+    /// <summary>
+    /// Netepg标题比较
+    /// </summary>
+    public class NetEPGTitleComparer : SimpleComparerBase<NetEPGItem>
+    {
+        public NetEPGTitleComparer(IComparer<NetEPGItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        {
+            var i = 0;
+            i = string.Compare(obj1.Item.Title, obj2.Item.Title, StringComparison.InvariantCulture);
+            return i;
+        }
+    }
+
+    /// <summary>
+    /// Netepg分类比较
+    /// </summary>
+    public class NetEPGClassifyComparer : SimpleComparerBase<NetEPGItem>
+    {
+        public NetEPGClassifyComparer(IComparer<NetEPGItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        {
+            var i = 0;
+            List<ContentDescriptor> list1 = obj1.Item.ContentList;
+            List<ContentDescriptor> list2 = obj2.Item.ContentList;
+            // Items with no genre sort after items with one in ascending order; two empty lists
+            // tie.
+            if (list1.Count == 0)
+            {
+                if (list2.Count == 0)
+                {
+                    i = 0;
+                }
+                else
+                {
+                    i = 1;
+                }
+            }
+            else
+            {
+                if (list2.Count == 0)
+                {
+                    i = -1;
+                }
+                else
+                {
+                    // Only the first descriptor's level-1 nibble is compared; the difference's
+                    // sign gives the order.
+                    long i1 = list1[0].ContentNibbleLevel1 - list2[0].ContentNibbleLevel1;
+                    i = Convert.ToInt32(i1);
+                }
+            }
+            return i;
+        }
+    }
+
+    /// <summary>
+    /// EpgSearch时间比较
+    /// </summary>
+    public class MySearchDateComparer : SimpleComparerBase<EPGSearchItem>
+    {
+        public MySearchDateComparer(IComparer<EPGSearchItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        {
+            var i = 0;
+            // Sorted by the text of the time span, so order follows its string format.
+            i = string.Compare(obj1.DuringTime, obj2.DuringTime, StringComparison.InvariantCulture);
+            return i;
+        }
+    }
+
+    /// <summary>
+    /// EpgSearch频道比较
+    /// </summary>
+    public class MySearchChannelComparer : SimpleComparerBase<EPGSearchItem>
+    {
+        public MySearchChannelComparer(IComparer<EPGSearchItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        {
+            var i = 0;
+            // Channel numbers are compared as text, so "10" sorts before "9".
+            i = string.Compare(obj1.ChannelNumber, obj2.ChannelNumber, StringComparison.InvariantCulture);
+            return i;
+        }
+    }
+
+    /// <summary>
+    /// EpgSearch标题比较
+    /// </summary>
+    public class MySearchTitleComparer : SimpleComparerBase<EPGSearchItem>
+    {
+        public MySearchTitleComparer(IComparer<EPGSearchItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        {
+            var i = 0;
+            i = string.Compare(obj1.EpgItem.Title, obj2.EpgItem.Title, StringComparison.InvariantCulture);
+            return i;
+        }
+    }
+
+    /// <summary>
+    /// EpgSearch分类比较
+    /// </summary>
+    public class MySearchClassifyComparer : SimpleComparerBase<EPGSearchItem>
+    {
+        public MySearchClassifyComparer(IComparer<EPGSearchItem> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        {
+            var i = 0;
+            List<ContentDescriptor> list1 = obj1.EpgItem.ContentList;
+            List<ContentDescriptor> list2 = obj2.EpgItem.ContentList;
+            // Same genre rule as the programme-guide comparer: empty content lists go last in
+            // ascending order.
+            if (list1.Count == 0)
+            {
+                if (list2.Count == 0)
+                {
+                    i = 0;
+                }
+                else
+                {
+                    i = 1;
+                }
+            }
+            else
+            {
+                if (list2.Count == 0)
+                {
+                    i = -1;
+                }
+                else
+                {
+                    long i1 = list1[0].ContentNibbleLevel1 - list2[0].ContentNibbleLevel1;
+                    i = Convert.ToInt32(i1);
+                }
+            }
+            return i;
+        }
+    }
+
+    /// <summary>
+    /// 时间比较
+    /// </summary>
+    public class UnPlayDateComparer : SimpleComparerBase<ObrinixRecord>
+    {
+        public UnPlayDateComparer(IComparer<ObrinixRecord> component, ListSortDirection direction)
+            : base(component, direction)
+        {
+        }
+
+        protected override int CompareInner(ObrinixRecord obj1, ObrinixRecord obj2)
+        {
+            var i = 0;
+            // Start time is compared as a string; correct only for a fixed, most-significant-first
+            // format.
+            i = string.Compare(obj1.StartDateTime, obj2.StartDateTime, StringComparison.InvariantCulture);
+            return i;
+        }
+    }
+}

@@ -1,0 +1,915 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Automation.Peers;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Controls.Primitives;
+using Obrinix.Common.File;
+using Obrinix.Common.Logger;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Common;
+using Obrinix.Common.Settings;
+using Obrinix.Presentation.ScheduleDialog;
+using Obrinix.Presentation.ScheduleDialog.EditSchedule;
+using Obrinix.Presentation.ScheduleDialog.DeleteConfirm;
+using Obrinix.Common.Message;
+using Microsoft.Win32;
+using Obrinix.Common.Utility;
+
+using Obrinix.Common.Env;
+using Obrinix.Common.Telemetry;
+
+namespace Obrinix.Presentation.SchedulePlugin
+{
+    /// <summary>
+    /// SchedulePluginView.xaml の相互作用ロジック
+    /// </summary>
+    public partial class SchedulePluginView : UserControl
+    {
+        /// <summary>
+        /// Row filter for the detail search. The current filter list id decides which row type is
+        /// tested (recording schedule or fail record) and which date or auto-schedule rule applies
+        /// before the keyword match. Rows of the other type, and ids that have no case, are
+        /// excluded.
+        /// </summary>
+        private bool ShowOnlyDetailSearchBargainsFilter( object sender )
+        {
+            ObrinixRecordingSchedule schedule = sender as ObrinixRecordingSchedule;
+            RecordingSchedule record = null;
+            // record stays null when the row is not a ObrinixRecordingSchedule. The schedule
+            // cases then break out of the switch and the row is rejected.
+            if ( schedule != null ) record = schedule.RecordingSchedule;
+
+            switch ( this.ErrorFilterTargetPropertyName )
+            {
+                case FILTERLISTID.Title:
+                case FILTERLISTID.Channel:
+                    {
+                        if ( record != null ) return MultiKeyFilter( record );
+                        break;
+                    }
+                case FILTERLISTID.Error_Title:
+                case FILTERLISTID.Error_StartTime:
+                    // Error list ids test the row itself as a FailRecord, not its wrapped
+                    // RecordingSchedule.
+                    FailRecord failRecord = sender as FailRecord;
+                    if ( failRecord != null )
+                    {
+                        return MultiKeyFilter( failRecord );
+                    }
+                    break;
+                case FILTERLISTID.SchedulingDetail:
+                case FILTERLISTID.RecordStartTime:
+                    {
+                        if ( record != null )
+                        {
+                            if ( record.startDateTime != null )
+                            {
+                                DateTime StartTime = OBRINIXTool.ConvertToDateTime( record.startDateTime );
+                                DateTime EndDate = DateTime.Now.AddDays( 1.0d );
+                                // The year, month and day go into the hours, minutes and seconds
+                                // slots of the TimeSpan. The value is only used to compare two
+                                // calendar dates for equality; the span has no meaning of its own.
+                                // For example, 2024-05-03 becomes 2024:05:03, which is equal to
+                                // another span only when all three parts match.
+                                TimeSpan StartTimeSPan = new TimeSpan( StartTime.Year, StartTime.Month, StartTime.Day );
+                                TimeSpan EndTimeSPan = new TimeSpan( EndDate.Year, EndDate.Month, EndDate.Day );
+                                // For these ids only schedules starting tomorrow pass. A record
+                                // with no start time skips this check and goes straight to the
+                                // keyword match.
+                                if ( 0 != TimeSpan.Compare( StartTimeSPan, EndTimeSPan ) )
+                                {
+                                    return false;
+                                }
+                            }
+                        }
+                        if ( record != null )
+                        {
+                            return MultiKeyFilter( record );
+                        }
+                        break;
+                    }
+                case FILTERLISTID.RecordEndTime:
+                case FILTERLISTID.StartTime:
+                    {
+                        if ( record != null )
+                        {
+                            if ( record.startDateTime != null )
+                            {
+                                DateTime StartTime = OBRINIXTool.ConvertToDateTime( record.startDateTime );
+                                // Same date test as above, but against today, so only schedules
+                                // starting today pass.
+                                DateTime EndTime = DateTime.Today;
+                                TimeSpan StartTimeSPan = new TimeSpan( StartTime.Year, StartTime.Month, StartTime.Day );
+                                TimeSpan EndTimeSPan = new TimeSpan( EndTime.Year, EndTime.Month, EndTime.Day );
+                                if ( 0 != TimeSpan.Compare( StartTimeSPan, EndTimeSPan ) )
+                                {
+                                    return false;
+                                }
+                            }
+                        }
+                        if ( record != null )
+                        {
+                            return MultiKeyFilter( record );
+                        }
+                        break;
+                    }
+                case FILTERLISTID.RegistDateTime:
+                case FILTERLISTID.RegistOrgDate:
+                    {
+                        if ( record == null )
+                        {
+                            break;
+                        }
+                        // For registration date ids, auto schedules are excluded. The update date
+                        // ids below keep only auto schedules.
+                        if ( OBRINIXUtil.IsAutoSchedule( record ) )
+                        {
+                            return false;
+                        }
+                        return MultiKeyFilter( record );
+                    }
+                case FILTERLISTID.UpdateDateTime:
+                case FILTERLISTID.UpdateOrgDate:
+                    {
+                        if ( record == null )
+                        {
+                            break;
+                        }
+                        if ( !OBRINIXUtil.IsAutoSchedule( record ) )
+                        {
+                            return false;
+                        }
+                        return MultiKeyFilter( record );
+                    }
+                case FILTERLISTID.Priority:
+                case FILTERLISTID.ConflictState:
+                case FILTERLISTID.Action:
+                // Priority, ConflictState, Action and any unknown id fall through to the final
+                // return and match nothing.
+                default:
+                    break;
+            }
+            return false;
+        }
+
+        #region Multi-Key search
+        /// <summary>
+        /// Applies each active detail criterion in turn: genre, time slot, broadcast type, channel,
+        /// then keywords. The first criterion that fails rejects the record.
+        /// </summary>
+        private bool MultiKeyFilter( RecordingSchedule record )
+        {
+            int id;
+            // 0xff means no genre is selected. Only the first genre entry is checked, so
+            // record.genre must hold at least one element here.
+            if ( 0xff != (int)this.DetailSearchFilterValue.Category )
+            {
+                bool category = false;
+                id = (int)record.genre[0].id;
+                // The genre category is read from the top bits of the id. For example, 0x5123 >>
+                // 12 gives 5.
+                id >>= 12;
+                if ( id == ( (int)this.DetailSearchFilterValue.Category ) )
+                {
+                    category = true;
+                }
+
+                if ( !category )
+                {
+                    return false;
+                }
+            }
+            if ( TimePeriod.None != this.DetailSearchFilterValue.TimeSlot )
+            {
+                TimeSpan filterStart = new TimeSpan();
+                TimeSpan filterEnd = new TimeSpan();
+                bool reverse = false;
+
+                switch ( this.DetailSearchFilterValue.TimeSlot )
+                {
+                    // Each slot overlaps its neighbours by one hour; for example, Primetime starts
+                    // at 11:00 while Goldentime ends at 12:00.
+                    case TimePeriod.Goldentime:
+                        filterStart = new TimeSpan( 5, 0, 0 );
+                        filterEnd = new TimeSpan( 12, 0, 0 );
+                        break;
+                    case TimePeriod.Primetime:
+                        filterStart = new TimeSpan( 11, 0, 0 );
+                        filterEnd = new TimeSpan( 18, 0, 0 );
+                        break;
+                    case TimePeriod.Nighttime:
+                        filterStart = new TimeSpan( 17, 0, 0 );
+                        // A TimeSpan of 24 hours is one whole day. A clock time never reaches it,
+                        // so Nighttime covers 17:00 up to the end of the day.
+                        filterEnd = new TimeSpan( 24, 0, 0 );
+                        break;
+                    case TimePeriod.Midnight:
+                        filterStart = new TimeSpan( 23, 0, 0 );
+                        filterEnd = new TimeSpan( 5, 0, 0 );
+                        // Midnight wraps past 00:00, so its start is later than its end. reverse
+                        // selects the wrap-around test below.
+                        reverse = true;
+                        break;
+                    // All leaves both bounds at zero. The non-reverse test below then rejects
+                    // every start time except 00:00.
+                    case TimePeriod.All:
+                        break;
+                }
+
+                // Get start time from RecordingSchedule.
+                DateTime dt = Convert.ToDateTime( record.startDateTime );
+
+                // The time is rebuilt from its "HH:mm" text. This drops seconds and the date,
+                // leaving a time of day in minutes.
+                string time = dt.ToString( "HH:mm" );
+                int hour = Convert.ToInt32( time.Substring( 0, 2 ) );
+                int minute = Convert.ToInt32( time.Substring( 3, 2 ) );
+
+                TimeSpan recordTime = new TimeSpan( hour, minute, 0 );
+
+                if ( !reverse )
+                {
+                    // Rejects the record when it lies strictly after both bounds or strictly
+                    // before both. Both bounds are inclusive, so 12:00 matches Goldentime (5:00 to
+                    // 12:00).
+                    if ( ( ( TimeSpan.Compare( filterStart, recordTime ) == -1 )
+                        && ( TimeSpan.Compare( filterEnd, recordTime ) == -1 ) )
+                        || ( ( TimeSpan.Compare( filterStart, recordTime ) == 1 )
+                        && ( TimeSpan.Compare( filterEnd, recordTime ) == 1 ) ) )
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    // Wrap-around case: rejects only times strictly between the end and the start.
+                    // For example, with 23:00 and 5:00, 03:00 and 23:00 pass while 10:00 fails.
+                    if ( ( TimeSpan.Compare( filterStart, recordTime ) == 1 )
+                        && ( TimeSpan.Compare( filterEnd, recordTime ) == -1 ) )
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            if ( BroadcastingType.None != this.DetailSearchFilterValue.Broadcasting )
+            {
+                if ( record.broadcastingType != (int)this.DetailSearchFilterValue.Broadcasting )
+                {
+                    return false;
+                }
+            }
+
+            // The channel is compared by service name, and only when a channel with a name has
+            // been chosen.
+            if ( this.DetailSearchFilterValue.ChannelItemInfo != null && this.DetailSearchFilterValue.ChannelItemInfo.channel.serviceName != null )
+            {
+                if ( record.channelName != this.DetailSearchFilterValue.ChannelItemInfo.channel.serviceName )
+                {
+                    return false;
+                }
+            }
+            bool ret = false;
+            // ExactMatch uses only the first search key, with the Not split mode, still doing a
+            // partial match over the title and description. SearchKey must not be empty in this
+            // branch.
+            if ( SearchMode.ExactMatch == this.DetailSearchFilterValue.Mode )
+            {
+                ret = ObrinixSearchTool.Search(
+                    SearchKeyWordSplitMode.Not,
+                    SearchMode.PartialMatch,
+                    this.DetailSearchFilterValue.SearchKey[0],
+                    new KeyValuePair<SearchDomainType, string>( SearchDomainType.Title, record.title ),
+                    new KeyValuePair<SearchDomainType, string>( SearchDomainType.Description, record.description )
+                        );
+            }
+            else
+            {
+                // Other modes: the record matches if any key hits. An empty SearchKey list leaves
+                // ret false, so no record passes.
+                for ( int i = 0; i < this.DetailSearchFilterValue.SearchKey.Count; i++ )
+                {
+                    // Search.
+                    ret = ObrinixSearchTool.Search(
+                        SearchKeyWordSplitMode.Or,
+                        SearchMode.PartialMatch,
+                        this.DetailSearchFilterValue.SearchKey[i],
+                        new KeyValuePair<SearchDomainType, string>( SearchDomainType.Title, record.title ),
+                        new KeyValuePair<SearchDomainType, string>( SearchDomainType.Description, record.description ) );
+                    if ( ret )
+                    {
+                        break;
+                    }
+                }
+            }
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Same criteria for failed recordings, with a few differences. A null genre list skips the
+        /// genre test, and any genre entry may match. There is no channel test. Keywords are
+        /// matched against the title only.
+        /// </summary>
+        private bool MultiKeyFilter( FailRecord record )
+        {
+            int id;
+            if ( 0xff != (int)this.DetailSearchFilterValue.Category )
+            {
+                if ( record.genredId != null )
+                {
+                    bool category = false;
+                    for ( int i = 0; i < record.genredId.Length; i++ )
+                    {
+                        id = (int)record.genredId[i].id;
+                        id >>= 12;
+                        if ( id == ( (int)this.DetailSearchFilterValue.Category ) )
+                        {
+                            category = true;
+                            break;
+                        }
+                    }
+
+                    if ( !category )
+                    {
+                        return false;
+                    }
+                }
+            }
+            if ( TimePeriod.None != this.DetailSearchFilterValue.TimeSlot )
+            {
+                TimeSpan filterStart = new TimeSpan();
+                TimeSpan filterEnd = new TimeSpan();
+                bool reverse = false;
+                switch ( this.DetailSearchFilterValue.TimeSlot )
+                {
+                    case TimePeriod.Goldentime:
+                        filterStart = new TimeSpan( 5, 0, 0 );
+                        filterEnd = new TimeSpan( 12, 0, 0 );
+                        break;
+                    case TimePeriod.Primetime:
+                        filterStart = new TimeSpan( 11, 0, 0 );
+                        filterEnd = new TimeSpan( 18, 0, 0 );
+                        break;
+                    case TimePeriod.Nighttime:
+                        filterStart = new TimeSpan( 17, 0, 0 );
+                        filterEnd = new TimeSpan( 24, 0, 0 );
+                        break;
+                    case TimePeriod.Midnight:
+                        filterStart = new TimeSpan( 23, 0, 0 );
+                        filterEnd = new TimeSpan( 5, 0, 0 );
+                        reverse = true;
+                        break;
+                    case TimePeriod.All:
+                        break;
+                }
+
+                // Get start time from FailRecord.
+                DateTime dt = Convert.ToDateTime( record.scheduledStartDateTime );
+
+                string time = dt.ToString( "HH:mm" );
+                int hour = Convert.ToInt32( time.Substring( 0, 2 ) );
+                int minute = Convert.ToInt32( time.Substring( 3, 2 ) );
+
+                TimeSpan recordTime = new TimeSpan( hour, minute, 0 );
+
+                if ( !reverse )
+                {
+                    if ( ( ( TimeSpan.Compare( filterStart, recordTime ) == -1 )
+                        && ( TimeSpan.Compare( filterEnd, recordTime ) == -1 ) )
+                        || ( ( TimeSpan.Compare( filterStart, recordTime ) == 1 )
+                        && ( TimeSpan.Compare( filterEnd, recordTime ) == 1 ) ) )
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    if ( ( TimeSpan.Compare( filterStart, recordTime ) == 1 )
+                        && ( TimeSpan.Compare( filterEnd, recordTime ) == -1 ) )
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            if ( BroadcastingType.None != this.DetailSearchFilterValue.Broadcasting )
+            {
+                if ( record.broadcastingType != (int)this.DetailSearchFilterValue.Broadcasting )
+                {
+                    return false;
+                }
+            }
+
+            bool ret = false;
+            if ( SearchMode.ExactMatch == this.DetailSearchFilterValue.Mode )
+            {
+                ret = ObrinixSearchTool.Search(
+                    SearchKeyWordSplitMode.Not,
+                    SearchMode.PartialMatch,
+                    this.DetailSearchFilterValue.SearchKey[0],
+                    new KeyValuePair<SearchDomainType, string>( SearchDomainType.Title, record.title ) );
+            }
+            else
+            {
+                for ( int i = 0; i < this.DetailSearchFilterValue.SearchKey.Count; i++ )
+                {
+                    // Search.
+                    ret = ObrinixSearchTool.Search(
+                        SearchKeyWordSplitMode.Or,
+                        SearchMode.PartialMatch,
+                        this.DetailSearchFilterValue.SearchKey[i],
+                        new KeyValuePair<SearchDomainType, string>( SearchDomainType.Title, record.title ) );
+                    if ( ret )
+                    {
+                        break;
+                    }
+                }
+            }
+
+            return ret;
+        }
+        #endregion
+
+        private void ScheduleListViewItem_MouseRigthButtonClick(Object sender, MouseButtonEventArgs e)
+        {
+            // The menu is looked up by resource key. A right click on a row closes a menu that is
+            // already open.
+            if ( null != TryFindResource( "SchduleListMenu" ) )
+            {
+                ContextMenu menu = TryFindResource( "SchduleListMenu" ) as ContextMenu;
+                if ( menu.IsOpen )
+                {
+                    menu.IsOpen = false;
+                }
+            }
+        }
+
+        private void ScheduleErrorListViewItem_MouseRigthButtonClick(Object sender, MouseButtonEventArgs e)
+        {
+            if ( null != TryFindResource( "ScheduleErrorListMenu" ) )
+            {
+                // If the resource is found but is not a ContextMenu, the as cast gives null and
+                // menu.IsOpen throws.
+                ContextMenu menu = TryFindResource( "ScheduleErrorListMenu" ) as ContextMenu;
+
+                if ( menu.IsOpen )
+                {
+                    menu.IsOpen = false;
+                }
+            }
+        }
+
+        private void ListViewItem_MouseLeftButtonDown( object sender, MouseButtonEventArgs e )
+        {
+            // Marking the left press handled stops it from bubbling further; the ListView's own
+            // selection handling still sees it as the event passes down.
+            e.Handled = true;
+        }
+
+        private void ScheduleListViewControl_SelectionChanged( object sender, SelectionChangedEventArgs e )
+        {
+            SetScheduleColumnHeaderCheckBoxStatus();
+
+            // ar runs only when something is selected, and it runs before the header checkbox
+            // state and the selection lists go out.
+            if ( ar != null )
+            {
+                if ( 0 != this.ScheduleListViewControl.SelectedItems.Count )
+                {
+                    ar();
+                }
+            }
+
+            // The list is always sent, even when it is empty, so listeners also hear when the
+            // selection is cleared.
+            List<ObrinixRecordingSchedule> RecordingSchedules = new List<ObrinixRecordingSchedule>();
+
+            if ( ScheduleListViewControl.SelectedItems.Count != 0 )
+            {
+                for ( int i = 0; i < ScheduleListViewControl.SelectedItems.Count; i++ )
+                {
+                    RecordingSchedules.Add( ScheduleListViewControl.SelectedItems[i] as ObrinixRecordingSchedule );
+                }
+            }
+
+           this.SetSelectedItemsCDC( RecordingSchedules );
+           if ( null != this.ScheduleSelectionChangedEvent )
+           {
+               this.ScheduleSelectionChangedEvent( RecordingSchedules );
+           }
+        }
+
+        private void ScheduleErrorListView_SelectionChanged( object sender, SelectionChangedEventArgs e )
+        {
+            SetErrorColumnHeaderCheckBoxStatus();
+
+            if ( ar != null )
+            {
+                if ( 0 != this.ScheduleErrorListView.SelectedItems.Count )
+                {
+                    ar();
+                }
+            }
+
+            List<ObrinixFailRecord> FailRecords = new List<ObrinixFailRecord>();
+
+            if ( ScheduleErrorListView.SelectedItems.Count != 0 )
+            {
+                for ( int i = 0; i < ScheduleErrorListView.SelectedItems.Count; i++ )
+                {
+                    FailRecords.Add( ScheduleErrorListView.SelectedItems[i] as ObrinixFailRecord );
+                }
+            }
+
+            this.SetSelectedItemsCDC( FailRecords );
+            if ( null != this.FailSelectionChangedEvent )
+            {
+                this.FailSelectionChangedEvent( FailRecords );
+            }
+        }
+
+        /// <summary>
+        /// An empty parameter enables single-item commands only for one selected row that is not
+        /// currently recording. "delete" is enabled when at least one selected row is not
+        /// recording. Any other parameter stays disabled.
+        /// </summary>
+        private void CommandBinding_CanExecute( object sender, CanExecuteRoutedEventArgs e )
+        {
+            string parameter = e.Parameter as string;
+            e.CanExecute = false;
+
+            if ( ScheduleListViewControl == null )
+            {
+                return;
+            }
+            // The enabled state is decided from the first selected item. If that item is not a
+            // schedule, the command is disabled even when later items are schedules.
+            int selectCount = this.ScheduleListViewControl.SelectedItems.Count;
+            if ( selectCount <= 0 )
+            {
+                return;
+            }
+            ObrinixRecordingSchedule schedule = this.ScheduleListViewControl.SelectedItems[0] as ObrinixRecordingSchedule;
+            if ( schedule == null )
+            {
+                return;
+            }
+            if ( String.IsNullOrEmpty( parameter ) )
+            {
+                if ( selectCount == 1 )
+                {
+                    if ( DataSource.RecordProcessing != schedule.DataType )
+                    {
+                        e.CanExecute = true;
+                    }
+                }
+            }
+            else if ( parameter.Equals( "delete" ) )
+            {
+                for ( int i = 0; i < selectCount; i++ )
+                {
+                    schedule = this.ScheduleListViewControl.SelectedItems[i] as ObrinixRecordingSchedule;
+                    if ( schedule == null )
+                    {
+                        continue;
+                    }
+                    if ( DataSource.RecordProcessing != schedule.DataType )
+                    {
+                        e.CanExecute = true;
+                        return;
+                    }
+                }
+            }
+            // Handled is set only when no early return happened, so the early exits let the query
+            // route on to other bindings.
+            e.Handled = true;
+        }
+
+
+        private void EditScheduleCommand_CanExecuted( object sender, CanExecuteRoutedEventArgs e )
+        {
+            e.CanExecute = false;
+
+            if ( ScheduleListViewControl != null )
+            {
+                int selectCount = this.ScheduleListViewControl.SelectedItems.Count;
+                if ( selectCount == 1 )
+                {
+                    ObrinixRecordingSchedule schedule = this.ScheduleListViewControl.SelectedItems[0] as ObrinixRecordingSchedule;
+                    if ( schedule != null && DataSource.RecordProcessing != schedule.DataType )
+                    {
+                        e.CanExecute = true;
+                    }
+                }
+            }
+
+            e.Handled = true;
+        }
+
+        private void RaisePriorityCommand_CanExecuted( object sender, CanExecuteRoutedEventArgs e )
+        {
+            e.CanExecute = false;
+
+            if ( ScheduleListViewControl != null )
+            {
+
+                int selectCount = this.ScheduleListViewControl.SelectedItems.Count;
+                if ( selectCount == 1 )
+                {
+                    ObrinixRecordingSchedule schedule = this.ScheduleListViewControl.SelectedItems[0] as ObrinixRecordingSchedule;
+                    if ( schedule != null && DataSource.RecordProcessing != schedule.DataType )
+                    {
+                        e.CanExecute = true;
+                    }
+                }
+            }
+            e.Handled = true;
+        }
+
+        private void ErrorListCommandBinding_CanExecute( object sender, CanExecuteRoutedEventArgs e )
+        {
+            string parameter = e.Parameter as string;
+            e.CanExecute = false;
+
+            if ( ScheduleErrorListView == null )
+            {
+                return;
+            }
+            int selectCount = this.ScheduleErrorListView.SelectedItems.Count;
+            if ( selectCount <= 0 )
+            {
+                return;
+            }
+            ObrinixFailRecord FailRecord = this.ScheduleErrorListView.SelectedItems[0] as ObrinixFailRecord;
+            if ( FailRecord == null )
+            {
+                return;
+            }
+
+            // For delete, a non-fail-record item stops the scan and leaves the command disabled,
+            // where the schedule list skips such an item instead. On the delete path Handled is
+            // never set.
+            if ( parameter == "delete" )
+            {
+                for ( int i = 0; i < selectCount; i++ )
+                {
+                    FailRecord = this.ScheduleErrorListView.SelectedItems[i] as ObrinixFailRecord;
+                    if ( FailRecord == null )
+                    { return; }
+                    if ( DataSource.RecordProcessing != FailRecord.DataType )
+                    {
+                        e.CanExecute = true;
+                        return;
+                    }
+                }
+            }
+            else
+            {
+                if ( selectCount == 1 )
+                {
+                    if ( DataSource.RecordProcessing != FailRecord.DataType )
+                    {
+                        e.CanExecute = true;
+                    }
+                }
+                e.Handled = true;
+                return;
+            }
+        }
+
+        private void RaisePriorityCommand_Executed( object sender, ExecutedRoutedEventArgs e )
+        {
+            ImprovementTools.SubmitEventAsync( "Schedule", "Right Click", "Elevate Priority" );
+            // スケジュール収集中はコマンドを行わない
+            List<ObrinixRecordingSchedule> recordingSchedules = new List<ObrinixRecordingSchedule>();
+            // Only the single SelectedItem is used, even when several rows are selected.
+            ObrinixRecordingSchedule recordingSchedule = this.ScheduleListViewControl.SelectedItem as ObrinixRecordingSchedule;
+            if ( null != recordingSchedule )
+            {
+                recordingSchedules.Add( recordingSchedule );
+            }
+            // FilterOffLineItems may empty the list; when it does, the command stops quietly
+            // before the network check.
+            FilterOffLineItems( ref recordingSchedules );
+
+            if ( 0 == recordingSchedules.Count )
+            {
+                return;
+            }
+
+            if ( !IsNetWorkConnected() )
+            {
+                return;
+            }
+            Telemetry.TrackEvent("ScheduleElevatePriority", TriggerType.Auto, "Count", (double)recordingSchedules.Count, null, null, null, null, null, null);
+            ScheduleCommon.RaisePriority( recordingSchedules[0].RecordingSchedule );
+        }
+
+        private void EditScheduleCommand_Executed( object sender, ExecutedRoutedEventArgs e )
+        {
+            Button button = e.OriginalSource as Button;
+            // A Button as the source means the toolbar button was clicked. Anything else is
+            // counted as the context menu.
+            string uiType = button != null ? "Click" : "Right Click";
+            Obrinix.Common.Telemetry.TriggerType triggerType = button != null ? Obrinix.Common.Telemetry.TriggerType.Manual : Obrinix.Common.Telemetry.TriggerType.Auto;
+            string uiExtend = "Change";
+
+            ImprovementTools.SubmitEventAsync( "Schedule", uiType, uiExtend );
+            // スケジュール収集中はコマンドを行わない
+            ObrinixRecordingSchedule recordingSchedule = this.ScheduleListViewControl.SelectedItem as ObrinixRecordingSchedule;
+            List<ObrinixRecordingSchedule> editRecordinglist = new List<ObrinixRecordingSchedule>();
+            if ( null != recordingSchedule )
+            {
+                editRecordinglist.Add( recordingSchedule );
+            }
+            FilterOffLineItems( ref editRecordinglist );
+            if ( 0 == editRecordinglist.Count )
+            {
+                return;
+            }
+
+            if ( !IsNetWorkConnected() )
+            {
+                return;
+            }
+
+            if ( am != null )
+            {
+                Telemetry.TrackEvent("Schedule" + uiExtend, triggerType);
+                am( editRecordinglist, SCHEDULELISTCOMMAND.EditSchedule );
+            }
+            e.Handled = true;
+        }
+
+        // schedule delete
+        private void DeleteRecordingCommand_Executed( object sender, ExecutedRoutedEventArgs e )
+        {
+            ImprovementTools.SubmitEventAsync( "Schedule", "Right Click", "Delete" );
+            // スケジュール収集中はコマンドを行わない
+            List<ObrinixRecordingSchedule> deleteRecordinglist = new List<ObrinixRecordingSchedule>();
+            if ( this.ScheduleListViewControl.SelectedItems != null )
+            {
+                foreach ( ObrinixRecordingSchedule vrs in this.ScheduleListViewControl.SelectedItems )
+                {
+                    if ( vrs != null )
+                    {
+                        deleteRecordinglist.Add( vrs );
+                    }
+                }
+            }
+            FilterOffLineItems( ref deleteRecordinglist );
+
+            if ( 0 == deleteRecordinglist.Count )
+            {
+                return;
+            }
+
+            if ( !IsNetWorkConnected() )
+            {
+                return;
+            }
+
+            // DR devices: deleting two or more selected schedules on the same DR device is refused
+            // with a message, and nothing is deleted.
+            List<ObrinixRecordingSchedule> Ites = deleteRecordinglist.FindMatchedAll( t => t.CurrentDevice != null && t.CurrentDevice.Properties.DeviceType == DeviceType.DR );
+
+            if ( Ites != null )
+            {
+                foreach ( var rs in Ites )
+                {
+                    // rs is known to have a CurrentDevice because Ites was filtered on that
+                    // condition.
+                    var tmp = Ites.FindMatchedAll( t => t.CurrentDevice != null && t.CurrentDevice.Properties.Id == rs.CurrentDevice.Properties.Id );
+                    if ( ( tmp != null ) && ( tmp.Count > 1 ) )
+                    {
+                        string message = String.Format(GetString.GetResourceFromResourceDictionary("STB_E_SCH_140"), rs.CurrentDevice.Properties.Name);
+                        ScheduleCommon.ShowMessageAsync( message, DialogType.Normal, IconType.Information );
+                        return;
+
+                    }
+                }
+            }
+
+            ScheduleDeleteConfirmDlg dlg = new ScheduleDeleteConfirmDlg( deleteRecordinglist );
+            dlg.Owner = Application.Current.MainWindow;
+            dlg.SetRecordFocusDelegate += setScheduleListDefaultFocus;
+            // The delete is sent only from the dialog callback. It passes deleteRecordinglist
+            // captured here and ignores the list the dialog hands back.
+            dlg.ExecuteDeleteFunc += ( List<ObrinixRecordingSchedule> s ) => {
+                if ( am != null )
+                {
+                    Telemetry.TrackEvent("ScheduleDelete", TriggerType.Auto, "Count", (double)deleteRecordinglist.Count, null, null, null, null, null, null);
+                    am( deleteRecordinglist, SCHEDULELISTCOMMAND.DeleteSchedule );
+                }
+            };
+            // The dialog is modal, so Handled is set only after the dialog closes.
+            dlg.ShowDialog();
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Unlike the other commands, opening in the guide does no network check.
+        /// </summary>
+        private void ConfirmEpgCommand_Execute( object sender, ExecutedRoutedEventArgs e )
+        {
+            ImprovementTools.SubmitEventAsync( "Schedule", "Right Click", "Confirm from Guide" );
+            // スケジュール収集中はコマンドを行わない
+            List<ObrinixRecordingSchedule> confimEpglist = new List<ObrinixRecordingSchedule>();
+            ObrinixRecordingSchedule RecordingSchedule = this.ScheduleListViewControl.SelectedItem as ObrinixRecordingSchedule;
+            if ( null == RecordingSchedule )
+            {
+                return;
+            }
+            confimEpglist.Add( RecordingSchedule );
+            FilterOffLineItems( ref confimEpglist );
+
+            if ( 0 == confimEpglist.Count )
+            {
+                return;
+            }
+
+            if ( am != null )
+            {
+                Telemetry.TrackEvent("ScheduleConfirmFromGuide", TriggerType.Auto, "Count", (double)confimEpglist.Count, null, null, null, null, null, null);
+                am( confimEpglist, SCHEDULELISTCOMMAND.ConfirmEpg );
+            }
+
+        }
+
+
+        private void DetailInformationCommand_Executed( object sender, ExecutedRoutedEventArgs e )
+        {
+            ImprovementTools.SubmitEventAsync( "Schedule", "Right Click", "Detail" );
+            // スケジュール収集中はコマンドを行わない
+            if ( this.ScheduleListViewControl.SelectedItems.Count > 0 && this.ScheduleListViewControl.SelectedItems.Count < 2)
+            {
+                ObrinixRecordingSchedule recordingSchedule = this.ScheduleListViewControl.SelectedItem as ObrinixRecordingSchedule;
+                List<ObrinixRecordingSchedule> detailRecordinglist = new List<ObrinixRecordingSchedule>();
+                if ( null == recordingSchedule )
+                {
+                    return;
+                }
+                detailRecordinglist.Add( recordingSchedule );
+                FilterOffLineItems( ref detailRecordinglist );
+
+                if ( detailRecordinglist.Count == 0 )
+                {
+                    return;
+                }
+
+                if ( am != null )
+                {
+                    Telemetry.TrackEvent("ScheduleDetail", TriggerType.Auto, "Count", (double)detailRecordinglist.Count, null, null, null, null, null, null);
+                    am( detailRecordinglist, SCHEDULELISTCOMMAND.DetailInformation );
+                }
+            }
+        }
+
+        private void ScheduleListViewItem_MouseDoubleClick( object sender, MouseButtonEventArgs e )
+        {
+            // A double click while the right button is held is ignored, so it is not taken as an
+            // edit request.
+            if ( e.MouseDevice.RightButton == MouseButtonState.Pressed )
+            {
+                return;
+            }
+            if ( this.ScheduleListViewControl.SelectedItems.Count > 1 )
+            {
+                return;
+            }
+
+            // sender is taken to be a ListViewItem; any other sender makes lit null and throws on
+            // the next line.
+            ListViewItem lit = sender as ListViewItem;
+
+            // スケジュール収集中はコマンドを行わない
+            ObrinixRecordingSchedule recordingSchedule = lit.DataContext as ObrinixRecordingSchedule;
+            List<ObrinixRecordingSchedule> editRecordinglist = new List<ObrinixRecordingSchedule>();
+            if ( null == recordingSchedule )
+            {
+                return;
+            }
+            editRecordinglist.Add( recordingSchedule);
+            FilterOffLineItems( ref editRecordinglist );
+            if ( editRecordinglist.Count == 0 )
+            {
+                return;
+            }
+
+            if ( !IsNetWorkConnected() )
+            {
+                return;
+            }
+            // The double-click edit sends no telemetry, unlike the Edit command.
+            if ( am != null )
+            {
+                am( editRecordinglist, SCHEDULELISTCOMMAND.EditSchedule );
+            }
+        }
+    }
+}
