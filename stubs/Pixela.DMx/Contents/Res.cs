@@ -67,6 +67,36 @@ namespace Pixela.DMx.Contents
         /// <summary>DLNA.ORG_FLAGS sN-increasing.</summary>
         public bool EndIncleasing { get; set; }
 
+        /// <summary>The content is a file in the PC's local storage (not an http URL).</summary>
+        public bool IsLocalContent
+        {
+            get { return this.Value != null && !this.Value.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !this.Value.StartsWith("https://", StringComparison.OrdinalIgnoreCase); }
+        }
+
+        /// <summary>The content is reached over the network.</summary>
+        public bool IsNetworkContent
+        {
+            get { return !this.IsLocalContent; }
+        }
+
+        /// <summary>Receive buffer the player uses for this res, in bytes (0: the player's default).</summary>
+        public uint DataBufferSize { get; set; }
+
+        /// <summary>How long the player waits for the first body bytes, in seconds (0: the player's default).</summary>
+        public uint FirstBodyReceiveTimeoutInSec { get; set; }
+
+        /// <summary>A res made by the caller for a stream it names itself (a live channel), not read from a directory.</summary>
+        public static Res CreateInstanceForStartPreview(string value, DlnaMediaFormat format, TimeSpan duration)
+        {
+            var res = new Res();
+            res.Value = value;
+            res.DlnaMediaFormat = format;
+            res.Duration = duration;
+            res.IsCreatedRes = true;
+            res.TimeBasedSeekAvailability = SeekAvailability.NA;
+            return res;
+        }
+
         /// <summary>Fills the properties that derive from protocolInfo and allowedUse.</summary>
         internal void ParseProtocolInfo()
         {
