@@ -25,14 +25,14 @@ namespace Pixela.DMx.Contents
     /// <summary>A thumbnail made for local content.</summary>
     public class Thumbnail
     {
-        public Thumbnail(TimeSpan time, byte[] data)
+        public Thumbnail(TimeSpan time, System.IO.Stream data)
         {
             this.Time = time;
             this.Data = data;
         }
 
         public TimeSpan Time { get; private set; }
-        public byte[] Data { get; private set; }
+        public System.IO.Stream Data { get; private set; }
     }
 
     /// <summary>
