@@ -1,6 +1,6 @@
 // Stand-in for the vendor device SDK (Pixela.DMx), which can't be had: device discovery. Instead of an SSDP
 // search it reads the device descriptions at the URLs a setting lists: the environment variable
-// OBRINIX_RECORDERS (description URLs separated by ';'), by default http://127.0.0.1:64220/upnp/device.xml.
+// OBRINIX_RECORDERS (description URLs separated by ';'), by default http://127.0.0.1:64230/upnp/device.xml.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -35,7 +35,7 @@ namespace Pixela.DMx
     {
         /// <summary>The setting that lists the recorders' description URLs.</summary>
         public const string RecordersVariable = "OBRINIX_RECORDERS";
-        public const string DefaultRecorder = "http://127.0.0.1:64220/upnp/device.xml";
+        public const string DefaultRecorder = "http://127.0.0.1:64230/upnp/device.xml";
         private const string RegisteredFileName = "registered-devices.xml";
 
         public static readonly PeerInfo Instance = new PeerInfo();
