@@ -15,7 +15,7 @@ namespace Obrinix.Common
         /// <param name="userState">拡張データ</param>
         public AsyncEventWithDataArgs(
             T data,
-            Exception err = null,
+            System.Exception err = null,
             bool cancelled = false,
             object userState = null,
             object appData = null)
@@ -45,7 +45,7 @@ namespace Obrinix.Common
         /// <param name="cancelled">キャンセルされたか？</param>
         /// <param name="userState">拡張データ</param>
         public AsyncEventWithNoDataArgs(
-            Exception err = null,
+            System.Exception err = null,
             bool cancelled = false,
             object userState = null)
             : base(err, cancelled, userState)

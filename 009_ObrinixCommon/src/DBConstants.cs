@@ -262,5 +262,45 @@ namespace Obrinix.Common
         /// SQLite3_step() が完了
         /// </summary>
         SQLITE_DONE = 101,         /* sqlite3_step() has finished executing */
+
+        /// <summary>
+        /// エラーなし
+        /// </summary>
+        DBERRORCODE_OK = 0,
+
+        /// <summary>
+        /// テーブルが存在しない
+        /// </summary>
+        DBERRORCODE_NO_TABLE = 1,
+
+        /// <summary>
+        /// ロック中
+        /// </summary>
+        DBERRORCODE_LOCKED = 2,
+
+        /// <summary>
+        /// SQL定義エラー
+        /// </summary>
+        DBERRORCODE_SQL_ERROR = 3,
+
+        /// <summary>
+        /// テーブルが空
+        /// </summary>
+        DBERRORCODE_SQLITE_EMPTY = 4,
+
+        /// <summary>
+        /// バージョンが一致しない
+        /// </summary>
+        DBERRORCODE_NO_MATCH_VERSION = 5,
+
+        /// <summary>
+        /// DBファイルの書き込みエラー（ファイルが存在していない可能性もあり）
+        /// </summary>
+        DBERRORCODE_IO_ERROR = 6,
+
+        /// <summary>
+        /// データベース読込エラー
+        /// </summary>
+        DBERRORCODE_SQLITE_ERROR = 7,
     };
 }

@@ -55,7 +55,7 @@ namespace Obrinix.Common
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     // Any failure while reading the registry is logged, and null is returned
                     // instead of throwing.

@@ -1,5 +1,4 @@
 using System;
-using Obrinix.Common.Scheduling;
 using System.Runtime.Serialization;
 using System.ComponentModel;
 

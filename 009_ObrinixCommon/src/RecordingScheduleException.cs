@@ -7,7 +7,7 @@ namespace Obrinix.Common
     /// STB側から返ってくるエラーでthrowされる例外。
     /// caller側で catch(StbScheduleException exp) にして、exp.ErrorCode でキャッチする。
     /// </summary>
-    public class StbScheduleException : Exception
+    public class StbScheduleException : System.Exception
     {
         private int _errorCode = 0;
         public StbScheduleException(int errorCode) 

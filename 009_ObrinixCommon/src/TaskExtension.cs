@@ -46,7 +46,7 @@ namespace Obrinix.Common
                     // so a call from a worker thread does not reach the UI dispatcher.
                     result = (dispatcher2 ?? new MyDispatcher2(Dispatcher.CurrentDispatcher.Invoke))(priority, action);
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     pf.Error(ex);
                     // The error is logged through pf and rethrown with its stack intact; pf.Result

@@ -194,7 +194,7 @@ namespace Obrinix.Common
                                                 }
                                                 loadCount++;
                                             }
-                                            catch (Exception e)
+                                            catch (System.Exception e)
                                             {
                                                 mio.Error(e, "pos1");
                                             }
@@ -203,7 +203,7 @@ namespace Obrinix.Common
                                 }
                             }
                         }
-                        catch (Exception e)
+                        catch (System.Exception e)
                         {
                             mio.Error(e, "pos2");
                         }
@@ -305,14 +305,14 @@ namespace Obrinix.Common
                                     }
                                 }
                             }
-                            catch (Exception e)
+                            catch (System.Exception e)
                             {
                                 mio.Error(e, "[db]");
                             }
                         }
                     }
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     mio.Error(e);
                 }
@@ -394,7 +394,7 @@ namespace Obrinix.Common
                                 records.Clear();
                             }
                         }
-                        catch (Exception e)
+                        catch (System.Exception e)
                         {
                             mio.Error(e);
                         }
@@ -443,7 +443,7 @@ namespace Obrinix.Common
                         this.Telemetry.SetGloblExceptionMetric(ExceptionMetricType.ThumbnailCacheCount, thumbnailsCount);
                         this.Telemetry.SetGloblExceptionMetric(ExceptionMetricType.ThumbnailCacheSize, thumbnailsSize);
                     }
-                    catch (Exception e)
+                    catch (System.Exception e)
                     {
                         LogUtil.WriteInfo(string.Format("[VideoThumbDB] Write() - Telemetry.SetGloblExceptionMetric() Exception! {0}", e));
                     }

@@ -1,5 +1,4 @@
 using System;
-using Obrinix.Common.Util;
 
 namespace Obrinix.Common.Explorer
 {

@@ -14,7 +14,7 @@ namespace Obrinix.Common.Telemetry
         /// Initiaizes telemetry device content.
         /// </summary>
         /// <param name="telemetry">Telemetry to gather context data.</param>
-        public void Initialize(ITelemetry telemetry)
+        public void Initialize(Microsoft.ApplicationInsights.Channel.ITelemetry telemetry)
         {
             if (telemetry == null)
             {

@@ -15,6 +15,7 @@ namespace Obrinix.Common.Telemetry
         /// <summary>
         /// None is zero so that a default value means no trigger.
         /// </summary>
-        None = 0, Key, ContextMenu, Click, Tap, Flick, Other
+        None = 0, Key, ContextMenu, Click, Tap, Flick, Other,
+        Auto, Bubble, Button, Event, Interact, Internal, Manual, RightClick, RightClickMenu, ShortcutKey, View
     }
 }

@@ -15,7 +15,7 @@ namespace Obrinix.Common.Telemetry
         /// Initiaizes telemetry session context.
         /// </summary>
         /// <param name="telemetry">Telemetry to initialize context.</param>
-        public void Initialize(ITelemetry telemetry)
+        public void Initialize(Microsoft.ApplicationInsights.Channel.ITelemetry telemetry)
         {
             if (telemetry == null)
             {

@@ -23,6 +23,7 @@ namespace Obrinix.Common.Telemetry
         [Flags]
         public enum TelemetryDataFlag : ulong
         {
+            None = 0x0,
             NetworkType = 0x1,
             NetworkSpeed = 0x2,
             DeviceName = 0x4,

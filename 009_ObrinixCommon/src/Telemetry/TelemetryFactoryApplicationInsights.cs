@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using Obrinix.Common.Diagnostics;
-using Obrinix.Common.System;
 using Microsoft.ApplicationInsights.Extensibility;
 using System;
 using System.Net.NetworkInformation;
+using TelemetryDataFlag = Obrinix.Common.Telemetry.Telemetry.TelemetryDataFlag;
 
 namespace Obrinix.Common.Telemetry
 {
