@@ -13,17 +13,44 @@ namespace jkNiCOMLib
     /// IJKNiCOM, and events go through the source interface named in ComSourceInterfaces, whose
     /// name list ends with two null characters.
     /// </summary>
-    [ClassInterface((short) 0), ComImport, Guid("93535D52-994D-4093-B329-ECDF8E7B3828"), TypeLibType((short) 2), ComSourceInterfaces("jkNiCOMLib._IJKNiCOMEvents\0\0")]
+    /// <remarks>
+    /// Stand-in: there is no COM (and no native jkNiCOM object) on this machine, so this is a plain
+    /// managed class holding the state of the channel list and the comment window.
+    /// </remarks>
+    [ClassInterface((short) 0), Guid("93535D52-994D-4093-B329-ECDF8E7B3828"), TypeLibType((short) 2), ComSourceInterfaces("jkNiCOMLib._IJKNiCOMEvents\0\0")]
     public class JKNiCOMClass : IJKNiCOM, JKNiCOM, _IJKNiCOMEvents_Event
     {
         /// <summary>
         /// The runtime supplies the body, so the call reaches the native object through COM interop
         /// and a failing HRESULT surfaces as an exception.
         /// </summary>
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(6)]
-        public virtual extern int GetCurrentVersion();
-        [DispId(8), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        public virtual extern int GetLatestVersion();
+        [DispId(6)]
+        public virtual int GetCurrentVersion() { throw new NotSupportedException("The native jkNiCOM object is not present."); }
+        [DispId(8)]
+        public virtual int GetLatestVersion() { throw new NotSupportedException("The native jkNiCOM object is not present."); }
+
+        private readonly ChannelCollectionClass channels = new ChannelCollectionClass();
+        private readonly CommentWindowClass commentWindow = new CommentWindowClass();
+
+        public JKNiCOMClass()
+        {
+            // The window's Start and Stop come back as ChangedPlayStatus (TPlayStatus values).
+            this.commentWindow.PlayStatusChanged = status => this.ChangedPlayStatus?.Invoke((int)status);
+        }
+
+        /// <summary>
+        /// The channels the native object fetched from the comment service. Nothing fetches them
+        /// here, so the list stays empty.
+        /// </summary>
+        public virtual ChannelCollection Channels { get { return this.channels; } }
+
+        /// <summary>
+        /// The one comment window of this object.
+        /// </summary>
+        public virtual CommentWindow CommentWindow { get { return this.commentWindow; } }
+
+        public event _IJKNiCOMEvents_ChangedPlayStatusEventHandler ChangedPlayStatus;
+        public event _IJKNiCOMEvents_NotifyEventHandler Notify;
     }
 
     /// <summary>

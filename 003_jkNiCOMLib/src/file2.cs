@@ -40,55 +40,71 @@ namespace jkNiCOMLib
     /// <summary>
     /// Creatable coclass for the general channel list, since TypeLibType 2 is the can-create flag.
     /// </summary>
-    [ComImport, Guid("A8E557A0-4D0F-4BEC-9359-EF4DBD97AE55"), ClassInterface((short) 0), DefaultMember("Item"), TypeLibType((short) 2)]
+    /// <remarks>
+    /// Stand-in: no COM here, so a plain managed list of channels.
+    /// </remarks>
+    [Guid("A8E557A0-4D0F-4BEC-9359-EF4DBD97AE55"), ClassInterface((short) 0), DefaultMember("Item"), TypeLibType((short) 2)]
     public class ChannelCollectionClass : IChannelCollection, ChannelCollection, IEnumerable
     {
-        [return: MarshalAs(UnmanagedType.Interface)]
-        [DispId(0), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        public virtual extern Channel Item([In] int index);
-        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        private readonly System.Collections.Generic.List<Channel> items = new System.Collections.Generic.List<Channel>();
+
+        [DispId(0)]
+        public virtual Channel Item([In] int index) { return this.items[index]; }
         [DispId(-4)]
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        public virtual extern IEnumerator GetEnumerator();
+        public virtual IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
+        public virtual int Count { get { return this.items.Count; } }
     }
 
     /// <summary>
     /// Methods with a MarshalAs Error return hand back an HRESULT status as the int result. A call
     /// that fails outright still throws a COMException.
     /// </summary>
-    [ClassInterface((short) 0), ComImport, Guid("CD6175F0-E234-4652-91E9-87AED5B78865"), TypeLibType((short) 2)]
+    /// <remarks>
+    /// Stand-in for the native overlay window that draws comments on screen: no COM and no native
+    /// window here, so it only holds its state (position, size, flags, attached window, channel).
+    /// hWnd is 0, as there is no window.
+    /// </remarks>
+    [ClassInterface((short) 0), Guid("CD6175F0-E234-4652-91E9-87AED5B78865"), TypeLibType((short) 2)]
     public class CommentWindowClass : ICommentWindow, CommentWindow
     {
+        private const int S_OK = 0;
+        private object channel;
+        private string attachedTitle;
+        private int attachedHandle;
+        internal Action<TPlayStatus> PlayStatusChanged;
+
         /// <summary>
         /// pCh crosses as a bare IUnknown, so the compiler cannot check that a channel object is
         /// passed.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.Error)]
         [DispId(1)]
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        public virtual extern int Start([MarshalAs(UnmanagedType.IUnknown), In] object pCh);
-        [return: MarshalAs(UnmanagedType.Error)]
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(2)]
-        public virtual extern int Stop();
-        [return: MarshalAs(UnmanagedType.Error)]
+        public virtual int Start([In] object pCh) { this.channel = pCh; this.PlayStatusChanged?.Invoke(TPlayStatus.Play); return S_OK; }
+        [DispId(2)]
+        public virtual int Stop() { this.channel = null; this.PlayStatusChanged?.Invoke(TPlayStatus.Stop); return S_OK; }
         [DispId(11)]
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        public virtual extern int AttachWindowByTitle([MarshalAs(UnmanagedType.BStr), In] string __MIDL__ICommentWindow0000);
+        public virtual int AttachWindowByTitle([In] string __MIDL__ICommentWindow0000) { this.attachedTitle = __MIDL__ICommentWindow0000; return S_OK; }
         /// <summary>
         /// OLE_HANDLE is 32 bits wide, so the window handle is passed as an int.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.Error)]
         [DispId(12)]
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        public virtual extern int AttachWindowByHandle([In, ComAliasName("stdole.OLE_HANDLE")] int __MIDL__ICommentWindow0001);
+        public virtual int AttachWindowByHandle([In, ComAliasName("stdole.OLE_HANDLE")] int __MIDL__ICommentWindow0001) { this.attachedHandle = __MIDL__ICommentWindow0001; return S_OK; }
         /// <summary>
         /// Returns no status, unlike the attach methods.
         /// </summary>
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(13)]
-        public virtual extern void DetachWindow();
-        [return: MarshalAs(UnmanagedType.Error)]
-        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(14)]
-        public virtual extern int AttachWindow([In, MarshalAs(UnmanagedType.BStr)] string __MIDL__ICommentWindow0002);
+        [DispId(13)]
+        public virtual void DetachWindow() { this.attachedTitle = null; this.attachedHandle = 0; }
+        [DispId(14)]
+        public virtual int AttachWindow([In] string __MIDL__ICommentWindow0002) { this.attachedTitle = __MIDL__ICommentWindow0002; return S_OK; }
+
+        public virtual int X { get; set; }
+        public virtual int Y { get; set; }
+        public virtual int Width { get; set; }
+        public virtual int Height { get; set; }
+        public virtual bool Transparent { get; set; }
+        public virtual bool TopMost { get; set; }
+        public virtual bool Visible { get; set; }
+        [ComAliasName("stdole.OLE_HANDLE")]
+        public virtual int hWnd { get { return 0; } }
     }
 
     /// <summary>
