@@ -1,0 +1,170 @@
+// Stand-in for the TV recorder device: its UPnP MediaServer side on port 64220 — the device
+// description (/upnp/device.xml), the ContentDirectory service description
+// (/upnp/ContentDirectory.xml) and the standard ContentDirectory:1 SOAP control
+// (/upnp/control/ContentDirectory: Browse, GetSystemUpdateID, GetSearchCapabilities,
+// GetSortCapabilities), answering DIDL-Lite built from the held titles and channels.
+// Object ids: "0" root, "rec" recordings container, "ch" channels container, "rec/<title id>",
+// "ch/<service id>".
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Xml.Linq;
+
+namespace Obrinix.Stubs.Recorder
+{
+    using Obj = Dictionary<string, object>;
+
+    public sealed partial class RecorderServer
+    {
+        const string CdsType = "urn:schemas-upnp-org:service:ContentDirectory:1";
+        static readonly string Base = "http://127.0.0.1:" + NvrPort;
+
+        Reply Upnp(string method, string path, byte[] body)
+        {
+            if (method == "GET" && path == "/upnp/device.xml") return Reply.Xml(DeviceXml());
+            if (method == "GET" && path == "/upnp/ContentDirectory.xml") return Reply.Xml(Scpd);
+            if (method == "POST" && path == "/upnp/control/ContentDirectory") return Control(body);
+            return null;
+        }
+
+        string DeviceXml() =>
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" +
+            "<root xmlns=\"urn:schemas-upnp-org:device-1-0\"><specVersion><major>1</major><minor>0</minor></specVersion>" +
+            "<URLBase>" + Base + "/</URLBase><device>" +
+            "<deviceType>urn:schemas-upnp-org:device:MediaServer:1</deviceType>" +
+            "<friendlyName>" + Esc(Str(Section("boxNameGet"), "name") ?? Str(data, "friendlyName")) + "</friendlyName>" +
+            "<manufacturer>" + Esc(Str(data, "manufacturer")) + "</manufacturer>" +
+            "<modelName>" + Esc(Str(data, "modelName")) + "</modelName>" +
+            "<UDN>" + Esc(Str(data, "udn")) + "</UDN>" +
+            "<serviceList><service><serviceType>" + CdsType + "</serviceType>" +
+            "<serviceId>urn:upnp-org:serviceId:ContentDirectory</serviceId>" +
+            "<SCPDURL>/upnp/ContentDirectory.xml</SCPDURL><controlURL>/upnp/control/ContentDirectory</controlURL>" +
+            "<eventSubURL>/upnp/event/ContentDirectory</eventSubURL></service></serviceList></device></root>";
+
+        static string Arg(string name, string dir, string state) =>
+            "<argument><name>" + name + "</name><direction>" + dir + "</direction><relatedStateVariable>" + state + "</relatedStateVariable></argument>";
+
+        static readonly string Scpd =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<scpd xmlns=\"urn:schemas-upnp-org:service-1-0\"><specVersion><major>1</major><minor>0</minor></specVersion><actionList>" +
+            "<action><name>Browse</name><argumentList>" + Arg("ObjectID", "in", "A_ARG_TYPE_ObjectID") + Arg("BrowseFlag", "in", "A_ARG_TYPE_BrowseFlag") +
+            Arg("Filter", "in", "A_ARG_TYPE_Filter") + Arg("StartingIndex", "in", "A_ARG_TYPE_Index") + Arg("RequestedCount", "in", "A_ARG_TYPE_Count") +
+            Arg("SortCriteria", "in", "A_ARG_TYPE_SortCriteria") + Arg("Result", "out", "A_ARG_TYPE_Result") + Arg("NumberReturned", "out", "A_ARG_TYPE_Count") +
+            Arg("TotalMatches", "out", "A_ARG_TYPE_Count") + Arg("UpdateID", "out", "A_ARG_TYPE_UpdateID") + "</argumentList></action>" +
+            "<action><name>GetSystemUpdateID</name><argumentList>" + Arg("Id", "out", "SystemUpdateID") + "</argumentList></action>" +
+            "<action><name>GetSearchCapabilities</name><argumentList>" + Arg("SearchCaps", "out", "SearchCapabilities") + "</argumentList></action>" +
+            "<action><name>GetSortCapabilities</name><argumentList>" + Arg("SortCaps", "out", "SortCapabilities") + "</argumentList></action>" +
+            "</actionList><serviceStateTable>" +
+            string.Concat(new[] { "A_ARG_TYPE_ObjectID", "A_ARG_TYPE_Filter", "A_ARG_TYPE_SortCriteria", "A_ARG_TYPE_Result", "SearchCapabilities", "SortCapabilities" }
+                .Select(v => "<stateVariable sendEvents=\"no\"><name>" + v + "</name><dataType>string</dataType></stateVariable>")) +
+            "<stateVariable sendEvents=\"no\"><name>A_ARG_TYPE_BrowseFlag</name><dataType>string</dataType><allowedValueList>" +
+            "<allowedValue>BrowseMetadata</allowedValue><allowedValue>BrowseDirectChildren</allowedValue></allowedValueList></stateVariable>" +
+            "<stateVariable sendEvents=\"no\"><name>A_ARG_TYPE_Index</name><dataType>ui4</dataType></stateVariable>" +
+            "<stateVariable sendEvents=\"no\"><name>A_ARG_TYPE_Count</name><dataType>ui4</dataType></stateVariable>" +
+            "<stateVariable sendEvents=\"no\"><name>A_ARG_TYPE_UpdateID</name><dataType>ui4</dataType></stateVariable>" +
+            "<stateVariable sendEvents=\"yes\"><name>SystemUpdateID</name><dataType>ui4</dataType></stateVariable>" +
+            "</serviceStateTable></scpd>";
+
+        Reply Control(byte[] body)
+        {
+            var action = XDocument.Parse(Encoding.UTF8.GetString(body)).Descendants()
+                .FirstOrDefault(e => e.Parent != null && e.Parent.Name.LocalName == "Body");
+            if (action == null) return SoapFault(401, "Invalid Action");
+            Func<string, string> arg = n => action.Elements().FirstOrDefault(e => e.Name.LocalName == n)?.Value ?? "";
+            switch (action.Name.LocalName)
+            {
+                case "GetSystemUpdateID": return SoapOk("GetSystemUpdateID", "<Id>" + systemUpdateId + "</Id>");
+                case "GetSearchCapabilities": return SoapOk("GetSearchCapabilities", "<SearchCaps></SearchCaps>");
+                case "GetSortCapabilities": return SoapOk("GetSortCapabilities", "<SortCaps></SortCaps>");
+                case "Browse": break;
+                default: return SoapFault(401, "Invalid Action");
+            }
+            string id = arg("ObjectID"), flag = arg("BrowseFlag");
+            int.TryParse(arg("StartingIndex"), out int start);
+            int.TryParse(arg("RequestedCount"), out int count);
+            List<string> entries;
+            int total;
+            if (flag == "BrowseMetadata")
+            {
+                var one = Entry(id, true);
+                if (one == null) return SoapFault(701, "No such object");
+                entries = new List<string> { one }; total = 1;
+            }
+            else if (flag == "BrowseDirectChildren")
+            {
+                var kids = Children(id);
+                if (kids == null) return SoapFault(701, "No such object");
+                total = kids.Count;
+                entries = kids.Skip(start).Take(count == 0 ? int.MaxValue : count).Select(k => Entry(k, false)).ToList();
+            }
+            else return SoapFault(402, "Invalid Args");
+            var didl = "<DIDL-Lite xmlns=\"urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\" " +
+                       "xmlns:upnp=\"urn:schemas-upnp-org:metadata-1-0/upnp/\">" + string.Concat(entries) + "</DIDL-Lite>";
+            return SoapOk("Browse", "<Result>" + Esc(didl) + "</Result><NumberReturned>" + entries.Count + "</NumberReturned><TotalMatches>" + total +
+                                    "</TotalMatches><UpdateID>" + systemUpdateId + "</UpdateID>");
+        }
+
+        List<string> Children(string id)
+        {
+            if (id == "0") return new List<string> { "rec", "ch" };
+            if (id == "rec") return List("titles").Cast<Obj>().Select(t => "rec/" + Str(t, "id")).ToList();
+            if (id == "ch") return List("channels").Cast<Obj>().Select(c => "ch/" + Str(c, "serviceId")).ToList();
+            return Entry(id, true) == null ? null : new List<string>();
+        }
+
+        string Entry(string id, bool metadata)
+        {
+            switch (id)
+            {
+                case "0": return Container("0", "-1", "Root", 2);
+                case "rec": return Container("rec", "0", "Recordings", List("titles").Count);
+                case "ch": return Container("ch", "0", "Channels", List("channels").Count);
+            }
+            if (id.StartsWith("rec/"))
+            {
+                var t = Find("titles", id.Substring(4));
+                if (t == null) return null;
+                long size = Convert.ToInt64(((Obj)t["containerSize"])["main"], CultureInfo.InvariantCulture);
+                return "<item id=\"" + Esc(id) + "\" parentID=\"rec\" restricted=\"1\"><dc:title>" + Esc(Str(t, "title")) + "</dc:title>" +
+                       "<upnp:class>object.item.videoItem</upnp:class><dc:date>" + Esc(Str(t, "startDateTime")) + "</dc:date>" +
+                       "<dc:description>" + Esc(Str(t, "description")) + "</dc:description>" +
+                       "<upnp:channelName>" + Esc(Str(t, "channelName")) + "</upnp:channelName><upnp:channelNr>" + Int(t, "channelNumber") + "</upnp:channelNr>" +
+                       "<res protocolInfo=\"http-get:*:video/mpeg:*\" size=\"" + size + "\" duration=\"" + Duration(Int(t, "duration")) + "\">" +
+                       Base + "/upnp/content/" + Esc(Str(t, "id")) + "</res></item>";
+            }
+            if (id.StartsWith("ch/"))
+            {
+                var c = List("channels").Cast<Obj>().FirstOrDefault(x => Str(x, "serviceId") == id.Substring(3));
+                if (c == null) return null;
+                return "<item id=\"" + Esc(id) + "\" parentID=\"ch\" restricted=\"1\"><dc:title>" + Esc(Str(c, "serviceName")) + "</dc:title>" +
+                       "<upnp:class>object.item.videoItem.videoBroadcast</upnp:class>" +
+                       "<upnp:channelName>" + Esc(Str(c, "serviceName")) + "</upnp:channelName><upnp:channelNr>" + Int(c, "channelNumber") + "</upnp:channelNr>" +
+                       "<res protocolInfo=\"http-get:*:video/mpeg:*\">" + Base + "/upnp/live/" + Int(c, "serviceId") + "</res></item>";
+            }
+            return null;
+        }
+
+        static string Container(string id, string parent, string title, int children) =>
+            "<container id=\"" + id + "\" parentID=\"" + parent + "\" restricted=\"1\" childCount=\"" + children + "\"><dc:title>" + title +
+            "</dc:title><upnp:class>object.container</upnp:class></container>";
+
+        static string Duration(int seconds) => string.Format(CultureInfo.InvariantCulture, "{0}:{1:00}:{2:00}.000", seconds / 3600, seconds / 60 % 60, seconds % 60);
+
+        static Reply SoapOk(string action, string inner) => Reply.Xml(
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\" s:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\">" +
+            "<s:Body><u:" + action + "Response xmlns:u=\"" + CdsType + "\">" + inner + "</u:" + action + "Response></s:Body></s:Envelope>");
+
+        static Reply SoapFault(int code, string text)
+        {
+            var r = Reply.Xml("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\" s:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\">" +
+                "<s:Body><s:Fault><faultcode>s:Client</faultcode><faultstring>UPnPError</faultstring><detail><UPnPError xmlns=\"urn:schemas-upnp-org:control-1-0\">" +
+                "<errorCode>" + code + "</errorCode><errorDescription>" + text + "</errorDescription></UPnPError></detail></s:Fault></s:Body></s:Envelope>");
+            r.Code = 500;
+            return r;
+        }
+
+        static string Esc(string s) => SecurityElement.Escape(s ?? "");
+    }
+}
