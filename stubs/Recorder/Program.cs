@@ -11,7 +11,7 @@ namespace Obrinix.Stubs.Recorder
         {
             using (RecorderServer.Start(args.Length > 0 ? args[0] : null))
             {
-                Console.WriteLine("Recorder stand-in on http://127.0.0.1:64210/ and http://127.0.0.1:64220/upnp/device.xml; Enter stops it.");
+                Console.WriteLine("Recorder stand-in on http://127.0.0.1:64210/ and http://127.0.0.1:64230/upnp/device.xml; Enter stops it.");
                 Console.ReadLine();
             }
         }

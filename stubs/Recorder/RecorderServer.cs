@@ -1,5 +1,5 @@
 // Stand-in for the TV recorder device: a small HTTP server on 127.0.0.1 that answers the recorder's
-// Web API (ports 64210 and 64220, paths as 009's WebApi request classes name them) and a UPnP
+// Web API (ports 64210 and 64220, UPnP on 64230; paths as 009's WebApi request classes name them) and a UPnP
 // MediaServer (device description and ContentDirectory Browse) from state it holds, seeded from
 // recorder-data.json. POSTs change the held state.
 using System;
@@ -20,6 +20,7 @@ namespace Obrinix.Stubs.Recorder
     {
         public const int WebApiPort = 64210;
         public const int NvrPort = 64220;
+        public const int UpnpPort = 64230;
 
         static readonly JavaScriptSerializer Json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
         static readonly TimeSpan Jst = TimeSpan.FromHours(9);
@@ -35,12 +36,12 @@ namespace Obrinix.Stubs.Recorder
         RecorderServer(Obj data) { this.data = data; }
 
         /// <summary>Loads the seed (the given file, else the shipped recorder-data.json) and starts
-        /// listening on 127.0.0.1:64210 and 127.0.0.1:64220.</summary>
+        /// listening on 127.0.0.1:64210 and 127.0.0.1:64220 (Web API), 127.0.0.1:64230 (UPnP).</summary>
         public static RecorderServer Start(string dataFile = null)
         {
             var server = new RecorderServer(LoadData(dataFile));
             server.RecomputeConflicts();
-            foreach (var port in new[] { WebApiPort, NvrPort })
+            foreach (var port in new[] { WebApiPort, NvrPort, UpnpPort })
             {
                 var l = new HttpListener();
                 l.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -128,7 +129,7 @@ namespace Obrinix.Stubs.Recorder
                 if (req.HttpMethod == "POST" && (req.ContentType ?? "").StartsWith("application/x-www-form-urlencoded"))
                     foreach (var p in ParseForm(Encoding.UTF8.GetString(body))) q[p.Key] = p.Value;
                 var path = req.Url.AbsolutePath;
-                if (IsNvrPortPath(path) != (port == NvrPort)) reply = Reply.Status(404);
+                if (path.StartsWith("/upnp/") != (port == UpnpPort) || (port != UpnpPort && IsNvrPortPath(path) != (port == NvrPort))) reply = Reply.Status(404);
                 else lock (sync) reply = Route(req.HttpMethod, path, q, body) ?? Reply.Status(404);
             }
             catch (Exception ex)
@@ -147,7 +148,7 @@ namespace Obrinix.Stubs.Recorder
         }
 
         static bool IsNvrPortPath(string path) =>
-            path.StartsWith("/schedule/") || path.StartsWith("/upnp/")
+            path.StartsWith("/schedule/")
             || path == "/recorded/titleListGet" || path == "/recorded/titleUpdate" || path == "/recorded/titleDelete"
             || path == "/recorded/recordedContentResumePositionSet" || path.StartsWith("/recorded/recordedContentChp");
 

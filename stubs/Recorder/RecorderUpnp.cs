@@ -1,4 +1,4 @@
-// Stand-in for the TV recorder device: its UPnP MediaServer side on port 64220 — the device
+// Stand-in for the TV recorder device: its UPnP MediaServer side on port 64230 — the device
 // description (/upnp/device.xml), the ContentDirectory service description
 // (/upnp/ContentDirectory.xml) and the standard ContentDirectory:1 SOAP control
 // (/upnp/control/ContentDirectory: Browse, GetSystemUpdateID, GetSearchCapabilities,
@@ -20,7 +20,7 @@ namespace Obrinix.Stubs.Recorder
     public sealed partial class RecorderServer
     {
         const string CdsType = "urn:schemas-upnp-org:service:ContentDirectory:1";
-        static readonly string Base = "http://127.0.0.1:" + NvrPort;
+        static readonly string Base = "http://127.0.0.1:" + UpnpPort;
 
         Reply Upnp(string method, string path, byte[] body)
         {
