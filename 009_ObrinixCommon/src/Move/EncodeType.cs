@@ -18,6 +18,11 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// モバイル向けにコーデック変換
         /// </summary>
-        AvcTranscode_Mobile
+        AvcTranscode_Mobile,
+
+        /// <summary>
+        /// H.264 (AVC) へのコーデック変換
+        /// </summary>
+        H264 = AvcTranscode
     }
 }

@@ -14,5 +14,10 @@ namespace Obrinix.Common.Player
         /// 低品質
         /// </summary>
         Low = 1,
+
+        /// <summary>
+        /// 放送画質 (高品質と同じ)
+        /// </summary>
+        AirQuality = High,
     }
 }
