@@ -14,6 +14,9 @@ namespace Obrinix.Common
         NonSupportBdr = 5,
         NonSupportNetworkDms = 6,
         STB = 7,
-        Null = 99
+        Null = 99,
+        DeviceTypePcDlna = 8,
+        DeviceTypePcRemocon = 9,
+        DeviceTypeUnknown = 10
     }
 }

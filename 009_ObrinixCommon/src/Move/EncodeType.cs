@@ -23,6 +23,11 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// H.264 (AVC) へのコーデック変換
         /// </summary>
-        H264 = AvcTranscode
+        H264 = AvcTranscode,
+
+        /// <summary>
+        /// 速度優先の変換
+        /// </summary>
+        Faster = 3
     }
 }
