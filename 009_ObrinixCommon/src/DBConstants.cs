@@ -57,6 +57,21 @@ namespace Obrinix.Common
         /// 無効
         /// </summary>
         Null               = 0,
+
+        /// <summary>
+        /// 放送局名のない番組(独自定義)
+        /// </summary>
+        NameLess           = 50,
+
+        /// <summary>
+        /// 録画不可番組(独自定義)
+        /// </summary>
+        CanNotRecord       = 51,
+
+        /// <summary>
+        /// 持ち出しファイル(MPEG2-TS)(独自定義)
+        /// </summary>
+        MPEG2TS_LOGO_DATA  = 52,
     };
 
     /*

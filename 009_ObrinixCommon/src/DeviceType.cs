@@ -17,6 +17,24 @@ namespace Obrinix.Common
         Null = 99,
         DeviceTypePcDlna = 8,
         DeviceTypePcRemocon = 9,
-        DeviceTypeUnknown = 10
+        DeviceTypeUnknown = 10,
+        BDR = Bdr,
+        BD_RECORDER = Bdr,
+        HDD = Local,
+        LocalHdd = Local,
+        WA = 20,
+        HIKARI_TV = 21,
+        P_CODE = 22,
+        TV = 23,
+        Public = 24,
+        Network = 25,
+        UsbHdd = 26,
+        Wss = 27,
+        ObrinixCm1 = 28,
+        Sights = 29,
+        DISC = 30,
+        MEDIASERVER = 31,
+        DMSSERVER = 32,
+        LocalRecorder = 33
     }
 }

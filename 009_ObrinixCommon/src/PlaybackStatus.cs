@@ -223,6 +223,11 @@ namespace Obrinix.Common
         /// <summary>
         /// サスペンドエラー
         /// </summary>
-        SystemSuspendError = 43
+        SystemSuspendError = 43,
+
+        /// <summary>
+        /// 再生中
+        /// </summary>
+        PLAYING = Play
     }
 }

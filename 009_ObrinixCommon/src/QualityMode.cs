@@ -45,5 +45,9 @@ namespace Obrinix.Common
         /// BD-R
         /// </summary>
         BdrAVC = 500,
+        /// <summary>
+        /// 最高画質(DR)
+        /// </summary>
+        HighLast = DR,
     }
 }

@@ -5,13 +5,9 @@ using System.Collections.ObjectModel;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
-using M = Obrinix.Common.Extension_Methods;
-using Obrinix.Common.Message;
 
 using Obrinix.Data;
 using System.IO;
-using Obrinix.Common.Business;
-using Obrinix.Common.Utility.Cache;
 
 namespace Obrinix.Business.DeviceManagement
 {

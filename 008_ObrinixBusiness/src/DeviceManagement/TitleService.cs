@@ -214,17 +214,17 @@ namespace Obrinix.Business.DeviceManagement
 
                                 // Only finished recordings that have a broadcast name are sent;
                                 // titles still recording or without a name are left out.
-                                if (t.recordingFlag == (int)RecordingFlag.OFF && t.broadcastingType != (int)BroadcastType.NameLess)
+                                if (t.recordingFlag == (int)RecordingFlag.OFF && t.broadcastingType != (int)BroadcastingType.NameLess)
                                 {
                                     allRecords.Add(t.id, t.xsrsOdekakeFileSize);
 
                                     // 録画不可番組はCDSから取得しない
-                                    if (isWithoutMoveBack && t.broadcastingType == (int)BroadcastType.CanNotRecord)
+                                    if (isWithoutMoveBack && t.broadcastingType == (int)BroadcastingType.CanNotRecord)
                                     {
                                         return;
                                     }
 
-                                    Record.PlayItem wssProtable = t.PlayObject;
+                                    IPlayItem wssProtable = t.PlayObject;
                                     if (wssProtable == null || wssProtable.IsCreatedRes)
                                     {
                                         noCdsRecords.Add(t.id);

@@ -1,5 +1,6 @@
 using System;
 using Obrinix.Common;
+using Obrinix.Common.Utility;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 

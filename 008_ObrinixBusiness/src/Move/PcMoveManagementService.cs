@@ -1,7 +1,5 @@
 using Obrinix.Business.DeviceManagement;
-using Obrinix.Business.TitleManagement;
 using Obrinix.Common;
-using Obrinix.Common.PC;
 using Obrinix.Common.Utility;
 using System;
 using System.Collections.Generic;

@@ -172,9 +172,26 @@ namespace Obrinix.Business.Move
             }
         }
 
+        /// <summary>
+        /// The list is kept by the management service, which sees the moves of every device.
+        /// </summary>
+        public List<string> CopyCountUnknownDevices
+        {
+            get { return PcMoveManagementService.Instance.CopyCountUnknownDevices; }
+        }
+
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// Whether a record is on a network DMS is known from its device, which the management
+        /// service looks up.
+        /// </summary>
+        public bool IsNetworkContent(Record target)
+        {
+            return PcMoveManagementService.Instance.IsNetworkContent(target);
+        }
 
         public void PcMoveAsync(bool forMediaWrite, IList<MoveTarget> targets)
         {

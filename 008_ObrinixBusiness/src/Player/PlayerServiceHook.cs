@@ -190,7 +190,7 @@ namespace Obrinix.Business.Player
                     var device = this.deviceFinder.Items.FindMatched(d => d != null && d.Properties != null && d.Properties.Id == ((Record)item).DeviceId);
                     if (device != null && device.Device != null)
                     {
-                        string ipaddress = device.Device.Properties.IPAddress;
+                        string ipaddress = ((Obrinix.Data.IDevice)device.Device).Properties.IPAddress;
                         IPlayItem playObjInstance = this.controllerInternal.CreateCdsObject(ipaddress, (Record)item);
                         if (playObjInstance != null)
                         {

@@ -28,6 +28,31 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// 速度優先の変換
         /// </summary>
-        Faster = 3
+        Faster = 3,
+
+        /// <summary>
+        /// 本編(メインストリーム)のまま
+        /// </summary>
+        MAIN = Through,
+
+        /// <summary>
+        /// 代替ストリーム(2Mbps)へ変換
+        /// </summary>
+        SURROGATE = 10,
+
+        /// <summary>
+        /// 可変ビットレートで変換
+        /// </summary>
+        VBR = 11,
+
+        /// <summary>
+        /// ディスク書き込みの標準変換
+        /// </summary>
+        UMF = 12,
+
+        /// <summary>
+        /// MPEG-2 へ変換
+        /// </summary>
+        MPEG2 = 13
     }
 }

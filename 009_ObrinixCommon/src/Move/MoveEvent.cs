@@ -60,6 +60,21 @@ namespace Obrinix.Common.Move
         BdrOdekakeFileError = 17,
 
         /// <summary>データベースアクセスエラー</summary>
-        DBAccessError = 18
+        DBAccessError = 18,
+
+        /// <summary>
+        /// 完了
+        /// </summary>
+        COMPLETE = Done,
+
+        /// <summary>
+        /// エラー
+        /// </summary>
+        ERROR = Error,
+
+        /// <summary>
+        /// 前のムーブのエラーで中止された
+        /// </summary>
+        MoveCanceled = 50
     }
 }

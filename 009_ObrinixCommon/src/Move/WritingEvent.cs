@@ -183,6 +183,91 @@ namespace Obrinix.Common.Move
         NsmRevoked = 58,
 
         /// <summary>ファイルサイズ限界値オーバー</summary>
-        FileSizeFull = 59
+        FileSizeFull = 59,
+
+        /// <summary>
+        /// 1件の書き込み完了
+        /// </summary>
+        FinishWriting = WritingTaskFinish,
+
+        /// <summary>
+        /// ディスクのクローズ完了
+        /// </summary>
+        DetectingProgressFinished = DiscClosed,
+
+        /// <summary>
+        /// フォーマット進捗
+        /// </summary>
+        FormatProgress = 200,
+
+        /// <summary>
+        /// フォーマット終了
+        /// </summary>
+        FormatEnd = 201,
+
+        /// <summary>
+        /// 書き込みエラー: ディスク
+        /// </summary>
+        WritingErrDisc2 = 202,
+
+        /// <summary>
+        /// 書き込みエラー: ディスクなし
+        /// </summary>
+        WritingErrNodisc = 203,
+
+        /// <summary>
+        /// 書き込みエラー: 対象外のディスク
+        /// </summary>
+        WritingErrNotTargetedDisc = 204,
+
+        /// <summary>
+        /// 書き込みエラー: 多重化
+        /// </summary>
+        WritingErrMux = 205,
+
+        /// <summary>
+        /// 書き込みエラー: 初期化
+        /// </summary>
+        WritingErrInitialize = 206,
+
+        /// <summary>
+        /// 書き込みエラー: 容量不足
+        /// </summary>
+        WritingErrLowSize = 207,
+
+        /// <summary>
+        /// 書き込みエラー: ディスクなし(ドライブ)
+        /// </summary>
+        WritingErrNodisk = 208,
+
+        /// <summary>
+        /// 書き込みエラー: 映像入力
+        /// </summary>
+        WritingErrVideoInput = 209,
+
+        /// <summary>
+        /// 書き込みエラー: 音声入力
+        /// </summary>
+        WritingErrAudioInput = 210,
+
+        /// <summary>
+        /// 書き込みエラー: 出力
+        /// </summary>
+        WritingErrOutput = 211,
+
+        /// <summary>
+        /// 書き込みエラー: 多重化中
+        /// </summary>
+        WritingErrMuxing = 212,
+
+        /// <summary>
+        /// ユーザーの入力待ち
+        /// </summary>
+        WritingWaitForUserInput = 213,
+
+        /// <summary>
+        /// 書き込みを中止した
+        /// </summary>
+        Cancelled = 214
     }
 }

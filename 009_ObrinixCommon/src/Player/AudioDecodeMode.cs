@@ -13,5 +13,9 @@ namespace Obrinix.Common.Player
         /// デコードしない
         /// </summary>
         Aac = 1,
+        /// <summary>
+        /// マルチチャンネルをミックスダウン(デコードして再生)
+        /// </summary>
+        MultichMixdown = Pcm,
     }
 }

@@ -19,5 +19,20 @@ namespace Obrinix.Common.Player
         /// 放送画質 (高品質と同じ)
         /// </summary>
         AirQuality = High,
+
+        /// <summary>
+        /// 低品質
+        /// </summary>
+        LOW = Low,
+
+        /// <summary>
+        /// モバイル向け (低品質と同じ)
+        /// </summary>
+        MOBILE = Low,
+
+        /// <summary>
+        /// 中品質
+        /// </summary>
+        MidQuality = 2,
     }
 }

@@ -14,5 +14,9 @@ namespace Obrinix.Common.Player
         /// DXVAでデコード
         /// </summary>
         Dxva = 1,
+        /// <summary>
+        /// ソフトウェアでデコード
+        /// </summary>
+        Software = Soft,
     }
 }

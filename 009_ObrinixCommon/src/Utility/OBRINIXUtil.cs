@@ -43,5 +43,56 @@ namespace Obrinix.Common.Utility
             }
             return text.Normalize(NormalizationForm.FormKC).ToLowerInvariant();
         }
+
+        /// <summary>
+        /// Whether the viewing-age limit is on; schedules and failed recordings whose parental
+        /// rate reaches LimitAge then hide their descriptions.
+        /// </summary>
+        public static bool LimitAgeEnabled;
+
+        /// <summary>
+        /// The viewing-age limit (0 = none).
+        /// </summary>
+        public static int LimitAge;
+
+        /// <summary>
+        /// Whether a video component type is HD: 1080i (0xB1, 0xB3, 0xB4) and 720p (0xC1, 0xC3,
+        /// 0xC4), the values the recorder's schedule agent counts as HD.
+        /// </summary>
+        public static bool IsHD(int componentType)
+        {
+            switch (componentType)
+            {
+                case 177:
+                case 179:
+                case 180:
+                case 193:
+                case 195:
+                case 196:
+                    return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Whether a title is the recording of a schedule: same device, channel and broadcast
+        /// type, and the same programme (event id), or the same start time for a schedule made
+        /// by time (event id 0).
+        /// </summary>
+        public static bool IsPair(RecordingSchedule rs, Record r)
+        {
+            if (rs == null || r == null)
+            {
+                return false;
+            }
+
+            if (rs.DeviceId != r.DeviceId || rs.serviceId != r.serviceId || rs.broadcastingType != r.broadcastingType)
+            {
+                return false;
+            }
+
+            return rs.eventId != 0 ? rs.eventId == r.eventId : rs.startDateTime == r.startDateTime;
+        }
     }
 }
