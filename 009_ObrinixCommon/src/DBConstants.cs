@@ -302,5 +302,11 @@ namespace Obrinix.Common
         /// データベース読込エラー
         /// </summary>
         DBERRORCODE_SQLITE_ERROR = 7,
+
+        /// <summary>
+        /// Names the EPG database callers use for success and failure.
+        /// </summary>
+        ERROR_CODE_NONE = ERR_SUCCESS,
+        ERROR_CODE1 = ERR_FAILURE,
     };
 }

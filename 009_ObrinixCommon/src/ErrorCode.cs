@@ -11,6 +11,13 @@ namespace Obrinix.Common
         /// </summary>
         ERR_SUCCESS = 0,
 
-        ERR_FAILURE = 1
+        ERR_FAILURE = 1,
+
+        /// <summary>
+        /// Other names callers use for the same two codes.
+        /// </summary>
+        ERROR_CODE_NONE = ERR_SUCCESS,
+        SUCCESS = ERR_SUCCESS,
+        FAIL = ERR_FAILURE
     }
 }

@@ -10,7 +10,7 @@ namespace Obrinix.Data.EITCore
 	public interface IEPGINFOReader
 	{
 		ERRORCODE Read();
-		ERRORCODE GetPropertyValue(DBProperty en_pro, ref Object proInfo);
+		ERRORCODE GetPropertyValue(DBProperty en_pro, out Object proInfo);
 		/// <summary>
 		/// Releases the underlying native statement; the reader is not usable afterwards.
 		/// </summary>

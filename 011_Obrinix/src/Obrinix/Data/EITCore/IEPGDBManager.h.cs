@@ -25,8 +25,8 @@ namespace Obrinix.Data.EITCore
         DBERRORCODE Modify(string strSql);
         DBERRORCODE SetEPGData(int id, System.IO.MemoryStream inStream, [Optional] Nullable<bool> isForBDR);
         DBERRORCODE SetEPGData(IntPtr ptrInt, long iLength);
-        DBERRORCODE ExecuteQuery(int id, string strSql, ref IEPGINFOReader epgInfo);
-        DBERRORCODE ExecuteQuery(string strSql, ref IEPGINFOReader epgInfo);
+        DBERRORCODE ExecuteQuery(int id, string strSql, out IEPGINFOReader epgInfo);
+        DBERRORCODE ExecuteQuery(string strSql, out IEPGINFOReader epgInfo);
         DBERRORCODE SetSTBEPGDummyData(int id, System.IO.MemoryStream inStream);
         DBERRORCODE SetSTBEPGData(int id, STBEPG stbEPG);
         /// <summary>

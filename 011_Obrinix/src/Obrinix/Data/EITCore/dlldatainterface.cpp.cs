@@ -17,7 +17,7 @@ namespace Obrinix.Data.EITCore
 			m_Instance = null;
 		}
 
-		static public ERRORCODE CreateEPGDBManager(ref IEPGDBManager EPGDBMGR)
+		static public ERRORCODE CreateEPGDBManager(out IEPGDBManager EPGDBMGR)
 		{
 			ERRORCODE hr = ERRORCODE.SUCCESS;
 			// The check and assignment are not locked, so concurrent first calls can each create a
