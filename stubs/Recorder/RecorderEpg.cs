@@ -12,7 +12,8 @@
 //    TransmissionParams (0x80 = has EIT[schedule basic]), LDT version (0xFF = none), 64 bytes of
 //    EIT[schedule basic] versions (index = table_id - 0x50, 0xFF = table absent), 64 bytes of
 //    EIT[schedule extended] versions (all 0xFF).
-//  - EPGGet / EITPFGet: concatenated standard EIT sections (ISO 13818-1 / ARIB STD-B10): table 0x50+
+//  - EPGGet: the broadcasting type byte, then the sections as one block behind a 4-byte big-endian
+//    length (the framing 011's EitParser reads). EITPFGet: the sections alone. Both: standard EIT sections (ISO 13818-1 / ARIB STD-B10): table 0x50+
 //    (schedule basic, 4 days a table, 3-hour segments) or 0x4E (present/following), each event with
 //    a short_event_descriptor (0x4D) and a content_descriptor (0x54), CRC-32/MPEG-2; times in JST;
 //    text in ARIB 8-unit code as LS1 (0x0E, alphanumeric set) + ASCII (other characters become '?').
@@ -71,7 +72,7 @@ namespace Obrinix.Stubs.Recorder
             if (body.Length == 1) // the one-byte form: every table of every service of that type
             {
                 foreach (var ch in ChannelsOf(body[0])) WriteSchedule(ms, ch, t => true);
-                return ms.ToArray();
+                return Framed(body[0], ms);
             }
             if (body.Length < 8) return ms.ToArray();
             int count = body[4] << 8 | body[5];
@@ -84,7 +85,15 @@ namespace Obrinix.Stubs.Recorder
                 int f = o + 8;
                 WriteSchedule(ms, ch, t => t < 64 && (body[f + t / 8] & (0x80 >> (t % 8))) != 0);
             }
-            return ms.ToArray();
+            return Framed(body[2], ms);
+        }
+
+        /// <summary>The framing 011's EPG store reads: the broadcasting type, then one block of
+        /// sections behind its 4-byte big-endian length.</summary>
+        static byte[] Framed(byte type, MemoryStream sections)
+        {
+            long n = sections.Length;
+            return new[] { type, (byte)(n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n }.Concat(sections.ToArray()).ToArray();
         }
 
         void WriteSchedule(Stream s, Obj ch, Func<int, bool> wanted)
