@@ -57,6 +57,37 @@ namespace Obrinix.Common
         /// 無効
         /// </summary>
         Null               = 0,
+
+        // Names the presentation layer (015) uses. Where a name means one of the types above it
+        // takes that type's value; すべて/Unknown/Undefined mean "no particular type" (Null).
+        すべて = Null,
+        Unknown = Null,
+        Undefined = Null,
+        Analog = TA,
+        地デジ = TD,
+        DigitalTerrestrial = TD,
+        TYPE_BS = BS,
+        SAT_BS = BS,
+        TYPE_CS = CS,
+        SAT_CS = CS,
+        BROADCASTING_EXT_JK = 102,
+        BROADCASTING_MOVEBACK,
+        BS1SEG,
+        BSLDTl,
+        CSDATA,
+        CSTl,
+        CSn,
+        GRDTl,
+        GROUND,
+        LDT,
+        NHKBS,
+        SAT_4K8K,
+        TYPE_DATA,
+        Terrestrial,
+        ThirdPartyTl,
+        UHFDTl,
+        スカパー,
+        民放BS,
     };
 
     /*

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using System.Windows;
 using System.Windows.Controls;

@@ -7,7 +7,6 @@ using Obrinix.Common;
 
 using Obrinix.Common;
 
-using Obrinix.Common.Property;
 using System.Windows.Threading;
 using System.IO;
 using System.Configuration;
@@ -17,10 +16,8 @@ using System.Management;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Media;
-using Obrinix.Common.Fsa.Model;
 using Obrinix.Presentation.ComDef.Utility;
 using Obrinix.Common.Utility;
-using Obrinix.Presentation.ComDef.Common;
 
 namespace Obrinix.Presentation.ComDef
 {
@@ -173,7 +170,7 @@ namespace Obrinix.Presentation.ComDef
         /// Static helper that defaults to RecordingMode when no HDDMoveSelectedMode has been
         /// stored. It goes through LoadValueFromDB, which returns null for an empty key list.
         /// </summary>
-        public static Obrinix.Common.Property.ExportMode GetHDDMoveTypeInfoFromDB()
+        public static ExportMode GetHDDMoveTypeInfoFromDB()
         {
             ExportMode exportMode = ExportMode.RecordingMode;
 

@@ -2,11 +2,8 @@ using System;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
-using Obrinix.Business.Factory;
 using Obrinix.Business;
-using Obrinix.Data.Factory.Platform;
 using Obrinix.Presentation.ComDef.Utility;
-using Obrinix.Presentation.Common.Utility;
 
 namespace Obrinix.Presentation.ComDef
 {

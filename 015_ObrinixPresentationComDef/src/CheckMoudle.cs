@@ -5,14 +5,8 @@ using System.Windows;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 
-using Obrinix.Common.Log;
-using Obrinix.Common.Mesagebox;
-using Obrinix.Common.Type;
 using Obrinix.Common.Utility;
-using Obrinix.Data.Def;
 using Obrinix.Presentation.ComDef.Utility;
-using Obrinix.Common.Define;
-using Obrinix.Common.MesasgeBox;
 
 namespace Obrinix.Presentation.ComDef
 {

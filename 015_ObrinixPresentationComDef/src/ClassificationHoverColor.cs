@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obrinix.Data.Def;
 using Obrinix.Presentation.ComDef.Utility;
 using System.Windows.Media;
 

@@ -1,5 +1,4 @@
 using Obrinix.Common;
-using Obrinix.Presentation.ToolKit.Message;
 
 namespace Obrinix.Presentation.ComDef
 {
@@ -83,6 +82,57 @@ namespace Obrinix.Presentation.ComDef
         [StringValue("")]
         GUIDESEARCHPLUGIN,
         [StringValue("")]
-        HOMEPLUGIN_NEWDEVICEADD
+        HOMEPLUGIN_NEWDEVICEADD,
+        // Added for the callers in the other parts. Names that mean a plugin above take its value.
+        ALL_RESERVATION,
+        Control,
+        DETAIL,
+        DUMMY,
+        GBLOCKING,
+        GRID,
+        NEWRADIOPLUG,
+        OBRINIX_PLUGIN_DEFAULT,
+        OBRINIX_PLUGIN_QUERYLOCALDATABASE,
+        OBRINIX_PLUGIN_SETTING,
+        OBRINIX_PLUGIN_VIDEPLAY,
+        OBRINIX_TOPWINDOW_PLUGIN,
+        PLAYER,
+        PLUGIN_WINDOWMSG,
+        PluginRecSet,
+        PluginSchedDetail,
+        RECORD,
+        RESERVATION,
+        SCH_CH_AUTO_UPDATE,
+        TVPlayer,
+        UIGUIDE_ID,
+        VIDEO_TV_PLAYER,
+        WB,
+        playback,
+        prepare,
+        reco,
+        special,
+        uiFramework,
+        ALL = ALLPLUGIN,
+        EPG_PLUGIN = GUIDEPLUGIN,
+        GUIDE = GUIDEPLUGIN,
+        GUIDE_PLUGIN_VIEW = GUIDEPLUGIN,
+        HOME = HOMEPLUGIN,
+        LAUNCHER = HOMEPLUGIN,
+        NEWIPODMUSIC = TVPLUGIN,
+        OBRINIX_PLUGIN_GUIDE = GUIDEPLUGIN,
+        OBRINIX_PLUGIN_HOME = HOMEPLUGIN,
+        OBRINIX_PLUGIN_SCHEDULE = SCHEDULEPLUGIN,
+        OBRINIX_PLUGIN_TVPLAY = TVPLUGIN,
+        PLUGINID_EPG = GUIDEPLUGIN,
+        PREVIOUS = LASTEDPLUGIN,
+        PluginGuide = GUIDEPLUGIN,
+        PluginTv = TVPLUGIN,
+        SCHEDULE = SCHEDULEPLUGIN,
+        SchedulePlugin = SCHEDULEPLUGIN,
+        TV = TVPLUGIN,
+        VIDEO = VIDEOPLUGIN,
+        Video = VIDEOPLUGIN,
+        epg = GUIDEPLUGIN,
+        tv = TVPLUGIN
     }  
 }

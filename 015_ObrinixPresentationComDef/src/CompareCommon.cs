@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
-using Obrinix.Data.Def;
 
 namespace Obrinix.Presentation.ComDef
 {

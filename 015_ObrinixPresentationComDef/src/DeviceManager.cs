@@ -9,10 +9,7 @@ using Obrinix.Common;
 using Obrinix.Common.Utility;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
-using Obrinix.Data.EitCore;
-using Obrinix.Data.EitData;
 using System.Windows;
-using Obrinix.Data.Obj;
 using Obrinix.Presentation.ComDef.Utility;
 
 namespace Obrinix.Presentation.ComDef

@@ -1,8 +1,6 @@
 using Obrinix.Common;
-using Obrinix.Common.Record;
 using Obrinix.Common.Utility;
 using Obrinix.Business;
-using Obrinix.Business.Std;
 using System;
 using System.Windows;
 using System.Windows.Media;

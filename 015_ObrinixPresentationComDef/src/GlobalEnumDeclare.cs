@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Obrinix.Common;
-using Obrinix.Presentation.ToolKit.Message;
 
 namespace Obrinix.Presentation.ComDef
 {

@@ -1,3 +1,4 @@
+using Obrinix.Common.Utility;
 using System;
 using Obrinix.Common;
 using System.ComponentModel;
@@ -6,7 +7,6 @@ using Obrinix.Common.Setting;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Threading;
-using Obrinix.Business.Util;
 
 namespace Obrinix.Presentation.ComDef
 {

@@ -8,7 +8,6 @@ namespace Obrinix.Presentation.ComDef
     using Obrinix.Common.Setting;
     using Obrinix.Business;
     using Obrinix.Data;
-    using Obrinix.Presentation.Common.Ext;
     using Obrinix.Common.Utility;
     using Obrinix.Presentation.ComDef.Utility;
   

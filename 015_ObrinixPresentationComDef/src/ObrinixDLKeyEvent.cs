@@ -1,3 +1,4 @@
+using Obrinix.Common.Utility;
 using System;
 using Obrinix.Common;
 

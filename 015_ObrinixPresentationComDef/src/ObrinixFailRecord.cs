@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 
 using Obrinix.Business;
 using Obrinix.Common;
-using Obrinix.Common.Exceptions;
 
 namespace Obrinix.Presentation.ComDef
 {

@@ -3,12 +3,6 @@ using Obrinix.Common;
 
 namespace Obrinix.Presentation.ComDef
 {
-	public enum StartInfoCheckError
-	{
-		StartInfoCheckNoError,
-		StartInfoCheckGetInfoFailed,
-		StartInfoCheckPcDeviceFalied,
-	}
 
 	/// <summary>
 	/// Process-wide startup event hub, created on first access to Instance.

@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 
 using Obrinix.Business;
 using Obrinix.Common;
-using Obrinix.Common.Genre;
 using Obrinix.Common.Utility;
 
 namespace Obrinix.Presentation.ComDef

@@ -9,25 +9,11 @@ using Obrinix.Common.Setting;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
 using Obrinix.Business;
-using Obrinix.Business.Utility;
-using Obrinix.Business.Def.SearchSetting;
-using Obrinix.Business.Listener.SearchSetting;
-using Obrinix.Business.Msg.SearchSetting;
-using Obrinix.Business.Factory;
-using Obrinix.Business.Def;
 
-using Obrinix.Presentation.Utility.TestControl;
-using Obrinix.Presentation.Common;
-using Obrinix.Presentation.Common.ERM;
-using Obrinix.Presentation.Utility;
 using Obrinix.Presentation.ComDef.Utility;
 using System.Windows.Threading;
-using Obrinix.Business.Def.Entities;
-using Obrinix.Data.Factory;
 using Obrinix.Presentation;
-using Obrinix.Business.Def.TpConnectModule;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Data.Def;
 
 
 namespace Obrinix.Presentation.ComDef

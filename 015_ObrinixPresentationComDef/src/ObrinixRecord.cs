@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Obrinix.Business;
-using Obrinix.Business.Factory;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using System.Windows.Data;

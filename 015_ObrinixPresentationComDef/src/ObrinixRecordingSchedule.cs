@@ -6,9 +6,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Threading;
-using Obrinix.Business.Factory;
 using Obrinix.Business;
-using Obrinix.Data.Factory;
 
 namespace Obrinix.Presentation.ComDef
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Obrinix.Common;
 using System.Windows.Forms;
-using Obrinix.Data.Factory;
 
 namespace Obrinix.Presentation.ComDef
 {

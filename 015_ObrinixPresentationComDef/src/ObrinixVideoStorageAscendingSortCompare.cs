@@ -4,7 +4,6 @@ using System.Collections;
 using Obrinix.Common;
 using System.Windows.Forms;
 using Obrinix.Business;
-using Obrinix.Data.Factory;
 
 namespace Obrinix.Presentation.ComDef
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using QueryLocalDataBase.FutureItem;
+using static Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
 using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Explorer;

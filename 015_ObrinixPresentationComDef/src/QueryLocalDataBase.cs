@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using System.Collections;
-using Obrinix.Common.Attributes;
 using System.ComponentModel;
 
 

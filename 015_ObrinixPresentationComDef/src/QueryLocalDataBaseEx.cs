@@ -900,13 +900,13 @@ namespace Obrinix.Presentation.ComDef
         /// for its table, then store the token returned by the query. The token is stored after the
         /// query starts, so a very fast completion would not match it and would be ignored.
         /// </summary>
-        private void SelectProperty<T>(Obrinix.Common.EPGItem.Property tableProperty, List<EPGItem> exepglist) where T : Obrinix.Common.EPGItem.IDescriptor, new()
+        private void SelectProperty<T>(EPGItem.Property tableProperty, List<EPGItem> exepglist) where T : EPGItem.IDescriptor, new()
         {
             this.log.Warning("SelectProperty IN", this);
             EventHandler<AsyncEventWithDataArgs<object>> handle = null;
             switch (tableProperty)
             {
-                case Obrinix.Common.EPGItem.Property.content:
+                case EPGItem.Property.content:
                     handle = (s, e) =>
                     {
                         // Reference comparison against the current content token. Replies from a
@@ -928,7 +928,7 @@ namespace Obrinix.Presentation.ComDef
                            this.sqlfactory.GetselectTableSQL(tableProperty, ref exepglist),
                            AddList<T>);
                     break;
-                case Obrinix.Common.EPGItem.Property.audio:
+                case EPGItem.Property.audio:
                     handle = (s, e) =>
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != this.cancelSubTokenAudio)
@@ -947,7 +947,7 @@ namespace Obrinix.Presentation.ComDef
                         this.sqlfactory.GetselectTableSQL(tableProperty, ref exepglist),
                         AddList<T>);
                     break;
-                case Obrinix.Common.EPGItem.Property.series:
+                case EPGItem.Property.series:
                     handle = (s, e) =>
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != this.cancelSubTokenSeries)
@@ -966,7 +966,7 @@ namespace Obrinix.Presentation.ComDef
                         this.sqlfactory.GetselectTableSQL(tableProperty, ref exepglist),
                         AddList<T>);
                     break;
-                case Obrinix.Common.EPGItem.Property.extend:
+                case EPGItem.Property.extend:
                     handle = (s, e) =>
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != this.cancelSubTokenExtend)
@@ -986,7 +986,7 @@ namespace Obrinix.Presentation.ComDef
                         this.sqlfactory.GetselectTableSQL(tableProperty, ref exepglist),
                         AddList<T>);
                     break;
-                case Obrinix.Common.EPGItem.Property.ldt_extend:
+                case EPGItem.Property.ldt_extend:
                     handle = (s, e) =>
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != this.cancelSubTokenldt_extend)
@@ -1014,7 +1014,7 @@ namespace Obrinix.Presentation.ComDef
         /// Runs on the query's worker. It turns each row into a new descriptor T and wraps all of
         /// them in OtherTables&lt;T&gt;.
         /// </summary>
-        private object AddList<T>(IEnumerator<Obrinix.Common.EpgEvent> enumerator) where T : Obrinix.Common.EPGItem.IDescriptor, new()
+        private object AddList<T>(IEnumerator<Obrinix.Common.EpgEvent> enumerator) where T : EPGItem.IDescriptor, new()
         {
             this.log.Warning("AddList IN", this);
             OtherTables<T> tabels = new OtherTables<T>();
@@ -1037,7 +1037,7 @@ namespace Obrinix.Presentation.ComDef
         /// An error is only logged. After that, Data is still read, and a null e would throw at the
         /// Data access.
         /// </summary>
-        private void ConverData<T>(AsyncEventWithDataArgs<object> e, List<EPGItem> exepglist) where T : Obrinix.Common.EPGItem.IDescriptor, new()
+        private void ConverData<T>(AsyncEventWithDataArgs<object> e, List<EPGItem> exepglist) where T : EPGItem.IDescriptor, new()
         {
             if (e == null || e.Error != null)
             {
@@ -1105,7 +1105,7 @@ namespace Obrinix.Presentation.ComDef
         /// Applies the fetched descriptors to events on a thread-pool task. Each task's token is
         /// tracked in resultCollection so CancelAllSubQuery can stop it.
         /// </summary>
-        private void CreakeTaskForInsertEPG<T>(OtherTables<T> list, object obj, List<EPGItem> exepglist) where T : Obrinix.Common.EPGItem.IDescriptor
+        private void CreakeTaskForInsertEPG<T>(OtherTables<T> list, object obj, List<EPGItem> exepglist) where T : EPGItem.IDescriptor
         {
             CancellationTokenSource newtoken = new CancellationTokenSource();
             TaskFactory factory = new TaskFactory();
@@ -1224,10 +1224,10 @@ namespace Obrinix.Presentation.ComDef
         {
             switch (tableproperty)
             {
-                case Obrinix.Common.EPGItem.Property.audio:
+                case EPGItem.Property.audio:
                     item.AudioList.Add(data as EPGItem.AudioComponentDescriptor);
                     break;
-                case Obrinix.Common.EPGItem.Property.content:
+                case EPGItem.Property.content:
                     // Content descriptors are added only once for each pair of level-1 and level-2
                     // nibbles.
                     if (item.ContentList.FindMatched((e) => e.ContentNibbleLevel1 == (data as EPGItem.ContentDescriptor).ContentNibbleLevel1
@@ -1236,7 +1236,7 @@ namespace Obrinix.Presentation.ComDef
                         item.ContentList.Add(data as EPGItem.ContentDescriptor);
                     }
                     break;
-                case Obrinix.Common.EPGItem.Property.ldt_extend:
+                case EPGItem.Property.ldt_extend:
                     // LDT extended data is converted to the common extended shape and tagged with
                     // the event's id.
                     EPGItem.ExtendedEventDescriptor extenddescriptor = new EPGItem.ExtendedEventDescriptor();
@@ -1249,10 +1249,10 @@ namespace Obrinix.Presentation.ComDef
                         item.ExtendList.Add(extenddescriptor);
                     }
                     break;
-                case Obrinix.Common.EPGItem.Property.extend:
+                case EPGItem.Property.extend:
                     item.ExtendList.Add(data as EPGItem.ExtendedEventDescriptor);
                     break;
-                case Obrinix.Common.EPGItem.Property.series:
+                case EPGItem.Property.series:
                     item.SeriesList.Add(data as EPGItem.SeriesDescriptor);
                     break;
             }

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Text;
 using Obrinix.Common;
-using Obrinix.Common.Exceptions;
-using Obrinix.Presentation.ComDef.Common;
 using Obrinix.Presentation.ComDef.Utility;
 using Obrinix.Presentation.ComDef;
 

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using BoxStatusChecker;
+using static Obrinix.Presentation.ComDef.BoxStatusChecker;
 using Obrinix.Common;
-using Obrinix.Business.Def;
 using Obrinix.Business;
 
 namespace Obrinix.Presentation.ComDef

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using BoxStatusChecker;
+using static Obrinix.Presentation.ComDef.BoxStatusChecker;
 using Obrinix.Common;
 using Obrinix.Business;
-using Obrinix.Business.Def;
 
 namespace Obrinix.Presentation.ComDef
 {

@@ -7,10 +7,8 @@ using System.Windows.Media.Imaging;
 
 using System.Xml.Serialization;
 
-using Obrinix.Business.Factory;
 
 // EPG抽出方法
-using Obrinix.Business.EPG;
 
 using Obrinix.Common;
 using Obrinix.Business;
