@@ -77,5 +77,7 @@ namespace Obrinix.Common
         Okinawa,
 
         None63 = 63,
+        Kanto = Tokyo,
+        Other = 0,
     }
 }

@@ -28,6 +28,7 @@ namespace Obrinix.Common
         /// <summary>
         /// 文字列クエリとバイナリセレクタの両方を含むデータによる検索結果
         /// </summary>
-        TextQueryAndBinary
+        TextQueryAndBinary,
+        FILE = 5,
     }
 }

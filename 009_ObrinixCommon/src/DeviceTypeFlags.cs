@@ -106,6 +106,19 @@ namespace Obrinix.Common
         /// <summary>
         /// アイコンマスク
         /// </summary>
-        DeviceIconMask  = 0x0000FFFF
+        DeviceIconMask  = 0x0000FFFF,
+        TypeMask = CategoryMask,
+        BdrDms = BDR | DMS,
+        TvDms = TV | DMS,
+        NasDms = NAS | DMS,
+        NN_RM = 0x00002000,
+        NN_46 = 0x00004000,
+        NN_8_REC = 0x00006000,
+        NN_B90 = 0x0000A000,
+        NN_FLEX = 0x0000C000,
+        ModelMask = 0x0FF00000,
+        TypeRDZD = 0x00100000,
+        TypeRDZDS2 = 0x00200000,
+        TypeRDZDS4 = 0x00300000,
     }
 }

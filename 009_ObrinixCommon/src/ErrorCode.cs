@@ -18,6 +18,8 @@ namespace Obrinix.Common
         /// </summary>
         ERROR_CODE_NONE = ERR_SUCCESS,
         SUCCESS = ERR_SUCCESS,
-        FAIL = ERR_FAILURE
+        FAIL = ERR_FAILURE,
+        SUCCESSED = ERR_SUCCESS,
+        FAILED = ERR_FAILURE,
     }
 }

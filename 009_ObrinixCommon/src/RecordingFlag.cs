@@ -24,5 +24,7 @@ namespace Obrinix.Common
         /// 録画中
         /// </summary>
         Recording = ON,
+        EPG_RECORDING_STOPPED = OFF,
+        RECORDING = ON,
     }
 }

@@ -604,7 +604,7 @@ namespace Obrinix.Presentation.ComDef
                 KeyValuePair<Type, object> appIsInitialized = LoadedRecordModes.FindMatched(t => t.Key.Equals(typeof(AppNicoChannelCollection)));
                 if (appIsInitialized.Key != null && appIsInitialized.Value != null)
                 {
-                    Obrinix.Common.AppNicoChannelCollection newMode = appIsInitialized.Value as Obrinix.Common.AppNicoChannelCollection;
+                    AppNicoChannelCollection newMode = appIsInitialized.Value as AppNicoChannelCollection;
                     if (newMode != null)
                     {
                         nicoChannelCollection = newMode.NicoChannelCollection;
@@ -629,7 +629,7 @@ namespace Obrinix.Presentation.ComDef
                 KeyValuePair<Type, object> appIsInitialized = Loadedo2SJimakuModes.FindMatched(t => t.Key.Equals(typeof(AppSettingFront)));
                 if (appIsInitialized.Key != null && appIsInitialized.Value != null)
                 {
-                    Obrinix.Common.AppSettingFront newMode = appIsInitialized.Value as Obrinix.Common.AppSettingFront;
+                    AppSettingFront newMode = appIsInitialized.Value as AppSettingFront;
                     if (newMode != null)
                     {
                         isFront = newMode.IsFront;

@@ -12,7 +12,7 @@ namespace Obrinix.Presentation.ComDef
   /// </summary>
   public class CalculateEstimated : EventRaiserBase
   {
-    private Obrinix.Presentation.ComDef.Utility.PresentationLog log = new Obrinix.Presentation.ComDef.Utility.PresentationLog( Obrinix.Common.Utility.LoggerConfig.Kinds.ClientUi );
+    private Obrinix.Presentation.ComDef.Utility.PresentationLog log = new Obrinix.Presentation.ComDef.Utility.PresentationLog( Obrinix.Common.Utility.LoggerConfig.ClientUi );
 
     #region 推定録画サイズ取得
     /// <summary>

@@ -97,7 +97,7 @@ namespace Obrinix.Presentation.ComDef
             colStart.EndPoint = new System.Windows.Point(0.5, 1);
             // Dark theme converts each light channel with the theme helper instead of listing
             // separate dark values.
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)209, (byte)240, (byte)235), 0));
                 colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)178, (byte)230, (byte)221), 1));
@@ -111,7 +111,7 @@ namespace Obrinix.Presentation.ComDef
             LinearGradientBrush colPur = new LinearGradientBrush();
             colPur.StartPoint = new System.Windows.Point(0.5, 0);
             colPur.EndPoint = new System.Windows.Point(0.5, 1);
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)225, (byte)209, (byte)240), 0));
                 colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)210, (byte)178, (byte)230), 1));
@@ -125,7 +125,7 @@ namespace Obrinix.Presentation.ComDef
             LinearGradientBrush colPin = new LinearGradientBrush();
             colPin.StartPoint = new System.Windows.Point(0.5, 0);
             colPin.EndPoint = new System.Windows.Point(0.5, 1);
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)194, (byte)209), 0));
                 colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)153, (byte)178), 1));
@@ -140,7 +140,7 @@ namespace Obrinix.Presentation.ComDef
             colOra.StartPoint = new System.Windows.Point(0.5, 0);
             colOra.EndPoint = new System.Windows.Point(0.5, 1);
 
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)222, (byte)194), 0));
                 colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)200, (byte)153), 1));
@@ -154,7 +154,7 @@ namespace Obrinix.Presentation.ComDef
             LinearGradientBrush colYel = new LinearGradientBrush();
             colYel.StartPoint = new System.Windows.Point(0.5, 0);
             colYel.EndPoint = new System.Windows.Point(0.5, 1);
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)194), 0));
                 colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)153), 1));
@@ -169,7 +169,7 @@ namespace Obrinix.Presentation.ComDef
 
 
             //透明度
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colStart.Opacity = ColorOpacity;
                 colPur.Opacity = ColorOpacity;
@@ -209,7 +209,7 @@ namespace Obrinix.Presentation.ComDef
                 {
                     // The theme is read again on each call, so the offset follows the current
                     // theme, not the one used at creation.
-                    if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+                    if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                     {
                         colorTemp.Opacity = ColorOpacity;
                     }

@@ -97,7 +97,7 @@ namespace Obrinix.Presentation.ComDef
             colStart.EndPoint = new System.Windows.Point(0.5, 1);
             // Hover stops are darker than the normal ones; in dark theme they pass through the
             // theme helper.
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)145, (byte)219, (byte)207), 0));
                 colStart.GradientStops.Add (new GradientStop(System.Windows.Media.Color.FromRgb((byte)116, (byte)210, (byte)194),1));
@@ -112,7 +112,7 @@ namespace Obrinix.Presentation.ComDef
             colPur.StartPoint = new System.Windows.Point(0.5, 0);
             colPur.EndPoint = new System.Windows.Point(0.5, 1);
 
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)189, (byte)142, (byte)218), 0));
                 colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)172, (byte)113, (byte)209), 1));
@@ -127,7 +127,7 @@ namespace Obrinix.Presentation.ComDef
             colPin.StartPoint = new System.Windows.Point(0.5, 0);
             colPin.EndPoint = new System.Windows.Point(0.5, 1);
 
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)113, (byte)147), 0));
                 colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)75, (byte)118), 1));
@@ -142,7 +142,7 @@ namespace Obrinix.Presentation.ComDef
             colOra.StartPoint = new System.Windows.Point(0.5, 0);
             colOra.EndPoint = new System.Windows.Point(0.5, 1);
 
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)177, (byte)113), 0));
                 colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)154, (byte)71), 1));
@@ -157,7 +157,7 @@ namespace Obrinix.Presentation.ComDef
             LinearGradientBrush colYel = new LinearGradientBrush();
             colYel.StartPoint = new System.Windows.Point(0.5, 0);
             colYel.EndPoint = new System.Windows.Point(0.5, 1);
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)113), 0));
                 colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)72), 1));
@@ -171,7 +171,7 @@ namespace Obrinix.Presentation.ComDef
 
 
             //透明度
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
                 colStart.Opacity = ColorOpacity;
                 colPur.Opacity = ColorOpacity;
@@ -207,7 +207,7 @@ namespace Obrinix.Presentation.ComDef
                 var colorTemp = item.Value as LinearGradientBrush;
                 if (colorTemp != null)
                 {
-                    if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == (int)AppSettingApplicationThemeMode.LIGHT)
+                    if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                     {
                         colorTemp.Opacity = ColorOpacity;
                     }

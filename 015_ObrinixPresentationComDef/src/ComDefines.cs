@@ -5,7 +5,8 @@ namespace Obrinix.Presentation.ComDef
     public enum ModeName
     {
         HOME,
-        EPG
+        EPG,
+        MODE1 = 2,
     }
 
     /// <summary>
@@ -40,7 +41,18 @@ namespace Obrinix.Presentation.ComDef
         TOKYOMX = 9,
         テレ玉 = 10,
         tvk = 11,
-        チバテレビ = 12
+        チバテレビ = 12,
+        TD_ANN = 13,
+        TD_BS_JAPAN = 14,
+        TD_CTC = 15,
+        TD_FUJI = 16,
+        TD_MBS = 17,
+        TD_NHK_EDUCATIONAL = 18,
+        TD_NHK_GENERAL = 19,
+        TD_NTV = 20,
+        TD_OX = 21,
+        TD_TBS = 22,
+        TD_WOWOW = 23,
     }
 
     /// <summary>

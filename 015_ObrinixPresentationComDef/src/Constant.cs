@@ -65,6 +65,11 @@ namespace Obrinix.Presentation.ComDef
         /// APP初始化用 - デバイスの開放のみ
         /// </summary>
         AppInit_DeleteDevice,
+        ADD_DEVICE = 5,
+        INITIALIZE_APP = 6,
+        InitializeWithClearAppConfig = 7,
+        InitializeWithDeleteDevice = 8,
+        RELIEVE_APP = 9,
     }
 
     /// <summary>
@@ -95,7 +100,8 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// APP起動時最初表示されるテレビ
         /// </summary>
-        AppStart_TV
+        AppStart_TV,
+        Schedule = 5,
     }
 
     /// <summary>
@@ -135,6 +141,16 @@ namespace Obrinix.Presentation.ComDef
         /// EERモード
         /// </summary>
         EER,
+        DeviceLimit = 8,
+        Express = 9,
+        Follow = 10,
+        High = 11,
+        High1 = 12,
+        High2 = 13,
+        PC = 14,
+        RecordDrivenRecording = 15,
+        Std = 16,
+        Std2 = 17,
     }
 
     /// <summary>
@@ -191,6 +207,15 @@ namespace Obrinix.Presentation.ComDef
         /// H.264/AVC(3倍)
         /// </summary>
         H264_AVC_THREE,
+        Audio = 3,
+        ENUM_HP = 4,
+        ENUM_LP = 5,
+        ENUM_SP = 6,
+        High = 7,
+        Low = 8,
+        Middle = 9,
+        Video = 10,
+        YES = 11,
     }
 
     /// <summary>
@@ -272,6 +297,22 @@ namespace Obrinix.Presentation.ComDef
         /// 初期化
         /// </summary>
         AppSet_Initialize,
+        APP_SET_EPGLIST = AppSet_EPGList,
+        APP_SET_EXPORT = AppSet_Export,
+        APP_SET_GENERAL = APPSet_General,
+        APP_SET_INITIALISE = 15,
+        APP_SET_INTERESTED_TITLE = 16,
+        APP_SET_MySEARCH = AppSet_MySearch,
+        APP_SET_NICONICO_PLAYER = AppSet_NicoNicoPlayer,
+        APP_SET_PLAYERCHANNEL = 17,
+        APP_SET_RECORD = 18,
+        APP_SET_SEARCH = AppSet_Search,
+        APP_SET_TALLELIX = AppSet_TalleLix,
+        APP_SET_UPDATE = AppSet_Update,
+        APP_SET_VIDEO = AppSet_Video,
+        APP_SET_VIEW = 19,
+        OBRINIX_SETTING_MYSEARCH_INDEX = 20,
+        OBRINIX_SETTING_POPEPG_INDEX = 21,
     }
 
     /// <summary>
@@ -510,6 +551,136 @@ namespace Obrinix.Presentation.ComDef
         /// place.
         /// </summary>
         AppSet_LiveBufferSize,
+        APPMAIN_POPEPG_SORTMODE = 66,
+        APPTHEME = 67,
+        AS_22007_MyChannelList = 68,
+        AS_24001_RemocontrolAssignTerraFirst = 69,
+        AS_24006_BSChannelDisplayChannel = 70,
+        AS_24006_CS12xChannelDisplayChannel = 71,
+        AS_24006_CSChannelDisplayChannel = 72,
+        AS_24006_ChannelDisplayChannel = 73,
+        AS_24006_TDChannelDisplayChannel = 74,
+        AS_24006_TalleLixChannelDisplayChannel = 75,
+        AS_BDDVD = 76,
+        AppAutoStart = 77,
+        AppCurrentEPG = 78,
+        AppDXVAValue = 79,
+        AppForwardTime = 80,
+        AppFront = 81,
+        AppFrontFullScreen = 82,
+        AppFrontMini = 83,
+        AppLiveBufferSize = 84,
+        AppRePlayValue = 85,
+        AppRewindTime = 86,
+        AppSceneSearch = 87,
+        AppSceneSearchIsPlayStop = 88,
+        AppSetPopEPGExceptString = 89,
+        AppSet_3dView = 90,
+        AppSet_AppAutoLunch = 91,
+        AppSet_AppFront = 92,
+        AppSet_AppFullScreenFront = 93,
+        AppSet_AppNoticeLocation = 94,
+        AppSet_AppNoticeSize = 95,
+        AppSet_AppNoticeSound = 96,
+        AppSet_AppStart = 97,
+        AppSet_ApplicationTheme = 98,
+        AppSet_AudioSoundNotice = 99,
+        AppSet_BD_DVD_Export = AppSet_BDDVDExport,
+        AppSet_ChgVideoNotice = 100,
+        AppSet_CommonNoticeDisplaySec = 101,
+        AppSet_DXVASetValue = 102,
+        AppSet_ExportPath = 103,
+        AppSet_FitToAreaGenreColor = 104,
+        AppSet_GetAgeLimit_EPG = AppSet_GetAgeLimitEPG,
+        AppSet_GetInterestedEPG = 105,
+        AppSet_GetMySearchKeyWord = 106,
+        AppSet_HDDStore = 107,
+        AppSet_HighlightGenreColor = 108,
+        AppSet_ISCurrentEPGRemember = 109,
+        AppSet_ISSceneSearchIsPlayStop = 110,
+        AppSet_IsDisplayStationName = 111,
+        AppSet_IsPlayFlickControl = 112,
+        AppSet_LiveEvaGenreSortTypeChanged = 113,
+        AppSet_LiveMouseControl = 114,
+        AppSet_LiveMouseControlMini = 115,
+        AppSet_MinWindowSizeChg = 116,
+        AppSet_MiniWindowAppFront = 117,
+        AppSet_MyChannelGroup = 118,
+        AppSet_NicoNicoChannel = 119,
+        AppSet_OSDNotice = 120,
+        AppSet_PlayerOpacity = 121,
+        AppSet_QualityView = 122,
+        AppSet_RecordEnableNotice = 123,
+        AppSet_RemoteControlChannelUpDown = 124,
+        AppSet_SceneGenreSortTypeChanged = 125,
+        AppSet_SceneSearchRememberLastScene = 126,
+        AppSet_SelectVoiceFormat = 127,
+        AppSet_SetSubTitleJimakuLanguageValue = 128,
+        AppSet_SetSubTitleLanguageValue = 129,
+        AppSet_StartVersionCheck = 130,
+        AppSet_TalleLix_Account = AppSet_TalleLixAccount,
+        AppSet_TalleLix_Password = AppSet_TalleLixPassword,
+        AppSet_keyword_link = AppSet_KeyWordLink,
+        AppSet_ts_fast_next_time = 131,
+        AppSet_ts_fast_prev_time = 132,
+        AppSet_ts_replay = 133,
+        AppViewQuality = 134,
+        AppVoiceFormat = 135,
+        AreaSetting_SelectedArea = 136,
+        AstChannelDispBsList = 137,
+        AstChannelDispCs12xList = 138,
+        AstChannelDispCsList = 139,
+        AstChannelDispMyChannelIsSpecific = 140,
+        AstChannelDispServiceSelectedIndex = 141,
+        AstChannelDispTalleLixList = 142,
+        AstChannelDispTdIsSpecific = 143,
+        AstChannelDispTdList = 144,
+        CONTENT_SORT = 145,
+        ChannelNumber = 146,
+        ColorTryToImprotingValue = 147,
+        DEVICE = 148,
+        Diable3DAnimation = 149,
+        EPGHighightColorID = 150,
+        EPGLIST_GET_AGELIMITEPG = 151,
+        EPGLIST_GET_INTERESTEDEPGMARK = 152,
+        EPGLIST_GET_MYSEARCHEPGMARK = 153,
+        EPGLIST_LIMITVIEWING = 154,
+        FILTER_AREA = 155,
+        FILTER_COLOR = 156,
+        FONTSIZE = 157,
+        ForwardTimeIndex = 158,
+        INTERESTRECORDSETTING = 159,
+        INTERESTRECORDSETTING_EXCEPT = 160,
+        IsInterestedRecord = 161,
+        IsSearchHistoryNeedDelete = 162,
+        IsSearchHistoryNeedRemember = 163,
+        Jimaku_Language = 164,
+        KeyWordLink = 165,
+        LiveBufferIndex = 166,
+        LiveMouseControl = 167,
+        LiveMouseControlMini = 168,
+        MainDevice = 169,
+        MiniWindowSizeLevel = 170,
+        MySearchItemSetting = 171,
+        MySearchSetting = 172,
+        MySearchSortSetting = 173,
+        NetOSDMessageNotice = 174,
+        NicoNicoChannelSetting = 175,
+        NicoNicoPlayerPlay = 176,
+        NicoNicoPlayerService = 177,
+        OPACITYVALUE = 178,
+        PLAYEROPACITY = 179,
+        PlayFlickControl = 180,
+        ReplayIndex = 181,
+        RewindTimeIndex = 182,
+        SELECT_ISMYSEARCH = 183,
+        SNRefresh = 184,
+        SearchScope = 185,
+        SubTitle_Language = 186,
+        TalleLixAccount = 187,
+        TalleLixPassword = 188,
+        VIDEO = 189,
+        ViewQuality = 190,
     }
 
     /// <summary>
@@ -650,6 +821,53 @@ namespace Obrinix.Presentation.ComDef
         /// earlier renumbers every member below.
         /// </summary>
         LiveBufferSize,
+        ASSheetImportComplete = 52,
+        AppMyChannelValueChanged = 53,
+        AppSetChanged_SendMutedNotice = 54,
+        AppSetChanged_SendNoticeDisplayTime = 55,
+        AppSetChanged_SendNoticeSize = 56,
+        AppSetChanged_SendNoticeSizeAndLocation = 57,
+        AppSetChanged_SendRecoderEnableNotice = 58,
+        AppSettingSearchEPGScopeChanged = 59,
+        AreaSettingValue = 60,
+        ChannelDataNeedRefresh = 61,
+        ChannelDataRefreshCompleted = 62,
+        ChannelDisplay = 63,
+        DXVA = 64,
+        EnableJimakuChanged = 65,
+        FlashForwardTime = 66,
+        FlashRewindTime = 67,
+        FrontFullScreenSettingValue = 68,
+        FrontMini = 69,
+        FrontSettingValue = 70,
+        GetAgeLimitEPG = 71,
+        GetInterestedEPGMark = 72,
+        GetMySearchEPGMark = 73,
+        ISSearchHistoryDelte = 74,
+        ISSearchHistoryRemember = 75,
+        IsNetOSDNoticeChanged = 76,
+        KeyWordLinkValueChanged = 77,
+        MiniScreenChanged = 78,
+        MiniWindowSizeVerticalChanged = 79,
+        NicoNicoChannelValueChanged = 80,
+        NicoNicoPlayerState = 81,
+        PopEPGExcept = 82,
+        Re_ChannelList_Completed = 83,
+        Re_ChannelList_Start = 84,
+        RecordModeValueStarted = 85,
+        RemoteControlChannelyValueChanged = 86,
+        SetMySearch = 87,
+        SuperLanguage = 88,
+        TalleLixAccount = 89,
+        TalleLixPassword = 90,
+        TryToImprotingElseGenreColor = 91,
+        UpdateInfoArea1Value = 92,
+        UpdateInfoArea2Value = 93,
+        UpdateInfoArea3Value = 94,
+        UpdateInfoArea4Value = 95,
+        UpdateInfoArea5Value = 96,
+        VideoContentSortValueChanged = 97,
+        ViewQualitySettingValue = 98,
     }
 
     /// <summary>
@@ -671,6 +889,12 @@ namespace Obrinix.Presentation.ComDef
         /// Second language
         /// </summary>
         Second_Language,
+        English = 3,
+        FirstLanguage = First_Language,
+        Japanese = 4,
+        NoLanguage = No_Language,
+        NoneLanguage = 5,
+        SecondLanguage = Second_Language,
     }
 
     /// <summary>
@@ -707,6 +931,18 @@ namespace Obrinix.Presentation.ComDef
         /// 色なし
         /// </summary>
         NoColor,
+        Blue = 6,
+        Crimson = 7,
+        Cyan = 8,
+        Gray = 9,
+        Green = 10,
+        Lucent = 11,
+        Orange = 12,
+        Pink = 13,
+        Purple = 14,
+        Purpulish_red = 15,
+        Red = 16,
+        Yellow = 17,
     }
 
     /// <summary>
@@ -782,7 +1018,35 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// その他
         /// </summary>
-        Othor
+        Othor,
+        Action = 14,
+        AnimationID = 15,
+        Anime = 16,
+        Bus = 17,
+        Comedy = 18,
+        Comic = 19,
+        Darland = 20,
+        DocumentaryID = 21,
+        DramaID = 22,
+        HobbyID = 23,
+        Horkaku = 24,
+        Horror = 25,
+        InformationID = 26,
+        Movies = 27,
+        MoviesID = 28,
+        MusicID = 29,
+        News = 30,
+        NewsID = 31,
+        Others = 32,
+        OthersID = 33,
+        School = 34,
+        Sci = 35,
+        Sports = 36,
+        SportsID = 37,
+        Theatre = 38,
+        TheatreID = 39,
+        VarietyID = 40,
+        WelfareID = 41,
     }
 
     /// <summary>
@@ -799,6 +1063,9 @@ namespace Obrinix.Presentation.ComDef
         /// LPCM
         /// </summary>
         PCM,
+        All = 2,
+        Stereo = 3,
+        YES = 4,
     }
 
     /// <summary>
@@ -815,6 +1082,10 @@ namespace Obrinix.Presentation.ComDef
         /// 外接USB HDD
         /// </summary>
         External_HardDisk,
+        EXTERNAL = 2,
+        ExternalHDD = 3,
+        INSIDE = 4,
+        LocalHDD = 5,
     }
 
     /// <summary>
@@ -906,6 +1177,75 @@ namespace Obrinix.Presentation.ComDef
         /// ALL
         /// </summary>
         ALL = 0xFF,
+        ANIMATION = Animation,
+        ANIME = 256,
+        Add = 257,
+        All = ALL,
+        AllGenre = 258,
+        Anime = ANIME,
+        BS = 259,
+        CINEMA = 260,
+        CS = 261,
+        CS12x = 262,
+        Clear = 263,
+        ContainsKey = 264,
+        ContentAll = 265,
+        DATA = 266,
+        DOCUMENTARY = Documentary,
+        DRAMA = Drama,
+        DataBroadcast = 267,
+        Document = 268,
+        EDUCATION_INTEREST = 269,
+        EXTERNUALINPUT = 270,
+        Education = 271,
+        FREE = 272,
+        FREEMODE_PCMODE = 273,
+        FREEMODE_TYPE = 274,
+        FashionExEx = 275,
+        FreeModeType = FREEMODE_TYPE,
+        GourmetExEx = 276,
+        HOBBY = Hobby,
+        HOME_NETWORK = 277,
+        Hikari = 278,
+        INFORMATION = Information,
+        Infomation = 279,
+        Informational = 280,
+        MEDIA_OPTIMIZATION = 281,
+        MOVIE = 282,
+        MOVIES = Movies,
+        MUSIC = Music,
+        MYSERVICES = 283,
+        Movie = MOVIE,
+        NETWORK_Root3 = 284,
+        NEWS = News,
+        NHK = 285,
+        NOTFREE = 286,
+        NewOther = 287,
+        None = 288,
+        NotFreeModeType = 289,
+        OTHER = 290,
+        OTHERS = Others,
+        Other = OTHER,
+        Public = 291,
+        SERVER_URI = 292,
+        SPORT = 293,
+        SPORTS = Sports,
+        ShoppingExEx = 294,
+        TD = 295,
+        TERRESTRIAL = 296,
+        THEATER = 297,
+        THEATER_PERFORMANCE = 298,
+        THEATRE = Theatre,
+        TOKUSATSU_ANIMATION = 299,
+        TechnologyExEx = 300,
+        Theater = THEATER,
+        TravelExEx = 301,
+        VARIETY = Variety,
+        ValuablePublic = 302,
+        Varient = 303,
+        VideoBroadcast = 304,
+        VoiceBroadcast = 305,
+        WELFARE = Welfare,
     }
 
     /// <summary>
@@ -994,6 +1334,8 @@ namespace Obrinix.Presentation.ComDef
         /// RIGHT
         /// </summary>
         RIGHT,
+        Left = LEFT,
+        Right = RIGHT,
     }
 
     /// <summary>
@@ -1092,6 +1434,12 @@ namespace Obrinix.Presentation.ComDef
         /// TVP-2
         /// </summary>
         ThirdEpgList,
+        CurrentKey = 3,
+        Next = 4,
+        NextKey = 5,
+        NextNextKey = 6,
+        Nnext = 7,
+        Now = 8,
     }
 
     /// <summary>
@@ -1166,6 +1514,18 @@ namespace Obrinix.Presentation.ComDef
         /// 放送種別-MultiChannel
         /// </summary>
         MultiChannel,
+        AA_DUAL = 5,
+        AA_MONORAL = 6,
+        AA_NULL = 7,
+        AA_STEREO = 8,
+        AA_SURROUND = 9,
+        APPMS_ATYPE_ALL = 10,
+        All = ALL,
+        Any = 11,
+        DontCare = 12,
+        Monaural = 13,
+        ParallelSound = 14,
+        Surround = 15,
     }
 
     /// <summary>
@@ -1197,6 +1557,23 @@ namespace Obrinix.Presentation.ComDef
         /// 映像種別-1080i
         /// </summary>
         VideoType_1080i,
+        APPMS_VTYPE_ALL = 5,
+        AV_2K = 6,
+        AV_4K = 7,
+        AV_HD = 8,
+        AV_NULL = 9,
+        AV_SD = 10,
+        All = ALL,
+        Any = 11,
+        DontCare = 12,
+        FourK = 13,
+        HD1080I = 14,
+        HD720P = 15,
+        Hd = 16,
+        OneSegment = 17,
+        SD480I = 18,
+        SD480P = 19,
+        Sd = 20,
     }
 
     /// <summary>
@@ -1238,6 +1615,32 @@ namespace Obrinix.Presentation.ComDef
         /// 録画種別-無
         /// </summary>
         Free,
+        AR_BS = 7,
+        AR_CS = 8,
+        AR_NULL = 9,
+        AR_SKYANTENNA = 10,
+        AR_TDS = 11,
+        AR_TV = 12,
+        All = ALL,
+        AllProgram = 13,
+        Broadcast = 14,
+        EndProgram = 15,
+        Final = 16,
+        FreeProgram = 17,
+        Live = 18,
+        MultiBroadCast = 19,
+        New = 20,
+        Newest = 21,
+        OTHER = Other,
+        Others = 22,
+        PPV = 23,
+        RT_ALL = 24,
+        ReRelay = 25,
+        Rebroadcast = 26,
+        Record = 27,
+        Recording = 28,
+        Reserved = 29,
+        SPORTS = 30,
     }
     /// <summary>
     /// 曜日
@@ -1278,6 +1681,13 @@ namespace Obrinix.Presentation.ComDef
         /// 日曜日
         /// </summary>
         Sunday,
+        FRI = 8,
+        MON = 9,
+        SAT = 10,
+        SUN = 11,
+        THU = 12,
+        TUE = 13,
+        WED = 14,
     }
 
     /// <summary>
@@ -1330,7 +1740,8 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// 四つ目
         /// </summary>
-        AppSet_MySearchFourthTab = 3
+        AppSet_MySearchFourthTab = 3,
+        RSVT_ADDKEYWORD = 4,
     }
     /// <summary>
     /// マイ番組表録画番組モードEnum
@@ -1368,7 +1779,39 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// 八つ目
         /// </summary>
-        EighthRecord = 7
+        EighthRecord = 7,
+        Genre0 = 8,
+        Genre1 = 9,
+        Genre2 = 10,
+        Genre3 = 11,
+        Genre4 = 12,
+        Genre5 = 13,
+        Genre6 = 14,
+        Genre7 = 15,
+        RECENTRECORD_ACTOR = 16,
+        RECENTRECORD_COMPETITION = 17,
+        RECENTRECORD_DISCATEGORY = 18,
+        RECENTRECORD_ENTERTAIN = 19,
+        RECENTRECORD_KEYWORD = 20,
+        RECENTRECORD_NONE = 21,
+        RECENTRECORD_OTHER = 22,
+        RECENTRECORD_SERIALPROGRAM = 23,
+        RecordingManagement1 = 24,
+        RecordingManagement2 = 25,
+        RecordingManagement3 = 26,
+        RecordingManagement4 = 27,
+        RecordingManagement5 = 28,
+        RecordingManagement6 = 29,
+        RecordingManagement7 = 30,
+        RecordingManagement8 = 31,
+        Search1 = 32,
+        Search2 = 33,
+        Search3 = 34,
+        Search4 = 35,
+        Search5 = 36,
+        Search6 = 37,
+        Search7 = 38,
+        Search8 = 39,
     }
     /// <summary>
     /// エラー発生元
@@ -1423,8 +1866,21 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// ERROR-HDD内容のすべてを取得
         /// </summary>
-        ERROR_SCHEDULE_GETHDDLIST
-
+        ERROR_SCHEDULE_GETHDDLIST,
+        CREATESCHEDULE = 10,
+        Create = 11,
+        INTERRUPT = 12,
+        Modify = 13,
+        OPERATINGSERVICE = 14,
+        PLAYABLE = 15,
+        PLAYABLE_RENAME = 16,
+        RECORDINGSCHEDULESERVICE = 17,
+        RECORDINGSCHEDULE_CREATED = 18,
+        RECORDINGSCHEDULE_DELETE = 19,
+        REMOVESCHEDULE = 20,
+        SETTING_HDD_LIST_GET = 21,
+        TITLE_DELETE = 22,
+        TVSERVICE = 23,
     }
 
     #region AddNodeCheckError
@@ -1446,7 +1902,10 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// タイムスタンプチェックエラー
         /// </summary>
-        TimestampCheckError = 2
+        TimestampCheckError = 2,
+        NoError = 3,
+        None = 4,
+        TimezoneError = 5,
     }
 
     /// <summary>
@@ -1514,7 +1973,10 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// ネットワーク状態変化から起動
         /// </summary>
-        DeviceSearch_By_NetworkChanged
+        DeviceSearch_By_NetworkChanged,
+        INIT_SELECT = 5,
+        INIT_WELCOME = 6,
+        NONE = 7,
     }
 
     /// <summary>
@@ -1551,6 +2013,11 @@ namespace Obrinix.Presentation.ComDef
         /// Update_Manual_Mode
         /// </summary>
         Update_Manual_Mode,
+        ALL_LOAD = 6,
+        DB_MODE = 7,
+        ON_DEMAND = 8,
+        POLLING = 9,
+        PULLTOREFRESH_LOAD = 10,
     }
 
     /// <summary>
@@ -1571,7 +2038,8 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// DeviceSearchRunned
         /// </summary>
-        DeviceSearchRunned = 2
+        DeviceSearchRunned = 2,
+        Completed = 3,
     }
 
     /// <summary>
@@ -1613,6 +2081,8 @@ namespace Obrinix.Presentation.ComDef
         /// 未知
         /// </summary>
         DeviceStatus_Regress,
+        DeviceStatus_CacheData = 7,
+        DeviceStatus_Offline = 8,
     }
 
     /// <summary>
@@ -1639,6 +2109,21 @@ namespace Obrinix.Presentation.ComDef
         /// Data Source-Local
         /// </summary>
         DataSource_Local,
+        DataFromMemory = 4,
+        DataSource_Db = 5,
+        DataSource_Service = 6,
+        Database = 7,
+        FromDeviceDb = 8,
+        FromDeviceDbByInteral = 9,
+        INTERNAL = 10,
+        Local = 11,
+        NETWORK = 12,
+        Other = 13,
+        PCLocalDtcp = 14,
+        Record = 15,
+        RecordProcessing = 16,
+        UNKNOWN = 17,
+        V_RECORD = 18,
     }
 
     /// <summary>
@@ -1654,7 +2139,17 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// DarKモード
         /// </summary>
-        Dark
+        Dark,
+        APP_THEME_MODE_LIGHT = Light,
+        Brightness = Light,
+        DARK = Dark,
+        Default = Light,
+        LIGHT = Light,
+        LightTheme = Light,
+        NULL = 2,
+        Normal = Light,
+        Original = Light,
+        White = Light,
     }
 
     /// <summary>
@@ -1670,6 +2165,12 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// 透明モード
         /// </summary>
-        Transparent
+        Transparent,
+        DARK_OPACITY = 2,
+        Darken = 3,
+        Fifty = 4,
+        NONE = 5,
+        NORMAL = 6,
+        OpacityEnable = 7,
     }
 }

@@ -1429,7 +1429,7 @@ namespace Obrinix.Presentation.ComDef
             // The dummy image is cached in a static field and made once. The theme is read only at
             // that point, so a later theme change does not swap it.
             if (dummyChannelLogoImage == null) {
-                string imagePath = AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeModeType.Light_Gray ? lightThemePath : darkThemePath;
+                string imagePath = AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ? lightThemePath : darkThemePath;
                 // BitmapImage is a DispatcherObject, so it is created on the UI thread. Off that
                 // thread, the call blocks until the UI thread has made it.
                 dummyChannelLogoImage = Application.Current.Dispatcher.CheckAccess() ? createBitmapImage(imagePath)

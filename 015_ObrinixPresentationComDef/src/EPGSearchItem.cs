@@ -59,7 +59,7 @@ namespace Obrinix.Presentation.ComDef
                 // shown as stored, null included.
                 if (this.DuringTime == "2015/12/31(木) 23:00 - 22:59")
                 {
-                    return (string)Obrinix.Common.GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_27");
+                    return (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_27");
                 }
                 return this.DuringTime;
             }
@@ -587,7 +587,7 @@ namespace Obrinix.Presentation.ComDef
             {
                 // The theme is read on every get, and no notification is raised when it changes,
                 // so a bound image path updates only when the binding is re-read.
-                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationTheme.Light)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     // The light theme uses the GuidePlugin folder of the default dictionary. The
                     // dark branch uses the same file under the dark dictionary.
@@ -607,7 +607,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationTheme.Light)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     // The light and dark paths differ only in the dictionary folder.
                     return string.Format(@"/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/HomePlugin/icon_mysearch.png");
@@ -626,7 +626,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationTheme.Light)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     return string.Format(@"/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/GuidePlugin/icon_yen.png");
                 }
@@ -644,7 +644,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationTheme.Light)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     return string.Format(@"/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/GuidePlugin/icon_parentalControl.png");
                 }

@@ -548,7 +548,7 @@ namespace Obrinix.Presentation.ComDef
             double mobileSize = Convert.ToDouble(containerSize.mobile);
             double totalSize = mainSize + mobileSize;
 
-            return Obrinix.Common.Utility.FileSizeUtility.SizeToString(totalSize, 1024);
+            return FileSizeUtility.SizeToString(totalSize, 1024);
         }
 
         public static string GenerationContainerSize(int estimatedSize)
@@ -558,7 +558,7 @@ namespace Obrinix.Presentation.ComDef
             // The estimate is multiplied by 1024 before formatting. The multiplication is done in
             // double, so large estimates cannot overflow int here.
             double m4byteSize = Convert.ToDouble(estimatedSize * 1024d);
-            retVal = Obrinix.Common.Utility.FileSizeUtility.SizeToString(m4byteSize, 1024);
+            retVal = FileSizeUtility.SizeToString(m4byteSize, 1024);
 
             return retVal;
             

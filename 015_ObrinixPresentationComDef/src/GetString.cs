@@ -22,7 +22,16 @@ namespace Obrinix.Presentation.ComDef
         {
         }
         static private object lockObj = new object();
-        static public object GetResourceFromResourceDictionary(string key)
+        /// <summary>
+        /// Instance for the indexer form, GetString.Inst[key].
+        /// </summary>
+        static public readonly GetString Inst = new GetString();
+
+        public string this[string key] => GetResourceFromResourceDictionary(key);
+
+        static public T GetResourceFromResourceDictionary<T>(string key) where T : class => GetResourceFromResourceDictionary(key) as T;
+
+        static public string GetResourceFromResourceDictionary(string key)
         {
             Object obj = null;
             try
@@ -66,7 +75,7 @@ namespace Obrinix.Presentation.ComDef
             { 
             }
             // Returns null for a missing key, so "as string" callers end up with a null message.
-            return obj;
+            return obj as string;
         }
     }
 }

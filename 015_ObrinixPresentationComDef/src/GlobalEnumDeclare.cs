@@ -30,6 +30,31 @@ namespace Obrinix.Presentation.ComDef
         ISSEARCHHISTORYNEEDREMEMBER = 18, //搜索历史记录是否需要记忆
         ISSEARCHHISTORYNEEDDELETE = 19,   //搜索历史记录删除
         NICOCHANNELCOLLECTION = 20,       //niconico频道集合
+        APPSET_MYSEARCH_NAME = 21,
+        APPSET_OPACITY = 22,
+        AppNicoNicoChannelSetting = 23,
+        AppOpacityValue = 24,
+        AppRemoteControlSetting = 25,
+        CurrentEPGOpacity = 26,
+        EnumID = 27,
+        EpgSortValue = 28,
+        ExceptOption = 29,
+        FontSizeValue = 30,
+        MainDevice = MAINDEVICE,
+        MiniWindowSizeLevel = 31,
+        MyChannelSetting = 32,
+        MySearch = MYSEARCH,
+        MySearchItem = 33,
+        MySearchSortKey = 34,
+        MySearchSortValue = 35,
+        OpacityOption = 36,
+        PopEPGExceptList = 37,
+        PopEPGSortKey = 38,
+        SETTING_MYSEARCH_CONDITION = 39,
+        SP_1AS27001_MyChannelTable = 40,
+        SP_2AS24001_prTvControlRemoconButton = 41,
+        SearchEPGOpacity = 42,
+        SetMySearchTabItemName = 43,
     }
 
     /// <summary>
@@ -50,7 +75,23 @@ namespace Obrinix.Presentation.ComDef
         Sort_By_StorageId = 10,               //ストレージID  
         Sort_By_CopyCount = 11,                //コピー回数
         Sort_By_ConditionId = 12,             //予約条件設定ID
-        None = 13
+        None = 13,
+        Category = 14,
+        ChannelName = 15,
+        DATE = 16,
+        DeviceName = 17,
+        DeviceProduct = 18,
+        Duraiton = 19,
+        Genre = 20,
+        Image = 21,
+        NAME = 22,
+        NOTUSE = 23,
+        Protect = 24,
+        Size = 25,
+        SortByDate = 26,
+        SortByTitle = Sort_By_Title,
+        StartDateTime = 27,
+        Title = 28,
     }
 
     /// <summary>
@@ -63,7 +104,22 @@ namespace Obrinix.Presentation.ComDef
         ByTitle = 2,
         ByGenre = 3,
         ByScore = 4,
-        ByChannel = 5
+        ByChannel = 5,
+        Asc = 6,
+        Broadcaster = 7,
+        ByDateTime = 8,
+        ByDateTimeInvert = 9,
+        ByWord = 10,
+        ByWordInvert = 11,
+        CHANNEL = 12,
+        ChannelNumber = 13,
+        DATE = 14,
+        Genre = 15,
+        Name = 16,
+        OnAir = 17,
+        Popularity = 18,
+        RecordingTime = 19,
+        SCORE = 20,
     }
 
     /// <summary>
@@ -93,7 +149,19 @@ namespace Obrinix.Presentation.ComDef
         BS = 2,           //BS
         CS = 3,           //CS
         MyCHANNEL = 4,    //Myチャンネルのみ
-        TalleLix = 5      //光テレビ
+        TalleLix = 5,      //光テレビ
+        BCT_ALL = 6,
+        BCT_BS = 7,
+        BCT_CS = 8,
+        BCT_HIKARI = 9,
+        BCT_MYCHANNEL = 10,
+        BCT_TERRESTRIAL = 11,
+        FreeCSECO = 12,
+        GRhythmECO = 13,
+        HKuroTV = 14,
+        Unknown = 15,
+        WineTAKECard = 16,
+        Winepg = 17,
     }
 
     public enum SettingRecordType
@@ -101,7 +169,16 @@ namespace Obrinix.Presentation.ComDef
         NoSet = 0,              //未确认
         FreeMode = 1,           //只显示未加密节目(自由)
         NotFreeMode = 2,        //只显示加密节目〈非自由）
-        NullMode = 3            //显示所有节目
+        NullMode = 3,            //显示所有节目
+        ALL = 4,
+        Auto = 5,
+        Batch = 6,
+        CA_ALL = 7,
+        Manual = 8,
+        NoFree = 9,
+        Normal = 10,
+        NotSelect = 11,
+        OnlyFree = 12,
     }
 
     public enum SettingMSRecordType
@@ -128,7 +205,30 @@ namespace Obrinix.Presentation.ComDef
         /// Night plus DarkNight.
         /// </summary>
         DarkNight = 0x0008,      //00:00~02:59
-        All = 0x0010
+        All = 0x0010,
+        ALL = All,
+        ALLALL = 17,
+        AllDay = 18,
+        AnySection = 19,
+        Goldentime = 20,
+        Kache = 21,
+        LatelyTime = 22,
+        MONTH = 23,
+        Midnight = 24,
+        NightTime = 25,
+        NightTimeToRace = 26,
+        Nighttime = NightTime,
+        None = 27,
+        OneWeek = 28,
+        PeriodAll = 29,
+        Primetime = 30,
+        Race = 31,
+        ThreeDays = 32,
+        TimeZone_12_18 = 33,
+        TimeZone_18_24 = 34,
+        TimeZone_24_6 = 35,
+        TimeZone_6_12 = 36,
+        TimeZone_6_18 = 37,
     }
 
     /// <summary>
@@ -140,7 +240,11 @@ namespace Obrinix.Presentation.ComDef
         Onehour = 0x0002,
         Twohour = 0x0004,
         Longhour = 0x0008,
-        All = 0x0010
+        All = 0x0010,
+        Add = 17,
+        Clear = 18,
+        Contains = 19,
+        Count = 20,
     }
 
     /// <summary>
@@ -154,7 +258,24 @@ namespace Obrinix.Presentation.ComDef
         Onehour = 2,
         Twohours = 3,
         Longtime = 4,
-        Tenminutes = 5
+        Tenminutes = 5,
+        ALL = All,
+        LONG = 6,
+        MEDIUM = 7,
+        Marathon = 8,
+        NoAppoint = 9,
+        OverSixtyMin = 10,
+        SHORT = 11,
+        TenToSixtyMin = 12,
+        TimeAll = 13,
+        TwoToTenMin = 14,
+        UnderTwoMin = 15,
+        long1 = 16,
+        lsMovie = 17,
+        movie = 18,
+        playAll = 19,
+        shortTime = 20,
+        shotLong = 21,
     }
 
     /// <summary>
@@ -185,8 +306,20 @@ namespace Obrinix.Presentation.ComDef
         Two = 0xe182, //②倍速
 
         [StringValue("無料公開")]
-        Free = 0xe18d
-
+        Free = 0xe18d,
+        Kw1Seg = 57750,
+        KwAbbtLast = 57751,
+        KwAbbtNews = 57752,
+        KwAbbtRerun = 57753,
+        KwCastDataBroad = 57754,
+        KwDataBroadcast = 57755,
+        KwFree = 57756,
+        KwMutil = 57757,
+        Live1 = 57758,
+        Live2 = 57759,
+        Live3 = 57760,
+        Live4 = 57761,
+        New = 57762,
     }
 
     public enum SearchDomainType
@@ -198,12 +331,26 @@ namespace Obrinix.Presentation.ComDef
         DESCRIPTIONLONG = 4,//扩展简介
         BIGGENRE = 5,       //大节目类型
         MIDDLEGENRE = 6,    //中节目类型
+        ChannelStr = 7,
+        Description = DESCRIPTION,
+        GenreLargeClassification = 8,
+        GenreMiddleClassification = 9,
+        LongDescription = 10,
+        ProgramDescription = 11,
+        ProgramTitle = 12,
+        ServiceName = 13,
+        Title = TITLE,
     }
 
     public enum SearchKeyWordSplitMode
     {
         SplitWordasSpace = 0,//空格拆分
-        NoSplit = 1  //不能拆分码
+        NoSplit = 1,  //不能拆分码
+        NOSPLIT = NoSplit,
+        Not = 2,
+        Or = 3,
+        SPLIT = 4,
+        WhiteSpace = 5,
     }
 
     /// <summary>
@@ -214,7 +361,18 @@ namespace Obrinix.Presentation.ComDef
     {
         And_AllSplitKeysAppearInAnyoneDomain = 0,//多关键词。AND。
         And_EverySplitKeyAppearInAllDomains = 1,
-        Or = 2
+        Or = 2,
+        AND = 3,
+        AndNot = 4,
+        AndSearch = 5,
+        ExactMatch = 6,
+        Extend = 7,
+        LenientSearch = 8,
+        NarrowDown = 9,
+        OR = Or,
+        PartialMatch = 10,
+        SearchALLMode = 11,
+        SearchORMode = 12,
     }
 
     /// <summary>

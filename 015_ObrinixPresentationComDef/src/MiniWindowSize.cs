@@ -7,6 +7,7 @@ namespace Obrinix.Presentation.ComDef
     {
         S_320_180 = 0,
         M_480_270,
-        L_640_360
+        L_640_360,
+        Level_0 = 3,
     }
 }

@@ -24,6 +24,9 @@ namespace Obrinix.Presentation.ComDef
         /// <summary>
         /// 加密标志
         /// </summary>
-        ProtectFlag = 0x04
+        ProtectFlag = 0x04,
+        NEW_VALUE = 5,
+        PLAY_COUNT = PlayCount,
+        PROTECT_FLAG = ProtectFlag,
     }
 }

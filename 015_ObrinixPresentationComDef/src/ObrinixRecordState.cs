@@ -33,6 +33,18 @@ namespace Obrinix.Presentation.ComDef
         CantMoveHasntMoveRes          = 0x07,//不可保护：所有节目都不支持保护
         CantMoveExternalInput         = 0x08,
         CantMoveRecordingVideo        = 0x09,
-        CantMoveNotSupportDevice      = 0x0A //不可保护：全部是网上的节目
+        CantMoveNotSupportDevice      = 0x0A, //不可保护：全部是网上的节目
+        CANPLAYCOMPLETE = 11,
+        CanPlay = 12,
+        EXTINPUT_EXPORT = 13,
+        EXTINPUT_PLAYBACK = 14,
+        NOMOVING_EXPORT = 15,
+        NO_PREPARATION = 16,
+        NO_SUPPORT_EXPORT = 17,
+        NO_SUPPORT_PLAYBACK = 18,
+        NULL = 19,
+        SWITCHING_TO_EXPORT = 20,
+        SWITCHING_TO_PLAYBACK = 21,
+        TIMESHIFT_PLAYBACK = 22,
     }
 }

@@ -30,7 +30,7 @@ namespace Obrinix.Presentation.ComDef
             // Opacity falls into bands above 0.9, from 0.9 to above 0.8, from 0.8 to above 0.7,
             // and everything else. A higher opacity gives a darker grey on the white theme and a
             // lighter grey on other themes.
-            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == Ui.ObrinixThemeMode.WhiteTheme)
+            if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.White)
             {
                 if (bOpacity > 0.9)
                 {

@@ -235,7 +235,7 @@ namespace Obrinix.Presentation.ComDef
                                 {
                                     delMode = 0;
                                 }
-                                var e = ds.RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(rs.id, delMode));
+                                var e = ds.RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(rs.id, delMode, null));
                                 #region fire RecordScheduleDeleted
                                 if (null != this.RecordScheduleDeleted)
                                 {
@@ -566,14 +566,14 @@ namespace Obrinix.Presentation.ComDef
                 if (record == null)
                 {
                     // update title list and find record again
-                    ds.TitleService.WebUpdate(false, (uint)Consts.GetListType.TitleServerConnect);
+                    ds.TitleService.WebUpdate(false, (uint)Consts.GetListType.TitleServerConnect, null, null);
                     record = RecordingScheduleToRecordingRecord(ds, rs);
                 }
             }
 
             var resp = ds.RecordingScheduleService.Delete(request);
 
-            string err = ObrinixErrorParser.GetErrorWords(resp, ERRORSOURCE.ERROR_SCHEDULE_DELETE);
+            string err = ObrinixErrorParser.GetErrorWords(ds, resp, ERRORSOURCE.ERROR_SCHEDULE_DELETE);
             // An empty error string counts as success. Only then is the title marked as stopped.
             // Otherwise actOnErr is called and no title is changed.
             if (string.IsNullOrEmpty(err))

@@ -7,6 +7,6 @@ namespace Obrinix.Presentation.ComDef
     {
         ONE = 0,
         ALL = 1,
-
+        ExecuteRec = 2,
     }
 }

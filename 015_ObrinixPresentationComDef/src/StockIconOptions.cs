@@ -21,5 +21,7 @@ namespace Obrinix.Presentation.ComDef
         LinkOverlay = 0x000008000,
         /// <summary>Show icon in selected state</summary>
         Selected = 0x000010000,
+        Default = 0,
+        SmallIcon = Small,
     }
 }

@@ -9,6 +9,11 @@ namespace Obrinix.Presentation.ComDef
         Level_30 = 1,
         Level_60 = 2,
         Level_120 = 3,
-        Level_300 = 4
+        Level_300 = 4,
+        HalfHour = 5,
+        OneHour = 6,
+        TenMinutes = 7,
+        ThreeHours = 8,
+        TwoMinutes = 9,
     }
 }

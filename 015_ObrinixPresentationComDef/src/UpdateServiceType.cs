@@ -76,7 +76,40 @@ namespace Obrinix.Presentation.ComDef
         [EnumMember]
         MAINDEVICE_CHANGED,
         [EnumMember]
-        OFFLINE_UPDATE
+        OFFLINE_UPDATE,
+        ClearAllMessages = 31,
+        EVENT_3MINBERFORE_RECORDING = 32,
+        EVENT_CONNECT_CLOSE = 33,
+        EVENT_CONNECT_OPEN = 34,
+        EXTERNALHDDSTATUE_UPDATE = 35,
+        GET_DEVICE_CH = 36,
+        GET_GBLOCK_CHARASSIGN = 37,
+        GET_SCH_CH = 38,
+        GET_STREAM_STATUS = 39,
+        HOMEDEVICELIST_UPDATE = 40,
+        HOMEDEVICEOFFLINE_UPDATE = 41,
+        HOMEDEVICEONLINE_UPDATE = 42,
+        HistoryNotify = 43,
+        HistoryPopup = 44,
+        MAIN_DEVICE_CHANGED = MAINDEVICE_CHANGED,
+        RemoteToKB_ITEM_UPDATE = 45,
+        RemoteToKB_SELECT_UPDATE = 46,
+        RemovePopupMessage = 47,
+        TITLESERVICE = 48,
+        TvPlayChannelChanged = 49,
+        TvProgramChanged = 50,
+        TvReservationChanged = 51,
+        UPDATE_DEVICE_DATA = 52,
+        UP_ALERTMMESSAGE = 53,
+        UP_ALL = 54,
+        UP_AUTORESERVATRON = 55,
+        UP_CH_LOGO = 56,
+        UP_GBLOCKING = 57,
+        UP_LIVENOSIGNAL = 58,
+        UP_MESSAGE = 59,
+        UP_RESERVATION = 60,
+        UP_VIDEONOSIGNAL = 61,
+        VNTSRV_LOCAL_RECORDED = 62,
     }
 
     /// <summary>
@@ -96,7 +129,13 @@ namespace Obrinix.Presentation.ComDef
         Property_TunerLockStatus_Int,//信号状态
         Property_SignalStrengthStatus_Int,//信号强度状态
         Property_ECMLastResponseCodeSw_Int,//CA状态
-        Property_LiveStreamingStopReason_Int
-
+        Property_LiveStreamingStopReason_Int,
+        BoxDiskFullStatus = 13,
+        CurrentPartnerStatus = 14,
+        IsValidRaccessConnection = 15,
+        RECSTARTED = 16,
+        TunerStatus = 17,
+        TuningLockStatus = 18,
+        V_REC_ID = 19,
     }
 }

@@ -9,6 +9,11 @@ namespace Obrinix.Presentation.ComDef
     {
         Normal       = 0,
         Single      = 1,
-        GroupHeader = 2
+        GroupHeader = 2,
+        Child = 3,
+        Div = 4,
+        GROUP_HEADER = GroupHeader,
+        Header = 5,
+        Scheduled = 6,
     }
 }

@@ -13,5 +13,7 @@ namespace Obrinix.Common.Player
         /// 第二言語
         /// </summary>
         Second,
+        MainLang = First,
+        SubLang = Second,
     }
 }

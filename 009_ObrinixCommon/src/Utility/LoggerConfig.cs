@@ -116,5 +116,6 @@ namespace Obrinix.Common.Utility
         file,
         mysearch,
         用户目录下APP目录文件存储,
+        ClientUi = Uic,
     }
 }

@@ -94,5 +94,89 @@ namespace Obrinix.Common.Utility
 
             return rs.eventId != 0 ? rs.eventId == r.eventId : rs.startDateTime == r.startDateTime;
         }
+
+        /// <summary>
+        /// Id of the main device, kept here so layers without the device manager can find its
+        /// data folder (Devices\&lt;id&gt;).
+        /// </summary>
+        public static string MainDeviceId { get; set; }
+
+        /// <summary>
+        /// Every broadcasting type a device can carry, in the order the device tables use.
+        /// </summary>
+        public static readonly BroadcastingType[] AllBctTbl =
+        {
+            BroadcastingType.TD, BroadcastingType.BS, BroadcastingType.CS, BroadcastingType.CS12x, BroadcastingType.TalleLix
+        };
+
+        /// <summary>
+        /// Version text of the running program (x.x.x.x).
+        /// </summary>
+        public static string ObrinixVersionTxt
+        {
+            get
+            {
+                var asm = System.Reflection.Assembly.GetEntryAssembly() ?? typeof(OBRINIXUtil).Assembly;
+                return asm.GetName().Version.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Bytes per second (in KB) that a recording of the given quality takes: DR (and the
+        /// recorder's AVC mode) and the 3x mode come from the device's table by broadcasting type
+        /// and HD/SD, the long modes have fixed rates. Without a table the defaults are used.
+        /// </summary>
+        public static int SpecifyBitrate(DeviceType deviceType, Setting.WebApi.ReservedInfoBitrateGetResponse bitrateTable, BroadcastingType bct, int componentType, int quality)
+        {
+            var t = bitrateTable ?? new Setting.WebApi.ReservedInfoBitrateGetResponse();
+            bool hd = IsHD(componentType);
+            switch ((QualityMode)quality)
+            {
+                case QualityMode.DR:
+                case QualityMode.BdrAVC:
+                    if (bct == BroadcastingType.TD) return hd ? t.DTTBbitrateDRHD : t.DTTBbitrateDRSD;
+                    if (bct == BroadcastingType.BS) return hd ? t.BSbitrateDRHD : t.BSbitrateDRSD;
+                    return hd ? t.CSbitrateDRHD : t.CSbitrateDRSD;
+                case QualityMode.Three:
+                    if (bct == BroadcastingType.TD) return hd ? t.DTTBbitrateSRHD : t.DTTBbitrateSRSD;
+                    if (bct == BroadcastingType.BS) return hd ? t.BSbitrateSRHD : t.BSbitrateSRSD;
+                    return hd ? t.CSbitrateSRHD : t.CSbitrateSRSD;
+                case QualityMode.XR: return t.XRbitrate;
+                case QualityMode.XSR: return t.XSRbitrate;
+                case QualityMode.SR: return t.SRbitrate;
+                case QualityMode.LSR: return t.LSRbitrate;
+                case QualityMode.LR: return t.LRbitrate;
+                case QualityMode.ER: return t.ERbitrate;
+                case QualityMode.EER: return t.EERbitrate;
+                default: return 0;
+            }
+        }
+
+        /// <summary>
+        /// Puts the start-up panels the devices allow (TV, GUIDE, VIDEO, SCHEDULE; the names the
+        /// program takes as its first argument) in the task bar's jump list.
+        /// </summary>
+        public static void CreateJumplist(IsEnabledGlobalFunc func)
+        {
+            var app = System.Windows.Application.Current;
+            if (app == null || func == null)
+            {
+                return;
+            }
+            app.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                var exe = System.Reflection.Assembly.GetEntryAssembly()?.Location;
+                var list = new System.Windows.Shell.JumpList();
+                foreach (var panel in new[] { "TV", func.guide ? "GUIDE" : null, "VIDEO", func.schedule ? "SCHEDULE" : null })
+                {
+                    if (panel != null)
+                    {
+                        list.JumpItems.Add(new System.Windows.Shell.JumpTask { Title = panel, Arguments = panel, ApplicationPath = exe });
+                    }
+                }
+                System.Windows.Shell.JumpList.SetJumpList(app, list);
+            }));
+        }
+
     }
 }

@@ -32,5 +32,10 @@ namespace Obrinix.Common.Utility
 
         /// <summary>番組一覧画面</summary>
         TVPlugin,
+        LIVE = TVPlugin,
+        CHANGEDEVICE = 2000,
+        SCHEDULE_ROOT = 2001,
+        SCHEDULE_RESERVEDETAIL = 2002,
+        SCHEDULE_NVRMANUAL = 2003,
     }
 }

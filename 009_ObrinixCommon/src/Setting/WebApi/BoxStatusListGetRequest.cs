@@ -26,6 +26,14 @@ namespace Obrinix.Common.Setting.WebApi
             CheckScheduleUpdate = 8, // 予約の更新確認
             LiveStarted = 9, // ライブ開始
             LiveStopped = 10, // ライブ停止
+            Update = Null,
+            GetData_From_CacheOrBox = FromDevice,
+            GetData_From_Config = Initialize,
+            GetData_From_Cache = FromCache,
+            UpdateCache_UpdateTitle = InitCheckTitle,
+            UpdateCache_semiStaticCheck = CheckTitleUpdate,
+            UpdateCache_UpdateBoxTimer = InitCheckSchedule,
+            UpdateCache_checkBoxTimerChanged = CheckScheduleUpdate,
         }
 
         /// <summary>
