@@ -241,10 +241,6 @@ namespace Obrinix.Presentation.ComDef
         Twohour = 0x0004,
         Longhour = 0x0008,
         All = 0x0010,
-        Add = 17,
-        Clear = 18,
-        Contains = 19,
-        Count = 20,
     }
 
     /// <summary>
