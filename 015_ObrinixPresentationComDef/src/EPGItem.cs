@@ -100,7 +100,7 @@ namespace Obrinix.Presentation.ComDef
             /// LDT拡張記述子 テーブル
             /// </summary>
             ldt_extend = 16,
-            ExportMode = 17,
+            ExportMode = 32,
         }
 
         /// <summary>
