@@ -18,7 +18,7 @@ namespace Obrinix.Presentation.ComDef
     /// and the EPG database's text form, channel filters and order, search strings, the program's
     /// path, version and restart.
     /// </summary>
-    public static class OBRINIXTool
+    public static partial class OBRINIXTool
     {
         /// <summary>Text form of times in the EPG database (Japan time).</summary>
         private const string DBTimeFormat = "yyyy-MM-dd HH:mm:ss";
