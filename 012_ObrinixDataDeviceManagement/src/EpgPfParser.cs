@@ -1,7 +1,5 @@
 using System.IO;
 using Obrinix.Data.DescAnalyzer;
-using Obrinix.Common.Def;
-using Obrinix.Common.DataInstance;
 using Obrinix.Common.Setting;
 using Obrinix.Common.Utility;
 

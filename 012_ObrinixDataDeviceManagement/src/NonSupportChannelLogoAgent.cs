@@ -4,11 +4,6 @@ using System.IO;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Data.Agent;
-#if BDR
-using Obrinix.Data.BdrCore;
-#else
-using Obrinix.Data.EitCore;
-#endif
 
 namespace Obrinix.Data.DeviceManagement
 {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 
 using Obrinix.Common;
+using Obrinix.Common.Utility;
 
 namespace Obrinix.Data.DeviceManagement
 {

@@ -4,10 +4,6 @@ using Obrinix.Common;
 using Obrinix.Common.Setting;
 using Obrinix.Common.Utility;
 using Obrinix.Data.DeviceManagement;
-using Obrinix.Data.EitCore;
-using Obrinix.Data.UpnpAgent;
-using Obrinix.Data.RecorderAgent;
-using Obrinix.Data.EpgDbAgent;
 using Obrinix.Data.Agent;
 
 namespace Obrinix.Data.DeviceManagement

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
-using Obrinix.Data.DeviceAgent;
 using TiDef = Obrinix.Common.PlayableInformation;
 
 namespace Obrinix.Data.DeviceManagement

@@ -9,7 +9,6 @@ using Obrinix.Common;
 using Obrinix.Common.Setting;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
-using Obrinix.Data.DeviceManagement.Properties;
 
 
 namespace Obrinix.Data.DeviceManagement

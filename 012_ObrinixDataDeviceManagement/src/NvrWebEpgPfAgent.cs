@@ -4,7 +4,6 @@ using Obrinix.Common;
 using Obrinix.Common.Setting;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
-using Obrinix.Data.Service;
 
 namespace Obrinix.Data.DeviceManagement
 {

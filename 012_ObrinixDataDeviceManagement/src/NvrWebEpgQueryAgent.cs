@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
-using Obrinix.Data.Service;
 
 namespace Obrinix.Data.DeviceManagement
 {

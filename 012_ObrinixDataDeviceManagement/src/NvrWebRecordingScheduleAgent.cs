@@ -4,15 +4,11 @@ namespace Obrinix.Data.DeviceManagement
     using System.Collections.Generic;
     using System.Linq;
     using Obrinix.Common;
-    using Obrinix.Common.ConsoleLogger;
-    using Obrinix.Common.HttpClient;
-    using Obrinix.Common.Service.HttpKeepAlive;
     using Obrinix.Common.Setting;
     using Obrinix.Common.Setting.WebApi;
     using Obrinix.Common.Utility;
     using Obrinix.Data.Agent;
-    using Obrinix.Data.Interface;
-    sealed class NvrWebRecordingScheduleAgent : EventRaiserBase, IRecordingScheduleAgent
+    sealed partial class NvrWebRecordingScheduleAgent : EventRaiserBase, IRecordingScheduleAgent
     {
         static ReservedInfoBitrateGetResponse bitrateTable;
 

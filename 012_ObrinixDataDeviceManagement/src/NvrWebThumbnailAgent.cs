@@ -7,15 +7,9 @@ using System.Windows.Threading;
 using System.IO;
 
 using Obrinix.Common.Utility;
-using Obrinix.Common.Thread;
 using Obrinix.Common.Setting;
-using Obrinix.Common.Extension;
 
 using Obrinix.Common;
-using Obrinix.Common.Policy;
-using Obrinix.Common.Setting.ComponentModel;
-using Obrinix.Common.Setting.ServiceModel;
-using Obrinix.Common.TransmissionControl;
 using Obrinix.Common.Setting.WebApi;
 
 namespace Obrinix.Data.DeviceManagement

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Threading;
 
 using Obrinix.Common;
-using Obrinix.Common.Policy;
+using Obrinix.Common.Utility;
 using Obrinix.Common.Setting.WebApi;
 
 namespace Obrinix.Data.DeviceManagement

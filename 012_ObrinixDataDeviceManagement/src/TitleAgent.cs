@@ -31,9 +31,9 @@ namespace Obrinix.Data.DeviceManagement
         {
             this.iPxDevice = iPxDevice;
 
-            // Assumes iDevice also implements the DeviceManagement IDevice; otherwise the cast
+            // Assumes iDevice is non-null; otherwise the cast
             // gives null and Properties throws.
-            this.deviceInfo = (iDevice as Obrinix.Data.DeviceManagement.IDevice).Properties;
+            this.deviceInfo = (iDevice as Obrinix.Data.IDevice).Properties;
 
             // Web Agent
             this.webAgent = (deviceInfo.DeviceType == DeviceType.NR) ? 

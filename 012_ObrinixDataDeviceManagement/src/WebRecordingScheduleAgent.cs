@@ -15,7 +15,7 @@ namespace Obrinix.Data.DeviceManagement
 	/// <summary>
 	/// Web I/Fによる予約録画現在情報取得機能
 	/// </summary>
-	internal sealed class WebRecordingScheduleAgent : Obrinix.Common.EventRaiserBase, IRecordingScheduleAgent, IAgent<IList<RecordingSchedule>>
+	internal sealed class WebRecordingScheduleAgent : Obrinix.Common.Utility.EventRaiserBase, IRecordingScheduleAgent, IAgent<IList<RecordingSchedule>>
 	{
 		#region Constructor
 		public WebRecordingScheduleAgent(

@@ -11,8 +11,6 @@ using System.Xml;
 using Obrinix.Data;
 using Obrinix.Data.DescAnalyzer;
 using Obrinix.Data.Calc;
-using Obrinix.Data.CARS;
-using Obrinix.Data.Exception;
 using Obrinix.Common.Utility;
 
 namespace Obrinix.Data.DeviceManagement

@@ -28,6 +28,10 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// 速度優先の変換
         /// </summary>
-        Faster = 3
+        Faster = 3,
+        /// <summary>
+        /// TSで転送 (パススルー)
+        /// </summary>
+        Tp = Through
     }
 }

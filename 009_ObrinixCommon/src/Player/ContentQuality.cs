@@ -19,5 +19,9 @@ namespace Obrinix.Common.Player
         /// 放送画質 (高品質と同じ)
         /// </summary>
         AirQuality = High,
+        /// <summary>
+        /// 標準 (移動・複製の既定: 放送画質と同じ)
+        /// </summary>
+        Normal = High,
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Obrinix.Common;
-using Obrinix.Data.Decoder.NvrRendererMS;
 
 namespace Obrinix.Data
 {
