@@ -53,6 +53,10 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// MPEG-2 へ変換
         /// </summary>
-        MPEG2 = 13
+        MPEG2 = 13,
+        /// <summary>
+        /// TSで転送 (パススルー)
+        /// </summary>
+        Tp = Through
     }
 }

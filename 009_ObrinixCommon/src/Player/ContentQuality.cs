@@ -34,5 +34,9 @@ namespace Obrinix.Common.Player
         /// 中品質
         /// </summary>
         MidQuality = 2,
+        /// <summary>
+        /// 標準 (移動・複製の既定: 放送画質と同じ)
+        /// </summary>
+        Normal = High,
     }
 }
