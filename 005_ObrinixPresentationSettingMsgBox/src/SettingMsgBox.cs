@@ -20,7 +20,20 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
         SettingMsgBoxBtn_OkCancel = 2,   //「memo：aplconnect」
         SettingMsgBoxBtn_Yes = 3,        //「memo：aplconnect」
         SettingMsgBoxBtn_No = 4,
-        SettingMsgBoxBtn_YesNo = 5
+        SettingMsgBoxBtn_YesNo = 5,
+        OK = 0,
+        Ok = 0,
+        BtnOK = 0,
+        ID_SETTING_MSGBOX_BTN_OK = 0,
+        BtnInfomationOK = 0,
+        Cancel = 1,
+        OKCancel = 2,
+        CancelOK = 2,
+        YesNo = 5,
+        YESNO = 5,
+        BtnYesNo = 5,
+        ID_SETTING_MSGBOX_BTN_YES_NO = 5,
+        None = 6
     }
 
     /// <summary>
@@ -34,7 +47,42 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
         SettingMsgBoxImg_Info = 3,
         SettingMsgBoxImg_Error_NEW = 4,
         SettingMsgBoxImg_Warning_NEW = 5,
-        SettingMsgBoxImg_Info_NEW = 6
+        SettingMsgBoxImg_Info_NEW = 6,
+        Error = 0,
+        IMG_ERROR = 0,
+        ImgError = 0,
+        ID_SETTING_MSGBOX_IMG_ERROR = 0,
+        FAILICON = 0,
+        Fatal = 0,
+        Warning = 1,
+        WARNING = 1,
+        Warn = 1,
+        IMG_WARNING = 1,
+        IMG_CAUTION = 1,
+        WarningSign = 1,
+        Alert = 1,
+        Question = 2,
+        QUESTION = 2,
+        IconQuestion = 2,
+        ID_SETTING_MSGBOX_IMG_QUESTION = 2,
+        Info = 3,
+        INFO = 3,
+        Information = 3,
+        ImgInfomation = 3,
+        InformationMark = 3,
+        IMG_INFORMATION_SHORT = 3,
+        None = 7,
+        NONE = 7,
+        ID_SETTING_MSGBOX_IMG_UNKNOWN = 8,
+        Normal = 9,
+        Message = 10,
+        Ok = 11,
+        InfoNone = 12,
+        WarnInfo = 13,
+        Complete = 14,
+        Tip = 15,
+        MessageBoxMircoPhone = 16,
+        MessageBoxMircoPhoneEx = 17
     }
     #endregion
 
@@ -49,7 +97,14 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
         SettingMsgBoxRes_Cancel = 1,            //「memo:MsgBox」
         SettingMsgBoxRes_Yes = 2,
         SettingMsgBoxRes_No = 3,                //「memo:MsgBox」「memo：aplconnect」
-        SettingMsgBoxRes_Ok_and_CheckedDontDisplayMessage = 4
+        SettingMsgBoxRes_Ok_and_CheckedDontDisplayMessage = 4,
+        OK = 0,
+        Cancel = 1,
+        Yes = 2,
+        YES = 2,
+        BtnYes = 2,
+        ID_SETTING_MSGBOX_RESULT_YES = 2,
+        No = 3
     }
 
     /// <summary>

@@ -225,7 +225,7 @@ namespace Obrinix.UIPluginManager
                             {
                                 // In the ALL case ret and outVar hold only the last panel's
                                 // result; earlier results are overwritten.
-                                ret = tmpPlugin.SendMessage(inVar, ref outVar, eventId);
+                                ret = tmpPlugin.SendMessage(inVar, out outVar, eventId);
                                 log2.Result(ret.ToString());
                             }
                         }
@@ -245,7 +245,7 @@ namespace Obrinix.UIPluginManager
                         {
                             using (var log2 = new MethodInOut("[PluginManager] SendMassMessage({0}, {1}, {2}) - plugin({3}).SendMessage()", desPluginId, (null == inVar) ? "null" : inVar.ToString(), eventId, tmpPlugin.GetPluginID()))
                             {
-                                ret = tmpPlugin.SendMessage(inVar, ref outVar, eventId);
+                                ret = tmpPlugin.SendMessage(inVar, out outVar, eventId);
                                 log2.Result(ret.ToString());
                             }
                         }
@@ -262,7 +262,7 @@ namespace Obrinix.UIPluginManager
                         {
                             using (var log2 = new MethodInOut("[PluginManager] SendMassMessage({0}, {1}, {2}) - plugin({3}).SendMessage()", desPluginId, (null == inVar) ? "null" : inVar.ToString(), eventId, tmpPlugin.GetPluginID()))
                             {
-                                ret = tmpPlugin.SendMessage(inVar, ref outVar, eventId);
+                                ret = tmpPlugin.SendMessage(inVar, out outVar, eventId);
                                 log2.Result(ret.ToString());
                             }
                         }
@@ -698,7 +698,7 @@ namespace Obrinix.UIPluginManager
                     var schedulePlugin = FindPluginByID(PLUGINID.SCHEDULE);
                     if (null != schedulePlugin)
                     {
-                        ret = schedulePlugin.GetDataList(enDataType, ref dataList); 
+                        ret = schedulePlugin.GetDataList(enDataType, out dataList); 
                     }
                     break;
             }
