@@ -32,5 +32,11 @@ namespace Obrinix.Common.Utility
 
         /// <summary>番組一覧画面</summary>
         TVPlugin,
+
+        /// <summary>The window that shows the TV panel; the same window as Main</summary>
+        MainWindow = 1000,
+
+        /// <summary>The window that shows the WB panel</summary>
+        GuideWindow = 1100,
     }
 }
