@@ -57,6 +57,14 @@ namespace Obrinix.Common
         /// 無効
         /// </summary>
         Null               = 0,
+
+        BShi = BS,
+
+        Terrestrial = TD,
+
+        Unknown = Null,
+
+        ip = 1000,
     };
 
     /*

@@ -17,6 +17,48 @@ namespace Obrinix.Common
         Null = 99,
         DeviceTypePcDlna = 8,
         DeviceTypePcRemocon = 9,
-        DeviceTypeUnknown = 10
+        DeviceTypeUnknown = 10,
+
+        nasne = Nvr,
+
+        SonyBdrRegius = Bdr,
+
+        BDR = Bdr,
+
+        SonyBdrRegiusOldmodel = NonSupportBdr,
+
+        DLNA = NonSupportNetworkDms,
+
+        PcTvStreamCruiserForTV = STB,
+
+        DLNARenderer = Renderer,
+
+        Unknown = DeviceTypeUnknown,
+
+        LocalMedia = Local,
+
+        LocalShareMedia = LocalDms,
+
+        Database = 1000,
+
+        Pisee = 1001,
+
+        LocalCardInternal = 1002,
+
+        RECORDER = 1003,
+
+        REC0 = 1004,
+
+        ZBT90 = 1005,
+
+        Transcoder = 1006,
+
+        ZmpTranscoder = 1007,
+
+        Diga = 1008,
+
+        DigaDms = 1009,
+
+        Toshiba = 1010,
     }
 }

@@ -106,6 +106,36 @@ namespace Obrinix.Common
         /// <summary>
         /// アイコンマスク
         /// </summary>
-        DeviceIconMask  = 0x0000FFFF
+        DeviceIconMask  = 0x0000FFFF,
+
+        None = Null,
+
+        Nasne = nasne,
+
+        DTCP = BDR,
+
+        AVHD = TV,
+
+        PanasonicPTVR = Panasonic,
+
+        SharpAquivos = Sharp,
+
+        Recbox = RECBOX,
+
+        SonyBdrRegius = SonyBDR,
+
+        StreamCruiserForTV = STB,
+
+        Si3 = DMS,
+
+        MajorDms = 0x00070000,
+
+        LegacyDlnaDms = 0x00010000,
+
+        VardiaV1Dms = 0x00020000,
+
+        RegzaV2ZsDms = 0x00030000,
+
+        RegzaV2DmsSync = 0x00040000,
     }
 }

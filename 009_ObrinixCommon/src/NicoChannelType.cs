@@ -16,6 +16,10 @@ namespace Obrinix.Common
         /// <summary>
         /// ラジオチャンネル
         /// </summary>
-        RADIO = 3
+        RADIO = 3,
+
+        SATELLITE = BS,
+
+        TERRESTRIAL = TV,
     }
 }

@@ -13,5 +13,9 @@ namespace Obrinix.Common
         /// 再生中
         /// </summary>
         Play = 1,
+
+        STOP = Stop,
+
+        PLAY = Play,
     }
 }

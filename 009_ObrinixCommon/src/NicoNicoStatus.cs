@@ -150,5 +150,13 @@ namespace Obrinix.Common
         /// 戻り値なし
         /// </summary>
         NonError = 263424,
+
+        HEADER_ERROR = -5,
+
+        NICOSERVER_ERROR = -6,
+
+        OTHER = -7,
+
+        TIMEOUT = -8,
     }
 }

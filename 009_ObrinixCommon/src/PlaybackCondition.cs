@@ -43,6 +43,20 @@ namespace Obrinix.Common
         /// <summary>
         /// 文字スーパー言語が更新された
         /// </summary>
-        TextSuperLanguageUpdate = 7
+        TextSuperLanguageUpdate = 7,
+
+        Buffering = 1000,
+
+        DurationChanged = 1001,
+
+        EventSyncTimeout = 1002,
+
+        FatalErrorResolved = 1003,
+
+        PlayRateChanged = 1004,
+
+        SeekCompleted = 1005,
+
+        StreamChanged = 1006,
     }
 }

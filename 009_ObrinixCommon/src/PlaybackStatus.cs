@@ -223,6 +223,102 @@ namespace Obrinix.Common
         /// <summary>
         /// サスペンドエラー
         /// </summary>
-        SystemSuspendError = 43
+        SystemSuspendError = 43,
+
+        Playing = Play,
+
+        Paused = Pause,
+
+        Stopped = Stop,
+
+        FastForward = FF,
+
+        FastReverse = FR,
+
+        Fast = Hayami,
+
+        Initial = None,
+
+        Loading = PlayLoading,
+
+        EndOfPlayback = Completed,
+
+        DxvaCannotBeUsed = CannotUseDxvaError,
+
+        FatalError_NeedRestartOS = FatalErrorNeedRestartOS,
+
+        FatalError_NeedRestartProcess = FatalErrorNeedRestartProcess,
+
+        FatalErrorOccurred = FatalError,
+
+        RenderFilterConnectionFailed = RendererFilterConnectFailed,
+
+        PlayPaused = Pause,
+
+        Buffering = 1000,
+
+        CaApCertificateVerificationFailed = 1001,
+
+        CidRevESError = 1002,
+
+        DeviceBroken = 1003,
+
+        EpochFilterError = 1004,
+
+        FatalErrorDmcError = 1005,
+
+        FatalErrorServerCommunicationError = 1006,
+
+        FatalErrorServerResponceCodeOK = 1007,
+
+        FatalErrorServerResponceError = 1008,
+
+        FatalErrorServerResponceTimeOut = 1009,
+
+        FatalError_NeedRebuildDevice = 1010,
+
+        HttpStatusError = 1011,
+
+        Https_Certificate_Verification_Failed = 1012,
+
+        ILicError = 1013,
+
+        IllegalStartAcquired = 1014,
+
+        InternalMethodError = 1015,
+
+        InvalidMacError = 1016,
+
+        InvalidOperation = 1017,
+
+        InvalidSource = 1018,
+
+        KeyServerHttpStatusError = 1019,
+
+        KeyServerNetworkError = 1020,
+
+        KeyServerTimeout = 1021,
+
+        LoadingMedia = 1022,
+
+        NeedRecreateDevice = 1023,
+
+        RemoteRecordingServerBusy = 1024,
+
+        RightInsufficience = 1025,
+
+        ServerHttpsCertificateVerificationFailed = 1026,
+
+        SetSpeed = 1027,
+
+        SettingFileNotExist = 1028,
+
+        Slow = 1029,
+
+        UNKNOWN = 1030,
+
+        UnknownError = 1031,
+
+        VideoOutputProtectionFailed = 1032,
     }
 }

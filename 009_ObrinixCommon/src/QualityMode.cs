@@ -45,5 +45,25 @@ namespace Obrinix.Common
         /// BD-R
         /// </summary>
         BdrAVC = 500,
+
+        /// <summary>
+        /// DR (DRなしと同じ)
+        /// </summary>
+        DIRECT = DR,
+
+        /// <summary>
+        /// 指定なし (DRと同じ)
+        /// </summary>
+        None = DR,
+
+        /// <summary>
+        /// DR の解像度で再生 (DRと同じ)
+        /// </summary>
+        Resolution480 = DR,
+
+        /// <summary>
+        /// 3倍の解像度で再生 (3倍以下と同じ)
+        /// </summary>
+        Resolution5MP = Three,
     }
 }

@@ -1,4 +1,3 @@
-using Pixela.PxDMxSDK;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -34,9 +33,15 @@ namespace Obrinix.Data.Agent
     public class NicoNicoAgent : EventRaiserBase, INicoNicoAgent
     {
         #region [Fild]
-        private const string CHANNELURL = "https://apis.niconico.com/v1/jikkyo-channels.json";
+        /// <summary>
+        /// Address of the comment service: setting OBRINIX_COMMENT_SERVICE (environment), by default
+        /// a service on this machine.
+        /// </summary>
+        private static readonly string CommentServiceUrl = Environment.GetEnvironmentVariable("OBRINIX_COMMENT_SERVICE") ?? "http://127.0.0.1:64240";
 
-        private const string FILTERSURL = "https://apis.niconico.com/v1/jikkyo-channels/{0}/filters.json";
+        private static readonly string CHANNELURL = CommentServiceUrl + "/v1/jikkyo-channels.json";
+
+        private static readonly string FILTERSURL = CommentServiceUrl + "/v1/jikkyo-channels/{0}/filters.json";
 
         /// <summary>
         /// {0} is the thread id, {1} the protocol version and {2} the res_from value.
@@ -44,7 +49,7 @@ namespace Obrinix.Data.Agent
         private const string POSTMESSAGE = "<thread thread=\"{0}\" version=\"{1}\" res_from=\"{2}\" />";
 
         //動作確認用URL。
-        private const string connectCheckUrlFmt = "https://apis.niconico.com/v1/jikkyo-channels/{0}/current-thread.json";
+        private static readonly string connectCheckUrlFmt = CommentServiceUrl + "/v1/jikkyo-channels/{0}/current-thread.json";
 
         private class Arg_SendUserToken
         {
@@ -205,7 +210,7 @@ namespace Obrinix.Data.Agent
                                     m.Info(string.Format("ch count={0}", this._nicoChannels));
                                     for (int i = 0; i < this._nicoChannels.Count; i++)
                                     {
-                                        Channel ch = this._nicoChannels.Item(i);
+                                        jkNiCOMLib.Channel ch = this._nicoChannels.Item(i);
                                         m.Info(string.Format("ch [{0}] Number={1}, Name={2}, ThreadForce={3}, VideoID={4}",
                                             i, ch.Number, ch.Name, ch.ThreadForce, ch.VideoID));
                                     }
@@ -654,7 +659,7 @@ namespace Obrinix.Data.Agent
                     this.stop();
                     // This throws when the COM channel collection is null or empty. The outer
                     // catch then sets STOP and reports OTHER.
-                    Channel nicoCh = this.toNicoChannel(appNicoChNum);
+                    jkNiCOMLib.Channel nicoCh = this.toNicoChannel(appNicoChNum);
                     if (nicoCh == null)
                     {
                         // An unknown channel number stops quietly, without any notification.
@@ -997,11 +1002,11 @@ namespace Obrinix.Data.Agent
         /// 指定されたニコ生チャンネル番号のニコ生チャンネルが存在しなければ null。
         /// ニコ生チャンネルコレクションが取得できない場合は例外。
         /// </returns>
-        private Channel toNicoChannel(int appNicoChNum)
+        private jkNiCOMLib.Channel toNicoChannel(int appNicoChNum)
         {
             using (MethodInOut m = new MethodInOut("[nico][NicoNicoAgent] toNicoChannel({0})", appNicoChNum == 0 ? "0" : appNicoChNum.ToString()))
             {
-                Channel nicoCh = null;
+                jkNiCOMLib.Channel nicoCh = null;
                 ChannelCollection chs = this.nicoChannels;
                 if (chs == null || chs.Count == 0)
                 {
@@ -1022,7 +1027,7 @@ namespace Obrinix.Data.Agent
                         m.Info("appNicoChNum={0}", appNicoChNum);
                         for (int i = 0; i < chs.Count; i++)
                         {
-                            Channel ch = chs.Item(i);
+                            jkNiCOMLib.Channel ch = chs.Item(i);
                             if (ch != null)
                             {
                                 // This is a linear search in which the first channel with a

@@ -8,7 +8,7 @@ using PxProtocolType = Pixela.DMx.ProtocolType;
 
 namespace Obrinix.Data.Agent
 {
-    internal sealed class PxKeyAgent : Obrinix.Common.EventRaiserBase, IKeyAgent
+    internal sealed class PxKeyAgent : Obrinix.Common.Utility.EventRaiserBase, IKeyAgent
     {
         private IAsyncMonitor monitor;
 

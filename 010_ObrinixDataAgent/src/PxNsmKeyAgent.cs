@@ -8,7 +8,7 @@ using PxProtocolType = Pixela.DMx.ProtocolType;
 
 namespace Obrinix.Data.Agent
 {
-    internal sealed class PxNsmKeyAgent : Obrinix.Common.EventRaiserBase, IKeyAgent
+    internal sealed class PxNsmKeyAgent : Obrinix.Common.Utility.EventRaiserBase, IKeyAgent
     {
         private IAsyncMonitor monitor;
 

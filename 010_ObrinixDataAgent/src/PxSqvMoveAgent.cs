@@ -1758,10 +1758,10 @@ namespace Obrinix.Data.Agent
                 int deviceNum = (this.nsmDeviceInfoList != null) ? this.nsmDeviceInfoList.Count : 0;
                 mio.Info("deviceNum={0}", deviceNum);
 
-                DriveInfo[] letters = null;
+                System.IO.DriveInfo[] letters = null;
                 try
                 {
-                    letters = DriveInfo.GetDrives();
+                    letters = System.IO.DriveInfo.GetDrives();
                 }
                 catch (Exception)
                 {
@@ -1868,7 +1868,7 @@ namespace Obrinix.Data.Agent
                     try
                     {
                         // Label lookup failures are ignored and the generic media name is kept.
-                        var info = new DriveInfo(deviceInfo.DriveLetter.ToString());
+                        var info = new System.IO.DriveInfo(deviceInfo.DriveLetter.ToString());
                         if (null != info &&
                             !string.IsNullOrEmpty(info.VolumeLabel) &&
                             info.VolumeLabel != "ボリューム")

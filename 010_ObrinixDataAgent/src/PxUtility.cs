@@ -7,7 +7,7 @@ using Obrinix.Common.Player;
 using Obrinix.Common.Utility;
 using Pixela.DMx;
 using Pixela.DMx.Contents;
-using PxWebTitle;
+using static Obrinix.Data.Agent.PxWebTitle;
 
 namespace Obrinix.Data.Agent
 {

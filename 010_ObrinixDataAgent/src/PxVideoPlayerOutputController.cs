@@ -393,7 +393,7 @@ namespace Obrinix.Data.Agent
                             // The task captures subtitleComponentInfo and reads Tag even when
                             // captions are being disabled, so the SDK always receives some
                             // language tag.
-                            param.LanguageTag = subtitleComponentInfo.Tag;
+                            param.LanguageTag = (int)subtitleComponentInfo.Tag;
                             try
                             {
                                 using (MethodInOut sdkMio = new MethodInOut("[sdk] outputControl.SetSubtitle() [EnableCaption={0}, LanguageTag={1}]", param.EnableCaption, param.LanguageTag))
@@ -459,7 +459,7 @@ namespace Obrinix.Data.Agent
                             param.EnableCaption = isEnable;
                             // Tag is read on every call, including disable, so a null argument
                             // throws inside the task.
-                            param.LanguageTag = textSuperComponentInfo.Tag;
+                            param.LanguageTag = (int)textSuperComponentInfo.Tag;
                             try
                             {
                                 using (MethodInOut sdkMio = new MethodInOut("[sdk] outputControl.SetTextSuper() [EnableCaption={0}, LanguageTag={1}]", param.EnableCaption, param.LanguageTag))
@@ -673,8 +673,8 @@ namespace Obrinix.Data.Agent
                 list.ExecuteForEach(t =>
                 {
                     LanguageInfo comp = new LanguageInfo();
-                    comp.Tag = t.LanguageTag;
-                    comp.Code = t.LanguageCode;
+                    comp.Tag = (LanguageTag)t.LanguageTag;
+                    comp.Code = (LanguageCode)t.LanguageCode;
                     components.Add(comp);
                 });
             }

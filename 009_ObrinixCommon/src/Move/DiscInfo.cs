@@ -70,6 +70,22 @@ namespace Obrinix.Common.Move
 			/// Values 0 to 3 are given explicitly; keep them stable if members are added.
 			/// </summary>
 			Others = 3,
+
+			BLANK = Empty,
+
+			NOT_SUPPORT = Others,
+
+			UNKNOWN = Incomplete,
+
+			Unknown = Incomplete,
+
+			NoInformation = Incomplete,
+
+			Appendable = Complete,
+
+			NOT_BLANK = 1000,
+
+			Completed = 1001,
 		}
 
 		/// <summary>

@@ -39,6 +39,32 @@ namespace Obrinix.Common.Move
         TrialExpiredLocal = 10,
 
         /// <summary>試用期限終了</summary>
-        TrialEnd = 11
+        TrialEnd = 11,
+
+        NoError = Available,
+
+        Ok = Available,
+
+        ActivateError = 1000,
+
+        AuthFailed = 1001,
+
+        Error_UnknownError = 1002,
+
+        LicenseError = 1003,
+
+        NoRebound = 1004,
+
+        NotFound = 1005,
+
+        NotReady = 1006,
+
+        NotUsable = 1007,
+
+        Other = 1008,
+
+        Timeout = 1009,
+
+        ValidForDownload = 1010,
     }
 }

@@ -18,6 +18,14 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// NSM
         /// </summary>
-        NSM
+        NSM,
+
+        SqVdiskKey = NSM,
+
+        Manage = 1000,
+
+        DVXQ1 = 1001,
+
+        SBMC = 1002,
     }
 }

@@ -33,6 +33,30 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// 入っているディスクのライトプロテクトがかかっている場合
         /// </summary>
-        WriteProtected
+        WriteProtected,
+
+        MediaNotInserted = NoDisc,
+
+        BusyFinalizingDisc = 1000,
+
+        BusyFormatting = 1001,
+
+        BusyWritingDisc = 1002,
+
+        Free = 1003,
+
+        InsertedIntoDriveAndInitializedForSeeQVault = 1004,
+
+        InsertedIntoDriveAndNotInitializedForSeeQVault = 1005,
+
+        NoDevice = 1006,
+
+        NotInitializedForSeeQVault = 1007,
+
+        NotInsertedIntoDrive = 1008,
+
+        RemovedDiscForSeeQVault = 1009,
+
+        WritableWithOutDisc = 1010,
     }
 }

@@ -48,6 +48,26 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// 不明
         /// </summary>
-        OTHER
+        OTHER,
+
+        BD_SL = BDR,
+
+        DVD_SL = DVDR,
+
+        DVD_DL = DVDRDL,
+
+        DVD_RW_SL = DVDRW,
+
+        SeeQVaultSd = SeeQVaultSD,
+
+        SeeQVaultHdd = SeeQVaultHDD,
+
+        UNKNOWN = OTHER,
+
+        Unknown = OTHER,
+
+        BD_DL = 1000,
+
+        DVD_RW_DL = 1001,
     }
 }

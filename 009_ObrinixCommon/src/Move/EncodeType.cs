@@ -28,6 +28,56 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// 速度優先の変換
         /// </summary>
-        Faster = 3
+        Faster = 3,
+
+        /// <summary>
+        /// 自動 (変換しない、パススルーと同じ)
+        /// </summary>
+        Auto = Through,
+
+        /// <summary>
+        /// 画質優先の変換 (コーデック変換と同じ)
+        /// </summary>
+        Quality = AvcTranscode,
+
+        /// <summary>
+        /// 速度優先の変換 (Faster と同じ)
+        /// </summary>
+        Fast = Faster,
+
+        /// <summary>
+        /// AVC へのコーデック変換
+        /// </summary>
+        Avc = AvcTranscode,
+
+        /// <summary>
+        /// 元の画質のまま (パススルーと同じ)
+        /// </summary>
+        Origin = Through,
+
+        /// <summary>
+        /// 既定 (コーデック変換と同じ)
+        /// </summary>
+        Connected = AvcTranscode,
+
+        /// <summary>
+        /// 再エンコード (コーデック変換と同じ)
+        /// </summary>
+        Recode = AvcTranscode,
+
+        /// <summary>
+        /// 変換なし (パススルーと同じ)
+        /// </summary>
+        Uncompressed = Through,
+
+        /// <summary>
+        /// SeeQVault 向けのコーデック変換
+        /// </summary>
+        SeeQVault = AvcTranscode,
+
+        /// <summary>
+        /// 携帯機器向けのコーデック変換 (モバイル向けと同じ)
+        /// </summary>
+        Psp = AvcTranscode_Mobile,
     }
 }

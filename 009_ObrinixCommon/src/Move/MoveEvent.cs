@@ -60,6 +60,38 @@ namespace Obrinix.Common.Move
         BdrOdekakeFileError = 17,
 
         /// <summary>データベースアクセスエラー</summary>
-        DBAccessError = 18
+        DBAccessError = 18,
+
+        Timeout = TimeOutError,
+
+        WLANSecurityOpen = UnsecuredNetworkError,
+
+        DtcpIpTtl = TtlError,
+
+        DtcpIpTtlDriver = DriverError,
+
+        Communication = NetworkError,
+
+        DeviceStorage = IoError,
+
+        CanTMove = 1000,
+
+        KeyServerCipherKey = 1001,
+
+        KeyServerKeyDB = 1002,
+
+        KeyServerServerConnection = 1003,
+
+        KeyServerServerSetting = 1004,
+
+        KeyServerSize = 1005,
+
+        NetWorkConditionError = 1006,
+
+        NoProperLowBitrateDataExist = 1007,
+
+        OtherCommunication = 1008,
+
+        SizeOver = 1009,
     }
 }

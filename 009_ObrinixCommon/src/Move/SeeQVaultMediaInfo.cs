@@ -113,7 +113,11 @@ namespace Obrinix.Common.Move
 			Ntfs,
 			Xfs,
 			Ext4,
-			Ufs2
+			Ufs2,
+
+			Fat32 = Fat,
+
+			UnixFileSystem2 = Ufs2,
 		}
 
 		/// <summary>
@@ -126,7 +130,13 @@ namespace Obrinix.Common.Move
 			/// </summary>
 			Unknown = 0,
 			UsbStorage,
-			SdCard
+			SdCard,
+
+			Usb = UsbStorage,
+
+			Sd = SdCard,
+
+			None = Unknown,
 		}
 	}
 }

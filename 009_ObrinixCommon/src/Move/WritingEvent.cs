@@ -183,6 +183,202 @@ namespace Obrinix.Common.Move
         NsmRevoked = 58,
 
         /// <summary>ファイルサイズ限界値オーバー</summary>
-        FileSizeFull = 59
+        FileSizeFull = 59,
+
+        ERR = Error,
+
+        MediaInserted = MediumInserted,
+
+        MediaRemoved = MediumEjected,
+
+        START_WRITING = WritingStart,
+
+        ERR_PROTECTED_CONTENT = ProtectedContent,
+
+        ERR_CONTENTVERIFICATION = ContentVerificationError,
+
+        DiskFullError = DiscFull,
+
+        AdlStoredFile = 1000,
+
+        AudioParmError = 1001,
+
+        CHANGED_ERRORRATIO = 1002,
+
+        CHANGED_MEDIUM = 1003,
+
+        CHANGED_QUANTITYOFERRORS = 1004,
+
+        COMPLETED_ENCODING = 1005,
+
+        COMPLETED_FINALIZING = 1006,
+
+        COMPLETED_FORMATTING = 1007,
+
+        COMPLETED_RECORDING = 1008,
+
+        COMPLETED_WRITECHECKING = 1009,
+
+        Canceled = 1010,
+
+        Complete = 1011,
+
+        Completed = 1012,
+
+        CopyProtectionCannot = 1013,
+
+        DescrembleException = 1014,
+
+        DiscNotInitialized = 1015,
+
+        Done = 1016,
+
+        DownloadGnpAttent = 1017,
+
+        DpgTimeUnSyncError = 1018,
+
+        DriveNotFound = 1019,
+
+        ERR_CHECKFAILED = 1020,
+
+        ERR_ECREQ = 1021,
+
+        ERR_ENCODEFAILED = 1022,
+
+        ERR_FINALIZEFAILED = 1023,
+
+        ERR_FORMATFAILED = 1024,
+
+        ERR_INVALID_TYPE = 1025,
+
+        ERR_IN_EXECUTION = 1026,
+
+        ERR_LICENSE = 1027,
+
+        ERR_NIAGENT = 1028,
+
+        ERR_NOT_FOUND_DRIVE = 1029,
+
+        ERR_NO_DISC = 1030,
+
+        ERR_NO_USABLE = 1031,
+
+        ERR_RECORDFAILED = 1032,
+
+        ERR_SESSION = 1033,
+
+        ERR_TOKEN_INVALID = 1034,
+
+        ERR_TOKEN_USED = 1035,
+
+        ERR_UNKNOWN = 1036,
+
+        ERR_WRITEPROTECT = 1037,
+
+        ERR_WRITINGFAILED = 1038,
+
+        InputFileOpenError = 1039,
+
+        InputFileReadError = 1040,
+
+        LOG_ERROR_WRITEFAILED = 1041,
+
+        NOT_FOUND = 1042,
+
+        NOT_VALID = 1043,
+
+        NO_SPACE = 1044,
+
+        NsmDeviceAccessError = 1045,
+
+        NsmDiscRemove = 1046,
+
+        NsmDtcpWarnTan14401 = 1047,
+
+        NsmFormatError = 1048,
+
+        NsmServerAccessError = 1049,
+
+        NsmServerAccessErrorRecoveryed = 1050,
+
+        NsmServerAccessPoor = 1051,
+
+        NsmServerAccessPoorRecoveryed = 1052,
+
+        NsmServerSameContentAttent = 1053,
+
+        NsmServerSameContentError = 1054,
+
+        NsmServerSameContentInformation = 1055,
+
+        PATCH_KEY_BREAK = 1056,
+
+        PATCH_KEY_DL_DENY = 1057,
+
+        PATCH_KEY_DL_DENY_SSL_ERR = 1058,
+
+        PATCH_KEY_DL_DENY_URLSTR_ERR = 1059,
+
+        PATCH_KEY_SERVER_PROCESS_DENY = 1060,
+
+        PROGRESS_AUDIO_RECORDING = 1061,
+
+        PROGRESS_ENCODING = 1062,
+
+        PROGRESS_FINALIZING = 1063,
+
+        PROGRESS_FORMATTING = 1064,
+
+        PROGRESS_INDEXING = 1065,
+
+        PROGRESS_RECORDING = 1066,
+
+        START_ENCODING = 1067,
+
+        START_FINALIZING = 1068,
+
+        START_FORMATTING = 1069,
+
+        START_RECORDING = 1070,
+
+        START_WRITECHECKING = 1071,
+
+        SqvBgmDescrambleException = 1072,
+
+        SqvEasDescrambleException = 1073,
+
+        SqvLicDescrambleException = 1074,
+
+        SqvTrimDescrambleException = 1075,
+
+        TimeOutErrorWriting = 1076,
+
+        TranscodeBack = 1077,
+
+        TranscodeOutputFileOpenError = 1078,
+
+        TranscodeOutputFileReadError = 1079,
+
+        TranscodeOutputFileWriteError = 1080,
+
+        TranscodeStart = 1081,
+
+        TranscodeTempFileCloseError = 1082,
+
+        TranscodeTempFileOpenError = 1083,
+
+        TranscodeTempFileReadError = 1084,
+
+        TranscodeTempFileWriteError = 1085,
+
+        UnknownError = 1086,
+
+        UnsupportedOutputValue = 1087,
+
+        WarnDecodeError = 1088,
+
+        WritingParmError = 1089,
+
+        WrongDisc = 1090,
     }
 }

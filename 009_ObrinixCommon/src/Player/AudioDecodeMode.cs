@@ -13,5 +13,10 @@ namespace Obrinix.Common.Player
         /// デコードしない
         /// </summary>
         Aac = 1,
+
+        /// <summary>
+        /// 5.1ch サラウンドで再生
+        /// </summary>
+        Dolby5_1 = 2,
     }
 }

@@ -19,5 +19,35 @@ namespace Obrinix.Common.Player
         /// 放送画質 (高品質と同じ)
         /// </summary>
         AirQuality = High,
+
+        /// <summary>
+        /// 本編 (高品質と同じ)
+        /// </summary>
+        Main = High,
+
+        /// <summary>
+        /// モバイル (低品質と同じ)
+        /// </summary>
+        Mobile = Low,
+
+        /// <summary>
+        /// 自動 (高品質と同じ)
+        /// </summary>
+        Auto = High,
+
+        /// <summary>
+        /// 既定 (高品質と同じ)
+        /// </summary>
+        Default = High,
+
+        /// <summary>
+        /// 指定なし (高品質と同じ)
+        /// </summary>
+        None = High,
+
+        /// <summary>
+        /// 本編画質 (高品質と同じ)
+        /// </summary>
+        Permanently = High,
     }
 }

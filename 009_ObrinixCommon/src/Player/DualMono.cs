@@ -43,6 +43,12 @@ namespace Obrinix.Common.Player
         ///
         /// stereo
         /// </summary>
-        SubSub
+        SubSub,
+
+        MONO1 = Main,
+
+        MONO2 = Sub,
+
+        MONO1_MONO2 = MainSub,
     }
 }

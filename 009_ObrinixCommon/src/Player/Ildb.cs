@@ -18,6 +18,16 @@ namespace Obrinix.Common.Player
         /// <summary>
         /// Off
         /// </summary>
-        Off = 2
+        Off = 2,
+
+        /// <summary>
+        /// 指定なし (ストリームに従う)
+        /// </summary>
+        None = ObeyStream,
+
+        /// <summary>
+        /// モード2 (参照フレームのみと同じ)
+        /// </summary>
+        Mode2 = ReferenceOnly,
     }
 }

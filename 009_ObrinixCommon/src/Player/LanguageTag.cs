@@ -13,5 +13,11 @@ namespace Obrinix.Common.Player
         /// 第二言語
         /// </summary>
         Second,
+
+        Primary = First,
+
+        DefaultLanguage = First,
+
+        SecondLang = Second,
     }
 }

@@ -14,5 +14,15 @@ namespace Obrinix.Common.Player
         /// DXVAでデコード
         /// </summary>
         Dxva = 1,
+
+        /// <summary>
+        /// DXVA オン (Dxvaと同じ)
+        /// </summary>
+        DxvaModeON = Dxva,
+
+        /// <summary>
+        /// DXVA オフ (Softと同じ)
+        /// </summary>
+        DxvaModeOff = Soft,
     }
 }

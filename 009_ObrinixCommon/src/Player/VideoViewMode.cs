@@ -19,5 +19,9 @@ namespace Obrinix.Common.Player
         /// フィット
         /// </summary>
         Fit,
+
+        Default = Normal,
+
+        Fill = 1000,
     }
 }

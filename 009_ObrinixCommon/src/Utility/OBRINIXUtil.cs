@@ -43,5 +43,72 @@ namespace Obrinix.Common.Utility
             }
             return text.Normalize(NormalizationForm.FormKC).ToLowerInvariant();
         }
+
+        /// <summary>
+        /// True for an HD video component type (ARIB component_type: 1080i, 720p, 1080p, 2160p);
+        /// the upper four bits give the resolution.
+        /// </summary>
+        public static bool IsHD(int componentType)
+        {
+            switch ((componentType >> 4) & 0x0F)
+            {
+                case 0x9: // 2160p
+                case 0xB: // 1080i
+                case 0xC: // 720p
+                case 0xE: // 1080p
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Horizontal dots per inch of the screen; 0 where it can't be read.
+        /// </summary>
+        public static double DpiX
+        {
+            get
+            {
+                if (dpiX < 0)
+                {
+                    dpiX = 0;
+                    try
+                    {
+                        IntPtr dc = GetDC(IntPtr.Zero);
+                        if (dc != IntPtr.Zero)
+                        {
+                            dpiX = GetDeviceCaps(dc, LOGPIXELSX);
+                            ReleaseDC(IntPtr.Zero, dc);
+                        }
+                    }
+                    catch (System.Exception)
+                    {
+                    }
+                }
+                return dpiX;
+            }
+        }
+        private static double dpiX = -1;
+        private const int LOGPIXELSX = 88;
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern IntPtr GetDC(IntPtr hWnd);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern int GetDeviceCaps(IntPtr hdc, int index);
+
+        /// <summary>
+        /// True while the program shows its small (mini) window.
+        /// </summary>
+        public static bool IsMiniMode { get; set; }
+
+        /// <summary>
+        /// Buffer the player gives a live channel's stream, in MB.
+        /// </summary>
+        public static uint LiveStreamDataBufferSizeMB = 8;
+
     }
 }

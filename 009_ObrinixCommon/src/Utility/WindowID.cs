@@ -32,5 +32,11 @@ namespace Obrinix.Common.Utility
 
         /// <summary>番組一覧画面</summary>
         TVPlugin,
+
+        TV = TVPlugin,
+
+        Main = 1000,
+
+        Miracast = 1001,
     }
 }
