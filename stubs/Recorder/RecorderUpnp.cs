@@ -3,8 +3,10 @@
 // (/upnp/ContentDirectory.xml) and the standard ContentDirectory:1 SOAP control
 // (/upnp/control/ContentDirectory: Browse, GetSystemUpdateID, GetSearchCapabilities,
 // GetSortCapabilities), answering DIDL-Lite built from the held titles and channels.
-// Object ids: "0" root, "rec" recordings container, "ch" channels container, "rec/<title id>",
-// "ch/<service id>".
+// Tree (containers found by dc:title): "0" root > "video" ビデオ > "video/all" すべて (the recordings,
+// "rec/<title id>"), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
+// ＢＳデジタル, "live/cs" １１０度ＣＳ (the channels, "ch/<service id>"). Items carry arib:objectType and a
+// DTCP-IP protocolInfo with DLNA.ORG_PN.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -101,16 +103,42 @@ namespace Obrinix.Stubs.Recorder
             }
             else return SoapFault(402, "Invalid Args");
             var didl = "<DIDL-Lite xmlns=\"urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\" " +
-                       "xmlns:upnp=\"urn:schemas-upnp-org:metadata-1-0/upnp/\">" + string.Concat(entries) + "</DIDL-Lite>";
+                       "xmlns:upnp=\"urn:schemas-upnp-org:metadata-1-0/upnp/\" xmlns:arib=\"urn:schemas-arib-or-jp:elements-1-0/\">" + string.Concat(entries) + "</DIDL-Lite>";
             return SoapOk("Browse", "<Result>" + Esc(didl) + "</Result><NumberReturned>" + entries.Count + "</NumberReturned><TotalMatches>" + total +
                                     "</TotalMatches><UpdateID>" + systemUpdateId + "</UpdateID>");
         }
 
+        static readonly string[][] Tuners =
+        {
+            // object id, dc:title, broadcastingType, arib:objectType
+            new[] { "live/td", "地上デジタル", "2", "ARIB_TB" },
+            new[] { "live/bs", "ＢＳデジタル", "3", "ARIB_BS" },
+            new[] { "live/cs", "１１０度ＣＳ", "4", "ARIB_CS" },
+        };
+
+        static string ObjectType(int broadcastingType) =>
+            Tuners.FirstOrDefault(t => t[2] == broadcastingType.ToString(CultureInfo.InvariantCulture))?[3] ?? "";
+
+        static string ProtocolInfo(string pn) =>
+            "http-get:*:application/x-dtcp1;CONTENTFORMAT=video/mpeg:DLNA.ORG_PN=" + pn + ";DLNA.ORG_OP=01;DLNA.ORG_FLAGS=0d100000000000000000000000000000";
+
+        IEnumerable<Obj> TunerChannels(string tunerId)
+        {
+            var tuner = Tuners.First(t => t[0] == tunerId);
+            return List("channels").Cast<Obj>().Where(c => Int(c, "broadcastingType").ToString(CultureInfo.InvariantCulture) == tuner[2]);
+        }
+
         List<string> Children(string id)
         {
-            if (id == "0") return new List<string> { "rec", "ch" };
-            if (id == "rec") return List("titles").Cast<Obj>().Select(t => "rec/" + Str(t, "id")).ToList();
-            if (id == "ch") return List("channels").Cast<Obj>().Select(c => "ch/" + Str(c, "serviceId")).ToList();
+            switch (id)
+            {
+                case "0": return new List<string> { "video" };
+                case "video": return new List<string> { "video/all", "video/genre", "live" };
+                case "video/all": return List("titles").Cast<Obj>().Select(t => "rec/" + Str(t, "id")).ToList();
+                case "video/genre": return new List<string>();
+                case "live": return Tuners.Select(t => t[0]).ToList();
+            }
+            if (Tuners.Any(t => t[0] == id)) return TunerChannels(id).Select(c => "ch/" + Str(c, "serviceId")).ToList();
             return Entry(id, true) == null ? null : new List<string>();
         }
 
@@ -118,30 +146,40 @@ namespace Obrinix.Stubs.Recorder
         {
             switch (id)
             {
-                case "0": return Container("0", "-1", "Root", 2);
-                case "rec": return Container("rec", "0", "Recordings", List("titles").Count);
-                case "ch": return Container("ch", "0", "Channels", List("channels").Count);
+                case "0": return Container("0", "-1", "Root", 1);
+                case "video": return Container("video", "0", "ビデオ", 3);
+                case "video/all": return Container("video/all", "video", "すべて", List("titles").Count);
+                case "video/genre": return Container("video/genre", "video", "ジャンル", 0);
+                case "live": return Container("live", "video", "ライブチューナ", Tuners.Length);
             }
+            var tuner = Tuners.FirstOrDefault(t => t[0] == id);
+            if (tuner != null) return Container(tuner[0], "live", tuner[1], TunerChannels(id).Count());
             if (id.StartsWith("rec/"))
             {
                 var t = Find("titles", id.Substring(4));
                 if (t == null) return null;
                 long size = Convert.ToInt64(((Obj)t["containerSize"])["main"], CultureInfo.InvariantCulture);
-                return "<item id=\"" + Esc(id) + "\" parentID=\"rec\" restricted=\"1\"><dc:title>" + Esc(Str(t, "title")) + "</dc:title>" +
+                // ARIB component_type: 0xB?, 0xC?, 0xE? are HD.
+                int hi = Int(t, "componentType") >> 4;
+                string pn = hi == 0xB || hi == 0xC || hi == 0xE ? "MPEG_TS_HD_NA_ISO" : "MPEG_TS_SD_NA_ISO";
+                return "<item id=\"" + Esc(id) + "\" parentID=\"video/all\" restricted=\"1\"><dc:title>" + Esc(Str(t, "title")) + "</dc:title>" +
                        "<upnp:class>object.item.videoItem</upnp:class><dc:date>" + Esc(Str(t, "startDateTime")) + "</dc:date>" +
                        "<dc:description>" + Esc(Str(t, "description")) + "</dc:description>" +
+                       "<arib:objectType>" + ObjectType(Int(t, "broadcastingType")) + "</arib:objectType>" +
                        "<upnp:channelName>" + Esc(Str(t, "channelName")) + "</upnp:channelName><upnp:channelNr>" + Int(t, "channelNumber") + "</upnp:channelNr>" +
-                       "<res protocolInfo=\"http-get:*:video/mpeg:*\" size=\"" + size + "\" duration=\"" + Duration(Int(t, "duration")) + "\">" +
+                       "<res protocolInfo=\"" + ProtocolInfo(pn) + "\" size=\"" + size + "\" duration=\"" + Duration(Int(t, "duration")) + "\">" +
                        Base + "/upnp/content/" + Esc(Str(t, "id")) + "</res></item>";
             }
             if (id.StartsWith("ch/"))
             {
                 var c = List("channels").Cast<Obj>().FirstOrDefault(x => Str(x, "serviceId") == id.Substring(3));
                 if (c == null) return null;
-                return "<item id=\"" + Esc(id) + "\" parentID=\"ch\" restricted=\"1\"><dc:title>" + Esc(Str(c, "serviceName")) + "</dc:title>" +
+                string parent = Tuners.FirstOrDefault(x => x[2] == Int(c, "broadcastingType").ToString(CultureInfo.InvariantCulture))?[0] ?? "live";
+                return "<item id=\"" + Esc(id) + "\" parentID=\"" + parent + "\" restricted=\"1\"><dc:title>" + Esc(Str(c, "serviceName")) + "</dc:title>" +
                        "<upnp:class>object.item.videoItem.videoBroadcast</upnp:class>" +
+                       "<arib:objectType>" + ObjectType(Int(c, "broadcastingType")) + "</arib:objectType>" +
                        "<upnp:channelName>" + Esc(Str(c, "serviceName")) + "</upnp:channelName><upnp:channelNr>" + Int(c, "channelNumber") + "</upnp:channelNr>" +
-                       "<res protocolInfo=\"http-get:*:video/mpeg:*\">" + Base + "/upnp/live/" + Int(c, "serviceId") + "</res></item>";
+                       "<res protocolInfo=\"" + ProtocolInfo("MPEG_TS_HD_NA_ISO") + "\">" + Base + "/upnp/live/" + Int(c, "serviceId") + "</res></item>";
             }
             return null;
         }
