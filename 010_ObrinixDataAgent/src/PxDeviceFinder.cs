@@ -263,7 +263,7 @@ namespace Obrinix.Data.Agent
                         if (!this.isSearching)
                         {
                             mio2.Result("root (!isSearching)");
-                            System.Windows.Application.Current.Dispatcher.BeginInvoke(
+                            Task.Factory.ExecuteOnUIContext(
                                 new Action(() => this.OnSearchCompletedRaised(AsyncEventWithNoDataArgs.Empty)),
                                 DispatcherPriority.Background);
                             return;
@@ -429,7 +429,7 @@ namespace Obrinix.Data.Agent
 							// The device is built and reported on the UI thread at Background
 							// priority, after pending UI work. The events are raised on the UI
 							// thread, so handlers may touch WPF objects.
-							Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+							Task.Factory.ExecuteOnUIContext(new Action(() =>
 							{
                                 using (MethodInOut mio2 = new MethodInOut("[{0}][PxDeviceFinder] OnUPnPDeviceEventReceived({1}) - ExecuteOnUIContext",
                                     e.DeviceInfo == null ? "null" : e.DeviceInfo.FriendlyName, e.Action))
@@ -776,7 +776,7 @@ namespace Obrinix.Data.Agent
         {
             using (var mio = new MethodInOut("[PxDeviceFinder] raiseLoadRegisteredDevice({0})", pxDevice.FriendlyName))
             {
-                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                Task.Factory.ExecuteOnUIContext(new Action(() =>
                 {
                     using (var mio2 = new MethodInOut("[PxDeviceFinder] raiseLoadRegisteredDevice({0}) - BeginInvoke",
                         pxDevice.FriendlyName))

@@ -6,7 +6,8 @@
 // Tree (containers found by dc:title): "0" root > "video" ビデオ > "video/all" すべて (the recordings,
 // "rec/<title id>"), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
 // ＢＳデジタル, "live/cs" １１０度ＣＳ (the channels, "ch/<service id>"). Items carry arib:objectType and a
-// DTCP-IP protocolInfo with DLNA.ORG_PN.
+// DTCP-IP protocolInfo with DLNA.ORG_PN; a channel's upnp:channelNr is remote key * 10000 + channel
+// number * 10 + branch number.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -178,7 +179,8 @@ namespace Obrinix.Stubs.Recorder
                 return "<item id=\"" + Esc(id) + "\" parentID=\"" + parent + "\" restricted=\"1\"><dc:title>" + Esc(Str(c, "serviceName")) + "</dc:title>" +
                        "<upnp:class>object.item.videoItem.videoBroadcast</upnp:class>" +
                        "<arib:objectType>" + ObjectType(Int(c, "broadcastingType")) + "</arib:objectType>" +
-                       "<upnp:channelName>" + Esc(Str(c, "serviceName")) + "</upnp:channelName><upnp:channelNr>" + Int(c, "channelNumber") + "</upnp:channelNr>" +
+                       "<upnp:channelName>" + Esc(Str(c, "serviceName")) + "</upnp:channelName><upnp:channelNr>" +
+                       (Int(c, "remoteControlKeyId") * 10000 + Int(c, "channelNumber") * 10 + Int(c, "branchNumber")) + "</upnp:channelNr>" +
                        "<res protocolInfo=\"" + ProtocolInfo("MPEG_TS_HD_NA_ISO") + "\">" + Base + "/upnp/live/" + Int(c, "serviceId") + "</res></item>";
             }
             return null;
