@@ -58,11 +58,52 @@ namespace Obrinix.Common
         /// </summary>
         Null               = 0,
 
-        BShi = BS,
+        /// <summary>
+        /// 放送局名のない番組(独自定義)
+        /// </summary>
+        NameLess           = 50,
 
-        Terrestrial = TD,
+        /// <summary>
+        /// 録画不可番組(独自定義)
+        /// </summary>
+        CanNotRecord       = 51,
 
+        /// <summary>
+        /// 持ち出しファイル(MPEG2-TS)(独自定義)
+        /// </summary>
+        MPEG2TS_LOGO_DATA  = 52,
+        // Names the presentation layer (015) uses. Where a name means one of the types above it
+        // takes that type's value; すべて/Unknown/Undefined mean "no particular type" (Null).
+        すべて = Null,
         Unknown = Null,
+        Undefined = Null,
+        Analog = TA,
+        地デジ = TD,
+        DigitalTerrestrial = TD,
+        TYPE_BS = BS,
+        SAT_BS = BS,
+        TYPE_CS = CS,
+        SAT_CS = CS,
+        BROADCASTING_EXT_JK = 102,
+        BROADCASTING_MOVEBACK,
+        BS1SEG,
+        BSLDTl,
+        CSDATA,
+        CSTl,
+        CSn,
+        GRDTl,
+        GROUND,
+        LDT,
+        NHKBS,
+        SAT_4K8K,
+        TYPE_DATA,
+        Terrestrial,
+        ThirdPartyTl,
+        UHFDTl,
+        スカパー,
+        民放BS,
+
+        BShi = BS,
 
         ip = 1000,
     };
@@ -310,5 +351,11 @@ namespace Obrinix.Common
         /// データベース読込エラー
         /// </summary>
         DBERRORCODE_SQLITE_ERROR = 7,
+
+        /// <summary>
+        /// Names the EPG database callers use for success and failure.
+        /// </summary>
+        ERROR_CODE_NONE = ERR_SUCCESS,
+        ERROR_CODE1 = ERR_FAILURE,
     };
 }

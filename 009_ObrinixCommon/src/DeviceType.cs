@@ -18,12 +18,28 @@ namespace Obrinix.Common
         DeviceTypePcDlna = 8,
         DeviceTypePcRemocon = 9,
         DeviceTypeUnknown = 10,
+        BDR = Bdr,
+        BD_RECORDER = Bdr,
+        HDD = Local,
+        LocalHdd = Local,
+        WA = 20,
+        HIKARI_TV = 21,
+        P_CODE = 22,
+        TV = 23,
+        Public = 24,
+        Network = 25,
+        UsbHdd = 26,
+        Wss = 27,
+        ObrinixCm1 = 28,
+        Sights = 29,
+        DISC = 30,
+        MEDIASERVER = 31,
+        DMSSERVER = 32,
+        LocalRecorder = 33,
 
         nasne = Nvr,
 
         SonyBdrRegius = Bdr,
-
-        BDR = Bdr,
 
         SonyBdrRegiusOldmodel = NonSupportBdr,
 

@@ -225,6 +225,10 @@ namespace Obrinix.Common
         /// </summary>
         SystemSuspendError = 43,
 
+        /// <summary>
+        /// 再生中
+        /// </summary>
+        PLAYING = Play,
         Playing = Play,
 
         Paused = Pause,

@@ -45,6 +45,10 @@ namespace Obrinix.Common
         /// BD-R
         /// </summary>
         BdrAVC = 500,
+        /// <summary>
+        /// 最高画質(DR)
+        /// </summary>
+        HighLast = DR,
 
         /// <summary>
         /// DR (DRなしと同じ)

@@ -31,6 +31,33 @@ namespace Obrinix.Common.Move
         Faster = 3,
 
         /// <summary>
+        /// 本編(メインストリーム)のまま
+        /// </summary>
+        MAIN = Through,
+
+        /// <summary>
+        /// 代替ストリーム(2Mbps)へ変換
+        /// </summary>
+        SURROGATE = 10,
+
+        /// <summary>
+        /// 可変ビットレートで変換
+        /// </summary>
+        VBR = 11,
+
+        /// <summary>
+        /// ディスク書き込みの標準変換
+        /// </summary>
+        UMF = 12,
+
+        /// <summary>
+        /// MPEG-2 へ変換
+        /// </summary>
+        MPEG2 = 13,
+        /// <summary>
+        /// TSで転送 (パススルー)
+        /// </summary>
+        Tp = Through,
         /// 自動 (変換しない、パススルーと同じ)
         /// </summary>
         Auto = Through,

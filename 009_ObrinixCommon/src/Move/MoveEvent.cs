@@ -62,6 +62,20 @@ namespace Obrinix.Common.Move
         /// <summary>データベースアクセスエラー</summary>
         DBAccessError = 18,
 
+        /// <summary>
+        /// 完了
+        /// </summary>
+        COMPLETE = Done,
+
+        /// <summary>
+        /// エラー
+        /// </summary>
+        ERROR = Error,
+
+        /// <summary>
+        /// 前のムーブのエラーで中止された
+        /// </summary>
+        MoveCanceled = 50,
         Timeout = TimeOutError,
 
         WLANSecurityOpen = UnsecuredNetworkError,

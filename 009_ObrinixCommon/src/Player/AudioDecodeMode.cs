@@ -13,6 +13,10 @@ namespace Obrinix.Common.Player
         /// デコードしない
         /// </summary>
         Aac = 1,
+        /// <summary>
+        /// マルチチャンネルをミックスダウン(デコードして再生)
+        /// </summary>
+        MultichMixdown = Pcm,
 
         /// <summary>
         /// 5.1ch サラウンドで再生

@@ -21,6 +21,23 @@ namespace Obrinix.Common.Player
         AirQuality = High,
 
         /// <summary>
+        /// 低品質
+        /// </summary>
+        LOW = Low,
+
+        /// <summary>
+        /// モバイル向け (低品質と同じ)
+        /// </summary>
+        MOBILE = Low,
+
+        /// <summary>
+        /// 中品質
+        /// </summary>
+        MidQuality = 2,
+        /// <summary>
+        /// 標準 (移動・複製の既定: 放送画質と同じ)
+        /// </summary>
+        Normal = High,
         /// 本編 (高品質と同じ)
         /// </summary>
         Main = High,

@@ -14,6 +14,10 @@ namespace Obrinix.Common.Player
         /// DXVAでデコード
         /// </summary>
         Dxva = 1,
+        /// <summary>
+        /// ソフトウェアでデコード
+        /// </summary>
+        Software = Soft,
 
         /// <summary>
         /// DXVA オン (Dxvaと同じ)

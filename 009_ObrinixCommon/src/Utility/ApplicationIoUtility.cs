@@ -3,12 +3,14 @@ using System.IO;
 namespace Obrinix.Common.Utility
 {
     /// <summary>
-    /// Base of the classes that keep files in the program's data folders: raises events like
-    /// EventRaiserBase and creates and deletes those folders.
+    /// File system helpers of the classes that keep files under the application's data folder;
+    /// those classes also raise events, like EventRaiserBase.
     /// </summary>
-    public abstract class ApplicationIoUtility : EventRaiserBase
+    public class ApplicationIoUtility : EventRaiserBase
     {
-        /// <summary>Creates the folder (and any missing parents) if it doesn't exist yet.</summary>
+        /// <summary>
+        /// Creates the folder (and any missing parents) if it doesn't exist yet.
+        /// </summary>
         protected static void CreateDirectory(string path)
         {
             if (!Directory.Exists(path))
@@ -17,7 +19,9 @@ namespace Obrinix.Common.Utility
             }
         }
 
-        /// <summary>Deletes the folder with everything in it; a missing folder is no error.</summary>
+        /// <summary>
+        /// Deletes the folder with everything in it; a missing folder is left as it is.
+        /// </summary>
         public static void DeleteDirectory(string path)
         {
             if (Directory.Exists(path))
