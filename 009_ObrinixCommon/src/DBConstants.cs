@@ -102,6 +102,10 @@ namespace Obrinix.Common
         UHFDTl,
         スカパー,
         民放BS,
+
+        BShi = BS,
+
+        ip = 1000,
     };
 
     /*

@@ -38,5 +38,33 @@ namespace Obrinix.Common.Player
         /// 標準 (移動・複製の既定: 放送画質と同じ)
         /// </summary>
         Normal = High,
+        /// 本編 (高品質と同じ)
+        /// </summary>
+        Main = High,
+
+        /// <summary>
+        /// モバイル (低品質と同じ)
+        /// </summary>
+        Mobile = Low,
+
+        /// <summary>
+        /// 自動 (高品質と同じ)
+        /// </summary>
+        Auto = High,
+
+        /// <summary>
+        /// 既定 (高品質と同じ)
+        /// </summary>
+        Default = High,
+
+        /// <summary>
+        /// 指定なし (高品質と同じ)
+        /// </summary>
+        None = High,
+
+        /// <summary>
+        /// 本編画質 (高品質と同じ)
+        /// </summary>
+        Permanently = High,
     }
 }

@@ -18,5 +18,15 @@ namespace Obrinix.Common.Player
         /// ソフトウェアでデコード
         /// </summary>
         Software = Soft,
+
+        /// <summary>
+        /// DXVA オン (Dxvaと同じ)
+        /// </summary>
+        DxvaModeON = Dxva,
+
+        /// <summary>
+        /// DXVA オフ (Softと同じ)
+        /// </summary>
+        DxvaModeOff = Soft,
     }
 }

@@ -94,5 +94,54 @@ namespace Obrinix.Common.Utility
 
             return rs.eventId != 0 ? rs.eventId == r.eventId : rs.startDateTime == r.startDateTime;
         }
+
+        /// <summary>
+        /// Horizontal dots per inch of the screen; 0 where it can't be read.
+        /// </summary>
+        public static double DpiX
+        {
+            get
+            {
+                if (dpiX < 0)
+                {
+                    dpiX = 0;
+                    try
+                    {
+                        IntPtr dc = GetDC(IntPtr.Zero);
+                        if (dc != IntPtr.Zero)
+                        {
+                            dpiX = GetDeviceCaps(dc, LOGPIXELSX);
+                            ReleaseDC(IntPtr.Zero, dc);
+                        }
+                    }
+                    catch (System.Exception)
+                    {
+                    }
+                }
+                return dpiX;
+            }
+        }
+        private static double dpiX = -1;
+        private const int LOGPIXELSX = 88;
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern IntPtr GetDC(IntPtr hWnd);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern int GetDeviceCaps(IntPtr hdc, int index);
+
+        /// <summary>
+        /// True while the program shows its small (mini) window.
+        /// </summary>
+        public static bool IsMiniMode { get; set; }
+
+        /// <summary>
+        /// Buffer the player gives a live channel's stream, in MB.
+        /// </summary>
+        public static uint LiveStreamDataBufferSizeMB = 8;
+
     }
 }

@@ -38,5 +38,10 @@ namespace Obrinix.Common.Utility
 
         /// <summary>The window that shows the WB panel</summary>
         GuideWindow = 1100,
+        TV = TVPlugin,
+
+        Main = 1000,
+
+        Miracast = 1001,
     }
 }
