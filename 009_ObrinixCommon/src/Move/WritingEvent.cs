@@ -303,7 +303,7 @@ namespace Obrinix.Common.Move
 
         COMPLETED_WRITECHECKING = 1009,
 
-        Canceled = 1010,
+        Canceled = Cancelled,
 
         Complete = 1011,
 
