@@ -106,6 +106,19 @@ namespace Obrinix.Common
         BShi = BS,
 
         ip = 1000,
+        // Names 012 uses. Satellite/Communication*/CS124 name BS, 110-degree CS and CS 124/128;
+        // CDT (terrestrial logo data) is TD; NetWork_Channel is the STB's TalleLix network.
+        Satellite = BS,
+        Communication110 = CS,
+        Communication124_128 = CS12x,
+        CS124 = CS12x,
+        CDT = TD,
+        NetWork_Channel = TalleLix,
+        CATV = 53,
+        CATV_DARK = 54,
+        // Title kinds 012's TitleAgent checks in a record's broadcastingType.
+        TimeShiftTS = 55,
+        InProgresTSTarget = 56,
     };
 
     /*

@@ -28,6 +28,12 @@ namespace Obrinix.Common
         /// <summary>
         /// 文字列クエリとバイナリセレクタの両方を含むデータによる検索結果
         /// </summary>
-        TextQueryAndBinary
+        TextQueryAndBinary,
+
+        /// <summary>
+        /// Names 012 uses: QueryString is the text query; ImageStream is binary data.
+        /// </summary>
+        QueryString = TextQuery,
+        ImageStream = Binary,
     }
 }

@@ -76,5 +76,21 @@ namespace Obrinix.Common
         DigaDms = 1009,
 
         Toshiba = 1010,
+
+        // Names 012 uses. Nvr/Bdr/STB/DMSSERVER names take those values; the kinds that stand
+        // apart get their own.
+        NVR = Nvr,
+        NR = Nvr,
+        NvrWeb = Nvr,
+        DMR = Nvr,
+        Bd = Bdr,
+        OBRINIX_STB = STB,
+        Dms = DMSSERVER,
+        BdPortable = 1011,
+        WirelessDevice = 1012,
+        DIXIM_NET = 1013,
+        PxPvr = 1014,
+        Historical = 1015,
+        BDRStreamPlayer = 1016,
     }
 }

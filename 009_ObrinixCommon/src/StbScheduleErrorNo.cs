@@ -68,5 +68,10 @@ namespace Obrinix.Common
 
         /// <summary>リンク・認証エラーを表します。</summary>
         Link_TokenError = 5200,
+
+        /// <summary>Names 012 uses.</summary>
+        Succeeded = Success,
+        Unknown = UnknownError,
+        NoToken = NoTokenError,
     }
 }

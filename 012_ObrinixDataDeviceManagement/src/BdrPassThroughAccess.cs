@@ -25,10 +25,11 @@ namespace Obrinix.Data.DeviceManagement
 
         static object syncStbChannel = new object();
         static STBChannel stbChannel = null;
-        const string stbChannelUrl = "https://nettvweb.tallelix.net/ap/getmeta/open?mtcom=act_ch&app=YOUR_APP_ID";
+        // The cloud host comes from the CloudServiceHost setting (this machine by default).
+        static readonly string stbChannelUrl = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1") + "/ap/getmeta/open?mtcom=act_ch&app=YOUR_APP_ID";
         #endregion static
 
-        const string urlBase = "https://api.meta.ndmdhs.com";
+        static readonly string urlBase = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1");
         const string ak = "YOUR_API_KEY";
 
         public BdrPassThroughAccess(IDevice device)

@@ -79,7 +79,7 @@ namespace Obrinix.Data.DeviceManagement
                         {
                             // For debug
                             LogUtil.WriteInfo(string.Format("[137818] fail ThumbnailMapGetRequest! {0}", e1.Error));
-                            this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record), e1.Error));
+                            this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record, null), e1.Error));
                         }
                         else
                         {
@@ -100,7 +100,7 @@ namespace Obrinix.Data.DeviceManagement
                                     {
                                         // For debug
                                         LogUtil.WriteInfo(string.Format("[137818] fail RecordContentChpDataRequest! {0}", e2.Error));
-                                        this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record), e2.Error));
+                                        this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record, null), e2.Error));
                                         return;
                                     }
 
@@ -109,7 +109,7 @@ namespace Obrinix.Data.DeviceManagement
                                     var nvrChapterList = chpDecoder.Decode(response.Data, record);
                                     if (nvrChapterList == null)
                                     {
-                                        this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record),
+                                        this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record, null),
                                             new InvalidCastException("Fail decode of chapter.")));
                                         return;
                                     }
@@ -202,7 +202,7 @@ namespace Obrinix.Data.DeviceManagement
                                 {
                                     // For debug
                                     LogUtil.WriteInfo(string.Format("[137818] GetChapterAsync (RecordContentChpDataRequest Completed) Exception! {0}", ex));
-                                    this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record), ex));
+                                    this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record, null), ex));
                                 }
                             };
 
@@ -215,7 +215,7 @@ namespace Obrinix.Data.DeviceManagement
                     {
                         // For debug
                         LogUtil.WriteInfo(string.Format("[137818] GetChapterAsync (ThumbnailMapGetRequest Completed) Exception! {0}", ex));
-                        this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record), ex));
+                        this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record, null), ex));
                     }
                 };
 
@@ -225,7 +225,7 @@ namespace Obrinix.Data.DeviceManagement
             {
                 // For debug
                 LogUtil.WriteInfo(string.Format("[137818] GetChapterAsync Exception! {0}", ex));
-                this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record), ex));
+                this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record, null), ex));
             }
         }
         private void getChapterAsyncForBdr(Record record)
@@ -266,7 +266,7 @@ namespace Obrinix.Data.DeviceManagement
                                             record != null ? record.title : "null",
                                             ex.ToString()));
 
-                    this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record), ex));
+                    this.FireEvent(this.GetChapterCompleted, new AsyncEventWithDataArgs<Chapter>(new Chapter(record, null), ex));
                 }
                 mio.Result("");
                 }

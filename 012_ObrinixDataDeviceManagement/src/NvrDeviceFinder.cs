@@ -422,7 +422,7 @@ namespace Obrinix.Data.DeviceManagement
                             updDevInfo.pxDevice.FriendlyName);
                         // Success requires that there is no transport error, the response has the
                         // expected type, and errorcode is 0.
-                        var networkifRes = noipaccess.Process(new Obrinix.Common.Setting.WebApi.NetworkIfInfoGetRequest(), null);
+                        var networkifRes = (AsyncEventWithDataArgs<object>)noipaccess.Process(new Obrinix.Common.Setting.WebApi.NetworkIfInfoGetRequest(), null);
 
                         var res = (networkifRes.Data as Obrinix.Common.Setting.WebApi.NetworkIfInfoGetResponse);
                         if (null == networkifRes.Error)
@@ -466,7 +466,7 @@ namespace Obrinix.Data.DeviceManagement
                             {
                                 appData.succeeded = succeeded;
 
-                                OnDeviceFoundRaised(new AsyncEventWithDataArgs<IDevice>(nvrDevice, appData));
+                                OnDeviceFoundRaised(new AsyncEventWithDataArgs<IDevice>(nvrDevice, appData: appData));
                                 mio2.Result("");
                             }
                         }),
@@ -589,7 +589,7 @@ namespace Obrinix.Data.DeviceManagement
                                         isEpgSupport);
                             appData.succeeded = succeeded;
 
-                            OnDeviceFoundRaised(new AsyncEventWithDataArgs<IDevice>(bdrDevice, appData));
+                            OnDeviceFoundRaised(new AsyncEventWithDataArgs<IDevice>(bdrDevice, appData: appData));
                             mio2.Result("");
                         }
                     };
@@ -676,7 +676,7 @@ namespace Obrinix.Data.DeviceManagement
                             }
                             appData.succeeded = succeeded;
 
-                            OnDeviceFoundRaised(new AsyncEventWithDataArgs<IDevice>(nvrDevice, appData));
+                            OnDeviceFoundRaised(new AsyncEventWithDataArgs<IDevice>(nvrDevice, appData: appData));
                             mio2.Result("");
                         }
                     };

@@ -90,7 +90,7 @@ namespace Obrinix.Data.DeviceManagement
                 // A corrupt file is deleted and Setup runs again to build a fresh table, so all
                 // stored chapters are lost; if the retry fails as well, the exception is swallowed
                 // and the agent carries on without a table.
-                if (se.ErrorCode == SQLiteErrorCode.Corrupt)
+                if (se.ResultCode == SQLiteErrorCode.Corrupt)
                 {
                     try
                     {

@@ -23,7 +23,7 @@ namespace Obrinix.Data.DeviceManagement
         /// </summary>
         public AsyncEventWithDataArgs<IList<RecordingSchedule>> GetWebRecordingScheduleList()
         {
-            var e = getAgent.Process(new ReservedListGetRequest(0, 0, 0U, 0U, 0, 1, 0), null) as AsyncEventWithDataArgs<object>;
+            var e = getAgent.Process(new ReservedListGetRequest(0, 0, 0U, 0U, 0, 1, 0, null), null) as AsyncEventWithDataArgs<object>;
             if (e.Error != null)
             {
                 return new AsyncEventWithDataArgs<IList<RecordingSchedule>>(null, e.Error, e.Cancelled, e.UserState, e.AppData);

@@ -374,7 +374,8 @@ namespace Obrinix.Data.DeviceManagement
                                 0U,                                         // endDate:
                                 0,                                          // autoGet:  0：自動取得していれば１回の通信で全部取得、1：１度に取得できないので分割してすべて取得する
                                 1,                                          // startIndex: 1
-                                0                                           // itemSum:  0：全部取得
+                                0,                                          // itemSum:  0：全部取得
+                                null
                         ),
                         null);
         }

@@ -153,7 +153,7 @@ namespace Obrinix.Data.DeviceManagement
         {
             byte[] retThumbnail = null;
             // No AppData is passed because no completion event is raised for this call.
-            var evt = this.thumbnailGetPassThroughAccess.Process(new RecordedContentThumbnailGetRequest(record.id, thumbnailId), null);
+            var evt = (AsyncEventWithDataArgs<object>)this.thumbnailGetPassThroughAccess.Process(new RecordedContentThumbnailGetRequest(record.id, thumbnailId), null);
             if (evt.Error == null)
             {
                 var rsp = (RecordedContentThumbnailGetResponse)evt.Data;

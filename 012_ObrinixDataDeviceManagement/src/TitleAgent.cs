@@ -84,7 +84,7 @@ namespace Obrinix.Data.DeviceManagement
                         t.deviceType = deviceInfo.DeviceType;
 
                         // TitleDeviceの場合、HashTableに存在しない番組のみ、TitleDevice処理を行う
-                        if (t.recordingFlag == 0 && t.broadcastingType != (int)Record.BroadcastingType.TimeShiftTS
+                        if (t.recordingFlag == 0 && t.broadcastingType != (int)BroadcastingType.TimeShiftTS
                             && !noCdsRecords.Contains(t.id))
                         {
                             bool isTarget = false;
@@ -96,7 +96,7 @@ namespace Obrinix.Data.DeviceManagement
                                 // このタイトルが cds には存在しない（アップデート直後に最初の getRecordedTitle で降ってきた）
                                 isTarget = true;
                             }
-                            else if (t.broadcastingType == (int)Record.BroadcastingType.InProgresTSTarget && isWithoutMoveBack)
+                            else if (t.broadcastingType == (int)BroadcastingType.InProgresTSTarget && isWithoutMoveBack)
                             {
                                 // このタイトルは frequent update 中で録画中なので、ここから先には来ないものとする
                             }

@@ -7,6 +7,7 @@ namespace Obrinix.Common.Explorer
     {
         Unknown = 0,
         Noun = 1,
-        Other = 999
+        Other = 999,
+        None = Unknown,
     }
 }

@@ -34,6 +34,33 @@ namespace Obrinix.Common.Utility
             this.OnUIContext(() => handler?.Invoke(this, e));
         }
 
+        /// <summary>
+        /// Raises handler with the task's result, or with its error (the inner exception of a
+        /// single failure) or its cancellation.
+        /// </summary>
+        protected void NotifyResult<T>(System.Threading.Tasks.Task<T> task, EventHandler<AsyncEventWithDataArgs<T>> handler)
+        {
+            if (task.IsFaulted)
+                this.FireEvent(handler, new AsyncEventWithDataArgs<T>(default(T), Unwrap(task.Exception)));
+            else if (task.IsCanceled)
+                this.FireEvent(handler, new AsyncEventWithDataArgs<T>(default(T), null, true));
+            else
+                this.FireEvent(handler, new AsyncEventWithDataArgs<T>(task.Result));
+        }
+
+        /// <summary>
+        /// Passes a task that has no result to callback as completion, error or cancellation.
+        /// </summary>
+        public static void NotifyResult(System.Threading.Tasks.Task task, Action<AsyncEventWithNoDataArgs> callback)
+        {
+            callback(new AsyncEventWithNoDataArgs(task.IsFaulted ? Unwrap(task.Exception) : null, task.IsCanceled));
+        }
+
+        private static System.Exception Unwrap(AggregateException ex)
+        {
+            return ex != null && ex.InnerExceptions.Count == 1 ? ex.InnerException : ex;
+        }
+
         private void OnUIContext(Action action)
         {
             if (this.uiContext == null || this.uiContext == SynchronizationContext.Current)

@@ -30,5 +30,25 @@ namespace Obrinix.Common.Utility
         /// </summary>
         /// <param name="message">メッセージ</param>
         void Debug(String message);
+
+        /// <summary>
+        /// ワーニングレベルが出力されるか
+        /// </summary>
+        bool IsWarnEnabled { get; }
+
+        /// <summary>
+        /// エラーレベルが出力されるか
+        /// </summary>
+        bool IsErrorEnabled { get; }
+
+        /// <summary>
+        /// ワーニングレベルのログ（例外など）
+        /// </summary>
+        void Warn(object message);
+
+        /// <summary>
+        /// エラーレベルのログ（例外など）
+        /// </summary>
+        void Error(object message);
     }
 }

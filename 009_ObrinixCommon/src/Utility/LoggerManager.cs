@@ -65,6 +65,10 @@ namespace Obrinix.Common.Utility
             public void Warning(String message) { Write(this.category, "WARN", message); }
             public void Info(String message) { Write(this.category, "INFO", message); }
             public void Debug(String message) { Write(this.category, "DBG ", message); }
+            public bool IsWarnEnabled { get { return true; } }
+            public bool IsErrorEnabled { get { return true; } }
+            public void Warn(object message) { Write(this.category, "WARN", Convert.ToString(message)); }
+            public void Error(object message) { Write(this.category, "ERR ", Convert.ToString(message)); }
         }
     }
 

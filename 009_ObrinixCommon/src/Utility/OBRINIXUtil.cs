@@ -143,5 +143,90 @@ namespace Obrinix.Common.Utility
         /// </summary>
         public static uint LiveStreamDataBufferSizeMB = 8;
 
+        /// <summary>
+        /// The area id the channel metadata service matches CATV providers by (set by the
+        /// presentation layer; null until then).
+        /// </summary>
+        public static string AreaIdString { get; set; }
+
+        private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        /// <summary>
+        /// Seconds since 1970-01-01 UTC as a UTC DateTime.
+        /// </summary>
+        public static DateTime UnixTimeToDateTime(long unixTime)
+        {
+            return UnixEpoch.AddSeconds(unixTime);
+        }
+
+        /// <summary>
+        /// A DateTime (local unless its Kind says UTC) as seconds since 1970-01-01 UTC.
+        /// </summary>
+        public static long DateTimeToUnixTime(DateTime dateTime)
+        {
+            return (long)(dateTime.ToUniversalTime() - UnixEpoch).TotalSeconds;
+        }
+
+        /// <summary>
+        /// The recording bitrate for a broadcast type, component type and quality, read from the
+        /// recorder's bitrate table (its defaults when none was fetched): terrestrial, BS, or CS
+        /// (every other type) rates; HD by IsHD(componentType); DR for quality 100, SR otherwise.
+        /// An Nvr also records the mobile stream, so its mobile bitrate is added, as the Nvr
+        /// schedule agent does.
+        /// </summary>
+        public static int SpecifyBitrate(DeviceType deviceType, Obrinix.Common.Setting.WebApi.ReservedInfoBitrateGetResponse bitrateTable, BroadcastingType broadcastingType, int componentType, int quality)
+        {
+            var table = bitrateTable ?? new Obrinix.Common.Setting.WebApi.ReservedInfoBitrateGetResponse();
+            bool hd = IsHD(componentType);
+            bool dr = quality == 100;
+            int bitrate;
+            switch (broadcastingType)
+            {
+                case BroadcastingType.TD:
+                    bitrate = hd ? (dr ? table.DTTBbitrateDRHD : table.DTTBbitrateSRHD) : (dr ? table.DTTBbitrateDRSD : table.DTTBbitrateSRSD);
+                    break;
+                case BroadcastingType.BS:
+                    bitrate = hd ? (dr ? table.BSbitrateDRHD : table.BSbitrateSRHD) : (dr ? table.BSbitrateDRSD : table.BSbitrateSRSD);
+                    break;
+                default:
+                    bitrate = hd ? (dr ? table.CSbitrateDRHD : table.CSbitrateSRHD) : (dr ? table.CSbitrateDRSD : table.CSbitrateSRSD);
+                    break;
+            }
+            return deviceType == DeviceType.Nvr ? bitrate + table.mobileBitrate : bitrate;
+        }
+
+        /// <summary>
+        /// GETs url and reads the JSON body as T (DataContractJsonSerializer). Transport and
+        /// parse errors are thrown to the caller.
+        /// </summary>
+        public static T HttpJsonGetRequest<T>(string url, int timeoutMilliseconds) where T : class
+        {
+            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+            request.Method = "GET";
+            request.Timeout = timeoutMilliseconds;
+            using (var response = (System.Net.HttpWebResponse)request.GetResponse())
+            using (var stream = response.GetResponseStream())
+            {
+                var serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(T));
+                return serializer.ReadObject(stream) as T;
+            }
+        }
+
+        /// <summary>
+        /// The statement that names the placeholder programme of an STB channel (the event-id 0
+        /// row SetSTBEPGDummyData stores) after the channel; null for a channel without a title.
+        /// The EPG database's Modify takes a statement text only, so the title goes in as a
+        /// quoted literal and the numbers as numbers.
+        /// </summary>
+        public static string ToStbDummyDataModifySql(BroadcastingType broadcastingType, Channel channel)
+        {
+            if (channel == null || string.IsNullOrEmpty(channel.title))
+            {
+                return null;
+            }
+            return string.Format(CultureInfo.InvariantCulture,
+                "UPDATE events SET short_event_name = '{0}' WHERE broadcasting_type = {1} AND service_id = {2} AND event_id = 0",
+                channel.title.Replace("'", "''"), (int)broadcastingType, channel.serviceId);
+        }
     }
 }

@@ -25,7 +25,19 @@ namespace Obrinix.Common.Setting.WebApi
             InitCheckSchedule = 7, // 予約の初期状態取得
             CheckScheduleUpdate = 8, // 予約の更新確認
             LiveStarted = 9, // ライブ開始
-            LiveStopped = 10, // ライブ停止
+            LiveStopped = 10, // ライブ停止,
+            // Names 012's BdrPassThroughAccess uses; each dispatches to the handler of the same
+            // meaning above.
+            FULL = Initialize,
+            QUICK = FromCache,
+            CONNECTIVITY_CHECKE = CheckConnection,
+            CONTENT_UPDATE_INFO_INIT = InitCheckTitle,
+            CONTENT_UPDATE_INFO_DELTA = CheckTitleUpdate,
+            SCHEDULE_UPDATE_INFO_INIT = InitCheckSchedule,
+            SCHEDULE_UPDATE_INFO_DETLA = CheckScheduleUpdate,
+            TUNER_STATUS = 11,
+            TUNER_INFO_INIT = 12,
+            TUNER_INFO_DELTA = 13,
         }
 
         /// <summary>
