@@ -47,9 +47,11 @@ namespace Obrinix.Tests.DeviceManagement
                 finder.CancelAsyncFind();
             }
             // The stand-in answers the network recorder's Web API but does not carry that
-            // recorder's model name, which is what classifies a device as one; mark it as such.
-            recorder.GetType().GetField("obrinixDeviceType", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(recorder, DeviceType.Nvr);
+            // recorder's model name, which is what classifies a device as one; mark it as such
+            // and let the device work out that kind's capabilities again.
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            recorder.GetType().GetField("obrinixDeviceType", flags).SetValue(recorder, DeviceType.Nvr);
+            recorder.GetType().GetMethod("initProperties", flags).Invoke(recorder, null);
             var device = new NvrDevice(recorder);
             // The MAC address the recorder reports, as the finder passes it on (the stand-in SDK
             // does not resolve addresses).
@@ -66,6 +68,29 @@ namespace Obrinix.Tests.DeviceManagement
                 var result = device.TitleAgent.GetWebTitleList(100);
                 Assert.Null(result.Error);
                 Assert.Contains(result.Data, r => r.title == "Mystery Drama #4");
+            }
+        }
+
+        [Fact]
+        public void RecordingScheduleAgent_AddsAndDeletesAReservation()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).RecordingScheduleAgent;
+
+                var created = new ManualResetEventSlim();
+                AsyncEventWithDataArgs<Obrinix.Common.Setting.WebApi.ReservedInfoCreateResponse> result = null;
+                agent.Created += (s, e) => { result = e; created.Set(); };
+                string start = DateTime.Today.AddDays(1).AddHours(21).ToString("yyyy-MM-ddTHH:mm:sszzz");
+                agent.CreateAsync(new Obrinix.Common.Setting.WebApi.ReservedInfoCreateRequest("Quiz Night", start, 3600, "", 100, 2, 1032, 201, 0, 0, 0, 0, null));
+                Assert.True(created.Wait(TimeSpan.FromSeconds(10)), "no Created event");
+                Assert.Null(result.Error);
+                Assert.Contains(agent.GetWebRecordingScheduleList().Data, r => r.title == "Quiz Night" && r.serviceId == 1032);
+
+                var id = server.Reservations.Single(r => (string)r["title"] == "Quiz Night")["id"].ToString();
+                var deleted = agent.Delete(new Obrinix.Common.Setting.WebApi.ReservedInfoDeleteRequest(id, 0, null));
+                Assert.Null(deleted.Error);
+                Assert.DoesNotContain(agent.GetWebRecordingScheduleList().Data, r => r.title == "Quiz Night");
             }
         }
     }
