@@ -93,5 +93,22 @@ namespace Obrinix.Tests.DeviceManagement
                 Assert.DoesNotContain(agent.GetWebRecordingScheduleList().Data, r => r.title == "Quiz Night");
             }
         }
+
+        [Fact]
+        public void ChannelAgent_ListsTheRecordersBsChannels()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).BSChannelAgent;
+                var channels = new List<Channel>();
+                var completed = new ManualResetEventSlim();
+                agent.Updated += (s, e) => { if (e.Data != null) channels.AddRange(e.Data); };
+                agent.Completed += (s, e) => completed.Set();
+                agent.GetAsync();
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "no Completed event");
+                Assert.Contains(channels, c => c.serviceId == 101 && c.serviceName == "Standin BS");
+                Assert.DoesNotContain(channels, c => c.serviceName == "Standin One");
+            }
+        }
     }
 }
