@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Common;
+using Obrinix.Data;
+using Obrinix.Data.Agent;
+using Obrinix.Data.DeviceManagement;
+using Obrinix.Stubs.Recorder;
+using Xunit;
+
+namespace Obrinix.Tests.DeviceManagement
+{
+    public class DeviceManagementTests
+    {
+        public DeviceManagementTests()
+        {
+            TestFolders.Use();
+            // No UI thread here: what the agents post to the UI context runs at once.
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        /// <summary>The stand-in recorder as the device finder reports it, wrapped as 012 does.</summary>
+        static NvrDevice FindRecorder(RecorderServer server)
+        {
+            IPxDeviceFinder finder = PxDeviceFinderFactory.DeviceFinder;
+            IPxDevice recorder = null;
+            var found = new ManualResetEventSlim();
+            EventHandler<AsyncEventWithDataArgs<IPxDevice>> onUpdated = (s, e) =>
+            {
+                if (e.Data != null && e.Data.IsDMS && e.Data.Udn.Contains("5f1c0a2e"))
+                {
+                    recorder = e.Data;
+                    found.Set();
+                }
+            };
+            finder.Updated += onUpdated;
+            try
+            {
+                Task.Run(() => finder.StartAsyncFind(null)).Wait();
+                Assert.True(found.Wait(TimeSpan.FromSeconds(30)), "recorder not found");
+            }
+            finally
+            {
+                finder.Updated -= onUpdated;
+                finder.CancelAsyncFind();
+            }
+            // The stand-in answers the network recorder's Web API but does not carry that
+            // recorder's model name, which is what classifies a device as one; mark it as such
+            // and let the device work out that kind's capabilities again.
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            recorder.GetType().GetField("obrinixDeviceType", flags).SetValue(recorder, DeviceType.Nvr);
+            recorder.GetType().GetMethod("initProperties", flags).Invoke(recorder, null);
+            var device = new NvrDevice(recorder);
+            // The MAC address the recorder reports, as the finder passes it on (the stand-in SDK
+            // does not resolve addresses).
+            device.UpdateMac(((string)server.Status("networkIfInfoGet")["macAddr"]).Replace(":", string.Empty).ToUpper());
+            return device;
+        }
+
+        [Fact]
+        public void TitleAgent_ListsTheRecordersTitles()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var device = FindRecorder(server);
+                var result = device.TitleAgent.GetWebTitleList(100);
+                Assert.Null(result.Error);
+                Assert.Contains(result.Data, r => r.title == "Mystery Drama #4");
+            }
+        }
+
+        [Fact]
+        public void RecordingScheduleAgent_AddsAndDeletesAReservation()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).RecordingScheduleAgent;
+
+                var created = new ManualResetEventSlim();
+                AsyncEventWithDataArgs<Obrinix.Common.Setting.WebApi.ReservedInfoCreateResponse> result = null;
+                agent.Created += (s, e) => { result = e; created.Set(); };
+                string start = DateTime.Today.AddDays(1).AddHours(21).ToString("yyyy-MM-ddTHH:mm:sszzz");
+                agent.CreateAsync(new Obrinix.Common.Setting.WebApi.ReservedInfoCreateRequest("Quiz Night", start, 3600, "", 100, 2, 1032, 201, 0, 0, 0, 0, null));
+                Assert.True(created.Wait(TimeSpan.FromSeconds(10)), "no Created event");
+                Assert.Null(result.Error);
+                Assert.Contains(agent.GetWebRecordingScheduleList().Data, r => r.title == "Quiz Night" && r.serviceId == 1032);
+
+                var id = server.Reservations.Single(r => (string)r["title"] == "Quiz Night")["id"].ToString();
+                var deleted = agent.Delete(new Obrinix.Common.Setting.WebApi.ReservedInfoDeleteRequest(id, 0, null));
+                Assert.Null(deleted.Error);
+                Assert.DoesNotContain(agent.GetWebRecordingScheduleList().Data, r => r.title == "Quiz Night");
+            }
+        }
+
+        [Fact]
+        public void ChannelAgent_ListsTheRecordersBsChannels()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).BSChannelAgent;
+                var channels = new List<Channel>();
+                var completed = new ManualResetEventSlim();
+                agent.Updated += (s, e) => { if (e.Data != null) channels.AddRange(e.Data); };
+                agent.Completed += (s, e) => completed.Set();
+                agent.GetAsync();
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "no Completed event");
+                Assert.Contains(channels, c => c.serviceId == 101 && c.serviceName == "Standin BS");
+                Assert.DoesNotContain(channels, c => c.serviceName == "Standin One");
+            }
+        }
+    }
+}
