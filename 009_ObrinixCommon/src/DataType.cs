@@ -30,5 +30,11 @@ namespace Obrinix.Common
         /// </summary>
         TextQueryAndBinary,
         FILE = 5,
+
+        /// <summary>
+        /// Names 012 uses: QueryString is the text query; ImageStream is binary data.
+        /// </summary>
+        QueryString = TextQuery,
+        ImageStream = Binary,
     }
 }

@@ -50,7 +50,6 @@ namespace Obrinix.Common
         DeviceTypePSSlave = 2004,
         DeviceTypeSmartPad = 2005,
         DeviceTypeSmartPhone = 2006,
-        Dms = 2007,
         EXT_REC = 2008,
         NICO = 2009,
         NT99510_DEVELOP_BOARD = 2010,
@@ -77,5 +76,61 @@ namespace Obrinix.Common
         TypeSVRS = 2031,
         Virtual = 2032,
         BCAS = 2034,
+
+        nasne = Nvr,
+
+        SonyBdrRegius = Bdr,
+
+        SonyBdrRegiusOldmodel = NonSupportBdr,
+
+        DLNA = NonSupportNetworkDms,
+
+        PcTvStreamCruiserForTV = STB,
+
+        DLNARenderer = Renderer,
+
+        Unknown = DeviceTypeUnknown,
+
+        LocalMedia = Local,
+
+        LocalShareMedia = LocalDms,
+
+        Database = 1000,
+
+        Pisee = 1001,
+
+        LocalCardInternal = 1002,
+
+        RECORDER = 1003,
+
+        REC0 = 1004,
+
+        ZBT90 = 1005,
+
+        Transcoder = 1006,
+
+        ZmpTranscoder = 1007,
+
+        Diga = 1008,
+
+        DigaDms = 1009,
+
+        Toshiba = 1010,
+
+        // Names 012 uses. Nvr/Bdr/STB/DMSSERVER names take those values; the kinds that stand
+        // apart get their own.
+        NVR = Nvr,
+        NR = Nvr,
+        NvrWeb = Nvr,
+        DMR = Nvr,
+        Bd = Bdr,
+        OBRINIX_STB = STB,
+        Dms = DMSSERVER,
+        BdPortable = 1011,
+        WirelessDevice = 1012,
+        DIXIM_NET = 1013,
+        PxPvr = 1014,
+        Historical = 1015,
+        BDRStreamPlayer = 1016,
     }
 }

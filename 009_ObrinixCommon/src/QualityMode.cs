@@ -49,5 +49,25 @@ namespace Obrinix.Common
         /// 最高画質(DR)
         /// </summary>
         HighLast = DR,
+
+        /// <summary>
+        /// DR (DRなしと同じ)
+        /// </summary>
+        DIRECT = DR,
+
+        /// <summary>
+        /// 指定なし (DRと同じ)
+        /// </summary>
+        None = DR,
+
+        /// <summary>
+        /// DR の解像度で再生 (DRと同じ)
+        /// </summary>
+        Resolution480 = DR,
+
+        /// <summary>
+        /// 3倍の解像度で再生 (3倍以下と同じ)
+        /// </summary>
+        Resolution5MP = Three,
     }
 }

@@ -4,15 +4,11 @@ namespace Obrinix.Data.DeviceManagement
     using System.Collections.Generic;
     using System.Linq;
     using Obrinix.Common;
-    using Obrinix.Common.ConsoleLogger;
-    using Obrinix.Common.HttpClient;
-    using Obrinix.Common.Service.HttpKeepAlive;
     using Obrinix.Common.Setting;
     using Obrinix.Common.Setting.WebApi;
     using Obrinix.Common.Utility;
     using Obrinix.Data.Agent;
-    using Obrinix.Data.Interface;
-    sealed class NvrWebRecordingScheduleAgent : EventRaiserBase, IRecordingScheduleAgent
+    sealed partial class NvrWebRecordingScheduleAgent : EventRaiserBase, IRecordingScheduleAgent
     {
         static ReservedInfoBitrateGetResponse bitrateTable;
 
@@ -378,7 +374,8 @@ namespace Obrinix.Data.DeviceManagement
                                 0U,                                         // endDate:
                                 0,                                          // autoGet:  0：自動取得していれば１回の通信で全部取得、1：１度に取得できないので分割してすべて取得する
                                 1,                                          // startIndex: 1
-                                0                                           // itemSum:  0：全部取得
+                                0,                                          // itemSum:  0：全部取得
+                                null
                         ),
                         null);
         }

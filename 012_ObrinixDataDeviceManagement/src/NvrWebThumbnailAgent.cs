@@ -7,15 +7,9 @@ using System.Windows.Threading;
 using System.IO;
 
 using Obrinix.Common.Utility;
-using Obrinix.Common.Thread;
 using Obrinix.Common.Setting;
-using Obrinix.Common.Extension;
 
 using Obrinix.Common;
-using Obrinix.Common.Policy;
-using Obrinix.Common.Setting.ComponentModel;
-using Obrinix.Common.Setting.ServiceModel;
-using Obrinix.Common.TransmissionControl;
 using Obrinix.Common.Setting.WebApi;
 
 namespace Obrinix.Data.DeviceManagement
@@ -159,7 +153,7 @@ namespace Obrinix.Data.DeviceManagement
         {
             byte[] retThumbnail = null;
             // No AppData is passed because no completion event is raised for this call.
-            var evt = this.thumbnailGetPassThroughAccess.Process(new RecordedContentThumbnailGetRequest(record.id, thumbnailId), null);
+            var evt = (AsyncEventWithDataArgs<object>)this.thumbnailGetPassThroughAccess.Process(new RecordedContentThumbnailGetRequest(record.id, thumbnailId), null);
             if (evt.Error == null)
             {
                 var rsp = (RecordedContentThumbnailGetResponse)evt.Data;

@@ -75,6 +75,37 @@ namespace Obrinix.Common.Move
         /// <summary>
         /// 前のムーブのエラーで中止された
         /// </summary>
-        MoveCanceled = 50
+        MoveCanceled = 50,
+        Timeout = TimeOutError,
+
+        WLANSecurityOpen = UnsecuredNetworkError,
+
+        DtcpIpTtl = TtlError,
+
+        DtcpIpTtlDriver = DriverError,
+
+        Communication = NetworkError,
+
+        DeviceStorage = IoError,
+
+        CanTMove = 1000,
+
+        KeyServerCipherKey = 1001,
+
+        KeyServerKeyDB = 1002,
+
+        KeyServerServerConnection = 1003,
+
+        KeyServerServerSetting = 1004,
+
+        KeyServerSize = 1005,
+
+        NetWorkConditionError = 1006,
+
+        NoProperLowBitrateDataExist = 1007,
+
+        OtherCommunication = 1008,
+
+        SizeOver = 1009,
     }
 }

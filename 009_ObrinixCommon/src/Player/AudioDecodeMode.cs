@@ -17,5 +17,10 @@ namespace Obrinix.Common.Player
         /// マルチチャンネルをミックスダウン(デコードして再生)
         /// </summary>
         MultichMixdown = Pcm,
+
+        /// <summary>
+        /// 5.1ch サラウンドで再生
+        /// </summary>
+        Dolby5_1 = 2,
     }
 }

@@ -15,5 +15,11 @@ namespace Obrinix.Common.Player
         Second,
         MainLang = First,
         SubLang = Second,
+
+        Primary = First,
+
+        DefaultLanguage = First,
+
+        SecondLang = Second,
     }
 }

@@ -37,5 +37,16 @@ namespace Obrinix.Common.Utility
         SCHEDULE_ROOT = 2001,
         SCHEDULE_RESERVEDETAIL = 2002,
         SCHEDULE_NVRMANUAL = 2003,
+
+        /// <summary>The window that shows the TV panel; the same window as Main</summary>
+        MainWindow = 1000,
+
+        /// <summary>The window that shows the WB panel</summary>
+        GuideWindow = 1100,
+        TV = TVPlugin,
+
+        Main = 1000,
+
+        Miracast = 1001,
     }
 }

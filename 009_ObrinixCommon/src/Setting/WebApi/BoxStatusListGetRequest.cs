@@ -34,6 +34,18 @@ namespace Obrinix.Common.Setting.WebApi
             UpdateCache_semiStaticCheck = CheckTitleUpdate,
             UpdateCache_UpdateBoxTimer = InitCheckSchedule,
             UpdateCache_checkBoxTimerChanged = CheckScheduleUpdate,
+            // Names 012's BdrPassThroughAccess uses; each dispatches to the handler of the same
+            // meaning above.
+            FULL = Initialize,
+            QUICK = FromCache,
+            CONNECTIVITY_CHECKE = CheckConnection,
+            CONTENT_UPDATE_INFO_INIT = InitCheckTitle,
+            CONTENT_UPDATE_INFO_DELTA = CheckTitleUpdate,
+            SCHEDULE_UPDATE_INFO_INIT = InitCheckSchedule,
+            SCHEDULE_UPDATE_INFO_DETLA = CheckScheduleUpdate,
+            TUNER_STATUS = 11,
+            TUNER_INFO_INIT = 12,
+            TUNER_INFO_DELTA = 13,
         }
 
         /// <summary>
