@@ -1,6 +1,5 @@
 using Obrinix.Common;
 using Obrinix.Business;
-using Obrinix.Common.Notification;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Common.Setting;
 

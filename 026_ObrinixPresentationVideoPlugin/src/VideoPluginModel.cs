@@ -5,11 +5,8 @@ using Obrinix.Common;
 using Obrinix.Business;
 using Obrinix.Common.Setting;
 using Obrinix.Common.Utility;
-using Obrinix.Common.Notification;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Common.Setting.WebApi;
-using Obrinix.Presentation.BDDVDMoveUI;
-using Obrinix.Presentation.HDDMovePluginUI;
 
 
 namespace Obrinix.Presentation.VideoPlugin

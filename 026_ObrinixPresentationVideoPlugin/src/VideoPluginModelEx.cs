@@ -8,13 +8,11 @@ using System.Linq;
 using System.Windows.Threading;
 
 using Obrinix.Common;
-using Obrinix.Common.DB;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
 
 using Obrinix.Business;
-using Obrinix.Business.Def;
 
 namespace Obrinix.Presentation.VideoPlugin
 {

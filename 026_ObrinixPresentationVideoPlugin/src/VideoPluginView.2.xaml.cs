@@ -8,8 +8,6 @@ using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.UISharedControl;
 
 using Obrinix.Presentation.ScheduleDialog;
-using Obrinix.Presentation.VideoPlugin.Properties;
-using Obrinix.Presentation.ComDef.TabService.TabServerProgress;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Collections.Generic;

@@ -16,13 +16,8 @@ using System.Windows.Threading;
 using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
-using Obrinix.Presentation.BDVideoPlugin.View.R2RTM;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.HDDVideoPlugin.View.R2RTM;
-using Obrinix.Presentation.ScheduleDialog.Common;
 using Obrinix.Presentation.UISharedControl;
-using Obrinix.Presentation.VideoPlugin.Common;
-using Obrinix.Presentation.VideoPlugin.View.R2RTM.ClassChange;
 
 namespace Obrinix.Presentation.VideoPlugin
 {

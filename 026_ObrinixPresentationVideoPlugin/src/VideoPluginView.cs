@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Obrinix.Business;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using Obrinix.Common.Telemetry;
 using Obrinix.Presentation.ComDef;

@@ -18,6 +18,7 @@ using System.Diagnostics.CodeAnalysis;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ScheduleDialog;
 using Obrinix.Presentation.UISharedControl;
+using Telemetry = Obrinix.Common.Telemetry;
 
 namespace Obrinix.Presentation.VideoPlugin
 {

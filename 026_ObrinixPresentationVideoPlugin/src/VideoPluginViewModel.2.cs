@@ -1,6 +1,5 @@
 namespace Obrinix.Presentation.VideoPlugin
 {
-    using PluginModelProperty;
     #region Using Directives
     using System;
     using System.Threading.Tasks;
@@ -19,9 +18,7 @@ namespace Obrinix.Presentation.VideoPlugin
     using Microsoft.Win32;
 
     using Obrinix.Presentation.ComDef;
-    using Obrinix.UISharedControl;
     using Obrinix.Business;
-    using Obrinix.Business.Def;
     using Obrinix.Common;
     #endregion
 
@@ -305,6 +302,80 @@ namespace Obrinix.Presentation.VideoPlugin
                         break;
                 }
             }));
+        }
+
+        public string GetPluginName()
+        {
+            return "Video";
+        }
+
+        public PLUGINID GetPluginID()
+        {
+            return PLUGINID.VIDEO;
+        }
+
+        /// <summary>
+        /// TITLESERVICE is the refresh button: the given device, or every current device when
+        /// none is given, reloads its titles from the device. UPDATE_DEVICE_DATA reloads one
+        /// device; while a modify is running it is queued and IsModifying loads it afterwards.
+        /// </summary>
+        public VNTERRORCODE RefreshData(UPDATESERVICE enRefreshType, object objVal = null)
+        {
+            using (var method = new Obrinix.Common.Utility.MethodInOut("[VideoPluginViewModel] RefreshData({0}, {1})", enRefreshType, objVal == null ? "null" : objVal.ToString()))
+            {
+                DeviceService ds = objVal as DeviceService;
+                switch (enRefreshType)
+                {
+                    case UPDATESERVICE.TITLESERVICE:
+                        if (ds != null)
+                        {
+                            this.GetVideoList(ds, DATALOADMODE.PULLTOREFRESH_LOAD);
+                        }
+                        else
+                        {
+                            foreach (DeviceService device in ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.CurrentDeviceCollection.ToList())
+                            {
+                                this.GetVideoList(device, DATALOADMODE.PULLTOREFRESH_LOAD);
+                            }
+                        }
+                        break;
+                    case UPDATESERVICE.UPDATE_DEVICE_DATA:
+                        if (ds == null)
+                        {
+                            break;
+                        }
+                        if (this.IsModifying)
+                        {
+                            if (this._pollingDeviceServiceList == null)
+                            {
+                                this._pollingDeviceServiceList = new List<object>();
+                            }
+                            if (!this._pollingDeviceServiceList.Contains(ds))
+                            {
+                                this._pollingDeviceServiceList.Add(ds);
+                            }
+                        }
+                        else
+                        {
+                            this.GetVideoList(ds, DATALOADMODE.POLLING);
+                        }
+                        break;
+                }
+
+                method.Result();
+                return VNTERRORCODE.OK;
+            }
+        }
+
+        public VNTERRORCODE RefreshChannelLogo(DeviceService device)
+        {
+            return VNTERRORCODE.OK;
+        }
+
+        public VNTERRORCODE GetDataList(PLUGINID enDataType, out object dataList)
+        {
+            dataList = null;
+            return VNTERRORCODE.OK;
         }
 
         public VNTERRORCODE HidePluginUI()

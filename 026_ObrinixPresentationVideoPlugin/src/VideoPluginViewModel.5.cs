@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Obrinix.Business;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using Obrinix.Common.Telemetry;
 using Obrinix.Presentation.BDDVDMovePlugin;

@@ -11,9 +11,7 @@ namespace Obrinix.Presentation.VideoPlugin
     using System.Windows.Controls;
     using System.Windows.Input;
     using Obrinix.Business;
-    using Obrinix.Business.Def;
     using Obrinix.Common;
-    using Obrinix.Common.PlayItem;
     using Obrinix.Common.Setting.WebApi;
     using Obrinix.Common.Utility;
     using Obrinix.Presentation.BDDVDMovePlugin;
@@ -291,7 +289,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     while (this._pollingDeviceServiceList.Count != 0)
                     {
                         this.logger.Info("VideoPluginViewModel : Function-->Set IsModifying. Call GetVideoList.");
-                        this.GetVideoList(DATALOADMODE.POLLING, this._pollingDeviceServiceList[0]);
+                        this.GetVideoList(this._pollingDeviceServiceList[0] as DeviceService, DATALOADMODE.POLLING);
                         this._pollingDeviceServiceList.RemoveAt(0);
                     }
                 }

@@ -6,17 +6,12 @@ using System.Windows.Threading;
 
 using System.Windows;
 using Obrinix.Business;
-using Obrinix.Common.EventArgsUtil;
-using Obrinix.Common.Notification;
-using Obrinix.Common.logger;
 
 using System.Windows.Markup;
 using System.Resources;
 using Obrinix.Common.Setting;
 using Obrinix.Presentation.ScheduleDialog;
-using Obrinix.Presentation.BDDVDMoveUI;
 using Obrinix.Common.Setting.WebApi;
-using Obrinix.Presentation.HDDMovePluginUI;
 using Obrinix.Presentation.UIPluginManager;
 namespace Obrinix.Presentation.VideoPlugin
 {
