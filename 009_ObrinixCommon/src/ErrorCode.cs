@@ -21,5 +21,7 @@ namespace Obrinix.Common
         FAIL = ERR_FAILURE,
         SUCCESSED = ERR_SUCCESS,
         FAILED = ERR_FAILURE,
+
+        ERR_INVALIDPARAMETER = 2,
     }
 }

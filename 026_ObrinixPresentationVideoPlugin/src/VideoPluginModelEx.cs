@@ -95,7 +95,7 @@ namespace Obrinix.Presentation.VideoPlugin
             bool flag;
 
             _log.Info("GetVideoList(DeviceService device) In.", this);
-            VNTERRORCODE ret = (VNTERRORCODE)(int)Obrinix.Common.CommonError.ERR_INVALIDPARAMETER;
+            VNTERRORCODE ret = (VNTERRORCODE)(int)Obrinix.Common.ERRORCODE.ERR_INVALIDPARAMETER;
             if (device != null)
             {
                 ds = device;
@@ -130,7 +130,7 @@ namespace Obrinix.Presentation.VideoPlugin
                         _searchedDeviceList.Add(ds.Properties.Id, DeviceStatus.DeviceStatus_CacheData);
                     }
                     _log.Info("GetVideoList(DeviceService device) [DeviceStatus_OfflineNvr] Out.", this);
-                    return (VNTERRORCODE)(int)CommonError.ERR_SUCCESS;
+                    return (VNTERRORCODE)(int)ERRORCODE.ERR_SUCCESS;
                 }
 
                 // The local device is handled apart: its cached records are not added to the list,
@@ -169,7 +169,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     };
                     localTs.Loaded += Loadhandler;
                     _log.Info("End : Get cache data of local device.", this);
-                    return (VNTERRORCODE)(int)CommonError.ERR_SUCCESS;
+                    return (VNTERRORCODE)(int)ERRORCODE.ERR_SUCCESS;
                 }
 
                 // Only reached for devices not yet in _searchedDeviceList, so the Add calls below
@@ -257,7 +257,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     _searchedDeviceList.Add(ds.Properties.Id, DeviceStatus.DeviceStatus_OfflineNvr);
                 }
 
-                ret = (VNTERRORCODE)(int)CommonError.ERR_SUCCESS;
+                ret = (VNTERRORCODE)(int)ERRORCODE.ERR_SUCCESS;
             }
             _log.Info("GetVideoList(DeviceService device) [DeviceStatus_Normal] Out.", this);
             return ret;
@@ -273,7 +273,7 @@ namespace Obrinix.Presentation.VideoPlugin
             _log.Info("SearchVideoList(DeviceService ds) In.", this);
             if (ds == null)
             {
-                return (VNTERRORCODE)(int)Obrinix.Common.CommonError.ERR_INVALIDPARAMETER;
+                return (VNTERRORCODE)(int)Obrinix.Common.ERRORCODE.ERR_INVALIDPARAMETER;
             }
 
             // Offline devices are rejected, which is why GetVideoList keeps them as OfflineNvr and
@@ -281,7 +281,7 @@ namespace Obrinix.Presentation.VideoPlugin
             if (ds.Properties.IsOnline == false)
             {
                 _log.Info("SearchVideoList(DeviceService ds) Failed, deviceService is off line.", this);
-                return (VNTERRORCODE)(int)Obrinix.Common.CommonError.ERR_INVALIDPARAMETER;
+                return (VNTERRORCODE)(int)Obrinix.Common.ERRORCODE.ERR_INVALIDPARAMETER;
             }
 
             ITitleService ts = ds.TitleService;
@@ -417,7 +417,7 @@ namespace Obrinix.Presentation.VideoPlugin
             ts.UpdateAsync();
 
             _log.Info("SearchVideoList(DeviceService ds) Out.", this);
-            return (VNTERRORCODE)(int)Obrinix.Common.CommonError.ERR_SUCCESS;
+            return (VNTERRORCODE)(int)Obrinix.Common.ERRORCODE.ERR_SUCCESS;
         }
 
         /// <summary>
