@@ -118,6 +118,10 @@ namespace Obrinix.Common
         CATV_DARK = 54,
         // Title kinds 012's TitleAgent checks in a record's broadcastingType.
         TimeShiftTS = 55,
+        // Names 021 and 026 use: None is no particular type; CS_Pelvovan is the channel list the
+        // title list repairs CS titles from.
+        None = Null,
+        CS_Pelvovan = 57,
         InProgresTSTarget = 56,
     };
 

@@ -132,5 +132,12 @@ namespace Obrinix.Common
         PxPvr = 1014,
         Historical = 1015,
         BDRStreamPlayer = 1016,
+        // Names 026 (the title list) uses.
+        NonSuportBdr = NonSupportBdr,
+        LDMS = LocalDms,
+        DV_Phone = Smartphone,
+        ST_DMSD = 2035,
+        ST_HNAS = 2036,
+        Pelvovan = 2037,
     }
 }

@@ -143,15 +143,15 @@ namespace Obrinix.Presentation.VideoPlugin
             // Both bounds start from the first record. From there, newestDT can only move earlier
             // and earlistDT can only move later. So the text reads from the earliest start to the
             // latest start, for example "2020/03/05 ~ 2020/04/12".
-            DateTime newestDT = obrinixRecord.Record.startDateTime.ConvertToDateTime();
-            DateTime earlistDT = obrinixRecord.Record.startDateTime.ConvertToDateTime();          
+            DateTime newestDT = OBRINIXTool.ConvertToDateTime(obrinixRecord.Record.startDateTime);
+            DateTime earlistDT = OBRINIXTool.ConvertToDateTime(obrinixRecord.Record.startDateTime);          
  
             for (int i = 1; i < videoGroup.Count; ++i)
             {
                 ObrinixRecord oneRecord = videoGroup[i];
                 if (oneRecord != null)
                 {
-                    DateTime nowDT = oneRecord.Record.startDateTime.ConvertToDateTime();
+                    DateTime nowDT = OBRINIXTool.ConvertToDateTime(oneRecord.Record.startDateTime);
                     if (DateTime.Compare(newestDT, nowDT) > 0)
                     {
                         newestDT = nowDT;

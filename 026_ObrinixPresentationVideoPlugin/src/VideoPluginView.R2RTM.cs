@@ -18,6 +18,7 @@ using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.UISharedControl;
+using Obrinix.Presentation.ScheduleDialog;
 
 namespace Obrinix.Presentation.VideoPlugin
 {

@@ -97,7 +97,7 @@ namespace Obrinix.Presentation.VideoPlugin
             if (255 != (int)this.DetailSearchFilterValue.Category && record.genre != null)
             {
                 bool flag = false;
-                using (List<Obrinix.Common.Record.Genre>.Enumerator enumerator = record.genre.GetEnumerator())
+                using (IEnumerator<Obrinix.Common.Record.Genre> enumerator = ((IEnumerable<Obrinix.Common.Record.Genre>)record.genre).GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {

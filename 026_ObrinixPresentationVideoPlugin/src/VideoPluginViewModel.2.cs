@@ -18,6 +18,7 @@ namespace Obrinix.Presentation.VideoPlugin
     using Microsoft.Win32;
 
     using Obrinix.Presentation.ComDef;
+    using Obrinix.Presentation.ScheduleDialog;
     using Obrinix.Business;
     using Obrinix.Common;
     #endregion

@@ -461,12 +461,12 @@ namespace Obrinix.Presentation.VideoPlugin
             }
 
             //take
-            IUIPluginMgr plugInMgr = UIPluginManager.PluginManager.Instance;
+            IUIPluginMgr plugInMgr = Obrinix.UIPluginManager.PluginManager.Instance;
             object[] retobjs = null;
 
             //add Video 3.2.1
-            plugInMgr.SendMessageSync((int)PLUGINID.Video, message, (int)EVENTID.VIDEO_CHANGE_TAKE, (int)PLUGINID.Control);
-            plugInMgr.SendMassMessage((int)PLUGINID.Video, message, out retobjs, (int)EVENTID.VIDEO_CHANGE_TAKE);
+            plugInMgr.SendMessageSync(PLUGINID.Video, message, EVENTID.VIDEO_CHANGE_TAKE, PLUGINID.Control);
+            plugInMgr.SendMassMessage(PLUGINID.Video, message, out retobjs, EVENTID.VIDEO_CHANGE_TAKE);
         }
 
         private void NovoPlayVideo(List<ObrinixRecord> obrinixRecords)
@@ -494,11 +494,11 @@ namespace Obrinix.Presentation.VideoPlugin
 
             //send
             object[] retobjs = null;
-            IUIPluginMgr plugInMgr = UIPluginManager.PluginManager.Instance;
+            IUIPluginMgr plugInMgr = Obrinix.UIPluginManager.PluginManager.Instance;
 
             //add Video 3.2.1
-            plugInMgr.SendMessageSync((int)PLUGINID.Video, message, (int)EVENTID.VIDEO_OPEN_SCHEDULE_DIALOG, (int)PLUGINID.Control);
-            plugInMgr.SendMassMessage((int)PLUGINID.Video, message, out retobjs, (int)EVENTID.VIDEO_OPEN_SCHEDULE_DIALOG);
+            plugInMgr.SendMessageSync(PLUGINID.Video, message, EVENTID.VIDEO_OPEN_SCHEDULE_DIALOG, PLUGINID.Control);
+            plugInMgr.SendMassMessage(PLUGINID.Video, message, out retobjs, EVENTID.VIDEO_OPEN_SCHEDULE_DIALOG);
         }
         //Video 3.2.1～
 
@@ -534,9 +534,9 @@ namespace Obrinix.Presentation.VideoPlugin
             message[obrinixRecords.Count] = braviaUUID;
 
             object[] retobjs = null;
-            IUIPluginMgr plugInMgr = UIPluginManager.PluginManager.Instance;
-            plugInMgr.SendMessageSync((int)PLUGINID.Video, message, (int)EVENTID.VIDEO_REQEST_PLAY_BRAVIA, (int)PLUGINID.Control);
-            plugInMgr.SendMassMessage((int)PLUGINID.Video, message, out retobjs, (int)EVENTID.VIDEO_REQEST_PLAY_BRAVIA);
+            IUIPluginMgr plugInMgr = Obrinix.UIPluginManager.PluginManager.Instance;
+            plugInMgr.SendMessageSync(PLUGINID.Video, message, EVENTID.VIDEO_REQEST_PLAY_BRAVIA, PLUGINID.Control);
+            plugInMgr.SendMassMessage(PLUGINID.Video, message, out retobjs, EVENTID.VIDEO_REQEST_PLAY_BRAVIA);
         }
         //Bravia 3.2.3～
 

@@ -53,6 +53,15 @@ namespace Obrinix.Presentation.VideoPlugin
 
 
     /// <summary>
+    /// A title's protectFlag: 1 is protected.
+    /// </summary>
+    public enum PROTECT_STATE
+    {
+        STATE_OFF = 0,
+        STATE_ON = 1
+    }
+
+    /// <summary>
     /// Names the single flag a modify request changes. None is 0 and is the default value.
     /// </summary>
     public enum ModifyField

@@ -280,5 +280,29 @@ namespace Obrinix.Common.Utility
                 "UPDATE events SET short_event_name = '{0}' WHERE broadcasting_type = {1} AND service_id = {2} AND event_id = 0",
                 channel.title.Replace("'", "''"), (int)broadcastingType, channel.serviceId);
         }
+
+        /// <summary>
+        /// The MAC address of this PC's first working network adapter (not loopback or tunnel),
+        /// as "XX-XX-XX-XX-XX-XX"; empty when there is none.
+        /// </summary>
+        public static string GetMyComputerMACAddress()
+        {
+            foreach (var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (nic.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Loopback
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Tunnel)
+                {
+                    continue;
+                }
+                byte[] bytes = nic.GetPhysicalAddress().GetAddressBytes();
+                if (bytes.Length == 0)
+                {
+                    continue;
+                }
+                return BitConverter.ToString(bytes);
+            }
+            return string.Empty;
+        }
     }
 }

@@ -48,5 +48,8 @@ namespace Obrinix.Common.Utility
         Main = 1000,
 
         Miracast = 1001,
+
+        /// <summary>The initial-settings RDD window; the title list (026) checks whether it is open</summary>
+        RDD = 2004,
     }
 }
