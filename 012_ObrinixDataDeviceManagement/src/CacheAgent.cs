@@ -11,7 +11,7 @@ using Obrinix.Common.Utility;
 namespace Obrinix.Data.DeviceManagement
 {
     /// <summary>
-    /// Per-device, per-type cache stored as one file under C:\OBRINIXApp\Data\Devices\&lt;device
+    /// Per-device, per-type cache stored as one file under the data folder's Devices\&lt;device
     /// id&gt;. JSON types hold a serialized list of T; image types hold a single raw stream.
     /// </summary>
     internal class CacheAgent<T> : ApplicationIoUtility, ICacheAgent<T> where T : new()
@@ -78,7 +78,7 @@ namespace Obrinix.Data.DeviceManagement
             { CacheType.TalleLixChannelLogo,        new CacheInformation("channellogotallelix.dat", DataType.ImageStream) },
         };
 
-        private static string directoryBase = @"C:\OBRINIXApp\Data\" + CacheDirectory;
+        private static string directoryBase = ApplicationInformation.DataDirectoryPath + @"\" + CacheDirectory;
 
         /// <summary>
         /// Static, so reads and writes of all devices and all cache types are serialized against
@@ -302,7 +302,7 @@ namespace Obrinix.Data.DeviceManagement
             // device folder can be created on a fresh install.
             if (!IsExistCacheDir())
             {
-                string directoryBasePath = @"C:\OBRINIXApp\Data";
+                string directoryBasePath = ApplicationInformation.DataDirectoryPath;
 
                 CreateDirectory(directoryBasePath);
                 CreateDirectory(directoryBase);

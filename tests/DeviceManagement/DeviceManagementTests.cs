@@ -110,5 +110,31 @@ namespace Obrinix.Tests.DeviceManagement
                 Assert.DoesNotContain(channels, c => c.serviceName == "Standin One");
             }
         }
+
+        [Fact]
+        public void EpgAgent_StoresTheRecordersGuide_AndFindsItByQuery()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).EpgAgent;
+                var completed = new ManualResetEventSlim();
+                AsyncEventWithNoDataArgs result = null;
+                agent.Completed += (s, e) => { result = e; completed.Set(); };
+                agent.GetAsync();
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)), "no Completed event");
+                Assert.Null(result.Error);
+
+                var names = new List<string>();
+                // The recorder's guide is fetched for CS, BS and CATV (no terrestrial).
+                using (var events = agent.ExecuteQuery("SELECT * FROM events WHERE service_id = 101"))
+                {
+                    while (events.MoveNext())
+                    {
+                        names.Add(events.Current.GetPropertyValue<string>(DBProperty.EVENTS_SHORT_EVENT_NAME));
+                    }
+                }
+                Assert.Contains("Travel Japan", names);
+            }
+        }
     }
 }

@@ -482,12 +482,12 @@ namespace Obrinix.Data.Environment
         {
             logger.Info(this.GetType().ToString() + ":" + MethodBase.GetCurrentMethod().Name + ":[IN]");
 
-            // If the data directory is missing, the fixed data folder is created before the
+            // If the data directory is missing, the data folder is created before the
             // database connection opens the file inside it.
             if (!IsExistDataDir())
             {
 
-                string dataPath = @"C:\OBRINIXApp\Data";
+                string dataPath = ApplicationInformation.DataDirectoryPath;
 
                 CreateDirectory(dataPath);
             }
