@@ -136,5 +136,26 @@ namespace Obrinix.Tests.DeviceManagement
                 Assert.Contains("Travel Japan", names);
             }
         }
+
+        [System.Runtime.Serialization.DataContract]
+        public class ViewSetting
+        {
+            [System.Runtime.Serialization.DataMember] public string Sort { get; set; }
+            [System.Runtime.Serialization.DataMember] public int Volume { get; set; }
+        }
+
+        [Fact]
+        public void ApplicationSetting_SavesAndLoadsThroughTheSettingDatabase()
+        {
+            // As the business layer takes it: the data factory's setting manager.
+            new DataFactory().CreateSettingManager().Save(new List<object> { new ViewSetting { Sort = "date", Volume = 7 } });
+
+            // A second manager has nothing cached, so this reads ObrinixSetting.db.
+            var loaded = new DataFactory().CreateSettingManager().Load(new List<Type> { typeof(ViewSetting), typeof(Channel) });
+            var view = (ViewSetting)loaded[typeof(ViewSetting)];
+            Assert.Equal("date", view.Sort);
+            Assert.Equal(7, view.Volume);
+            Assert.Null(loaded[typeof(Channel)]);
+        }
     }
 }
