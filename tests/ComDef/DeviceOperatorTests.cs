@@ -21,52 +21,12 @@ namespace Obrinix.Tests.ComDef
             TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
         }
 
-        /// <summary>
-        /// The stand-in recorder as the business layer holds it: found by the device finder,
-        /// wrapped by 012 as a network recorder and by 008 as a device service.
-        /// </summary>
-        static DeviceService FindRecorder(RecorderServer server)
-        {
-            IPxDeviceFinder finder = PxDeviceFinderFactory.DeviceFinder;
-            IPxDevice recorder = null;
-            var found = new ManualResetEventSlim();
-            EventHandler<AsyncEventWithDataArgs<IPxDevice>> onUpdated = (s, e) =>
-            {
-                if (e.Data != null && e.Data.IsDMS && e.Data.Udn.Contains("5f1c0a2e"))
-                {
-                    recorder = e.Data;
-                    found.Set();
-                }
-            };
-            finder.Updated += onUpdated;
-            try
-            {
-                Task.Run(() => finder.StartAsyncFind(null)).Wait();
-                Assert.True(found.Wait(TimeSpan.FromSeconds(30)), "recorder not found");
-            }
-            finally
-            {
-                finder.Updated -= onUpdated;
-                finder.CancelAsyncFind();
-            }
-            // The stand-in does not carry the network recorder's model name (see the 012 tests).
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            recorder.GetType().GetField("obrinixDeviceType", flags).SetValue(recorder, DeviceType.Nvr);
-            recorder.GetType().GetMethod("initProperties", flags).Invoke(recorder, null);
-            var device = new NvrDevice(recorder);
-            // The MAC address the recorder reports, as the finder passes it on.
-            device.UpdateMac(((string)server.Status("networkIfInfoGet")["macAddr"]).Replace(":", string.Empty).ToUpper());
-            var bodyType = typeof(BusinessFactory).Assembly.GetType("Obrinix.Business.DeviceManagement.DeviceBody");
-            var body = (IDeviceBody)Activator.CreateInstance(bodyType, device);
-            return new DeviceService(body);
-        }
-
         [Fact]
         public void DeviceNameSet_RenamesTheRecorder()
         {
             using (var server = RecorderServer.Start())
             {
-                var op = new DeviceOperator(FindRecorder(server));
+                var op = new DeviceOperator(StandInRecorder.Find(server));
                 var done = new ManualResetEventSlim();
                 AsyncEventWithDataArgs<object> reply = null;
                 op.DeviceNameSetUpdate += (s, e) => { reply = e; done.Set(); };

@@ -1,0 +1,56 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Data;
+using Obrinix.Data.Agent;
+using Obrinix.Data.DeviceManagement;
+using Obrinix.Stubs.Recorder;
+using Xunit;
+
+namespace Obrinix.Tests.ComDef
+{
+    static class StandInRecorder
+    {
+        /// <summary>
+        /// The stand-in recorder as the business layer holds it: found by the device finder,
+        /// wrapped by 012 as a network recorder and by 008 as a device service.
+        /// </summary>
+        public static DeviceService Find(RecorderServer server)
+        {
+            IPxDeviceFinder finder = PxDeviceFinderFactory.DeviceFinder;
+            IPxDevice recorder = null;
+            var found = new ManualResetEventSlim();
+            EventHandler<AsyncEventWithDataArgs<IPxDevice>> onUpdated = (s, e) =>
+            {
+                if (e.Data != null && e.Data.IsDMS && e.Data.Udn.Contains("5f1c0a2e"))
+                {
+                    recorder = e.Data;
+                    found.Set();
+                }
+            };
+            finder.Updated += onUpdated;
+            try
+            {
+                Task.Run(() => finder.StartAsyncFind(null)).Wait();
+                Assert.True(found.Wait(TimeSpan.FromSeconds(30)), "recorder not found");
+            }
+            finally
+            {
+                finder.Updated -= onUpdated;
+                finder.CancelAsyncFind();
+            }
+            // The stand-in does not carry the network recorder's model name (see the 012 tests).
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            recorder.GetType().GetField("obrinixDeviceType", flags).SetValue(recorder, DeviceType.Nvr);
+            recorder.GetType().GetMethod("initProperties", flags).Invoke(recorder, null);
+            var device = new NvrDevice(recorder);
+            // The MAC address the recorder reports, as the finder passes it on.
+            device.UpdateMac(((string)server.Status("networkIfInfoGet")["macAddr"]).Replace(":", string.Empty).ToUpper());
+            var bodyType = typeof(BusinessFactory).Assembly.GetType("Obrinix.Business.DeviceManagement.DeviceBody");
+            var body = (IDeviceBody)Activator.CreateInstance(bodyType, device);
+            return new DeviceService(body);
+        }
+    }
+}
