@@ -132,5 +132,9 @@ namespace Obrinix.Common
         PxPvr = 1014,
         Historical = 1015,
         BDRStreamPlayer = 1016,
+        // Names 025 uses.
+        DeviceTypeRecorder = Recorder,
+        DeviceTypeCap = 3001,
+        DeviceTypeDTCP = 3002,
     }
 }

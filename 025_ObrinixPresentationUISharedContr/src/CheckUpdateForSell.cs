@@ -27,7 +27,9 @@ namespace Obrinix.Presentation.UISharedControl
             public DateTime LastModified = DateTime.MinValue;
         }
 
-        const string UpdateInfoFileUrl = "http://updates.example/app/updateinfo.dat";
+        // The update server's host (and port) is the registry value UpdateServiceHost under the
+        // application's key (as VUSelfupdateControl reads it); it defaults to this machine.
+        static readonly string UpdateInfoFileUrl = "http://" + Obrinix.Common.Utility.RegistryUtility.ReadValueString(VUSelfupdateControl.UpdateServiceHostKey, "127.0.0.1:64250") + "/app/updateinfo.dat";
         const string UpdateInfoFilePath = "C:\\OBRINIXApp\\Data\\updateinfo.dat";
 
         const string KeyLatestVersion = "LatestVersion=";

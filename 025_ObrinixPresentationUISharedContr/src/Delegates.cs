@@ -13,7 +13,10 @@ namespace Obrinix.Presentation.UISharedControl
     public enum WindowAction
     {
         ShowWindow = 0x00,
-        CloseWindow
+        CloseWindow,
+        Show = ShowWindow,
+        Hide = CloseWindow,
+        Close = CloseWindow
     }
 
     /// <summary>
@@ -95,6 +98,8 @@ namespace Obrinix.Presentation.UISharedControl
         /// </summary>
         DoCloseBackground = 0x00,
         NoCloseBackground,
-        NoBackground
+        NoBackground,
+        Dfault = DoCloseBackground,
+        Default = DoCloseBackground
     }
 }

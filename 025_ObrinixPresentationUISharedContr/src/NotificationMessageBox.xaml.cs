@@ -56,7 +56,8 @@ namespace Obrinix.Presentation.UISharedControl
             /// <summary>
             /// 表示しているためのボタンのreturn値はSkip。
             /// </summary>
-            Btn_Skip = Btn_Yes
+            Btn_Skip = Btn_Yes,
+            Yes = Btn_Yes
 
         }
         /// <summary>
@@ -172,7 +173,7 @@ namespace Obrinix.Presentation.UISharedControl
         /// <summary>
         /// ブラグイン管理。
         /// </summary>
-        private IUIPluginMgr _uiPluginMgr = UIPluginManager.PluginManager.Instance;
+        private IUIPluginMgr _uiPluginMgr = Obrinix.UIPluginManager.PluginManager.Instance;
 
         /// <summary>
         /// Dialog開く時にアニメーションが必要かどうか保存。

@@ -142,7 +142,7 @@ namespace Obrinix.Presentation.UISharedControl
             // fills the out parameter and is not read.
             object[] eventParam = { 0 };
 
-            Obrinix.Presentation.ComDef.IUIPluginMgr pluginMgr = UIPluginManager.PluginManager.Instance;
+            Obrinix.Presentation.ComDef.IUIPluginMgr pluginMgr = Obrinix.UIPluginManager.PluginManager.Instance;
 
             //检验窗体是否有动画缩放对象
             CheckHasScaleTransform(obj);

@@ -166,7 +166,7 @@ namespace Obrinix.Presentation.UISharedControl
                     }
                 }
             }
-            else if ((record != null) && (record.IsDeviceConnected()) && (record.Record != null) && (record.Record.thumbnail == null) &&
+            else if ((record != null) && (ObrinixRecord.IsDeviceConnected(record)) && (record.Record != null) && (record.Record.thumbnail == null) &&
                 (record.CurrentDevice != null) && (record.CurrentDevice.Properties != null) && (!record.CurrentDevice.Properties.IsThumbnailSupport) && (record.Record.genre != null) && (0 < record.Record.genre.Length))
             {
                 // ã‚²ãƒ¼ãƒ ã®å ´åˆã€ãƒãƒ¼ãƒãƒ£ãƒ«ã‚ªãƒ•ã‚£ã‚¹ã®ã‚¸ãƒ£ãƒ³ãƒ«æƒ…å ±å–å¾—ã«å¯¾å¿œã§ãã¦ã„ãªã„ãŸã‚ã€
@@ -500,7 +500,7 @@ namespace Obrinix.Presentation.UISharedControl
             {
                 if (ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsMainDeviceService(ds))  // kV4ä»¥é™ ãƒ›ãƒ¼ãƒ ãƒ‡ãƒã‚¤ã‚¹ã‚’æŒ‡å®š
                 {
-                        IEPGService epgSrv = ds.EpgService;
+                        IEpgService epgSrv = ds.EpgService;
                         result = epgSrv.NumberOfUpdatingFailures < 0;
                 }
             }
@@ -576,7 +576,7 @@ namespace Obrinix.Presentation.UISharedControl
             public static bool IsIncompleteThumbnail(ObrinixRecord record)
             {
                 var result = (record != null) && (record.Record != null) && (record.Record.thumbnail == null) &&
-                    (record.CurrentDevice != null) && (record.CurrentDevice.Properties != null) && (record.CurrentDevice.Properties.IsThumbnailSupport) && (record.IsDeviceConnected());
+                    (record.CurrentDevice != null) && (record.CurrentDevice.Properties != null) && (record.CurrentDevice.Properties.IsThumbnailSupport) && (ObrinixRecord.IsDeviceConnected(record));
                 return result;
             }
             // ã‚¿ã‚¤ãƒˆãƒ«ï¼†èª¬æ˜Žæƒ…å ±ãŒãªã„å ´åˆã¯å–å¾—å¯¾è±¡ã«ã™ã‚‹ã€‚VOD/TSã®ã¿ æ¬¡æœŸå–ã‚Šè¾¼ã¿æƒ…å ±ç§ã¯è¦å¯¾å¿œ

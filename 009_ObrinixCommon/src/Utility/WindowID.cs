@@ -48,5 +48,6 @@ namespace Obrinix.Common.Utility
         Main = 1000,
 
         Miracast = 1001,
+        WID_P_FIND = 3001,
     }
 }
