@@ -87,7 +87,12 @@ namespace Obrinix.Presentation.UISharedControl
         FAILEDRECORD,
         CREATESCHEDULE,
         HDDMOVE,
-        BDDVDMOVE
+        BDDVDMOVE,
+        SCHEDULE = CREATESCHEDULE,
+        DELETE = 7,
+        EXPORT_DELETE = 8,
+        MOVE = 9,
+        MOVE_READY = 10
     }
 
     public enum ActionType
