@@ -139,5 +139,9 @@ namespace Obrinix.Common
         ST_DMSD = 2035,
         ST_HNAS = 2036,
         Pelvovan = 2037,
+        // Names 025 uses.
+        DeviceTypeRecorder = Recorder,
+        DeviceTypeCap = 3001,
+        DeviceTypeDTCP = 3002,
     }
 }

@@ -13,7 +13,10 @@ namespace Obrinix.Presentation.UISharedControl
     public enum WindowAction
     {
         ShowWindow = 0x00,
-        CloseWindow
+        CloseWindow,
+        Show = ShowWindow,
+        Hide = CloseWindow,
+        Close = CloseWindow
     }
 
     /// <summary>
@@ -84,7 +87,12 @@ namespace Obrinix.Presentation.UISharedControl
         FAILEDRECORD,
         CREATESCHEDULE,
         HDDMOVE,
-        BDDVDMOVE
+        BDDVDMOVE,
+        SCHEDULE = CREATESCHEDULE,
+        DELETE = 7,
+        EXPORT_DELETE = 8,
+        MOVE = 9,
+        MOVE_READY = 10
     }
 
     public enum ActionType
@@ -95,6 +103,8 @@ namespace Obrinix.Presentation.UISharedControl
         /// </summary>
         DoCloseBackground = 0x00,
         NoCloseBackground,
-        NoBackground
+        NoBackground,
+        Dfault = DoCloseBackground,
+        Default = DoCloseBackground
     }
 }

@@ -51,5 +51,6 @@ namespace Obrinix.Common.Utility
 
         /// <summary>The initial-settings RDD window; the title list (026) checks whether it is open</summary>
         RDD = 2004,
+        WID_P_FIND = 3001,
     }
 }
