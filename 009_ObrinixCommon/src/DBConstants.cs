@@ -119,6 +119,14 @@ namespace Obrinix.Common
         // Title kinds 012's TitleAgent checks in a record's broadcastingType.
         TimeShiftTS = 55,
         InProgresTSTarget = 56,
+        // Names 020 uses. All is no particular type (Null), TerrestrialDigital is TD; the STB's
+        // programmes (STB, BCT_DAMMY9 "dummy 9", DPORTAL) are TalleLix (9); GuideAudio stands apart.
+        All = Null,
+        TerrestrialDigital = TD,
+        STB = TalleLix,
+        BCT_DAMMY9 = TalleLix,
+        DPORTAL = TalleLix,
+        GuideAudio = 57,
     };
 
     /*

@@ -119,5 +119,7 @@ namespace Obrinix.Common
         LdtServiceId = LDT_EXTENDED_SERVICE_ID,
         selcount = SECLECT_COUNT,
         HitCount = SECLECT_COUNT,
+        // Name 020 uses for the programme's name
+        description_1 = EVENTS_SHORT_EVENT_NAME,
     }
 }

@@ -132,6 +132,20 @@ namespace Obrinix.Common
         PxPvr = 1014,
         Historical = 1015,
         BDRStreamPlayer = 1016,
+        // Names 020 uses. NVRECORDER/BDRECORDER are Nvr/Bdr, DTVStation the STB, Non no device
+        // (Null); the models and kinds that stand apart get their own.
+        NVRECORDER = Nvr,
+        BDRECORDER = Bdr,
+        DTVStation = STB,
+        Non = Null,
+        InternalBD = 3201,
+        AC300 = 3202,
+        BRAVIA_TV = 3203,
+        SoapClientDeviceSimulator = 3204,
+        DEVICE_TYPE_GRAFFIA = 3205,
+        SMALL = 3206,
+        SMALL_NEW = 3207,
+        STD_ZR = 3208,
         // Names 025 uses.
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,

@@ -69,5 +69,18 @@ namespace Obrinix.Common
         /// 3倍の解像度で再生 (3倍以下と同じ)
         /// </summary>
         Resolution5MP = Three,
+
+        // Names 020 uses. STD is the standard quality (DR), STD3 the three-times mode (Three);
+        // UNDEFINED is none; the other modes the app settings name stand apart.
+        STD = DR,
+        STD3 = Three,
+        UNDEFINED = 0,
+        STD1 = 301,
+        STD2 = 302,
+        HIGH = 310,
+        HIGH1 = 311,
+        HIGH2 = 312,
+        HIGH3 = 313,
+        EXP = 320,
     }
 }

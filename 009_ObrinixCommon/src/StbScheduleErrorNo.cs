@@ -73,5 +73,10 @@ namespace Obrinix.Common
         Succeeded = Success,
         Unknown = UnknownError,
         NoToken = NoTokenError,
+        // Names 020 uses
+        SUCCESS = Success,
+        INVALID_DEVICEINFO = 6001,
+        NO_EPG_ENTRY = 6002,
+        SCHEDULE_STB_LIC_E005 = 6005,
     }
 }

@@ -280,5 +280,24 @@ namespace Obrinix.Common.Utility
                 "UPDATE events SET short_event_name = '{0}' WHERE broadcasting_type = {1} AND service_id = {2} AND event_id = 0",
                 channel.title.Replace("'", "''"), (int)broadcastingType, channel.serviceId);
         }
+
+        /// <summary>
+        /// The window a dialog is owned by when its caller names none: the program's main window.
+        /// </summary>
+        public static System.Windows.Window DefaultOrner
+        {
+            get { return System.Windows.Application.Current == null ? null : System.Windows.Application.Current.MainWindow; }
+        }
+
+        /// <summary>
+        /// Whether the recorder made the schedule by itself (creator ids 1000, 1100 and 1200 on the
+        /// BD recorder kinds), as Record.IsAutoScheduleRecord tells for a title.
+        /// </summary>
+        public static bool IsAutoSchedule(RecordingSchedule rs)
+        {
+            return rs != null
+                && (rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200)
+                && (rs.deviceType == DeviceType.Bdr || rs.deviceType == DeviceType.NonSupportBdr || rs.deviceType == DeviceType.NonSupportNetworkDms);
+        }
     }
 }

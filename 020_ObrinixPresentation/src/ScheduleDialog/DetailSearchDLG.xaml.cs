@@ -35,7 +35,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                 DeviceService ds = devicemanager.MainDevice;
                 if (null != ds)
                 {
-                    int id = ds.Properties.Id;
+                    string id = ds.Properties.Id;
                     deviceService = ds;
                 }
             }

@@ -19,7 +19,7 @@ namespace Obrinix.Presentation.ScheduleDialog
         /// <summary>
         /// プラグイン管理
         /// </summary>
-        IUIPluginMgr _uiPluginMgr = UIPluginManager.PluginManager.Instance;
+        IUIPluginMgr _uiPluginMgr = Obrinix.UIPluginManager.PluginManager.Instance;
         /// <summary>
         /// 是否第一次启动
         /// </summary>

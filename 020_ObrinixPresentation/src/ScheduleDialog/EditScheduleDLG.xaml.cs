@@ -12,13 +12,11 @@ using Obrinix.Business;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.UISharedControl;
 using Obrinix.Common.Utility;
-using Obrinix.Presentation.UISharedControl.Dialog;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Setting;
 using ThreadingTasks = System.Threading.Tasks;
 using ObrinixBusinessLayer = Obrinix.Business;
 using Obrinix.Common;
-using Obrinix.Common.TvService;
 
 namespace Obrinix.Presentation.ScheduleDialog
 {
@@ -646,11 +644,11 @@ namespace Obrinix.Presentation.ScheduleDialog
                     string msg = (string)GetString.GetResourceFromResourceDictionary("STB_E_SCH_023");
                     if (null != this.CurrentRecordingItem.Recordingschedule)
                     {
-                        IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
-                        ObrinixBusinessLayer.DeviceService ds = dm.GetDeviceServiceFromAllDeviceByID(this.CurrentRecordingItem.Recordingschedule.DeviceId);
-                        if (null != ds)
+                        IDeviceManager stbDm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+                        ObrinixBusinessLayer.DeviceService stbDs = stbDm.GetDeviceServiceFromAllDeviceByID(this.CurrentRecordingItem.Recordingschedule.DeviceId);
+                        if (null != stbDs)
                         {
-                            msg = string.Format((string)GetString.GetResourceFromResourceDictionary("STB_E_SCH_022"), ds.Properties.Name);
+                            msg = string.Format((string)GetString.GetResourceFromResourceDictionary("STB_E_SCH_022"), stbDs.Properties.Name);
                         }
                     }
                     ScheduleCommon.ShowMessage(msg, DialogType.Infomation, IconType.Warning);
@@ -1293,6 +1291,28 @@ namespace Obrinix.Presentation.ScheduleDialog
             }
         }
 
+        /// <summary>
+        /// Told by EditScheduleDLGViewMode when the booking it sent is answered. On success it does
+        /// what the dialog's own create handler does: a change deletes the original schedule, a new
+        /// booking keeps the chosen device, condition and quality as defaults.
+        /// </summary>
+        public void OrderScheduleComplete(bool isSucceeded)
+        {
+            if (!isSucceeded)
+            {
+                return;
+            }
+            if (this.CurrentRecordingItem.Recordingschedule != null)
+            {
+                if (this.operationType == OperationType.Update)
+                {
+                    DeleteRecordingSchedule(new List<RecordingSchedule> { this.CurrentRecordingItem.Recordingschedule });
+                }
+            }
+            else
+                this.setDefaultvalue();
+        }
+
         private void DeleteRecordingSchedule(List<RecordingSchedule> deleterecordinglist)
         {
             using (MethodInOut mi = new MethodInOut("[EditScheduleDLG] DeleteRecordingSchedule()"))
@@ -1596,7 +1616,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                     {
                         hddTbl[ds] = new hddInfoList();
                     }
-                    DateTime jtime = OBRINIXTool.CoverJTimeToLocalTime(this.CurrentRecordingItem.startDateTime);
+                    DateTime jtime = OBRINIXTool.CoverJTimeToLocalTime(this.CurrentRecordingItem.startDateTime.ToString("s"));
                     string startDt = jtime.ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
                     // An existing schedule's own start string is used unchanged for the conflict
                     // query.
@@ -2760,7 +2780,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                     }
                     else
                     {
-                        DateTime jtime = OBRINIXTool.CoverJTimeToLocalTime(this.CurrentRecordingItem.startDateTime);
+                        DateTime jtime = OBRINIXTool.CoverJTimeToLocalTime(this.CurrentRecordingItem.startDateTime.ToString("s"));
                         startDt = jtime.ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
                     }
                     mi.Info("params [{0}, {1}, {2}, {3}]", startDt, this.CurrentRecordingItem.duration, this.CurrentRecordingItem.broadcastingType, this.CurrentRecordingItem.serviceId);

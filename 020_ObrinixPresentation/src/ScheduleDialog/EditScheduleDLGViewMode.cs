@@ -5,7 +5,6 @@ using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
-using Obrinix.Common.Utility.ExtensionMethods;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
 
@@ -71,7 +70,7 @@ namespace Obrinix.Presentation.ScheduleDialog
         {
             // An empty or null message from the parser counts as success; any text means the
             // request failed.
-            string message = ObrinixErrorParser.GetErrorWords(e, ERRORSOURCE.Create);
+            string message = ObrinixErrorParser.GetErrorWords(null, e, ERRORSOURCE.Create);
             if (string.IsNullOrEmpty(message))
             {
                 // _RepeatScheduleDlg is never assigned in this class, so it must be set before a

@@ -10,7 +10,6 @@ using Obrinix.Presentation.UISharedControl;
 using Obrinix.Presentation.ComDef;
 using Obrinix.UIPluginManager;
 using Obrinix.Common;
-using Obrinix.Business.Def;
 
 namespace Obrinix.Presentation.ScheduleDialog
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Obrinix.Business;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.UISharedControl;

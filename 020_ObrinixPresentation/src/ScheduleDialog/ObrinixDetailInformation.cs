@@ -60,7 +60,7 @@ namespace Obrinix.Presentation.ScheduleDialog
             set { _isHomePlugin = value; }
         }
 
-        private IUIPluginMgr _uiPluginMgr = UIPluginManager.PluginManager.Instance;
+        private IUIPluginMgr _uiPluginMgr = Obrinix.UIPluginManager.PluginManager.Instance;
 
         private DispatcherTimer _animatinTimer = new DispatcherTimer();
 
@@ -530,7 +530,7 @@ namespace Obrinix.Presentation.ScheduleDialog
             {
                 // The scroll bars are re-fetched and restyled on every size change of the keyword
                 // panel. The EPG viewer, by contrast, is styled only on its first Loaded.
-                List<ScrollBar> scrollBars = KeyWordScrollViewer.GetAllOfChild_T_NodesFromVisualTree<ScrollBar>();
+                List<ScrollBar> scrollBars = VisualTreeUtilities.GetAllOfChild_T_NodesFromVisualTree<ScrollBar>(KeyWordScrollViewer);
                 foreach (ScrollBar item in scrollBars)
                 {
                     item.Style = (Style)_styeResource["DetailKeyWordInforScrollBarStyle"];
@@ -560,7 +560,7 @@ namespace Obrinix.Presentation.ScheduleDialog
             if (null == this.ProgramScrollViewer)
             {
                 this.ProgramScrollViewer = sender as ObrinixScrollViewer;
-                List<ScrollBar> scrollBars = ProgramScrollViewer.GetAllOfChild_T_NodesFromVisualTree<ScrollBar>();
+                List<ScrollBar> scrollBars = VisualTreeUtilities.GetAllOfChild_T_NodesFromVisualTree<ScrollBar>(ProgramScrollViewer);
                 foreach (ScrollBar item in scrollBars)
                 {
                     item.Style = (Style)_styeResource["VideoDetailInforScrollBarStyle"];

@@ -4,9 +4,7 @@ using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
-using Obrinix.Common.Utility.ExtensionMethods;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.Controls.MessageDialog;
 
 namespace Obrinix.Presentation.ScheduleDialog
 {
@@ -59,7 +57,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                             // returned, so the using block above has already closed.
                             using (var Log2 = new MethodInOut("[RecordingScheduleUtil] Modify() - scheduleEditor.RecordScheduleModified"))
                             {
-                                string message = ObrinixErrorParser.GetErrorWords(e, ERRORSOURCE.Modify);
+                                string message = ObrinixErrorParser.GetErrorWords(null, e, ERRORSOURCE.Modify);
                                 // A message box appears only when the parser returns text; a
                                 // successful change shows nothing.
                                 if (!string.IsNullOrEmpty(message))

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Obrinix.Business;
 using Obrinix.Common;
-using Obrinix.Common.Exceptions;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.UISharedControl.Wpf;
 using Obrinix.Presentation.UIPluginManager;
 
 namespace Obrinix.Presentation.ScheduleDialog

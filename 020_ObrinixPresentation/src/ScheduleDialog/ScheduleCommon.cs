@@ -7,7 +7,6 @@ using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
-using Obrinix.Common.Operation;
 using Obrinix.Presentation.ComDef;
 using System.Windows.Threading;
 
@@ -408,7 +407,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                             {
                                 var dlg = new MessageDialog();
                                 dlg.ObrinixMessageDialog(errMsg, DialogType.Infomation,
-                                    e.Data == null || e.Error != null ? IconType.Error : IconType.Warning, UseShadow: true);
+                                    e.Data == null || e.Error != null ? IconType.Error : IconType.Warning, isBackgroundShow: true);
                                 // Falls back to the application default owner when no owner is
                                 // given.
                                 dlg.Owner = ownerForErrorMsg == null ? OBRINIXUtil.DefaultOrner : ownerForErrorMsg;
@@ -445,7 +444,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                             // 通常の場合
                             var tmp = (string)GetString.GetResourceFromResourceDictionary("E_SCH_ERR_01");
                             MessageDialog dlg = new MessageDialog();
-                            if (dlg.ObrinixMessageDialog(tmp, DialogType.WarningYes, OBRINIXUtil.DefaultOrner, UseShadow: true)
+                            if (dlg.ObrinixMessageDialog(tmp, DialogType.WarningYes, OBRINIXUtil.DefaultOrner, isBackgroundShow: true)
                                 == MessageReturn.OK)
                             {
                                 // OK ボタンなら優先順位を上げる
@@ -463,7 +462,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                             // caught below and only logged.
                             var tmp = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SCH_ERR_07"), ds.Properties.Name, "\n");
                             MessageDialog dlg = new MessageDialog();
-                            dlg.ObrinixMessageDialog(tmp, DialogType.Infomation, OBRINIXUtil.DefaultOrner, UseShadow: true);
+                            dlg.ObrinixMessageDialog(tmp, DialogType.Infomation, OBRINIXUtil.DefaultOrner, isBackgroundShow: true);
                         }
                     }
                 }
@@ -845,7 +844,7 @@ namespace Obrinix.Presentation.ScheduleDialog
         {
             // Modal on the default owner. Must run on the UI thread.
             var dlg = new MessageDialog();
-            dlg.ObrinixMessageDialog(errmsg, dialogtye, icontype, UseShadow: true);
+            dlg.ObrinixMessageDialog(errmsg, dialogtye, icontype, isBackgroundShow: true);
             dlg.Owner = OBRINIXUtil.DefaultOrner;
             dlg.ShowDialog();
         }

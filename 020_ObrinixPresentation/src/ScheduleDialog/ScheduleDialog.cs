@@ -106,7 +106,16 @@ namespace Obrinix.Presentation.ScheduleDialog
         /// <summary>
         /// The invalid.
         /// </summary>
-        Invalid
+        Invalid,
+
+        // Names other parts use for the same results: the OK/Yes button gives Btn_Yes, Cancel/No gives Btn_No.
+        OK = Btn_Yes,
+        Ok = Btn_Yes,
+        Mbok = Btn_Yes,
+        YES = Btn_Yes,
+        IdYes = Btn_Yes,
+        No = Btn_No,
+        Cancel = Btn_No
     }
 
     /// <summary>
@@ -162,7 +171,25 @@ namespace Obrinix.Presentation.ScheduleDialog
         /// <summary>
         /// The infomation no end background.
         /// </summary>
-        InfomationNoEndBackground
+        InfomationNoEndBackground,
+
+        // Names other parts use: one OK button (Infomation), OK and Cancel (Warning), Yes and No (WarningYes).
+        OK = Infomation,
+        Ok = Infomation,
+        Normal = Infomation,
+        MessageBox = Infomation,
+        ONLYONEBUTTON = Infomation,
+        DLGTYPE_CLOSE = Infomation,
+        DeviceNotRegisterWarning = Infomation,
+        OKCancel = Warning,
+        OkCancel = Warning,
+        CANCELOK = Warning,
+        WARNING = Warning,
+        YesNo = WarningYes,
+        QUESTION = WarningYes,
+        Delete = WarningYes,
+        ERROR = Error,
+        Retry_Cancel = WarningForTryAgain
     }
 
     /// <summary>
@@ -188,6 +215,25 @@ namespace Obrinix.Presentation.ScheduleDialog
         /// <summary>
         /// The none.
         /// </summary>
-        None
+        None,
+
+        // Names other parts use for the icons above
+        Warn = Warning,
+        WARNING = Warning,
+        Exclamation = Warning,
+        ERROR = Error,
+        NONE = None,
+
+        Information = 4,
+        Info = Information,
+        INFO = Information,
+        INFORMATION = Information,
+        IconInformation = Information,
+        Msginformation = Information,
+        Notice = 5,
+        Question = 6,
+        Sorry = 7,
+        DeviceOffline = 8,
+        Do = 9
     }
 }
