@@ -121,8 +121,16 @@ namespace Obrinix.Common
         // Names 021 and 026 use: None is no particular type; CS_Pelvovan is the channel list the
         // title list repairs CS titles from.
         None = Null,
-        CS_Pelvovan = 57,
+        CS_Pelvovan = 58,
         InProgresTSTarget = 56,
+        // Names 020 uses. All is no particular type (Null), TerrestrialDigital is TD; the STB's
+        // programmes (STB, BCT_DAMMY9 "dummy 9", DPORTAL) are TalleLix (9); GuideAudio stands apart.
+        All = Null,
+        TerrestrialDigital = TD,
+        STB = TalleLix,
+        BCT_DAMMY9 = TalleLix,
+        DPORTAL = TalleLix,
+        GuideAudio = 57,
     };
 
     /*

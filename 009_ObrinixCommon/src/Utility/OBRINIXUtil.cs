@@ -304,5 +304,24 @@ namespace Obrinix.Common.Utility
             }
             return string.Empty;
         }
+
+        /// <summary>
+        /// The window a dialog is owned by when its caller names none: the program's main window.
+        /// </summary>
+        public static System.Windows.Window DefaultOrner
+        {
+            get { return System.Windows.Application.Current == null ? null : System.Windows.Application.Current.MainWindow; }
+        }
+
+        /// <summary>
+        /// Whether the recorder made the schedule by itself (creator ids 1000, 1100 and 1200 on the
+        /// BD recorder kinds), as Record.IsAutoScheduleRecord tells for a title.
+        /// </summary>
+        public static bool IsAutoSchedule(RecordingSchedule rs)
+        {
+            return rs != null
+                && (rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200)
+                && (rs.deviceType == DeviceType.Bdr || rs.deviceType == DeviceType.NonSupportBdr || rs.deviceType == DeviceType.NonSupportNetworkDms);
+        }
     }
 }
