@@ -141,9 +141,9 @@ namespace Obrinix.Presentation.VideoPlugin
                                         if (MessageDialogUtil.CheckStopRecordForBDR(ds, rs))
                                         {
                                             // 更新状態表示と「録画中止」
-                                            Action<AsyncEventWithDataArgs<ReservedInfoDeleteResponse>> callback = (e) =>
+                                            Action<string> callback = (err) =>
                                                 {
-                                                    var msg = string.Format("{0}:{1}", record.title, ObrinixErrorParser.GetErrorWords(ds, e, ERRORSOURCE.RECORDINGSCHEDULE_DELETE));
+                                                    var msg = string.Format("{0}:{1}", record.title, err);
                                                     ScheduleCommon.ShowMessageAsync(msg,DialogType.MessageBox,IconType.Warn);
                                                 };
                                             ScheduleEditor.StopRecord(ds, req, rs, callback, record);
