@@ -28,7 +28,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 new Regex(@"第\s*[0-9０-９一二三四五六七八九十百]+\s*[話回部章夜]"),
                 new Regex(@"(?i)(ep|vol|episode)\.?\s*[0-9０-９]+"),
                 new Regex(@"[0-9０-９]+\s*[話回]"),
-                // trailing numbers: "ニュース 7"  stays, " 12" at the end of a series title goes
+                // a number standing alone at the end: "世界の車窓から 12"
                 new Regex(@"\s+[0-9０-９]+\s*$"),
             };
         }
