@@ -15,8 +15,11 @@ namespace Obrinix.Presentation.UISharedControl
         ShowWindow = 0x00,
         CloseWindow,
         Show = ShowWindow,
+        DIALOG_STARTUP = ShowWindow,
         Hide = CloseWindow,
-        Close = CloseWindow
+        Close = CloseWindow,
+        close = CloseWindow,
+        Disappear = CloseWindow
     }
 
     /// <summary>
@@ -105,6 +108,37 @@ namespace Obrinix.Presentation.UISharedControl
         NoCloseBackground,
         NoBackground,
         Dfault = DoCloseBackground,
-        Default = DoCloseBackground
+        Default = DoCloseBackground,
+        // Names the dialogs of 014, 017 and 020 pass. A dialog that opens and closes under one
+        // name dims the background and restores it; the close name of a dialog that opens under
+        // another one leaves the background to the dialog that stays or follows (as
+        // EditScheduleDLG's close with isCloseBg false and HDDMovePluginView's close on start).
+        Open = DoCloseBackground,
+        INIT = DoCloseBackground,
+        DIALOG_OK = DoCloseBackground,
+        Closed = DoCloseBackground,
+        Cancel = DoCloseBackground,
+        ActiveAbort = DoCloseBackground,
+        CANCELEXIT = DoCloseBackground,
+        None = DoCloseBackground,
+        NONE = DoCloseBackground,
+        ESCAPEEXIT = DoCloseBackground,
+        HIDE = DoCloseBackground,
+        ShowDialog = DoCloseBackground,
+        SHOW = DoCloseBackground,
+        fadeIn = DoCloseBackground,
+        Ok = DoCloseBackground,
+        End = DoCloseBackground,
+        Close = DoCloseBackground,
+        Fade = DoCloseBackground,
+        Dialog = DoCloseBackground,
+        opacity = DoCloseBackground,
+        CLOSE = NoCloseBackground,
+        Hide = NoCloseBackground,
+        No = NoCloseBackground,
+        AbbortAtinit = NoCloseBackground,
+        IGNOREEXIT = NoCloseBackground,
+        Export = NoCloseBackground,
+        scale = NoCloseBackground
     }
 }
