@@ -517,6 +517,13 @@ namespace Obrinix.Presentation.UISharedControl
             Home,               // ãƒ›ãƒ¼ãƒ ç”»é¢ç”¨ã®é…åˆ—åˆ†å–å¾—å„ªå…ˆ
             Background,         // æ™®é€šã®å„ªå…ˆé †ä½
             Fail,               // å–å¾—å¤±æ•—å¾Œ
+            // Names the list screens pass: the home screen part asks as Home, the list rows as
+            // Background.
+            Additionals = Home,
+            VideoPlugin = Background,
+            ListView = Background,
+            BD_VD_MOVE_VIEW = Background,
+            CheckOnlyLongInfoAndThumbnail = Background,
         }
 
         /// <summary>
