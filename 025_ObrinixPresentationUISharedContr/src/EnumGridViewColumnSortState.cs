@@ -12,6 +12,7 @@ namespace Obrinix.Presentation.UISharedControl
         /// <summary>
         /// 降序
         /// </summary>
-        Descending
+        Descending,
+        ASC = Ascending
     }
 }
