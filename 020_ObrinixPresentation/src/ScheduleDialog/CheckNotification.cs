@@ -13,7 +13,9 @@ namespace Obrinix.Presentation.ScheduleDialog
     /// </summary>
     public class CheckNotification
     {
-        private const String UpdateInfoFileUrl = "http://cds.example/NOCTURN/information.dat";
+        // The notice server's host (and port) is the registry value NoticeServiceHost under the
+        // application's key; it defaults to this machine (where the update stand-in answers).
+        private static readonly String UpdateInfoFileUrl = "http://" + Obrinix.Common.Utility.RegistryUtility.ReadValueString("NoticeServiceHost", "127.0.0.1:64250") + "/NOCTURN/information.dat";
         private const String LocalFilePath = @"C:\OBRINIXApp\Data\information.dat";
         private const String KeyLastModified = "Last-Modified=";
 
