@@ -23,6 +23,8 @@ namespace Obrinix.Common.Telemetry
 
         void TrackEvent(string eventName, IDictionary<string, string> properties, IDictionary<string, double> metrics);
 
+        void TrackEvent(string eventName, TriggerType trigger, IDictionary<string, string> properties, IDictionary<string, double> metrics);
+
         void TrackPageView(string pageName, TimeSpan duration, string key1 = null, object value1 = null, string key2 = null, object value2 = null,
             string key3 = null, object value3 = null, string key4 = null, object value4 = null);
 

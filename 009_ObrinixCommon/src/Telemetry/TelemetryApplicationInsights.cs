@@ -46,6 +46,13 @@ namespace Obrinix.Common.Telemetry
             this.TrackEvent(eventName, properties, metrics);
         }
 
+        public void TrackEvent(string eventName, TriggerType trigger, IDictionary<string, string> properties, IDictionary<string, double> metrics)
+        {
+            var all = new Dictionary<string, string>(properties ?? new Dictionary<string, string>());
+            all["Trigger"] = trigger.ToString();
+            this.TrackEvent(eventName, all, metrics);
+        }
+
         public void TrackEvent(string eventName, IDictionary<string, string> properties, IDictionary<string, double> metrics)
         {
             var item = new EventTelemetry(eventName);
