@@ -7,6 +7,11 @@ namespace Obrinix.Presentation.ComDef
    /// </summary>
    public class AnimateDurationDef
    {
+       /// <summary>
+       /// The usual fade length, in milliseconds.
+       /// </summary>
+       public const double Animation_Duration_300 = 300;
+
        public static System.Windows.Duration QuaryAnimateDuration(int millisec)
        {
            System.Windows.Duration duration;
