@@ -1511,18 +1511,18 @@ namespace Obrinix.Presentation.ComDef
         /// 放送種別-MultiChannel
         /// </summary>
         MultiChannel,
-        AA_DUAL = 5,
-        AA_MONORAL = 6,
+        AA_DUAL = DualMono,
+        AA_MONORAL = Mono,
         AA_NULL = 7,
-        AA_STEREO = 8,
-        AA_SURROUND = 9,
-        APPMS_ATYPE_ALL = 10,
+        AA_STEREO = Stereo,
+        AA_SURROUND = MultiChannel,
+        APPMS_ATYPE_ALL = ALL,
         All = ALL,
         Any = 11,
         DontCare = 12,
-        Monaural = 13,
-        ParallelSound = 14,
-        Surround = 15,
+        Monaural = Mono,
+        ParallelSound = DualMono,
+        Surround = MultiChannel,
     }
 
     /// <summary>
@@ -1554,7 +1554,7 @@ namespace Obrinix.Presentation.ComDef
         /// 映像種別-1080i
         /// </summary>
         VideoType_1080i,
-        APPMS_VTYPE_ALL = 5,
+        APPMS_VTYPE_ALL = ALL,
         AV_2K = 6,
         AV_4K = 7,
         AV_HD = 8,
@@ -1564,12 +1564,12 @@ namespace Obrinix.Presentation.ComDef
         Any = 11,
         DontCare = 12,
         FourK = 13,
-        HD1080I = 14,
-        HD720P = 15,
+        HD1080I = VideoType_1080i,
+        HD720P = VideoType_720p,
         Hd = 16,
         OneSegment = 17,
-        SD480I = 18,
-        SD480P = 19,
+        SD480I = VideoType_480i,
+        SD480P = VideoType_480p,
         Sd = 20,
     }
 
