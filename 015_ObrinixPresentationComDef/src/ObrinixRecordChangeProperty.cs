@@ -25,7 +25,7 @@ namespace Obrinix.Presentation.ComDef
         /// 加密标志
         /// </summary>
         ProtectFlag = 0x04,
-        NEW_VALUE = 5,
+        NEW_VALUE = NewFlag,
         PLAY_COUNT = PlayCount,
         PROTECT_FLAG = ProtectFlag,
     }
