@@ -1900,7 +1900,7 @@ namespace Obrinix.Presentation.ComDef
         /// タイムスタンプチェックエラー
         /// </summary>
         TimestampCheckError = 2,
-        NoError = 3,
+        NoError = Success,
         None = 4,
         TimezoneError = 5,
     }
@@ -1973,7 +1973,7 @@ namespace Obrinix.Presentation.ComDef
         DeviceSearch_By_NetworkChanged,
         INIT_SELECT = 5,
         INIT_WELCOME = 6,
-        NONE = 7,
+        NONE = DeviceSearch_By_None,
     }
 
     /// <summary>
@@ -2036,7 +2036,7 @@ namespace Obrinix.Presentation.ComDef
         /// DeviceSearchRunned
         /// </summary>
         DeviceSearchRunned = 2,
-        Completed = 3,
+        Completed = DeviceSearchRunned,
     }
 
     /// <summary>
@@ -2109,11 +2109,11 @@ namespace Obrinix.Presentation.ComDef
         DataFromMemory = 4,
         DataSource_Db = 5,
         DataSource_Service = 6,
-        Database = 7,
+        Database = DataSource_Db,
         FromDeviceDb = 8,
         FromDeviceDbByInteral = 9,
         INTERNAL = 10,
-        Local = 11,
+        Local = DataSource_Local,
         NETWORK = 12,
         Other = 13,
         PCLocalDtcp = 14,
