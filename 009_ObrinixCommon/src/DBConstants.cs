@@ -119,6 +119,13 @@ namespace Obrinix.Common
         // Title kinds 012's TitleAgent checks in a record's broadcastingType.
         TimeShiftTS = 55,
         InProgresTSTarget = 56,
+        // Names 027's TV bar uses: terrestrial, BS digital, cable and all tuners are TD, BS, CATV
+        // and Null; terrestrial with six channels available stands apart.
+        BCT_TVTER = TD,
+        BCT_TVBSD = BS,
+        BCT_TVCATV = CATV,
+        BCT_TUNER_ALL = Null,
+        BCT_TVTER_SIXCH_AVAILABLE = 60,
     };
 
     /*

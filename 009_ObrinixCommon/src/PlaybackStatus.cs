@@ -324,5 +324,10 @@ namespace Obrinix.Common
         UnknownError = 1031,
 
         VideoOutputProtectionFailed = 1032,
+
+        // Names 027's video bar uses: Pausing is Pause; Seeking (a seek under way) stands apart.
+        Pausing = Pause,
+
+        Seeking = 1033,
     }
 }

@@ -204,7 +204,7 @@ namespace Obrinix.UITopWindow
 				bool isMySearchEpgMark = true;
 				// Reread on every get. The mark shows when the setting stays true after the call
 				// and the flag is set. A changed setting appears only after a change notification.
-				AppSettingMgr.GetInstance().GetAppSettingGetMySearchEPGMark(ref isMySearchEpgMark);
+				AppSettingMgr.GetInstance().GetAppSettingGetMySearchEPGMark(out isMySearchEpgMark);
 				if (isMySearchEpgMark)
 				{
 					if (IsMySearch)
@@ -283,7 +283,7 @@ namespace Obrinix.UITopWindow
 				bool is_NetEpgMark=true;
 				// Same rule as the my-search mark: the setting defaults to true, and the mark
 				// shows only when the setting and the flag are both true.
-				AppSettingMgr.GetInstance().GetAppSettingGetInterestedEPGMark(ref is_NetEpgMark);
+				AppSettingMgr.GetInstance().GetAppSettingGetInterestedEPGMark(out is_NetEpgMark);
 				if (is_NetEpgMark) {
 					if (IsNetEPG)
 					{

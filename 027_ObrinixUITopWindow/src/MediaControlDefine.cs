@@ -16,6 +16,7 @@ namespace Obrinix.UITopWindow
         OnCompletedConnecting,
         ConnectedSuccess,
         ConnectedFailed,
+        NoConnecting = Normal,
     }
 
     /// <summary>

@@ -159,7 +159,7 @@ namespace Obrinix.UITopWindow
                 if (!_flashPlusPosition.HasValue)
                 {
                     int pos = 0;
-                    AppSettingMgr.GetInstance().GetAppSettingForwardTime(ref pos);
+                    AppSettingMgr.GetInstance().GetAppSettingForwardTime(out pos);
                     // The setting is in seconds; times 1000 gives milliseconds, e.g. 15 becomes
                     // 15000. The product is computed as int before widening to long.
                     _flashPlusPosition = pos * 1000;
@@ -179,7 +179,7 @@ namespace Obrinix.UITopWindow
                 if (!_flashMinusPosition.HasValue)
                 {
                     int pos = 0;
-                    AppSettingMgr.GetInstance().GetAppSettingRewindTime(ref pos);
+                    AppSettingMgr.GetInstance().GetAppSettingRewindTime(out pos);
                     // Seconds to milliseconds, e.g. 10 becomes 10000.
                     _flashMinusPosition = pos * 1000;
                 }

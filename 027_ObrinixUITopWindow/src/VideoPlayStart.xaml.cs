@@ -1,4 +1,3 @@
-using Obrinix.Business.Def;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Obrinix.Presentation.ComDef;
-using Obrinix.UISharedControl;
 
 namespace Obrinix.UITopWindow
 {

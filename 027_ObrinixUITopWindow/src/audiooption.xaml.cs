@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using Obrinix.Presentation.ComDef;
-using Obrinix.UISharedControl;
 
 namespace Obrinix.UITopWindow
 {

@@ -12,11 +12,6 @@ using Obrinix.Common.Telemetry;
 
 namespace Obrinix.UITopWindow
 {
-	#region Delegate
-	public delegate void LevelHeaderMenuClick(object value);
-	public delegate void BraviaMenuOpened();
-	#endregion
-
 	public partial class BRAVIAPlayOptionMenu : UserControl
 	{
 		#region Events

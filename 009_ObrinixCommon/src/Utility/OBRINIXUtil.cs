@@ -280,5 +280,19 @@ namespace Obrinix.Common.Utility
                 "UPDATE events SET short_event_name = '{0}' WHERE broadcasting_type = {1} AND service_id = {2} AND event_id = 0",
                 channel.title.Replace("'", "''"), (int)broadcastingType, channel.serviceId);
         }
+
+        /// <summary>
+        /// The broadcasting type after current in the device's table, back to the first after the
+        /// last; the first where current is not in the table, current where the table is empty.
+        /// </summary>
+        public static BroadcastingType NextBct(BroadcastingType current, System.Collections.Generic.IList<BroadcastingType> bctTbl)
+        {
+            if ((null == bctTbl) || (0 == bctTbl.Count))
+            {
+                return current;
+            }
+            int index = bctTbl.IndexOf(current);
+            return bctTbl[(index + 1) % bctTbl.Count];
+        }
     }
 }

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Obrinix.Common.Telemetry;
+using Obrinix.Common.Utility;
+using Obrinix.Presentation.ComDef;
+using Obrinix.UIPluginManager;
+
+namespace Obrinix.UITopWindow
+{
+    /// <summary>
+    /// The program's main window: shows the plugins' panels one at a time, switched by the plugin
+    /// manager, and holds the TV and video control bars, which the plugin manager drives as its
+    /// player (IPlayController).
+    /// </summary>
+    public partial class ObrinixTopWindow : Window, IPlayController
+    {
+        private readonly PluginManager _pluginMgr;
+
+        /// <summary>
+        /// The panel of every loaded plugin, by plugin id.
+        /// </summary>
+        private readonly Dictionary<PLUGINID, UserControl> _panels = new Dictionary<PLUGINID, UserControl>();
+
+        /// <summary>
+        /// The style and state to go back to when full screen ends.
+        /// </summary>
+        private WindowStyle _styleBeforeFullScreen = WindowStyle.SingleBorderWindow;
+        private WindowState _stateBeforeFullScreen = WindowState.Normal;
+        private bool _isFullScreen = false;
+
+        public ObrinixTopWindow(PluginManager pluginMgr)
+        {
+            InitializeComponent();
+            _pluginMgr = pluginMgr;
+
+            // The control bars report their clicks through this, unchecked.
+            ITelemetry telemetry = Telemetry.CreateTelemetry();
+            TVController.Telemetry = telemetry;
+            PlayVideoController.Telemetry = telemetry;
+            PlayVideoController.FullScreenButtonClickEvent += OnWindowStateButtonClick;
+
+            _pluginMgr.GetUiPanelList(_panels);
+            foreach (UserControl panel in _panels.Values)
+            {
+                if (null != panel)
+                {
+                    panel.Visibility = Visibility.Collapsed;
+                    PanelHost.Children.Add(panel);
+                }
+            }
+
+            _pluginMgr.OnSwitchPluginEvent += ShowPanel;
+            _pluginMgr.SetControllerValue(this);
+
+            ShowPanel(_pluginMgr.GetStartUpPluginID());
+        }
+
+        /// <summary>
+        /// Shows the panel of the plugin with this id and hides the others; an id without a panel
+        /// leaves the shown panel. The TV bar is shown with the TV panel.
+        /// </summary>
+        private void ShowPanel(PLUGINID id)
+        {
+            UserControl target;
+            if (!_panels.TryGetValue(id, out target) || (null == target))
+            {
+                return;
+            }
+
+            foreach (UserControl panel in _panels.Values)
+            {
+                if (null != panel)
+                {
+                    panel.Visibility = (panel == target) ? Visibility.Visible : Visibility.Collapsed;
+                }
+            }
+            TVController.Visibility = (PLUGINID.TV == id) ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// Commands from the plugin manager to the player: TV_START_CMD shows the TV bar while the
+        /// TV panel is shown, TV_END_CMD hides the bars, TV_NOP does nothing.
+        /// </summary>
+        public VNTERRORCODE SentPlayerCommandFromMgr(EVENTID eventId, ref object[] outVar)
+        {
+            switch (eventId)
+            {
+                case EVENTID.TV_START_CMD:
+                    TVController.Visibility = (PLUGINID.TV == _pluginMgr.ActivePluginID) ? Visibility.Visible : Visibility.Collapsed;
+                    return VNTERRORCODE.DEFVNTERR_OK;
+                case EVENTID.TV_END_CMD:
+                    TVController.Visibility = Visibility.Collapsed;
+                    PlayVideoController.Visibility = Visibility.Collapsed;
+                    return VNTERRORCODE.DEFVNTERR_OK;
+                case EVENTID.TV_NOP:
+                    return VNTERRORCODE.DEFVNTERR_OK;
+                default:
+                    return VNTERRORCODE.DEFVNTERR_E_FAIL;
+            }
+        }
+
+        /// <summary>
+        /// The window buttons of the control bar (and F11, double click on the picture).
+        /// </summary>
+        private void OnWindowStateButtonClick(enWindowStateControlButtonName button)
+        {
+            switch (button)
+            {
+                case enWindowStateControlButtonName.MinButton:
+                    WindowState = WindowState.Minimized;
+                    break;
+                case enWindowStateControlButtonName.MaxButton:
+                    WindowState = (WindowState.Maximized == WindowState) ? WindowState.Normal : WindowState.Maximized;
+                    break;
+                case enWindowStateControlButtonName.FullScreenButton:
+                case enWindowStateControlButtonName.F11Key:
+                case enWindowStateControlButtonName.PlayPanelDoubleClick:
+                    SetFullScreen(!_isFullScreen);
+                    break;
+                case enWindowStateControlButtonName.CloseButton:
+                    Close();
+                    break;
+            }
+        }
+
+        private void SetFullScreen(bool fullScreen)
+        {
+            if (fullScreen)
+            {
+                _styleBeforeFullScreen = WindowStyle;
+                _stateBeforeFullScreen = WindowState;
+                WindowStyle = WindowStyle.None;
+                // A maximized window is only laid out again without border when it changes state.
+                WindowState = WindowState.Normal;
+                WindowState = WindowState.Maximized;
+            }
+            else
+            {
+                WindowStyle = _styleBeforeFullScreen;
+                WindowState = _stateBeforeFullScreen;
+            }
+            _isFullScreen = fullScreen;
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            _pluginMgr.OnSwitchPluginEvent -= ShowPanel;
+            ObrinixActiveWnds.Deactivate(WindowID.MainWindow);
+            ObrinixActiveWnds.Deactivate(WindowID.GuideWindow);
+        }
+    }
+}
