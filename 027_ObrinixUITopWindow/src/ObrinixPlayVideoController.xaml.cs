@@ -206,6 +206,10 @@ namespace Obrinix.UITopWindow
             {
                 ButtonsClickEvent();
             }
+            if (FullScreenButtonClickEvent != null)
+            {
+                FullScreenButtonClickEvent(enWindowStateControlButtonName.FullScreenButton);
+            }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Obrinix.Common.Telemetry;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
@@ -142,6 +143,15 @@ namespace Obrinix.UITopWindow
                 WindowState = _stateBeforeFullScreen;
             }
             _isFullScreen = fullScreen;
+        }
+
+        private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (Key.F11 == e.Key)
+            {
+                OnWindowStateButtonClick(enWindowStateControlButtonName.F11Key);
+                e.Handled = true;
+            }
         }
 
         private void Window_Closed(object sender, EventArgs e)
