@@ -119,6 +119,33 @@ namespace Obrinix.Common
         // Title kinds 012's TitleAgent checks in a record's broadcastingType.
         TimeShiftTS = 55,
         InProgresTSTarget = 56,
+        // Names 016 and 021 use. Those that clearly name an existing kind take its value; the
+        // kinds that stand apart get their own.
+        None = Null,
+        NONE = Null,
+        TV = TD,
+        TV_DIGITAL = TD,
+        Ground = TD,
+        City = TD,
+        GroundWaveAnalog = TA,
+        BS_DIGITAL = BS,
+        CS_DIGITAL = CS,
+        CS1 = CS,
+        SKY = CS,
+        CSNPPV = CS,
+        CS2 = CS12x,
+        SKY_12X = CS12x,
+        CSLPCM = CS12x,
+        TALLELIX_IPTV = TalleLix,
+        BS4K = SAT_4K8K,
+        UPC = CATV,
+        GroundWaveTerrestrial = 1100,
+        STB = 1101,
+        TV_SAT_DIGITAL = 1102,
+        Custom = 1103,
+        NetEPG = 1104,
+        Media_Program = 1105,
+        TR3 = 1106,
     };
 
     /*

@@ -132,5 +132,8 @@ namespace Obrinix.Common
         PxPvr = 1014,
         Historical = 1015,
         BDRStreamPlayer = 1016,
+        // Names 021 uses for the set-top box.
+        DEVICE_TYPE_STB = STB,
+        DR = STB,
     }
 }

@@ -7,7 +7,6 @@ using Obrinix.Common.Setting.WebApi;
 using Obrinix.Business;
 using Obrinix.Presentation.ScheduleDialog;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Common.PowerState;
 
 namespace Obrinix.Presentation.SchedulePlugin
 {

@@ -7,19 +7,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
-using Obrinix.Common.File;
-using Obrinix.Common.Logger;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Common;
-using Obrinix.Common.Settings;
 using Obrinix.Presentation.ScheduleDialog;
-using Obrinix.Presentation.ScheduleDialog.EditSchedule;
 using Obrinix.Presentation.ScheduleDialog.DeleteConfirm;
-using Obrinix.Common.Message;
 using Microsoft.Win32;
 using Obrinix.Common.Utility;
 
-using Obrinix.Common.Env;
 using Obrinix.Common.Telemetry;
 
 namespace Obrinix.Presentation.SchedulePlugin

@@ -573,7 +573,7 @@ namespace Obrinix.Presentation.SchedulePlugin
                         // Looks for the first Image inside the refresh button's visual tree, so it
                         // can stay null until the button template has been applied; the null
                         // result is not cached, so later calls retry.
-                        _refreshScheduleImage = RefreshButton.FindVisualChild<Image>();
+                        _refreshScheduleImage = VisualTreeUtilities.FindVisualChild<Image>(RefreshButton);
                     }
                     catch (Exception)
                     {

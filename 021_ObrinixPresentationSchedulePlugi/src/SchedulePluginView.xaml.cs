@@ -121,7 +121,7 @@ namespace Obrinix.Presentation.SchedulePlugin
                 if (record.deviceType == DeviceType.STB)
                 {
                     //If the program status is"notSync" or the program has already started, then not show in schedules list
-                    if (record.stbSyncStatus == (int)STBSyncStatus.NotSync ||
+                    if (record.stbSyncStatus == (int)RecordingScheduleEntry.STBSyncStatus.NotSync ||
                         DateTime.Parse(record.startDateTime) < DateTime.Now)
                     {
                         return false;

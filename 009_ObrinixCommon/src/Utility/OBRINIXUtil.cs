@@ -280,5 +280,18 @@ namespace Obrinix.Common.Utility
                 "UPDATE events SET short_event_name = '{0}' WHERE broadcasting_type = {1} AND service_id = {2} AND event_id = 0",
                 channel.title.Replace("'", "''"), (int)broadcastingType, channel.serviceId);
         }
+
+        /// <summary>
+        /// A schedule the recorder made by itself: condition "1" from creators 1000, 1100 and
+        /// 1200 (the ones the list shows with the auto icon).
+        /// </summary>
+        public static bool IsAutoSchedule(RecordingSchedule rs)
+        {
+            if (rs == null || rs.conditionId != "1")
+            {
+                return false;
+            }
+            return rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200;
+        }
     }
 }

@@ -1,0 +1,262 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Threading;
+using System.Windows.Controls;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Common.Telemetry;
+using Obrinix.Common.Utility;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.ScheduleDialog;
+
+namespace Obrinix.Presentation.SchedulePlugin
+{
+    /// <summary>
+    /// Plugin class of the schedule panel (the loader finds it through IBasePlugin) and the
+    /// DataContext of SchedulePluginView: the reservation list and the failed-recording list of
+    /// every device, kept by SchedulePluginModelEx.
+    /// </summary>
+    public class SchedulePluginViewModel : IBasePlugin, INotifyPropertyChanged
+    {
+        private SchedulePluginView _view = null;
+        private SchedulePluginModelEx _model = null;
+        private IUIPluginMgr _uiPluginMgr = null;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public ITelemetry Telemetry
+        {
+            get
+            {
+                return LazyInitializer.EnsureInitialized(ref _telemetry, () =>
+                {
+                    var t = Common.Telemetry.Telemetry.CreateTelemetry();
+                    t.Properties.Add("PluginId", "Schedule");
+                    return t;
+                });
+            }
+        }
+        private ITelemetry _telemetry;
+
+        private void OnPropertyChanged(string propName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propName));
+            }
+        }
+
+        #region Data of the view
+
+        public ObservableCollection<ObrinixRecordingSchedule> ScheduleCollection
+        {
+            get { return (_model == null) ? null : _model.RecordingScheduleCollection; }
+        }
+
+        public ObservableCollection<ObrinixFailRecord> FailRecordCollection
+        {
+            get { return (_model == null) ? null : _model.FailRecordCollection; }
+        }
+
+        public string ScheduleDataListStatusDes
+        {
+            get { return _scheduleDataListStatusDes; }
+            set { _scheduleDataListStatusDes = value; OnPropertyChanged("ScheduleDataListStatusDes"); }
+        }
+        private string _scheduleDataListStatusDes = null;
+
+        public string ErrorDataListDes
+        {
+            get { return _errorDataListDes; }
+            set { _errorDataListDes = value; OnPropertyChanged("ErrorDataListDes"); }
+        }
+        private string _errorDataListDes = null;
+
+        public int SeletedScheduleCount
+        {
+            get { return _seletedScheduleCount; }
+            set { _seletedScheduleCount = value; OnPropertyChanged("SeletedScheduleCount"); }
+        }
+        private int _seletedScheduleCount = 0;
+
+        public string SeletedScheduleDuration
+        {
+            get { return _seletedScheduleDuration; }
+            set { _seletedScheduleDuration = value; OnPropertyChanged("SeletedScheduleDuration"); }
+        }
+        private string _seletedScheduleDuration = null;
+
+        public string SeletedScheduleContainerSize
+        {
+            get { return _seletedScheduleContainerSize; }
+            set { _seletedScheduleContainerSize = value; OnPropertyChanged("SeletedScheduleContainerSize"); }
+        }
+        private string _seletedScheduleContainerSize = null;
+
+        public int SeletedErrorScheduleCount
+        {
+            get { return _seletedErrorScheduleCount; }
+            set { _seletedErrorScheduleCount = value; OnPropertyChanged("SeletedErrorScheduleCount"); }
+        }
+        private int _seletedErrorScheduleCount = 0;
+
+        public string RefreshButtonTooTipTetxt
+        {
+            get { return _refreshButtonTooTipTetxt; }
+            set { _refreshButtonTooTipTetxt = value; OnPropertyChanged("RefreshButtonTooTipTetxt"); }
+        }
+        private string _refreshButtonTooTipTetxt = null;
+
+        #endregion
+
+        /// <summary>
+        /// Runs a command of the reservation list on the rows the view passes (am): edit opens
+        /// the reservation editor on the first row, delete removes every row on its recorder.
+        /// </summary>
+        private void ExecuteListCommand(List<ObrinixRecordingSchedule> list, SCHEDULELISTCOMMAND command)
+        {
+            if (list == null || list.Count == 0)
+            {
+                return;
+            }
+            switch (command)
+            {
+                case SCHEDULELISTCOMMAND.EditSchedule:
+                    ScheduleCommon.ModifyRecordingSchedule(list[0].RecordingSchedule, _view.setScheduleListDefaultFocus);
+                    break;
+                case SCHEDULELISTCOMMAND.DeleteSchedule:
+                    new ComDef.ScheduleEditor().DeleteRecordSchedule(list.ConvertAll(t => t.RecordingSchedule));
+                    break;
+            }
+        }
+
+        #region IBasePlugin
+
+        public string GetPluginName()
+        {
+            return "Schedule";
+        }
+
+        public PLUGINID GetPluginID()
+        {
+            return PLUGINID.SCHEDULE;
+        }
+
+        public VNTERRORCODE SendMessage(object[] inVar, out object[] outVar, EVENTID eventId)
+        {
+            outVar = null;
+            return SetCommandFromMgr(inVar, eventId);
+        }
+
+        public UserControl ShowPluginUI()
+        {
+            _model = new SchedulePluginModelEx();
+            _view = new SchedulePluginView(Telemetry);
+            _view.DataContext = this;
+            _view.am = ExecuteListCommand;
+            return _view;
+        }
+
+        public VNTERRORCODE HidePluginUI()
+        {
+            return VNTERRORCODE.OK;
+        }
+
+        public VNTERRORCODE SetUIPluginMgr(IUIPluginMgr pluginMgr)
+        {
+            _uiPluginMgr = pluginMgr;
+            return VNTERRORCODE.OK;
+        }
+
+        /// <summary>
+        /// Home's search box (EVENTID_ShowScheduleSearchPanel) and the detail dialog's keyword
+        /// (EVENT_ID_SEARCHKEYWORD_REQUEST) send the keyword in outVar[0]; an alert from Home
+        /// (EVENTID_switchplugin) only brings the reservation list up.
+        /// </summary>
+        public VNTERRORCODE SetCommandFromMgr(object[] outVar, EVENTID eventId)
+        {
+            using (var m = new MethodInOut("[SchedulePluginViewModel] SetCommandFromMgr({0})", eventId))
+            {
+                if (_view == null)
+                {
+                    return VNTERRORCODE.DEFVNTERR_E_FAIL;
+                }
+                switch (eventId)
+                {
+                    case EVENTID.EVENTID_ShowScheduleSearchPanel:
+                    case EVENTID.EVENT_ID_SEARCHKEYWORD_REQUEST:
+                        if (outVar != null && outVar.Length > 0 && outVar[0] is string)
+                        {
+                            _view.SwitchToScheduleList();
+                            _view.SchedulePluginSearch((string)outVar[0]);
+                        }
+                        break;
+                    case EVENTID.EVENTID_switchplugin:
+                        _view.SwitchToScheduleList();
+                        break;
+                }
+                m.Result();
+                return VNTERRORCODE.OK;
+            }
+        }
+
+        /// <summary>
+        /// Reloads the lists of the device given in objVal, or of every connected device when
+        /// objVal is not a device.
+        /// </summary>
+        public VNTERRORCODE RefreshData(UPDATESERVICE enRefreshType, object objVal = null)
+        {
+            if (_model == null)
+            {
+                return VNTERRORCODE.DEFVNTERR_E_FAIL;
+            }
+            DeviceService ds = objVal as DeviceService;
+            if (ds != null)
+            {
+                return RefreshDevice(ds, enRefreshType);
+            }
+            var ret = VNTERRORCODE.OK;
+            foreach (DeviceService device in ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.AllDeviceCollection)
+            {
+                ret = RefreshDevice(device, enRefreshType);
+            }
+            return ret;
+        }
+
+        private VNTERRORCODE RefreshDevice(DeviceService ds, UPDATESERVICE enRefreshType)
+        {
+            DATALOADMODE mode = (UPDATESERVICE.VNTSRV_LOCAL_RECORDED == enRefreshType) ? DATALOADMODE.Update_Manual_Mode : DATALOADMODE.Update_Special_UpdateEvent_Mode;
+            var ret = _model.SearchRecordingScheduleList(ds, mode);
+            _model.SearchFailRecordList(ds);
+            return ret;
+        }
+
+        public VNTERRORCODE RefreshChannelLogo(DeviceService device)
+        {
+            return VNTERRORCODE.OK;
+        }
+
+        /// <summary>
+        /// The reservation list for SCHEDULE/RESERVATION, the failed recordings for
+        /// FAILRECORDPLUGIN (callers cast to the ObservableCollection).
+        /// </summary>
+        public VNTERRORCODE GetDataList(PLUGINID enDataType, out object dataList)
+        {
+            dataList = null;
+            switch (enDataType)
+            {
+                case PLUGINID.SCHEDULE:
+                case PLUGINID.RESERVATION:
+                    dataList = ScheduleCollection;
+                    break;
+                case PLUGINID.FAILRECORDPLUGIN:
+                    dataList = FailRecordCollection;
+                    break;
+            }
+            return (dataList == null) ? VNTERRORCODE.DEFVNTERR_E_FAIL : VNTERRORCODE.OK;
+        }
+
+        #endregion
+    }
+}
