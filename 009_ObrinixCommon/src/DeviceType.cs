@@ -136,5 +136,8 @@ namespace Obrinix.Common
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Names 021 uses for the set-top box.
+        DEVICE_TYPE_STB = STB,
+        DR = STB,
     }
 }

@@ -294,5 +294,18 @@ namespace Obrinix.Common.Utility
             int index = bctTbl.IndexOf(current);
             return bctTbl[(index + 1) % bctTbl.Count];
         }
+
+        /// <summary>
+        /// A schedule the recorder made by itself: condition "1" from creators 1000, 1100 and
+        /// 1200 (the ones the list shows with the auto icon).
+        /// </summary>
+        public static bool IsAutoSchedule(RecordingSchedule rs)
+        {
+            if (rs == null || rs.conditionId != "1")
+            {
+                return false;
+            }
+            return rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200;
+        }
     }
 }
