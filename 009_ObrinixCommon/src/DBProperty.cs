@@ -119,5 +119,13 @@ namespace Obrinix.Common
         LdtServiceId = LDT_EXTENDED_SERVICE_ID,
         selcount = SECLECT_COUNT,
         HitCount = SECLECT_COUNT,
+        // Names 016's EpgEvents reads the events row by.
+        EventBroadcastingType = EVENTS_BROADCASTING_TYPE,
+        EventServiceId = EVENTS_SERVICE_ID,
+        EventEventId = EVENTS_EVENT_ID,
+        EventStartDate = EVENTS_START_TIME,
+        EventEndDate = EVENTS_END_TIME,
+        EventDuration = EVENTS_DURATION,
+        EventTitle = EVENTS_SHORT_EVENT_NAME,
     }
 }

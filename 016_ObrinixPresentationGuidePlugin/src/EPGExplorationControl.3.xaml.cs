@@ -7,28 +7,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Markup;
-using Obrinix.Business.Def.Log;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.ComDef.Log;
-using Obrinix.Presentation.DataStore;
-using Obrinix.Presentation.Diagnosis;
-using Obrinix.Presentation.IPC;
-using Obrinix.Presentation.Logic.Business;
-using Obrinix.Presentation.Logic.Def;
-using Obrinix.Presentation.Logic.EMMScheduler;
-using Obrinix.Presentation.Logic.Manager;
-using Obrinix.Presentation.Logic.UIPluginManager;
-using Obrinix.Presentation.Logic.UIPluginManager.EventArgs;
-using VEAMModel = Obrinix.Presentation.ComDef.VEAMModel;
-using Obrinix.Presentation.Model;
-using Obrinix.Presentation.Popup;
-using Obrinix.Presentation.Schedule;
-using Obrinix.Presentation.Schedule.Schedule;
-using Obrinix.Presentation.Schedule.Schedule.Common;
 using Obrinix.Presentation.UISharedControl;
 using System.Windows.Threading;
-using Obrinix.Presentation.IPC.Business;
-using Obrinix.Presentation.Common.PluginCommVariable;
 
 namespace Obrinix.Presentation.GuidePlugin
 {

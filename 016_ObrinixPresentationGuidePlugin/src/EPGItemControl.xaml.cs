@@ -6,15 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
-using Obrinix.Presentation.Diagnosis;
-using Obrinix.Presentation.Logic.Def;
-using Obrinix.Presentation.Logic.EMMScheduler;
-using Obrinix.Presentation.Logic.Manager;
-using Obrinix.Presentation.Logic.UIPluginManager;
-using Obrinix.Presentation.Logic.UIPluginManager.EventArgs;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.Logic.Business;
-using Obrinix.Presentation.DataStore;
 
 namespace Obrinix.Presentation.GuidePlugin
 { 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Obrinix.Common.Def;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;

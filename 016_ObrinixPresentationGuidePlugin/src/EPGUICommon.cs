@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Threading;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
-using EPGData;
 using Obrinix.Common;
-using Obrinix.Presentation.ComDef.Data;
 using Obrinix.Business;
 
 namespace Obrinix.Presentation.GuidePlugin
@@ -112,7 +110,7 @@ namespace Obrinix.Presentation.GuidePlugin
         /// <summary>
         /// 日志消息输出类
         /// </summary>
-        public static PresentationLog Log = new PresentationLog(Obrinix.Common.Utility.LoggerConfig.CategoryNames.PluginUI);
+        public static PresentationLog Log = new PresentationLog(Obrinix.Common.Utility.LoggerConfig.UiEPG);
 
         /// <summary>
         /// EPG是否在线

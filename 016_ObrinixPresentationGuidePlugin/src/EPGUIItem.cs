@@ -676,7 +676,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 // every get, so a toggle shows only after this property is raised again, for
                 // example through IsNetEPG.
                 var getInterestedEPGMark = true;
-                AppSettingMgr.GetInstance().GetAppSettingGetInterestedEPGMark(ref getInterestedEPGMark);
+                AppSettingMgr.GetInstance().GetAppSettingGetInterestedEPGMark(out getInterestedEPGMark);
                 if (getInterestedEPGMark)
                 {
                     if (IsNetEPG)

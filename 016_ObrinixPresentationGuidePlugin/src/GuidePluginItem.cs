@@ -6,15 +6,9 @@ using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Controls;
 using Obrinix.Common.Setting;
-using Obrinix.Common.ScanSetting;
 using Obrinix.Common.Setting.WebApi;
-using Obrinix.Common.Setting.WebApi.Epg;
-using Obrinix.Common.Setting.AstraHotbirdMgr;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Common.Setting.WebApi.Account;
-using Obrinix.Presentation.GuidePlugin.GuidePluginUI;
 using System.Data.SqlClient;
-using Obrinix.Presentation.GuidePlugin.GuidePluginResManager;
 
 namespace Obrinix.Presentation.GuidePlugin
 {

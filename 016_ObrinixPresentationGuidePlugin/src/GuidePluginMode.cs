@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using System.Threading.Tasks;
 using System.IO;
 
-using Obrinix.Common.Extension;
 using Obrinix.Common.Utility;
 using Obrinix.Business;
 using Obrinix.Common;

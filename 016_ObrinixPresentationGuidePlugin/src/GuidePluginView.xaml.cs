@@ -16,7 +16,7 @@ using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
+using static Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
 using Obrinix.Presentation.ScheduleDialog;
 
 

@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using Obrinix.Presentation.ComDef;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
-using Obrinix.Business.Def;
 
 
 namespace Obrinix.Presentation.GuidePlugin

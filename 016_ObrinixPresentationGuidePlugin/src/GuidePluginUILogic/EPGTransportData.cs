@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Obrinix.Business;
-using Obrinix.Business.Def;
 using Obrinix.Common;
-using Obrinix.Common.ScanSetting;
 using Obrinix.Common.Setting;
 using Obrinix.Common.Utility;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
-using Obrinix.Presentation.GuidePlugin.GuidePluginUI;
-using Obrinix.Presentation.GuidePlugin.GuidePluginResManager;
 
 
 
