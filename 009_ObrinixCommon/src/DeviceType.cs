@@ -135,5 +135,9 @@ namespace Obrinix.Common
         // Names 021 uses for the set-top box.
         DEVICE_TYPE_STB = STB,
         DR = STB,
+        // Names 025 uses.
+        DeviceTypeRecorder = Recorder,
+        DeviceTypeCap = 3001,
+        DeviceTypeDTCP = 3002,
     }
 }
