@@ -49,5 +49,10 @@ namespace Obrinix.Common.Utility
 
         Miracast = 1001,
         WID_P_FIND = 3001,
+        // Names 016 asks ObrinixActiveWnds about.
+        None = Null,
+        WND_GUIDE = GuideWindow,
+        WND_SETCH = 3002,
+        WND_DEVICEMNG = 3003,
     }
 }
