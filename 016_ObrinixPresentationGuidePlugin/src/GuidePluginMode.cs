@@ -26,7 +26,6 @@ namespace Obrinix.Presentation.GuidePlugin
         private StbAndDummyEpgHelper stbAndDummyEpgHelper = new StbAndDummyEpgHelper();
         private Dictionary<BroadcastingType, DateTime> lastTimeTbl = new Dictionary<BroadcastingType, DateTime>();
         internal EPGDeviceManager EPGDeviceManager { get; set; }
-        internal EPGDataManager EPGDataManager { get; set; }
         GuidePluginUILogic.SimpleSearch simpleSearchObj;
         internal EPGDateCompleted RefreshEPGData = null;
         internal EPGDateCompleted RefreshEPGChannel = null;
@@ -375,7 +374,7 @@ namespace Obrinix.Presentation.GuidePlugin
                     var allChannelItem = Manager.GetAllChannelItem(GuideChannelMode.ALLTV);
 
                     detailSearchObj.AsyncSearchPX(term,
-                    this.EPGDataManager.EPGDictionary, allChannelItem);
+                    this.EPGDeviceManager.EPGDictionary, allChannelItem);
                 }
                 EPGUICommon.Log.Info(string.Format("<GuidePluginMode.cs> [DoSearch] keyword({0}) end", term.KeyWord), this);
                 m.Result("");
@@ -433,7 +432,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 }
                 IDeviceManager Manager = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
                 var allChannelItem = Manager.GetAllChannelItem(GuideChannelMode.ALLTV);
-                this.simpleSearchObj.GetExtendData(this.deviceService, searchCond, this.EPGDataManager.EPGDictionary, allChannelItem);
+                this.simpleSearchObj.GetExtendData(this.deviceService, searchCond, this.EPGDeviceManager.EPGDictionary, allChannelItem);
                 m.Result("");
             }
         }

@@ -18,7 +18,7 @@ using System.Windows.Markup;
 
 namespace Obrinix.Presentation.GuidePlugin
 {
-    public class TopToolControl : UserControl, INotifyPropertyChanged, IComponentConnector
+    public partial class TopToolControl : UserControl, INotifyPropertyChanged
     {
         private ResourceDictionary _styeResource = new ResourceDictionary();
         private String _styleResourcePath = @"pack://application:,,,/Obrinix.Presentation.GuidePlugin;component/GuidePluginUIStyle/EPGComboBoxStyle.xaml";
@@ -119,22 +119,8 @@ namespace Obrinix.Presentation.GuidePlugin
         private Storyboard _refreshImageAnimation;
         private int _currentChannelIndex = 0;
         private int _currentChannelServiceId = 0;
-        private bool _contentLoaded;
         #endregion 变量定义
 
-        #region AccessModifier & Suppress 访问修饰符警告隔离
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal SeparatedComboBox BroadcastingTypeText;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal SeparatedComboBox DateComboBox;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal SeparatedComboBox ChannelComboBox;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal System.Windows.Controls.Button RefreshButton;
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-        internal SeparatedComboBox ZoomButton;
-
-        #endregion AccessModifier & Suppress 访问修饰符警告隔离
 
         #region PrivateMethod 私有方法
         /// <summary>
@@ -777,68 +763,5 @@ namespace Obrinix.Presentation.GuidePlugin
         }
         #endregion
 
-        #region View Generated Code 视图生成
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            Uri resourceLocater = new Uri("/Obrinix.Presentation.GuidePlugin;component/guidepluginuicontrol/toptoolcontrol.xaml", UriKind.Relative);
-            Application.LoadComponent(this, resourceLocater);
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        [SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-        [SuppressMessage("Microsoft.Design", "CA1033:InterfaceMethodsShouldBeCallableByChildTypes")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((TopToolControl)target).Loaded += new RoutedEventHandler(this.TopToolControlLoaded);
-                    return;
-                case 2:
-                    ((CommandBinding)target).Executed += new ExecutedRoutedEventHandler(this.ChangeDateOrChannel_Executed);
-                    return;
-                case 3:
-                    ((CommandBinding)target).Executed += new ExecutedRoutedEventHandler(this.ChangeBroadcastType_Executed);
-                    return;
-                case 4:
-                    ((CommandBinding)target).Executed += new ExecutedRoutedEventHandler(this.ChangeZoomMode_Executed);
-                    return;
-                case 5:
-                    this.BroadcastingTypeText = (SeparatedComboBox)target;
-                    this.BroadcastingTypeText.Loaded += new RoutedEventHandler(this.UIShowBroadcastingType);
-                    this.BroadcastingTypeText.SelectionChanged += new SelectionChangedEventHandler(this.UIBroadcastingTypeSelectionChanged);
-                    return;
-                case 6:
-                    this.DateComboBox = (SeparatedComboBox)target;
-                    this.DateComboBox.Loaded += new RoutedEventHandler(this.UIShowDate);
-                    this.DateComboBox.SelectionChanged += new SelectionChangedEventHandler(this.UIDateSelectionChanged);
-                    return;
-                case 7:
-                    this.ChannelComboBox = (SeparatedComboBox)target;
-                    this.ChannelComboBox.Loaded += new RoutedEventHandler(this.UIShowChannel);
-                    this.ChannelComboBox.SelectionChanged += new SelectionChangedEventHandler(this.UIChannelSelectionChanged);
-                    return;
-                case 8:
-                    this.RefreshButton = (System.Windows.Controls.Button)target;
-                    return;
-                case 9:
-                    this.ZoomButton = (SeparatedComboBox)target;
-                    this.ZoomButton.Loaded += new RoutedEventHandler(this.UIShowZoom);
-                    this.ZoomButton.SelectionChanged += new SelectionChangedEventHandler(this.UIZoomSelectionChanged);
-                    return;
-            }
-            this._contentLoaded = true;
-        }
-        #endregion View Generated Code 视图生成
     }
 }
