@@ -139,5 +139,9 @@ namespace Obrinix.Common
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Names 016 uses.
+        Live_EPG = 3004,
+        DV2000 = 3005,
+        BG = 3006,
     }
 }

@@ -26,8 +26,8 @@ namespace Obrinix.Presentation.GuidePlugin
     /// <summary>The top window's title bar is to follow the guide.</summary>
     public delegate void DelegateForChangeTopWindowTitleBar(PLUGINID plugin);
 
-    /// <summary>The genre colour of a cell is to be set.</summary>
-    public delegate void DelegateForChangeGenerColor(EPGUIItem item);
+    /// <summary>The genre colour of a cell (EPGUIItem) or a search result (EPGSearchItem) is to be set.</summary>
+    public delegate void DelegateForChangeGenerColor(object item);
 
     /// <summary>The broadcast kind shown changed; the data of the new kind is to be shown.</summary>
     public delegate void DelegateChangeGuideBroadcastingDataSource();

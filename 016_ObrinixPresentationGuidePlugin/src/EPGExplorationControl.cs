@@ -533,7 +533,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 if (null == this.FilterImage)
                 {
                     // The arrow image is looked up once and reused on later loads.
-                    this.FilterImage = this.SearchFilterButton.FindVisualChild<Image>();
+                    this.FilterImage = VisualTreeUtilities.FindVisualChild<Image>(this.SearchFilterButton);
                 }
                 if (this.FilterImage != null)
                 {

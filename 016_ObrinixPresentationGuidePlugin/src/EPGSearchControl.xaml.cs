@@ -315,7 +315,8 @@ namespace Obrinix.Presentation.GuidePlugin
                                       1,                                                                // Timer Reservation On
                                       yobiDelete,                                                       // Preserve repeated programs
                                       mgt,                                                               // Buffer time
-                                       1                                                                // networkid
+                                       1,                                                               // networkid
+                                      null                                                              // no set-top box token
                                       );
             // Timer Reservation information Add to List
             reservedInfoCreateRequestList.Add(s);

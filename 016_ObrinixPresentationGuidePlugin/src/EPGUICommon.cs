@@ -110,6 +110,16 @@ namespace Obrinix.Presentation.GuidePlugin
         /// <summary>
         /// 日志消息输出类
         /// </summary>
+        /// <summary>
+        /// Values of RecordingSchedule.recordingFlag: RECORD_SCHE is a reservation being recorded
+        /// now (the schedule list leaves those out).
+        /// </summary>
+        public enum SCHE_RECORD_KIND
+        {
+            NORMAL_SCHE = 0,
+            RECORD_SCHE = 1,
+        }
+
         public static PresentationLog Log = new PresentationLog(Obrinix.Common.Utility.LoggerConfig.UiEPG);
 
         /// <summary>
