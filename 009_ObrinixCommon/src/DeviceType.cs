@@ -132,12 +132,16 @@ namespace Obrinix.Common
         PxPvr = 1014,
         Historical = 1015,
         BDRStreamPlayer = 1016,
+        // Names 021 uses for the set-top box.
+        DEVICE_TYPE_STB = STB,
+        DR = STB,
         // Names 025 uses.
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
-        // Names 021 uses for the set-top box.
-        DEVICE_TYPE_STB = STB,
-        DR = STB,
+        // Names 016 uses.
+        Live_EPG = 3004,
+        DV2000 = 3005,
+        BG = 3006,
     }
 }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Obrinix.Common.Def;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
@@ -316,7 +315,8 @@ namespace Obrinix.Presentation.GuidePlugin
                                       1,                                                                // Timer Reservation On
                                       yobiDelete,                                                       // Preserve repeated programs
                                       mgt,                                                               // Buffer time
-                                       1                                                                // networkid
+                                       1,                                                               // networkid
+                                      null                                                              // no set-top box token
                                       );
             // Timer Reservation information Add to List
             reservedInfoCreateRequestList.Add(s);
