@@ -121,5 +121,13 @@ namespace Obrinix.Common
         HitCount = SECLECT_COUNT,
         // Name 020 uses for the programme's name
         description_1 = EVENTS_SHORT_EVENT_NAME,
+        // Names 016's EpgEvents reads the events row by.
+        EventBroadcastingType = EVENTS_BROADCASTING_TYPE,
+        EventServiceId = EVENTS_SERVICE_ID,
+        EventEventId = EVENTS_EVENT_ID,
+        EventStartDate = EVENTS_START_TIME,
+        EventEndDate = EVENTS_END_TIME,
+        EventDuration = EVENTS_DURATION,
+        EventTitle = EVENTS_SHORT_EVENT_NAME,
     }
 }

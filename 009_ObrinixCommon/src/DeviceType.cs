@@ -153,9 +153,16 @@ namespace Obrinix.Common
         SMALL = 3206,
         SMALL_NEW = 3207,
         STD_ZR = 3208,
+        // Names 021 uses for the set-top box.
+        DEVICE_TYPE_STB = STB,
+        DR = STB,
         // Names 025 uses.
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Names 016 uses.
+        Live_EPG = 3004,
+        DV2000 = 3005,
+        BG = 3006,
     }
 }
