@@ -10,13 +10,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
-using Obrinix.Business.Def;
 using Obrinix.Presentation.UIPluginManager;
-using Obrinix.Presentation.UIPluginManager.Base;
 using Obrinix.Presentation.UISharedControl;
-using Obrinix.Presentation.UISharedControl.pageconfig;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.GuidePlugin.BusinessPanels;
 using System.Windows.Controls.Primitives;
 using System.Linq;
 using Obrinix.Presentation.ScheduleDialog;
@@ -537,7 +533,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 if (null == this.FilterImage)
                 {
                     // The arrow image is looked up once and reused on later loads.
-                    this.FilterImage = this.SearchFilterButton.FindVisualChild<Image>();
+                    this.FilterImage = VisualTreeUtilities.FindVisualChild<Image>(this.SearchFilterButton);
                 }
                 if (this.FilterImage != null)
                 {
