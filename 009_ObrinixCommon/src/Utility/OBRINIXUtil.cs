@@ -280,5 +280,62 @@ namespace Obrinix.Common.Utility
                 "UPDATE events SET short_event_name = '{0}' WHERE broadcasting_type = {1} AND service_id = {2} AND event_id = 0",
                 channel.title.Replace("'", "''"), (int)broadcastingType, channel.serviceId);
         }
+
+        /// <summary>
+        /// The MAC address of this PC's first working network adapter (not loopback or tunnel),
+        /// as "XX-XX-XX-XX-XX-XX"; empty when there is none.
+        /// </summary>
+        public static string GetMyComputerMACAddress()
+        {
+            foreach (var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (nic.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Loopback
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Tunnel)
+                {
+                    continue;
+                }
+                byte[] bytes = nic.GetPhysicalAddress().GetAddressBytes();
+                if (bytes.Length == 0)
+                {
+                    continue;
+                }
+                return BitConverter.ToString(bytes);
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The window a dialog is owned by when its caller names none: the program's main window.
+        /// </summary>
+        public static System.Windows.Window DefaultOrner
+        {
+            get { return System.Windows.Application.Current == null ? null : System.Windows.Application.Current.MainWindow; }
+        }
+
+        /// <summary>
+        /// Whether the recorder made the schedule by itself (creator ids 1000, 1100 and 1200 on the
+        /// BD recorder kinds), as Record.IsAutoScheduleRecord tells for a title.
+        /// </summary>
+        public static bool IsAutoSchedule(RecordingSchedule rs)
+        {
+            return rs != null
+                && (rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200)
+                && (rs.deviceType == DeviceType.Bdr || rs.deviceType == DeviceType.NonSupportBdr || rs.deviceType == DeviceType.NonSupportNetworkDms);
+        }
+
+        /// <summary>
+        /// The broadcasting type after current in the device's table, back to the first after the
+        /// last; the first where current is not in the table, current where the table is empty.
+        /// </summary>
+        public static BroadcastingType NextBct(BroadcastingType current, System.Collections.Generic.IList<BroadcastingType> bctTbl)
+        {
+            if ((null == bctTbl) || (0 == bctTbl.Count))
+            {
+                return current;
+            }
+            int index = bctTbl.IndexOf(current);
+            return bctTbl[(index + 1) % bctTbl.Count];
+        }
     }
 }
