@@ -79,5 +79,10 @@ namespace Obrinix.Common
         None63 = 63,
         Kanto = Tokyo,
         Other = 0,
+        // Names 013 uses: the whole country (J, JAPAN and ARIB name one value) and an area not known.
+        JAPAN = 1,
+        J = JAPAN,
+        ARIB = JAPAN,
+        UnknownArea = 2,
     }
 }

@@ -164,5 +164,10 @@ namespace Obrinix.Common
         Live_EPG = 3004,
         DV2000 = 3005,
         BG = 3006,
+        // Names 013 uses: recorder kinds and models of their own.
+        VCR = 3301,
+        DVD = 3302,
+        EDDDMSC1 = 3303,
+        E = 3304,
     }
 }

@@ -21,5 +21,8 @@ namespace Obrinix.Common
         SATELLITE = BS,
 
         TERRESTRIAL = TV,
+
+        // Name 013 uses.
+        TELEVISION = TV,
     }
 }

@@ -9,7 +9,6 @@ using Obrinix.Presentation.ComDef;
 using Obrinix.Common;
 
 using System.Diagnostics.CodeAnalysis;
-using Microsoft.Practices.Prism.Events;
 
 
 namespace Obrinix.Presentation.AppSettingPlugin

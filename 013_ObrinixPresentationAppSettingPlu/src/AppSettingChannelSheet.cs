@@ -8,15 +8,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.ComDef.Injection;
-using Obrinix.Presentation.SettingMsgBoxDialog.Controls;
 using Obrinix.Presentation.UISharedControl;
-using Microsoft.Practices.Prism;
 using Obrinix.Presentation.SettingMsgBoxDialog;
 using System.Windows.Threading;
 
 using ComDefString = Obrinix.Presentation.ComDef.GetString;
-using WPFUtil = Obrinix.Presentation.ComDef.WPFUtil;
 
 
 namespace Obrinix.Presentation.AppSettingPlugin

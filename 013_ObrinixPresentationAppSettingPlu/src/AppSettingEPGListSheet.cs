@@ -67,7 +67,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         #region override method and property
         public override int SheetID
         {
-            get { return (int)AppSettingSheetID.EPGList;  }
+            get { return (int)AppSettingID.AppSet_EPGList;  }
         }
 
         public override string SheetName

@@ -60,7 +60,7 @@ namespace Obrinix.Presentation.AppSettingPlugin {
 
         public override int SheetID {
             get {
-                return (int)AppSettingSheetID.Export;
+                return (int)AppSettingID.AppSet_Export;
             }
         }
 

@@ -10,7 +10,6 @@ using Obrinix.Presentation.ComDef;
 using Obrinix.Business;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef.Utility;
-using Obrinix.Presentation.ComDef.Menu;
 using Obrinix.Common;
 using System.Linq;
 
@@ -306,9 +305,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
             if (loaded != null)
             {
                 //对文字的垂直居中，这样源自选框和里面文字就可以垂直对齐了
-                loaded.DeviceList.SetComboBoxTextBoxPresenterChildVerticalAlignment(VerticalAlignment.Center);
-                loaded.AutoLaunchComboBox.SetComboBoxTextBoxPresenterChildVerticalAlignment(VerticalAlignment.Center);
-                loaded.MiniWinSizeComboBox.SetComboBoxTextBoxPresenterChildVerticalAlignment(VerticalAlignment.Center);
+                VisualTreeUtilities.SetComboBoxTextBoxPresenterChildVerticalAlignment(loaded.DeviceList, VerticalAlignment.Center);
+                VisualTreeUtilities.SetComboBoxTextBoxPresenterChildVerticalAlignment(loaded.AutoLaunchComboBox, VerticalAlignment.Center);
+                VisualTreeUtilities.SetComboBoxTextBoxPresenterChildVerticalAlignment(loaded.MiniWinSizeComboBox, VerticalAlignment.Center);
             }
         }
 
@@ -1777,7 +1776,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         public class ASettingDeviceService
         {
-            private PresentationLog _log = new PresentationLog(Obrinix.Common.Utility.LoggerConfig.LogModuleId.APP);
+            private PresentationLog _log = new PresentationLog(Obrinix.Common.Utility.LoggerConfig.AppSetting);
             private string _deviceID;
             private string _deviceName;
             private DeviceService _device;

@@ -10,7 +10,6 @@ using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
 using Obrinix.Common;
 using Obrinix.Business;
-using Obrinix.Business.Def;
 using Obrinix.Common.Move;
 using Obrinix.Common.Setting;
 using ObrinixElevateWarpper;

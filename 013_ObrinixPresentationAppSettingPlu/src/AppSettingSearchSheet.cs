@@ -1,4 +1,3 @@
-using Microsoft.Practices.Prism.Logging;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -11,8 +11,6 @@ using System.Windows.Threading;
 using Obrinix.Common;
 using System.Runtime.Serialization.Json;
 using Microsoft.Win32;
-using Obrinix.Presentation.OBRINIXControls;
-using Obrinix.Presentation.OBRINIXControls.Tooltip;
 
 namespace Obrinix.Presentation.AppSettingPlugin
 {

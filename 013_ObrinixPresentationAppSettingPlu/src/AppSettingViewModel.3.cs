@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Prism.Regions;
 using Obrinix.Common;
-using Obrinix.Common.Entity;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
@@ -954,6 +951,30 @@ namespace Obrinix.Presentation.AppSettingPlugin
             // Broadcast types with no case, or a null result, give an empty dictionary, so callers
             // never receive null.
             return listChannel ?? new Dictionary<Int32, AppChannelValueItem>();
+        }
+
+        /// <summary>
+        /// The channel list of one broadcast type: the one received from the device in this
+        /// session when there is one, else the one stored in the settings; null when neither
+        /// exists. isExist tells whether a list was found.
+        /// </summary>
+        private Dictionary<Int32, AppChannelValueItem> getChannelListSettingValue<T>(BroadcastingType bct, T channelSettings, ref bool isExist) where T : AppChannelSettings
+        {
+            if (channelSettings != null && channelSettings.CI != null && channelSettings.CI.Count > 0)
+            {
+                isExist = true;
+                return channelSettings.CI;
+            }
+
+            object stored = null;
+            if (_asDataDict != null && _asDataDict.TryGetValue(typeof(T), out stored) && stored is T && ((T)stored).CI != null)
+            {
+                isExist = true;
+                return ((T)stored).CI;
+            }
+
+            isExist = false;
+            return null;
         }
         #endregion
     }

@@ -8,22 +8,14 @@ namespace Obrinix.Presentation.AppSettingPlugin
     using System.Collections.Generic;
     using System.Windows;
 
-    using Microsoft.Practices.Prism.Events;
 
     using Obrinix.Common;
     using Obrinix.Presentation.ComDef;
-    using Obrinix.Presentation.ComDef.Resource;
     using Obrinix.Presentation.ComDef.Utility;
     using Obrinix.Business;
-    using Obrinix.Business.Outfit;
     using Obrinix.Common.Setting.WebApi;
     using System.Windows.Threading;
-    using Obrinix.Common.RemoteOperationService;
-    using ProtocolParser = Obrinix.Common.RemoteOperationService.ProtocolParser;
-    using Obrinix.Presentation.ComDef.ObrinixCommon;
 
-    using PluginCustomContent = Obrinix.Business.Outfit.PluginCustomContent;
-    using Obrinix.Presentation.ComDef.ObrinixSetting;
 
 
 

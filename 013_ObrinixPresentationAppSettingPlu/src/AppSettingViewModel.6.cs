@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Business.Def;
 using ObrinixElevateWarpper;
 
 #endregion

@@ -1,11 +1,7 @@
 #region Using Directives
 
-using Obrinix.Business.Def.AppSetting;
-using Obrinix.Business.Def.Common;
 using Obrinix.Common;
-using Obrinix.Common.Constants;
 using Obrinix.Common.Setting;
-using Obrinix.Common.Setting.Model;
 using Obrinix.Common.Setting.WebApi;
 using System;
 using System.Collections.Generic;
@@ -13,7 +9,7 @@ using System.Windows;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.SettingMsgBoxDialog;
 using Obrinix.Presentation.ComDef.Utility;
-using Obrinix.Presentation.ComDef.DiscMoveInterface;
+using static Obrinix.Presentation.ComDef.DiscMoveInterface;
 
 #endregion
 
@@ -44,10 +40,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 _asModel.ACKeyDownloadCompleted -= DownLoadKeyHandler;
                  // No subscriber is required; with none, the completion is consumed here and
                  // dropped.
-                 if (OnDownLoadKeyCompleted != null)
+                 if (DownLoadAsKeyComplete != null)
                  {
                      //完成したら、VMにそのイベントを伝えましょう
-                     OnDownLoadKeyCompleted(this,e);
+                     DownLoadAsKeyComplete(this,e);
                  }
             };
             // Subscribe before starting the download so a completion raised early is not missed.

@@ -6,16 +6,13 @@ using System.Windows.Input;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
 using Obrinix.Presentation.SettingMsgBoxDialog;
-using Obrinix.Business.Definition;
 using System.Threading;
 using Obrinix.Common;
 using Obrinix.Common.Telemetry;
-using Obrinix.Presentation.AppSettingPlugin.AppMain;
 using Obrinix.Business;
 using System.Windows;
-using Obrinix.Defi.AppSetting.Utility;
 using ObrinixElevateWarpper;
-using Obrinix.Presentation.ComDef.DiscMoveInterface;
+using static Obrinix.Presentation.ComDef.DiscMoveInterface;
 
 namespace Obrinix.Presentation.AppSettingPlugin
 {
@@ -624,7 +621,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 {
                     AppSettingAudioQuality dbValue = (AppSettingAudioQuality)item.Value;
                     if (dbValue == null) dbValue = new AppSettingAudioQuality();
-                    AppSettingMgr.GetInstance().GetAppSettingViewQuality(ref appSettingViewQuality);
+                    AppSettingMgr.GetInstance().GetAppSettingViewQuality(out appSettingViewQuality);
                     dbValue.Quality = (AppSettingAudioQualityEnum)changedValueObj;
                     this._asSavingValueList.Add(dbValue);
 

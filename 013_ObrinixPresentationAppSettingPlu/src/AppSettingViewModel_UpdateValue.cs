@@ -5,10 +5,6 @@ using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
 using Obrinix.Common.Utility;
 using Obrinix.Common;
-using Obrinix.Common.Db;
-using Obrinix.Business.Def;
-using Microsoft.Practices.Prism.Events;
-using Obrinix.Common.Operation.OperationTask;
 using System.Windows.Threading;
 using ObrinixElevateWarpper;
 

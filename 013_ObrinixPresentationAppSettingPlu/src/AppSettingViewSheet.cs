@@ -5,10 +5,8 @@ namespace Obrinix.Presentation.AppSettingPlugin {
     using System.Windows.Controls;
     using System.Windows.Input;
     using Obrinix.Common;
-    using Obrinix.Common.Logs;
     using Obrinix.Common.Utility;
 	using Obrinix.Presentation.UISharedControl;
-    using Obrinix.Business.Def;
     using Microsoft.Win32;
     using Obrinix.Presentation.SettingMsgBoxDialog;
     using Obrinix.Presentation.ComDef;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using System.Diagnostics;
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Obrinix.Common;
-using Obrinix.Business.Def;
 using System.Diagnostics;
 
 namespace Obrinix.Presentation.AppSettingPlugin

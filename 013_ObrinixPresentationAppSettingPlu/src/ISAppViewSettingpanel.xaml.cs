@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Microsoft.Practices.Prism;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;

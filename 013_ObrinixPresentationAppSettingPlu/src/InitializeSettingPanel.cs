@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Obrinix.Common;
 using Obrinix.Presentation.SettingMsgBoxDialog;
-using Obrinix.Business.Def;
 using Obrinix.Presentation.UISharedControl;
 using Obrinix.Presentation.ComDef;
 using System.Windows.Media.Effects;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Business.Def;
-using Microsoft.Practices.Prism.PubSubEvents;
 using Obrinix.Presentation.SettingMsgBoxDialog;
 using System.Diagnostics;
 using Obrinix.Common;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using System.Globalization;
-using Obrinix.Business.Def;
 using System.Windows;
 
 namespace Obrinix.Presentation.AppSettingPlugin
