@@ -164,7 +164,7 @@ namespace Obrinix.Business.DeviceManagement
 
         private IDevice device;
         private IWebClient webClient;
-        private static string updateInfoUrl = "http://firmware.example/device/updateInfo.txt";
+        private static string updateInfoUrl = "http://" + RegistryUtility.ReadValueString("UpdateServiceHost", "127.0.0.1:64250") + "/device/updateInfo.txt";
 
     }
 
