@@ -131,6 +131,17 @@ namespace Obrinix.Common
         BCT_DAMMY9 = TalleLix,
         DPORTAL = TalleLix,
         GuideAudio = 57,
+        // Names 019 (the first-start wizard) uses. Satellite_BSCS is the BS/CS scan (the recorder's
+        // 3) and its BS list, Satellite_CS the CS list; the terrestrial scan panel scans and reads
+        // BS_CS_DIGITAL, the list the wizard files under GUIDE: both TD. BSCS_BSCS_160 (no scan
+        // begun yet), BC and MUX stand apart.
+        Satellite_BSCS = BS,
+        Satellite_CS = CS,
+        BS_CS_DIGITAL = TD,
+        GUIDE = TD,
+        BSCS_BSCS_160 = 301,
+        BC = 302,
+        MUX = 303,
     };
 
     /*

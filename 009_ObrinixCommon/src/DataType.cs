@@ -36,5 +36,7 @@ namespace Obrinix.Common
         /// </summary>
         QueryString = TextQuery,
         ImageStream = Binary,
+        // Name 019 uses: an error reply (no response class declares it).
+        ERROR = 100,
     }
 }

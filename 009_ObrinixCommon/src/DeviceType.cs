@@ -157,5 +157,14 @@ namespace Obrinix.Common
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Names 019 uses. TYPE_LOCAL is the local device; the others stand apart.
+        TYPE_LOCAL = Local,
+        TYPE_MAIN = 3301,
+        E_DEVICETYPE_DMPD3 = 3302,
+        E_DEVICETYPE_DMPFX = 3303,
+        IPHONE = 3304,
+        VNTREMOTE_TABLET = 3305,
+        PURERI = 3306,
+        CEDAR = 3307,
     }
 }

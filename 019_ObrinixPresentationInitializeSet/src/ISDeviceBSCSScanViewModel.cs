@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Controls;
-using Obrinix.Presentation.InitializeSettingPlugin.ViewModel.InterfaceOfViewModel;
 using Obrinix.Common;
 using System.Windows.Input;
 using Obrinix.Presentation.ComDef;
 using System.Windows;
-using Obrinix.Presentation.InitializeSettingPlugin.DeviceInitialSettingRules;
 using Obrinix.Presentation.SettingMsgBoxDialog;
 
 namespace Obrinix.Presentation.InitializeSettingPlugin
@@ -651,8 +649,8 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
 
             Window owner = Window.GetWindow(this._control);
 
-            ProgressWindow progressWindow = new ProgressWindow(canCancel: true, title: GetString.GetResourceFromResourceDictionary("D_SET_INIT_07_3_01") as string,
-                useTimer: true, enabledTitle: true);
+            ProgressWindow progressWindow = new ProgressWindow(true, GetString.GetResourceFromResourceDictionary("D_SET_INIT_07_3_01") as string,
+                true, true);
             progressWindow.Owner = owner;
             progressWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             progressWindow.DescriptionT.Visibility = Visibility.Hidden;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Practices.Prism.Regions;
 using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
 

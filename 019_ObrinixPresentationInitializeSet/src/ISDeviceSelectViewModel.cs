@@ -14,7 +14,7 @@ using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.SettingMsgBoxDialog;
-using Obrinix.Presentation.ComDef.DiscMoveInterface;
+using static Obrinix.Presentation.ComDef.DiscMoveInterface;
 
 namespace Obrinix.Presentation.InitializeSettingPlugin
 {

@@ -182,6 +182,10 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                     result = new ISWelcomeViewModel(this, this._isModule);
                     break;
 
+                case PanelID.IS_DeviceSearchPanel:
+                    result = new ISDeviceSearchViewModel(this, this._isModule);
+                    break;
+
                 case PanelID.IS_DeviceSelectPanel:
                     result = new ISDeviceSelectViewModel(this, this._isModule);
                     break;

@@ -63,6 +63,10 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         /// </summary>
         IS_InitialSettingFinishPanel,
 
+        /// <summary>
+        /// パネルなし
+        /// </summary>
+        IS_NoPanel = IS_InvalidedPanel,
     }
 
     /// <summary>
@@ -144,6 +148,16 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         /// 初期設定状態取得エラー
         /// </summary>
         IS_ERROR_ISFINISHSETUP,
+
+        // Names the model raises: NOERROR is OK; the ALL codes are those of the BS/CS scan, the
+        // NICAM codes those of the terrestrial scan, which the panels handle.
+        IS_ERROR_NOERROR = IS_ERROR_OK,
+        IS_ERROR_ALLCHANNELSCANSTART = IS_ERROR_CHANNELSCAN_BSCS,
+        IS_ERROR_NICAMCHANNELSCANSTART = IS_ERROR_CHANNELSCAN_TD,
+        IS_ERROR_ALLCHANNELLIST = IS_ERROR_CHANNELLISTGET_BSCS,
+        IS_ERROR_NICAMCHANNELLIST = IS_ERROR_CHANNELLISTGET_TD,
+        IS_ERROR_ALLCHANNELSCANCANCEL = IS_ERROR_CHANNELSCANCANEL_BSCS,
+        IS_ERROR_NICAMCHANNELSCANCANCEL = IS_ERROR_CHANNELSCANCANEL_TD,
     }
 
     /// <summary>
@@ -165,5 +179,10 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         /// 設定成功(終了なし)
         /// </summary>
         IS_SET_SUCCESSNOCLOSE = 2,
+
+        /// <summary>
+        /// 設定成功
+        /// </summary>
+        IS_OK = IS_SET_SUCCESS,
     }
 }

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
 using System.Management;
-using Obrinix.Common.TVSettingCustomize;
 
 namespace Obrinix.Presentation.InitializeSettingPlugin
 {
@@ -58,7 +57,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             {
                 if (this.InitializeSettingEnd != null)
                 {
-                    if (e.Data.IS_Set_EndCode == InitializeSettingEndCode.Setting_Error)
+                    if (e.Data.IS_Set_EndCode == InitializeSetEndCode.IS_SET_FAIL)
                         _settingManager._initializesetendEvent -= endHandler;
                 }
 

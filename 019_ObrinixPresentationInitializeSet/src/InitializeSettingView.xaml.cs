@@ -5,7 +5,6 @@ using System.Windows.Data;
 
 using Obrinix.Presentation.UISharedControl;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.Command;
 using System.Windows.Controls.Primitives;
 using System.Security.Cryptography;
 using Obrinix.Presentation.SettingMsgBoxDialog;
@@ -54,7 +53,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             }
             //判断是否存在设备集合里
             //通过设备ID获取设备实体
-            Business.DeviceService service = pDevManager.GetDeviceServiceByID(value.ToString());
+            Business.DeviceService service = pDevManager.GetDeviceServiceFromAllDeviceByID(value.ToString());
             // The factory's device manager is read a second time here rather than reusing
             // pDevManager, so the null check above does not cover this call.
             bool bReg = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsRegisterDeviceService(service);

@@ -8,7 +8,6 @@ using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.SettingMsgBoxDialog;
-using Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet.VM;
 
 namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
 {

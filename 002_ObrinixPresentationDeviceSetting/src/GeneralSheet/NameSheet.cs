@@ -11,8 +11,6 @@ using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Setting;
 using Obrinix.Common.Setting.WebApi;
-using Obrinix.Planning.Utility;
-using Obrinix.Presentation.ComCtrl.MsgBox;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.InitializeSettingPlugin;
 using Obrinix.Presentation.SettingMsgBoxDialog;

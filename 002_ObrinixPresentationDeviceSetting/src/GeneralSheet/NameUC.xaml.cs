@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Obrinix.Common;
-using Obrinix.Presentation.ComCtrl.Int;
 
 namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 {

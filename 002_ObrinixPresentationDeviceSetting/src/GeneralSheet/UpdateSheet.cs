@@ -6,10 +6,8 @@ using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Setting;
-using Microsoft.Practices.Prism.Logging;
 using System.Windows.Threading;
 using System.Windows;
-using Obrinix.Business.Def.Setting;
 using Obrinix.Common.Telemetry;
 
 namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet

@@ -52,5 +52,9 @@ namespace Obrinix.Common.Utility
         /// <summary>The initial-settings RDD window; the title list (026) checks whether it is open</summary>
         RDD = 2004,
         WID_P_FIND = 3001,
+        // Names 019 uses: the wizard from the welcome start is the welcome window, from any
+        // other start the new-device window (010 refuses browsing while it is open).
+        FIRST_TIME = Welcom,
+        DEVICE_INIT = NewDeviceAdd,
     }
 }

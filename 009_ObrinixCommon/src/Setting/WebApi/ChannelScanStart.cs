@@ -100,6 +100,18 @@ namespace Obrinix.Common.Setting.WebApi
 		/// </summary>
 		[DataMember]
 		public int completePercent { get; set; }
+
+		/// <summary>
+		/// The values of status that 019 reads (see status). ScanCancel, a scan ended by a cancel,
+		/// is not among the documented values and stands apart.
+		/// </summary>
+		public enum ScanProgressStatus
+		{
+			ScanProgress = 1,
+			ScanComplete = 2,
+			ScanError = 3,
+			ScanCancel = 4,
+		}
 	}
 
 	/// <summary>

@@ -1,0 +1,105 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Obrinix.Presentation.InitializeSettingPlugin
+{
+    /// <summary>
+    /// Error codes of the recorder's area setting and channel scan replies that the wizard names.
+    /// The recorder's numbers are not among the files: each code has its own value, 0 (no error)
+    /// and 1 (the plain failure) are left free.
+    /// </summary>
+    public static class ErrorCode
+    {
+        public const int AREA_ID_UPDATE_ERROR = 101;
+        public const int ERROR_TUNERMGR_REQ_TIMEOUT = 102;
+        public const int ERROR_TUNER_RESERVE_FAIL = 103;
+        public const int FAULT_NO_RECOVER = 104;
+        public const int CHANNEL_SCAN_ANTENNA_NO_POWER = 105;
+        public const int ILLEGAL_CONTEXT = 106;
+        public const int SETTING_VALUE_ERROR_RF = 107;
+        public const int SETTING_VALUE_ERROR_PREF = 108;
+        public const int SETTING_VALUE_ERROR_ZIPCODE = 109;
+        public const int SETTING_VALUE_ERROR_AREAID = 110;
+        public const int CHANNEL_SCAN_FAULT = 111;
+        public const int CHANNEL_SCAN_NO_CONNECT_TUNER = 112;
+        public const int CHANNEL_SCAN_NO_ERECTOR = 113;
+        public const int CHANNEL_SCAN_POWER_OFF = 114;
+        public const int SETTING_VALUE_ERROR_HTML_TAG = 115;
+        public const int ErrorStateForCommand = 116;
+    }
+
+    /// <summary>
+    /// The same recorder codes under the names the terrestrial scan panel uses: each name takes
+    /// the code that the area panel shows the same message for.
+    /// </summary>
+    public enum ApiExcCode
+    {
+        ERR_ALLALREADY = ErrorCode.AREA_ID_UPDATE_ERROR,
+        ERR_STATE = ErrorCode.FAULT_NO_RECOVER,
+        ERR_TUNER_NO_ANSWER = ErrorCode.ERROR_TUNERMGR_REQ_TIMEOUT,
+        ERR_NO_SERVICE = ErrorCode.ERROR_TUNER_RESERVE_FAIL,
+        ERR_TUNER_FAIL = ErrorCode.CHANNEL_SCAN_ANTENNA_NO_POWER,
+        ERR_RETRY_MAX = ErrorCode.ILLEGAL_CONTEXT,
+        ERR_PARAM = ErrorCode.SETTING_VALUE_ERROR_RF,
+        ERR_NO_SECTION = ErrorCode.SETTING_VALUE_ERROR_PREF,
+        ERR_SET_PARENTAL_LIMIT = ErrorCode.SETTING_VALUE_ERROR_ZIPCODE,
+        ERR_SET_PARENTAL_RATING = ErrorCode.SETTING_VALUE_ERROR_AREAID,
+        ERR_NO_FLASH = ErrorCode.CHANNEL_SCAN_FAULT,
+        ERR_FLASH_STATE = ErrorCode.CHANNEL_SCAN_NO_CONNECT_TUNER,
+        ERR_USB_WRITE = ErrorCode.CHANNEL_SCAN_NO_ERECTOR,
+        ERR_USB_READ = ErrorCode.CHANNEL_SCAN_POWER_OFF,
+        ERR_NO_MEM = ErrorCode.SETTING_VALUE_ERROR_HTML_TAG,
+        ERR_USER_CANCEL = ErrorCode.ErrorStateForCommand,
+    }
+
+    /// <summary>
+    /// autoRegisterInfo of DMPAutoRegisterInfoGet: 0 the recorder does not register players by
+    /// itself, 1 it does.
+    /// </summary>
+    public static class DmpAutoRegisterStatus
+    {
+        public const int DMPNOTAUTOREGISTERED = 0;
+        public const int DMPAUTOREGISTERED = 1;
+    }
+
+    /// <summary>
+    /// finishSetUpFlag of IsFinishSetup: 1 once the recorder's first setup is finished.
+    /// </summary>
+    public enum DeviceFinishFlg
+    {
+        Finish = 1,
+    }
+
+    /// <summary>
+    /// Reads the screen's colour depth.
+    /// </summary>
+    public class DisplayModeCheckTool
+    {
+        private const int BITSPIXEL = 12;
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetDC(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
+        [DllImport("gdi32.dll")]
+        private static extern int GetDeviceCaps(IntPtr hdc, int nIndex);
+
+        /// <summary>
+        /// True when the screen shows 256 colours (8 bits per pixel) or fewer.
+        /// </summary>
+        public bool CheckCurBitsPerPelIs256()
+        {
+            IntPtr hdc = GetDC(IntPtr.Zero);
+            try
+            {
+                return GetDeviceCaps(hdc, BITSPIXEL) <= 8;
+            }
+            finally
+            {
+                ReleaseDC(IntPtr.Zero, hdc);
+            }
+        }
+    }
+}
