@@ -142,6 +142,11 @@ namespace Obrinix.Common
         BSCS_BSCS_160 = 301,
         BC = 302,
         MUX = 303,
+        // Names 002 uses: the UHF band and terrestrial television are TD; BS_CS is the BS/CS
+        // scan (the recorder's 3, BS).
+        BROADCASTINGTYPE_UHF = TD,
+        TerrestrialTelevision = TD,
+        BS_CS = BS,
     };
 
     /*

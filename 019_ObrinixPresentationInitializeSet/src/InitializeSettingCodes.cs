@@ -5,27 +5,27 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
 {
     /// <summary>
     /// Error codes of the recorder's area setting and channel scan replies that the wizard names.
-    /// The recorder's numbers are not among the files: each code has its own value, 0 (no error)
-    /// and 1 (the plain failure) are left free.
+    /// The recorder's table is not among the files: a code shown with a numbered message
+    /// (EAS_ERR_nnn) takes that number; the codes shown with no numbered message stand apart.
     /// </summary>
     public static class ErrorCode
     {
-        public const int AREA_ID_UPDATE_ERROR = 101;
-        public const int ERROR_TUNERMGR_REQ_TIMEOUT = 102;
-        public const int ERROR_TUNER_RESERVE_FAIL = 103;
-        public const int FAULT_NO_RECOVER = 104;
-        public const int CHANNEL_SCAN_ANTENNA_NO_POWER = 105;
-        public const int ILLEGAL_CONTEXT = 106;
-        public const int SETTING_VALUE_ERROR_RF = 107;
-        public const int SETTING_VALUE_ERROR_PREF = 108;
-        public const int SETTING_VALUE_ERROR_ZIPCODE = 109;
-        public const int SETTING_VALUE_ERROR_AREAID = 110;
-        public const int CHANNEL_SCAN_FAULT = 111;
-        public const int CHANNEL_SCAN_NO_CONNECT_TUNER = 112;
-        public const int CHANNEL_SCAN_NO_ERECTOR = 113;
-        public const int CHANNEL_SCAN_POWER_OFF = 114;
-        public const int SETTING_VALUE_ERROR_HTML_TAG = 115;
-        public const int ErrorStateForCommand = 116;
+        public const int AREA_ID_UPDATE_ERROR = 1001;
+        public const int ERROR_TUNERMGR_REQ_TIMEOUT = 100;
+        public const int ERROR_TUNER_RESERVE_FAIL = 110;
+        public const int FAULT_NO_RECOVER = 8;
+        public const int CHANNEL_SCAN_ANTENNA_NO_POWER = 24;
+        public const int ILLEGAL_CONTEXT = 25;
+        public const int SETTING_VALUE_ERROR_RF = 2;
+        public const int SETTING_VALUE_ERROR_PREF = 3;
+        public const int SETTING_VALUE_ERROR_ZIPCODE = 4;
+        public const int SETTING_VALUE_ERROR_AREAID = 5;
+        public const int CHANNEL_SCAN_FAULT = 30;
+        public const int CHANNEL_SCAN_NO_CONNECT_TUNER = 31;
+        public const int CHANNEL_SCAN_NO_ERECTOR = 32;
+        public const int CHANNEL_SCAN_POWER_OFF = 33;
+        public const int SETTING_VALUE_ERROR_HTML_TAG = 6;
+        public const int ErrorStateForCommand = 1002;
     }
 
     /// <summary>

@@ -67,6 +67,12 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         /// パネルなし
         /// </summary>
         IS_NoPanel = IS_InvalidedPanel,
+
+        // Names 002 (device settings) starts the wizard with: the BS/CS scan, and the
+        // terrestrial scan, first or added (the scan panel does not tell them apart).
+        NTV_INIT_SCAN = IS_DeviceBSCSScanPanel,
+        TUNER_MATCHDEVCHECK_SCAN = IS_DeviceChannelScanPanel,
+        TUNER_MATCHDEVCHECK_SCAN_MERGE = IS_DeviceChannelScanPanel,
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 
         public override int Id
         {
-            get { return (int)SheetId.DEVICE_BODY_SHEET; }
+            get { return (int)SheetCategoryId.General_Body; }
         }
 
         public override string Name

@@ -63,7 +63,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 
         public override int Id
         {
-            get { return (int)SheetId.DEVICE_INITIALIZE_SHEET; }
+            get { return (int)SheetCategoryId.General_Initialize; }
         }
 
         public override string Name

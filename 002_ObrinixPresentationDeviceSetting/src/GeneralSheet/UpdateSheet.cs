@@ -296,7 +296,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             reqcompletehandler = (s, e) =>
             {
                 web.Completed -= reqcompletehandler;
-                var res = e.Data as UpdateVersionInfoResponse;
+                var res = e.Data as UpdateInfoResponse;
                 if (res == null)
                 {
                     return;
@@ -312,7 +312,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             };
             web.Completed += reqcompletehandler;
 
-            web.DoProcessAsync(_updateversionbaseurl + _updateversionparm, typeof(UpdateVersionInfoResponse));
+            web.DoProcessAsync(_updateversionbaseurl + _updateversionparm, typeof(UpdateInfoResponse));
         }
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             reqcompletehandler = (s, e) =>
             {
                 web.Completed -= reqcompletehandler;
-                var res = e.Data as UpdateMessageInfoResponse;
+                var res = e.Data as UpdateMessageResponse;
                 if (res == null)
                 {
                     return;
@@ -342,7 +342,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             };
             web.Completed += reqcompletehandler;
 
-            web.DoProcessAsync(this._updatemsgurl, typeof(UpdateMessageInfoResponse));
+            web.DoProcessAsync(this._updatemsgurl, typeof(UpdateMessageResponse));
 
         }
 

@@ -447,7 +447,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
                         tmpCollection.Add(new ChannelItem(item, BroadcastingType.BS));
                     }
                     // Items are sorted by channelNumber as provided by the channel data.
-                    tmpCollection.Sort(t => t.channel.channelNumber);
+                    tmpCollection.Sort(Comparer<ChannelItem>.Create((x, y) => x.channel.channelNumber.CompareTo(y.channel.channelNumber)), System.ComponentModel.ListSortDirection.Ascending);
                     _bsChannelCollection.Clear();
                     tmpCollection.ExecuteForEach(t => _bsChannelCollection.Add(t));
                 }
@@ -465,7 +465,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
 
                         tmpCollection.Add(new ChannelItem(item, BroadcastingType.CS));
                     }
-                    tmpCollection.Sort(t => t.channel.channelNumber);
+                    tmpCollection.Sort(Comparer<ChannelItem>.Create((x, y) => x.channel.channelNumber.CompareTo(y.channel.channelNumber)), System.ComponentModel.ListSortDirection.Ascending);
 
                     _csChannelCollection.Clear();
                     tmpCollection.ExecuteForEach(t => _csChannelCollection.Add(t));

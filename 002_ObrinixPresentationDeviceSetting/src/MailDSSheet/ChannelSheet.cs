@@ -153,7 +153,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
                                 // The scan list is sorted by channelNumber before it replaces the
                                 // shown list. A scan result added in StartInitWndToScan is not
                                 // sorted this way.
-                                ObservableCollectionExtensions.Sort(tdchannelCollection, f => f.channel.channelNumber);
+                                tdchannelCollection.Sort(Comparer<ChannelItem>.Create((x, y) => x.channel.channelNumber.CompareTo(y.channel.channelNumber)), System.ComponentModel.ListSortDirection.Ascending);
 
                                 // Only the first terrestrial entry is used. The shown list is
                                 // cleared and refilled in place, so the bound instance stays the

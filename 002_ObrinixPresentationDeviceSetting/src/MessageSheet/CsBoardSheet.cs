@@ -89,7 +89,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
         /// </summary>
         public override int Id
         {
-            get { return (int)DeviceSettingSheetID.CsBroadcastMenu; }
+            get { return (int)SheetCategoryId.Message_CsBodard; }
         }
 
         /// <summary>
