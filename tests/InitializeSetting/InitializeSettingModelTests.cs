@@ -1,0 +1,39 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Common;
+using Obrinix.Presentation.InitializeSettingPlugin;
+using Obrinix.Stubs.Recorder;
+using Obrinix.Tests.ComDef;
+using Xunit;
+
+namespace Obrinix.Tests.InitializeSetting
+{
+    public class InitializeSettingModelTests
+    {
+        public InitializeSettingModelTests()
+        {
+            TestFolders.Use();
+            // No UI thread here: what the layers post to the UI context runs at once.
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        [Fact]
+        public void DeviceBoxNameSet_NamesTheRecorderBeingRegistered()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var model = new InitializeSettingModel();
+                var done = new ManualResetEventSlim();
+                AsyncEventWithDataArgs<object> reply = null;
+                model.DeviceBoxNameSetUpdate += (s, e) => { reply = e; done.Set(); };
+
+                model.DeviceBoxNameSet(StandInRecorder.Find(server), "Study");
+
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no reply");
+                Assert.Null(reply.Error);
+                Assert.Equal("Study", (string)server.Status("boxNameGet")["name"]);
+            }
+        }
+    }
+}
