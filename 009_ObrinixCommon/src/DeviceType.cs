@@ -159,12 +159,12 @@ namespace Obrinix.Common
         DeviceTypeDTCP = 3002,
         // Names 019 uses. TYPE_LOCAL is the local device; the others stand apart.
         TYPE_LOCAL = Local,
-        TYPE_MAIN = 3301,
-        E_DEVICETYPE_DMPD3 = 3302,
-        E_DEVICETYPE_DMPFX = 3303,
-        IPHONE = 3304,
-        VNTREMOTE_TABLET = 3305,
-        PURERI = 3306,
-        CEDAR = 3307,
+        TYPE_MAIN = 3401,
+        E_DEVICETYPE_DMPD3 = 3402,
+        E_DEVICETYPE_DMPFX = 3403,
+        IPHONE = 3404,
+        VNTREMOTE_TABLET = 3405,
+        PURERI = 3406,
+        CEDAR = 3407,
     }
 }
