@@ -51,7 +51,7 @@ namespace Obrinix.Common
         DeviceTypeSmartPad = 2005,
         DeviceTypeSmartPhone = 2006,
         EXT_REC = 2008,
-        NICO = 2009,
+        NICO = NonSupportNetworkDms,
         NT99510_DEVELOP_BOARD = 2010,
         NotSupport = 2011,
         NvrDms = 2012,
@@ -67,7 +67,7 @@ namespace Obrinix.Common
         Storage = 2022,
         TP = 2023,
         TVREMOTECONTROLLER = 2024,
-        TalleLixSTB = 2025,
+        TalleLixSTB = STB,
         Timeline = 2026,
         Tv_DMP = 2027,
         Tv_DMS = 2028,
@@ -153,6 +153,9 @@ namespace Obrinix.Common
         SMALL = 3206,
         SMALL_NEW = 3207,
         STD_ZR = 3208,
+        // Names 021 uses for the set-top box.
+        DEVICE_TYPE_STB = STB,
+        DR = STB,
         // Names 025 uses.
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
@@ -166,5 +169,9 @@ namespace Obrinix.Common
         VNTREMOTE_TABLET = 3405,
         PURERI = 3406,
         CEDAR = 3407,
+        // Names 016 uses.
+        Live_EPG = 3004,
+        DV2000 = 3005,
+        BG = 3006,
     }
 }

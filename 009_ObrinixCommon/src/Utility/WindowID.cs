@@ -56,5 +56,10 @@ namespace Obrinix.Common.Utility
         // other start the new-device window (010 refuses browsing while it is open).
         FIRST_TIME = Welcom,
         DEVICE_INIT = NewDeviceAdd,
+        // Names 016 asks ObrinixActiveWnds about.
+        None = Null,
+        WND_GUIDE = GuideWindow,
+        WND_SETCH = 3002,
+        WND_DEVICEMNG = 3003,
     }
 }
