@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Diagnostics.CodeAnalysis;
-using Microsoft.Practices.Prism.ViewModel;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.UISharedControl;

@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using Microsoft.Practices.Prism.Regions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Obrinix.Resources.Register;
-using ObrinixTools;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.UISharedControl;
-using GlacialComponents.Controls;
 
 #pragma warning disable 1591
 

@@ -139,6 +139,8 @@ namespace Obrinix.Presentation.HDDMovePlugin
                     _dsParentalRatingList.Add(ds, 0);
                 }
                 _devicelist.Remove(ds);
+                // Marks the records above their device's limit as unmovable.
+                CheckHaveAgeLimitRecord();
                 // Starts the next query before the dialog is closed. Because the dialog is still
                 // open, ShowWaittingDlg returns early and the same dialog covers all devices.
                 GetDeviceOfParentalRatingInfo(curWindow);

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows;
 using Obrinix.Common.Utility;
 using Obrinix.Business;
-using Obrinix.Business.Def.ContentsManageSystem;
 using Obrinix.Presentation.ScheduleDialog;
 using Obrinix.Presentation.ComDef.Utility;
 using Obrinix.Presentation.ComDef;

@@ -1,4 +1,3 @@
-using ObrinixTools;
 using Obrinix.Presentation.ComDef;
 using System.Windows;
 using Obrinix.Common.Utility;

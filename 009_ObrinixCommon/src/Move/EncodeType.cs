@@ -106,5 +106,12 @@ namespace Obrinix.Common.Move
         /// 携帯機器向けのコーデック変換 (モバイル向けと同じ)
         /// </summary>
         Psp = AvcTranscode_Mobile,
+        // Names of the HDD move (017): HD keeps the recorded stream, SD and AVC re-encode, MOBILE
+        // re-encodes for mobile use, AVC2 is the second AVC re-encoding of the export types.
+        HD = Through,
+        SD = AvcTranscode,
+        MOBILE = AvcTranscode_Mobile,
+        AVC = AvcTranscode,
+        AVC2 = 14,
     }
 }

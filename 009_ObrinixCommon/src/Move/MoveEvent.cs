@@ -107,5 +107,7 @@ namespace Obrinix.Common.Move
         OtherCommunication = 1008,
 
         SizeOver = 1009,
+        // The name the HDD move (017) reads a moved title's result under.
+        Success = Done,
     }
 }

@@ -66,5 +66,7 @@ namespace Obrinix.Common.Player
         /// 本編画質 (高品質と同じ)
         /// </summary>
         Permanently = High,
+        // The main (not the mobile) stream, as the HDD move (017) names it.
+        MAIN = High,
     }
 }

@@ -52,5 +52,8 @@ namespace Obrinix.Common.Utility
         /// <summary>The initial-settings RDD window; the title list (026) checks whether it is open</summary>
         RDD = 2004,
         WID_P_FIND = 3001,
+        // Names the HDD move windows (017) register under.
+        HddExportWindows = HDDMovePluginView,
+        HDDMoveProgressAW = HDDMoveProgress,
     }
 }
