@@ -16,16 +16,12 @@ using System.IO;
 
 using Obrinix.Common;
 using Obrinix.Common.Move;
-using Obrinix.Common.Move.ImageTypes.UDF.MOVE;
 using Obrinix.Common.Utility;
 
 
 using Obrinix.Business;
-using Obrinix.Business.Interface;
 
-using Obrinix.Presentation.Command;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.Plugin;
 using Obrinix.Presentation.UISharedControl;
 using Obrinix.Presentation.ScheduleDialog;
 
@@ -40,6 +36,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         private enum KeyStatus
         {
             Null = 0,
+            NotDownloaded = Null,
             Downloading,
             Success,
             Fail
@@ -594,7 +591,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                     {
                         // in #20132 U-8371, It turns out that the other single file can invoke DVD/BD operation lock instead of SQVault file because the other file was not deleted & touched by this app, So changed touch drive as "SQVault only" manner.
                         if (ValidDiscInfo != null &&
-                            ValidDiscInfo.DiscType == DriveDataProvider.SQVault &&
+                            ValidDiscInfo.DiscType == DiscType.SeeQVault &&
                             ValidDiscInfo.SeeQVault != null &&
                             ValidDiscInfo.SeeQVault.FileSystem == SeeQVaultMediaInfo.FileSystemFormat.UDF)
                         {

@@ -8,9 +8,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
     using Microsoft.Practices.Prism.Commands;
     using Obrinix.Common;
     using Obrinix.Common.Move;
-    using Obrinix.Common.EventDispatcher;
     using Obrinix.Common.Utility;
-    using Obrinix.Business.Def;
     using Obrinix.Presentation.ScheduleDialog;
     using Obrinix.Presentation.ComDef;
     using System.Windows;

@@ -13,12 +13,9 @@ using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Move;
 using Obrinix.Common.Utility;
-using Obrinix.Presentation.BDDVDMovePlugin.UIResource;
-using Obrinix.Presentation.CameraManager;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.ComDef.DiscMoveInterface;
+using static Obrinix.Presentation.ComDef.DiscMoveInterface;
 using Obrinix.Presentation.ScheduleDialog;
-using Obrinix.Presentation.SharedControl.UIResource;
 using Obrinix.Presentation.UISharedControl;
 using System.Security.Cryptography.X509Certificates;
 using Obrinix.UIPluginManager;
@@ -182,10 +179,10 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                         else
                         {
                             bret = true;
-                            // Recordings are deleted after export only when dres is still None and
-                            // there are recordings queued in _needMoverecordcol; otherwise the
-                            // plain completion message is shown.
-                            if (dres == System.Windows.MessageBoxResult.None && _needMoverecordcol.Count > 0)
+                            // Recordings are deleted after export only when the user confirmed the
+                            // delete (dres OK) and there are recordings queued in
+                            // _needMoverecordcol; otherwise the plain completion message is shown.
+                            if (dres == DeleteConfirmReturn.OK && _needMoverecordcol.Count > 0)
                             {
                                 List<Record> recordlist = new List<Record>();
                                 foreach (BDDVDMoveRecord item in _needMoverecordcol)
@@ -375,7 +372,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         private void ShowBDDVDProgressDlg(Action onDialogShowUp)
         {
             // prepare
-            this._progresswnd = new BDDVDMoveProgress(S("M_EXPORT_52"), true, true);
+            this._progresswnd = new BDDVDMoveProgress(this.S("M_EXPORT_52"), true, true);
             this._progresswnd.Owner = Application.Current.MainWindow;
             this._progresswnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             this._progresswnd.DataContext = this;

@@ -18,7 +18,6 @@ using Obrinix.Common.Move;
 using Obrinix.Common.Utility;
 
 using Obrinix.Business;
-using Obrinix.Business.Def;
 
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ScheduleDialog;

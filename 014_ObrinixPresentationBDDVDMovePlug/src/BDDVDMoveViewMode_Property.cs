@@ -26,7 +26,6 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
 {
     partial class BDDVDMoveViewMode : INotifyPropertyChanged, ExtensionsInterfaceToHandleStringResource
     {
-        enum KeyStatus { Null, Downloading, Success, Fail }
 
         private void nsmKeyActivate(CancellationTokenSource cts)
         {

@@ -10,7 +10,6 @@ using Obrinix.Common;
 using Obrinix.Common.Move;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.UIPluginManager.Interfaces;
 
 namespace Obrinix.Presentation.BDDVDMovePlugin
 {

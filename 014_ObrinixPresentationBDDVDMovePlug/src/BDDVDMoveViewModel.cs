@@ -11,9 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Microsoft.Practices.Prism.Events;
 using Obrinix.Business;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using Obrinix.Common.Move;
 using Obrinix.Common.Telemetry;
@@ -785,11 +783,11 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                     oldrecordcol.Add(bddvdrc.RecordItem.Record);
                     newrecordcol.Add(action);
 
-                    // The rename is passed on through the at delegate when one is set; otherwise
+                    // The rename is passed on through OnBDDVDRenameEvent when someone subscribed; otherwise
                     // the new title is dropped.
-                    if (null != at)
+                    if (null != OnBDDVDRenameEvent)
                     {
-                        at(bddvdrc.RecordItem.Record, action);
+                        OnBDDVDRenameEvent(bddvdrc.RecordItem.Record, action);
                     }
                 }
             }

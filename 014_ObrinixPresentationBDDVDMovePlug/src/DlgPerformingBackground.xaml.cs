@@ -7,7 +7,6 @@ using System.Windows.Input;
 
 using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.Command;
 using Obrinix.Presentation.UISharedControl;
 using System.ComponentModel;
 

@@ -10,6 +10,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
     {
         DeleteRes_Yes,
         DeleteRes_No,    
+        OK = DeleteRes_Yes,
     }
 
     /// <summary>
@@ -20,5 +21,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         UP = 0,
         DOWN,
         None,
+        Up = UP,
+        Down = DOWN,
     }
 }

@@ -66,5 +66,12 @@ namespace Obrinix.Common.Move
         Timeout = 1009,
 
         ValidForDownload = 1010,
+        // Key states the BD/DVD move (014) tells the user of (NSM time error = time info illegal).
+        NsmTimeError = TimeInfoIllegal,
+        NsmSealedOut = 1011,
+        AacsNoException = 1012,
+        AacsSealedOut = 1013,
+        CprmVrOutOfDateError = 1014,
+        CprmVrDeviceSealedOut = 1015,
     }
 }

@@ -58,5 +58,12 @@ namespace Obrinix.Common.Move
         RemovedDiscForSeeQVault = 1009,
 
         WritableWithOutDisc = 1010,
+        // Names the BD/DVD move (014) uses: a disc with room to write (ContentSpace) or room after a
+        // format (FormatSpace), one that is full, of the wrong kind or not writable.
+        ContentSpace = NoError,
+        FormatSpace = NeedFormat,
+        WRONG_DISC = DiscNotSupported,
+        NOT_WRITABLE_DISC = WriteProtected,
+        FULL_DISC = 1011,
     }
 }

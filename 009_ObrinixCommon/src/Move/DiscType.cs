@@ -69,5 +69,12 @@ namespace Obrinix.Common.Move
         BD_DL = 1000,
 
         DVD_RW_DL = 1001,
+        // Names the BD/DVD move (014) uses: BD and DVD_R for the BD-R and DVD-R kinds, SeeQVault for
+        // the SeeQVault medium; DVD+R and DVD+R DL are kinds of their own.
+        BD = BDR,
+        DVD_R = DVDR,
+        SeeQVault = SeeQVaultSD,
+        DVD_RPLUS_R = 1002,
+        DVD_PLUSRDL = 1003,
     }
 }

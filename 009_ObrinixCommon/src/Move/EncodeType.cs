@@ -113,5 +113,11 @@ namespace Obrinix.Common.Move
         MOBILE = AvcTranscode_Mobile,
         AVC = AvcTranscode,
         AVC2 = 14,
+        // Names of the BD/DVD move (014): mpeg2 and h264_Optimized re-encode as MPEG-2 and AVC, bd50i
+        // keeps the 50i BD stream, BitRate re-encodes at a chosen bit rate.
+        mpeg2 = MPEG2,
+        h264_Optimized = AvcTranscode,
+        bd50i = 15,
+        BitRate = 16,
     }
 }

@@ -109,5 +109,18 @@ namespace Obrinix.Common.Move
         SizeOver = 1009,
         // The name the HDD move (017) reads a moved title's result under.
         Success = Done,
+        // Disc-image states the BD/DVD move (014) tells the user of.
+        LONELY_DATA = 1010,
+        INSUFFICIENT_PARTITION_SPACE = 1011,
+        TRASH_FILE = 1012,
+        PARTITION_GROW_FAIL = 1013,
+        NORMAL_DATA = 1014,
+        INSUFFICIENT_DATA = 1015,
+        READ_DIR_INFO_ERROR = 1016,
+        NO_ADVANCE_FDDATA = 1017,
+        NOT_ENOUGH_DATA = 1018,
+        NO_DVD_DATA = 1019,
+        CANNOTSUPPORTSPHEVENTSET = 1020,
+        NO_RECORD_DATA = 1021,
     }
 }

@@ -118,6 +118,11 @@ namespace Obrinix.Common.Move
 			Fat32 = Fat,
 
 			UnixFileSystem2 = Ufs2,
+			// Names the BD/DVD move (014) checks a SeeQVault medium's file system against.
+			VFAT = Fat,
+			EXFAT = ExFat,
+			NTFS = Ntfs,
+			UDF = 8,
 		}
 
 		/// <summary>

@@ -55,5 +55,8 @@ namespace Obrinix.Common.Utility
         // Names the HDD move windows (017) register under.
         HddExportWindows = HDDMovePluginView,
         HDDMoveProgressAW = HDDMoveProgress,
+        // Names the BD/DVD move windows (014) register under.
+        CD_EXPORT_SETTINGS_VIEW = BDDVDMoveView,
+        EncMovingDialog = BDDVDMoveProgress,
     }
 }
