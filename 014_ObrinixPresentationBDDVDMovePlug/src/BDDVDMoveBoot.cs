@@ -252,7 +252,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
 
         /// <summary>
         /// Blocked only when both the record rating and the device limit are positive and the
-        /// rating is below the limit. With limit 12, rating 10 is blocked; ratings 12 and 0 are
+        /// rating is above the limit. With limit 12, rating 15 is blocked; ratings 12 and 0 are
         /// not. The indexer throws if the device id was never added.
         /// </summary>
         public static bool IsRecordForbiddenDueToAgeLimit(Record r, Dictionary<string, int> parentalRatingConditionForEachDevice)
@@ -260,7 +260,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
             return (r.DeviceId != null
                 && r.parentalRating > 0
                 && parentalRatingConditionForEachDevice[r.DeviceId] > 0
-                && r.parentalRating < parentalRatingConditionForEachDevice[r.DeviceId]);
+                && r.parentalRating > parentalRatingConditionForEachDevice[r.DeviceId]);
         }
 
         public static bool IsRecordLocalAndQualityLow(ObrinixRecord r)

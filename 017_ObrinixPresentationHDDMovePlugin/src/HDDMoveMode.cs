@@ -323,9 +323,9 @@ namespace Obrinix.Presentation.HDDMovePlugin
             string letter = String.Empty;
             if (ddrive != String.Empty)
             {
-                // Keeps only the first character, the drive letter. An empty directory leaves the
-                // letter empty.
-                letter = ddrive.Remove(1);// cut dirctory,only retain drive letter
+                // Keeps only the root of the directory ("C:\"), which the free-size lookup matches
+                // against the drives. An empty directory leaves the letter empty.
+                letter = System.IO.Path.GetPathRoot(ddrive);// cut dirctory,only retain drive root
             }
             freesize = _dirInterface.GetFreeDiskSize(letter);
         }

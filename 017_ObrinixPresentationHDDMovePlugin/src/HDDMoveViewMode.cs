@@ -34,6 +34,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
         private bool _isCanceled;
         private bool _isMoveComplete;
         private bool _isAtLeastOneSuccess;
+        private Exception _moveError;
         private List<MoveTarget> _moveTargets = new List<MoveTarget>();
         private List<Record> _movedRecords = new List<Record>();
         #endregion
@@ -368,6 +369,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
                 _isCanceled = false;
                 _isMoveComplete = false;
                 _isAtLeastOneSuccess = false;
+                _moveError = null;
                 _moveTargets = new List<MoveTarget>();
                 _movedRecords.Clear();
 
@@ -418,9 +420,16 @@ namespace Obrinix.Presentation.HDDMovePlugin
         {
             DetachMoveEvents();
             _isMoveComplete = true;
+            // A batch that ended with an error and no results (e.g. a title not on a network
+            // recorder) moved nothing.
+            _moveError = e != null ? e.Error : null;
 
             foreach (var target in _moveTargets)
             {
+                if (_moveError != null)
+                {
+                    break;
+                }
                 if (_hddmovemode.GetFailList().FindMatched(f => f.Target == target.Target) == null)
                 {
                     _movedRecords.Add(target.Target);
@@ -473,7 +482,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 return MoveProgressviewMoveResult.HDD_MOVE_CANCELED;
             }
-            if (_isMoveComplete && _hddmovemode.GetFailList().Count == 0)
+            if (_isMoveComplete && _moveError == null && _hddmovemode.GetFailList().Count == 0)
             {
                 return MoveProgressviewMoveResult.HDD_MOVE_SUCCESS;
             }
@@ -503,6 +512,17 @@ namespace Obrinix.Presentation.HDDMovePlugin
                     HDDMoveFailRecordTitle = fail.Target != null ? fail.Target.title : string.Empty,
                     HDDMoveFailRecordException = fail.Result.ToString()
                 });
+            }
+            if (failItems.Count == 0 && _moveError != null)
+            {
+                foreach (var target in _moveTargets)
+                {
+                    failItems.Add(new HDDMoveFailItem
+                    {
+                        HDDMoveFailRecordTitle = target.Target.title,
+                        HDDMoveFailRecordException = _moveError.Message
+                    });
+                }
             }
             _moveFailedView.RecordFailListView.ItemsSource = failItems;
             _moveFailedView.RecordFailListView.DisplayMemberPath = "HDDMoveFailRecordTitle";

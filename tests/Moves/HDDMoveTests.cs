@@ -1,0 +1,45 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.HDDMovePlugin;
+using Xunit;
+
+namespace Obrinix.Tests.Moves
+{
+    // HDDMoveMgr, HDDMoveViewMode, HDDMoveRecordCheckTools (the pre-checks: recording, copy
+    // count, protect, parental limit; the free space) and BDDVDMoveBoot/BDDVDMoveViewMode (disc
+    // checks, arranging and renaming the titles to write) hold WPF-typed fields and do not load
+    // under Mono; HDDMoveMode's move completion reaches 015's device manager, which does not load
+    // either. The disc key check is tested in tests/ComDef (DiscMoveInterface).
+    public class HDDMoveTests
+    {
+        public HDDMoveTests()
+        {
+            TestFolders.Use();
+            // The settings manager brings up the business and data layers once per process.
+            AppSettingMgr.GetInstance();
+            // No UI thread here: what the layers post to the UI context runs at once.
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        // The PC move starts only while the DTCP-IP key is held (HDDMoveViewMode asks
+        // HDDMoveTool.HasEffectiveDTLKKey and otherwise downloads the key through HDDMoveMode).
+        [Fact]
+        public void PcMove_KeyDownload_EndsInError_AndNoKeyIsHeld_WhenTheKeyServerRefuses()
+        {
+            var mode = new HDDMoveMode();
+            var done = new ManualResetEventSlim();
+            AsyncEventWithNoDataArgs result = null;
+            mode.DownloadKeyComplete += (s, e) => { result = e; done.Set(); };
+
+            mode.DownloadKeyAsync();
+
+            Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no key download result");
+            Assert.NotNull(result.Error);
+            Assert.False(HDDMoveTool.HasEffectiveDTLKKey());
+        }
+    }
+}
