@@ -406,9 +406,13 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 return;
             }
-            _moveProgressView.ProgressBar1.Value = e.Data.Rate;
-            _moveProgressView.percentText.Text = e.Data.Rate.ToString() + "%";
-            _moveProgressView.WaitTB.Text = e.Data.WaitTime;
+            // The move reports from its own thread; the view is updated on the UI thread.
+            _moveProgressView.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                _moveProgressView.ProgressBar1.Value = e.Data.Rate;
+                _moveProgressView.percentText.Text = e.Data.Rate.ToString() + "%";
+                _moveProgressView.WaitTB.Text = e.Data.WaitTime;
+            }));
         }
 
         private void HDDMoveMode_HasSuccessMoved(object sender, AsyncEventWithNoDataArgs e)
@@ -464,8 +468,13 @@ namespace Obrinix.Presentation.HDDMovePlugin
         {
             if (_moveProgressView != null)
             {
-                _moveProgressView.ProgressbarClosedNoByUser = true;
-                _moveProgressView.CloseDialog();
+                // Queued, so a move that ends at once (before the view is shown) closes the
+                // view once it is up, and a report from another thread closes it on its own.
+                _moveProgressView.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    _moveProgressView.ProgressbarClosedNoByUser = true;
+                    _moveProgressView.CloseDialog();
+                }));
             }
         }
 
