@@ -323,5 +323,19 @@ namespace Obrinix.Common.Utility
                 && (rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200)
                 && (rs.deviceType == DeviceType.Bdr || rs.deviceType == DeviceType.NonSupportBdr || rs.deviceType == DeviceType.NonSupportNetworkDms);
         }
+
+        /// <summary>
+        /// The broadcasting type after current in the device's table, back to the first after the
+        /// last; the first where current is not in the table, current where the table is empty.
+        /// </summary>
+        public static BroadcastingType NextBct(BroadcastingType current, System.Collections.Generic.IList<BroadcastingType> bctTbl)
+        {
+            if ((null == bctTbl) || (0 == bctTbl.Count))
+            {
+                return current;
+            }
+            int index = bctTbl.IndexOf(current);
+            return bctTbl[(index + 1) % bctTbl.Count];
+        }
     }
 }

@@ -58,5 +58,14 @@ namespace Obrinix.Common.Utility
         // Names the BD/DVD move windows (014) register under.
         CD_EXPORT_SETTINGS_VIEW = BDDVDMoveView,
         EncMovingDialog = BDDVDMoveProgress,
+        // Names 019 uses: the wizard from the welcome start is the welcome window, from any
+        // other start the new-device window (010 refuses browsing while it is open).
+        FIRST_TIME = Welcom,
+        DEVICE_INIT = NewDeviceAdd,
+        // Names 016 asks ObrinixActiveWnds about.
+        None = Null,
+        WND_GUIDE = GuideWindow,
+        WND_SETCH = 3002,
+        WND_DEVICEMNG = 3003,
     }
 }
