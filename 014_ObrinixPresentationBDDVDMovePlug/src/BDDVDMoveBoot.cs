@@ -356,7 +356,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                     if (r.RecordItem.Record.DeviceId.Equals(movelist[i].Record.DeviceId) && r.RecordItem.Record.id.Equals(movelist[i].Record.id))
                     {
                         r.RecordItem.Record.title = movelist[i].Record.title;
-                        r.Title = movelist[i].Record.title;
+                        r.RecordItem.Title = movelist[i].Record.title;
                         break;
                     }
                 }

@@ -282,7 +282,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
 
                         // The first argument is the 1-based position in the moving list: the first
                         // movable record gets 1, the next 2, and so on.
-                        MovingRecord m = new MovingRecord(_movingRecordList.Count + 1, rec.RecordItem.Record.startDateTime, rec.Title, rec.RecordItem.Record.description);
+                        MovingRecord m = new MovingRecord(_movingRecordList.Count + 1, rec.RecordItem.Record.startDateTime, rec.RecordItem.Title, rec.RecordItem.Record.description);
                         _movingRecordList.Add(m);
                     }
                 }

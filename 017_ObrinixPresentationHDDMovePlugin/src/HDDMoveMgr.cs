@@ -121,7 +121,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
                         && item.RecordItem.Record.id.Equals(movelist[i].Record.id))
                     {
                         item.RecordItem.Record.title = movelist[i].Record.title;
-                        item.Title = movelist[i].Record.title;
+                        item.RecordItem.Title = movelist[i].Record.title;
                         break;
                     }
                 }
