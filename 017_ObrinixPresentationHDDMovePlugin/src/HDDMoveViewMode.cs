@@ -231,7 +231,9 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 _hddmovemode.DownloadKeyComplete -= downloaded;
                 downloadError = e != null ? e.Error : null;
-                waiting.CloseDialog();
+                // Queued on the dialog's thread: the download may end on another thread, or
+                // before the dialog is up.
+                waiting.Dispatcher.BeginInvoke(new Action(() => waiting.CloseDialog()));
             };
             waiting.cancelBtn.Click += (s, e) =>
             {
