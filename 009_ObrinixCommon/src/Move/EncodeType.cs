@@ -106,5 +106,18 @@ namespace Obrinix.Common.Move
         /// 携帯機器向けのコーデック変換 (モバイル向けと同じ)
         /// </summary>
         Psp = AvcTranscode_Mobile,
+        // Names of the HDD move (017): HD keeps the recorded stream, SD and AVC re-encode, MOBILE
+        // re-encodes for mobile use, AVC2 is the second AVC re-encoding of the export types.
+        HD = Through,
+        SD = AvcTranscode,
+        MOBILE = AvcTranscode_Mobile,
+        AVC = AvcTranscode,
+        AVC2 = 14,
+        // Names of the BD/DVD move (014): mpeg2 and h264_Optimized re-encode as MPEG-2 and AVC, bd50i
+        // keeps the 50i BD stream, BitRate re-encodes at a chosen bit rate.
+        mpeg2 = MPEG2,
+        h264_Optimized = AvcTranscode,
+        bd50i = 15,
+        BitRate = 16,
     }
 }
