@@ -1,0 +1,149 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Obrinix.Business;
+using Obrinix.Common.Utility;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.ComDef.Utility;
+
+namespace Obrinix.Presentation.AppSettingPlugin
+{
+    /// <summary>
+    /// Plugin of the app settings. It has no panel of its own: on EVENTID_appSettingChangeSwitchlLight
+    /// it opens the settings dialog at the sheet the sender names (the home screen's "change
+    /// condition" buttons of My Search and of the popular programmes).
+    /// </summary>
+    public class AppSettingPluginViewMode : IBasePlugin
+    {
+        private PresentationLog _log = AppSettingLog.GetLogInstance();
+
+        public AppSettingPluginViewMode()
+        {
+        }
+
+        /// <summary>
+        /// 获取插件名称
+        /// </summary>
+        /// <returns>插件名称</returns>
+        public string GetPluginName()
+        {
+            return "AppSetting";
+        }
+
+        /// <summary>
+        /// 获取插件ID
+        /// </summary>
+        /// <returns>插件ID</returns>
+        public PLUGINID GetPluginID()
+        {
+            return PLUGINID.OBRINIX_PLUGIN_SETTING;
+        }
+
+        /// <summary>
+        /// 统一消息分发处理
+        /// </summary>
+        /// <param name="inVar">[0]: OBRINIX_SETTING_MYSEARCH_INDEX with [1] the My Search tab index, or OBRINIX_SETTING_POPEPG_INDEX</param>
+        /// <param name="outVar">出参</param>
+        /// <param name="eventId">消息id</param>
+        /// <returns>错误码</returns>
+        public VNTERRORCODE SendMessage(object[] inVar, out object[] outVar, EVENTID eventId = EVENTID.EVENTID_CONST)
+        {
+            outVar = null;
+            switch (eventId)
+            {
+                case EVENTID.EVENTID_appSettingChangeSwitchlLight:
+                    {
+                        if ((null == inVar) || (0 == inVar.Length) || !(inVar[0] is AppSettingID))
+                        {
+                            return VNTERRORCODE.NODEIVECIEDNOTFOUND;
+                        }
+
+                        AppSettingID startSheetID = AppSettingID.APP_SET_GENERAL;
+                        AppMySearchStartTabEnum startTab = AppMySearchStartTabEnum.RSVT_ADDKEYWORD;
+                        switch ((AppSettingID)inVar[0])
+                        {
+                            case AppSettingID.OBRINIX_SETTING_MYSEARCH_INDEX:
+                                // [1] is the index of the My Search tab the home screen shows.
+                                startSheetID = AppSettingID.APP_SET_MySEARCH;
+                                if ((1 < inVar.Length) && (inVar[1] is int))
+                                {
+                                    startTab = (AppMySearchStartTabEnum)(int)inVar[1];
+                                }
+                                break;
+                            case AppSettingID.OBRINIX_SETTING_POPEPG_INDEX:
+                                // The popular programmes' sort order and excluded words stand on
+                                // the recommended-recording sheet.
+                                startSheetID = AppSettingID.APP_SET_INTERESTED_TITLE;
+                                break;
+                        }
+
+                        _log.Info(string.Format("[AppSettingPluginViewMode] SendMessage open AppSettingWnd({0}, {1})", startSheetID, startTab), this);
+                        Application.Current.Dispatcher.Invoke(new Action(delegate()
+                        {
+                            AppSettingWnd wnd = new AppSettingWnd(startSheetID, startTab);
+                            wnd.Owner = OBRINIXUtil.DefaultOrner;
+                            wnd.ShowAppSettingDialog();
+                        }));
+                        return VNTERRORCODE.SUCCEED;
+                    }
+            }
+
+            return VNTERRORCODE.NODEIVECIEDNOTFOUND;
+        }
+
+        /// <summary>
+        /// 获取插件UI: this plugin has no panel.
+        /// </summary>
+        /// <returns>null</returns>
+        public UserControl ShowPluginUI()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// 隐藏插件页面处理
+        /// </summary>
+        /// <returns></returns>
+        public VNTERRORCODE HidePluginUI()
+        {
+            return VNTERRORCODE.NODEIVECIEDNOTFOUND;
+        }
+
+        /// <summary>
+        /// 获取PluginMgr对象: this plugin sends nothing through it.
+        /// </summary>
+        /// <param name="pluginMgr">PluginMgr对象</param>
+        /// <returns>错误码</returns>
+        public VNTERRORCODE SetUIPluginMgr(IUIPluginMgr pluginMgr)
+        {
+            return VNTERRORCODE.SUCCEED;
+        }
+
+        /// <summary>
+        /// 设置子Plugin的command
+        /// </summary>
+        /// <param name="outVar"></param>
+        /// <param name="eventId"></param>
+        /// <returns></returns>
+        public VNTERRORCODE SetCommandFromMgr(object[] outVar, EVENTID eventId = EVENTID.EVENTID_CONST)
+        {
+            return VNTERRORCODE.NODEIVECIEDNOTFOUND;
+        }
+
+        public VNTERRORCODE RefreshData(UPDATESERVICE enRefreshType, object objVal = null)
+        {
+            return VNTERRORCODE.SUCCEED;
+        }
+
+        public VNTERRORCODE RefreshChannelLogo(DeviceService device)
+        {
+            return VNTERRORCODE.SUCCEED;
+        }
+
+        public VNTERRORCODE GetDataList(PLUGINID enDataType, out object dataList)
+        {
+            dataList = null;
+            return VNTERRORCODE.SUCCEED;
+        }
+    }
+}
