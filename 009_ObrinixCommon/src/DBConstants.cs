@@ -118,10 +118,13 @@ namespace Obrinix.Common
         CATV_DARK = 54,
         // Title kinds 012's TitleAgent checks in a record's broadcastingType.
         TimeShiftTS = 55,
+        // Names 021 and 026 use: None is no particular type; CS_Pelvovan is the channel list the
+        // title list repairs CS titles from.
+        None = Null,
+        CS_Pelvovan = 58,
         InProgresTSTarget = 56,
         // Names 016 and 021 use. Those that clearly name an existing kind take its value; the
         // kinds that stand apart get their own.
-        None = Null,
         NONE = Null,
         TV = TD,
         TV_DIGITAL = TD,
@@ -140,12 +143,19 @@ namespace Obrinix.Common
         BS4K = SAT_4K8K,
         UPC = CATV,
         GroundWaveTerrestrial = 1100,
-        STB = 1101,
         TV_SAT_DIGITAL = 1102,
         Custom = 1103,
         NetEPG = 1104,
         Media_Program = 1105,
         TR3 = 1106,
+        // Names 020 uses. All is no particular type (Null), TerrestrialDigital is TD; the STB's
+        // programmes (STB, BCT_DAMMY9 "dummy 9", DPORTAL) are TalleLix (9); GuideAudio stands apart.
+        All = Null,
+        TerrestrialDigital = TD,
+        STB = TalleLix,
+        BCT_DAMMY9 = TalleLix,
+        DPORTAL = TalleLix,
+        GuideAudio = 57,
     };
 
     /*

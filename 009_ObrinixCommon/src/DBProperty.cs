@@ -127,5 +127,7 @@ namespace Obrinix.Common
         EventEndDate = EVENTS_END_TIME,
         EventDuration = EVENTS_DURATION,
         EventTitle = EVENTS_SHORT_EVENT_NAME,
+        // Name 020 uses for the programme's name
+        description_1 = EVENTS_SHORT_EVENT_NAME,
     }
 }

@@ -6,17 +6,12 @@ using System.Windows.Threading;
 
 using System.Windows;
 using Obrinix.Business;
-using Obrinix.Common.EventArgsUtil;
-using Obrinix.Common.Notification;
-using Obrinix.Common.logger;
 
 using System.Windows.Markup;
 using System.Resources;
 using Obrinix.Common.Setting;
 using Obrinix.Presentation.ScheduleDialog;
-using Obrinix.Presentation.BDDVDMoveUI;
 using Obrinix.Common.Setting.WebApi;
-using Obrinix.Presentation.HDDMovePluginUI;
 using Obrinix.Presentation.UIPluginManager;
 namespace Obrinix.Presentation.VideoPlugin
 {
@@ -56,6 +51,15 @@ namespace Obrinix.Presentation.VideoPlugin
 
 
 
+
+    /// <summary>
+    /// A title's protectFlag: 1 is protected.
+    /// </summary>
+    public enum PROTECT_STATE
+    {
+        STATE_OFF = 0,
+        STATE_ON = 1
+    }
 
     /// <summary>
     /// Names the single flag a modify request changes. None is 0 and is the default value.

@@ -282,16 +282,46 @@ namespace Obrinix.Common.Utility
         }
 
         /// <summary>
-        /// A schedule the recorder made by itself: condition "1" from creators 1000, 1100 and
-        /// 1200 (the ones the list shows with the auto icon).
+        /// The MAC address of this PC's first working network adapter (not loopback or tunnel),
+        /// as "XX-XX-XX-XX-XX-XX"; empty when there is none.
+        /// </summary>
+        public static string GetMyComputerMACAddress()
+        {
+            foreach (var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (nic.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Loopback
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Tunnel)
+                {
+                    continue;
+                }
+                byte[] bytes = nic.GetPhysicalAddress().GetAddressBytes();
+                if (bytes.Length == 0)
+                {
+                    continue;
+                }
+                return BitConverter.ToString(bytes);
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The window a dialog is owned by when its caller names none: the program's main window.
+        /// </summary>
+        public static System.Windows.Window DefaultOrner
+        {
+            get { return System.Windows.Application.Current == null ? null : System.Windows.Application.Current.MainWindow; }
+        }
+
+        /// <summary>
+        /// Whether the recorder made the schedule by itself (creator ids 1000, 1100 and 1200 on the
+        /// BD recorder kinds), as Record.IsAutoScheduleRecord tells for a title.
         /// </summary>
         public static bool IsAutoSchedule(RecordingSchedule rs)
         {
-            if (rs == null || rs.conditionId != "1")
-            {
-                return false;
-            }
-            return rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200;
+            return rs != null
+                && (rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200)
+                && (rs.deviceType == DeviceType.Bdr || rs.deviceType == DeviceType.NonSupportBdr || rs.deviceType == DeviceType.NonSupportNetworkDms);
         }
     }
 }
