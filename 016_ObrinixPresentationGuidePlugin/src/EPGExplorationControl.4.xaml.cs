@@ -11,6 +11,7 @@ using System.Windows.Media.Animation;
 using Obrinix.Common;
 using Obrinix.Common.Telemetry;
 using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.ScheduleDialog;
 using Obrinix.Presentation.UISharedControl;
 
 namespace Obrinix.Presentation.GuidePlugin
