@@ -123,6 +123,21 @@ namespace Obrinix.Common
         None = Null,
         CS_Pelvovan = 58,
         InProgresTSTarget = 56,
+        // Names 020 uses. All is no particular type (Null), TerrestrialDigital is TD; the STB's
+        // programmes (STB, BCT_DAMMY9 "dummy 9", DPORTAL) are TalleLix (9); GuideAudio stands apart.
+        All = Null,
+        TerrestrialDigital = TD,
+        STB = TalleLix,
+        BCT_DAMMY9 = TalleLix,
+        DPORTAL = TalleLix,
+        GuideAudio = 57,
+        // Names 027's TV bar uses: terrestrial, BS digital, cable and all tuners are TD, BS, CATV
+        // and Null; terrestrial with six channels available stands apart.
+        BCT_TVTER = TD,
+        BCT_TVBSD = BS,
+        BCT_TVCATV = CATV,
+        BCT_TUNER_ALL = Null,
+        BCT_TVTER_SIXCH_AVAILABLE = 60,
         // Names 016 and 021 use. Those that clearly name an existing kind take its value; the
         // kinds that stand apart get their own.
         NONE = Null,
@@ -148,14 +163,6 @@ namespace Obrinix.Common
         NetEPG = 1104,
         Media_Program = 1105,
         TR3 = 1106,
-        // Names 020 uses. All is no particular type (Null), TerrestrialDigital is TD; the STB's
-        // programmes (STB, BCT_DAMMY9 "dummy 9", DPORTAL) are TalleLix (9); GuideAudio stands apart.
-        All = Null,
-        TerrestrialDigital = TD,
-        STB = TalleLix,
-        BCT_DAMMY9 = TalleLix,
-        DPORTAL = TalleLix,
-        GuideAudio = 57,
     };
 
     /*

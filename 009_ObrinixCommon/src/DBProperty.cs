@@ -119,6 +119,8 @@ namespace Obrinix.Common
         LdtServiceId = LDT_EXTENDED_SERVICE_ID,
         selcount = SECLECT_COUNT,
         HitCount = SECLECT_COUNT,
+        // Name 020 uses for the programme's name
+        description_1 = EVENTS_SHORT_EVENT_NAME,
         // Names 016's EpgEvents reads the events row by.
         EventBroadcastingType = EVENTS_BROADCASTING_TYPE,
         EventServiceId = EVENTS_SERVICE_ID,
@@ -127,7 +129,5 @@ namespace Obrinix.Common
         EventEndDate = EVENTS_END_TIME,
         EventDuration = EVENTS_DURATION,
         EventTitle = EVENTS_SHORT_EVENT_NAME,
-        // Name 020 uses for the programme's name
-        description_1 = EVENTS_SHORT_EVENT_NAME,
     }
 }

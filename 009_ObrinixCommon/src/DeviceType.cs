@@ -132,9 +132,6 @@ namespace Obrinix.Common
         PxPvr = 1014,
         Historical = 1015,
         BDRStreamPlayer = 1016,
-        // Names 021 uses for the set-top box.
-        DEVICE_TYPE_STB = STB,
-        DR = STB,
         // Names 026 (the title list) uses.
         NonSuportBdr = NonSupportBdr,
         LDMS = LocalDms,
@@ -156,6 +153,9 @@ namespace Obrinix.Common
         SMALL = 3206,
         SMALL_NEW = 3207,
         STD_ZR = 3208,
+        // Names 021 uses for the set-top box.
+        DEVICE_TYPE_STB = STB,
+        DR = STB,
         // Names 025 uses.
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
