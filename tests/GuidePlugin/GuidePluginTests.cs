@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Presentation.GuidePlugin;
+using Obrinix.Presentation.GuidePlugin.GuidePluginUILogic;
 using Obrinix.Stubs.Recorder;
 using Obrinix.Tests.ComDef;
 using Xunit;
@@ -58,6 +60,73 @@ namespace Obrinix.Tests.GuidePlugin
                 Assert.True(reply.Error != null || (reply.Data != null && reply.Data.errorcode != 0));
                 Assert.DoesNotContain(server.Reservations, r => (string)r["title"] == "Nowhere");
             }
+        }
+    
+
+        /// <summary>
+        /// The guide clears the programmes that ended before the given time from the recorder's
+        /// EPG database and keeps those still to end.
+        /// </summary>
+        [Fact]
+        public void EPGTransportData_ClearOldData_DropsOnlyTheProgrammesThatEnded()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = StandInRecorder.Find(server);
+                var stored = new ManualResetEventSlim();
+                ds.EpgService.Completed += (s, e) => stored.Set();
+                ds.EpgService.UpdateAsync();
+                Assert.True(stored.Wait(TimeSpan.FromSeconds(30)), "guide not stored");
+
+                // "Travel Japan" (BS 101) is the recorder's one BS programme; the stand-in dates
+                // its guide from today, so its end is read back from the database.
+                DateTime end = DateTime.ParseExact(Programmes(ds, 101)["Travel Japan"], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                var transport = new EPGTransportData(ds);
+
+                // The database write runs off the calling thread, so the result is awaited.
+                transport.ClearOldData(end.AddMinutes(-30));
+                Thread.Sleep(TimeSpan.FromSeconds(3));
+                Assert.True(Programmes(ds, 101).ContainsKey("Travel Japan"), "a programme still on air was cleared");
+
+                transport.ClearOldData(end.AddMinutes(1));
+                var deadline = DateTime.Now.AddSeconds(15);
+                while (Programmes(ds, 101).ContainsKey("Travel Japan") && DateTime.Now < deadline)
+                {
+                    Thread.Sleep(500);
+                }
+                Assert.False(Programmes(ds, 101).ContainsKey("Travel Japan"), "an ended programme was kept");
+            }
+        }
+
+        /// <summary>The programmes of a channel in the recorder's EPG database: title → end time.</summary>
+        static Dictionary<string, string> Programmes(Obrinix.Business.DeviceService ds, int serviceId)
+        {
+            var done = new ManualResetEventSlim();
+            Dictionary<string, string> titles = null;
+            EventHandler<AsyncEventWithDataArgs<object>> onExecuted = (s, e) =>
+            {
+                var list = e.Data as Dictionary<string, string>;
+                if (list != null) { titles = list; done.Set(); }
+            };
+            ds.EpgService.ExecutedQuery += onExecuted;
+            try
+            {
+                ds.EpgService.ExecuteQueryAsync("SELECT * FROM events WHERE service_id = " + serviceId, events =>
+                {
+                    var names = new Dictionary<string, string>();
+                    while (events.MoveNext())
+                    {
+                        names[events.Current.GetPropertyValue<string>(DBProperty.EVENTS_SHORT_EVENT_NAME)] = events.Current.GetPropertyValue<string>(DBProperty.EVENTS_END_TIME);
+                    }
+                    return names;
+                });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no query result");
+            }
+            finally
+            {
+                ds.EpgService.ExecutedQuery -= onExecuted;
+            }
+            return titles;
         }
     }
 }
