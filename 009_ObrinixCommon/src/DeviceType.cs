@@ -160,6 +160,15 @@ namespace Obrinix.Common
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Names 019 uses. TYPE_LOCAL is the local device; the others stand apart.
+        TYPE_LOCAL = Local,
+        TYPE_MAIN = 3401,
+        E_DEVICETYPE_DMPD3 = 3402,
+        E_DEVICETYPE_DMPFX = 3403,
+        IPHONE = 3404,
+        VNTREMOTE_TABLET = 3405,
+        PURERI = 3406,
+        CEDAR = 3407,
         // Names 016 uses.
         Live_EPG = 3004,
         DV2000 = 3005,
