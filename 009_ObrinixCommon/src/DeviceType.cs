@@ -132,6 +132,13 @@ namespace Obrinix.Common
         PxPvr = 1014,
         Historical = 1015,
         BDRStreamPlayer = 1016,
+        // Names 026 (the title list) uses.
+        NonSuportBdr = NonSupportBdr,
+        LDMS = LocalDms,
+        DV_Phone = Smartphone,
+        ST_DMSD = 2035,
+        ST_HNAS = 2036,
+        Pelvovan = 2037,
         // Names 020 uses. NVRECORDER/BDRECORDER are Nvr/Bdr, DTVStation the STB, Non no device
         // (Null); the models and kinds that stand apart get their own.
         NVRECORDER = Nvr,
@@ -146,9 +153,16 @@ namespace Obrinix.Common
         SMALL = 3206,
         SMALL_NEW = 3207,
         STD_ZR = 3208,
+        // Names 021 uses for the set-top box.
+        DEVICE_TYPE_STB = STB,
+        DR = STB,
         // Names 025 uses.
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Names 016 uses.
+        Live_EPG = 3004,
+        DV2000 = 3005,
+        BG = 3006,
     }
 }
