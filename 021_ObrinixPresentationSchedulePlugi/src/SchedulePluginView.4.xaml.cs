@@ -125,6 +125,9 @@ namespace Obrinix.Presentation.SchedulePlugin
             this.InitializeComponent();
             this._checkedBtnContent = this.NormalBtn.Content as string;
             this.checkBtn = this.NormalBtn.Name;
+            // The reservation list comes up first; checkBtn already names it, so the handler
+            // does not switch the grids before they exist.
+            this.NormalBtn.IsChecked = true;
         }
 
         /// <summary>

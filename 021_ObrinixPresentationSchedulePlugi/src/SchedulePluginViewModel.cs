@@ -59,6 +59,27 @@ namespace Obrinix.Presentation.SchedulePlugin
             get { return (_model == null) ? null : _model.FailRecordCollection; }
         }
 
+        /// <summary>
+        /// The device filter's entries: all recorders (empty id) and each recorder that keeps
+        /// reservations.
+        /// </summary>
+        public List<DeviceFilterItem> DeviceFilterCollection
+        {
+            get
+            {
+                var list = new List<DeviceFilterItem>();
+                list.Add(new DeviceFilterItem(GetString.GetResourceFromResourceDictionary("W_G_COMMON_BROAD_SHORT_07") as string, string.Empty));
+                foreach (DeviceService ds in ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.AllDeviceCollection)
+                {
+                    if (ds.Properties != null && ds.Properties.IsScheduleSupport)
+                    {
+                        list.Add(new DeviceFilterItem(ds.Properties.Name, ds.Properties.Id));
+                    }
+                }
+                return list;
+            }
+        }
+
         public string ScheduleDataListStatusDes
         {
             get { return _scheduleDataListStatusDes; }
@@ -211,6 +232,7 @@ namespace Obrinix.Presentation.SchedulePlugin
             {
                 return VNTERRORCODE.DEFVNTERR_E_FAIL;
             }
+            OnPropertyChanged("DeviceFilterCollection");
             DeviceService ds = objVal as DeviceService;
             if (ds != null)
             {
