@@ -26,6 +26,7 @@ namespace Obrinix.Presentation.GuidePlugin
             EPGUICommon.EachGridWidth = ColumnWidth;
             InitializeComponent();
             this.OnDirectionKeyEventFunc = this.OnDirectionKey;
+            this.Loaded += (s, e) => this.ZoomBindingSlider.Value = EPGUICommon.CurrentZoom.ZoomToHeight;
         }
 
         #region Properties
@@ -316,6 +317,11 @@ namespace Obrinix.Presentation.GuidePlugin
 
         private void ZoomBindingSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
+            // The XAML's initial value is not a user's choice; the zoom the top bar restored stays.
+            if (!this.IsLoaded)
+            {
+                return;
+            }
             EPGUICommon.PreviewZoom.ZoomToHeight = EPGUICommon.CurrentZoom.ZoomToHeight;
             EPGUICommon.CurrentZoom.ZoomToHeight = e.NewValue;
             if (this.ProgramScroll != null)
