@@ -324,5 +324,9 @@ namespace Obrinix.Common
         UnknownError = 1031,
 
         VideoOutputProtectionFailed = 1032,
+
+        ResetDXVA = 1100,
+
+        ResetD3D = 1101,
     }
 }

@@ -52,15 +52,15 @@ namespace Obrinix.Presentation.TVPlugin
         }
         public void Initialize()
         {           
-            // Audio mode is DOLBY only for YES. Any other value, including the All default left
-            // when the setting is not written, gives DTS.
+            // Audio mode is DOLBY only for YES. Any other value, including the PCM default when
+            // the setting is not written, gives DTS.
             AppSettingVoiceFormatEnum enVoiceFormat = AppSettingVoiceFormatEnum.All;
-            AppSettingMgr.GetInstance().GetAppSettingVoiceFormat(ref enVoiceFormat);         
+            AppSettingMgr.GetInstance().GetAppSettingVoiceFormat(out enVoiceFormat);         
             //不开D3D
             bool bValue=false;
-            AppSettingMgr.GetInstance().GetAppSettingDXVAValue(ref bValue);
-            // When the DXVA setting is true, Vmr9 decoding is used. Otherwise, including the false
-            // default, software decoding is used.
+            AppSettingMgr.GetInstance().GetAppSettingDXVAValue(out bValue);
+            // When the DXVA setting is true (also its default), Vmr9 decoding is used. Otherwise
+            // software decoding is used.
             if (true == bValue)
             {                 
                 _PlayerController.Initialize(VideoDecodeMode.Vmr9, (enVoiceFormat == AppSettingVoiceFormatEnum.YES) ? AudioDecodeMode.DOLBY : AudioDecodeMode.DTS, IsHightQuality());          
@@ -81,10 +81,10 @@ namespace Obrinix.Presentation.TVPlugin
         public Ildb IsHightQuality()
         {
             Ildb result = Ildb.Normal;
-            // The YES default means HiRes unless the stored setting changes it. Any other value
-            // gives Normal.
+            // Only YES gives HiRes. Any other value, including the default the setting manager
+            // gives when nothing is stored, gives Normal.
             AppSettingAudioQualityEnum viewQuality = AppSettingAudioQualityEnum.YES;
-            AppSettingMgr.GetInstance().GetAppSettingViewQuality(ref viewQuality);
+            AppSettingMgr.GetInstance().GetAppSettingViewQuality(out viewQuality);
             if (viewQuality == AppSettingAudioQualityEnum.YES)
             {
                 result = Ildb.HiRes;

@@ -22,5 +22,15 @@ namespace Obrinix.Common.Player
         /// 5.1ch サラウンドで再生
         /// </summary>
         Dolby5_1 = 2,
+
+        /// <summary>
+        /// ドルビー (5.1ch サラウンドと同じ)
+        /// </summary>
+        DOLBY = Dolby5_1,
+
+        /// <summary>
+        /// DTS
+        /// </summary>
+        DTS = 3,
     }
 }

@@ -29,5 +29,15 @@ namespace Obrinix.Common.Player
         /// モード2 (参照フレームのみと同じ)
         /// </summary>
         Mode2 = ReferenceOnly,
+
+        /// <summary>
+        /// 通常画質
+        /// </summary>
+        Normal = 3,
+
+        /// <summary>
+        /// 高画質
+        /// </summary>
+        HiRes = 4,
     }
 }

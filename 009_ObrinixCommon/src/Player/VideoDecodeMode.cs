@@ -28,5 +28,10 @@ namespace Obrinix.Common.Player
         /// DXVA オフ (Softと同じ)
         /// </summary>
         DxvaModeOff = Soft,
+
+        /// <summary>
+        /// DXVA設定オンの時のモード (Dxvaと同じ)
+        /// </summary>
+        Vmr9 = Dxva,
     }
 }
