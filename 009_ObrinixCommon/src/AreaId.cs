@@ -79,5 +79,7 @@ namespace Obrinix.Common
         None63 = 63,
         Kanto = Tokyo,
         Other = 0,
+        // Name 018 uses: no area stored yet reads as 0.
+        NotSetup = Other,
     }
 }

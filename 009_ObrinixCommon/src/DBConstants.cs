@@ -119,6 +119,17 @@ namespace Obrinix.Common
         // Title kinds 012's TitleAgent checks in a record's broadcastingType.
         TimeShiftTS = 55,
         InProgresTSTarget = 56,
+        // Names 018 (home) uses. TYPE_DIGITAL/Digital are digital terrestrial, TYPE_IP the IP
+        // (TalleLix) channels, isdb_s the BS satellite, bs4k the 4K satellite, Data the data
+        // broadcast; Video and Voice name the video and radio services, which stand apart.
+        TYPE_DIGITAL = TD,
+        Digital = TD,
+        TYPE_IP = TalleLix,
+        isdb_s = BS,
+        bs4k = SAT_4K8K,
+        Data = TYPE_DATA,
+        Video = 57,
+        Voice = 58,
     };
 
     /*

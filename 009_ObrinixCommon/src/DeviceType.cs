@@ -136,5 +136,7 @@ namespace Obrinix.Common
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Name 018 uses: a home server as main device.
+        HomeServer = 3100,
     }
 }

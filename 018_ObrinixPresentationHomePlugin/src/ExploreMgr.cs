@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Obrinix.Common;
+using Obrinix.Common.Utility;
 
 namespace Obrinix.Presentation.HomePlugin
 {
@@ -51,7 +52,7 @@ namespace Obrinix.Presentation.HomePlugin
                     }));
             };
             wa.GetExtendCompleted += handle;
-            wa.AsyncAnalyze(str, System.Windows.Threading.Dispatcher.CurrentDispatcher);
+            wa.AsyncAnalyze(str, System.Windows.Threading.Dispatcher.CurrentDispatcher, Obrinix.Presentation.ComDef.ModeName.HOME);
         }
 
         public event EventHandler<AsyncEventWithDataArgs<Obrinix.Presentation.ComDef.GetNetDataResult>> GetExtendCompleted;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Obrinix.Presentation.ComDef.EPGItem;
+using static Obrinix.Presentation.ComDef.EPGItem;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
+using static Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
 
 namespace Obrinix.Presentation.HomePlugin
 {

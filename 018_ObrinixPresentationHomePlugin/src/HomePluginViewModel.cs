@@ -17,7 +17,7 @@ namespace Obrinix.Presentation.HomePlugin
     using Obrinix.Common.Telemetry;
     using Obrinix.Common.Utility;
     using Obrinix.Presentation.ComDef;
-    using Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
+    using static Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
     using Obrinix.Presentation.ComDef.Utility;
     using Obrinix.Presentation.ScheduleDialog;
     using Obrinix.Presentation.UISharedControl;
@@ -2870,7 +2870,7 @@ namespace Obrinix.Presentation.HomePlugin
                     isRecording = true;
 
                     object outVar = null;
-                    _uiPluginMgr.GetPluginData(PLUGINID.OBRINIX_PLUGIN_SCHEDULE, ref outVar);
+                    _uiPluginMgr.GetPluginData(PLUGINID.OBRINIX_PLUGIN_SCHEDULE, out outVar);
                     if (outVar != null)
                     {
                         ObservableCollection<ObrinixRecordingSchedule> obrinixScheduleList = outVar as ObservableCollection<ObrinixRecordingSchedule>;
@@ -3705,7 +3705,7 @@ namespace Obrinix.Presentation.HomePlugin
                             }
                         }
 
-                        this._dm.SetMainDevice(newMainDevice);
+                        this._dm.SetMainDevice(newMainDevice, true, true);
                     }
 
                     this._dm.DeleteDeviceService(device);

@@ -8,13 +8,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Obrinix.Business.Def;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
-using Obrinix.Presentation.Base;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
-using Obrinix.Presentation.HomePlugin.Utility;
 using Obrinix.Presentation.UISharedControl;
 using Obrinix.Common.Telemetry;
 
@@ -26,30 +23,6 @@ namespace Obrinix.Presentation.HomePlugin
     /// </summary>
     /// <param name="epg">EPGItem</param>
     public delegate void DelegateForQuickWatch(EPGItem epg);
-
-    public delegate void DelegateForGuide(string keyWord, BroadcastingType date);
-
-    public delegate void DelegateForKeyWord(string keyWord);
-
-    public delegate void DelegateForMySearchEPG(EPGSearchItem epg, BroadcastingType date);
-
-    public delegate void DelegateForOneIntParameter(int index);
-
-    public delegate void DelegateForRecoverPluginAndNaviAnimation();
-
-    public delegate void DelegateForExploreChangeGenerColor(EPGSearchItem epg);
-
-    public delegate bool DelegateForJudgeIsPlaying(EPGItem epg);
-
-    public delegate void DelegateForSetOPFlag(Optype op);
-
-    public delegate void DelegateForSetIsNew(EPGItem epg);
-
-    public delegate void DelegateForSetIsMySearch(AppSetMySearchRecordEnum mysearchFlag);
-
-    public delegate void DelegateForSendClosedMessage(Optype op);
-
-    public delegate void DelegateForMySearchMessage(HomeSingleMySearch homeMySearch);
     #endregion
 
     /// <summary>
