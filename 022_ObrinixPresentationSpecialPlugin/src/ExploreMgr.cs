@@ -5,7 +5,6 @@ using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Utility;
 using System.Security.Cryptography;
-using Obrinix.Business.Def;
 using System.Collections.ObjectModel;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
@@ -148,7 +147,7 @@ namespace Obrinix.Presentation.SpecialPlugin
             };
             wa.GetExtendCompleted += handle;
 
-            wa.AsyncAnalyze(str, Dispatcher.CurrentDispatcher);
+            wa.AsyncAnalyze(str, Dispatcher.CurrentDispatcher, ModeName.HOME);
         }
         private void StartHitTask()
         {

@@ -6,7 +6,7 @@ using System.Windows.Media.Animation;
 using Obrinix.Common;
 using System.Windows.Controls.Primitives;
 using Obrinix.Presentation.ComDef;
-using Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
+using static Obrinix.Presentation.ComDef.QueryLocalDataBase.FutureItem;
 
 namespace Obrinix.Presentation.SpecialPlugin
 {

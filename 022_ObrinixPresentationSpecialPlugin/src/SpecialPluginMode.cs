@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
-using Obrinix.Presentation.ScheduleDialog.DisplayPages;
 using System.ComponentModel;
 
 namespace Obrinix.Presentation.SpecialPlugin
