@@ -97,8 +97,8 @@ namespace Obrinix.Common
         NHKBS,
         SAT_4K8K,
         TYPE_DATA,
-        Terrestrial,
-        ThirdPartyTl,
+        Terrestrial = TD,
+        ThirdPartyTl = 116,
         UHFDTl,
         スカパー,
         民放BS,
@@ -121,15 +121,23 @@ namespace Obrinix.Common
         InProgresTSTarget = 56,
         // Names 018 (home) uses. TYPE_DIGITAL/Digital are digital terrestrial, TYPE_IP the IP
         // (TalleLix) channels, isdb_s the BS satellite, bs4k the 4K satellite, Data the data
-        // broadcast; Video and Voice name the video and radio services, which stand apart.
+        // broadcast; Voice is the audio (radio) service as GuideAudio, Video stands apart.
         TYPE_DIGITAL = TD,
         Digital = TD,
         TYPE_IP = TalleLix,
         isdb_s = BS,
         bs4k = SAT_4K8K,
         Data = TYPE_DATA,
-        Video = 57,
-        Voice = 58,
+        Video = 59,
+        Voice = GuideAudio,
+        // Names 020 uses. All is no particular type (Null), TerrestrialDigital is TD; the STB's
+        // programmes (STB, BCT_DAMMY9 "dummy 9", DPORTAL) are TalleLix (9); GuideAudio stands apart.
+        All = Null,
+        TerrestrialDigital = TD,
+        STB = TalleLix,
+        BCT_DAMMY9 = TalleLix,
+        DPORTAL = TalleLix,
+        GuideAudio = 57,
     };
 
     /*

@@ -110,5 +110,52 @@ namespace Obrinix.Tests.DeviceManagement
                 Assert.DoesNotContain(channels, c => c.serviceName == "Standin One");
             }
         }
+
+        [Fact]
+        public void EpgAgent_StoresTheRecordersGuide_AndFindsItByQuery()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).EpgAgent;
+                var completed = new ManualResetEventSlim();
+                AsyncEventWithNoDataArgs result = null;
+                agent.Completed += (s, e) => { result = e; completed.Set(); };
+                agent.GetAsync();
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)), "no Completed event");
+                Assert.Null(result.Error);
+
+                var names = new List<string>();
+                // The recorder's guide is fetched for CS, BS and CATV (no terrestrial).
+                using (var events = agent.ExecuteQuery("SELECT * FROM events WHERE service_id = 101"))
+                {
+                    while (events.MoveNext())
+                    {
+                        names.Add(events.Current.GetPropertyValue<string>(DBProperty.EVENTS_SHORT_EVENT_NAME));
+                    }
+                }
+                Assert.Contains("Travel Japan", names);
+            }
+        }
+
+        [System.Runtime.Serialization.DataContract]
+        public class ViewSetting
+        {
+            [System.Runtime.Serialization.DataMember] public string Sort { get; set; }
+            [System.Runtime.Serialization.DataMember] public int Volume { get; set; }
+        }
+
+        [Fact]
+        public void ApplicationSetting_SavesAndLoadsThroughTheSettingDatabase()
+        {
+            // As the business layer takes it: the data factory's setting manager.
+            new DataFactory().CreateSettingManager().Save(new List<object> { new ViewSetting { Sort = "date", Volume = 7 } });
+
+            // A second manager has nothing cached, so this reads ObrinixSetting.db.
+            var loaded = new DataFactory().CreateSettingManager().Load(new List<Type> { typeof(ViewSetting), typeof(Channel) });
+            var view = (ViewSetting)loaded[typeof(ViewSetting)];
+            Assert.Equal("date", view.Sort);
+            Assert.Equal(7, view.Volume);
+            Assert.Null(loaded[typeof(Channel)]);
+        }
     }
 }

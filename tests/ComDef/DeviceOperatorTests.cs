@@ -1,0 +1,43 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Data;
+using Obrinix.Data.Agent;
+using Obrinix.Data.DeviceManagement;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Stubs.Recorder;
+using Xunit;
+
+namespace Obrinix.Tests.ComDef
+{
+    public class DeviceOperatorTests
+    {
+        public DeviceOperatorTests()
+        {
+            TestFolders.Use();
+            // No UI thread here: what the layers post to the UI context runs at once.
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        [Fact]
+        public void DeviceNameSet_RenamesTheRecorder()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var op = new DeviceOperator(StandInRecorder.Find(server));
+                var done = new ManualResetEventSlim();
+                AsyncEventWithDataArgs<object> reply = null;
+                op.DeviceNameSetUpdate += (s, e) => { reply = e; done.Set(); };
+
+                op.DeviceNameSet("Living room");
+
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no reply");
+                Assert.Null(reply.Error);
+                Assert.Equal("Living room", (string)server.Status("boxNameGet")["name"]);
+                op.UnSetup();
+            }
+        }
+    }
+}
