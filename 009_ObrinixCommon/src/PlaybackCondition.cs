@@ -58,5 +58,8 @@ namespace Obrinix.Common
         SeekCompleted = 1005,
 
         StreamChanged = 1006,
+
+        // Name 022 uses: the notice of a square-wave (test tone) signal.
+        MessageSquareWaveform = 1100,
     }
 }

@@ -328,5 +328,32 @@ namespace Obrinix.Common
         ResetDXVA = 1100,
 
         ResetD3D = 1101,
+
+        // Names 022 (special home) uses. DxvaInvalid is the DXVA error, LaDtcpAuthenticationFaile the
+        // DTCP-IP authentication failure, the wireless-LAN playing errors the unencrypted network
+        // and the TTL (hop count) error; the others stand apart.
+        DownloadCopyOneGeneration = 1102,
+
+        DownloadRecordingCompleted = 1103,
+
+        DxvaInvalid = CannotUseDxvaError,
+
+        ErrorEtcInfo = 1104,
+
+        ErrorRecTimeOut = 1105,
+
+        FvrSeriousDamageMsg = 1106,
+
+        LaDtcpAuthenticationFaile = DtcpAkeFailError,
+
+        LaServerCommunicationStartFaile = 1107,
+
+        LaStreamingPlaybackFaile = 1108,
+
+        LaWirelessLanCountErrorFaile = 1109,
+
+        LaWirelessLanPlayingErrorFaile = UnsecuredNetwork,
+
+        LaWirelessLane4PlayingErrorFaile = TtlError,
     }
 }
