@@ -16,8 +16,7 @@ namespace Obrinix.Presentation.HomePlugin
     /// <summary>
     /// Data of the home screen: the recorders with their HDD use, the programmes on air per
     /// broadcasting type, the popular programmes, the keywords of a programme, the schedules and
-    /// the recordings. Each load reports its end through its completion delegate, which may run on
-    /// a worker thread.
+    /// the recordings. Each load reports its end through its completion delegate.
     /// </summary>
     public class HomePluginModel
     {
@@ -70,8 +69,8 @@ namespace Obrinix.Presentation.HomePlugin
         #region Device list
         /// <summary>
         /// Rebuilds the device list from the device manager's recorders, asking each online one for
-        /// its HDD use, then calls GetHomeDeviceListComplated. The recorders are asked one after
-        /// another on a worker thread.
+        /// its HDD use, then calls GetHomeDeviceListComplated on the UI context. The recorders are
+        /// asked one after another on a worker thread.
         /// </summary>
         public void GetHomeDeviceListDate(DeviceService ds, HomeDeviceListUpdateType updateType)
         {
@@ -98,11 +97,15 @@ namespace Obrinix.Presentation.HomePlugin
                     }
                     list.Add(single);
                 }
-                HomeDeviceList = list;
-                if (GetHomeDeviceListComplated != null)
+                // The list is handed over on the UI context, where the view builds its buttons.
+                Task.Factory.ExecuteOnUIContext(() =>
                 {
-                    GetHomeDeviceListComplated();
-                }
+                    HomeDeviceList = list;
+                    if (GetHomeDeviceListComplated != null)
+                    {
+                        GetHomeDeviceListComplated();
+                    }
+                });
             });
         }
 
