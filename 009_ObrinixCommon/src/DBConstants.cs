@@ -118,6 +118,10 @@ namespace Obrinix.Common
         CATV_DARK = 54,
         // Title kinds 012's TitleAgent checks in a record's broadcastingType.
         TimeShiftTS = 55,
+        // Names 021 and 026 use: None is no particular type; CS_Pelvovan is the channel list the
+        // title list repairs CS titles from.
+        None = Null,
+        CS_Pelvovan = 58,
         InProgresTSTarget = 56,
         // Names 018 (home) uses. TYPE_DIGITAL/Digital are digital terrestrial, TYPE_IP the IP
         // (TalleLix) channels, isdb_s the BS satellite, bs4k the 4K satellite, Data the data
@@ -138,6 +142,38 @@ namespace Obrinix.Common
         BCT_DAMMY9 = TalleLix,
         DPORTAL = TalleLix,
         GuideAudio = 57,
+        // Names 027's TV bar uses: terrestrial, BS digital, cable and all tuners are TD, BS, CATV
+        // and Null; terrestrial with six channels available stands apart.
+        BCT_TVTER = TD,
+        BCT_TVBSD = BS,
+        BCT_TVCATV = CATV,
+        BCT_TUNER_ALL = Null,
+        BCT_TVTER_SIXCH_AVAILABLE = 60,
+        // Names 016 and 021 use. Those that clearly name an existing kind take its value; the
+        // kinds that stand apart get their own.
+        NONE = Null,
+        TV = TD,
+        TV_DIGITAL = TD,
+        Ground = TD,
+        City = TD,
+        GroundWaveAnalog = TA,
+        BS_DIGITAL = BS,
+        CS_DIGITAL = CS,
+        CS1 = CS,
+        SKY = CS,
+        CSNPPV = CS,
+        CS2 = CS12x,
+        SKY_12X = CS12x,
+        CSLPCM = CS12x,
+        TALLELIX_IPTV = TalleLix,
+        BS4K = SAT_4K8K,
+        UPC = CATV,
+        GroundWaveTerrestrial = 1100,
+        TV_SAT_DIGITAL = 1102,
+        Custom = 1103,
+        NetEPG = 1104,
+        Media_Program = 1105,
+        TR3 = 1106,
     };
 
     /*

@@ -355,5 +355,9 @@ namespace Obrinix.Common
         LaWirelessLanPlayingErrorFaile = UnsecuredNetwork,
 
         LaWirelessLane4PlayingErrorFaile = TtlError,
+        // Names 027's video bar uses: Pausing is Pause; Seeking (a seek under way) stands apart.
+        Pausing = Pause,
+
+        Seeking = 1033,
     }
 }

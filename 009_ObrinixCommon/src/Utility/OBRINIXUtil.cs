@@ -282,6 +282,30 @@ namespace Obrinix.Common.Utility
         }
 
         /// <summary>
+        /// The MAC address of this PC's first working network adapter (not loopback or tunnel),
+        /// as "XX-XX-XX-XX-XX-XX"; empty when there is none.
+        /// </summary>
+        public static string GetMyComputerMACAddress()
+        {
+            foreach (var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (nic.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Loopback
+                    || nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Tunnel)
+                {
+                    continue;
+                }
+                byte[] bytes = nic.GetPhysicalAddress().GetAddressBytes();
+                if (bytes.Length == 0)
+                {
+                    continue;
+                }
+                return BitConverter.ToString(bytes);
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
         /// The window a dialog is owned by when its caller names none: the program's main window.
         /// </summary>
         public static System.Windows.Window DefaultOrner
@@ -298,6 +322,20 @@ namespace Obrinix.Common.Utility
             return rs != null
                 && (rs.creatorId == 1000 || rs.creatorId == 1100 || rs.creatorId == 1200)
                 && (rs.deviceType == DeviceType.Bdr || rs.deviceType == DeviceType.NonSupportBdr || rs.deviceType == DeviceType.NonSupportNetworkDms);
+        }
+
+        /// <summary>
+        /// The broadcasting type after current in the device's table, back to the first after the
+        /// last; the first where current is not in the table, current where the table is empty.
+        /// </summary>
+        public static BroadcastingType NextBct(BroadcastingType current, System.Collections.Generic.IList<BroadcastingType> bctTbl)
+        {
+            if ((null == bctTbl) || (0 == bctTbl.Count))
+            {
+                return current;
+            }
+            int index = bctTbl.IndexOf(current);
+            return bctTbl[(index + 1) % bctTbl.Count];
         }
     }
 }

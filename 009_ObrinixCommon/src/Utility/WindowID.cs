@@ -48,6 +48,14 @@ namespace Obrinix.Common.Utility
         Main = 1000,
 
         Miracast = 1001,
+
+        /// <summary>The initial-settings RDD window; the title list (026) checks whether it is open</summary>
+        RDD = 2004,
         WID_P_FIND = 3001,
+        // Names 016 asks ObrinixActiveWnds about.
+        None = Null,
+        WND_GUIDE = GuideWindow,
+        WND_SETCH = 3002,
+        WND_DEVICEMNG = 3003,
     }
 }
