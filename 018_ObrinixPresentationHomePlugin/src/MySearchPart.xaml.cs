@@ -799,7 +799,7 @@ namespace Obrinix.Presentation.HomePlugin
             {
                 if (_mySearchPanel == null)
                 {
-                    _mySearchPanel = MySearch.FindVisualChild<VirtualizingStackPanel>();
+                    _mySearchPanel = VisualTreeUtilities.FindVisualChild<VirtualizingStackPanel>(MySearch);
 
                 }
                 return _mySearchPanel;
@@ -971,7 +971,7 @@ namespace Obrinix.Presentation.HomePlugin
                 TextBox editBox = sender as TextBox;
                 if (editBox != null)
                 {
-                    ObrinixButton ssender = editBox.FindVisualParent<ObrinixButton>();
+                    ObrinixButton ssender = VisualTreeUtilities.FindVisualParent<ObrinixButton>(editBox);
 
                     // Making the box unfocusable and focusing the button ends editing; the
                     // lost-focus event that follows commits the name.
@@ -992,8 +992,8 @@ namespace Obrinix.Presentation.HomePlugin
         private void MysearchLostFocus(object sender, RoutedEventArgs e)
         {
             TextBox editBox = sender as TextBox;
-            ObrinixButton ssender = editBox.FindVisualParent<ObrinixButton>();
-            TextBlock textshowBox = ssender.FindVisualChild<TextBlock>();
+            ObrinixButton ssender = VisualTreeUtilities.FindVisualParent<ObrinixButton>(editBox);
+            TextBlock textshowBox = VisualTreeUtilities.FindVisualChild<TextBlock>(ssender);
             HomeSingleMySearch search = ssender.DataContext as HomeSingleMySearch;
 
             if (editBox != null && ssender != null && textshowBox != null)
@@ -1636,7 +1636,7 @@ namespace Obrinix.Presentation.HomePlugin
             Border openBorder = sender as Border;
             if (openBorder != null)
             {
-                ObrinixListBoxItem btnBase = openBorder.FindVisualParent<ObrinixListBoxItem>();
+                ObrinixListBoxItem btnBase = VisualTreeUtilities.FindVisualParent<ObrinixListBoxItem>(openBorder);
                 if (btnBase != null)
                 {
                     EPGSearchItem epg = btnBase.Content as EPGSearchItem;
@@ -1665,7 +1665,7 @@ namespace Obrinix.Presentation.HomePlugin
             Border closeBorder = sender as Border;
             if (closeBorder != null)
             {
-                ObrinixListBoxItem btnBase = closeBorder.FindVisualParent<ObrinixListBoxItem>();
+                ObrinixListBoxItem btnBase = VisualTreeUtilities.FindVisualParent<ObrinixListBoxItem>(closeBorder);
                 if (btnBase != null)
                 {
                     EPGSearchItem epg = btnBase.Content as EPGSearchItem;
@@ -1778,7 +1778,7 @@ namespace Obrinix.Presentation.HomePlugin
             bool focusedNo = false;
 
             // List of ArrayList
-            List<ListBoxItem> currentAllListBoxItem = keyWordList.GetAllOfChild_T_NodesFromVisualTree<ListBoxItem>();
+            List<ListBoxItem> currentAllListBoxItem = VisualTreeUtilities.GetAllOfChild_T_NodesFromVisualTree<ListBoxItem>(keyWordList);
 
             for (int i = 0; i < currentAllListBoxItem.Count; i++)
             {
@@ -1843,10 +1843,10 @@ namespace Obrinix.Presentation.HomePlugin
                 return;
             }
 
-            ObrinixButton schedule = currentListBoxItem.FindVisualChildByName("ScheduleButton") as ObrinixButton;
-            ObrinixButton play = currentListBoxItem.FindVisualChildByName("PlayButton") as ObrinixButton;
-            ObrinixButton detail = currentListBoxItem.FindVisualChildByName("ReservedInfoButton") as ObrinixButton;
-            ListBox keyWord = currentListBoxItem.FindVisualChildByName("KeyWord") as ListBox;
+            ObrinixButton schedule = VisualTreeUtilities.FindVisualChildByName(currentListBoxItem, "ScheduleButton") as ObrinixButton;
+            ObrinixButton play = VisualTreeUtilities.FindVisualChildByName(currentListBoxItem, "PlayButton") as ObrinixButton;
+            ObrinixButton detail = VisualTreeUtilities.FindVisualChildByName(currentListBoxItem, "ReservedInfoButton") as ObrinixButton;
+            ListBox keyWord = VisualTreeUtilities.FindVisualChildByName(currentListBoxItem, "KeyWord") as ListBox;
             if (schedule == null || play == null || detail == null || keyWord == null)
             {
                 return;
@@ -1855,7 +1855,7 @@ namespace Obrinix.Presentation.HomePlugin
             // Right moves through the keywords, then schedule, play and detail, and back to the
             // first keyword; Left goes the other way. Disabled schedule or play buttons are
             // skipped, and detail is never skipped.
-            List<Button> currentAllButtons = keyWord.GetAllOfChild_T_NodesFromVisualTree<Button>();
+            List<Button> currentAllButtons = VisualTreeUtilities.GetAllOfChild_T_NodesFromVisualTree<Button>(keyWord);
             for (int i = 0; i < currentAllButtons.Count; i++)
             {
                 if (currentAllButtons[i].IsFocused)
@@ -2078,7 +2078,7 @@ namespace Obrinix.Presentation.HomePlugin
             if (_obrinixScrollViewer == null)
             {
                 _obrinixScrollViewer = sender as ObrinixScrollViewer;
-                List<ScrollBar> children = _obrinixScrollViewer.GetAllOfChild_T_NodesFromVisualTree<ScrollBar>();
+                List<ScrollBar> children = VisualTreeUtilities.GetAllOfChild_T_NodesFromVisualTree<ScrollBar>(_obrinixScrollViewer);
                 foreach (var child in children)
                 {
                     if (child.Orientation == Orientation.Vertical)
