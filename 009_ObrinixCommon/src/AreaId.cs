@@ -81,5 +81,10 @@ namespace Obrinix.Common
         Other = 0,
         // Name 018 uses: no area stored yet reads as 0.
         NotSetup = Other,
+        // Names 013 uses: the whole country (J, JAPAN and ARIB name one value) and an area not known.
+        JAPAN = 1,
+        J = JAPAN,
+        ARIB = JAPAN,
+        UnknownArea = 2,
     }
 }

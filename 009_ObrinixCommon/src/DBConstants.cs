@@ -142,6 +142,22 @@ namespace Obrinix.Common
         BCT_DAMMY9 = TalleLix,
         DPORTAL = TalleLix,
         GuideAudio = 57,
+        // Names 019 (the first-start wizard) uses. Satellite_BSCS is the BS/CS scan (the recorder's
+        // 3) and its BS list, Satellite_CS the CS list; the terrestrial scan panel scans and reads
+        // BS_CS_DIGITAL, the list the wizard files under GUIDE: both TD. BSCS_BSCS_160 (no scan
+        // begun yet), BC and MUX stand apart.
+        Satellite_BSCS = BS,
+        Satellite_CS = CS,
+        BS_CS_DIGITAL = TD,
+        GUIDE = TD,
+        BSCS_BSCS_160 = 301,
+        BC = 302,
+        MUX = 303,
+        // Names 002 uses: the UHF band and terrestrial television are TD; BS_CS is the BS/CS
+        // scan (the recorder's 3, BS).
+        BROADCASTINGTYPE_UHF = TD,
+        TerrestrialTelevision = TD,
+        BS_CS = BS,
         // Names 027's TV bar uses: terrestrial, BS digital, cable and all tuners are TD, BS, CATV
         // and Null; terrestrial with six channels available stands apart.
         BCT_TVTER = TD,
@@ -174,6 +190,32 @@ namespace Obrinix.Common
         NetEPG = 1104,
         Media_Program = 1105,
         TR3 = 1106,
+        // Names 013 (app settings) uses for the channel lists: terrestrial, BS, 110-degree CS,
+        // CS 124/128 and the TalleLix (hikari) network; VlinkTV, VlinkRadio and Vod stand apart.
+        BCT_TERRA = TD,
+        BCT_BSCS = BS,
+        BCT_CS = CS,
+        BCT_CS12CS3 = CS12x,
+        BCT_HIKARI = TalleLix,
+        BOTH_HIKARI_TV = TalleLix,
+        BR_DTV_GROUND = TD,
+        BR_DTV_BS = BS,
+        BR_DTV_CS = CS,
+        BR_DTV_CS12x = CS12x,
+        MoreTVSatellite = TalleLix,
+        BROADCASTING_TYPE_CH_T_DIGITAL = TD,
+        BROADCASTING_TYPE_CH_BS_DIGITAL = BS,
+        BROADCASTING_TYPE_CH_CS110_DIGITAL = CS,
+        BROADCASTING_TYPE_CH_CS12X_DIGITAL = CS12x,
+        BROADCASTING_TYPE_CH_TALLELIX_DIGITAL = TalleLix,
+        BctTd = TD,
+        BctBs = BS,
+        BctCs = CS,
+        BctCs12 = CS12x,
+        BctTalleLix = TalleLix,
+        VlinkTV = 1301,
+        VlinkRadio = 1302,
+        Vod = 1303,
     };
 
     /*

@@ -162,9 +162,23 @@ namespace Obrinix.Common
         DeviceTypeDTCP = 3002,
         // Name 018 uses: a home server as main device.
         HomeServer = 3100,
+        // Names 019 uses. TYPE_LOCAL is the local device; the others stand apart.
+        TYPE_LOCAL = Local,
+        TYPE_MAIN = 3401,
+        E_DEVICETYPE_DMPD3 = 3402,
+        E_DEVICETYPE_DMPFX = 3403,
+        IPHONE = 3404,
+        VNTREMOTE_TABLET = 3405,
+        PURERI = 3406,
+        CEDAR = 3407,
         // Names 016 uses.
         Live_EPG = 3004,
         DV2000 = 3005,
         BG = 3006,
+        // Names 013 uses: recorder kinds and models of their own.
+        VCR = 3301,
+        DVD = 3302,
+        EDDDMSC1 = 3303,
+        E = 3304,
     }
 }

@@ -6,10 +6,8 @@ using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Setting;
-using Microsoft.Practices.Prism.Logging;
 using System.Windows.Threading;
 using System.Windows;
-using Obrinix.Business.Def.Setting;
 using Obrinix.Common.Telemetry;
 
 namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
@@ -298,7 +296,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             reqcompletehandler = (s, e) =>
             {
                 web.Completed -= reqcompletehandler;
-                var res = e.Data as UpdateVersionInfoResponse;
+                var res = e.Data as UpdateInfoResponse;
                 if (res == null)
                 {
                     return;
@@ -314,7 +312,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             };
             web.Completed += reqcompletehandler;
 
-            web.DoProcessAsync(_updateversionbaseurl + _updateversionparm, typeof(UpdateVersionInfoResponse));
+            web.DoProcessAsync(_updateversionbaseurl + _updateversionparm, typeof(UpdateInfoResponse));
         }
 
         /// <summary>
@@ -327,7 +325,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             reqcompletehandler = (s, e) =>
             {
                 web.Completed -= reqcompletehandler;
-                var res = e.Data as UpdateMessageInfoResponse;
+                var res = e.Data as UpdateMessageResponse;
                 if (res == null)
                 {
                     return;
@@ -344,7 +342,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             };
             web.Completed += reqcompletehandler;
 
-            web.DoProcessAsync(this._updatemsgurl, typeof(UpdateMessageInfoResponse));
+            web.DoProcessAsync(this._updatemsgurl, typeof(UpdateMessageResponse));
 
         }
 
