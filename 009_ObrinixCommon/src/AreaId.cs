@@ -79,6 +79,8 @@ namespace Obrinix.Common
         None63 = 63,
         Kanto = Tokyo,
         Other = 0,
+        // Name 018 uses: no area stored yet reads as 0.
+        NotSetup = Other,
         // Names 013 uses: the whole country (J, JAPAN and ARIB name one value) and an area not known.
         JAPAN = 1,
         J = JAPAN,

@@ -160,6 +160,8 @@ namespace Obrinix.Common
         DeviceTypeRecorder = Recorder,
         DeviceTypeCap = 3001,
         DeviceTypeDTCP = 3002,
+        // Name 018 uses: a home server as main device.
+        HomeServer = 3100,
         // Names 019 uses. TYPE_LOCAL is the local device; the others stand apart.
         TYPE_LOCAL = Local,
         TYPE_MAIN = 3401,
