@@ -343,10 +343,10 @@ namespace Obrinix.Presentation.ComDef
         SplitWordasSpace = 0,//空格拆分
         NoSplit = 1,  //不能拆分码
         NOSPLIT = NoSplit,
-        Not = 2,
+        Not = NoSplit,
         Or = 3,
-        SPLIT = 4,
-        WhiteSpace = 5,
+        SPLIT = SplitWordasSpace,
+        WhiteSpace = SplitWordasSpace,
     }
 
     /// <summary>

@@ -16,7 +16,16 @@ namespace Obrinix.Presentation.ComDef
         public enum SearchMode
         {
             And = 1,
-            Or
+            Or,
+            // Names the screens use: the AND forms are And, the OR forms Or (018 searches its OR
+            // list as AndNot); Extend searches the extended descriptions.
+            AND = And,
+            SearchALLMode = And,
+            Normal = And,
+            OR = Or,
+            SearchORMode = Or,
+            AndNot = Or,
+            Extend = 3,
         }
 
         #endregion
