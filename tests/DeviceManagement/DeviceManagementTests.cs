@@ -95,6 +95,59 @@ namespace Obrinix.Tests.DeviceManagement
         }
 
         [Fact]
+        public void RecordingScheduleAgent_ModifiesAReservation()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).RecordingScheduleAgent;
+                var modified = new ManualResetEventSlim();
+                AsyncEventWithDataArgs<Obrinix.Common.Setting.WebApi.ReservedInfoUpdateResponse> result = null;
+                agent.Modified += (s, e) => { result = e; modified.Set(); };
+                agent.ModifyAsync(new Obrinix.Common.Setting.WebApi.ReservedInfoUpdateRequest("5002", 3, "", 0, 1, 0));
+                Assert.True(modified.Wait(TimeSpan.FromSeconds(10)), "no Modified event");
+                Assert.Null(result.Error);
+                Assert.Equal("5002", result.Data.id);
+                Assert.Contains(agent.GetWebRecordingScheduleList().Data, r => r.title == "Football Live" && r.quality == 3);
+            }
+        }
+
+        [Fact]
+        public void FailRecordingAgent_ListsTheRecordersFailedRecordings()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).FailRecordingAgent;
+                var failed = new List<FailRecord>();
+                var completed = new ManualResetEventSlim();
+                AsyncEventWithNoDataArgs result = null;
+                agent.Updated += (s, e) => { if (e.Data != null) failed.AddRange(e.Data); };
+                agent.Completed += (s, e) => { result = e; completed.Set(); };
+                agent.GetAsync();
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "no Completed event");
+                Assert.Null(result.Error);
+                Assert.Contains(failed, f => f.id == "9001" && f.title == "Late Concert" && f.IsActive);
+            }
+        }
+
+        [Fact]
+        public void CacheAgent_ReadsBackWhatItStored()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var cache = FindRecorder(server).RecordingScheduleAgent.CacheAgent;
+                cache.Save(new List<RecordingSchedule> { new RecordingSchedule { id = "7001", title = "Cached Show", quality = 2 } });
+
+                var loaded = new ManualResetEventSlim();
+                AsyncEventWithDataArgs<IList<RecordingSchedule>> result = null;
+                cache.Loaded += (s, e) => { result = e; loaded.Set(); };
+                cache.LoadAsync();
+                Assert.True(loaded.Wait(TimeSpan.FromSeconds(10)), "no Loaded event");
+                Assert.Null(result.Error);
+                Assert.Contains(result.Data, r => r.id == "7001" && r.title == "Cached Show" && r.quality == 2);
+            }
+        }
+
+        [Fact]
         public void ChannelAgent_ListsTheRecordersBsChannels()
         {
             using (var server = RecorderServer.Start())
