@@ -12,6 +12,7 @@ using System.Windows.Media.Effects;
 using System.Security.Permissions;
 using System.Windows.Interop;
 using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.VideoPlugin;
 using Obrinix.Presentation.ScheduleDialog;
 using Obrinix.Common;
 using Obrinix.Business;

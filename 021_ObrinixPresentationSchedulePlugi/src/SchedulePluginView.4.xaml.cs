@@ -9,6 +9,7 @@ using System.Windows.Media.Animation;
 using Obrinix.Common;
 using Obrinix.Common.Telemetry;
 using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.VideoPlugin;
 
 namespace Obrinix.Presentation.SchedulePlugin
 {
