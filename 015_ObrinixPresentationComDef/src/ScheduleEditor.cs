@@ -588,6 +588,62 @@ namespace Obrinix.Presentation.ComDef
                 actOnErr(err);
             }
         }
+
+        /// <summary>
+        /// Runs StopRecord on a worker thread after setting that thread's culture; actOnErr gets
+        /// the delete's own result (ScheduleCommon reads its error code).
+        /// </summary>
+        public static void StopRecordAsync(DeviceService ds, ReservedInfoDeleteRequest request, RecordingSchedule rs, Action<AsyncEventWithDataArgs<ReservedInfoDeleteResponse>> actOnErr, Record record = null)
+        {
+            Task.Run(() =>
+            {
+                OBRINIXUtil.SetCurrentThreadCultureInfo();
+
+                StopRecord(ds, request, rs, actOnErr, record);
+            });
+        }
+
+        /// <summary>
+        /// ds and rs must be non-null, because both are read for the log line. actOnErr must be
+        /// non-null and may receive a null result.
+        /// </summary>
+        public static void StopRecord(DeviceService ds, ReservedInfoDeleteRequest request, RecordingSchedule rs, Action<AsyncEventWithDataArgs<ReservedInfoDeleteResponse>> actOnErr, Record record = null)
+        {
+            using var _ = new MethodInOut("[ScheduleEditor] StopRecord({0}, {1})", ds.Properties.Name, rs.title);
+
+            if (record == null)
+            {
+                _.Info("root (record is null)");
+                record = RecordingScheduleToRecordingRecord(ds, rs);
+                if (record == null)
+                {
+                    // この時点でまだ TitleService に録画中情報が反映されていないことがあるので自前で更新を掛ける
+                    ds.TitleService.WebUpdate(false, (uint)Consts.GetListType.TitleServerConnect, null, null);
+                    record = RecordingScheduleToRecordingRecord(ds, rs);
+                }
+            }
+
+            var wret = ds.RecordingScheduleService.Delete(request);
+
+            // Success needs a non-cancelled response with errorcode 0. The title is marked stopped
+            // only in that case.
+            if (wret != null && wret.Error == null && !wret.Cancelled && wret.Data != null && wret.Data.errorcode == 0)
+            {
+                _.Info("root (success)");
+                if (record != null)
+                {
+                    _.Info("root (TitleService.SetRecordingStopped([{0}, {1}]))", record.id, record.title);
+                    ds.TitleService.SetRecordingStopped(true, new List<string> { record.id });
+                }
+            }
+            else
+            {
+                _.Info("root (fail)");
+                actOnErr(wret);
+            }
+
+            _.Result("");
+        }
         #endregion Public method
     }
 }

@@ -10,6 +10,12 @@ namespace Obrinix.Presentation.UISharedControl
     public class SeparatedComboBox : ComboBox
     {
         #region RoutedUICommands
+        /// <summary>
+        /// Raised from the box's text part; the owner's CommandBinding moves the selection on.
+        /// </summary>
+        public static readonly RoutedUICommand ComboBoxTextPressCommand =
+            new RoutedUICommand("ComboBoxTextPress", "ComboBoxTextPress", typeof(SeparatedComboBox));
+
         public static readonly DependencyProperty ButtonCommandProperty =
             DependencyProperty.Register("ButtonCommand", typeof(ICommand),
             typeof(SeparatedComboBox));

@@ -201,6 +201,15 @@ namespace Obrinix.Presentation.ScheduleDialog
         }
 
         /// <summary>
+        /// A programme's IsScheduled value: 0 no reservation, 1 reserved.
+        /// </summary>
+        public enum reserveState
+        {
+            NoReserved = 0,
+            Reserved = 1,
+        }
+
+        /// <summary>
         /// EPG の番組が、予約情報に登録済みかどうかを判定する.
         /// </summary>
         /// <param name="epgItem">チェック対象の EPG の番組情報</param>

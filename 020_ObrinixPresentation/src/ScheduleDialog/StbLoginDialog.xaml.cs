@@ -36,7 +36,14 @@ namespace Obrinix.Presentation.ScheduleDialog
         {
             FirstLogin,
             TokenError,
-            NoTokenManualGetList
+            NoTokenManualGetList,
+            // Names the schedule screens use: an unregistered client (error -4) logs in as at
+            // first; an expired token as on a token error.
+            Client = FirstLogin,
+            EDIT = FirstLogin,
+            TokenExpired = TokenError,
+            NEW = TokenError,
+            ExpireMsgAndLogin = TokenError,
         }
 
         /// <summary>
