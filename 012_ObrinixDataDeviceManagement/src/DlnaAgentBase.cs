@@ -79,9 +79,11 @@ namespace Obrinix.Data.DeviceManagement
             }
         }
 
+        // Results are tagged "web" or "cds", as TitleAgent does, so consumers (008's services)
+        // can tell where they came from.
         protected virtual void webAgentUpdated(object s, AsyncEventWithDataArgs<IList<T>> e)
         {
-            OnDownloadUpdatedRaised(e);
+            OnDownloadUpdatedRaised(new AsyncEventWithDataArgs<IList<T>>(e.Data, e.Error, e.Cancelled, "web", null));
         }
 
         protected virtual void webAgentCompleted(object s, AsyncEventWithNoDataArgs e)
@@ -91,7 +93,7 @@ namespace Obrinix.Data.DeviceManagement
 
         protected virtual void cdsAgentUpdated(object s, AsyncEventWithDataArgs<IList<T>> e)
         {
-            OnDownloadUpdatedRaised(e);
+            OnDownloadUpdatedRaised(new AsyncEventWithDataArgs<IList<T>>(e.Data, e.Error, e.Cancelled, "cds", null));
         }
 
         protected virtual void cdsAgentCompleted(object s, AsyncEventWithNoDataArgs e)

@@ -96,7 +96,7 @@ namespace Obrinix.Tests.Business
             }
         }
 
-        [Fact(Skip = "012 DlnaAgentBase passes the Web API's UserState (a CancellationTokenSource) on; ChannelService's helper reads it as the update source string (\"web\"/\"cds\"), so the cast throws and Completed never comes")]
+        [Fact]
         public void ChannelService_ListsTheRecordersChannelsByBroadcastType()
         {
             using (var server = RecorderServer.Start())
