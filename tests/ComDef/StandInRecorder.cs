@@ -19,6 +19,16 @@ namespace Obrinix.Tests.ComDef
         /// </summary>
         public static DeviceService Find(RecorderServer server)
         {
+            var bodyType = typeof(BusinessFactory).Assembly.GetType("Obrinix.Business.DeviceManagement.DeviceBody");
+            var body = (IDeviceBody)Activator.CreateInstance(bodyType, FindNvrDevice(server));
+            return new DeviceService(body);
+        }
+
+        /// <summary>
+        /// The stand-in recorder as the device finder reports it, wrapped as 012 does.
+        /// </summary>
+        public static NvrDevice FindNvrDevice(RecorderServer server)
+        {
             IPxDeviceFinder finder = PxDeviceFinderFactory.DeviceFinder;
             IPxDevice recorder = null;
             var found = new ManualResetEventSlim();
@@ -48,9 +58,7 @@ namespace Obrinix.Tests.ComDef
             var device = new NvrDevice(recorder);
             // The MAC address the recorder reports, as the finder passes it on.
             device.UpdateMac(((string)server.Status("networkIfInfoGet")["macAddr"]).Replace(":", string.Empty).ToUpper());
-            var bodyType = typeof(BusinessFactory).Assembly.GetType("Obrinix.Business.DeviceManagement.DeviceBody");
-            var body = (IDeviceBody)Activator.CreateInstance(bodyType, device);
-            return new DeviceService(body);
+            return device;
         }
     }
 }

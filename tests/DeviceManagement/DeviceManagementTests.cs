@@ -21,42 +21,9 @@ namespace Obrinix.Tests.DeviceManagement
             TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
         }
 
-        /// <summary>The stand-in recorder as the device finder reports it, wrapped as 012 does.</summary>
         static NvrDevice FindRecorder(RecorderServer server)
         {
-            IPxDeviceFinder finder = PxDeviceFinderFactory.DeviceFinder;
-            IPxDevice recorder = null;
-            var found = new ManualResetEventSlim();
-            EventHandler<AsyncEventWithDataArgs<IPxDevice>> onUpdated = (s, e) =>
-            {
-                if (e.Data != null && e.Data.IsDMS && e.Data.Udn.Contains("5f1c0a2e"))
-                {
-                    recorder = e.Data;
-                    found.Set();
-                }
-            };
-            finder.Updated += onUpdated;
-            try
-            {
-                Task.Run(() => finder.StartAsyncFind(null)).Wait();
-                Assert.True(found.Wait(TimeSpan.FromSeconds(30)), "recorder not found");
-            }
-            finally
-            {
-                finder.Updated -= onUpdated;
-                finder.CancelAsyncFind();
-            }
-            // The stand-in answers the network recorder's Web API but does not carry that
-            // recorder's model name, which is what classifies a device as one; mark it as such
-            // and let the device work out that kind's capabilities again.
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            recorder.GetType().GetField("obrinixDeviceType", flags).SetValue(recorder, DeviceType.Nvr);
-            recorder.GetType().GetMethod("initProperties", flags).Invoke(recorder, null);
-            var device = new NvrDevice(recorder);
-            // The MAC address the recorder reports, as the finder passes it on (the stand-in SDK
-            // does not resolve addresses).
-            device.UpdateMac(((string)server.Status("networkIfInfoGet")["macAddr"]).Replace(":", string.Empty).ToUpper());
-            return device;
+            return Obrinix.Tests.ComDef.StandInRecorder.FindNvrDevice(server);
         }
 
         [Fact]
