@@ -78,8 +78,9 @@ namespace Obrinix.Stubs.Recorder
                 using (var r = new StreamReader(s, Encoding.UTF8)) text = r.ReadToEnd();
             }
             var d = (Obj)Mutable(Json.DeserializeObject(text));
-            // Moves every seeded date by whole days so the seed is "today" whenever it is loaded.
-            int shift = (int)(DateTime.Today - DateTime.Parse((string)d["baseDate"], CultureInfo.InvariantCulture)).TotalDays;
+            // Moves every seeded date by whole days so the seed is "today" (in the recorder's time,
+            // JST) whenever it is loaded.
+            int shift = (int)(DateTimeOffset.UtcNow.ToOffset(Jst).Date - DateTime.Parse((string)d["baseDate"], CultureInfo.InvariantCulture)).TotalDays;
             foreach (var key in new[] { "events", "titles", "reservations", "failed" })
                 foreach (Obj o in (List<object>)d[key])
                     foreach (var f in new[] { "startDateTime", "scheduledStartDateTime" })

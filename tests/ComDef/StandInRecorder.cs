@@ -29,6 +29,13 @@ namespace Obrinix.Tests.ComDef
         /// </summary>
         public static NvrDevice FindNvrDevice(RecorderServer server)
         {
+            // CacheAgent keeps the cache folder of the data folder it saw first (a static); point it
+            // at this test's data folder, or a guide version cached by an earlier test would keep
+            // this device from fetching its guide into this test's new EPG database.
+            var cacheType = typeof(CacheAgent<EpgVersionInfoData>);
+            var directory = (string)cacheType.GetField("CacheDirectory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).GetValue(null);
+            cacheType.GetField("directoryBase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, ApplicationInformation.DataDirectoryPath + @"\" + directory);
             IPxDeviceFinder finder = PxDeviceFinderFactory.DeviceFinder;
             IPxDevice recorder = null;
             var found = new ManualResetEventSlim();
