@@ -26,10 +26,10 @@ namespace Obrinix.Data.DeviceManagement
         static object syncStbChannel = new object();
         static STBChannel stbChannel = null;
         // The cloud host comes from the CloudServiceHost setting (this machine by default).
-        static readonly string stbChannelUrl = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1") + "/ap/getmeta/open?mtcom=act_ch&app=YOUR_APP_ID";
+        static readonly string stbChannelUrl = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1:64260") + "/ap/getmeta/open?mtcom=act_ch&app=YOUR_APP_ID";
         #endregion static
 
-        static readonly string urlBase = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1");
+        static readonly string urlBase = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1:64260");
         const string ak = "YOUR_API_KEY";
 
         public BdrPassThroughAccess(IDevice device)

@@ -15,7 +15,7 @@ namespace Obrinix.Data.DeviceManagement
     {
         #region const string
         // The cloud host comes from the CloudServiceHost setting (this machine by default).
-        private static readonly string urlBase = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1") + "/ap";
+        private static readonly string urlBase = "https://" + RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1:64260") + "/ap";
         private const string urlFmtLogin  = @"{0}/pctvplus/user/login?bban={1}&e_code={2}&mac_addr={3}";
         private const string urlFmtCheckLink = @"{0}/pctvplus/remote/check?token={1}";
 

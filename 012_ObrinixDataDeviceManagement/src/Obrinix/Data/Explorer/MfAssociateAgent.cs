@@ -19,7 +19,7 @@ namespace Obrinix.Data.Explorer
     /// </summary>
     public sealed class MfAssociateAgent : EventRaiserBase, IScheduleRankingAgent
     {
-        private static readonly string host = RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1");
+        private static readonly string host = RegistryUtility.ReadValueString(RegistryUtility.CloudServiceHost, "127.0.0.1:64260");
 
         public event EventHandler<AsyncEventWithDataArgs<IList<FuturePopularSchedule>>> FutureRankingCompleted;
 
