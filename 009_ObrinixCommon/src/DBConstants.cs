@@ -216,6 +216,11 @@ namespace Obrinix.Common
         VlinkTV = 1301,
         VlinkRadio = 1302,
         Vod = 1303,
+        // Names 022 (special) uses for a record's type: GR (ground) is terrestrial digital;
+        // EPG_Extend and OTHER (any type not listed) stand apart.
+        GR = TD,
+        EPG_Extend = 61,
+        OTHER = 62,
     };
 
     /*

@@ -38,5 +38,7 @@ namespace Obrinix.Common
         ImageStream = Binary,
         // Name 019 uses: an error reply (no response class declares it).
         ERROR = 100,
+        // Name 022 uses: a task reply, which its handlers skip (no response class declares it).
+        Task = 101,
     }
 }

@@ -887,6 +887,22 @@ namespace Obrinix.Presentation.ComDef
         }
 
         /// <summary>
+        /// Get DeviceService with the registered devices that are not connected (as
+        /// CurOfflineDeviceCollection holds them)
+        /// </summary>
+        public DeviceService GetOfflineDeviceServiceByID(string strDeviceId)
+        {
+            DeviceService rt = null;
+
+            if (!string.IsNullOrEmpty(strDeviceId)) {
+                lock (_allDeviceCollection) {
+                    rt = _allDeviceCollection.FindMatched(t => t.Properties.Id == strDeviceId && !IsConnected(t));
+                }
+            }
+            return rt;
+        }
+
+        /// <summary>
         /// Set MainDeviceService
         /// </summary>
         public void SetMainDevice(DeviceService ds, bool dbSave, bool notify)

@@ -44,6 +44,7 @@ namespace Obrinix.Presentation.ComDef
         DeviceService GetDeviceServiceFromAllDeviceByID(string strDeviceId);
         DateTime GetDeviceTime(DeviceService ds);
         DeviceService GetOnlineDeviceServiceByID(string strDeviceId);
+        DeviceService GetOfflineDeviceServiceByID(string strDeviceId);
         bool IsConnected(DeviceService ds);
         IsEnabledGlobalFunc IsEnabledGlobalFunc { get; }
         event EventHandler<AsyncEventWithNoDataArgs> IsEnabledGlobalFuncChangedEvent;

@@ -84,6 +84,13 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         public event EventHandler<AsyncEventWithDataArgs<GetNetDataResult>>
                             GetFuturePopListCompleted;
+        /// <summary>
+        /// For listeners of a partial ranking (022's ExploreMgr relays it). The ranking is built and
+        /// published in one step, so nothing raises this; every outcome comes with
+        /// GetFuturePopListCompleted.
+        /// </summary>
+        public event EventHandler<AsyncEventWithDataArgs<GetNetDataResult>>
+                            GetFuturePopListUpdata;
         #endregion
 
 

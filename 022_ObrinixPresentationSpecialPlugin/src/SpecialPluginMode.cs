@@ -85,7 +85,7 @@ namespace Obrinix.Presentation.SpecialPlugin
                     // Unsubscribe first so this one-shot handler does not run again when later
                     // channel updates complete.
                     ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.RemoveChannelCompleteCallBack(MainDevice, SetChannelCompeletedCallBack);
-                    ChannelDictionary = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetAllChannelItem(MainDevice, GuideChannelMode.GuideChannelMode_None);
+                    ChannelDictionary = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetAllChannelItem(GuideChannelMode.GuideChannelMode_None);
                     // Rebuilt on every completion, so entries from an earlier load never remain.
                     HomeCurrentEPGDictionary = new Dictionary<BroadcastingType, List<HomeCurrentEPG>>();
                     if (ChannelDictionary != null)

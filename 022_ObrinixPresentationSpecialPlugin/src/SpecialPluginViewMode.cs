@@ -24,7 +24,7 @@ namespace Obrinix.Presentation.SpecialPlugin
     {
         #region Field
 
-        private PresentationLog _log = new PresentationLog(LoggerConfig.ConfigType.PresentationSpePlugins);
+        private PresentationLog _log = new PresentationLog(LoggerConfig.PresentationSpePlugins);
         private IUIPluginMgr _uiPluginMgr;
         private SpecialPluginView _homePlugin;
         private SpecialPluginMode _homeMode;
@@ -503,7 +503,7 @@ namespace Obrinix.Presentation.SpecialPlugin
         /// </summary>
         private void DeleteRecordingSchedule()
         {
-            var reservedInfoDeleteRequest = new Setting.WebApi.ReservedInfoDeleteRequest(_nextRecord.id, 0);
+            var reservedInfoDeleteRequest = new Setting.WebApi.ReservedInfoDeleteRequest(_nextRecord.id, 0, null);
             IRecordingScheduleService rss = this.CurrentDeviceService.RecordingScheduleService;
             EventHandler<AsyncEventWithDataArgs<Setting.WebApi.ReservedInfoDeleteResponse>> handler = null;
             handler = ((s, e) =>
@@ -1153,11 +1153,10 @@ namespace Obrinix.Presentation.SpecialPlugin
                     // Kept in a field so the IsOnline setter can push later connection changes
                     // into the open dialog. The dialog's initial online state comes from the view
                     // control, not from _isOnline.
-                    obrinixDetailInformation = new ObrinixDetailInformation(detailItem, PLUGINID.epg)
+                    obrinixDetailInformation = new ObrinixDetailInformation(detailItem, PLUGINID.epg, epgItem, recordingSchedule)
                     {
                         IsHomePlugin = true,
                         IsOnline = this._homePlugin.HomeMainControl.IsOnLine,
-                        RecordingSchedule = recordingSchedule,
                         ReservedDelegate = OrderProgram,
                         Owner = Application.Current.MainWindow
                     };
@@ -1267,7 +1266,7 @@ namespace Obrinix.Presentation.SpecialPlugin
 
             this.SetDetailItem(ref detailItem, currentVideo);
 
-            var obrinixDetailInformation = new ObrinixDetailInformation(detailItem, PLUGINID.prepare)
+            var obrinixDetailInformation = new ObrinixDetailInformation(detailItem, PLUGINID.prepare, null, null)
             {
                 Owner = Application.Current.MainWindow,
                 IsHomePlugin = true
@@ -1299,7 +1298,7 @@ namespace Obrinix.Presentation.SpecialPlugin
 
             detailitem.ChannelNumber = record.channelNumber;
             detailitem.RecordingFlag = record.recordingFlag;
-            detailitem.StartDate = record.startDateTime.ConvertToDateTime();
+            detailitem.StartDate = OBRINIXTool.ConvertToDateTime(record.startDateTime);
             detailitem.Title = record.title;
             detailitem.DigitalCopyControl = (long)record.copyControl;
             detailitem.ParentalRating = record.parentalRating;
@@ -1334,7 +1333,7 @@ namespace Obrinix.Presentation.SpecialPlugin
         /// </summary>
         private DateTime GetEndTime(Record record)
         {
-            DateTime startDate = record.startDateTime.ConvertToDateTime();
+            DateTime startDate = OBRINIXTool.ConvertToDateTime(record.startDateTime);
             DateTime date;
             date = new DateTime();
             int hours = startDate.Hour;
@@ -1400,7 +1399,7 @@ namespace Obrinix.Presentation.SpecialPlugin
                 detailitem.BranchNumber = branchNumber;
                 detailitem.ServiceName = record.channelName;
                 string uri = @"../Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/station_ETV.png";
-                DeviceService deviceService = deviceManager.GetDeviceServiceByID(record.DeviceId);
+                DeviceService deviceService = deviceManager.GetOnlineDeviceServiceByID(record.DeviceId);
                 // The built-in station image is used when the device is unknown, and below when no
                 // logo exists for the type and service.
                 if (deviceService == null || record.DeviceId == null)
@@ -1436,7 +1435,7 @@ namespace Obrinix.Presentation.SpecialPlugin
             {
                 foreach (Record.Genre genre in record.genre)
                 {
-                    killem.Add(genre.id);
+                    killem.Add(genre.GenreId);
                 }
 
                 foreach (int killemid in killem)
@@ -1499,7 +1498,7 @@ namespace Obrinix.Presentation.SpecialPlugin
             IDeviceManager deviceManager = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
             if (deviceManager != null)
             {
-                DeviceService deviceserivce = deviceManager.GetDeviceServiceByID(deviceid);
+                DeviceService deviceserivce = deviceManager.GetOnlineDeviceServiceByID(deviceid);
                 if (deviceserivce == null)
                 {
                     deviceserivce = deviceManager.GetOfflineDeviceServiceByID(deviceid);
@@ -1565,22 +1564,20 @@ namespace Obrinix.Presentation.SpecialPlugin
                     }
                 }
 
-                // A null schedule opens the dialog as a new booking built from reservedEpgItem.
-                // Otherwise the given schedule is edited and reservedEpgItem is not passed.
+                // A null schedule opens the dialog as a new booking of the programme (the dialog
+                // looks up an existing booking of it itself). Otherwise the given schedule is
+                // edited and the programme is not passed. The dialog takes the channel, reads its
+                // data and updates or deletes the booking itself (ScheduleCommon.Modify, its own
+                // delete), so ModifyRecordSchedule and DeleteRecordingSchedule are not attached.
                 if (recordingSchedule == null)
                 {
-                    this._scheduleDlg = new EditScheduleDLG(null, reservedEpgItem);
+                    this._scheduleDlg = new EditScheduleDLG(null, currentEPGItem, channelItem);
                 }
                 else
                 {
-                    this._scheduleDlg = new EditScheduleDLG(recordingSchedule, null);
+                    this._scheduleDlg = new EditScheduleDLG(recordingSchedule, null, channelItem);
                 }
 
-                this._scheduleDlg.ChannelItem = channelItem;
-                this._scheduleDlg.UpdateScheduleEvent += ModifyRecordSchedule;
-                this._scheduleDlg.OnDeleteRecordEvent += DeleteRecordingSchedule;
-                this._scheduleDlg.ScheduleCollection = this._homeMode.ScheduleList;
-                this._scheduleDlg.InitializeData();
                 this._scheduleDlg.ShowDialog();
                 ImprovementTools.SubmitEventAsync("Home", "Click", "Schedule");
             }
@@ -1627,9 +1624,9 @@ namespace Obrinix.Presentation.SpecialPlugin
             scheduleEditor.RecordScheduleDeleted += handler;
             bool nondelete = false;
             // The list must hold at least one schedule, because only the first element is read.
-            // Its recordingFlag alone decides nondelete: RECORD gives true, anything else gives
+            // Its recordingFlag alone decides nondelete: RECORDING gives true, anything else gives
             // false.
-            if (recordingSchedulelist[0].recordingFlag == (int)recordFlag.RECORD)
+            if (recordingSchedulelist[0].recordingFlag == (int)RecordingFlag.RECORDING)
             {
                 nondelete = true;
             }
@@ -1653,7 +1650,7 @@ namespace Obrinix.Presentation.SpecialPlugin
 
             // Returns silently when there is no device manager or the schedule's device is not
             // found, so no update request is sent.
-            DeviceService deviceService = deviceService1.GetDeviceServiceByID(recordingSchedule.DeviceId);
+            DeviceService deviceService = deviceService1.GetOnlineDeviceServiceByID(recordingSchedule.DeviceId);
             if (deviceService == null)
             {
                 return;
@@ -1665,7 +1662,7 @@ namespace Obrinix.Presentation.SpecialPlugin
                     scheduleEditor.RecordScheduleModified -= handler;
                     ObrinixErrorParser errorParser = new ObrinixErrorParser();
                     string errorMsg = null;
-                    errorParser.GetErrorWords(e, out errorMsg, ERRORSOURCE.INTERRUPT);
+                    errorMsg = ObrinixErrorParser.GetErrorWords(deviceService, e, ERRORSOURCE.INTERRUPT);
                     // An empty error text shows nothing. Otherwise the code is prefixed when data
                     // exists, so errorcode 5 gives "5:" followed by the text.
                     if (string.IsNullOrEmpty(errorMsg))
@@ -1703,7 +1700,7 @@ namespace Obrinix.Presentation.SpecialPlugin
                     scheduleEditor.CreateScheduleComepleteEvent -= handler;
                     ObrinixErrorParser errorParser = new ObrinixErrorParser();
                     string errorMsg = null;
-                    errorParser.GetErrorWords(e, out errorMsg, ERRORSOURCE.CREATESCHEDULE);
+                    errorMsg = ObrinixErrorParser.GetErrorWords(ds, e, ERRORSOURCE.CREATESCHEDULE);
                     if (!string.IsNullOrEmpty(errorMsg))
                     {
                         MessageDialog dlg = new MessageDialog();
@@ -1889,7 +1886,7 @@ namespace Obrinix.Presentation.SpecialPlugin
                 nForceFlag = 0;
             }
 
-            var reservedInfoDeleteRequest = new Setting.WebApi.ReservedInfoDeleteRequest(epgRecord.id, nForceFlag);
+            var reservedInfoDeleteRequest = new Setting.WebApi.ReservedInfoDeleteRequest(epgRecord.id, nForceFlag, null);
             _log.Info(string.Format("<SpecialPluginViewMode.cs> [DeleteRecordingSchedule] Delete recordingSchedule nForceFlag=[{0}]", nForceFlag), this);
             // This overload deletes on _homeMode.MainDevice, while the parameterless one uses
             // CurrentDeviceService.
@@ -1903,7 +1900,7 @@ namespace Obrinix.Presentation.SpecialPlugin
                     if (e == null || e.Data == null || e.Data.errorcode != 0)
                     {
                         ObrinixErrorParser errorParser = new ObrinixErrorParser();
-                        errorParser.GetErrorWords(e, out failedmessage, ERRORSOURCE.REMOVESCHEDULE);
+                        failedmessage = ObrinixErrorParser.GetErrorWords(this._homeMode.MainDevice, e, ERRORSOURCE.REMOVESCHEDULE);
                         if (!string.IsNullOrEmpty(failedmessage))
                         {
                             this.ShowMessageDialog(failedmessage, DialogType.Normal, icontype: IconType.Notice);

@@ -117,5 +117,7 @@ namespace Obrinix.Common.Utility
         mysearch,
         用户目录下APP目录文件存储,
         ClientUi = Uic,
+        // Name 022's SpecialPluginViewMode uses for the special plugin's log, as SpecialPluginMode's.
+        PresentationSpePlugins = ObrinixPSpePlugin,
     }
 }
