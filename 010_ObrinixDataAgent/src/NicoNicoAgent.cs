@@ -177,6 +177,14 @@ namespace Obrinix.Data.Agent
                 return instance;
             }
         }
+
+        public NicoNicoAgent()
+        {
+            this.nicoObj = new JKNiCOMClass();
+            this.nicoObj.Notify += this.nicoObj_Notify;
+            this.nicoObj.ChangedPlayStatus += this.nicoObj_ChangedPlayStatus;
+            this.GetCommentEvent += this.GetCommentEventHandler;
+        }
         #endregion
 
         #region [性能関連]
@@ -704,8 +712,7 @@ namespace Obrinix.Data.Agent
                                 finally
                                 {
                                     // STOP is restored both when Start returns a failure hr and
-                                    // when it throws. When nicoObj is null and nicoWnd has not
-                                    // been created, the Start call throws and lands here.
+                                    // when it throws.
                                     if (! isStarting)
                                     {
                                         this.playStatus = NicoNicoPlayStatus.STOP;

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Common;
+using Obrinix.Data;
+using Obrinix.Data.Agent;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Stubs.CommentService;
+using Xunit;
+
+namespace Obrinix.Tests.DataAgent
+{
+    public class NicoNicoAgentTests
+    {
+        static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+
+        /// <summary>What the agent posts to the UI context. Nothing runs it: drawing a comment is WPF.</summary>
+        readonly ConcurrentQueue<Delegate> posted = new ConcurrentQueue<Delegate>();
+
+        public NicoNicoAgentTests()
+        {
+            TestFolders.Use();
+            // The settings manager creates the business and data factories once per process.
+            AppSettingMgr.GetInstance();
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { posted.Enqueue(method); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        [Fact]
+        public void Agent_ReceivesTheCommentsOfTheChosenChannel()
+        {
+            // OBRINIX_COMMENT_SERVICE unset: the agent uses the service on 127.0.0.1:64240.
+            using (CommentServer.Start())
+            {
+                INicoNicoAgent nico = DataFactoryGetter.Instance.NicoNico;
+                var agent = (NicoNicoAgent)nico;
+                var channels = new ObservableCollection<NicoChannel>();
+                nico.NicoChannelCollection = channels;
+                nico.NicoChannelName = "Standin One";
+                nico.GetNicoChannels();
+                // The list is filled, then each channel's filters; the BS channel comes last.
+                Assert.True(SpinWait.SpinUntil(() => channels.Count == 3 && channels[2].FiltersDictionary.Count == 2, Wait), "channels not loaded");
+                NicoChannel one = channels.Single(c => c.ChannelTitle == "Standin One");
+
+                var comments = new ConcurrentQueue<string>();
+                NicoNicoAgent.GetCommentEventHandle onComment = chat => comments.Enqueue(chat.comment);
+                agent.GetCommentEvent += onComment;
+                try
+                {
+                    agent.GetCurrentCommentInfo(one);
+                    Assert.True(SpinWait.SpinUntil(() => comments.Count >= 4, Wait), "comments not received");
+                    Assert.Equal(new[] { "good evening", "it starts", "no spoiler please", "what a goal" }, comments.ToArray());
+                    // The agent itself passes them on to be drawn, all but the one with the channel's filtered word.
+                    Assert.Equal(3, posted.Count);
+                }
+                finally
+                {
+                    agent.GetCommentEvent -= onComment;
+                    agent.Disconnect();
+                }
+            }
+        }
+    }
+}
