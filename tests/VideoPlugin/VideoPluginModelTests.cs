@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Common.Setting.WebApi;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.VideoPlugin;
+using Obrinix.Stubs.Recorder;
+using Obrinix.Tests.ComDef;
+using Xunit;
+using Record = Obrinix.Common.Record;
+
+namespace Obrinix.Tests.VideoPlugin
+{
+    /// <summary>
+    /// The video list's title jobs through the model its view model holds (VideoPluginModel), the
+    /// program's device manager and the recorder's title service, down to the stand-in recorder.
+    /// The view model itself is not built: its field initialiser creates VideoPluginView, a WPF
+    /// UserControl. Its title list (VideoListGroupDataSource, VideoPluginModelEx) holds
+    /// ObrinixRecord, whose static constructor creates WPF FrameworkPropertyMetadata.
+    /// </summary>
+    public class VideoPluginModelTests
+    {
+        static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+
+        public VideoPluginModelTests()
+        {
+            TestFolders.Use();
+            AppSettingMgr.GetInstance();
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        /// <summary>The recorder registered in a new device manager, made the program's one.</summary>
+        static DeviceService Register(RecorderServer server)
+        {
+            var recorder = StandInRecorder.Find(server);
+            var manager = new DeviceManager();
+            typeof(ObrinixPCommonFactory).GetField("_devicemanager", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(ObrinixPCommonFactory.GetPCommonFactoryInstance(), manager);
+            manager.SetDevicesOnStartup(null, new List<DeviceService> { recorder });
+            manager.SetMainDevice(recorder, false, false);
+            return recorder;
+        }
+
+        static Record Title(DeviceService recorder, string title)
+        {
+            var titles = recorder.TitleService;
+            var done = new ManualResetEventSlim();
+            titles.Completed += (s, e) => done.Set();
+            titles.UpdateAsync();
+            Assert.True(done.Wait(Wait), "no titles");
+            var record = titles.Items.First(r => r.title == title);
+            record.DeviceId = recorder.Properties.Id;
+            return record;
+        }
+
+        static object NewModel()
+        {
+            return Activator.CreateInstance(typeof(VideoPluginViewModel).Assembly.GetType("Obrinix.Presentation.VideoPlugin.VideoPluginModel"), true);
+        }
+
+        static void On<T>(object model, string name, EventHandler<T> handler) where T : EventArgs
+        {
+            model.GetType().GetEvent(name).AddEventHandler(model, handler);
+        }
+
+        static void Call(object model, string name, params object[] args)
+        {
+            model.GetType().GetMethod(name).Invoke(model, args);
+        }
+
+        /// <summary>As the view copies a record for a change (VideoPluginView.CopyRecordasCondition).</summary>
+        static Record Copy(Record record)
+        {
+            return new Record { id = record.id, deviceType = record.deviceType, title = record.title, protectFlag = record.protectFlag, newFlag = record.newFlag, IsFavorite = record.IsFavorite, IsWatchLater = record.IsWatchLater };
+        }
+
+        static void Modify(object model, Record record, Record changed)
+        {
+            var done = new ManualResetEventSlim();
+            AsyncEventWithDataArgs<TitleUpdateResponse> result = null;
+            On<AsyncEventWithDataArgs<TitleUpdateResponse>>(model, "TitleModify", (s, e) => { result = e; done.Set(); });
+            Call(model, "ModifyRecord", record, changed);
+            Assert.True(done.Wait(Wait), "no modify result");
+            Assert.Null(result.Error);
+        }
+
+        [Fact]
+        public void DeleteRecord_RemovesTheTitleFromTheRecorder()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var record = Title(Register(server), "Mystery Drama #4");
+                var model = NewModel();
+                var done = new ManualResetEventSlim();
+                object sender = null;
+                On<AsyncEventWithNoDataArgs>(model, "TitleDeleteComplete", (s, e) => { sender = s; done.Set(); });
+
+                Call(model, "DeleteRecord", new List<Record> { record });
+
+                Assert.True(done.Wait(Wait), "delete not completed");
+                Assert.Same(model, sender);
+                Assert.DoesNotContain(server.Titles, t => (string)t["id"] == "1001");
+            }
+        }
+
+        [Fact]
+        public void ModifyRecord_ProtectsTheTitle()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var record = Title(Register(server), "Mystery Drama #4");
+                var changed = Copy(record);
+                changed.protectFlag = 1;
+
+                Modify(NewModel(), record, changed);
+
+                Assert.Equal(1, server.Titles.Single(t => (string)t["id"] == "1001")["protectFlag"]);
+            }
+        }
+
+        [Fact]
+        public void ModifyRecord_RenamesTheTitle()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var record = Title(Register(server), "Mystery Drama #4");
+                var changed = Copy(record);
+                changed.title = "Mystery Drama #4 (final)";
+
+                Modify(NewModel(), record, changed);
+
+                Assert.Equal("Mystery Drama #4 (final)", server.Titles.Single(t => (string)t["id"] == "1001")["title"]);
+            }
+        }
+    }
+}
