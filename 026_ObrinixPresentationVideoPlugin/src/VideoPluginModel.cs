@@ -190,6 +190,7 @@ namespace Obrinix.Presentation.VideoPlugin
                             {
                                 try
                                 {
+                                    service.Deleted -= handler;
                                     // Null data ends the whole run: the list is emptied, so the
                                     // recursive call below raises completion right away.
                                     if (e.Data == null)
@@ -207,7 +208,6 @@ namespace Obrinix.Presentation.VideoPlugin
                                         // Chapter cleanup runs only after the device reports a
                                         // successful delete.
                                         DeleteHddRecordChapter(record);
-                                        service.Deleted -= handler;
                                         recordlist.Remove(record);
 
                                     }

@@ -48,14 +48,22 @@ namespace Obrinix.Tests.VideoPlugin
 
         static Record Title(DeviceService recorder, string title)
         {
+            return Titles(recorder, title)[0];
+        }
+
+        static Record[] Titles(DeviceService recorder, params string[] names)
+        {
             var titles = recorder.TitleService;
             var done = new ManualResetEventSlim();
             titles.Completed += (s, e) => done.Set();
             titles.UpdateAsync();
             Assert.True(done.Wait(Wait), "no titles");
-            var record = titles.Items.First(r => r.title == title);
-            record.DeviceId = recorder.Properties.Id;
-            return record;
+            var records = names.Select(name => titles.Items.First(r => r.title == name)).ToArray();
+            foreach (var record in records)
+            {
+                record.DeviceId = recorder.Properties.Id;
+            }
+            return records;
         }
 
         static object NewModel()
@@ -105,6 +113,39 @@ namespace Obrinix.Tests.VideoPlugin
                 Assert.True(done.Wait(Wait), "delete not completed");
                 Assert.Same(model, sender);
                 Assert.DoesNotContain(server.Titles, t => (string)t["id"] == "1001");
+            }
+        }
+
+        static void Delete(object model, Record record)
+        {
+            var done = new ManualResetEventSlim();
+            EventHandler<AsyncEventWithNoDataArgs> handler = (s, e) => done.Set();
+            On(model, "TitleDeleteComplete", handler);
+            Call(model, "DeleteRecord", new List<Record> { record });
+            Assert.True(done.Wait(Wait), "delete not completed");
+            model.GetType().GetEvent("TitleDeleteComplete").RemoveEventHandler(model, handler);
+        }
+
+        [Fact]
+        public void DeleteRecord_AfterADeleteTheRecorderDidNotAnswer_ReportsOnlyTheNextTitle()
+        {
+            var model = NewModel();
+            Record[] records;
+            using (var server = RecorderServer.Start())
+            {
+                records = Titles(Register(server), "Mystery Drama #4", "Travel Japan: Hokkaido");
+            }
+            // The recorder is gone: the first delete ends without an answer.
+            Delete(model, records[0]);
+
+            using (var server = RecorderServer.Start())
+            {
+                var reported = new List<Record>();
+                On<AsyncEventWithDataArgs<KeyValuePair<Record, AsyncEventWithDataArgs<TitleDeleteResponse>>>>(model, "TitleDelete", (s, e) => reported.Add(e.Data.Key));
+
+                Delete(model, records[1]);
+
+                Assert.Equal(new[] { records[1] }, reported);
             }
         }
 

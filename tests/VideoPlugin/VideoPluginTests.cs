@@ -5,9 +5,6 @@ namespace Obrinix.Tests.VideoPlugin
 {
     public class VideoPluginTests
     {
-        // The delete, rename and protect jobs (VideoPluginModel) reach the recorder through 015's
-        // DeviceManager, whose WPF-typed fields do not load under Mono; they have no test here.
-
         [Fact]
         public void Keyword_GroupsTheEpisodesOfASeries()
         {
