@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.UIPluginManager;
+using Obrinix.Stubs.Recorder;
+using Obrinix.Tests.ComDef;
+using Obrinix.UIPluginManager;
+using Xunit;
+
+namespace Obrinix.Tests.Start
+{
+    /// <summary>
+    /// The plugin manager as the start joins it: PluginManager.Instance loads the plugins beside
+    /// the program, SetIUIPluginMgr hands them the manager, and the top window listens to
+    /// OnSwitchPluginEvent (here a list stands in for the window's ShowPanel).
+    /// Of the plugins in the test folder only the settings plugin can be created here: the others
+    /// hold a field of their view type (a UserControl), and no UIElement loads under Mono (Visual's
+    /// field BitmapEffectStateField is of WindowsBase's UncommonField`1, which Mono's WindowsBase
+    /// lacks); the video plugin's library does not load at all (ICollectionViewLiveShaping).
+    /// </summary>
+    public class PluginManagerTests
+    {
+        public PluginManagerTests()
+        {
+            TestFolders.Use();
+            // The program's start creates the factories through AppSettingMgr first.
+            AppSettingMgr.GetInstance();
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            // The loader looks in the program's folder, which it builds with Windows separators;
+            // on this machine it is pointed at the same folder (the test output, beside the plugins).
+            typeof(UIPluginInfo).GetField("_uiPluginFolderName", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, Path.GetDirectoryName(typeof(UIPluginInfo).Assembly.Location) + Path.DirectorySeparatorChar);
+        }
+
+        static PluginManager StartedManager(List<PLUGINID> shown)
+        {
+            var mgr = (PluginManager)PluginManager.Instance;
+            Assert.Equal(VNTERRORCODE.SUCCEED, mgr.SetIUIPluginMgr());
+            mgr.OnSwitchPluginEvent += shown.Add;
+            return mgr;
+        }
+
+        /// <summary>A message for a plugin id reaches the loaded plugin of that id and brings its panel up.</summary>
+        [Fact]
+        public void SendMessageSync_ReachesThePluginWithThatId()
+        {
+            var shown = new List<PLUGINID>();
+            var mgr = StartedManager(shown);
+            try
+            {
+                // The settings plugin's own answer to an event it does not handle.
+                Assert.Equal(VNTERRORCODE.NODEIVECIEDNOTFOUND, mgr.SendMessageSync(PLUGINID.OBRINIX_PLUGIN_SETTING, null, EVENTID.EVENTID_CONST, PLUGINID.OBRINIX_PLUGIN_DEFAULT));
+                Assert.Equal(new[] { PLUGINID.OBRINIX_PLUGIN_SETTING }, shown.ToArray());
+            }
+            finally
+            {
+                mgr.OnSwitchPluginEvent -= shown.Add;
+            }
+        }
+
+        /// <summary>Home starts TV; PREVIOUS then goes back to Home.</summary>
+        [Fact]
+        public void SendMessageSync_PreviousGoesBackToThePanelBeforeTV()
+        {
+            var shown = new List<PLUGINID>();
+            var mgr = StartedManager(shown);
+            try
+            {
+                mgr.SendMessageSync(PLUGINID.OBRINIX_PLUGIN_TVPLAY, null, EVENTID.EVENTID_playtv, PLUGINID.OBRINIX_PLUGIN_HOME);
+                mgr.SendMessageSync(PLUGINID.PREVIOUS, null, EVENTID.EVENTID_CONST);
+
+                Assert.Equal(new[] { PLUGINID.TV, PLUGINID.HOME }, shown.ToArray());
+                Assert.Equal(PLUGINID.HOME, mgr.ActivePluginID);
+            }
+            finally
+            {
+                mgr.OnSwitchPluginEvent -= shown.Add;
+            }
+        }
+
+        /// <summary>
+        /// With no panel named on the command line (the test host's args[1] is none), the start
+        /// panel follows the main device: a recorder with a home screen starts on HOME.
+        /// </summary>
+        [Fact]
+        public void GetStartUpPluginID_FollowsTheMainDevice()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var recorder = StandInRecorder.Find(server);
+                // As the start lists the registered devices (App.LoadRegisteredDevices).
+                IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+                dm.SetMainDevice(recorder, false, false);
+                ((DeviceManager)dm).SetDevicesOnStartup(null, new List<DeviceService> { recorder });
+
+                Assert.Equal(PLUGINID.HOME, ((PluginManager)PluginManager.Instance).GetStartUpPluginID());
+            }
+        }
+    }
+}
