@@ -32,6 +32,7 @@ namespace Obrinix.Stubs.Recorder
         TimeSpan clockOffset = TimeSpan.Zero;
         uint genTimer = 1, genRec = 1, genNg = 1, systemUpdateId = 1;
         int nextId = 6000;
+        readonly Dictionary<string, int> raised = new Dictionary<string, int>(); // reservation id -> when its priority was raised
 
         RecorderServer(Obj data) { this.data = data; }
 
@@ -335,6 +336,7 @@ namespace Obrinix.Stubs.Recorder
                         if (q.ContainsKey("quality")) r["quality"] = Int(q, "quality");
                         if (q.ContainsKey("conditionId")) r["conditionId"] = q["conditionId"];
                         if (q.ContainsKey("storageId")) r["storageId"] = Int(q, "storageId");
+                        if (Int(q, "priorityChange") == 1) raised[Str(r, "id")] = raised.Count + 1;
                         genTimer++; RecomputeConflicts();
                         return Ok("mediaRemainAlertID", 0, "priority", r["priority"], "id", r["id"]);
                     }
@@ -464,11 +466,13 @@ namespace Obrinix.Stubs.Recorder
             return Ok("id", r["id"], "mediaRemainAlertId", 0, "priority", r["priority"]);
         }
 
-        /// <summary>Numbers reservations by start time (priority) and marks those that find every
-        /// tuner taken by earlier overlapping ones with conflictId 2.</summary>
+        /// <summary>Numbers reservations by start time (priority; at the same start, the one raised
+        /// last comes first) and marks those that find every tuner taken by earlier overlapping
+        /// ones with conflictId 2.</summary>
         void RecomputeConflicts()
         {
-            var list = List("reservations").Cast<Obj>().OrderBy(r => ParseTime(Str(r, "startDateTime"))).ThenBy(r => Str(r, "id")).ToList();
+            var list = List("reservations").Cast<Obj>().OrderBy(r => ParseTime(Str(r, "startDateTime")))
+                .ThenByDescending(r => raised.TryGetValue(Str(r, "id"), out var n) ? n : 0).ThenBy(r => Str(r, "id")).ToList();
             for (int i = 0; i < list.Count; i++)
             {
                 var s = ParseTime(Str(list[i], "startDateTime"));

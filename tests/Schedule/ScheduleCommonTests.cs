@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Common.Setting.WebApi;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.ScheduleDialog;
+using Obrinix.Stubs.Recorder;
+using Obrinix.Tests.ComDef;
+using Xunit;
+
+namespace Obrinix.Tests.Schedule
+{
+    public class ScheduleCommonTests
+    {
+        static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+
+        public ScheduleCommonTests()
+        {
+            TestFolders.Use();
+            // The program's start creates the factories through AppSettingMgr first.
+            AppSettingMgr.GetInstance();
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            // Under Mono a Window-derived dialog class fails to load (PresentationCore's Animatable
+            // needs a WindowsBase type Mono lacks), and from then on so does a class with a field of
+            // that dialog type, as MessageDialogUtil (Delete's path) has. Load it before any test
+            // here builds a dialog handler (Modify's).
+            RuntimeHelpers.RunClassConstructor(typeof(MessageDialogUtil).TypeHandle);
+        }
+
+        /// <summary>
+        /// The stand-in recorder registered with the program's device manager as at start-up and
+        /// made the main device, as the device manager hands it out, with its reservations loaded.
+        /// </summary>
+        static DeviceService MainRecorder(RecorderServer server)
+        {
+            var recorder = StandInRecorder.Find(server);
+            var dm = (DeviceManager)ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+            dm.SetDevicesOnStartup(null, new List<DeviceService> { recorder });
+            // The factory's manager lives for the whole run; it keeps the first service of this device.
+            var ds = dm.GetDeviceServiceFromAllDeviceByID(recorder.Properties.Id);
+            dm.SetMainDevice(ds, false, false);
+            var loaded = new ManualResetEventSlim();
+            EventHandler<AsyncEventWithNoDataArgs> onLoaded = (s, e) => loaded.Set();
+            ds.RecordingScheduleService.Completed += onLoaded;
+            ds.RecordingScheduleService.UpdateAsync();
+            Assert.True(loaded.Wait(Wait), "no reservations");
+            ds.RecordingScheduleService.Completed -= onLoaded;
+            return ds;
+        }
+
+        static void WaitUntil(Func<bool> done, string what)
+        {
+            var until = DateTime.Now + Wait;
+            while (!done() && DateTime.Now < until) Thread.Sleep(100);
+            Assert.True(done(), what);
+        }
+
+        /// <summary>
+        /// Whether a guide programme is already reserved (the reservation dialog edits it instead of
+        /// making a new one): found on the main device by the programme's channel and event.
+        /// </summary>
+        [Fact]
+        public void GetTargetSchedule_FindsTheGuideProgrammesReservation()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = MainRecorder(server);
+                var booked = ds.RecordingScheduleService.Items.First(r => r.title == "Football Live");
+                var programme = new EPGItem
+                {
+                    BroadcastingType = (BroadcastingType)booked.broadcastingType, ServiceId = booked.serviceId, EventId = booked.eventId,
+                    StartDate = DateTime.Parse(booked.startDateTime), EndDate = DateTime.Parse(booked.startDateTime).AddSeconds(booked.duration),
+                };
+
+                var rs = ScheduleCommon.GetTargetSchedule(programme, true);
+
+                Assert.NotNull(rs);
+                Assert.Equal(booked.id, rs.id);
+            }
+        }
+
+        /// <summary>Deleting a reservation from its detail (home screen) removes it from the recorder.</summary>
+        [Fact]
+        public void Delete_RemovesTheReservationFromTheRecorder()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var rs = MainRecorder(server).RecordingScheduleService.Items.First(r => r.title == "Mystery Drama");
+
+                ScheduleCommon.Delete(rs);
+
+                WaitUntil(() => server.Reservations.All(r => (string)r["id"] != rs.id), "reservation not deleted");
+                Assert.Contains(server.Reservations, r => (string)r["title"] == "Football Live");
+            }
+        }
+
+        /// <summary>
+        /// Raising a reservation's priority: RaisePriority asks first in a MessageDialog (WPF), so
+        /// the request it then sends is driven through ScheduleCommon.Modify as RaisePriority builds it.
+        /// </summary>
+        [Fact]
+        public void Modify_RaisesTheConflictingReservationsPriority()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var rs = MainRecorder(server).RecordingScheduleService.Items.First(r => r.title == "Football Live");
+                Assert.NotEqual(0, rs.conflictId);
+
+                int forceFlag = rs.conflictId == 0 ? 0 : 1;
+                ScheduleCommon.Modify(rs, new ReservedInfoUpdateRequest(rs.id, rs.quality, rs.conditionId, 1, forceFlag, rs.storageId));
+
+                WaitUntil(() => (string)server.Reservations.First(r => (string)r["id"] == rs.id)["priority"] == "1", "priority not raised");
+                Assert.Equal(0, Convert.ToInt32(server.Reservations.First(r => (string)r["id"] == rs.id)["conflictId"]));
+            }
+        }
+    }
+}
