@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.InitializeSettingPlugin;
+using Obrinix.Stubs.Recorder;
+using Obrinix.Tests.ComDef;
+using Xunit;
+
+namespace Obrinix.Tests.InitializeSetting
+{
+    public class RegisterRecorderTests
+    {
+        public RegisterRecorderTests()
+        {
+            TestFolders.Use();
+            // The program's start creates the factories through AppSettingMgr first.
+            AppSettingMgr.GetInstance();
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        /// <summary>
+        /// Waits as the UI thread does: its dispatcher keeps running (the model's scan-progress timer ticks on it).
+        /// </summary>
+        static void Wait(ManualResetEventSlim done, string what)
+        {
+            var until = DateTime.Now.AddSeconds(30);
+            while (!done.IsSet && DateTime.Now < until)
+            {
+                var frame = new DispatcherFrame();
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+                Dispatcher.PushFrame(frame);
+                done.Wait(50);
+            }
+            Assert.True(done.IsSet, "no " + what);
+        }
+
+        [Fact]
+        public void Wizard_RegistersTheSelectedRecorder_SetsItsArea_ScansItsChannels_AndFinishes()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var recorder = StandInRecorder.Find(server);
+                var model = new InitializeSettingModel();
+                InitializeSettingErrorData error = null;
+                model.DeviceSettingError += (s, e) => error = e.Data;
+
+                // Select panel: the chosen recorder becomes the current device.
+                model.SetSelectedDevice(new List<DeviceService> { recorder });
+                model.UnSetup();
+                Assert.Same(recorder, ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.CurrentDevice);
+                var autoRegister = new ManualResetEventSlim();
+                model.DeviceDmpAutoRegisterGetSuccess += (s, e) => autoRegister.Set();
+                model.DeviceDmpAutoRegisterStatus();
+                Wait(autoRegister, "auto-register status");
+
+                // Area panel: the chosen area is set on the recorder, then its terrestrial channels are scanned.
+                var area = AreaIdItem.AreaIds.First(a => a.Id == AreaId.HokkaidoHakodate);
+                var areaSet = new ManualResetEventSlim();
+                model.DeviceAreaSetSuccess += (s, e) => areaSet.Set();
+                model.SetDeviceArea((int)area.Id, (long)area.PrefId, "0000000");
+                Wait(areaSet, "area set");
+                Assert.Equal((int)area.Id, Convert.ToInt32(server.Status("areaInfoGet")["areaIdentifierCode"]));
+
+                var scanned = new ManualResetEventSlim();
+                model.ChannelScanSuccess += (s, e) => scanned.Set();
+                model.ScanChannelList(BroadcastingType.TerrestrialDigital);
+                Wait(scanned, "scan success");
+
+                // Finish panel: the recorder is told setup is done and is kept as a recording device.
+                var finished = new ManualResetEventSlim();
+                model.InitializeFinishSetupSuccess += (s, e) => finished.Set();
+                model.DeviceInitializeFinshSetup();
+                Wait(finished, "finish setup");
+                model.AddRecordDeviceValue();
+                Assert.Null(error);
+
+                bool internalDisk;
+                Assert.True(AppSettingMgr.GetInstance().GetAppSettingRecordDeviceValue(recorder.Properties.Id, out internalDisk));
+                Assert.True(recorder.IsRegistered);
+            }
+        }
+    }
+}
