@@ -103,7 +103,10 @@ namespace Obrinix.Data.DeviceManagement
         }
 
         private void ProcessChannelListGetResponse(AsyncEventWithDataArgs<object> e)
-        {            
+        {
+            // The handle is cleared first, as the other web agents do, so IsGetting is false when
+            // the Completed handlers judge whether every fetch has finished.
+            this.getHandle = null;
             if (e.Error == null)
             {
                 int errorCode = 0;
@@ -166,10 +169,6 @@ namespace Obrinix.Data.DeviceManagement
                 // event
                 this.FireEvent(this.Completed, new AsyncEventWithNoDataArgs(e.Error, e.Cancelled, e.UserState));
             }
-
-            // The handle is cleared last, so IsGetting stays true while the Updated and Completed
-            // handlers run. A GetAsync call from inside a handler is ignored.
-            this.getHandle = null;
         }
 
 

@@ -103,7 +103,9 @@ namespace Obrinix.Tests.Business
             {
                 var channels = StandInRecorder.Find(server).ChannelService;
                 channels.Initialize();
-                Await(set => channels.Completed += (s, e) => set(), () => channels.UpdateAsync(true), "no channels");
+                AsyncEventWithNoDataArgs result = null;
+                Await(set => channels.Completed += (s, e) => { result = e; set(); }, () => channels.UpdateAsync(true), "no channels");
+                Assert.Null(result.Error);
                 Assert.Contains(channels.Channels(BroadcastingType.BS), c => c.serviceName == "Standin BS");
                 Assert.DoesNotContain(channels.Channels(BroadcastingType.BS), c => c.serviceName == "Standin One");
             }
