@@ -6,8 +6,8 @@
 // Tree (containers found by dc:title): "0" root > "video" ビデオ > "video/all" すべて (the recordings,
 // "rec/<title id>"), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
 // ＢＳデジタル, "live/cs" １１０度ＣＳ (the channels, "ch/<service id>"). Items carry arib:objectType and a
-// DTCP-IP protocolInfo with DLNA.ORG_PN; a channel's upnp:channelNr is remote key * 10000 + channel
-// number * 10 + branch number.
+// DTCP-IP protocolInfo with DLNA.ORG_PN (a recording's res also an allowedUse naming MOVE and its copy
+// count); a channel's upnp:channelNr is remote key * 10000 + channel number * 10 + branch number.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -168,7 +168,9 @@ namespace Obrinix.Stubs.Recorder
                        "<dc:description>" + Esc(Str(t, "description")) + "</dc:description>" +
                        "<arib:objectType>" + ObjectType(Int(t, "broadcastingType")) + "</arib:objectType>" +
                        "<upnp:channelName>" + Esc(Str(t, "channelName")) + "</upnp:channelName><upnp:channelNr>" + Int(t, "channelNumber") + "</upnp:channelNr>" +
-                       "<res protocolInfo=\"" + ProtocolInfo(pn) + "\" size=\"" + size + "\" duration=\"" + Duration(Int(t, "duration")) + "\">" +
+                       "<res protocolInfo=\"" + ProtocolInfo(pn) + "\" size=\"" + size + "\" duration=\"" + Duration(Int(t, "duration")) + "\"" +
+                       // A recording may be moved (DTCP-IP); the last field is its copy count.
+                       " allowedUse=\"MOVE:1:" + Int(t, "copyCount") + "\">" +
                        Base + "/upnp/content/" + Esc(Str(t, "id")) + "</res></item>";
             }
             if (id.StartsWith("ch/"))

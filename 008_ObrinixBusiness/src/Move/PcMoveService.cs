@@ -210,8 +210,9 @@ namespace Obrinix.Business.Move
             
             this.agent.MoveAsync(forMediaWrite, target.Target, target.Quality, target.Encode ,new Proxy(NetworkEnvironmentService.Instance.Address, NetworkEnvironmentService.Instance.Port, NetworkEnvironmentService.Instance.Name, NetworkEnvironmentService.Instance.Password));
             // Start runs after MoveAsync, so the elapsed time is measured from when the move was
-            // requested. Until Start sets the target, Bitrate reports 0.
-            this.remainingTimeCalculator.Start(target);
+            // requested. Until Start sets the target, Bitrate reports 0. A move that failed at its
+            // start has already completed and cleared the calculator.
+            this.remainingTimeCalculator?.Start(target);
 
             logger.Info(this.GetType().ToString() + ":" + System.Reflection.MethodInfo.GetCurrentMethod().Name + ":[OUT]");
         }
