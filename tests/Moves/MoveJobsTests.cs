@@ -22,10 +22,10 @@ namespace Obrinix.Tests.Moves
 {
     // The move jobs of 017 (PC move) and 014 (BD/DVD move) against the stand-in recorder.
     // HDDMoveMgr and BDDVDMoveBoot.FilterRecordsAndShowUpAsync take the video list's
-    // ObrinixRecords, whose type does not load under Mono (015's ObrinixRecord registers its
-    // dependency properties with WPF FrameworkPropertyMetadata and binds with BindingOperations),
-    // so the jobs run here from the plugins' classes below those entries: BDDVDMoveBoot's checks,
-    // HDDMoveViewMode's free space, and HDDMoveMode's move.
+    // ObrinixRecords, whose type does not load under Mono (015's ObrinixRecord holds WPF Brush
+    // fields, a PresentationCore type Mono cannot set up: TypeLoadException), so the jobs run here
+    // from the plugins' classes below those entries: BDDVDMoveBoot's checks, HDDMoveViewMode's
+    // free space, and HDDMoveMode's move.
     public class MoveJobsTests
     {
         static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
@@ -127,8 +127,9 @@ namespace Obrinix.Tests.Moves
         }
 
         // The PC move of a recorder's title, as HDDMoveViewMode.HDDMove asks it of HDDMoveMode,
-        // reaches the content key, which the key server stand-in refuses: the title is listed
-        // as failed with the key server's reason and nothing is moved.
+        // reaches the content key, which the key server stand-in refuses at the start of the move
+        // (completing it at once, as on the UI thread): the title is listed as failed with the
+        // key server's reason and nothing is moved.
         [Fact]
         public void HDDMove_StopsAtTheContentKey_WhenTheKeyServerRefuses()
         {
@@ -148,9 +149,6 @@ namespace Obrinix.Tests.Moves
                     ContentQuality quality;
                     EncodeType encode;
                     HDDMoveMgr.GetContentQualityAndEncodeType(AppSettingMgr.GetHDDMoveTypeInfoFromDB(), title, out quality, out encode);
-                    // The move is started from the UI thread, so what the layers post to it runs
-                    // after the start returns, as here.
-                    TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { Task.Run(() => method.DynamicInvoke()); return null; }, (priority, method) => method.DynamicInvoke());
                     var mode = new HDDMoveMode();
                     var done = new ManualResetEventSlim();
                     bool moved = false;
