@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Obrinix.Tests.Moves
 {
-    // BDDVDMoveViewMode holds WPF-typed fields and does not load under Mono; its SeeQVault key
-    // step (nsmKeyDownload) goes through the business layer's player management, tested here.
+    // BDDVDMoveViewMode's SeeQVault key step (nsmKeyDownload) goes through the business layer's
+    // player management, tested here.
     public class BDDVDMoveTests
     {
         [Fact]

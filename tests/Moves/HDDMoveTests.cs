@@ -9,11 +9,7 @@ using Xunit;
 
 namespace Obrinix.Tests.Moves
 {
-    // HDDMoveMgr, HDDMoveViewMode, HDDMoveRecordCheckTools (the pre-checks: recording, copy
-    // count, protect, parental limit; the free space) and BDDVDMoveBoot/BDDVDMoveViewMode (disc
-    // checks, arranging and renaming the titles to write) hold WPF-typed fields and do not load
-    // under Mono; HDDMoveMode's move completion reaches 015's device manager, which does not load
-    // either. The disc key check is tested in tests/ComDef (DiscMoveInterface).
+    // The move jobs themselves are in MoveJobsTests; this is the PC move's key download alone.
     public class HDDMoveTests
     {
         public HDDMoveTests()
