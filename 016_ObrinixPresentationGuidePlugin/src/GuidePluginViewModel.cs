@@ -211,6 +211,7 @@ namespace Obrinix.Presentation.GuidePlugin
             _model.RefreshEPGData = OnEPGDataLoaded;
             _model.RefreshEPGChannel = OnEPGChannelLoaded;
             _model.RefreshDateTime = _view.RefreshTopControlDateComboBox;
+            _model.RefreshNetEPG = () => _view.RefreshNetEPGByAll(_model.EPGDeviceManager.NetEPGResult, _dataSourceListForChannel, _dataSourceListForWeek);
             _model.StartRefreshButtonAnimation = () =>
             {
                 if (!_view.TopToolControl.IsRefreshData)
