@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Common.Setting.WebApi;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.GuidePlugin;
+using Obrinix.Stubs.Recorder;
+using Obrinix.Tests.ComDef;
+using Xunit;
+
+namespace Obrinix.Tests.GuidePlugin
+{
+    /// <summary>The guide's model (GuidePluginMode over EPGDeviceManager) as GuidePluginViewModel.ShowPluginUI makes it.</summary>
+    public class GuidePluginModeTests
+    {
+        public GuidePluginModeTests()
+        {
+            TestFolders.Use();
+            AppSettingMgr.GetInstance();
+            // No UI thread here: what the layers post to the UI context runs at once.
+            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+
+        /// <summary>
+        /// The stand-in recorder registered in the program's one device manager, as the start does.
+        /// and made the main device (the guide reads the main device's EPG database).
+        /// The factory keeps its device manager for the process, so each test gets a new one.
+        /// </summary>
+        static DeviceService Register(RecorderServer server)
+        {
+            var factory = ObrinixPCommonFactory.GetPCommonFactoryInstance();
+            typeof(ObrinixPCommonFactory).GetField("_devicemanager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(factory, null);
+            var ds = StandInRecorder.Find(server);
+            var manager = (DeviceManager)factory.Devicemanager;
+            manager.SetDevicesOnStartup(null, new List<DeviceService> { ds });
+            manager.SetMainDevice(ds, true, false);
+            return ds;
+        }
+
+        /// <summary>The model with the callbacks the view model sets; onData runs on each programme load.</summary>
+        static GuidePluginMode Open(DeviceService ds, Action<GuidePluginMode> onData, ScheduleDateCompleted onReserved)
+        {
+            var model = new GuidePluginMode();
+            model.EPGDeviceManager = new EPGDeviceManager();
+            model.RefreshEPGData = () => onData(model);
+            model.RefreshEPGChannel = () => { };
+            model.RefreshDateTime = () => { };
+            model.RefreshNetEPG = () => { };
+            model.GetCallBackCreateEPGScheduleListCompleted = onReserved;
+            model.GetDBData();
+            model.RefreshData(ds);
+            return model;
+        }
+
+        /// <summary>
+        /// The guide opens with the programmes of the recorder's EPG database, by broadcast kind
+        /// and channel, with their times (what the grid lays out by channel and by date).
+        /// </summary>
+        [Fact]
+        public void GuidePluginMode_LoadsTheProgrammesOfTheEpgDatabase()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = Register(server);
+                // The guide fetched earlier: the EPG database holds the recorder's guide.
+                var stored = new ManualResetEventSlim();
+                ds.EpgService.Completed += (s, e) => stored.Set();
+                ds.EpgService.UpdateAsync();
+                Assert.True(stored.Wait(TimeSpan.FromSeconds(30)), "guide not stored");
+
+                var loaded = new ManualResetEventSlim();
+                var model = Open(ds, m =>
+                {
+                    var epg = m.EPGDeviceManager.EPGDictionary;
+                    if (epg != null && epg.ContainsKey(BroadcastingType.BS) && epg[BroadcastingType.BS].Any(i => i.Title == "Travel Japan")) loaded.Set();
+                }, code => { });
+                Assert.True(loaded.Wait(TimeSpan.FromSeconds(60)), "programmes not loaded");
+
+                var travel = model.EPGDeviceManager.EPGDictionary[BroadcastingType.BS].Single(i => i.ServiceId == 101);
+                Assert.Equal("Travel Japan", travel.Title);
+                Assert.Equal(TimeSpan.FromHours(1), travel.EndDate - travel.StartDate);
+                Assert.True(travel.StartDate > DateTime.Now, "the programme is not in the coming days");
+            }
+        }
+
+        /// <summary>
+        /// The guide's reservation entry sends its requests one after another to the recorder and
+        /// reports each result.
+        /// </summary>
+        [Fact]
+        public void GuidePluginMode_CreateEPGScheduleListMgr_ReservesEachProgramme()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var codes = new List<int>();
+                var done = new CountdownEvent(2);
+                var model = Open(Register(server), m => { }, code => { lock (codes) codes.Add(code); done.Signal(); });
+
+                string day = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+                var requests = new List<ReservedInfoCreateRequest>
+                {
+                    new ReservedInfoCreateRequest("Quiz Night", day + "T21:00:00+09:00", 3600, "1", 100, 2, 1032, 201, 1, 0, 2000, 1, null),
+                    new ReservedInfoCreateRequest("Travel Japan", day + "T22:00:00+09:00", 3600, "1", 100, 3, 101, 300, 1, 0, 2000, 1, null),
+                };
+                model.CreateEPGScheduleListMgr(requests);
+
+                Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "not every reservation answered");
+                Assert.Equal(new[] { 0, 0 }, codes.ToArray());
+                Assert.Empty(requests);
+                Assert.Contains(server.Reservations, r => (string)r["title"] == "Quiz Night");
+                Assert.Contains(server.Reservations, r => (string)r["title"] == "Travel Japan");
+            }
+        }
+    }
+}
