@@ -207,6 +207,7 @@ namespace Obrinix.Presentation.GuidePlugin
         {
             _isSearchComplate = false;
             _epgSearchSavedDate = new List<EPGSearchItem>();
+            List<EPGSearchItem> found = null;
             if (DoSearchDelegate != null)
             {
                 DetailSearchEventArgs keyObj = search.Value;
@@ -215,13 +216,30 @@ namespace Obrinix.Presentation.GuidePlugin
                     keyObj.SearchKey = new List<string>() { search.Key };
                 }
                 var term = new SearchCondition(SearchCondition.SearchMode.And, keyObj.SearchKey ?? new List<string>());
-                var found = DoSearchDelegate(term, keyObj);
-                if (found != null)
-                {
-                    _epgSearchSavedDate = found;
-                }
+                found = DoSearchDelegate(term, keyObj);
             }
             this.SearchResultWord.Text = search.Key;
+            // Where the search returns null, its results come later through AddSearchResult and EndSearch.
+            if (found != null || DoSearchDelegate == null)
+            {
+                EndSearch(found);
+            }
+        }
+
+        /// <summary>A page of results of the running search.</summary>
+        internal void AddSearchResult(List<EPGSearchItem> found)
+        {
+            if (found != null)
+            {
+                _epgSearchSavedDate.AddRange(found);
+            }
+            UpdateEPGSearchResultByFilter();
+        }
+
+        /// <summary>The search has ended with all its results.</summary>
+        internal void EndSearch(List<EPGSearchItem> found)
+        {
+            _epgSearchSavedDate = found ?? new List<EPGSearchItem>();
             _isSearchComplate = true;
             UpdateEPGSearchResultByFilter();
         }

@@ -245,6 +245,8 @@ namespace Obrinix.Presentation.GuidePlugin
             // search view → model
             EPGExplorationControl exploration = _view.EPGExplorationControl;
             exploration.DoSearchDelegate = _model.DoSearch;
+            _model.GetCallBackDoSearchData = exploration.AddSearchResult;
+            _model.GetCallBackDoSearchDataCompleted = exploration.EndSearch;
             exploration.ChangeGenerColor = SetClassificationColor;
             exploration.OnGuide = (keyWord, bct) => _view.GuidePluginSearch(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } });
         }

@@ -25,11 +25,6 @@ namespace Obrinix.Tests.Schedule
             // The program's start creates the factories through AppSettingMgr first.
             AppSettingMgr.GetInstance();
             TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
-            // Under Mono a Window-derived dialog class fails to load (PresentationCore's Animatable
-            // needs a WindowsBase type Mono lacks), and from then on so does a class with a field of
-            // that dialog type, as MessageDialogUtil (Delete's path) has. Load it before any test
-            // here builds a dialog handler (Modify's).
-            RuntimeHelpers.RunClassConstructor(typeof(MessageDialogUtil).TypeHandle);
         }
 
         /// <summary>

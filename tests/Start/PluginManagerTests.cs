@@ -31,10 +31,6 @@ namespace Obrinix.Tests.Start
             // The program's start creates the factories through AppSettingMgr first.
             AppSettingMgr.GetInstance();
             TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
-            // The loader looks in the program's folder, which it builds with Windows separators;
-            // on this machine it is pointed at the same folder (the test output, beside the plugins).
-            typeof(UIPluginInfo).GetField("_uiPluginFolderName", BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, Path.GetDirectoryName(typeof(UIPluginInfo).Assembly.Location) + Path.DirectorySeparatorChar);
         }
 
         static PluginManager StartedManager(List<PLUGINID> shown)
