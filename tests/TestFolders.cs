@@ -25,4 +25,15 @@ namespace Obrinix.Tests
             return root;
         }
     }
+
+    /// <summary>
+    /// There is no UI thread in the tests: what the layers post to the UI context runs at once.
+    /// </summary>
+    public static class UIPosts
+    {
+        public static void RunAtOnce()
+        {
+            TaskExtension.SetUIContestTaskScheduler(System.Threading.Tasks.TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+        }
+    }
 }

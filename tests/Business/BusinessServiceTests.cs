@@ -23,8 +23,7 @@ namespace Obrinix.Tests.Business
             TestFolders.Use();
             // The settings manager creates the business and data factories once per process.
             AppSettingMgr.GetInstance();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
         }
 
         static void Await(Action<Action> subscribe, Action start, string what)

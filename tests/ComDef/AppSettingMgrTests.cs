@@ -22,7 +22,7 @@ namespace Obrinix.Tests.ComDef
             finally
             {
                 // AppSettingMgr starts the data layer on this thread's dispatcher, which no test pumps.
-                TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+                UIPosts.RunAtOnce();
             }
         }
     }

@@ -14,7 +14,7 @@ namespace Obrinix.Tests.ComDef
             TestFolders.Use();
             // The program's start creates the factories through AppSettingMgr first.
             AppSettingMgr.GetInstance();
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
         }
 
         [Fact]

@@ -17,8 +17,7 @@ namespace Obrinix.Tests.ComDef
         public DeviceOperatorTests()
         {
             TestFolders.Use();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
         }
 
         [Fact]

@@ -17,8 +17,7 @@ namespace Obrinix.Tests.ComDef
             TestFolders.Use();
             // The settings manager brings up the business and data layers once per process.
             AppSettingMgr.GetInstance();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
 
             var done = new ManualResetEventSlim();
             Tuple<DiscMoveInterface.ACKeyDetectAndDownloadResultEnum, AsyncEventWithNoDataArgs> result = null;

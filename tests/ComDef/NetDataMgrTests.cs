@@ -18,7 +18,7 @@ namespace Obrinix.Tests.ComDef
         {
             TestFolders.Use();
             AppSettingMgr.GetInstance();
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
             using (CloudServer.Start())
             {
                 var done = new ManualResetEventSlim();

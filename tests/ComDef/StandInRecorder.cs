@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Business;
@@ -6,6 +7,7 @@ using Obrinix.Common;
 using Obrinix.Data;
 using Obrinix.Data.Agent;
 using Obrinix.Data.DeviceManagement;
+using Obrinix.Presentation.ComDef;
 using Obrinix.Stubs.Recorder;
 using Xunit;
 
@@ -22,6 +24,22 @@ namespace Obrinix.Tests.ComDef
             var bodyType = typeof(BusinessFactory).Assembly.GetType("Obrinix.Business.DeviceManagement.DeviceBody");
             var body = (IDeviceBody)Activator.CreateInstance(bodyType, FindNvrDevice(server));
             return new DeviceService(body);
+        }
+
+        /// <summary>
+        /// The stand-in recorder registered, as the start does, in a new device manager that the
+        /// program's factory hands out from then on, and made the main device. The factory keeps
+        /// one manager for the process, which would find an earlier test's recorder by id.
+        /// </summary>
+        public static DeviceService Register(RecorderServer server)
+        {
+            var recorder = Find(server);
+            var manager = new DeviceManager();
+            typeof(ObrinixPCommonFactory).GetField("_devicemanager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(ObrinixPCommonFactory.GetPCommonFactoryInstance(), manager);
+            manager.SetDevicesOnStartup(null, new List<DeviceService> { recorder });
+            manager.SetMainDevice(recorder, false, false);
+            return recorder;
         }
 
         /// <summary>

@@ -22,24 +22,7 @@ namespace Obrinix.Tests.GuidePlugin
         {
             TestFolders.Use();
             AppSettingMgr.GetInstance();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
-        }
-
-        /// <summary>
-        /// The stand-in recorder registered in the program's one device manager, as the start does.
-        /// and made the main device (the guide reads the main device's EPG database).
-        /// The factory keeps its device manager for the process, so each test gets a new one.
-        /// </summary>
-        static DeviceService Register(RecorderServer server)
-        {
-            var factory = ObrinixPCommonFactory.GetPCommonFactoryInstance();
-            typeof(ObrinixPCommonFactory).GetField("_devicemanager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(factory, null);
-            var ds = StandInRecorder.Find(server);
-            var manager = (DeviceManager)factory.Devicemanager;
-            manager.SetDevicesOnStartup(null, new List<DeviceService> { ds });
-            manager.SetMainDevice(ds, true, false);
-            return ds;
+            UIPosts.RunAtOnce();
         }
 
         /// <summary>The model with the callbacks the view model sets; onData runs on each programme load.</summary>
@@ -66,7 +49,7 @@ namespace Obrinix.Tests.GuidePlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var ds = Register(server);
+                var ds = StandInRecorder.Register(server);
                 // The guide fetched earlier: the EPG database holds the recorder's guide.
                 var stored = new ManualResetEventSlim();
                 ds.EpgService.Completed += (s, e) => stored.Set();
@@ -99,7 +82,7 @@ namespace Obrinix.Tests.GuidePlugin
             {
                 var codes = new List<int>();
                 var done = new CountdownEvent(2);
-                var model = Open(Register(server), m => { }, code => { lock (codes) codes.Add(code); done.Signal(); });
+                var model = Open(StandInRecorder.Register(server), m => { }, code => { lock (codes) codes.Add(code); done.Signal(); });
 
                 string day = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
                 var requests = new List<ReservedInfoCreateRequest>

@@ -18,8 +18,7 @@ namespace Obrinix.Tests.GuidePlugin
         public GuidePluginTests()
         {
             TestFolders.Use();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
         }
 
         /// <summary>A reservation picked in the guide reaches the recorder and its answer comes back.</summary>

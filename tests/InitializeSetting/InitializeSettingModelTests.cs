@@ -14,8 +14,7 @@ namespace Obrinix.Tests.InitializeSetting
         public InitializeSettingModelTests()
         {
             TestFolders.Use();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
         }
 
         [Fact]

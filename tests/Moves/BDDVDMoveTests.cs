@@ -17,7 +17,7 @@ namespace Obrinix.Tests.Moves
         {
             TestFolders.Use();
             AppSettingMgr.GetInstance();
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
 
             var players = BusinessFactoryGetter.Instance.PlayerManagement;
             var done = new ManualResetEventSlim();

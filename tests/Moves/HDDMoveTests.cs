@@ -17,8 +17,7 @@ namespace Obrinix.Tests.Moves
             TestFolders.Use();
             // The settings manager brings up the business and data layers once per process.
             AppSettingMgr.GetInstance();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
         }
 
         // The PC move starts only while the DTCP-IP key is held (HDDMoveViewMode asks

@@ -36,8 +36,7 @@ namespace Obrinix.Tests.Moves
             root = TestFolders.Use();
             // The settings manager brings up the business and data layers once per process.
             AppSettingMgr.GetInstance();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
+            UIPosts.RunAtOnce();
             // The title cache keeps the data folder it saw first (a static); point it at this
             // test's, or titles cached from an earlier test's seed come back first.
             var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static;

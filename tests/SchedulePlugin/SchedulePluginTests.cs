@@ -20,22 +20,7 @@ namespace Obrinix.Tests.SchedulePlugin
         {
             TestFolders.Use();
             AppSettingMgr.GetInstance();
-            // No UI thread here: what the layers post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
-        }
-
-        /// <summary>
-        /// The stand-in recorder registered in the program's one device manager, as the start does.
-        /// The factory keeps its device manager for the process, so each test gets a new one, or
-        /// the device service of an earlier test's recorder would be found by id.
-        /// </summary>
-        static DeviceService Register(RecorderServer server)
-        {
-            var factory = ObrinixPCommonFactory.GetPCommonFactoryInstance();
-            typeof(ObrinixPCommonFactory).GetField("_devicemanager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(factory, null);
-            var ds = StandInRecorder.Find(server);
-            ((DeviceManager)factory.Devicemanager).SetDevicesOnStartup(null, new List<DeviceService> { ds });
-            return ds;
+            UIPosts.RunAtOnce();
         }
 
         /// <summary>
@@ -47,7 +32,7 @@ namespace Obrinix.Tests.SchedulePlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var ds = Register(server);
+                var ds = StandInRecorder.Register(server);
                 var model = new SchedulePluginModelEx();
                 var failed = new ManualResetEventSlim();
                 model.FailRecordCollectComplete += (s, e) => failed.Set();

@@ -31,19 +31,7 @@ namespace Obrinix.Tests.VideoPlugin
         {
             TestFolders.Use();
             AppSettingMgr.GetInstance();
-            TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { method.DynamicInvoke(); return null; }, (priority, method) => method.DynamicInvoke());
-        }
-
-        /// <summary>The recorder registered in a new device manager, made the program's one.</summary>
-        static DeviceService Register(RecorderServer server)
-        {
-            var recorder = StandInRecorder.Find(server);
-            var manager = new DeviceManager();
-            typeof(ObrinixPCommonFactory).GetField("_devicemanager", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(ObrinixPCommonFactory.GetPCommonFactoryInstance(), manager);
-            manager.SetDevicesOnStartup(null, new List<DeviceService> { recorder });
-            manager.SetMainDevice(recorder, false, false);
-            return recorder;
+            UIPosts.RunAtOnce();
         }
 
         static Record Title(DeviceService recorder, string title)
@@ -102,7 +90,7 @@ namespace Obrinix.Tests.VideoPlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var record = Title(Register(server), "Mystery Drama #4");
+                var record = Title(StandInRecorder.Register(server), "Mystery Drama #4");
                 var model = NewModel();
                 var done = new ManualResetEventSlim();
                 object sender = null;
@@ -133,7 +121,7 @@ namespace Obrinix.Tests.VideoPlugin
             Record[] records;
             using (var server = RecorderServer.Start())
             {
-                records = Titles(Register(server), "Mystery Drama #4", "Travel Japan: Hokkaido");
+                records = Titles(StandInRecorder.Register(server), "Mystery Drama #4", "Travel Japan: Hokkaido");
             }
             // The recorder is gone: the first delete ends without an answer.
             Delete(model, records[0]);
@@ -154,7 +142,7 @@ namespace Obrinix.Tests.VideoPlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var record = Title(Register(server), "Mystery Drama #4");
+                var record = Title(StandInRecorder.Register(server), "Mystery Drama #4");
                 var changed = Copy(record);
                 changed.protectFlag = 1;
 
@@ -169,7 +157,7 @@ namespace Obrinix.Tests.VideoPlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var record = Title(Register(server), "Mystery Drama #4");
+                var record = Title(StandInRecorder.Register(server), "Mystery Drama #4");
                 var changed = Copy(record);
                 changed.title = "Mystery Drama #4 (final)";
 
