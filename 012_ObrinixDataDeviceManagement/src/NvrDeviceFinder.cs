@@ -455,10 +455,9 @@ namespace Obrinix.Data.DeviceManagement
                     // Found
                     var nvrDevice = new NvrDevice(updDevInfo.pxDevice);
 
-                    // Application.Current is dereferenced here, so a WPF Application must exist.
-                    // Listeners are always called on the UI thread, at Background priority, after
-                    // this method has already returned.
-                    System.Windows.Application.Current.Dispatcher.BeginInvoke(
+                    // Listeners are called on the UI context (the dispatcher the data factory took
+                    // at start-up), at Background priority, after this method has already returned.
+                    System.Threading.Tasks.Task.Factory.ExecuteOnUIContext(
                         new Action(() =>
                         {
                             using (MethodInOut mio2 = new MethodInOut("[NvrDeviceFinder] updateDevice_Nvr({0}) - BeginInvoke",

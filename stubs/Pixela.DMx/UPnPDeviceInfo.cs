@@ -1,5 +1,5 @@
 // Stand-in for the vendor device SDK (Pixela.DMx), which can't be had: a UPnP device found on the network,
-// read from its device description, with browsing of its content directory.
+// read from its device description (its MAC address too), with browsing of its content directory.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -130,7 +130,9 @@ namespace Pixela.DMx
                 }
             }
             info.IpAddress = ResolveHost(descriptionUrl.Host);
-            info.MacAddress = PhysicalAddress.None;
+            // The device's MAC address, where its description carries one (as the recorder stand-in's does).
+            var mac = ((string)device.Element(Device + "macAddress") ?? string.Empty).Replace(":", string.Empty).ToUpperInvariant();
+            info.MacAddress = mac.Length == 0 ? PhysicalAddress.None : PhysicalAddress.Parse(mac);
             return info;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the vendor device SDK (Pixela.DMx), which can't be had: the disc writer (BD/DVD) and the
-// protected-media writer. The drives are devices: the stand-in has none attached, holds what it is told and
-// writes nothing. Writing keys come from the licence server, which always refuses.
+// protected-media writer. The drives are devices: the stand-in lists one BD/DVD drive, which reports no disc
+// (NoDevice when selected), and no protected medium; it holds what it is told and writes nothing. Writing keys
+// come from the licence server, which always refuses.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -133,16 +134,19 @@ namespace Pixela.DMx
         void AbortWriting();
     }
 
-    /// <summary>The BD/DVD writer with no drive attached.</summary>
+    /// <summary>The BD/DVD writer with one drive and no disc in it.</summary>
     internal sealed class WritingDevice : IWritingControl
     {
         public string TemporaryPath { get; private set; }
 
         public void SetTemporaryPath(string path) { this.TemporaryPath = path; }
 
-        public IList<DriveInfo> GetDriveInformation() { return new List<DriveInfo>(); }
+        public IList<DriveInfo> GetDriveInformation()
+        {
+            return new List<DriveInfo> { new DriveInfo { DriveLetter = "Z:", CanWriteBDAV = true, CanWriteDVDVR = true } };
+        }
 
-        public string GetDriveName(MediumFormatType format, uint driveNumber) { throw NoDrive(); }
+        public string GetDriveName(MediumFormatType format, uint driveNumber) { return "Stand-in BD/DVD drive"; }
 
         public DriveStatus SelectDrive(MediumFormatType format, uint driveNumber) { return DriveStatus.NoDevice; }
 
@@ -175,7 +179,7 @@ namespace Pixela.DMx
 
         internal static InvalidOperationException NoDrive()
         {
-            return new InvalidOperationException("No drive is attached.");
+            return new InvalidOperationException("No disc is in the drive.");
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the TV recorder device: its UPnP MediaServer side on port 64230 — the device
-// description (/upnp/device.xml), the ContentDirectory service description
+// description (/upnp/device.xml, with the recorder's MAC address), the ContentDirectory service description
 // (/upnp/ContentDirectory.xml) and the standard ContentDirectory:1 SOAP control
 // (/upnp/control/ContentDirectory: Browse, GetSystemUpdateID, GetSearchCapabilities,
 // GetSortCapabilities), answering DIDL-Lite built from the held titles and channels.
@@ -33,6 +33,10 @@ namespace Obrinix.Stubs.Recorder
             return null;
         }
 
+        // The model name that 010 takes for a network recorder: its own constant, read from the program beside this stand-in.
+        static string ModelName => (string)Type.GetType("Obrinix.Data.Agent.PxDevice, Obrinix.Data.Agent", true)
+            .GetField("NvrDeviceModelName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetRawConstantValue();
+
         string DeviceXml() =>
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" +
             "<root xmlns=\"urn:schemas-upnp-org:device-1-0\"><specVersion><major>1</major><minor>0</minor></specVersion>" +
@@ -40,8 +44,9 @@ namespace Obrinix.Stubs.Recorder
             "<deviceType>urn:schemas-upnp-org:device:MediaServer:1</deviceType>" +
             "<friendlyName>" + Esc(Str(Section("boxNameGet"), "name") ?? Str(data, "friendlyName")) + "</friendlyName>" +
             "<manufacturer>" + Esc(Str(data, "manufacturer")) + "</manufacturer>" +
-            "<modelName>" + Esc(Str(data, "modelName")) + "</modelName>" +
+            "<modelName>" + Esc(ModelName) + "</modelName>" +
             "<UDN>" + Esc(Str(data, "udn")) + "</UDN>" +
+            "<macAddress>" + Esc(Str(Section("networkIfInfoGet"), "macAddr")) + "</macAddress>" +
             "<serviceList><service><serviceType>" + CdsType + "</serviceType>" +
             "<serviceId>urn:upnp-org:serviceId:ContentDirectory</serviceId>" +
             "<SCPDURL>/upnp/ContentDirectory.xml</SCPDURL><controlURL>/upnp/control/ContentDirectory</controlURL>" +

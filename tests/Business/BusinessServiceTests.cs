@@ -34,10 +34,8 @@ namespace Obrinix.Tests.Business
             Assert.True(done.Wait(Wait), what);
         }
 
-        // A live search does not report the stand-in: the device finder drops an unsupported
-        // DLNA server on 127.0.0.1, and a recorder-typed find is handed on through the WPF
-        // Application's dispatcher, which Mono lacks. The finder's other way in is used: the
-        // recorder registered once, loaded as the program does at start-up.
+        // At start-up the program lists the registered devices before any search answers
+        // (App.LoadRegisteredDevices): the recorder registered once is loaded from the SDK's list.
         [Fact]
         public void DeviceFinder_LoadsTheRegisteredRecorderAsADeviceService()
         {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Stubs.Recorder;
@@ -15,6 +16,21 @@ namespace Obrinix.Tests.ComDef
             // The program's start creates the factories through AppSettingMgr first.
             AppSettingMgr.GetInstance();
             UIPosts.RunAtOnce();
+        }
+
+        [Fact]
+        public void SearchDevice_ListsTheStandInAsANetworkRecorder_WithItsMac()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var manager = new DeviceManager();
+                var recorder = StandInRecorder.Search(report => manager.DeviceSearchUpdateEvent += (s, e) => report(e.Data),
+                    () => manager.SearchDevice(true), BusinessFactoryGetter.Instance.DeviceFinder.CancelUpdateAsync);
+
+                Assert.Equal(DeviceType.Nvr, recorder.Properties.DeviceType);
+                Assert.True(recorder.Properties.IsNetworkDms);
+                Assert.Equal(((string)server.Status("networkIfInfoGet")["macAddr"]).Replace(":", string.Empty).ToUpper(), recorder.Properties.MacAddress);
+            }
         }
 
         [Fact]

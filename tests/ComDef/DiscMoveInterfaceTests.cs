@@ -27,7 +27,14 @@ namespace Obrinix.Tests.ComDef
             DiscMoveInterface.instance.ACKeyDetectAndDownloadCompleted += (s, e) => { result = e.Data; done.Set(); };
             try
             {
-                DiscMoveInterface.instance.ACKeyDetectAndDownloadAsync(new List<Drive> { new Drive() }, true);
+                // The BD/DVD move lists the drives first (the stand-in has one) and checks the keys for them.
+                var listed = new ManualResetEventSlim();
+                DiscMoveInterface.instance.DriveEnumerated += (s, e) => listed.Set();
+                DiscMoveInterface.instance.GetDrivesAsync();
+                Assert.True(listed.Wait(TimeSpan.FromSeconds(30)), "no drives");
+                Assert.Single(DiscMoveInterface.instance.Drives);
+
+                DiscMoveInterface.instance.ACKeyDetectAndDownloadAsync(DiscMoveInterface.instance.Drives, true);
 
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no key result");
                 Assert.Equal(DiscMoveInterface.ACKeyDetectAndDownloadResultEnum.Error, result.Item1);

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Business;
+using Obrinix.Business.DeviceManagement;
 using Obrinix.Common;
 using Obrinix.Data;
 using Obrinix.Data.Agent;
@@ -16,14 +18,49 @@ namespace Obrinix.Tests.ComDef
     static class StandInRecorder
     {
         /// <summary>
-        /// The stand-in recorder as the business layer holds it: found by the device finder,
-        /// wrapped by 012 as a network recorder and by 008 as a device service.
+        /// The stand-in recorder as the business layer holds it, found as a run finds it: the
+        /// business layer's device finder asks 012's NvrDeviceFinder, which takes the device that
+        /// 010's PxDeviceFinder reads through the SDK's discovery, checks it with a signed Web API
+        /// request and wraps it as a network recorder. The program keeps one device finder
+        /// service for the process; a new one gives each test a device of its own.
         /// </summary>
         public static DeviceService Find(RecorderServer server)
         {
-            var bodyType = typeof(BusinessFactory).Assembly.GetType("Obrinix.Business.DeviceManagement.DeviceBody");
-            var body = (IDeviceBody)Activator.CreateInstance(bodyType, FindNvrDevice(server));
-            return new DeviceService(body);
+            // CacheAgent keeps the cache folder of the data folder it saw first (a static); point it
+            // at this test's data folder, or a guide version cached by an earlier test would keep
+            // this device from fetching its guide into this test's new EPG database.
+            var cacheType = typeof(CacheAgent<EpgVersionInfoData>);
+            var directory = (string)cacheType.GetField("CacheDirectory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).GetValue(null);
+            cacheType.GetField("directoryBase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, ApplicationInformation.DataDirectoryPath + @"\" + directory);
+            var finder = new DeviceFinderService(DataFactoryGetter.Instance.CreateNvrDeviceFinder());
+            return Search(report => finder.Updated += (s, e) => report(e.Data), () => finder.UpdateAsync(), finder.CancelUpdateAsync);
+        }
+
+        /// <summary>
+        /// Starts a search and waits until the devices it lists (what subscribe hands to its
+        /// callback) hold the stand-in recorder; then ends the search.
+        /// </summary>
+        public static DeviceService Search(Action<Action<IEnumerable<DeviceService>>> subscribe, Action start, Action stop)
+        {
+            DeviceService recorder = null;
+            var found = new ManualResetEventSlim();
+            subscribe(listed =>
+            {
+                recorder = recorder ?? listed.FirstOrDefault(d => d.Properties.Id.Contains("5f1c0a2e"));
+                if (recorder != null) found.Set();
+            });
+            try
+            {
+                // Off xunit's own task scheduler: the finder starts its search with Task.Factory.
+                Task.Run(start).Wait();
+                Assert.True(found.Wait(TimeSpan.FromSeconds(30)), "recorder not found");
+            }
+            finally
+            {
+                stop();
+            }
+            return recorder;
         }
 
         /// <summary>
@@ -43,47 +80,11 @@ namespace Obrinix.Tests.ComDef
         }
 
         /// <summary>
-        /// The stand-in recorder as the device finder reports it, wrapped as 012 does.
+        /// The stand-in recorder as 012's device finder reports it.
         /// </summary>
         public static NvrDevice FindNvrDevice(RecorderServer server)
         {
-            // CacheAgent keeps the cache folder of the data folder it saw first (a static); point it
-            // at this test's data folder, or a guide version cached by an earlier test would keep
-            // this device from fetching its guide into this test's new EPG database.
-            var cacheType = typeof(CacheAgent<EpgVersionInfoData>);
-            var directory = (string)cacheType.GetField("CacheDirectory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).GetValue(null);
-            cacheType.GetField("directoryBase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, ApplicationInformation.DataDirectoryPath + @"\" + directory);
-            IPxDeviceFinder finder = PxDeviceFinderFactory.DeviceFinder;
-            IPxDevice recorder = null;
-            var found = new ManualResetEventSlim();
-            EventHandler<AsyncEventWithDataArgs<IPxDevice>> onUpdated = (s, e) =>
-            {
-                if (e.Data != null && e.Data.IsDMS && e.Data.Udn.Contains("5f1c0a2e"))
-                {
-                    recorder = e.Data;
-                    found.Set();
-                }
-            };
-            finder.Updated += onUpdated;
-            try
-            {
-                Task.Run(() => finder.StartAsyncFind(null)).Wait();
-                Assert.True(found.Wait(TimeSpan.FromSeconds(30)), "recorder not found");
-            }
-            finally
-            {
-                finder.Updated -= onUpdated;
-                finder.CancelAsyncFind();
-            }
-            // The stand-in does not carry the network recorder's model name (see the 012 tests).
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            recorder.GetType().GetField("obrinixDeviceType", flags).SetValue(recorder, DeviceType.Nvr);
-            recorder.GetType().GetMethod("initProperties", flags).Invoke(recorder, null);
-            var device = new NvrDevice(recorder);
-            // The MAC address the recorder reports, as the finder passes it on.
-            device.UpdateMac(((string)server.Status("networkIfInfoGet")["macAddr"]).Replace(":", string.Empty).ToUpper());
-            return device;
+            return (NvrDevice)Find(server).Device;
         }
     }
 }

@@ -17,6 +17,8 @@ namespace Obrinix.Tests.DeviceManagement
         public DeviceManagementTests()
         {
             TestFolders.Use();
+            // The program's start creates the factories through AppSettingMgr first.
+            Obrinix.Presentation.ComDef.AppSettingMgr.GetInstance();
             UIPosts.RunAtOnce();
         }
 

@@ -41,7 +41,7 @@ namespace Obrinix.Tests.InitializeSetting
         }
 
         [Fact]
-        public void Wizard_RegistersTheSelectedRecorder_SetsItsArea_ScansItsChannels_AndFinishes()
+        public void Wizard_RegistersTheSelectedRecorder_NamesIt_SetsItsArea_ScansItsChannels_AndFinishes()
         {
             using (var server = RecorderServer.Start())
             {
@@ -58,6 +58,21 @@ namespace Obrinix.Tests.InitializeSetting
                 model.DeviceDmpAutoRegisterGetSuccess += (s, e) => autoRegister.Set();
                 model.DeviceDmpAutoRegisterStatus();
                 Wait(autoRegister, "auto-register status");
+
+                // A recorder that is not set up yet sends the wizard on to its name, area and scan panels.
+                bool? setUp = null;
+                var asked = new ManualResetEventSlim();
+                model.DeviceIsFinishSetup += (s, e) => { setUp = e.Data; asked.Set(); };
+                model.IsDeviceFinishSetup();
+                Wait(asked, "setup flag");
+                Assert.False(setUp);
+
+                // Name panel.
+                var named = new ManualResetEventSlim();
+                model.DeviceBoxNameSetUpdate += (s, e) => named.Set();
+                model.DeviceBoxNameSet(recorder, "Study");
+                Wait(named, "name set");
+                Assert.Equal("Study", (string)server.Status("boxNameGet")["name"]);
 
                 // Area panel: the chosen area is set on the recorder, then its terrestrial channels are scanned.
                 var area = AreaIdItem.AreaIds.First(a => a.Id == AreaId.HokkaidoHakodate);
@@ -77,6 +92,7 @@ namespace Obrinix.Tests.InitializeSetting
                 model.InitializeFinishSetupSuccess += (s, e) => finished.Set();
                 model.DeviceInitializeFinshSetup();
                 Wait(finished, "finish setup");
+                Assert.Equal(1, Convert.ToInt32(server.Status("isFinishSetup")["finishSetUpFlag"]));
                 model.AddRecordDeviceValue();
                 Assert.Null(error);
 

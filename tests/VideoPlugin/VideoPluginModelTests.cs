@@ -90,7 +90,10 @@ namespace Obrinix.Tests.VideoPlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var record = Title(StandInRecorder.Register(server), "Mystery Drama #4");
+                var recorder = StandInRecorder.Register(server);
+                var record = Title(recorder, "Mystery Drama #4");
+                // The list enables delete for it (VideoPluginView.isForCommandRecord, DeleteVideo).
+                Assert.True(recorder.Properties.IsUpdateTitleSupport && !string.IsNullOrEmpty(record.xsrsId));
                 var model = NewModel();
                 var done = new ManualResetEventSlim();
                 object sender = null;
