@@ -2109,7 +2109,7 @@ namespace Obrinix.Presentation.ComDef
         DataFromMemory = 4,
         DataSource_Db = 5,
         DataSource_Service = 6,
-        Database = DataSource_Db,
+        Database = DataSource_Local, // the PC's titles: the only ones whose validity period can be renewed
         FromDeviceDb = 8,
         FromDeviceDbByInteral = 9,
         INTERNAL = 10,

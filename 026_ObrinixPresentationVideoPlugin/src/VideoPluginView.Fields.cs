@@ -86,8 +86,8 @@ namespace Obrinix.Presentation.VideoPlugin
 
         private ConditionFilterItem _conditionFilterSelectedItem;
 
-        /// <summary>The selected entry of the video filter (4 keeps the titles that can be copied).</summary>
-        private int _videoFilterIndex;
+        /// <summary>The device, video and genre filters and the title search (ShowOnlyBargainsFilter).</summary>
+        private readonly VideoListRules listRules = new VideoListRules();
 
         private FILTERLISTID _ConditionFilterTargetPropertyName = FILTERLISTID.UPLOADOK;
 
@@ -101,10 +101,18 @@ namespace Obrinix.Presentation.VideoPlugin
 
         #region Properties
 
-        /// <summary>Which titles the video filter keeps; see ShowOnlyBargainsFilter.</summary>
-        public FILTERLISTID FilterTargetPropertyName { get; set; }
+        /// <summary>Which titles the video filter keeps; see VideoListRules.</summary>
+        public FILTERLISTID FilterTargetPropertyName
+        {
+            get { return this.listRules.Filter; }
+            set { this.listRules.Filter = value; }
+        }
 
-        public object FilterTargetValue { get; set; }
+        public object FilterTargetValue
+        {
+            get { return this.listRules.Value; }
+            set { this.listRules.Value = value; }
+        }
 
         /// <summary>The detail search; active while it holds search keys.</summary>
         public DetailSearchEventArgs DetailSearchFilterValue { get; set; }
@@ -157,7 +165,7 @@ namespace Obrinix.Presentation.VideoPlugin
 
         /// <summary>
         /// The list's filter: a deleted title never shows; the detail search, when active, decides
-        /// alone; else the device filter, the video filter and the title search all must pass.
+        /// alone; else the device, video and genre filters and the title search all must pass.
         /// </summary>
         private bool ShowOnlyBargainsFilter(object item)
         {
@@ -181,51 +189,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 return this.ShowOnlyDetailSearchBarginFilter(obrinixRecord);
             }
 
-            if (this._deviceFilterSelectedItem != null && !string.IsNullOrEmpty(this._deviceFilterSelectedItem.DeviceId))
-            {
-                string deviceId = record.DeviceId ?? ApplicationInformation.LocalDeviceId;
-                if (deviceId != this._deviceFilterSelectedItem.DeviceId)
-                {
-                    return false;
-                }
-            }
-
-            switch (this.FilterTargetPropertyName)
-            {
-                case FILTERLISTID.NEWFILTER:
-                    if (record.newFlag != Convert.ToInt32(this.FilterTargetValue))
-                    {
-                        return false;
-                    }
-                    break;
-                case FILTERLISTID.LOCKFILTER:
-                    if (record.protectFlag != (int)PROTECT_STATE.STATE_ON)
-                    {
-                        return false;
-                    }
-                    break;
-                case FILTERLISTID.WATCHLATERFILTER:
-                    if (!record.IsWatchLater)
-                    {
-                        return false;
-                    }
-                    break;
-            }
-
-            if (this._videoFilterIndex == 4 && record.copyCount <= 0)
-            {
-                return false;
-            }
-
-            if (this.isVideoSearch && !string.IsNullOrEmpty(this.SearchFilterValue))
-            {
-                string title = record.title ?? string.Empty;
-                if (title.IndexOf(this.SearchFilterValue, StringComparison.CurrentCultureIgnoreCase) < 0)
-                {
-                    return false;
-                }
-            }
-            return true;
+            return this.listRules.Keeps(record);
         }
 
         /// <summary>Takes the filter combo boxes' selections and filters the list again.</summary>
@@ -233,7 +197,7 @@ namespace Obrinix.Presentation.VideoPlugin
         {
             if (this.VideoFilterComBox != null)
             {
-                this._videoFilterIndex = this.VideoFilterComBox.SelectedIndex;
+                this.listRules.CopyableOnly = this.VideoFilterComBox.SelectedIndex == 4;
                 switch (this.VideoFilterComBox.SelectedIndex)
                 {
                     case 1: // 未視聴
@@ -248,7 +212,7 @@ namespace Obrinix.Presentation.VideoPlugin
                         this.FilterTargetPropertyName = FILTERLISTID.LOCKFILTER;
                         this.FilterTargetValue = (int)PROTECT_STATE.STATE_ON;
                         break;
-                    case 4: // ダビング可: copyCount, see _videoFilterIndex
+                    case 4: // ダビング可: copyCount, see CopyableOnly
                         this.FilterTargetPropertyName = FILTERLISTID.DATEFILTER;
                         this.FilterTargetValue = null;
                         break;
@@ -287,20 +251,72 @@ namespace Obrinix.Presentation.VideoPlugin
         private void DeviceFilterComBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             this._deviceFilterSelectedItem = this.DeviceFilterComBox.SelectedItem as DeviceFilterItem;
+            this.listRules.DeviceId = this._deviceFilterSelectedItem == null ? null : this._deviceFilterSelectedItem.DeviceId;
             this.filterComBox_SelectionChanged();
+        }
+
+        /// <summary>The genre filter: all genres, then each large genre class.</summary>
+        private void GenreFilterComBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (this.GenreFilterComBox.Items.Count == 0)
+            {
+                foreach (string genre in MySearchUI.GetInstance().MySearchLargeClassification.Values)
+                {
+                    this.GenreFilterComBox.Items.Add(new GenreFilterItem(genre));
+                }
+                this.GenreFilterComBox.SelectedIndex = 0;
+            }
         }
 
         private void GenreFilterComBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            GenreFilterItem item = this.GenreFilterComBox.SelectedItem as GenreFilterItem;
+            this.listRules.Genre = item == null ? ContentSort.ALL
+                : MySearchUI.GetInstance().MySearchLargeClassification.First(g => g.Value == item.GenreFilterString).Key;
             this.filterComBox_SelectionChanged();
         }
 
-        /// <summary>The title search of the list (CMD_VIDEO_SEARCH); an empty text ends it.</summary>
+        /// <summary>The title search of the list (its search box, CMD_VIDEO_SEARCH); an empty text ends it.</summary>
         public void VideoPluginSearch(string searchValue)
         {
             this.SearchFilterValue = searchValue;
             this.isVideoSearch = !string.IsNullOrEmpty(searchValue);
+            this.listRules.SearchText = searchValue;
+            this.VideoSearchTextBox.Text = searchValue ?? string.Empty;
             this.filterComBox_SelectionChanged();
+        }
+
+        private void VideoSearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (this.VideoSearchTextBox.Text != (this.SearchFilterValue ?? string.Empty))
+            {
+                this.VideoPluginSearch(this.VideoSearchTextBox.Text);
+            }
+        }
+
+        /// <summary>
+        /// A click on a column header (OBRINIXListView has turned its sort state): the list is
+        /// sorted by that column, and later sorts keep it.
+        /// </summary>
+        private void GridViewColumnHeaderClickedHandler(object sender, RoutedEventArgs e)
+        {
+            GridViewColumn column = this.MainVideoListViewControl.SelectedColumn;
+            SortInfo sortInfo;
+            if (e.OriginalSource is GridViewColumnHeader && column != null
+                && VideoListRules.TryGetSort(OBRINIXGridView.GetPropertyPath(column), OBRINIXGridView.GetColumnHeaderSortState(column), out sortInfo))
+            {
+                this.SortAndKeep(sortInfo);
+            }
+        }
+
+        private void SortAndKeep(SortInfo sortInfo)
+        {
+            bool grouped = this.GroupToggleBtn.IsChecked == true;
+            this.Sort(sortInfo.sortKey, sortInfo.sortMode, grouped ? null : CollectionViewSource.GetDefaultView(this.MainVideoListViewControl.ItemsSource) as ListCollectionView, true);
+            if (grouped)
+            {
+                this.VideoCollectionUpdateForGroup();
+            }
         }
 
         #endregion

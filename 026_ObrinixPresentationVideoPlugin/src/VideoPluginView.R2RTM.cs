@@ -839,6 +839,13 @@ namespace Obrinix.Presentation.VideoPlugin
                         }
                 } //end switch (ConditionFilterComBox.SelectedIndex)
 
+                // The second and third entries order the list, as a column header does.
+                SortInfo sortInfo;
+                if (VideoListRules.TryGetSort(ConditionFilterTargetPropertyName, out sortInfo))
+                {
+                    SortAndKeep(sortInfo);
+                }
+
                 // Reapplies the filters after the condition id has changed.
                 filterComBox_SelectionChanged();
             }

@@ -804,8 +804,8 @@ namespace Obrinix.Presentation.VideoPlugin
             ItemContainerGenerator icg = MainVideoListViewControl.ItemContainerGenerator; //ItemContainerGenerator
             int selectedIndex = MainVideoListViewControl.SelectedIndex;
 
-            // Opens the context menu of the row at SelectedIndex, which is the first selected row.
-            // Custom placement relies on a placement callback defined elsewhere.
+            // Opens the context menu of the row at SelectedIndex, which is the first selected row,
+            // at the mouse position (SetContextMenuLocation).
             if (selectedIndex < 0)
             {
                 return;
@@ -818,6 +818,7 @@ namespace Obrinix.Presentation.VideoPlugin
 
             focusedItem.ContextMenu.PlacementTarget = MainVideoListViewControl;
             focusedItem.ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Custom;
+            focusedItem.ContextMenu.CustomPopupPlacementCallback = SetContextMenuLocation;
             focusedItem.ContextMenu.IsOpen = true;
             focusedItem.ContextMenu.IsEnabled = true;
         }
