@@ -655,7 +655,7 @@ namespace Obrinix.Presentation.VideoPlugin
             }
 
             //定位到Title列上
-            double widthOfTitleColumn = VideoGridView.Columns[3].ActualWidth;
+            double widthOfTitleColumn = VideoGridView.Columns[2].ActualWidth;
             MainVideoListViewControl.RenameTextBox.Width = widthOfTitleColumn;
             MainVideoListViewControl.RenameTextBox.Height = 30;
             MainVideoListViewControl.RenameTextBox.Text = selectedRecord.Record.title;
