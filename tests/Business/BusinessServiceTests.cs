@@ -36,6 +36,8 @@ namespace Obrinix.Tests.Business
 
         // At start-up the program lists the registered devices before any search answers
         // (App.LoadRegisteredDevices): the recorder registered once is loaded from the SDK's list.
+        // A new device finder service stands for the program's, which an earlier test's search
+        // has filled.
         [Fact]
         public void DeviceFinder_LoadsTheRegisteredRecorderAsADeviceService()
         {
@@ -46,7 +48,7 @@ namespace Obrinix.Tests.Business
                 recorder.IsRegistered = true;
                 try
                 {
-                    IDeviceFinderService finder = BusinessFactoryGetter.Instance.DeviceFinder;
+                    IDeviceFinderService finder = new Obrinix.Business.DeviceManagement.DeviceFinderService(Obrinix.Data.DataFactoryGetter.Instance.CreateNvrDeviceFinder());
                     var loaded = finder.LoadRegisteredDevices(id, new List<string> { id });
                     var ds = Assert.Single(loaded);
                     Assert.Equal(id, ds.Properties.Id);
