@@ -2,7 +2,7 @@ namespace Obrinix.Presentation.ComDef
 {
     /// <summary>
     /// What a message between the plugin manager, the plugins and the player is about. NONE (0) is
-    /// default(EVENTID), which callers use as "no particular event"; every other member has its
+    /// default(EVENTID), which callers use as "no particular event"; every other meaning has its
     /// own value so that one switch can tell them apart.
     /// </summary>
     public enum EVENTID
@@ -32,7 +32,6 @@ namespace Obrinix.Presentation.ComDef
         DEVICE_STATE_STOP,
         DLNA_SELECT_NOTIFY,
         DLNA_TO_NOTIFY,
-        EPG_UPDATE,
         EPG_UPDATE_CHANNEL,
         EVENTID_BackTopWindowTitleBar,
         EVENTID_CONST,
@@ -66,7 +65,6 @@ namespace Obrinix.Presentation.ComDef
         EVENTID_seachconditionchanged,
         EVENTID_seteventisnew,
         EVENTID_showMainDeviceWarning,
-        EVENTID_showklddedicatedpanel,
         EVENTID_supplementary,
         EVENTID_switchplugin,
         EVENTID_typechanged,
@@ -74,10 +72,8 @@ namespace Obrinix.Presentation.ComDef
         EVENT_ID_DEVICE_SEARCHKEYWORD_REQUEST,
         EVENT_ID_SEARCHKEYWORD_REQUEST,
         EVENT_NOP,
-        EVENT_NOTIFY_CURRENT_CHANGED,
         EVENT_RECORD_END,
         EVENT_RECORD_START,
-        EVENT_TITLE_UPDATE,
         EVKIND_ANIMATION_CONTROL_UIGUIDE,
         GET_PLAYCONTROLLER,
         GET_SCAN_FOR_MUSIC_STATUS,
@@ -122,6 +118,12 @@ namespace Obrinix.Presentation.ComDef
         recordList,
         scheduleChanged,
         shortcutkeys,
+        // One message under two versions' names: the sender's name takes the value its
+        // handler reads.
+        EPG_UPDATE = EVENTID_epgDataUpdated,
+        EVENT_NOTIFY_CURRENT_CHANGED = EVENTID_appCurrentEPGChanged,
+        EVENT_TITLE_UPDATE = CMD_REFRESH_DEVICE_DATA,
+        EVENTID_showklddedicatedpanel = CMD_VIDEO_SEARCH,
     }
 
     /// <summary>

@@ -1444,7 +1444,7 @@ namespace Obrinix.Presentation.ComDef
                         {
                             switch (value.BroadcastingType)
                             {
-                                case Common.BroadcastingType.BS:
+                                case Common.BroadcastingType.TD:
                                     {
                                         bslist.Add(value);
                                     }
@@ -1473,7 +1473,7 @@ namespace Obrinix.Presentation.ComDef
                             // Add throws if two events share the same Id.
                             this.epgMap.Add(value.Id, value);
                         }
-                        this.epgData.Add(Common.BroadcastingType.BS, bslist);
+                        this.epgData.Add(Common.BroadcastingType.TD, bslist);
                         this.epgData.Add(Common.BroadcastingType.BS1SEG, bs1seg);
                         this.epgData.Add(Common.BroadcastingType.LDT, ldt);
                         this.epgData.Add(Common.BroadcastingType.CS, csList);

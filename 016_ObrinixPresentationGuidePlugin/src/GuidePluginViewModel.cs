@@ -93,7 +93,8 @@ namespace Obrinix.Presentation.GuidePlugin
         /// (EVENTID_supplementary / jumpToSearch), a programme to look up
         /// (EVENTID_getepgitemfordetailinfo / getDetail), the programmes on air of a broadcast
         /// kind (EVENTID_getcurrentepgdata / getChannelDetail), a my-search mark to clear
-        /// (EVENTID_clearEpgIsMySearchFlag), and a programme seen (EVENTID_seteventisnew).
+        /// (EVENTID_clearEpgIsMySearchFlag), a programme seen (EVENTID_seteventisnew), and a My
+        /// Search tab to run with Home's two callbacks (EVENTID_SendMySearch).
         /// </summary>
         public VNTERRORCODE SendMessage(object[] inVar, out object[] outVar, EVENTID eventId)
         {
@@ -148,6 +149,15 @@ namespace Obrinix.Presentation.GuidePlugin
                         {
                             EPGItem item = (EPGItem)inVar[0];
                             _model.EPGDeviceManager.ModifyViewedBefore(ref item);
+                        }
+                        break;
+                    case EVENTID.EVENTID_SendMySearch:
+                        if (inVar != null && inVar.Length >= 3 && inVar[0] is HomeSingleMySearch)
+                        {
+                            HomeSingleMySearch mySearch = (HomeSingleMySearch)inVar[0];
+                            _model.AsynDetailSearch(mySearch.SearchCondition,
+                                inVar[1] as Action<AsyncEventWithDataArgs<KeyValuePair<AppSetMySearchRecordEnum, List<EPGSearchItem>>>>,
+                                inVar[2] as Action<AsyncEventWithDataArgs<AppSetMySearchRecordEnum>>, mySearch.MySearchNameEnum);
                         }
                         break;
                 }
@@ -227,6 +237,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 outVar = null;
                 return (_uiPluginMgr == null) ? VNTERRORCODE.DEFVNTERR_E_FAIL : _uiPluginMgr.SendMassMessage(PLUGINID.ALL, inVar, out outVar, eventId);
             };
+            _model.EPGDeviceManager.UpdateEPGCallback = _model.RefreshEPGCallback;
 
             // top bar → view and model
             TopToolControl top = _view.TopToolControl;

@@ -412,6 +412,10 @@ namespace Obrinix.Presentation.VideoPlugin
                     break;
                 case EVENTID.CMD_FINISHSCAN_GENRE:
                     break;
+                case EVENTID.CMD_VIDEO_SEARCH:
+                    // Home's search box: the keyword in outVar[0] filters the list.
+                    _videoPluginView.VideoPluginSearch(outVar[0] as string);
+                    break;
             }
 
             return VNTERRORCODE.OK;

@@ -114,6 +114,9 @@ namespace Obrinix.Presentation.VideoPlugin
             {
                 this.IsStartUpCollectDataCompleted = true;
                 this.SetStatusDescription(false);
+                // Home takes its unplayed titles from the loaded list.
+                object[] outVar;
+                this._uiPluginMgr.SendMassMessage(PLUGINID.HOME, new object[] { this._videoCollection }, out outVar, EVENTID.EVENTID_recordfilechanged);
             };
 
             this.UpdateDeviceInforForUI();

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,6 +16,7 @@ namespace Obrinix.Tests.ComDef
         public QueryLocalDataBaseTests()
         {
             TestFolders.Use();
+            AppSettingMgr.GetInstance();
             UIPosts.RunAtOnce();
         }
 
@@ -37,6 +40,41 @@ namespace Obrinix.Tests.ComDef
 
                 Assert.True(queried.Wait(TimeSpan.FromSeconds(30)), "no query result");
                 Assert.Equal(new[] { "Travel Japan" }, found.Items.Select(i => i.Title).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// The guide's two loads, the EPG database at start (QueryLocalDataBaseEx) and the
+        /// recorder's guide after an update (QueryLocalDataBase), group the programmes under the
+        /// networks the guide and Home look up (the stand-in's network recorder fetches BS and CS
+        /// guides: 012 NvrWebEpgAgent asks for no terrestrial one).
+        /// </summary>
+        [Fact]
+        public void ExcutedQueryALLData_GroupsTheProgrammesByNetwork()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = StandInRecorder.Register(server);
+                var updated = new ManualResetEventSlim();
+                ds.EpgService.Completed += (s, e) => updated.Set();
+                ds.EpgService.UpdateAsync();
+                Assert.True(updated.Wait(TimeSpan.FromSeconds(60)), "guide not fetched");
+
+                var atStart = new QueryLocalDataBaseEx();
+                var afterUpdate = new QueryLocalDataBase(ds);
+                var groups = new BlockingCollection<Dictionary<BroadcastingType, List<EPGItem>>>();
+                atStart.ExecutedQueryAllDataHandle += (s, e) => groups.Add((Dictionary<BroadcastingType, List<EPGItem>>)e.Data);
+                afterUpdate.ExecutedQueryAllDataHandle += (s, e) => groups.Add((Dictionary<BroadcastingType, List<EPGItem>>)e.Data);
+                atStart.ExcutedQueryALLData(DateTime.Today.AddDays(-1), 8, true);
+                afterUpdate.ExcutedQueryALLData(DateTime.Today.AddDays(-1), 8, true);
+
+                for (int i = 0; i < 2; i++)
+                {
+                    Dictionary<BroadcastingType, List<EPGItem>> grouped;
+                    Assert.True(groups.TryTake(out grouped, TimeSpan.FromSeconds(30)), "no query result");
+                    Assert.Subset(new HashSet<BroadcastingType>(grouped.Keys), new HashSet<BroadcastingType> { BroadcastingType.TD, BroadcastingType.BS, BroadcastingType.CS, BroadcastingType.CS12x });
+                    Assert.Equal(new[] { "Travel Japan" }, grouped[BroadcastingType.BS].Select(p => p.Title).ToArray());
+                }
             }
         }
     }

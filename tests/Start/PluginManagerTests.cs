@@ -59,6 +59,25 @@ namespace Obrinix.Tests.Start
             }
         }
 
+        /// <summary>Home's search box sends its keyword to the local titles' list: the Video panel comes up.</summary>
+        [Fact]
+        public void SendMessageSync_HomesTitleSearchBringsUpTheVideoPanel()
+        {
+            var shown = new List<PLUGINID>();
+            var mgr = StartedManager(shown);
+            try
+            {
+                mgr.SendMessageSync(PLUGINID.OBRINIX_PLUGIN_QUERYLOCALDATABASE, new object[] { "Travel" }, EVENTID.EVENTID_showklddedicatedpanel, PLUGINID.OBRINIX_PLUGIN_DEFAULT);
+
+                Assert.Equal(new[] { PLUGINID.VIDEO }, shown.ToArray());
+                Assert.Equal(PLUGINID.VIDEO, mgr.ActivePluginID);
+            }
+            finally
+            {
+                mgr.OnSwitchPluginEvent -= shown.Add;
+            }
+        }
+
         /// <summary>Home starts TV; PREVIOUS then goes back to Home.</summary>
         [Fact]
         public void SendMessageSync_PreviousGoesBackToThePanelBeforeTV()

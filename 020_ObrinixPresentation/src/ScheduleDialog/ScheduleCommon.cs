@@ -446,9 +446,10 @@ namespace Obrinix.Presentation.ScheduleDialog
                 {
                     if (rs != null)
                     {
-                        // Only HDD schedules can be raised here, and only after the user confirms.
-                        // Other device types just get an informational message naming the device.
-                        if (rs.deviceType == DeviceType.HDD)
+                        // Only the HDD recorder's (Nvr) schedules can be raised here, and only after
+                        // the user confirms. Other device types just get an informational message
+                        // naming the device.
+                        if (rs.deviceType == DeviceType.Nvr)
                         {
                             // 通常の場合
                             var tmp = (string)GetString.GetResourceFromResourceDictionary("E_SCH_ERR_01");
@@ -511,13 +512,13 @@ namespace Obrinix.Presentation.ScheduleDialog
                     case 240: // ピ25(予約)
                     case 250: // ピ27(予約)
                     case 260: // ピ28(予約)
-                        if (ds.Properties.DeviceType == DeviceType.HDD)
+                        if (ds.Properties.DeviceType == DeviceType.Nvr)
                         {
                             changeq = 101;
                         }
                         break;
                     case 270: // ロング25(予約)
-                        if (ds.Properties.DeviceType == DeviceType.HDD)
+                        if (ds.Properties.DeviceType == DeviceType.Nvr)
                         {
                             changeq = 101;
                         }
