@@ -9,7 +9,8 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
 {
     /// <summary>
     /// Fetches a JSON document over HTTP and reads it into a response class. Completed carries the
-    /// object read, or the error with no data.
+    /// object read, or the error with an empty object of that class, as the sheets look for the
+    /// error only once they have the response.
     /// </summary>
     public class WebReqWrapper
     {
@@ -38,6 +39,10 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
                     {
                         error = ex;
                     }
+                }
+                if (error != null)
+                {
+                    data = Activator.CreateInstance(responseType);
                 }
                 if (Completed != null)
                 {

@@ -1,7 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using Obrinix.Business;
+using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
@@ -11,11 +13,14 @@ namespace Obrinix.Presentation.AppSettingPlugin
     /// <summary>
     /// Plugin of the app settings. It has no panel of its own: on EVENTID_appSettingChangeSwitchlLight
     /// it opens the settings dialog at the sheet the sender names (the home screen's "change
-    /// condition" buttons of My Search and of the popular programmes).
+    /// condition" buttons of My Search and of the popular programmes, the top window's settings
+    /// menu), and hands the changes the dialog applies on to the panels.
     /// </summary>
     public class AppSettingPluginViewMode : IBasePlugin
     {
         private PresentationLog _log = AppSettingLog.GetLogInstance();
+
+        private IUIPluginMgr _uiPluginMgr;
 
         public AppSettingPluginViewMode()
         {
@@ -78,10 +83,11 @@ namespace Obrinix.Presentation.AppSettingPlugin
                         }
 
                         _log.Info(string.Format("[AppSettingPluginViewMode] SendMessage open AppSettingWnd({0}, {1})", startSheetID, startTab), this);
-                        Application.Current.Dispatcher.Invoke(new Action(delegate()
+                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(delegate()
                         {
                             AppSettingWnd wnd = new AppSettingWnd(startSheetID, startTab);
                             wnd.Owner = OBRINIXUtil.DefaultOrner;
+                            wnd.SettingChanged += HandOnSettingChanged;
                             wnd.ShowAppSettingDialog();
                         }));
                         return VNTERRORCODE.SUCCEED;
@@ -110,13 +116,46 @@ namespace Obrinix.Presentation.AppSettingPlugin
         }
 
         /// <summary>
-        /// 获取PluginMgr对象: this plugin sends nothing through it.
+        /// 获取PluginMgr对象: the setting changes go to the panels through it.
         /// </summary>
         /// <param name="pluginMgr">PluginMgr对象</param>
         /// <returns>错误码</returns>
         public VNTERRORCODE SetUIPluginMgr(IUIPluginMgr pluginMgr)
         {
+            _uiPluginMgr = pluginMgr;
             return VNTERRORCODE.SUCCEED;
+        }
+
+        /// <summary>
+        /// A change the settings dialog applied goes to every panel under the name the panels
+        /// handle; the current programmes' change carries the broadcast kinds to fetch again.
+        /// Changes no panel handles go nowhere.
+        /// </summary>
+        internal void HandOnSettingChanged(object sender, AsyncEventWithDataArgs<AppSettingValueChanged> e)
+        {
+            EVENTID eventId;
+            object[] inVar = null;
+            switch (e.Data)
+            {
+                case AppSettingValueChanged.CurrentEPG:
+                    eventId = EVENTID.EVENTID_appCurrentEPGChanged;
+                    inVar = new object[] { ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc.bctTbl };
+                    break;
+                case AppSettingValueChanged.OpacityChanged:
+                    eventId = EVENTID.EVENTID_appOpacityChanged;
+                    break;
+                case AppSettingValueChanged.MySearchSortModeChanged:
+                    eventId = EVENTID.EVENTID_appSetMySearchSortChanged;
+                    break;
+                case AppSettingValueChanged.PopEPGSortModeChanged:
+                    eventId = EVENTID.EVENTID_appPopEPGSortChanged;
+                    break;
+                default:
+                    return;
+            }
+            _log.Info(string.Format("[AppSettingPluginViewMode] hand on {0} as {1}", e.Data, eventId), this);
+            object[] outVar;
+            _uiPluginMgr.SendMassMessage(PLUGINID.ALL, inVar, out outVar, eventId);
         }
 
         /// <summary>

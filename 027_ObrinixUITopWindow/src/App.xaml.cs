@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading.Tasks;
 using System.Windows;
 using Obrinix.Business;
 using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.ScheduleDialog;
+using Obrinix.Presentation.UISharedControl;
 using Obrinix.UIPluginManager;
 
 namespace Obrinix.UITopWindow
@@ -62,6 +66,50 @@ namespace Obrinix.UITopWindow
             topWindow.Show();
 
             pluginMgr.StartBoxStatusCheck();
+
+            // The start-time checks, for the product on sale only: a newer version of the program
+            // (where the settings ask for it) and the maker's notice.
+            if (ProductType.PRODUCTRELEASE == OBRINIXTool.CurrentProduct)
+            {
+                bool checkVersion = IsStartVersionCheck(appSetting);
+                Task.Run(() => RunStartupChecks(topWindow, checkVersion));
+            }
+        }
+
+        /// <summary>
+        /// Whether the settings ask for a newer version at start (AppSettingStartCheckVersion); yes
+        /// where nothing is stored, as the first-start wizard takes it.
+        /// </summary>
+        private static bool IsStartVersionCheck(AppSettingMgr appSetting)
+        {
+            object value = null;
+            Dictionary<Type, object> loaded = appSetting.LoadAppSetting(new List<Type> { typeof(AppSettingStartCheckVersion) });
+            AppSettingStartCheckVersion check = ((null != loaded) && loaded.TryGetValue(typeof(AppSettingStartCheckVersion), out value)) ? value as AppSettingStartCheckVersion : null;
+            return (null == check) || check.IsStartChecked;
+        }
+
+        /// <summary>
+        /// Off the UI thread: a newer version found is offered over the top window, and its web
+        /// page opens when the user takes it; a new notice shows itself.
+        /// </summary>
+        private static void RunStartupChecks(Window owner, bool checkVersion)
+        {
+            string url;
+            Uri uri;
+            if (checkVersion && CheckUpdateForSell.AppStartupCheckUpdate(out url) && Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Scheme.StartsWith(Uri.UriSchemeHttp))
+            {
+                bool download = false;
+                owner.Dispatcher.Invoke(new Action(() =>
+                {
+                    download = (NotificationMessageBox.MessageReturn.Yes == new NotificationMessageBox().ObrinixMessageDialog(
+                        string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_99_01_Sell"), "\r\n"), NotificationMessageBox.DialogType.ConfirmAppUpdate, owner));
+                }));
+                if (download)
+                {
+                    Process.Start(url);
+                }
+            }
+            CheckNotification.Check();
         }
 
         private void Application_Exit(object sender, ExitEventArgs e)

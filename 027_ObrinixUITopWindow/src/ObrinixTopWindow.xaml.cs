@@ -12,8 +12,8 @@ namespace Obrinix.UITopWindow
 {
     /// <summary>
     /// The program's main window: shows the plugins' panels one at a time, switched by the plugin
-    /// manager, and holds the TV and video control bars, which the plugin manager drives as its
-    /// player (IPlayController).
+    /// manager from the title bar's navigation (ObrinixTopWindow.Navigation.cs), and holds the TV
+    /// and video control bars, which the plugin manager drives as its player (IPlayController).
     /// </summary>
     public partial class ObrinixTopWindow : Window, IPlayController
     {
@@ -54,8 +54,10 @@ namespace Obrinix.UITopWindow
 
             _pluginMgr.OnSwitchPluginEvent += ShowPanel;
             _pluginMgr.SetControllerValue(this);
+            InitializeNavigation();
 
-            ShowPanel(_pluginMgr.GetStartUpPluginID());
+            // The start panel is entered as the navigation enters a panel (Home loads its devices).
+            _pluginMgr.SendMessageSync(_pluginMgr.GetStartUpPluginID(), null, EVENTID.EVENTID_switchplugin);
         }
 
         /// <summary>
@@ -103,7 +105,7 @@ namespace Obrinix.UITopWindow
         }
 
         /// <summary>
-        /// The window buttons of the control bar (and F11, double click on the picture).
+        /// The window buttons of the title bar and of the control bar (and F11, double click on the picture).
         /// </summary>
         private void OnWindowStateButtonClick(enWindowStateControlButtonName button)
         {
@@ -143,6 +145,7 @@ namespace Obrinix.UITopWindow
                 WindowState = _stateBeforeFullScreen;
             }
             _isFullScreen = fullScreen;
+            SetWindowButtonsNormalState(!fullScreen);
         }
 
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -151,6 +154,10 @@ namespace Obrinix.UITopWindow
             {
                 OnWindowStateButtonClick(enWindowStateControlButtonName.F11Key);
                 e.Handled = true;
+            }
+            else
+            {
+                NaviKeyDown(e);
             }
         }
 

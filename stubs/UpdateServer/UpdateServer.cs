@@ -2,7 +2,8 @@
 // answers, from state it holds, the program's update information (/app/updateinfo.dat, read by
 // 025 CheckUpdateForSell), the self-update list (/vu5/updatelist.txt and its files, 025
 // VUSelfupdateControl), the notice (/NOCTURN/information.dat, 020 CheckNotification) and the
-// recorder firmware information (/device/updateInfo.txt and its message, 008 UpdateFirmwareService).
+// recorder firmware information (/device/updateInfo.txt and its message, 008 UpdateFirmwareService;
+// the same at /peripheral/device/updateInfo.js, 002 UpdateSheet).
 // Each document carries a Last-Modified date; a request whose If-Modified-Since is not older gets 304.
 using System;
 using System.Collections.Generic;
@@ -92,8 +93,10 @@ namespace Obrinix.Stubs.UpdateServer
             var json = new JavaScriptSerializer();
             Put("/device/updateMessage.txt", "application/json; charset=utf-8", Encoding.UTF8.GetBytes(json.Serialize(
                 new Dictionary<string, object> { { "updateInfo", updateInfo }, { "eula", eula } })));
-            Put("/device/updateInfo.txt", "application/json; charset=utf-8", Encoding.UTF8.GetBytes(json.Serialize(
-                new Dictionary<string, object> { { "version", version }, { "firmUrl", firmUrl }, { "messageUrl", BaseUrl + "/device/updateMessage.txt" } })));
+            byte[] info = Encoding.UTF8.GetBytes(json.Serialize(
+                new Dictionary<string, object> { { "version", version }, { "firmUrl", firmUrl }, { "messageUrl", BaseUrl + "/device/updateMessage.txt" } }));
+            Put("/device/updateInfo.txt", "application/json; charset=utf-8", info);
+            Put("/peripheral/device/updateInfo.js", "application/json; charset=utf-8", info);
         }
 
         /// <summary>The Last-Modified date (UTC) of a served path, or null.</summary>

@@ -10,6 +10,7 @@ using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.InitializeSettingPlugin;
 using Obrinix.Stubs.Recorder;
 using Obrinix.Tests.ComDef;
+using Obrinix.Tests.Start;
 using Xunit;
 
 namespace Obrinix.Tests.InitializeSetting
@@ -58,6 +59,17 @@ namespace Obrinix.Tests.InitializeSetting
                 model.DeviceDmpAutoRegisterGetSuccess += (s, e) => autoRegister.Set();
                 model.DeviceDmpAutoRegisterStatus();
                 Wait(autoRegister, "auto-register status");
+
+                // Registered: the start answers the wizard's InitInfoGet from the recorder, and the
+                // recorder says whether it was set up before (the stand-in's data says so: the
+                // wizard then offers its finish panel; the area and scan below are the setup's).
+                Assert.Equal(StartInfoCheckError.NONE, StartInfoAnswerTests.Answer());
+                var finishChecked = new ManualResetEventSlim();
+                bool setUpBefore = false;
+                model.DeviceIsFinishSetup += (s, e) => { setUpBefore = e.Data; finishChecked.Set(); };
+                model.IsDeviceFinishSetup();
+                Wait(finishChecked, "finish-setup check");
+                Assert.True(setUpBefore);
 
                 // Area panel: the chosen area is set on the recorder, then its terrestrial channels are scanned.
                 var area = AreaIdItem.AreaIds.First(a => a.Id == AreaId.HokkaidoHakodate);

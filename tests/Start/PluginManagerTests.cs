@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Obrinix.Business;
@@ -72,6 +73,34 @@ namespace Obrinix.Tests.Start
 
                 Assert.Equal(new[] { PLUGINID.TV, PLUGINID.HOME }, shown.ToArray());
                 Assert.Equal(PLUGINID.HOME, mgr.ActivePluginID);
+            }
+            finally
+            {
+                mgr.OnSwitchPluginEvent -= shown.Add;
+            }
+        }
+
+        /// <summary>
+        /// The top window's navigation buttons enter their panels through the manager's switch
+        /// (EVENTID_switchplugin, from the panel shown): each panel shown lights its own button, and
+        /// PREVIOUS from TV goes back to the panel the navigation left.
+        /// </summary>
+        [Fact]
+        public void NavigationButtons_EnterTheirPanels()
+        {
+            var shown = new List<PLUGINID>();
+            var mgr = StartedManager(shown);
+            try
+            {
+                var buttons = new[] { enNaviBtn.EN_LPAGE_VIDEO, enNaviBtn.EN_LPAGE_SCHEDULE, enNaviBtn.EN_LPAGE_TV };
+                foreach (var button in buttons)
+                {
+                    mgr.SendMessageSync(PLUGINAndenNaviBtnConverter.ToPLUGIN(button), null, EVENTID.EVENTID_switchplugin, mgr.ActivePluginID);
+                }
+                mgr.SendMessageSync(PLUGINID.PREVIOUS, null, EVENTID.EVENTID_CONST);
+
+                Assert.Equal(new[] { PLUGINID.VIDEO, PLUGINID.SCHEDULE, PLUGINID.TV, PLUGINID.SCHEDULE }, shown.ToArray());
+                Assert.Equal(buttons, shown.Take(3).Select(PLUGINAndenNaviBtnConverter.ToenNaviBtn).ToArray());
             }
             finally
             {

@@ -19,7 +19,9 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
     {
         /// <summary>ソフトウェアバージョン</summary>
         private string _softwareversion = string.Empty;
-        private const string _updateversionbaseurl = "http://updates.example/peripheral/device";
+        // The update server's host (and port) is the registry value UpdateServiceHost under the
+        // application's key, as for the program's own update; it defaults to this machine.
+        private static readonly string _updateversionbaseurl = "http://" + Obrinix.Common.Utility.RegistryUtility.ReadValueString("UpdateServiceHost", "127.0.0.1:64250") + "/peripheral/device";
         private const string _updateversionparm = "/updateInfo.js";
         private string _updatedlmurl = string.Empty;
         private const string _updatemessageparm = "/updateMessage.txt";
