@@ -70,7 +70,11 @@ namespace Obrinix.UITopWindow
 
         private void NaviButton_Click(object sender, RoutedEventArgs e)
         {
-            SwitchPlugin(PLUGINAndenNaviBtnConverter.ToPLUGIN((enNaviBtn)((FrameworkElement)sender).Tag));
+            RadioButton button = (RadioButton)sender;
+            SwitchPlugin(PLUGINAndenNaviBtnConverter.ToPLUGIN((enNaviBtn)button.Tag));
+            // A switch the plugin manager refuses (TV with no recorder to watch) leaves the
+            // navigation where it was.
+            button.IsChecked = (_naviIndex.Index == (int)(enNaviBtn)button.Tag);
         }
 
         private void ShowNaviItem(PLUGINID id)
