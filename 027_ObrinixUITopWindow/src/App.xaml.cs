@@ -67,13 +67,10 @@ namespace Obrinix.UITopWindow
 
             pluginMgr.StartBoxStatusCheck();
 
-            // The start-time checks, for the product on sale only: a newer version of the program
-            // (where the settings ask for it) and the maker's notice.
-            if (ProductType.PRODUCTRELEASE == OBRINIXTool.CurrentProduct)
-            {
-                bool checkVersion = IsStartVersionCheck(appSetting);
-                Task.Run(() => RunStartupChecks(topWindow, checkVersion));
-            }
+            // The start-time checks: a newer version of the program (where the settings ask for
+            // it) and the maker's notice.
+            bool checkVersion = IsStartVersionCheck(appSetting);
+            Task.Run(() => RunStartupChecks(topWindow, checkVersion));
         }
 
         /// <summary>
