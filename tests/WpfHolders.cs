@@ -49,6 +49,7 @@ namespace Obrinix.Tests
                 "Obrinix.Presentation.SchedulePlugin.SchedulePluginModel, Obrinix.Presentation.SchedulePlugin",
                 "Obrinix.Presentation.SchedulePlugin.SchedulePluginModelEx, Obrinix.Presentation.SchedulePlugin",
                 "Obrinix.Presentation.VideoPlugin.VideoPluginModel, Obrinix.Presentation.VideoPlugin",
+                "Obrinix.Presentation.TVPlugin.PlayService, Obrinix.Presentation.TVPlugin",
             }.Select(name => Type.GetType(name, true)).ToArray();
             foreach (var type in holders.Concat(holders.SelectMany(h => h.GetNestedTypes(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))))
             {

@@ -518,6 +518,9 @@ namespace Obrinix.Data.Agent
             {
                 try
                 {
+                    // The comment feed of the display panel ends with the overlay window.
+                    this.Disconnect();
+                    Task.Factory.ExecuteOnUIContext(() => this.RemoveController(), DispatcherPriority.Background);
                     this.resetNicoWnd();
                     if (this.nicoWnd == null)
                     {
@@ -665,6 +668,18 @@ namespace Obrinix.Data.Agent
 				    //ニコ生再生チャンネルを取得
                     //指定したチャンネルのニコ生再生チャンネルがなかった場合は、NULL
                     this.stop();
+                    // The comment service's channel of this number is shown in the display panel,
+                    // its comments fetched by this agent; the overlay window serves the others.
+                    NicoChannel feedChannel = (this.NicoChannelCollection == null) ? null
+                        : this.NicoChannelCollection.FirstOrDefault(c => c.ChannelNumber == appNicoChNum.ToString());
+                    if (feedChannel != null)
+                    {
+                        this.NicoChannelName = feedChannel.ChannelTitle;
+                        Task.Factory.ExecuteOnUIContext(() => this.SetNicoWnd(this.NicoDisplayPanel), DispatcherPriority.Background);
+                        this.GetCurrentCommentInfo(feedChannel);
+                        m.Result("feed");
+                        return;
+                    }
                     // This throws when the COM channel collection is null or empty. The outer
                     // catch then sets STOP and reports OTHER.
                     jkNiCOMLib.Channel nicoCh = this.toNicoChannel(appNicoChNum);

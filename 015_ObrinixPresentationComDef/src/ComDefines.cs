@@ -97,16 +97,13 @@ namespace Obrinix.Presentation.ComDef
         HOMEPLUGIN_NEWDEVICEADD,
         // Added for the callers in the other parts. Names that mean a plugin above take its value.
         ALL_RESERVATION,
-        Control,
         DETAIL,
         DUMMY,
         GBLOCKING,
         GRID,
-        NEWRADIOPLUG,
         OBRINIX_PLUGIN_DEFAULT,
         OBRINIX_PLUGIN_QUERYLOCALDATABASE,
         OBRINIX_PLUGIN_SETTING,
-        OBRINIX_PLUGIN_VIDEPLAY,
         OBRINIX_TOPWINDOW_PLUGIN,
         PLAYER,
         PLUGIN_WINDOWMSG,
@@ -118,12 +115,18 @@ namespace Obrinix.Presentation.ComDef
         TVPlayer,
         UIGUIDE_ID,
         VIDEO_TV_PLAYER,
-        WB,
         playback,
         prepare,
         reco,
         special,
         uiFramework,
+        // The player's targets. A mass message to the player (WB) reaches the TV plugin, whose
+        // panel holds the picture, and the top window's player; a switch to it shows the picture.
+        // The Video list names the player Video and itself Control.
+        Control = VIDEOPLUGIN,
+        NEWRADIOPLUG = PLAYCONTROLLERPLUGIN,
+        OBRINIX_PLUGIN_VIDEPLAY = PLAYCONTROLLERPLUGIN,
+        WB = PLAYCONTROLLERPLUGIN,
         ALL = ALLPLUGIN,
         EPG_PLUGIN = GUIDEPLUGIN,
         GUIDE = GUIDEPLUGIN,
@@ -143,7 +146,7 @@ namespace Obrinix.Presentation.ComDef
         SchedulePlugin = SCHEDULEPLUGIN,
         TV = TVPLUGIN,
         VIDEO = VIDEOPLUGIN,
-        Video = VIDEOPLUGIN,
+        Video = PLAYCONTROLLERPLUGIN,
         epg = GUIDEPLUGIN,
         tv = TVPLUGIN
     }  

@@ -248,6 +248,7 @@ namespace Obrinix.Presentation.GuidePlugin
             _model.GetCallBackDoSearchData = exploration.AddSearchResult;
             _model.GetCallBackDoSearchDataCompleted = exploration.EndSearch;
             exploration.ChangeGenerColor = SetClassificationColor;
+            exploration.EPGExplorationPlayProgram = PlayExplorationProgram;
             exploration.OnGuide = (keyWord, bct) => _view.GuidePluginSearch(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } });
         }
 
@@ -391,6 +392,23 @@ namespace Obrinix.Presentation.GuidePlugin
             if (uiItem != null)
             {
                 uiItem.IsShowClassificationColor = true;
+            }
+        }
+
+        /// <summary>
+        /// The search list's play button: the focused programme's channel plays in the TV panel, as
+        /// Home plays a channel.
+        /// </summary>
+        private void PlayExplorationProgram()
+        {
+            EPGSearchItem focus = _view.EPGExplorationControl.RightFocus;
+            var channels = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetAllChannelItem(GuideChannelMode.AllService);
+            List<ChannelItem> list;
+            ChannelItem chItem = (focus == null || focus.EpgItem == null || channels == null || !channels.TryGetValue(focus.EpgItem.BroadcastingType, out list)) ? null
+                : list.FindMatched(c => c.channel != null && c.channel.serviceId == focus.EpgItem.ServiceId);
+            if (chItem != null && _uiPluginMgr != null)
+            {
+                _uiPluginMgr.SendMessageSync(PLUGINID.OBRINIX_PLUGIN_TVPLAY, new object[] { chItem, GuideChannelMode.AllService }, EVENTID.EVENTID_playtv, PLUGINID.GUIDE);
             }
         }
 

@@ -19,6 +19,7 @@ namespace Obrinix.Presentation.TVPlugin
     public class TVPluginViewMode : IBasePlugin
     {
         private TVPluginView _TVPluginView = null;
+        private readonly TVPluginMode _model = new TVPluginMode();
         private IUIPluginMgr _uiPluginMgr = null;
         private ILogger logger = LoggerManager.Create(LoggerConfig.DEVICEDISCOVERY);
         /// <summary>
@@ -197,6 +198,16 @@ namespace Obrinix.Presentation.TVPlugin
 
                             break;
                         }
+                    case EVENTID.EVENTID_EPGItemCanPlay:
+                        {
+                            // Home asks before it plays a channel while the recorder records
+                            // another one, and reads the answer from the array it sent.
+                            if (inVar != null && inVar.Length > 0)
+                            {
+                                inVar[0] = (null != _model.PlayableChannel(inVar[0] as ChannelItem));
+                            }
+                            break;
+                        }
                     case EVENTID.DEVICE_CHANGED:
                         {
                             //设备变更处理
@@ -297,9 +308,10 @@ namespace Obrinix.Presentation.TVPlugin
 
                 PlayService psv = new PlayService();
                 IPlayerController pc = psv.PlayerController;
-                // ResetDXVA, Error, Stop and ResetD3D all rebuild the player. The rebuild is
-                // posted at SystemIdle so it runs after the current dispatcher work, not inside
-                // the player's own callback.
+                // ResetDXVA, Error and ResetD3D rebuild the player. Stop does not: 010's player
+                // reports it as soon as its device is ready, so a rebuild on it would never end.
+                // The rebuild is posted at SystemIdle so it runs after the current dispatcher
+                // work, not inside the player's own callback.
                 pc.PlaybackStatusChanged += (s, e) =>
                 {
                     switch (e.Data)
@@ -308,8 +320,6 @@ namespace Obrinix.Presentation.TVPlugin
                         case PlaybackStatus.ResetDXVA:
                         //播放器报错
                         case PlaybackStatus.Error:
-                        //停止
-                        case PlaybackStatus.Stop:
                         //D3D重置
                         case PlaybackStatus.ResetD3D:
                         {
@@ -392,8 +402,29 @@ namespace Obrinix.Presentation.TVPlugin
         /// <returns></returns>
         public VNTERRORCODE SetCommandFromMgr(object[] outVar, EVENTID eventId = EVENTID.EVENTID_CONST)
         {
+            ChannelItem chItem = (outVar != null && outVar.Length > 0) ? outVar[0] as ChannelItem : null;
+            switch (eventId)
+            {
+                case EVENTID.EVENTID_playtv:
+                    {
+                        // [0] the channel, [1] the guide's channel mode. The player gets a channel
+                        // it can play, with the comments set for it.
+                        if (chItem == null)
+                        {
+                            break;
+                        }
+                        outVar[0] = _model.PlayableChannel(chItem) ?? chItem;
+                        _model.SetNicoNico(chItem);
+                        object[] ignored;
+                        return _uiPluginMgr.SendMassMessage(PLUGINID.NEWRADIOPLUG, outVar, out ignored, eventId);
+                    }
+                case EVENTID.EVENT_RECORD_START:
+                    // The TV bar's record button: [0] the channel, [1] its programme on air.
+                    return _model.StartRecord(chItem, (outVar.Length > 1) ? outVar[1] as EPGItem : null) ? VNTERRORCODE.SUCCEED : VNTERRORCODE.NODEIVECIEDNOTFOUND;
+                case EVENTID.EVENT_RECORD_END:
+                    return _model.StopRecord(chItem) ? VNTERRORCODE.SUCCEED : VNTERRORCODE.NODEIVECIEDNOTFOUND;
+            }
             return VNTERRORCODE.NODEIVECIEDNOTFOUND;
-            
         }
 
         public VNTERRORCODE RefreshChannelLogo(DeviceService device)

@@ -53,6 +53,7 @@ namespace Obrinix.UITopWindow
             }
 
             _pluginMgr.OnSwitchPluginEvent += ShowPanel;
+            InitializePlayer();
             _pluginMgr.SetControllerValue(this);
 
             ShowPanel(_pluginMgr.GetStartUpPluginID());
@@ -82,7 +83,8 @@ namespace Obrinix.UITopWindow
 
         /// <summary>
         /// Commands from the plugin manager to the player: TV_START_CMD shows the TV bar while the
-        /// TV panel is shown, TV_END_CMD hides the bars, TV_NOP does nothing.
+        /// TV panel is shown, TV_END_CMD hides the bars, TV_NOP does nothing; the play requests are
+        /// handled in ObrinixTopWindow.Player.cs.
         /// </summary>
         public VNTERRORCODE SentPlayerCommandFromMgr(EVENTID eventId, ref object[] outVar)
         {
@@ -98,7 +100,7 @@ namespace Obrinix.UITopWindow
                 case EVENTID.TV_NOP:
                     return VNTERRORCODE.DEFVNTERR_OK;
                 default:
-                    return VNTERRORCODE.DEFVNTERR_E_FAIL;
+                    return SentPlayCommand(eventId, ref outVar);
             }
         }
 
@@ -122,6 +124,9 @@ namespace Obrinix.UITopWindow
                     break;
                 case enWindowStateControlButtonName.CloseButton:
                     Close();
+                    break;
+                case enWindowStateControlButtonName.MiniModeButton:
+                    SetMiniMode(!OBRINIXUtil.IsMiniMode);
                     break;
             }
         }

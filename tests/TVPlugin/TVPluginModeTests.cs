@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Obrinix.Business;
+using Obrinix.Common;
+using Obrinix.Data;
+using Obrinix.Data.Agent;
+using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.TVPlugin;
+using Obrinix.Stubs.CommentService;
+using Obrinix.Stubs.Recorder;
+using Obrinix.Tests.ComDef;
+using Xunit;
+
+namespace Obrinix.Tests.TVPlugin
+{
+    /// <summary>
+    /// What the TV plugin asks of the recorders, through its model: the channel it hands the player
+    /// for Home's or the guide's play request, the TV bar's record button, the live comments of the
+    /// channel. (The plugin itself holds its view, which Mono can't load.)
+    /// </summary>
+    public class TVPluginModeTests
+    {
+        static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+
+        public TVPluginModeTests()
+        {
+            TestFolders.Use();
+            // The program's start creates the factories through AppSettingMgr first.
+            AppSettingMgr.GetInstance();
+            UIPosts.RunAtOnce();
+        }
+
+        /// <summary>The recorder's first terrestrial channel, as the device manager lists it.</summary>
+        static ChannelItem StandinOne(string deviceId)
+        {
+            return new ChannelItem(new Channel { serviceId = 1024, channelNumber = 11, serviceName = "Standin One", DeviceId = deviceId }, BroadcastingType.TD);
+        }
+
+        static void WaitUntil(Func<bool> done, string what)
+        {
+            Assert.True(SpinWait.SpinUntil(done, Wait), what);
+        }
+
+        /// <summary>
+        /// A play request hands the player the channel with its stream; a channel with none, whose
+        /// recorder has none either, can't play (Home asks that before it plays).
+        /// </summary>
+        [Fact]
+        public void PlayRequest_IsTheChannelWithItsStream()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var recorder = StandInRecorder.Register(server);
+                var model = new TVPluginMode();
+                var streamed = StandinOne(recorder.Properties.Id);
+                streamed.channel.resVal1 = "http://127.0.0.1:64230/upnp/live/1024";
+
+                Assert.Same(streamed, model.PlayableChannel(streamed));
+                Assert.Null(model.PlayableChannel(StandinOne(recorder.Properties.Id)));
+            }
+        }
+
+        /// <summary>
+        /// The TV bar's record button reserves the programme on air at the recorder, and the next
+        /// press stops that recording there.
+        /// </summary>
+        [Fact]
+        public void RecordButton_StartsAndStopsTheRecordingAtTheRecorder()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var recorder = StandInRecorder.Register(server);
+                var model = new TVPluginMode();
+                var channel = StandinOne(recorder.Properties.Id);
+                var onAir = new EPGItem
+                {
+                    BroadcastingType = BroadcastingType.TD, ServiceId = 1024, EventId = 900, Title = "Live Now",
+                    StartDate = DateTime.Now.AddMinutes(-10), Duration = TimeSpan.FromHours(1),
+                };
+
+                Assert.True(model.StartRecord(channel, onAir));
+                WaitUntil(() => server.Reservations.Any(r => (string)r["title"] == "Live Now"), "recording not reserved");
+
+                // The box status checker reloads the reservations when the recorder's list changes.
+                var loaded = new ManualResetEventSlim();
+                EventHandler<AsyncEventWithNoDataArgs> onLoaded = (s, e) => loaded.Set();
+                recorder.RecordingScheduleService.Completed += onLoaded;
+                recorder.RecordingScheduleService.UpdateAsync();
+                Assert.True(loaded.Wait(Wait), "no reservations");
+                recorder.RecordingScheduleService.Completed -= onLoaded;
+
+                Assert.True(model.StopRecord(channel));
+                WaitUntil(() => server.Reservations.All(r => (string)r["title"] != "Live Now"), "recording not stopped");
+            }
+        }
+
+        /// <summary>
+        /// With the NicoNico setting on and a comment channel set for the channel, playing it turns
+        /// the comments on for that comment channel and fetches the comment channels; when the
+        /// player then starts the agent, the feed of that channel arrives.
+        /// </summary>
+        [Fact]
+        public void ChannelPlay_WithCommentsOn_StartsTheFeed()
+        {
+            using (CommentServer.Start())
+            {
+                var channel = StandinOne(null);
+                AppSettingMgr settings = AppSettingMgr.GetInstance();
+                settings.SetNicoNicoPlayerState(true);
+                settings.SaveValueToDBSyn(new List<object>
+                {
+                    new AppNicoNicoChannelSetting
+                    {
+                        NNC = new Dictionary<BroadcastingType, Dictionary<int, NicoNicoChannelNumber>>
+                        {
+                            { BroadcastingType.TD, new Dictionary<int, NicoNicoChannelNumber> { { ChannelItem.ToThreeDigitBranchNumber(channel), NicoNicoChannelNumber.NHK総合 } } },
+                        },
+                    },
+                });
+
+                new TVPluginMode().SetNicoNico(channel);
+
+                INicoNicoService nico = BusinessFactoryGetter.Instance.NicoNico;
+                Assert.True(nico.IsEnabled);
+                Assert.Equal(1, nico.AppNicoChannelNumber);
+                WaitUntil(() => nico.NicoChannelCollection.Count == 3 && nico.NicoChannelCollection[2].FiltersDictionary.Count == 2, "comment channels not loaded");
+
+                // Drawing a comment is WPF: what the agent posts to the UI is only kept.
+                var posted = new ConcurrentQueue<Delegate>();
+                TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { posted.Enqueue(method); return null; }, (priority, method) => method.DynamicInvoke());
+                var agent = (NicoNicoAgent)DataFactoryGetter.Instance.NicoNico;
+                var comments = new ConcurrentQueue<string>();
+                NicoNicoAgent.GetCommentEventHandle onComment = chat => comments.Enqueue(chat.comment);
+                agent.GetCommentEvent += onComment;
+                try
+                {
+                    // As the player starts it (nicoStart → Start) once the channel's picture buffers.
+                    agent.start(null, nico.AppNicoChannelNumber);
+
+                    WaitUntil(() => comments.Count >= 4, "comments not received");
+                    Assert.Equal("Standin One", nico.NicoChannelName);
+                    Assert.Equal("good evening", comments.First());
+                }
+                finally
+                {
+                    agent.GetCommentEvent -= onComment;
+                    agent.Disconnect();
+                    settings.SetNicoNicoPlayerState(false);
+                }
+            }
+        }
+    }
+}
