@@ -35,6 +35,9 @@ namespace Obrinix.Presentation.GuidePlugin
             InitializeComponent();
             InitFilterLists();
             this.SearchResult.ItemsSource = this.EPGSearchDate;
+            // A keyword picked in the search box's history list searches again.
+            this.PluginSearchComboBox.ItemContainerStyle = new Style(typeof(ComboBoxItem));
+            this.PluginSearchComboBox.ItemContainerStyle.Setters.Add(new EventSetter(PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(OnHistroyKeyWordDownEvent)));
         }
 
         #region Fields
@@ -72,15 +75,16 @@ namespace Obrinix.Presentation.GuidePlugin
         private List<KeyValuePair<string, DetailSearchEventArgs>> _histroyList = new List<KeyValuePair<string, DetailSearchEventArgs>>();
         private int _histroyIndex = -1;
 
-        /// <summary>Keywords entered before, kept by ComDef's SearchHistory.</summary>
-        private SearchHistory _historyManager = new SearchHistory();
+        /// <summary>Keywords searched before, newest first, kept in the settings by ComDef's TansakuSearchHistoryManager.</summary>
+        private TansakuSearchHistoryManager _historyManager = new TansakuSearchHistoryManager();
 
-        public Queue<string> SearchWordList
+        /// <summary>The history the search box and the keyword list show.</summary>
+        public List<string> SearchWordList
         {
             get { return _searchWordList; }
             set { _searchWordList = value; OnPropertyChanged("SearchWordList"); }
         }
-        private Queue<string> _searchWordList;
+        private List<string> _searchWordList;
 
         /// <summary>Keywords extracted from the focused programme (analysed by the model).</summary>
         public HomeKeyWordList KeyWordList { get; set; }
@@ -195,8 +199,11 @@ namespace Obrinix.Presentation.GuidePlugin
                 this.NextBtn.IsEnabled = false;
                 if (!string.IsNullOrEmpty(keyWord))
                 {
-                    _historyManager.HistoryList.Enqueue(keyWord);
-                    SearchWordList = _historyManager.HistoryList;
+                    _historyManager.HistoryList.Remove(keyWord);
+                    _historyManager.HistoryList.Insert(0, keyWord);
+                    _historyManager.SaveSearchHistoryList(_historyManager.HistoryList);
+                    // A new list, so the bound lists show the change.
+                    SearchWordList = new List<string>(_historyManager.HistoryList);
                 }
             }
             InitSearchDate(new KeyValuePair<string, DetailSearchEventArgs>(keyWord, keyObj), false);
@@ -279,6 +286,14 @@ namespace Obrinix.Presentation.GuidePlugin
             ButtonName.IsSelected = flag == SearchSort.NameSort;
             button.IsAscendSort = direction == ListSortDirection.Ascending;
             Sort(direction, null);
+        }
+
+        /// <summary>The conditions of the detail search dialog search the guide.</summary>
+        private void DetailSearchButton_Click(object sender, RoutedEventArgs e)
+        {
+            DetailSearchDLG dialog = new DetailSearchDLG() { Owner = Window.GetWindow(this) };
+            dialog.StartDetailSearchEvent += (s, args) => GetEPGSearchDate(string.Join(" ", args.SearchKey), args, true);
+            dialog.ShowDialog();
         }
 
         private void SearchButton_Click(object sender, RoutedEventArgs e)
@@ -523,10 +538,10 @@ namespace Obrinix.Presentation.GuidePlugin
             ClickItemStyle_Loaded(sender, e);
         }
 
-        /// <summary>A keyword of the history searches again.</summary>
+        /// <summary>A keyword of the history (a button of ExplorationResult) searches again.</summary>
         private void RecordHistroy_Click(object sender, RoutedEventArgs e)
         {
-            Button button = sender as Button;
+            Button button = e.OriginalSource as Button;
             string keyWord = (button == null) ? null : button.Content as string;
             if (!string.IsNullOrEmpty(keyWord))
             {

@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Telemetry;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.GuidePlugin.GuidePluginUILogic;
+using Obrinix.Presentation.ScheduleDialog;
 
 namespace Obrinix.Presentation.GuidePlugin
 {
@@ -93,7 +96,8 @@ namespace Obrinix.Presentation.GuidePlugin
         /// (EVENTID_supplementary / jumpToSearch), a programme to look up
         /// (EVENTID_getepgitemfordetailinfo / getDetail), the programmes on air of a broadcast
         /// kind (EVENTID_getcurrentepgdata / getChannelDetail), a my-search mark to clear
-        /// (EVENTID_clearEpgIsMySearchFlag), and a programme seen (EVENTID_seteventisnew).
+        /// (EVENTID_clearEpgIsMySearchFlag), a programme seen (EVENTID_seteventisnew), and a
+        /// reservation of the reservation list to show in the guide (EVENTID_switchplugin).
         /// </summary>
         public VNTERRORCODE SendMessage(object[] inVar, out object[] outVar, EVENTID eventId)
         {
@@ -141,6 +145,12 @@ namespace Obrinix.Presentation.GuidePlugin
                         if (inVar != null && inVar.Length > 0 && inVar[0] is AppSetMySearchRecordEnum)
                         {
                             _model.ClearEPGItemIsMySearchFlag((AppSetMySearchRecordEnum)inVar[0]);
+                        }
+                        break;
+                    case EVENTID.EVENTID_switchplugin:
+                        if (inVar != null && inVar.Length > 0 && inVar[0] is RecordingSchedule)
+                        {
+                            _view.ScheduleListConnection((RecordingSchedule)inVar[0]);
                         }
                         break;
                     case EVENTID.EVENTID_seteventisnew:
@@ -249,6 +259,23 @@ namespace Obrinix.Presentation.GuidePlugin
             _model.GetCallBackDoSearchDataCompleted = exploration.EndSearch;
             exploration.ChangeGenerColor = SetClassificationColor;
             exploration.OnGuide = (keyWord, bct) => _view.GuidePluginSearch(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } });
+
+            // the search view's rows → reservation editor and detail, as Home's
+            exploration.OrderProgram = () => ScheduleCommon.CreateRecordingSchedule(null, exploration.CurrentFouse.EpgItem, null);
+            exploration.EPGSearchMouseDoubleClickDelegate = () => DetailInfoUtil.ShowEPGDetail(exploration.CurrentFouse.EpgItem, ScheduleCommon.GetTargetSchedule(exploration.CurrentFouse.EpgItem), PLUGINID.GUIDE);
+
+            // the recorders' reservations → the grid's reservation marks
+            ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.ScheduleUpdateEvent += (s, e) => Task.Factory.ExecuteOnUIContext(RefreshScheduleMarks, DispatcherPriority.Background);
+        }
+
+        /// <summary>Marks the programmes reserved on a connected recorder that keeps reservations.</summary>
+        private void RefreshScheduleMarks()
+        {
+            var dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+            _model.EPGDeviceManager.RecordingScheduleList = dm.AllDeviceCollection
+                .Where(ds => ds.Properties.IsScheduleSupport && dm.IsConnected(ds) && ds.RecordingScheduleService != null)
+                .SelectMany(ds => ds.RecordingScheduleService.Items).ToList();
+            _view.RefreshScheduleDateByAll(_model.EPGDeviceManager.RecordingScheduleList, _dataSourceListForChannel, _dataSourceListForWeek);
         }
 
         /// <summary>The channel lists are in: the top bar offers them, the grid gets its columns.</summary>
@@ -273,7 +300,7 @@ namespace Obrinix.Presentation.GuidePlugin
         {
             BuildDataSource();
             _view.BEPGDataLoaded = true;
-            _view.RefreshScheduleDateByAll(_model.EPGDeviceManager.RecordingScheduleList, _dataSourceListForChannel, _dataSourceListForWeek);
+            RefreshScheduleMarks();
             ShowCurrentDataSource();
         }
 

@@ -2586,7 +2586,8 @@ namespace Obrinix.Presentation.HomePlugin
 
                 detailItem.IsMySearch = epgItem.IsMySearchFlag > 0 ? true : false;
 
-                GetDetailInfoItem(detailItem, epgItem, channelTableList, classification, targetschedule, isScheduled);
+                DetailInfoUtil.GetDetailInfoItem(detailItem, epgItem, channelTableList, classification, targetschedule, isScheduled);
+                detailItem.OpacityValue = this._homePlugin.CurrentEPGPart.CurrentEPGOpacity;
 
                 _obrinixDetailInformation = new ObrinixDetailInformation(
                         detailItem,
@@ -2606,113 +2607,6 @@ namespace Obrinix.Presentation.HomePlugin
                 _obrinixDetailInformation.Owner = _owner;
                 _obrinixDetailInformation.ShowDialog();
             }
-        }
-
-        /// <summary>
-        ///  detailItemへepg情報を格納する。
-        /// </summary>
-        /// <param name="detailItem">詳細情報格納クラス.</param>
-        /// <param name="epgItem">番組情報.</param>
-        /// <param name="channelList">チャンネル情報.</param>
-        /// <param name="classification">classification.</param>
-        private void GetDetailInfoItem(
-            DetailItem detailItem,
-            EPGItem epgItem,
-            IList<ChannelItem> channelList,
-            Classification classification,
-            RecordingSchedule recordingSchedule,
-            int isScheduled)
-        {
-            if (null != recordingSchedule)
-            {
-                detailItem.RecordingFlag = recordingSchedule.recordingFlag;
-                detailItem.ScheduleListDevice = DetailInfoUtil.GetStorageInfo(recordingSchedule.DeviceId, recordingSchedule.storageId);
-                detailItem.ScheduleListInfo = DetailInfoUtil.GetQualityText(recordingSchedule.quality);
-                // estimatedSize is scaled by 1024 before formatting. A value of 2048 passes
-                // 2,097,152 to SizeToString.
-                detailItem.ScheduleListCapacity = FileSizeUtility.SizeToString(recordingSchedule.estimatedSize * 1024.0, 1024.0);
-            }
-
-            // チャンネル情報内より、PopEPG情報と合致するものを採用。採用したら出ます。
-            foreach (ChannelItem channel in channelList)
-            {
-                if (epgItem.ServiceId == channel.channel.serviceId)
-                {
-                    detailItem.ChannelBitmapSource = channel.BitmapSource;
-                    detailItem.ChannelNumber = channel.channel.channelNumber;
-                    detailItem.BranchNumber = channel.channel.branchNumber;
-                    detailItem.ServiceName = channel.channel.serviceName;
-
-                    break;
-                }
-            }
-
-            detailItem.BroadcastingType = epgItem.BroadcastingType;
-            detailItem.FreeCAmode = epgItem.Free_CA_mode;
-            detailItem.Title = epgItem.Title;
-            detailItem.StartDate = epgItem.StartDate;
-            detailItem.EndDate = epgItem.EndDate;
-            detailItem.Duration = epgItem.Duration;
-            detailItem.DigitalCopyControl = epgItem.Digital_copy_control_copy_control_type;
-            detailItem.ParentalRating = epgItem.Parental_rating;
-
-            detailItem.IsScheduled = isScheduled;
-            
-            List<EPGItem.ContentDescriptor> buffer = epgItem.ContentList;
-            List<string> LargeClassification = new List<string>();
-            List<string> MiddleClassification = new List<string>();
-
-            // A program with no genre shows その他 as both its large and middle class.
-            if (buffer.Count == 0)
-            {
-                LargeClassification.Add("その他");
-                MiddleClassification.Add("その他");
-            }
-
-            foreach (EPGItem.ContentDescriptor item in buffer)
-            {
-                // The nibbles index the classification tables directly. A value outside the table
-                // throws.
-                LargeClassification.Add(classification.LargeClassification[item.ContentNibbleLevel1]);                
-                MiddleClassification.Add(classification.MiddleClassification[item.ContentNibbleLevel1][item.ContentNibbleLevel2]);
-            }
-
-            detailItem.LargeClassification = LargeClassification;
-            detailItem.MiddleClassification = MiddleClassification;
-
-            detailItem.Summary = epgItem.Detail;
-
-            List<EPGItem.ExtendedEventDescriptor> Info = epgItem.ExtendList;
-            List<string> GetInformation = new List<string>();
-            foreach (EPGItem.ExtendedEventDescriptor item in Info)
-            {
-                GetInformation.Add(string.Format("{0}\n{1}\n", item.ItemDescriptionChar, item.ItemChar));
-            }
-
-            detailItem.Information = GetInformation;
-
-            // Whether the program has ended is judged by the main device's clock, not the PC
-            // clock.
-            if (epgItem.EndDate < ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetDeviceTime(_homeModel.MainDevice))
-            {
-                detailItem.IsTimeOver = true;
-            }
-            else
-            {
-                detailItem.IsTimeOver = false;
-            }
-
-            // Subtitle is 1 only when the data component id equals 8.
-            detailItem.Subtitle = (epgItem.Data_component_id == 8) ? 1 : 0;
-            detailItem.VideoFormat = epgItem.Video_component;
-
-            foreach (EPGItem.AudioComponentDescriptor audioDescriptor in epgItem.AudioList)
-            {
-                detailItem.AudioInformation.Add(audioDescriptor.ComponentType);
-            }
-
-            detailItem.VideoInformation.Add(epgItem.Video_component);
-            detailItem.OpacityValue = this._homePlugin.CurrentEPGPart.CurrentEPGOpacity;
         }
 
         /// <summary>

@@ -15,6 +15,14 @@ namespace Obrinix.Presentation.UISharedControl
     public class SearchBox : ComboBox
     {
         /// <summary>
+        /// The box's template (its text box, clear button and list) is its theme style.
+        /// </summary>
+        static SearchBox()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(SearchBox), new FrameworkPropertyMetadata(typeof(SearchBox)));
+        }
+
+        /// <summary>
         /// SearchToggleButtonTemplate化完了用Delegate
         /// </summary>
         public delegate void SearchTextBoxIntializeCompleteEventHandler();

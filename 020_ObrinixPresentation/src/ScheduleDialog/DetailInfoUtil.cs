@@ -438,5 +438,134 @@ namespace Obrinix.Presentation.ScheduleDialog
 
             detailitem.AudioInformation = info;
         }
+
+        /// <summary>
+        /// Opens the detail of a programme and of its reservation rs (or null): the dialog's
+        /// reserve button opens the reservation editor, its delete button deletes rs.
+        /// </summary>
+        public static void ShowEPGDetail(EPGItem epgItem, RecordingSchedule rs, PLUGINID plugin)
+        {
+            List<ChannelItem> channels = null;
+            var allChannels = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetAllChannelItem(GuideChannelMode.AllService);
+            if (allChannels != null)
+            {
+                allChannels.TryGetValue(epgItem.BroadcastingType, out channels);
+            }
+            DetailItem detailItem = new DetailItem();
+            GetDetailInfoItem(detailItem, epgItem, channels ?? new List<ChannelItem>(), Classification.GetInstance(), rs, (rs == null) ? 0 : 1);
+            new ObrinixDetailInformation(detailItem, plugin, epgItem, rs)
+            {
+                Owner = System.Windows.Application.Current.MainWindow,
+                ReservedDelegate = schedule => ScheduleCommon.CreateRecordingSchedule(schedule, epgItem, null),
+                ReservedDelDelegate = ScheduleCommon.Delete,
+            }.ShowDialog();
+        }
+
+        /// <summary>
+        ///  detailItemへepg情報を格納する。
+        /// </summary>
+        /// <param name="detailItem">詳細情報格納クラス.</param>
+        /// <param name="epgItem">番組情報.</param>
+        /// <param name="channelList">チャンネル情報.</param>
+        /// <param name="classification">classification.</param>
+        public static void GetDetailInfoItem(
+            DetailItem detailItem,
+            EPGItem epgItem,
+            IList<ChannelItem> channelList,
+            Classification classification,
+            RecordingSchedule recordingSchedule,
+            int isScheduled)
+        {
+            if (null != recordingSchedule)
+            {
+                detailItem.RecordingFlag = recordingSchedule.recordingFlag;
+                detailItem.ScheduleListDevice = DetailInfoUtil.GetStorageInfo(recordingSchedule.DeviceId, recordingSchedule.storageId);
+                detailItem.ScheduleListInfo = DetailInfoUtil.GetQualityText(recordingSchedule.quality);
+                // estimatedSize is scaled by 1024 before formatting. A value of 2048 passes
+                // 2,097,152 to SizeToString.
+                detailItem.ScheduleListCapacity = FileSizeUtility.SizeToString(recordingSchedule.estimatedSize * 1024.0, 1024.0);
+            }
+
+            // チャンネル情報内より、PopEPG情報と合致するものを採用。採用したら出ます。
+            foreach (ChannelItem channel in channelList)
+            {
+                if (epgItem.ServiceId == channel.channel.serviceId)
+                {
+                    detailItem.ChannelBitmapSource = channel.BitmapSource;
+                    detailItem.ChannelNumber = channel.channel.channelNumber;
+                    detailItem.BranchNumber = channel.channel.branchNumber;
+                    detailItem.ServiceName = channel.channel.serviceName;
+
+                    break;
+                }
+            }
+
+            detailItem.BroadcastingType = epgItem.BroadcastingType;
+            detailItem.FreeCAmode = epgItem.Free_CA_mode;
+            detailItem.Title = epgItem.Title;
+            detailItem.StartDate = epgItem.StartDate;
+            detailItem.EndDate = epgItem.EndDate;
+            detailItem.Duration = epgItem.Duration;
+            detailItem.DigitalCopyControl = epgItem.Digital_copy_control_copy_control_type;
+            detailItem.ParentalRating = epgItem.Parental_rating;
+
+            detailItem.IsScheduled = isScheduled;
+            
+            List<EPGItem.ContentDescriptor> buffer = epgItem.ContentList;
+            List<string> LargeClassification = new List<string>();
+            List<string> MiddleClassification = new List<string>();
+
+            // A program with no genre shows その他 as both its large and middle class.
+            if (buffer.Count == 0)
+            {
+                LargeClassification.Add("その他");
+                MiddleClassification.Add("その他");
+            }
+
+            foreach (EPGItem.ContentDescriptor item in buffer)
+            {
+                // The nibbles index the classification tables directly. A value outside the table
+                // throws.
+                LargeClassification.Add(classification.LargeClassification[item.ContentNibbleLevel1]);                
+                MiddleClassification.Add(classification.MiddleClassification[item.ContentNibbleLevel1][item.ContentNibbleLevel2]);
+            }
+
+            detailItem.LargeClassification = LargeClassification;
+            detailItem.MiddleClassification = MiddleClassification;
+
+            detailItem.Summary = epgItem.Detail;
+
+            List<EPGItem.ExtendedEventDescriptor> Info = epgItem.ExtendList;
+            List<string> GetInformation = new List<string>();
+            foreach (EPGItem.ExtendedEventDescriptor item in Info)
+            {
+                GetInformation.Add(string.Format("{0}\n{1}\n", item.ItemDescriptionChar, item.ItemChar));
+            }
+
+            detailItem.Information = GetInformation;
+
+            // Whether the program has ended is judged by the main device's clock, not the PC
+            // clock.
+            var deviceManager = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+            if (epgItem.EndDate < deviceManager.GetDeviceTime(deviceManager.MainDevice))
+            {
+                detailItem.IsTimeOver = true;
+            }
+            else
+            {
+                detailItem.IsTimeOver = false;
+            }
+
+            // Subtitle is 1 only when the data component id equals 8.
+            detailItem.Subtitle = (epgItem.Data_component_id == 8) ? 1 : 0;
+            detailItem.VideoFormat = epgItem.Video_component;
+
+            foreach (EPGItem.AudioComponentDescriptor audioDescriptor in epgItem.AudioList)
+            {
+                detailItem.AudioInformation.Add(audioDescriptor.ComponentType);
+            }
+
+            detailItem.VideoInformation.Add(epgItem.Video_component);
+        }
     }
 }
