@@ -70,6 +70,19 @@ namespace Obrinix.Presentation.ComDef
         UpdateDateTime,
         UpdateOrgDate,
         WATCHLATERFILTER,
-        WATCHLATERFILTERLIST
+        WATCHLATERFILTERLIST,
+        // The genre filter of the reservation list keeps one large genre class each.
+        ColIndex_GENRE_NEWS,
+        ColIndex_GENRE_SPORTS,
+        ColIndex_GENRE_INFORMATION,
+        ColIndex_GENRE_DRAMA,
+        ColIndex_GENRE_MUSIC,
+        ColIndex_GENRE_VARIETY,
+        ColIndex_GENRE_MOVIES,
+        ColIndex_GENRE_ANIMATION,
+        ColIndex_GENRE_DOCUMENTARY,
+        ColIndex_GENRE_THEATRE,
+        ColIndex_GENRE_HOBBY,
+        ColIndex_GENRE_WELFARE,
     }
 }

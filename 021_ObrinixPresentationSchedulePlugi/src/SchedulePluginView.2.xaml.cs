@@ -806,6 +806,28 @@ namespace Obrinix.Presentation.SchedulePlugin
             e.Handled = true;
         }
 
+        // failed recording delete
+        private void DeleteFailRecordCommand_Executed( object sender, ExecutedRoutedEventArgs e )
+        {
+            List<FailRecord> deleteFailRecordlist = this.ScheduleErrorListView.SelectedItems.OfType<ObrinixFailRecord>().Select( t => t.FailRecord ).ToList();
+            if ( 0 == deleteFailRecordlist.Count || !IsNetWorkConnected() )
+            {
+                return;
+            }
+            ( this.DataContext as SchedulePluginViewModel ).DeleteFailRecord( deleteFailRecordlist );
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// The conditions of the detail search dialog filter the list shown.
+        /// </summary>
+        private void DetailSearchButton_Click( object sender, RoutedEventArgs e )
+        {
+            DetailSearchDLG dialog = new DetailSearchDLG() { Owner = Window.GetWindow( this ) };
+            dialog.StartDetailSearchEvent += ( s, args ) => SchedulePluginDetailSearch( args );
+            dialog.ShowDialog();
+        }
+
         /// <summary>
         /// Unlike the other commands, opening in the guide does no network check.
         /// </summary>

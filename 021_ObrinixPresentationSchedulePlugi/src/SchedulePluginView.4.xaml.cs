@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -129,6 +130,14 @@ namespace Obrinix.Presentation.SchedulePlugin
             // The reservation list comes up first; checkBtn already names it, so the handler
             // does not switch the grids before they exist.
             this.NormalBtn.IsChecked = true;
+            // The genre filter (all genres, each large class, others) and the order filter.
+            this.genreFilterList.Add(new GenreFilterItem(GetString.GetResourceFromResourceDictionary("D_SET_APP_01_18")));
+            this.genreFilterList.AddRange(StringContentSortAndFILTERLISTIDConverter.GenreFilterStrings.Select(t => new GenreFilterItem(t)));
+            this.scheduleFilterList.AddRange(StringContentSortAndFILTERLISTIDConverter.ScheduleFilters.Keys.Select(t => new ScheduleFilterItem(t)));
+            this.GenreFilterComBox.ItemsSource = this.genreFilterList;
+            this.ScheduleFilterComBox.ItemsSource = this.scheduleFilterList;
+            this.GenreFilterComBox.SelectedIndex = 0;
+            this.ScheduleFilterComBox.SelectedIndex = 0;
         }
 
         /// <summary>

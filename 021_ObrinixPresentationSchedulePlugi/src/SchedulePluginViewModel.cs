@@ -1,10 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading;
 using System.Windows.Controls;
 using Obrinix.Business;
 using Obrinix.Common;
+using Obrinix.Common.Setting.WebApi;
 using Obrinix.Common.Telemetry;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
@@ -20,8 +23,15 @@ namespace Obrinix.Presentation.SchedulePlugin
     public class SchedulePluginViewModel : IBasePlugin, INotifyPropertyChanged
     {
         private SchedulePluginView _view = null;
-        private SchedulePluginModelEx _model = null;
+        private SchedulePluginModelEx _model = new SchedulePluginModelEx();
+        /// <summary>Deletes failed recordings on their recorders.</summary>
+        private SchedulePluginModel _failRecordModel = new SchedulePluginModel();
         private IUIPluginMgr _uiPluginMgr = null;
+
+        public SchedulePluginViewModel()
+        {
+            _failRecordModel.FailRecordDeleted += FailRecordDeleted;
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -131,9 +141,33 @@ namespace Obrinix.Presentation.SchedulePlugin
 
         #endregion
 
+        /// <summary>Deletes failed recordings on their recorders (the view's DeleteFailRecordCommand).</summary>
+        internal void DeleteFailRecord(List<FailRecord> list)
+        {
+            _failRecordModel.DeleteFailRecord(list);
+        }
+
+        /// <summary>A failed recording its recorder deleted leaves the list; a refusal is shown.</summary>
+        private void FailRecordDeleted(object sender, AsyncEventWithDataArgs<KeyValuePair<FailRecord, AsyncEventWithDataArgs<RecNgListDeleteResponse>>> e)
+        {
+            FailRecord record = e.Data.Key;
+            AsyncEventWithDataArgs<RecNgListDeleteResponse> answer = e.Data.Value;
+            if (answer.Error == null && answer.Data.errorcode == 0)
+            {
+                foreach (var row in FailRecordCollection.Where(t => t.FailRecord.id == record.id && t.FailRecord.DeviceId == record.DeviceId).ToList())
+                {
+                    FailRecordCollection.Remove(row);
+                }
+                return;
+            }
+            DeviceService ds = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetDeviceServiceFromAllDeviceByID(record.DeviceId);
+            ScheduleCommon.ShowMessageAsync(ObrinixErrorParser.GetErrorWords(ds, answer, ERRORSOURCE.ERROR_FAILEDSCHEDULE_DELETE), DialogType.OK);
+        }
+
         /// <summary>
         /// Runs a command of the reservation list on the rows the view passes (am): edit opens
-        /// the reservation editor on the first row, delete removes every row on its recorder.
+        /// the reservation editor on the first row, delete removes every row on its recorder,
+        /// detail shows the first row's programme, confirm shows it in the guide.
         /// </summary>
         private void ExecuteListCommand(List<ObrinixRecordingSchedule> list, SCHEDULELISTCOMMAND command)
         {
@@ -148,6 +182,22 @@ namespace Obrinix.Presentation.SchedulePlugin
                     break;
                 case SCHEDULELISTCOMMAND.DeleteSchedule:
                     new ComDef.ScheduleEditor().DeleteRecordSchedule(list.ConvertAll(t => t.RecordingSchedule));
+                    break;
+                case SCHEDULELISTCOMMAND.DetailInformation:
+                    {
+                        RecordingSchedule rs = list[0].RecordingSchedule;
+                        DateTime start = OBRINIXTool.ConvertToDateTime(rs.startDateTime);
+                        var programme = new EPGItem()
+                        {
+                            Title = rs.title, Detail = rs.description, BroadcastingType = (BroadcastingType)rs.broadcastingType,
+                            ServiceId = rs.serviceId, EventId = rs.eventId,
+                            StartDate = start, EndDate = start.AddSeconds(rs.duration), Duration = TimeSpan.FromSeconds(rs.duration),
+                        };
+                        DetailInfoUtil.ShowEPGDetail(programme, rs, PLUGINID.SCHEDULE);
+                    }
+                    break;
+                case SCHEDULELISTCOMMAND.ConfirmEpg:
+                    _uiPluginMgr.SendMessageSync(PLUGINID.GUIDE, new object[] { list[0].RecordingSchedule }, EVENTID.EVENTID_switchplugin);
                     break;
             }
         }
@@ -172,7 +222,6 @@ namespace Obrinix.Presentation.SchedulePlugin
 
         public UserControl ShowPluginUI()
         {
-            _model = new SchedulePluginModelEx();
             _view = new SchedulePluginView(Telemetry);
             _view.DataContext = this;
             _view.am = ExecuteListCommand;

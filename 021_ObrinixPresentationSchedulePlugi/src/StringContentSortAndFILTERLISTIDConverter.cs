@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Obrinix.Presentation.ComDef;
 
 namespace Obrinix.Presentation.SchedulePlugin
@@ -10,6 +11,33 @@ namespace Obrinix.Presentation.SchedulePlugin
     /// </summary>
     internal static class StringContentSortAndFILTERLISTIDConverter
     {
+        /// <summary>The genre filter id of each large genre class, in class order (0x0 to 0xB).</summary>
+        private static readonly FILTERLISTID[] GenreFilterIds =
+        {
+            FILTERLISTID.ColIndex_GENRE_NEWS, FILTERLISTID.ColIndex_GENRE_SPORTS, FILTERLISTID.ColIndex_GENRE_INFORMATION,
+            FILTERLISTID.ColIndex_GENRE_DRAMA, FILTERLISTID.ColIndex_GENRE_MUSIC, FILTERLISTID.ColIndex_GENRE_VARIETY,
+            FILTERLISTID.ColIndex_GENRE_MOVIES, FILTERLISTID.ColIndex_GENRE_ANIMATION, FILTERLISTID.ColIndex_GENRE_DOCUMENTARY,
+            FILTERLISTID.ColIndex_GENRE_THEATRE, FILTERLISTID.ColIndex_GENRE_HOBBY, FILTERLISTID.ColIndex_GENRE_WELFARE,
+        };
+
+        /// <summary>
+        /// The order combo box's entries and the filter each applies (the list filter reads the
+        /// device's clock for the second).
+        /// </summary>
+        public static readonly Dictionary<string, FILTERLISTID> ScheduleFilters = new Dictionary<string, FILTERLISTID>()
+        {
+            { "すべて", FILTERLISTID.ColIndex_VNTSTRING_ALLDEVICE },
+            { "今日", FILTERLISTID.ColIndex_TODAY },
+            { "明日", FILTERLISTID.ColIndex_RECENTMONTH_TOMOROW },
+            { "警告あり", FILTERLISTID.ColIndex_WARNING },
+        };
+
+        /// <summary>The genre combo box's entries after "all genres": each large class, then others.</summary>
+        public static IEnumerable<string> GenreFilterStrings
+        {
+            get { return Enumerable.Range(0, GenreFilterIds.Length).Select(i => ConvertToString((ContentSort)i)).Concat(new[] { ConvertToString(ContentSort.Others) }); }
+        }
+
         /// <summary>
         /// The name of a large genre class ("" for a class that has none).
         /// </summary>
@@ -24,19 +52,21 @@ namespace Obrinix.Presentation.SchedulePlugin
         }
 
         /// <summary>
-        /// The genre "others" keeps ContentSort.Others; every other id keeps all genres.
+        /// The large genre class a genre filter id keeps; every other id keeps all genres.
         /// </summary>
         public static ContentSort ConvertToContentSort(FILTERLISTID filterId)
         {
-            return (FILTERLISTID.ColIndex_GENRE_OTHER == filterId) ? ContentSort.Others : ContentSort.ALL;
+            int genre = Array.IndexOf(GenreFilterIds, filterId);
+            return (FILTERLISTID.ColIndex_GENRE_OTHER == filterId) ? ContentSort.Others : (genre < 0) ? ContentSort.ALL : (ContentSort)genre;
         }
 
         /// <summary>
-        /// The name of the "others" genre gives ColIndex_GENRE_OTHER, the name of a filter id gives
-        /// that id, anything else no genre restriction (ColIndex_GENRE_NULL).
+        /// The filter id of an entry of the order or genre combo box; anything else (all genres)
+        /// gives no genre restriction (ColIndex_GENRE_NULL).
         /// </summary>
         public static FILTERLISTID ConvertToFILTERLISTID(string filterString)
         {
+            FILTERLISTID id;
             if (string.IsNullOrEmpty(filterString))
             {
                 return FILTERLISTID.ColIndex_GENRE_NULL;
@@ -45,12 +75,12 @@ namespace Obrinix.Presentation.SchedulePlugin
             {
                 return FILTERLISTID.ColIndex_GENRE_OTHER;
             }
-            FILTERLISTID id;
-            if (Enum.TryParse(filterString, out id))
+            if (ScheduleFilters.TryGetValue(filterString, out id))
             {
                 return id;
             }
-            return FILTERLISTID.ColIndex_GENRE_NULL;
+            int genre = Array.FindIndex(GenreFilterIds, t => ConvertToString(ConvertToContentSort(t)) == filterString);
+            return (genre < 0) ? FILTERLISTID.ColIndex_GENRE_NULL : GenreFilterIds[genre];
         }
     }
 }
