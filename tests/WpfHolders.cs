@@ -48,6 +48,7 @@ namespace Obrinix.Tests
                 "Obrinix.Presentation.InitializeSettingPlugin.InitializeSettingModel, Obrinix.Presentation.InitializeSettingPlugin",
                 "Obrinix.Presentation.SchedulePlugin.SchedulePluginModel, Obrinix.Presentation.SchedulePlugin",
                 "Obrinix.Presentation.SchedulePlugin.SchedulePluginModelEx, Obrinix.Presentation.SchedulePlugin",
+                "Obrinix.Presentation.SchedulePlugin.SchedulePluginViewModel, Obrinix.Presentation.SchedulePlugin",
                 "Obrinix.Presentation.VideoPlugin.VideoPluginModel, Obrinix.Presentation.VideoPlugin",
             }.Select(name => Type.GetType(name, true)).ToArray();
             foreach (var type in holders.Concat(holders.SelectMany(h => h.GetNestedTypes(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))))

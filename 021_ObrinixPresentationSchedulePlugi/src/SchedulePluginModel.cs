@@ -82,12 +82,8 @@ namespace Obrinix.Presentation.SchedulePlugin
                         //stb重新登录
                         if (e.Data.errorcode == 4200 || e.Data.errorcode == -4)
                         {
-                            StbLoginDialog dialog = new StbLoginDialog();
-                            StbLoginDialog.Mode edit = e.Data.errorcode == -4 ? StbLoginDialog.Mode.EDIT : StbLoginDialog.Mode.NEW;
-                            MessageReturn mr = dialog.ShowLoginDialog(edit, dsfind);
-                            if (mr == MessageReturn.OK)
+                            if (LoginStb(e.Data.errorcode, dsfind, out token))
                             {
-                                token = dialog.Token;
                                 fs.Deleted += hander;
                                 fs.DeleteAsync(new RecNgListDeleteRequest(frc.id, token));
                                 return;
@@ -122,6 +118,20 @@ namespace Obrinix.Presentation.SchedulePlugin
                 fs.Deleted += hander;
                 fs.DeleteAsync(new RecNgListDeleteRequest(frc.id, token));
             }
+        }
+
+        /// <summary>
+        /// Asks for the STB login again (-4: edit it, 4200: a new one); true with the new token
+        /// when the user logged in. (A method of its own, so that the delete's answer handler
+        /// compiles where the dialog's type does not load.)
+        /// </summary>
+        private static bool LoginStb(int errorcode, DeviceService ds, out string token)
+        {
+            StbLoginDialog dialog = new StbLoginDialog();
+            StbLoginDialog.Mode edit = errorcode == -4 ? StbLoginDialog.Mode.EDIT : StbLoginDialog.Mode.NEW;
+            MessageReturn mr = dialog.ShowLoginDialog(edit, ds);
+            token = dialog.Token;
+            return mr == MessageReturn.OK;
         }
         #endregion
     }

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
+using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.GuidePlugin;
 using Obrinix.Presentation.GuidePlugin.GuidePluginUILogic;
 using Obrinix.Stubs.Recorder;
@@ -19,6 +20,14 @@ namespace Obrinix.Tests.GuidePlugin
         {
             TestFolders.Use();
             UIPosts.RunAtOnce();
+        }
+
+        /// <summary>The guide's search history is saved in the settings and read back by the next search view, in order.</summary>
+        [Fact]
+        public void TansakuSearchHistoryManager_ReadsBackTheSavedHistory()
+        {
+            new TansakuSearchHistoryManager().SaveSearchHistoryList(new List<string> { "Quiz Night", "News" });
+            Assert.Equal(new[] { "Quiz Night", "News" }, new TansakuSearchHistoryManager().HistoryList);
         }
 
         /// <summary>A reservation picked in the guide reaches the recorder and its answer comes back.</summary>
