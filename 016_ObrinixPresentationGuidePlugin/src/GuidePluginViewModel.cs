@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Common.Telemetry;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.GuidePlugin.GuidePluginUILogic;
+using Obrinix.Presentation.ScheduleDialog;
 
 namespace Obrinix.Presentation.GuidePlugin
 {
@@ -93,7 +96,9 @@ namespace Obrinix.Presentation.GuidePlugin
         /// (EVENTID_supplementary / jumpToSearch), a programme to look up
         /// (EVENTID_getepgitemfordetailinfo / getDetail), the programmes on air of a broadcast
         /// kind (EVENTID_getcurrentepgdata / getChannelDetail), a my-search mark to clear
-        /// (EVENTID_clearEpgIsMySearchFlag), and a programme seen (EVENTID_seteventisnew).
+        /// (EVENTID_clearEpgIsMySearchFlag), a programme seen (EVENTID_seteventisnew), a My
+        /// Search tab to run with Home's two callbacks (EVENTID_SendMySearch), and a reservation
+        /// of the reservation list to show in the guide (EVENTID_switchplugin).
         /// </summary>
         public VNTERRORCODE SendMessage(object[] inVar, out object[] outVar, EVENTID eventId)
         {
@@ -143,11 +148,26 @@ namespace Obrinix.Presentation.GuidePlugin
                             _model.ClearEPGItemIsMySearchFlag((AppSetMySearchRecordEnum)inVar[0]);
                         }
                         break;
+                    case EVENTID.EVENTID_switchplugin:
+                        if (inVar != null && inVar.Length > 0 && inVar[0] is RecordingSchedule)
+                        {
+                            _view.ScheduleListConnection((RecordingSchedule)inVar[0]);
+                        }
+                        break;
                     case EVENTID.EVENTID_seteventisnew:
                         if (inVar != null && inVar.Length > 0 && inVar[0] is EPGItem)
                         {
                             EPGItem item = (EPGItem)inVar[0];
                             _model.EPGDeviceManager.ModifyViewedBefore(ref item);
+                        }
+                        break;
+                    case EVENTID.EVENTID_SendMySearch:
+                        if (inVar != null && inVar.Length >= 3 && inVar[0] is HomeSingleMySearch)
+                        {
+                            HomeSingleMySearch mySearch = (HomeSingleMySearch)inVar[0];
+                            _model.AsynDetailSearch(mySearch.SearchCondition,
+                                inVar[1] as Action<AsyncEventWithDataArgs<KeyValuePair<AppSetMySearchRecordEnum, List<EPGSearchItem>>>>,
+                                inVar[2] as Action<AsyncEventWithDataArgs<AppSetMySearchRecordEnum>>, mySearch.MySearchNameEnum);
                         }
                         break;
                 }
@@ -227,6 +247,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 outVar = null;
                 return (_uiPluginMgr == null) ? VNTERRORCODE.DEFVNTERR_E_FAIL : _uiPluginMgr.SendMassMessage(PLUGINID.ALL, inVar, out outVar, eventId);
             };
+            _model.EPGDeviceManager.UpdateEPGCallback = _model.RefreshEPGCallback;
 
             // top bar → view and model
             TopToolControl top = _view.TopToolControl;
@@ -248,7 +269,25 @@ namespace Obrinix.Presentation.GuidePlugin
             _model.GetCallBackDoSearchData = exploration.AddSearchResult;
             _model.GetCallBackDoSearchDataCompleted = exploration.EndSearch;
             exploration.ChangeGenerColor = SetClassificationColor;
+            exploration.EPGExplorationPlayProgram = PlayExplorationProgram;
             exploration.OnGuide = (keyWord, bct) => _view.GuidePluginSearch(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } });
+
+            // the search view's rows → reservation editor and detail, as Home's
+            exploration.OrderProgram = () => ScheduleCommon.CreateRecordingSchedule(null, exploration.CurrentFouse.EpgItem, null);
+            exploration.EPGSearchMouseDoubleClickDelegate = () => DetailInfoUtil.ShowEPGDetail(exploration.CurrentFouse.EpgItem, ScheduleCommon.GetTargetSchedule(exploration.CurrentFouse.EpgItem), PLUGINID.GUIDE);
+
+            // the recorders' reservations → the grid's reservation marks
+            ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.ScheduleUpdateEvent += (s, e) => Task.Factory.ExecuteOnUIContext(RefreshScheduleMarks, DispatcherPriority.Background);
+        }
+
+        /// <summary>Marks the programmes reserved on a connected recorder that keeps reservations.</summary>
+        private void RefreshScheduleMarks()
+        {
+            var dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+            _model.EPGDeviceManager.RecordingScheduleList = dm.AllDeviceCollection
+                .Where(ds => ds.Properties.IsScheduleSupport && dm.IsConnected(ds) && ds.RecordingScheduleService != null)
+                .SelectMany(ds => ds.RecordingScheduleService.Items).ToList();
+            _view.RefreshScheduleDateByAll(_model.EPGDeviceManager.RecordingScheduleList, _dataSourceListForChannel, _dataSourceListForWeek);
         }
 
         /// <summary>The channel lists are in: the top bar offers them, the grid gets its columns.</summary>
@@ -273,7 +312,7 @@ namespace Obrinix.Presentation.GuidePlugin
         {
             BuildDataSource();
             _view.BEPGDataLoaded = true;
-            _view.RefreshScheduleDateByAll(_model.EPGDeviceManager.RecordingScheduleList, _dataSourceListForChannel, _dataSourceListForWeek);
+            RefreshScheduleMarks();
             ShowCurrentDataSource();
         }
 
@@ -391,6 +430,23 @@ namespace Obrinix.Presentation.GuidePlugin
             if (uiItem != null)
             {
                 uiItem.IsShowClassificationColor = true;
+            }
+        }
+
+        /// <summary>
+        /// The search list's play button: the focused programme's channel plays in the TV panel, as
+        /// Home plays a channel.
+        /// </summary>
+        private void PlayExplorationProgram()
+        {
+            EPGSearchItem focus = _view.EPGExplorationControl.RightFocus;
+            var channels = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetAllChannelItem(GuideChannelMode.AllService);
+            List<ChannelItem> list;
+            ChannelItem chItem = (focus == null || focus.EpgItem == null || channels == null || !channels.TryGetValue(focus.EpgItem.BroadcastingType, out list)) ? null
+                : list.FindMatched(c => c.channel != null && c.channel.serviceId == focus.EpgItem.ServiceId);
+            if (chItem != null && _uiPluginMgr != null)
+            {
+                _uiPluginMgr.SendMessageSync(PLUGINID.OBRINIX_PLUGIN_TVPLAY, new object[] { chItem, GuideChannelMode.AllService }, EVENTID.EVENTID_playtv, PLUGINID.GUIDE);
             }
         }
 

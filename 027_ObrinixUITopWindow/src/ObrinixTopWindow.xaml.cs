@@ -12,8 +12,8 @@ namespace Obrinix.UITopWindow
 {
     /// <summary>
     /// The program's main window: shows the plugins' panels one at a time, switched by the plugin
-    /// manager, and holds the TV and video control bars, which the plugin manager drives as its
-    /// player (IPlayController).
+    /// manager from the title bar's navigation (ObrinixTopWindow.Navigation.cs), and holds the TV
+    /// and video control bars, which the plugin manager drives as its player (IPlayController).
     /// </summary>
     public partial class ObrinixTopWindow : Window, IPlayController
     {
@@ -53,9 +53,12 @@ namespace Obrinix.UITopWindow
             }
 
             _pluginMgr.OnSwitchPluginEvent += ShowPanel;
+            InitializePlayer();
             _pluginMgr.SetControllerValue(this);
+            InitializeNavigation();
 
-            ShowPanel(_pluginMgr.GetStartUpPluginID());
+            // The start panel is entered as the navigation enters a panel (Home loads its devices).
+            _pluginMgr.SendMessageSync(_pluginMgr.GetStartUpPluginID(), null, EVENTID.EVENTID_switchplugin);
         }
 
         /// <summary>
@@ -82,7 +85,8 @@ namespace Obrinix.UITopWindow
 
         /// <summary>
         /// Commands from the plugin manager to the player: TV_START_CMD shows the TV bar while the
-        /// TV panel is shown, TV_END_CMD hides the bars, TV_NOP does nothing.
+        /// TV panel is shown, TV_END_CMD hides the bars, TV_NOP does nothing; the play requests are
+        /// handled in ObrinixTopWindow.Player.cs.
         /// </summary>
         public VNTERRORCODE SentPlayerCommandFromMgr(EVENTID eventId, ref object[] outVar)
         {
@@ -98,12 +102,12 @@ namespace Obrinix.UITopWindow
                 case EVENTID.TV_NOP:
                     return VNTERRORCODE.DEFVNTERR_OK;
                 default:
-                    return VNTERRORCODE.DEFVNTERR_E_FAIL;
+                    return SentPlayCommand(eventId, ref outVar);
             }
         }
 
         /// <summary>
-        /// The window buttons of the control bar (and F11, double click on the picture).
+        /// The window buttons of the title bar and of the control bar (and F11, double click on the picture).
         /// </summary>
         private void OnWindowStateButtonClick(enWindowStateControlButtonName button)
         {
@@ -122,6 +126,9 @@ namespace Obrinix.UITopWindow
                     break;
                 case enWindowStateControlButtonName.CloseButton:
                     Close();
+                    break;
+                case enWindowStateControlButtonName.MiniModeButton:
+                    SetMiniMode(!OBRINIXUtil.IsMiniMode);
                     break;
             }
         }
@@ -143,6 +150,7 @@ namespace Obrinix.UITopWindow
                 WindowState = _stateBeforeFullScreen;
             }
             _isFullScreen = fullScreen;
+            SetWindowButtonsNormalState(!fullScreen);
         }
 
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -151,6 +159,10 @@ namespace Obrinix.UITopWindow
             {
                 OnWindowStateButtonClick(enWindowStateControlButtonName.F11Key);
                 e.Handled = true;
+            }
+            else
+            {
+                NaviKeyDown(e);
             }
         }
 

@@ -10,6 +10,7 @@ using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.InitializeSettingPlugin;
 using Obrinix.Stubs.Recorder;
 using Obrinix.Tests.ComDef;
+using Obrinix.Tests.Start;
 using Xunit;
 
 namespace Obrinix.Tests.InitializeSetting
@@ -59,12 +60,15 @@ namespace Obrinix.Tests.InitializeSetting
                 model.DeviceDmpAutoRegisterStatus();
                 Wait(autoRegister, "auto-register status");
 
-                // A recorder that is not set up yet sends the wizard on to its name, area and scan panels.
+                // Registered: the start answers the wizard's InitInfoGet from the recorder, and the
+                // recorder says whether it was set up before: one not set up yet sends the wizard on
+                // to its name, area and scan panels.
+                Assert.Equal(StartInfoCheckError.NONE, StartInfoAnswerTests.Answer());
                 bool? setUp = null;
                 var asked = new ManualResetEventSlim();
                 model.DeviceIsFinishSetup += (s, e) => { setUp = e.Data; asked.Set(); };
                 model.IsDeviceFinishSetup();
-                Wait(asked, "setup flag");
+                Wait(asked, "finish-setup check");
                 Assert.False(setUp);
 
                 // Name panel.
