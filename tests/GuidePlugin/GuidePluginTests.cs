@@ -19,6 +19,7 @@ namespace Obrinix.Tests.GuidePlugin
         public GuidePluginTests()
         {
             TestFolders.Use();
+            AppSettingMgr.GetInstance();
             UIPosts.RunAtOnce();
         }
 
