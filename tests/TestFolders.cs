@@ -17,11 +17,6 @@ namespace Obrinix.Tests
             ApplicationInformation.DataDirectoryPathForTemporary = Path.Combine(root, "Data", "Temp");
             ApplicationInformation.LogDirectory = Path.Combine(root, "Log");
             Directory.CreateDirectory(ApplicationInformation.DataDirectoryPath);
-            // The plugin loader builds the program's folder with Windows separators; here it is the
-            // same folder (the test output, beside the plugins), set before any test creates the
-            // plugin manager.
-            typeof(Obrinix.Presentation.UIPluginManager.UIPluginInfo).GetField("_uiPluginFolderName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, Path.GetDirectoryName(typeof(TestFolders).Assembly.Location) + Path.DirectorySeparatorChar);
             return root;
         }
     }

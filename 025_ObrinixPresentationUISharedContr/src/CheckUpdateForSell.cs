@@ -36,7 +36,7 @@ namespace Obrinix.Presentation.UISharedControl
         const string KeyDownloadUrl = "DownloadUrl=";
         const string KeyLastModified = "Last-Modified=";
 
-        private string currentAppName = ((string)GetString.GetResourceFromResourceDictionary("APP_NAME"));
+        private string currentAppName { get { return (string)GetString.GetResourceFromResourceDictionary("APP_NAME"); } }
 
         /// <summary>
         /// Compare Remote Version and Local Version:

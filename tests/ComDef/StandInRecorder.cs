@@ -26,13 +26,6 @@ namespace Obrinix.Tests.ComDef
         /// </summary>
         public static DeviceService Find(RecorderServer server)
         {
-            // CacheAgent keeps the cache folder of the data folder it saw first (a static); point it
-            // at this test's data folder, or a guide version cached by an earlier test would keep
-            // this device from fetching its guide into this test's new EPG database.
-            var cacheType = typeof(CacheAgent<EpgVersionInfoData>);
-            var directory = (string)cacheType.GetField("CacheDirectory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).GetValue(null);
-            cacheType.GetField("directoryBase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, ApplicationInformation.DataDirectoryPath + @"\" + directory);
             var finder = new DeviceFinderService(DataFactoryGetter.Instance.CreateNvrDeviceFinder());
             return Search(report => finder.Updated += (s, e) => report(e.Data), () => finder.UpdateAsync(), finder.CancelUpdateAsync);
         }
@@ -64,17 +57,16 @@ namespace Obrinix.Tests.ComDef
         }
 
         /// <summary>
-        /// The stand-in recorder registered, as the start does, in a new device manager that the
-        /// program's factory hands out from then on, and made the main device. The factory keeps
-        /// one manager for the process, which would find an earlier test's recorder by id.
+        /// The stand-in recorder registered, as the start does, in the program's device manager
+        /// (the factory's one manager for the process), and made the main device. The manager
+        /// keeps the first service of this device that it was handed; that one is returned.
         /// </summary>
         public static DeviceService Register(RecorderServer server)
         {
-            var recorder = Find(server);
-            var manager = new DeviceManager();
-            typeof(ObrinixPCommonFactory).GetField("_devicemanager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(ObrinixPCommonFactory.GetPCommonFactoryInstance(), manager);
-            manager.SetDevicesOnStartup(null, new List<DeviceService> { recorder });
+            var found = Find(server);
+            var manager = (DeviceManager)ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+            manager.SetDevicesOnStartup(null, new List<DeviceService> { found });
+            var recorder = manager.GetDeviceServiceFromAllDeviceByID(found.Properties.Id);
             manager.SetMainDevice(recorder, false, false);
             return recorder;
         }

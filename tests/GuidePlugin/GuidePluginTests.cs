@@ -97,13 +97,27 @@ namespace Obrinix.Tests.GuidePlugin
                 Thread.Sleep(TimeSpan.FromSeconds(3));
                 Assert.True(Programmes(ds, 101).ContainsKey("Travel Japan"), "a programme still on air was cleared");
 
-                transport.ClearOldData(end.AddMinutes(1));
-                var deadline = DateTime.Now.AddSeconds(15);
-                while (Programmes(ds, 101).ContainsKey("Travel Japan") && DateTime.Now < deadline)
+                try
                 {
-                    Thread.Sleep(500);
+                    transport.ClearOldData(end.AddMinutes(1));
+                    var deadline = DateTime.Now.AddSeconds(15);
+                    while (Programmes(ds, 101).ContainsKey("Travel Japan") && DateTime.Now < deadline)
+                    {
+                        Thread.Sleep(500);
+                    }
+                    Assert.False(Programmes(ds, 101).ContainsKey("Travel Japan"), "an ended programme was kept");
                 }
-                Assert.False(Programmes(ds, 101).ContainsKey("Travel Japan"), "an ended programme was kept");
+                finally
+                {
+                    // The device's guide database and kept guide version last the run (the cache
+                    // folder is fixed at its first use), and the programme cleared here is still on
+                    // the recorder's guide: with no kept version, as at the first start, the whole
+                    // guide is fetched again.
+                    stored.Reset();
+                    ds.EpgService.ResetEPGVersion();
+                    ds.EpgService.UpdateAsync();
+                    stored.Wait(TimeSpan.FromSeconds(30));
+                }
             }
         }
 

@@ -37,11 +37,6 @@ namespace Obrinix.Tests.Moves
             // The settings manager brings up the business and data layers once per process.
             AppSettingMgr.GetInstance();
             UIPosts.RunAtOnce();
-            // The title cache keeps the data folder it saw first (a static); point it at this
-            // test's, or titles cached from an earlier test's seed come back first.
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static;
-            var cacheType = typeof(CacheAgent<Record>);
-            cacheType.GetField("directoryBase", flags).SetValue(null, ApplicationInformation.DataDirectoryPath + @"\" + (string)cacheType.GetField("CacheDirectory", flags).GetValue(null));
         }
 
         /// <summary>The stand-in's seed with fields of titles changed ("id:field:value"); one title per line.</summary>

@@ -33,12 +33,7 @@ namespace Obrinix.Tests.Schedule
         /// </summary>
         static DeviceService MainRecorder(RecorderServer server)
         {
-            var recorder = StandInRecorder.Find(server);
-            var dm = (DeviceManager)ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
-            dm.SetDevicesOnStartup(null, new List<DeviceService> { recorder });
-            // The factory's manager lives for the whole run; it keeps the first service of this device.
-            var ds = dm.GetDeviceServiceFromAllDeviceByID(recorder.Properties.Id);
-            dm.SetMainDevice(ds, false, false);
+            var ds = StandInRecorder.Register(server);
             var loaded = new ManualResetEventSlim();
             EventHandler<AsyncEventWithNoDataArgs> onLoaded = (s, e) => loaded.Set();
             ds.RecordingScheduleService.Completed += onLoaded;

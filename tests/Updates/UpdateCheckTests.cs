@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Threading;
 using Obrinix.Business;
 using Obrinix.Common;
@@ -14,19 +12,23 @@ namespace Obrinix.Tests.Updates
 {
     public class UpdateCheckTests
     {
-        // The checks keep their cache under the fixed Windows path C:\OBRINIXApp\Data, which on
-        // Linux is a file of that name in the working folder; each test runs in a folder of its own.
+        // The checks keep their cache under the fixed Windows path C:\OBRINIXApp\Data (the data
+        // folder of a run), which the test run maps (MONO_IOMAP) to this folder under the working
+        // folder; each test runs in a folder of its own, holding that folder.
+        static string Folder { get { return Path.Combine(Environment.CurrentDirectory, "C:", "OBRINIXApp", "Data"); } }
+
         static void InFolder(Action test)
         {
             string old = Environment.CurrentDirectory;
             Environment.CurrentDirectory = TestFolders.Use();
+            Directory.CreateDirectory(Folder);
             try { test(); }
             finally { Environment.CurrentDirectory = old; }
         }
 
         static string Cache(string name)
         {
-            string path = @"C:\OBRINIXApp\Data\" + name;
+            string path = Path.Combine(Folder, name);
             return File.Exists(path) ? File.ReadAllText(path) : null;
         }
 
@@ -36,62 +38,54 @@ namespace Obrinix.Tests.Updates
             InFolder(() =>
             {
                 string url = UpdateServer.BaseUrl + "/app/setup.exe";
-                // The constructor looks the program's name up through 015's GetString, whose WPF
-                // ResourceDictionary fields do not load under Mono; the startup check does not use it.
-                var check = (CheckUpdateForSell)FormatterServices.GetUninitializedObject(typeof(CheckUpdateForSell));
                 string found;
                 using (var server = UpdateServer.Start())
                 {
                     server.SetAppUpdate("99.0.0.0", url);
-                    Assert.True(check.StartupCheckUpdate(out found));
+                    Assert.True(CheckUpdateForSell.AppStartupCheckUpdate(out found));
                     Assert.Equal(url, found);
                     string cache = Cache("updateinfo.dat");
                     Assert.Contains("LatestVersion=99.0.0.0\r\nDownloadUrl=" + url + "\r\n", cache);
                     // Unchanged on the server (304): the cache file stays as it is.
-                    Assert.True(check.StartupCheckUpdate(out found));
+                    Assert.True(CheckUpdateForSell.AppStartupCheckUpdate(out found));
                     Assert.Equal(cache, Cache("updateinfo.dat"));
                 }
                 // Without the server the kept information still tells of the update.
-                Assert.True(check.StartupCheckUpdate(out found));
+                Assert.True(CheckUpdateForSell.AppStartupCheckUpdate(out found));
                 Assert.Equal(url, found);
             });
+        }
+
+        /// <summary>The kept notice's text and the date that follows it.</summary>
+        static Tuple<string, DateTime> KeptNotice()
+        {
+            string[] kept = Cache("information.dat").Split(new[] { "Last-Modified=" }, StringSplitOptions.None);
+            return Tuple.Create(kept[0], DateTime.Parse(kept[1]).ToUniversalTime());
         }
 
         [Fact]
         public void NoticeCheck_KeepsTheNotice_AndABlankNewerNoticeOnlyRefreshesTheDate()
         {
-            // Check() itself does not compile under Mono (its dialog branch names WPF's Application),
-            // so the test takes its steps as Check takes them: local file, server, save.
-            var check = new CheckNotification();
-            Func<string, object[], object> step = (name, args) => typeof(CheckNotification)
-                .GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(check, args);
-            Func<object, string, object> field = (info, name) => info.GetType().GetField(name).GetValue(info);
             InFolder(() =>
             {
                 using (var server = UpdateServer.Start())
                 {
                     server.SetNotice("Maintenance tonight\nfrom 2:00");
-                    var local = step("getInformationFromLocalFile", new object[0]);
-                    var fromServer = step("getInformationFromServer", new object[] { field(local, "LastModified") });
-                    Assert.Equal(server.LastModified("/NOCTURN/information.dat").Value, ((DateTime)field(fromServer, "LastModified")).ToUniversalTime());
-                    step("saveNotificationInfo", new[] { fromServer, local });
-                    Assert.StartsWith("Maintenance tonight\r\nfrom 2:00\r\nLast-Modified=", Cache("information.dat"));
+                    // A new notice is kept, then shown over the program's window; with no
+                    // application running (none can under Mono) showing it throws.
+                    Assert.ThrowsAny<Exception>(() => CheckNotification.Check());
+                    Assert.Equal(Tuple.Create("Maintenance tonight\r\nfrom 2:00\r\n", server.LastModified("/NOCTURN/information.dat").Value), KeptNotice());
+                    string kept = Cache("information.dat");
 
-                    // Unchanged on the server (304): the server step keeps the local date and no text.
-                    local = step("getInformationFromLocalFile", new object[0]);
-                    Assert.Equal("Maintenance tonight\r\nfrom 2:00\r\n", field(local, "InformationText"));
-                    fromServer = step("getInformationFromServer", new object[] { field(local, "LastModified") });
-                    Assert.Equal(field(local, "LastModified"), field(fromServer, "LastModified"));
-                    Assert.Null(field(fromServer, "InformationText"));
+                    // Unchanged on the server (304): nothing is shown and the kept file stays.
+                    CheckNotification.Check();
+                    Assert.Equal(kept, Cache("information.dat"));
 
-                    // A newer blank notice keeps the old text under the new date.
+                    // A newer blank notice keeps the old text under the new date, and shows nothing.
                     server.SetNotice("");
-                    fromServer = step("getInformationFromServer", new object[] { field(local, "LastModified") });
-                    Assert.NotEqual(field(local, "LastModified"), field(fromServer, "LastModified"));
-                    step("saveNotificationInfo", new[] { fromServer, local });
-                    local = step("getInformationFromLocalFile", new object[0]);
-                    Assert.Equal("Maintenance tonight\r\nfrom 2:00\r\n", field(local, "InformationText"));
-                    Assert.Equal(field(fromServer, "LastModified"), field(local, "LastModified"));
+                    CheckNotification.Check();
+                    Assert.Equal(Tuple.Create("Maintenance tonight\r\nfrom 2:00\r\n", server.LastModified("/NOCTURN/information.dat").Value), KeptNotice());
+                    Assert.NotEqual(kept, Cache("information.dat"));
                 }
             });
         }

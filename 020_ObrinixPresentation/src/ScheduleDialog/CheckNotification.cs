@@ -67,13 +67,13 @@ namespace Obrinix.Presentation.ScheduleDialog
                 Dispatcher uiDispatcher = System.Windows.Application.Current.Dispatcher;
                 // Invoke runs the dialog on the UI thread and blocks the calling thread until the
                 // dialog closes.
-                uiDispatcher.Invoke(() =>
+                uiDispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
                 {
                     NotificationDialog dialog = new NotificationDialog(serverInfo.InformationText);
                     dialog.Owner = System.Windows.Application.Current.MainWindow;
                     dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     dialog.ShowDialog();
-                });
+                }));
             }
         }
 
