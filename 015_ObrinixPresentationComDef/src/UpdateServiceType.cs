@@ -136,6 +136,7 @@ namespace Obrinix.Presentation.ComDef
         RECSTARTED = 16,
         TunerStatus = 17,
         TuningLockStatus = 18,
-        V_REC_ID = 19,
+        // The id of the reservation recording now, which the box status reports as the current timer.
+        V_REC_ID = Property_TvTimerInfoNowID_String,
     }
 }

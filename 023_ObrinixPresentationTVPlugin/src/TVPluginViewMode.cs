@@ -101,7 +101,9 @@ namespace Obrinix.Presentation.TVPlugin
                     logger.Info("TVPluginViewMode.cs Function SystemEvents_PowerModeChanged e.mode is PowerModes.Resum");
                     logger.Info("TVPluginViewMode.cs Function SystemEvents_PowerModeChanged begin to createplayservice");
                     // Requires ShowPluginUI and SetUIPluginMgr to have run, since
-                    // CreatePlayService uses the view and the manager without null checks.
+                    // CreatePlayService uses the view and the manager without null checks. The old
+                    // panel goes first, as on a rebuild, so only the new one stands in the grid.
+                    _TVPluginView.ClearPlayPanel();
                     CreatePlayService();
                     _bLogoff = true;
                     break;

@@ -1,6 +1,6 @@
 // Stand-in for the vendor device SDK (Pixela.DMx), which can't be had: the video player. The player is a
-// device (decoder and renderer); the stand-in holds the state it is given and plays nothing, so it raises
-// no playback events.
+// device (decoder and renderer); the stand-in holds the state it is given and plays nothing; as a device
+// does, it reports through the SDK's event handler that it buffers when a play starts.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -88,7 +88,7 @@ namespace Pixela.DMx
         {
             this.EventHandler = eventHandler;
             this.Parameter = parameter;
-            this.deviceControl = new DeviceControl();
+            this.deviceControl = new DeviceControl(eventHandler);
         }
 
         internal EventHandler<DtvEventArgs> EventHandler { get; private set; }
@@ -135,7 +135,13 @@ namespace Pixela.DMx
     internal sealed class DeviceControl : IDeviceControl
     {
         private readonly Dictionary<uint, object> devices = new Dictionary<uint, object>();
+        private readonly EventHandler<DtvEventArgs> eventHandler;
         private uint lastId;
+
+        public DeviceControl(EventHandler<DtvEventArgs> eventHandler)
+        {
+            this.eventHandler = eventHandler;
+        }
 
         private uint Add(object device)
         {
@@ -148,8 +154,9 @@ namespace Pixela.DMx
 
         public void CreatePreviewDevice(out uint deviceId, OutputParameter outputParameter, uint bandwidthNotifyInterval, out IOutputControl outputControl, out IContentPlayControl contentPlayControl)
         {
-            var player = new PreviewDevice(outputParameter);
+            var player = new PreviewDevice(outputParameter, this.eventHandler);
             deviceId = this.Add(player);
+            player.Id = deviceId;
             outputControl = player;
             contentPlayControl = player;
         }
@@ -228,14 +235,17 @@ namespace Pixela.DMx
         private int overScan;
         private Type.DualMono dualMono = Type.DualMono.Higher;
         private DxvaMode dxvaMode;
+        private readonly EventHandler<DtvEventArgs> eventHandler;
 
-        public PreviewDevice(OutputParameter parameter)
+        public PreviewDevice(OutputParameter parameter, EventHandler<DtvEventArgs> eventHandler)
         {
+            this.eventHandler = eventHandler;
             this.audio.Volume = parameter.Volume;
             this.audio.IsMute = parameter.IsMute;
             this.dxvaMode = parameter.DxvaMode;
         }
 
+        public uint Id { get; set; }
         public TimeSpan Duration { get; private set; }
         public int PlayRate { get; private set; }
         public int StepRate { get; private set; }
@@ -254,6 +264,8 @@ namespace Pixela.DMx
                 this.Duration = res != null && res.Duration.HasValue ? res.Duration.Value : TimeSpan.Zero;
                 this.PlayRate = 10;
             }
+            // The device buffers the stream as it starts to play, and says so from its own thread.
+            ThreadPool.QueueUserWorkItem(_ => this.eventHandler?.Invoke(this, new DtvEventArgs(DtvEvent.Buffering, this.Id)));
         }
 
         public void StopPreview()
