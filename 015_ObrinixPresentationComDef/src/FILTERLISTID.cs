@@ -7,7 +7,6 @@ namespace Obrinix.Presentation.ComDef
     {
         Action,
         BD,
-        Channel,
         ColIndex_AlERT_WARNING,
         ColIndex_CANCEL,
         ColIndex_CONDITION_ID,
@@ -29,8 +28,6 @@ namespace Obrinix.Presentation.ComDef
         DATEFILTER,
         DEVICEALL,
         DVD,
-        Error_StartTime,
-        Error_Title,
         FILTERLISTID_RECORDFILE_ID,
         GARGAIN,
         GROUP_BD,
@@ -58,14 +55,9 @@ namespace Obrinix.Presentation.ComDef
         OBRINIX_TITLE_RECORDED_FILTER,
         Priority,
         RECENTLYRECORDED2,
-        RecordEndTime,
-        RecordStartTime,
         RegistDateTime,
         RegistOrgDate,
-        SchedulingDetail,
-        StartTime,
         TIMESHIFTMANAGER,
-        Title,
         UPLOADOK,
         UpdateDateTime,
         UpdateOrgDate,
@@ -84,5 +76,15 @@ namespace Obrinix.Presentation.ComDef
         ColIndex_GENRE_THEATRE,
         ColIndex_GENRE_HOBBY,
         ColIndex_GENRE_WELFARE,
+        // The names the detail search (ScheduleDetailSearch) gives the lists' filters: every
+        // reservation, today's, tomorrow's, the failed recordings.
+        Title = ColIndex_VNTSTRING_ALLDEVICE,
+        Channel = ColIndex_VNTSTRING_RECENTMONTH_CANCELED,
+        StartTime = ColIndex_TODAY,
+        RecordEndTime = ColIndex_TOMORROW,
+        SchedulingDetail = ColIndex_RECENTMONTH_TODAY,
+        RecordStartTime = ColIndex_RECENTMONTH_TOMOROW,
+        Error_Title = ColIndex_CANCEL,
+        Error_StartTime = ColIndex_RECORDING_FAIL,
     }
 }

@@ -193,7 +193,8 @@ namespace Obrinix.Presentation.ComDef
 
     /// <summary>
     /// Each value is its own bit, so periods can be OR-ed together; All is a separate bit, not the
-    /// OR of the four others.
+    /// OR of the four others. The reservation lists' detail search names the detail search
+    /// dialog's four slots Goldentime, Primetime, Nighttime and Midnight, and its "no slot" None.
     /// </summary>
     public enum TimePeriod
     {
@@ -210,18 +211,18 @@ namespace Obrinix.Presentation.ComDef
         ALLALL = All,
         AllDay = All,
         AnySection = 0x0020,
-        Goldentime = 0x0040,
+        Goldentime = Morning,
         Kache = 0x0080,
         LatelyTime = 0x0100,
         MONTH = 0x0200,
-        Midnight = 0x0400,
+        Midnight = DarkNight,
         NightTime = 0x0800,
         NightTimeToRace = 0x1000,
-        Nighttime = NightTime,
-        None = 0,
+        Nighttime = Night,
+        None = All,
         OneWeek = 0x2000,
         PeriodAll = All,
-        Primetime = 0x4000,
+        Primetime = Afternoon,
         Race = 0x8000,
         ThreeDays = 0x10000,
         TimeZone_12_18 = 0x20000,

@@ -17,11 +17,16 @@ namespace Obrinix.Presentation.ComDef
         /// Whether keyword is found in the domains. SplitWordasSpace (and Or) cut the keyword at
         /// spaces; NoSplit keeps it whole. Or, and the Or search mode, need any one key;
         /// And_EverySplitKeyAppearInAllDomains needs every key in every domain; every other mode
-        /// needs every key in at least one domain. An empty keyword matches nothing.
+        /// needs every key in at least one domain. An empty keyword (a list's search box before a
+        /// search, a detail search with no key) keeps every record.
         /// </summary>
         public static bool Search(SearchKeyWordSplitMode splitMode, SearchMode mode, string keyword, params KeyValuePair<SearchDomainType, string>[] domains)
         {
-            if (string.IsNullOrWhiteSpace(keyword) || domains == null || domains.Length == 0)
+            if (string.IsNullOrWhiteSpace(keyword))
+            {
+                return true;
+            }
+            if (domains == null || domains.Length == 0)
             {
                 return false;
             }

@@ -91,8 +91,8 @@ namespace Obrinix.Presentation.SchedulePlugin
                             else
                             {
                                 // A cancelled login is reported as an empty response without
-                                // error, so the entry is dropped and the batch goes on to the next
-                                // one.
+                                // error, which names no deleted id (the entry stays on the list),
+                                // and the batch goes on to the next one.
                                 e = new AsyncEventWithDataArgs<RecNgListDeleteResponse>(new RecNgListDeleteResponse(), null, false);
                             }
                         }

@@ -78,11 +78,8 @@ namespace Obrinix.Presentation.SchedulePlugin
         /// <summary>Keyword of each list: key 0 the reservation list, key 1 the failed list.</summary>
         private Dictionary<int, string> _searchHistory = new Dictionary<int, string>();
 
-        private DetailSearchEventArgs _DetailSearchFilterValue;
-        public DetailSearchEventArgs DetailSearchFilterValue
-        {
-            get { return _DetailSearchFilterValue; }
-        }
+        /// <summary>The detail search of the list shown.</summary>
+        private readonly ScheduleDetailSearch _DetailSearch = new ScheduleDetailSearch();
 
         private int _selectIndex = 0;
         public int SelectIndex
@@ -133,7 +130,7 @@ namespace Obrinix.Presentation.SchedulePlugin
             // The genre filter (all genres, each large class, others) and the order filter.
             this.genreFilterList.Add(new GenreFilterItem(GetString.GetResourceFromResourceDictionary("D_SET_APP_01_18")));
             this.genreFilterList.AddRange(StringContentSortAndFILTERLISTIDConverter.GenreFilterStrings.Select(t => new GenreFilterItem(t)));
-            this.scheduleFilterList.AddRange(StringContentSortAndFILTERLISTIDConverter.ScheduleFilters.Keys.Select(t => new ScheduleFilterItem(t)));
+            this.scheduleFilterList.AddRange(StringContentSortAndFILTERLISTIDConverter.ScheduleFilters.Keys.Select(t => new ScheduleFilterItem(GetString.GetResourceFromResourceDictionary(t))));
             this.GenreFilterComBox.ItemsSource = this.genreFilterList;
             this.ScheduleFilterComBox.ItemsSource = this.scheduleFilterList;
             this.GenreFilterComBox.SelectedIndex = 0;

@@ -816,13 +816,15 @@ namespace Obrinix.Presentation.SchedulePlugin
 
         public void SchedulePluginDetailSearch(DetailSearchEventArgs e)
         {
-            _DetailSearchFilterValue = e;
+            _DetailSearch.DetailSearchFilterValue = e;
+            // The search applies to the list shown, under that list's filter.
+            _DetailSearch.FilterTargetPropertyName = (1 == SelectIndex) ? ErrorFilterTargetPropertyName : NormalFilterTargetPropertyName;
 
             //Get the data filter
             System.Windows.Data.ListCollectionView collectionView = null;
             
             //Register the filter
-            if (FILTERLISTID.ColIndex_RECORDING_FAIL == ErrorFilterTargetPropertyName || FILTERLISTID.ColIndex_CANCEL == ErrorFilterTargetPropertyName)
+            if (FILTERLISTID.ColIndex_RECORDING_FAIL == _DetailSearch.FilterTargetPropertyName || FILTERLISTID.ColIndex_CANCEL == _DetailSearch.FilterTargetPropertyName)
             {
                 collectionView = CollectionViewSource.GetDefaultView(this.ScheduleErrorListView.ItemsSource) as ListCollectionView;
             }
@@ -834,8 +836,8 @@ namespace Obrinix.Presentation.SchedulePlugin
             if (null != collectionView)
             {
                 // Adds the detail filter alongside any filter already on the view. The criteria
-                // are read from _DetailSearchFilterValue, which is set above.
-                collectionView.Filter += ShowOnlyDetailSearchBargainsFilter;
+                // are read from _DetailSearch, which is set above.
+                collectionView.Filter += _DetailSearch.ShowOnlyDetailSearchBargainsFilter;
             }
         }
     }

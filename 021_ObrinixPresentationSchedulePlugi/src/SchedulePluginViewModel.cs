@@ -147,14 +147,17 @@ namespace Obrinix.Presentation.SchedulePlugin
             _failRecordModel.DeleteFailRecord(list);
         }
 
-        /// <summary>A failed recording its recorder deleted leaves the list; a refusal is shown.</summary>
+        /// <summary>
+        /// A failed recording its recorder deleted (the answer names its id) leaves the list; a
+        /// refusal is shown. The empty answer for a cancelled set-top-box login names none.
+        /// </summary>
         private void FailRecordDeleted(object sender, AsyncEventWithDataArgs<KeyValuePair<FailRecord, AsyncEventWithDataArgs<RecNgListDeleteResponse>>> e)
         {
             FailRecord record = e.Data.Key;
             AsyncEventWithDataArgs<RecNgListDeleteResponse> answer = e.Data.Value;
             if (answer.Error == null && answer.Data.errorcode == 0)
             {
-                foreach (var row in FailRecordCollection.Where(t => t.FailRecord.id == record.id && t.FailRecord.DeviceId == record.DeviceId).ToList())
+                foreach (var row in FailRecordCollection.Where(t => t.FailRecord.id == answer.Data.id && t.FailRecord.DeviceId == record.DeviceId).ToList())
                 {
                     FailRecordCollection.Remove(row);
                 }

@@ -21,15 +21,15 @@ namespace Obrinix.Presentation.SchedulePlugin
         };
 
         /// <summary>
-        /// The order combo box's entries and the filter each applies (the list filter reads the
-        /// device's clock for the second).
+        /// The order combo box's entries (the keys of their texts) and the filter each applies (the
+        /// list filter reads the device's clock for the second).
         /// </summary>
         public static readonly Dictionary<string, FILTERLISTID> ScheduleFilters = new Dictionary<string, FILTERLISTID>()
         {
-            { "すべて", FILTERLISTID.ColIndex_VNTSTRING_ALLDEVICE },
-            { "今日", FILTERLISTID.ColIndex_TODAY },
-            { "明日", FILTERLISTID.ColIndex_RECENTMONTH_TOMOROW },
-            { "警告あり", FILTERLISTID.ColIndex_WARNING },
+            { "W_G_COMMON_FILTER_01", FILTERLISTID.ColIndex_VNTSTRING_ALLDEVICE },
+            { "M_SCHEDULELIST_FILTER_TODAY", FILTERLISTID.ColIndex_TODAY },
+            { "M_SCHEDULELIST_FILTER_TOMORROW", FILTERLISTID.ColIndex_RECENTMONTH_TOMOROW },
+            { "M_SCHEDULELIST_FILTER_WARNING", FILTERLISTID.ColIndex_WARNING },
         };
 
         /// <summary>The genre combo box's entries after "all genres": each large class, then others.</summary>
@@ -66,7 +66,6 @@ namespace Obrinix.Presentation.SchedulePlugin
         /// </summary>
         public static FILTERLISTID ConvertToFILTERLISTID(string filterString)
         {
-            FILTERLISTID id;
             if (string.IsNullOrEmpty(filterString))
             {
                 return FILTERLISTID.ColIndex_GENRE_NULL;
@@ -75,12 +74,12 @@ namespace Obrinix.Presentation.SchedulePlugin
             {
                 return FILTERLISTID.ColIndex_GENRE_OTHER;
             }
-            if (ScheduleFilters.TryGetValue(filterString, out id))
-            {
-                return id;
-            }
             int genre = Array.FindIndex(GenreFilterIds, t => ConvertToString(ConvertToContentSort(t)) == filterString);
-            return (genre < 0) ? FILTERLISTID.ColIndex_GENRE_NULL : GenreFilterIds[genre];
+            if (genre >= 0)
+            {
+                return GenreFilterIds[genre];
+            }
+            return ScheduleFilters.Where(t => GetString.GetResourceFromResourceDictionary(t.Key) == filterString).Select(t => t.Value).DefaultIfEmpty(FILTERLISTID.ColIndex_GENRE_NULL).First();
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
+using Obrinix.Data;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.GuidePlugin;
 using Obrinix.Presentation.GuidePlugin.GuidePluginUILogic;
@@ -23,12 +24,19 @@ namespace Obrinix.Tests.GuidePlugin
             UIPosts.RunAtOnce();
         }
 
-        /// <summary>The guide's search history is saved in the settings and read back by the next search view, in order.</summary>
+        /// <summary>
+        /// The guide's search history is saved in the settings and read back by the next search
+        /// view, in order; the settings store writes it to its database, where a new store (the
+        /// next start) reads it back through its serializer.
+        /// </summary>
         [Fact]
         public void TansakuSearchHistoryManager_ReadsBackTheSavedHistory()
         {
             new TansakuSearchHistoryManager().SaveSearchHistoryList(new List<string> { "Quiz Night", "News" });
             Assert.Equal(new[] { "Quiz Night", "News" }, new TansakuSearchHistoryManager().HistoryList);
+
+            var stored = new DataFactory().CreateSettingManager().Load(new List<Type> { typeof(GuideTansakuSearchHistroyInfo) })[typeof(GuideTansakuSearchHistroyInfo)] as GuideTansakuSearchHistroyInfo;
+            Assert.Equal(new[] { "Quiz Night", "News" }, stored.CurrInfoList);
         }
 
         /// <summary>A reservation picked in the guide reaches the recorder and its answer comes back.</summary>

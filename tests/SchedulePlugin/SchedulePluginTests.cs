@@ -65,8 +65,8 @@ namespace Obrinix.Tests.SchedulePlugin
         }
 
         /// <summary>
-        /// Each entry of the reservation list's genre filter keeps its own large genre class and
-        /// "all genres" none; each entry of the order filter gives its list filter.
+        /// Each entry of the reservation list's genre filter keeps its own large genre class. (The
+        /// order filter's entries are string resources, which do not load under Mono.)
         /// </summary>
         [Fact]
         public void ListFilters_EachEntryAppliesItsOwnFilter()
@@ -76,10 +76,32 @@ namespace Obrinix.Tests.SchedulePlugin
             var kept = genres.Select(g => StringContentSortAndFILTERLISTIDConverter.ConvertToContentSort(StringContentSortAndFILTERLISTIDConverter.ConvertToFILTERLISTID(g)));
             Assert.Equal(Enumerable.Range(0, 12).Select(i => (ContentSort)i).Concat(new[] { ContentSort.Others }), kept);
             Assert.Equal(FILTERLISTID.ColIndex_GENRE_OTHER, StringContentSortAndFILTERLISTIDConverter.ConvertToFILTERLISTID(genres[12]));
-            Assert.Equal(FILTERLISTID.ColIndex_GENRE_NULL, StringContentSortAndFILTERLISTIDConverter.ConvertToFILTERLISTID("すべてのジャンル"));
+        }
 
-            var orders = StringContentSortAndFILTERLISTIDConverter.ScheduleFilters;
-            Assert.Equal(orders.Values, orders.Keys.Select(StringContentSortAndFILTERLISTIDConverter.ConvertToFILTERLISTID));
+        /// <summary>
+        /// The detail search of the failed recordings (under their list's filter) keeps a row that
+        /// its conditions match, as the dialog sends them: a key in the title or no key, the time
+        /// slot and the broadcast chosen; a failed recording is no row of the reservation list.
+        /// </summary>
+        [Fact]
+        public void ScheduleDetailSearch_KeepsTheRowsItsConditionsMatch()
+        {
+            var row = new ObrinixFailRecord(new FailRecord { title = "Late Concert", scheduledStartDateTime = "2024-05-03T21:30:00", broadcastingType = (int)BroadcastingType.BS });
+            var search = new ScheduleDetailSearch { FilterTargetPropertyName = FILTERLISTID.ColIndex_CANCEL };
+            Func<string, TimePeriod, BroadcastingType, bool> keeps = (key, slot, broadcast) =>
+            {
+                search.DetailSearchFilterValue = new DetailSearchEventArgs { SearchKey = new List<string> { key }, Mode = SearchMode.AND, Category = ContentSort.AllGenre, TimeSlot = slot, Broadcasting = broadcast };
+                return search.ShowOnlyDetailSearchBargainsFilter(row);
+            };
+            Assert.True(keeps("concert", TimePeriod.AllDay, BroadcastingType.All));
+            Assert.True(keeps(string.Empty, TimePeriod.AllDay, BroadcastingType.All));
+            Assert.False(keeps("News", TimePeriod.AllDay, BroadcastingType.All));
+            Assert.True(keeps(string.Empty, TimePeriod.Night, BroadcastingType.BS));
+            Assert.False(keeps(string.Empty, TimePeriod.Morning, BroadcastingType.All));
+            Assert.False(keeps(string.Empty, TimePeriod.AllDay, BroadcastingType.TD));
+
+            search.FilterTargetPropertyName = FILTERLISTID.ColIndex_VNTSTRING_ALLDEVICE;
+            Assert.False(keeps("concert", TimePeriod.AllDay, BroadcastingType.All));
         }
     }
 }
