@@ -61,7 +61,7 @@ namespace Obrinix.Common
         PC_DMS = 2016,
         Pc = 2017,
         REC = 2018,
-        RecBox = 2019,
+        RecBox = Nvr,
         Recorder = 2020,
         Smartphone = 2021,
         Storage = 2022,
