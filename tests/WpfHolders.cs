@@ -38,6 +38,7 @@ namespace Obrinix.Tests
                 "Obrinix.Presentation.UISharedControl.CheckUpdateForSell, Obrinix.Presentation.UISharedControl",
                 "Obrinix.UIPluginManager.PluginManager, Obrinix",
                 "Obrinix.Presentation.AppSettingPlugin.AppSettingViewModel, Obrinix.Presentation.AppSettingPlugin",
+                "Obrinix.Presentation.AppSettingPlugin.AppSettingNicoNicoPlayerSheet, Obrinix.Presentation.AppSettingPlugin",
                 "Obrinix.Presentation.BDDVDMovePlugin.BDDVDMoveBoot, Obrinix.Presentation.BDDVDMovePlugin",
                 "Obrinix.Presentation.GuidePlugin.EPGDeviceManager, Obrinix.Presentation.GuidePlugin",
                 "Obrinix.Presentation.GuidePlugin.GuidePluginMode, Obrinix.Presentation.GuidePlugin",

@@ -1228,7 +1228,8 @@ namespace Obrinix.Data.Agent
                                 }
 
                             }
-
+                            // The loaded channel list goes to those waiting for it (the settings sheet).
+                            NicoUpdate();
                         }
                     });
                 }

@@ -142,6 +142,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
                     _control = panel;
 
+                    // The channel combo boxes list the comment service's channels.
+                    ViewMode.LoadNicoChannels();
                     PrepareData();
 
                     _control.DataContext = this;

@@ -84,6 +84,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     break;
 
                 case AppSettingCategoryID.AppSet_NicoNicoPlayer:
+                case AppSettingCategoryID.NicoNicoPlayerPlay:
 
                     UpdateNicoNicoPlayerState(valueChanged.Value);
                     break;
@@ -285,6 +286,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     break;
 
                 case AppSettingCategoryID.AppSet_NicoNicoChannel:
+                case AppSettingCategoryID.NicoNicoPlayerService:
+                case AppSettingCategoryID.NicoNicoChannelSetting:
                     UpdateChannelNicoNicoSetValue(valueChanged.Value);
          
                     LOG.Info("* AppSetting * ViewMode * UpdateValue NicoNicoChannel",this);
@@ -361,6 +364,24 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
                 case AppSettingCategoryID.AppSet_keyword_link:
                     UpdateKeyWordLink(valueChanged.Value);
+                    break;
+
+                // The My Search sheet's sort order, the recommended-recording sheet's popular
+                // programmes' sort order and the video sheet's opacity: saved, and raised for the
+                // panels, which read them back from the settings.
+                case AppSettingCategoryID.MySearchSortSetting:
+                    _asSavingValueList.Add(valueChanged.Value);
+                    _eventRaiseList.Add(AppSettingValueChanged.MySearchSortModeChanged);
+                    break;
+
+                case AppSettingCategoryID.APPMAIN_POPEPG_SORTMODE:
+                    _asSavingValueList.Add(valueChanged.Value);
+                    _eventRaiseList.Add(AppSettingValueChanged.PopEPGSortModeChanged);
+                    break;
+
+                case AppSettingCategoryID.OPACITYVALUE:
+                    _asSavingValueList.Add(valueChanged.Value);
+                    _eventRaiseList.Add(AppSettingValueChanged.OpacityChanged);
                     break;
 
                 default:
@@ -890,6 +911,23 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // most once for each subscription.
                 Obrinix.Business.BusinessFactoryGetter.Instance.NicoNico.Updated -= NicoNico_Update;
                 SetNicoChannelCollectionValue(e.Data);
+            }
+        }
+
+        /// <summary>
+        /// Fills the comment channels the NicoNico sheet's combo boxes list: those the comment
+        /// service has given; when it has given none yet, they are fetched and come through
+        /// NicoNico_Update.
+        /// </summary>
+        public void LoadNicoChannels()
+        {
+            Obrinix.Business.INicoNicoService nico = Obrinix.Business.BusinessFactoryGetter.Instance.NicoNico;
+            SetNicoChannelCollectionValue(nico.NicoChannelCollection);
+            if (!CheckNicoChannelExist() || 0 == nico.NicoChannelCollection.Count)
+            {
+                nico.Updated += NicoNico_Update;
+                nico.NicoChannelCollection = nico.NicoChannelCollection ?? new ObservableCollection<NicoChannel>();
+                nico.GetNicoChannels();
             }
         }
 

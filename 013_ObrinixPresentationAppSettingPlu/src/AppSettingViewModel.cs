@@ -142,8 +142,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
 
 
-        public ObservableCollection<string> NicoTDChannelCollection = new ObservableCollection<string>();
-        public ObservableCollection<string> NicoBSChannelCollection = new ObservableCollection<string>();
+        public ObservableCollection<string> NicoTDChannelCollection { get; } = new ObservableCollection<string>();
+        public ObservableCollection<string> NicoBSChannelCollection { get; } = new ObservableCollection<string>();
         #endregion
 
 
@@ -450,15 +450,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // request. A later apply will not prompt again unless view quality is sent again.
                 if (ShowRecordModeChangedDialog() == SettingMsgBoxResult.OK)
                 {
-                    //close app setting ui
-                    var appSet = _appSettingWnd as AppSettingWnd;
-                    if (appSet != null)
-                    {
-                        // Disabled before Close so a second OK or Apply cannot run while the
-                        // restart is starting.
-                        appSet.ApplyButton.IsEnabled = false; //prevent user to click ok or apply again.
-                        appSet.Close();
-                    }
+                    CloseAppSettingWnd();
                     // The restart is requested only after the settings window is closed. It also
                     // runs when the window is not an AppSettingWnd.
                     _asModel.RestartApp();
@@ -466,6 +458,23 @@ namespace Obrinix.Presentation.AppSettingPlugin
             }
 
             LOG.Info("* AppSetting * ViewMode * ApplySettings -> End ,save " + valueDict.Count.ToString() + "items.", this);
+        }
+
+        /// <summary>
+        /// Closes the settings window before a restart; a method of its own, so ApplySettings
+        /// compiles where the window's type does not load (Mono).
+        /// </summary>
+        private void CloseAppSettingWnd()
+        {
+            //close app setting ui
+            var appSet = _appSettingWnd as AppSettingWnd;
+            if (appSet != null)
+            {
+                // Disabled before Close so a second OK or Apply cannot run while the
+                // restart is starting.
+                appSet.ApplyButton.IsEnabled = false; //prevent user to click ok or apply again.
+                appSet.Close();
+            }
         }
 
         /// <summary>

@@ -835,7 +835,7 @@ namespace Obrinix.Presentation.HomePlugin
                 // MainWindow 透明度変更
                 case EVENTID.EVENTID_appOpacityChanged:
                     object enumValue = null;
-                    AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.EnumID, out enumValue);
+                    AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.OPACITYVALUE, out enumValue);
                     // The as cast is not null checked. A missing or wrong typed setting makes the
                     // next line throw.
                     AppOpacityValue appOpacityValue = enumValue as AppOpacityValue;
@@ -2119,17 +2119,20 @@ namespace Obrinix.Presentation.HomePlugin
         }
 
         /// <summary>
-        /// Gets the MySearch compare method.
+        /// Gets the MySearch compare method: also for the orders the My Search settings sheet
+        /// saves (date or name, each also reversed).
         /// </summary>
         /// <returns>The method of compare.</returns>
         private IComparer<EPGSearchItem> GetMySearchCompareMethod()
         {
             IComparer<EPGSearchItem> comparer = null;
-            ListSortDirection direction = ListSortDirection.Ascending;
+            ListSortDirection direction = (SortMode.ByDateTimeInvert == _mySearchSortMode || SortMode.ByWordInvert == _mySearchSortMode) ? ListSortDirection.Descending : ListSortDirection.Ascending;
 
             switch (_mySearchSortMode)
             {
                 case SortMode.RecordingTime:
+                case SortMode.ByDateTime:
+                case SortMode.ByDateTimeInvert:
                     comparer = new MySearchDateComparer(new MySearchChannelComparer(null, direction), direction);
                     break;
 
@@ -2138,6 +2141,8 @@ namespace Obrinix.Presentation.HomePlugin
                     break;
 
                 case SortMode.Name:
+                case SortMode.ByWord:
+                case SortMode.ByWordInvert:
                     comparer = new MySearchTitleComparer(new MySearchDateComparer(new MySearchChannelComparer(null, direction), direction), direction);
                     break;
 

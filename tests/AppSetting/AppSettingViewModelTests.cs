@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Presentation.AppSettingPlugin;
 using Obrinix.Presentation.ComDef;
+using Obrinix.Presentation.TVPlugin;
 using Obrinix.UIPluginManager;
 using Xunit;
 
@@ -46,6 +49,22 @@ namespace Obrinix.Tests.AppSetting
         }
 
         /// <summary>
+        /// A settings view model whose changes the settings plugin, given the plugin manager at
+        /// start, hands on to the receiver.
+        /// </summary>
+        static AppSettingViewModel HandedOnTo(Receiver receiver)
+        {
+            var mgr = (PluginManager)PluginManager.Instance;
+            mgr.SetControllerValue(receiver);
+            var plugin = new AppSettingPluginViewMode();
+            plugin.SetUIPluginMgr(mgr);
+            var viewModel = new AppSettingViewModel(null);
+            // As the settings window passes the view model's changes on (AppSettingWnd.SettingChanged).
+            viewModel.SettingValueChanged += plugin.HandOnSettingChanged;
+            return viewModel;
+        }
+
+        /// <summary>
         /// A change the settings dialog applies goes to all the panels, through the plugin manager
         /// the settings plugin was given at start, under the name the panels handle; the current
         /// programmes' change carries the broadcast kinds. A change no panel handles goes nowhere.
@@ -53,23 +72,88 @@ namespace Obrinix.Tests.AppSetting
         [Fact]
         public void SettingChanged_IsHandedOnToThePanels()
         {
-            var mgr = (PluginManager)PluginManager.Instance;
             var receiver = new Receiver();
-            mgr.SetControllerValue(receiver);
-            var plugin = new AppSettingPluginViewMode();
-            plugin.SetUIPluginMgr(mgr);
-            var viewModel = new AppSettingViewModel(null);
-            // As the settings window passes the view model's changes on (AppSettingWnd.SettingChanged).
-            viewModel.SettingValueChanged += plugin.HandOnSettingChanged;
+            var viewModel = HandedOnTo(receiver);
 
-            // What ApplySettings raises once it has saved these settings (it names the settings
-            // window, which does not load under Mono).
+            // What ApplySettings raises once it has saved these settings.
             viewModel.RaiseEvent(AppSettingValueChanged.CurrentEPG);
             viewModel.RaiseEvent(AppSettingValueChanged.SetMySearch);
 
             var received = Assert.Single(receiver.Received);
             Assert.Equal(EVENTID.EVENTID_appCurrentEPGChanged, received.Item1);
             Assert.Equal(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc.bctTbl, Assert.IsType<List<BroadcastingType>>(received.Item2[0]));
+        }
+
+        /// <summary>
+        /// The My Search sheet's sort order, the popular programmes' sort order and the opacity,
+        /// applied as their sheets apply them, are saved, reach the panels as the changes they
+        /// handle, and read back under the names Home reads them by on those changes; the My
+        /// Search sheet shows the saved order.
+        /// </summary>
+        [Fact]
+        public void SheetSortOrdersAndOpacity_AreSavedAndHandedOnToThePanels()
+        {
+            var receiver = new Receiver();
+            var viewModel = HandedOnTo(receiver);
+
+            viewModel.ApplySettings(null, new Dictionary<AppSettingCategoryID, object>
+            {
+                { AppSettingCategoryID.MySearchSortSetting, new AppMySearchSortMode { SortMode = SortMode.ByWordInvert } },
+                { AppSettingCategoryID.APPMAIN_POPEPG_SORTMODE, new AppPopEPGSortMode { SortMode = SortMode.SCORE } },
+                { AppSettingCategoryID.OPACITYVALUE, new AppOpacityValue { OpacityValue = 0.7 } },
+            });
+
+            Assert.Equal(new[] { EVENTID.EVENTID_appSetMySearchSortChanged, EVENTID.EVENTID_appPopEPGSortChanged, EVENTID.EVENTID_appOpacityChanged },
+                receiver.Received.Select(r => r.Item1).ToArray());
+            object value;
+            AppSettingMgr settings = AppSettingMgr.GetInstance();
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.MySearchSortKey, out value));
+            Assert.Equal(SortMode.ByWordInvert, ((AppMySearchSortMode)value).SortMode);
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.PopEPGSortKey, out value));
+            Assert.Equal(SortMode.SCORE, ((AppPopEPGSortMode)value).SortMode);
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.OPACITYVALUE, out value));
+            Assert.Equal(0.7, ((AppOpacityValue)value).OpacityValue);
+            Assert.Equal(SortMode.ByWordInvert, viewModel.GetAppMySearchSortMode());
+        }
+
+        /// <summary>
+        /// Comments turned on and a channel mapped to a comment channel in the NicoNico sheet are
+        /// saved by its OK/Apply, are what the TV plugin reads when that channel plays, and are
+        /// what the sheet shows when opened again.
+        /// </summary>
+        [Fact]
+        public void NicoNicoSheet_SavesWhatTheTVPluginReadsWhenTheChannelPlays()
+        {
+            var viewModel = new AppSettingViewModel(null);
+            var sheet = new AppSettingNicoNicoPlayerSheet { ViewMode = viewModel };
+            INicoNicoService nico = BusinessFactoryGetter.Instance.NicoNico;
+            try
+            {
+                // The "on" radio button, and what the channel row's combo box records when channel
+                // 011 takes the fourth entry (the panel is WPF).
+                sheet.AS_EnableNicoNicoPlayer = true;
+                var row = new DisplayChannel { ChannelDisplayNumber = "011" };
+                sheet.SheetModifiedValue[AppSettingCategoryID.NicoNicoPlayerService] = new AppNicoNicoChannelSetting
+                {
+                    NNC = new Dictionary<BroadcastingType, Dictionary<int, NicoNicoChannelNumber>>
+                    {
+                        { BroadcastingType.TerrestrialDigital, new Dictionary<int, NicoNicoChannelNumber> { { DisplayChannel.ToThreeDigitBranchNumber(row), (NicoNicoChannelNumber)viewModel.ComboBoxToNicoNicoChannelTable[3] } } },
+                    },
+                };
+                sheet.Save();
+
+                new TVPluginMode().SetNicoNico(new ChannelItem(new Channel { serviceId = 1024, channelNumber = 11, serviceName = "Standin One" }, BroadcastingType.TD));
+
+                Assert.True(nico.IsEnabled);
+                Assert.Equal((int)NicoNicoChannelNumber.日本テレビ, nico.AppNicoChannelNumber);
+                // Opened again, the sheet shows the saved mapping.
+                Assert.Equal(NicoNicoChannelNumber.日本テレビ, new AppSettingViewModel(null).GetNicoNicoChannelSettingValue()[BroadcastingType.TerrestrialDigital][DisplayChannel.ToThreeDigitBranchNumber(row)]);
+            }
+            finally
+            {
+                AppSettingMgr.GetInstance().SetNicoNicoPlayerState(false);
+                nico.IsEnabled = false;
+            }
         }
     }
 }
