@@ -31,13 +31,13 @@ namespace Obrinix.Presentation.ComDef
         ISSEARCHHISTORYNEEDDELETE = 19,   //搜索历史记录删除
         NICOCHANNELCOLLECTION = 20,       //niconico频道集合
         APPSET_MYSEARCH_NAME = 21,
-        APPSET_OPACITY = 22,
-        AppNicoNicoChannelSetting = 23,
-        AppOpacityValue = 24,
+        APPSET_OPACITY = OPACITYVALUE,
+        AppNicoNicoChannelSetting = NICONICOCHANNELSET,
+        AppOpacityValue = OPACITYVALUE,
         AppRemoteControlSetting = 25,
-        CurrentEPGOpacity = 26,
+        CurrentEPGOpacity = OPACITYVALUE,
         EnumID = 27,
-        EpgSortValue = 28,
+        EpgSortValue = POPEPGSORTMODE,
         ExceptOption = 29,
         FontSizeValue = 30,
         MainDevice = MAINDEVICE,
@@ -45,15 +45,15 @@ namespace Obrinix.Presentation.ComDef
         MyChannelSetting = 32,
         MySearch = MYSEARCH,
         MySearchItem = 33,
-        MySearchSortKey = 34,
-        MySearchSortValue = 35,
-        OpacityOption = 36,
+        MySearchSortKey = SORTMODE,
+        MySearchSortValue = SORTMODE,
+        OpacityOption = OPACITYVALUE,
         PopEPGExceptList = 37,
-        PopEPGSortKey = 38,
+        PopEPGSortKey = POPEPGSORTMODE,
         SETTING_MYSEARCH_CONDITION = 39,
         SP_1AS27001_MyChannelTable = 40,
         SP_2AS24001_prTvControlRemoconButton = 41,
-        SearchEPGOpacity = 42,
+        SearchEPGOpacity = OPACITYVALUE,
         SetMySearchTabItemName = 43,
     }
 
@@ -193,7 +193,8 @@ namespace Obrinix.Presentation.ComDef
 
     /// <summary>
     /// Each value is its own bit, so periods can be OR-ed together; All is a separate bit, not the
-    /// OR of the four others.
+    /// OR of the four others. The reservation lists' detail search names the detail search
+    /// dialog's four slots Goldentime, Primetime, Nighttime and Midnight, and its "no slot" None.
     /// </summary>
     public enum TimePeriod
     {
@@ -210,19 +211,19 @@ namespace Obrinix.Presentation.ComDef
         ALLALL = All,
         AllDay = All,
         AnySection = 0x0020,
-        Goldentime = 0x0040,
-        Kache = 0x0080,
+        Goldentime = Morning,
+        Kache = Afternoon,
         LatelyTime = 0x0100,
         MONTH = 0x0200,
-        Midnight = 0x0400,
-        NightTime = 0x0800,
-        NightTimeToRace = 0x1000,
-        Nighttime = NightTime,
-        None = 0,
+        Midnight = DarkNight,
+        NightTime = Night,
+        NightTimeToRace = DarkNight,
+        Nighttime = Night,
+        None = All,
         OneWeek = 0x2000,
         PeriodAll = All,
-        Primetime = 0x4000,
-        Race = 0x8000,
+        Primetime = Afternoon,
+        Race = Morning,
         ThreeDays = 0x10000,
         TimeZone_12_18 = 0x20000,
         TimeZone_18_24 = 0x40000,
