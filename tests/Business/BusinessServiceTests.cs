@@ -101,9 +101,14 @@ namespace Obrinix.Tests.Business
             using (var server = RecorderServer.Start())
             {
                 var channels = StandInRecorder.Find(server).ChannelService;
+                // The program updates the channels on the UI thread, so the replies it posts there
+                // run after the call that asked for them has returned (each channel agent notes its
+                // request only when the call returns).
+                var asked = new ManualResetEventSlim();
+                TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { asked.Wait(); method.DynamicInvoke(); return null; }, (priority, method) => { asked.Wait(); return method.DynamicInvoke(); });
                 channels.Initialize();
                 AsyncEventWithNoDataArgs result = null;
-                Await(set => channels.Completed += (s, e) => { result = e; set(); }, () => channels.UpdateAsync(true), "no channels");
+                Await(set => channels.Completed += (s, e) => { result = e; set(); }, () => { channels.UpdateAsync(true); asked.Set(); }, "no channels");
                 Assert.Null(result.Error);
                 Assert.Contains(channels.Channels(BroadcastingType.BS), c => c.serviceName == "Standin BS");
                 Assert.DoesNotContain(channels.Channels(BroadcastingType.BS), c => c.serviceName == "Standin One");
