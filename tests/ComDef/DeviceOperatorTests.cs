@@ -17,6 +17,8 @@ namespace Obrinix.Tests.ComDef
         public DeviceOperatorTests()
         {
             TestFolders.Use();
+            // The program's start creates the factories through AppSettingMgr first.
+            AppSettingMgr.GetInstance();
             UIPosts.RunAtOnce();
         }
 
