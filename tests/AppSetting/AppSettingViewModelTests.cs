@@ -155,5 +155,52 @@ namespace Obrinix.Tests.AppSetting
                 nico.IsEnabled = false;
             }
         }
+
+        /// <summary>
+        /// Values the general, view, search, TalleLix, interested-record and channel sheets file
+        /// under their own names, applied as those sheets apply them, are saved and read back where
+        /// the program reads them: the settings manager's getters, and the names the popular
+        /// programmes, the settings window and the channel sheet read them by. The My Search
+        /// names give the stored record and the conditions built from it.
+        /// </summary>
+        [Fact]
+        public void SheetValues_AreSavedWhereTheirReadersReadThem()
+        {
+            var viewModel = new AppSettingViewModel(null);
+            viewModel.ApplySettings(null, new Dictionary<AppSettingCategoryID, object>
+            {
+                { AppSettingCategoryID.AppFront, true },
+                { AppSettingCategoryID.AppRePlayValue, 1.5 },
+                { AppSettingCategoryID.KeyWordLink, false },
+                { AppSettingCategoryID.TalleLixAccount, "viewer" },
+                { AppSettingCategoryID.MiniWindowSizeLevel, new AppMiniWindowSizeLevel { MiniSize = MiniWindowSize.L_640_360 } },
+                { AppSettingCategoryID.INTERESTRECORDSETTING_EXCEPT, new AppSettingPopEPGExcept { ExceptString = new List<string> { "News" } } },
+                { AppSettingCategoryID.AS_22007_MyChannelList, new AppMyChannelSetting { myChannel = new Dictionary<BroadcastingType, List<int>> { { BroadcastingType.TD, new List<int> { 1024 } } } } },
+                { AppSettingCategoryID.AS_24001_RemocontrolAssignTerraFirst, new AppRemoteControlSetting { RC = new Dictionary<BroadcastingType, Dictionary<DigitalKey, int>> { { BroadcastingType.TD, new Dictionary<DigitalKey, int> { { DigitalKey.One, 1024 } } } } } },
+            });
+
+            AppSettingMgr settings = AppSettingMgr.GetInstance();
+            bool flag;
+            double replay;
+            string account;
+            Assert.True(settings.GetAppSettingViewIsFront(out flag) && flag);
+            Assert.True(settings.GetAppSettingReplayValue(out replay));
+            Assert.Equal(1.5, replay);
+            Assert.True(settings.GetKeyWordLink(out flag) && !flag);
+            Assert.True(settings.GetAppSettingTalleLixAccount(out account));
+            Assert.Equal("viewer", account);
+            Assert.Equal((int)MiniWindowSize.L_640_360, viewModel.GetMiniWindowSizeLevel());
+            object value;
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.ExceptOption, out value));
+            Assert.Equal(new[] { "News" }, ((AppSettingPopEPGExcept)value).ExceptString);
+            Assert.Equal(new[] { "News" }, viewModel.GetAppPopEPGExceptList().ExceptString);
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.SP_1AS27001_MyChannelTable, out value));
+            Assert.Equal(new[] { 1024 }, ((AppMyChannelSetting)value).myChannel[BroadcastingType.TD]);
+            Assert.Equal(1024, viewModel.GetRemoteControlSettingValue()[BroadcastingType.TD][DigitalKey.One]);
+            settings.GetSettingValue(SettingPropertyKey.MySearch, out value);
+            Assert.IsType<AppSetMySearchRecord>(value);
+            settings.GetSettingValue(SettingPropertyKey.SETTING_MYSEARCH_CONDITION, out value);
+            Assert.IsType<SettingMySearchValue>(value);
+        }
     }
 }
