@@ -99,7 +99,7 @@ namespace Obrinix.Presentation.UISharedControl
             return updateYes;
         }
 
-        private static bool isWebUrl(string url)
+        public static bool isWebUrl(string url)
         {
             Uri uri;
             return Uri.TryCreate(url, UriKind.Absolute, out uri) &&
@@ -390,7 +390,7 @@ namespace Obrinix.Presentation.UISharedControl
             return ret;
         }
 
-        private bool showUpdateConfirmMsgBox()
+        public bool showUpdateConfirmMsgBox()
         {
             bool ret = false;
 

@@ -92,15 +92,10 @@ namespace Obrinix.UITopWindow
         private static void RunStartupChecks(Window owner, bool checkVersion)
         {
             string url;
-            Uri uri;
-            if (checkVersion && CheckUpdateForSell.AppStartupCheckUpdate(out url) && Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Scheme.StartsWith(Uri.UriSchemeHttp))
+            if (checkVersion && CheckUpdateForSell.AppStartupCheckUpdate(out url) && CheckUpdateForSell.isWebUrl(url))
             {
                 bool download = false;
-                owner.Dispatcher.Invoke(new Action(() =>
-                {
-                    download = (NotificationMessageBox.MessageReturn.Yes == new NotificationMessageBox().ObrinixMessageDialog(
-                        string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_99_01_Sell"), "\r\n"), NotificationMessageBox.DialogType.ConfirmAppUpdate, owner));
-                }));
+                owner.Dispatcher.Invoke(new Action(() => download = new CheckUpdateForSell().showUpdateConfirmMsgBox()));
                 if (download)
                 {
                     Process.Start(url);
