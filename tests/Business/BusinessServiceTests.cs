@@ -101,14 +101,9 @@ namespace Obrinix.Tests.Business
             using (var server = RecorderServer.Start())
             {
                 var channels = StandInRecorder.Find(server).ChannelService;
-                // The program updates the channels on the UI thread, so the replies it posts there
-                // run after the call that asked for them has returned (each channel agent notes its
-                // request only when the call returns).
-                var asked = new ManualResetEventSlim();
-                TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { asked.Wait(); method.DynamicInvoke(); return null; }, (priority, method) => { asked.Wait(); return method.DynamicInvoke(); });
                 channels.Initialize();
                 AsyncEventWithNoDataArgs result = null;
-                Await(set => channels.Completed += (s, e) => { result = e; set(); }, () => { channels.UpdateAsync(true); asked.Set(); }, "no channels");
+                Await(set => channels.Completed += (s, e) => { result = e; set(); }, () => UIPosts.OnUIThread(() => channels.UpdateAsync(true)), "no channels");
                 Assert.Null(result.Error);
                 Assert.Contains(channels.Channels(BroadcastingType.BS), c => c.serviceName == "Standin BS");
                 Assert.DoesNotContain(channels.Channels(BroadcastingType.BS), c => c.serviceName == "Standin One");
@@ -122,7 +117,7 @@ namespace Obrinix.Tests.Business
             {
                 var epg = StandInRecorder.Find(server).EpgService;
                 AsyncEventWithNoDataArgs result = null;
-                Await(set => epg.Completed += (s, e) => { result = e; set(); }, () => epg.UpdateAsync(), "guide not fetched");
+                Await(set => epg.Completed += (s, e) => { result = e; set(); }, () => UIPosts.OnUIThread(() => epg.UpdateAsync()), "guide not fetched");
                 Assert.Null(result.Error);
 
                 var names = new List<string>();

@@ -28,7 +28,7 @@ namespace Obrinix.Tests.ComDef
                 var ds = StandInRecorder.Find(server);
                 var updated = new ManualResetEventSlim();
                 ds.EpgService.Completed += (s, e) => updated.Set();
-                ds.EpgService.UpdateAsync();
+                UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
                 Assert.True(updated.Wait(TimeSpan.FromSeconds(60)), "guide not fetched");
 
                 QueryLocalDataBase.SelectItem found = null;
@@ -57,7 +57,7 @@ namespace Obrinix.Tests.ComDef
                 var ds = StandInRecorder.Register(server);
                 var updated = new ManualResetEventSlim();
                 ds.EpgService.Completed += (s, e) => updated.Set();
-                ds.EpgService.UpdateAsync();
+                UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
                 Assert.True(updated.Wait(TimeSpan.FromSeconds(60)), "guide not fetched");
 
                 var atStart = new QueryLocalDataBaseEx();
@@ -65,8 +65,11 @@ namespace Obrinix.Tests.ComDef
                 var groups = new BlockingCollection<Dictionary<BroadcastingType, List<EPGItem>>>();
                 atStart.ExecutedQueryAllDataHandle += (s, e) => groups.Add((Dictionary<BroadcastingType, List<EPGItem>>)e.Data);
                 afterUpdate.ExecutedQueryAllDataHandle += (s, e) => groups.Add((Dictionary<BroadcastingType, List<EPGItem>>)e.Data);
-                atStart.ExcutedQueryALLData(DateTime.Today.AddDays(-1), 8, true);
-                afterUpdate.ExcutedQueryALLData(DateTime.Today.AddDays(-1), 8, true);
+                UIPosts.OnUIThread(() =>
+                {
+                    atStart.ExcutedQueryALLData(DateTime.Today.AddDays(-1), 8, true);
+                    afterUpdate.ExcutedQueryALLData(DateTime.Today.AddDays(-1), 8, true);
+                });
 
                 for (int i = 0; i < 2; i++)
                 {

@@ -53,7 +53,7 @@ namespace Obrinix.Tests.GuidePlugin
                 // The guide fetched earlier: the EPG database holds the recorder's guide.
                 var stored = new ManualResetEventSlim();
                 ds.EpgService.Completed += (s, e) => stored.Set();
-                ds.EpgService.UpdateAsync();
+                UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
                 Assert.True(stored.Wait(TimeSpan.FromSeconds(30)), "guide not stored");
 
                 var loaded = new ManualResetEventSlim();

@@ -92,7 +92,7 @@ namespace Obrinix.Tests.GuidePlugin
                 var ds = StandInRecorder.Find(server);
                 var stored = new ManualResetEventSlim();
                 ds.EpgService.Completed += (s, e) => stored.Set();
-                ds.EpgService.UpdateAsync();
+                UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
                 Assert.True(stored.Wait(TimeSpan.FromSeconds(30)), "guide not stored");
 
                 // "Travel Japan" (BS 101) is the recorder's one BS programme; the stand-in dates
@@ -123,7 +123,7 @@ namespace Obrinix.Tests.GuidePlugin
                     // guide is fetched again.
                     stored.Reset();
                     ds.EpgService.ResetEPGVersion();
-                    ds.EpgService.UpdateAsync();
+                    UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
                     stored.Wait(TimeSpan.FromSeconds(30));
                 }
             }
