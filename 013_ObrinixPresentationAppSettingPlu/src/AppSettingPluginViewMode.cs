@@ -150,6 +150,14 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 case AppSettingValueChanged.PopEPGSortModeChanged:
                     eventId = EVENTID.EVENTID_appPopEPGSortChanged;
                     break;
+                case AppSettingValueChanged.SetMySearch:
+                    eventId = EVENTID.EVENTID_seachconditionchanged;
+                    break;
+                // The genres and excluded words that Home's popular programmes are filtered by.
+                case AppSettingValueChanged.VideoContentSortValueChanged:
+                case AppSettingValueChanged.PopEPGExcept:
+                    eventId = EVENTID.EVENTID_typechanged;
+                    break;
                 default:
                     return;
             }

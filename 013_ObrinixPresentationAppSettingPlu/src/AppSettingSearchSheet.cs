@@ -195,7 +195,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
             // Defaults are the fourth scope (index 3) with keyword links on.
             currentSocpe = 3;
-            SheetModifiedValue.Add(AppSettingCategoryID.SearchScope, currentSocpe);
+            SheetModifiedValue.Add(AppSettingCategoryID.SearchScope, new AppSettingSearchScope { SearchScope = currentSocpe });
 
             FireValueModified(this, null);
         }

@@ -384,6 +384,27 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     _eventRaiseList.Add(AppSettingValueChanged.OpacityChanged);
                     break;
 
+                // The programme list sheet's font size and viewing-age limit, and the My Search
+                // sheet's conditions, saved with their time lengths: saved and raised likewise.
+                case AppSettingCategoryID.FONTSIZE:
+                    _asSavingValueList.Add(valueChanged.Value);
+                    _eventRaiseList.Add(AppSettingValueChanged.FontSizeChanged);
+                    break;
+
+                case AppSettingCategoryID.EPGLIST_LIMITVIEWING:
+                    _asSavingValueList.Add(valueChanged.Value);
+                    _eventRaiseList.Add(AppSettingValueChanged.LimitAgeChanged);
+                    break;
+
+                case AppSettingCategoryID.MySearchSetting:
+                    _asSavingValueList.Add(valueChanged.Value);
+                    _eventRaiseList.Add(AppSettingValueChanged.SetMySearch);
+                    break;
+
+                case AppSettingCategoryID.MySearchItemSetting:
+                    _asSavingValueList.Add(valueChanged.Value);
+                    break;
+
                 default:
                     break;
             }

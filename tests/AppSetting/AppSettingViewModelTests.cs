@@ -77,7 +77,7 @@ namespace Obrinix.Tests.AppSetting
 
             // What ApplySettings raises once it has saved these settings.
             viewModel.RaiseEvent(AppSettingValueChanged.CurrentEPG);
-            viewModel.RaiseEvent(AppSettingValueChanged.SetMySearch);
+            viewModel.RaiseEvent(AppSettingValueChanged.FontSizeChanged);
 
             var received = Assert.Single(receiver.Received);
             Assert.Equal(EVENTID.EVENTID_appCurrentEPGChanged, received.Item1);
@@ -157,18 +157,30 @@ namespace Obrinix.Tests.AppSetting
         }
 
         /// <summary>
-        /// Values the general, view, search, TalleLix, interested-record and channel sheets file
-        /// under their own names, applied as those sheets apply them, are saved and read back where
-        /// the program reads them: the settings manager's getters, and the names the popular
-        /// programmes, the settings window and the channel sheet read them by. The My Search
-        /// names give the stored record and the conditions built from it.
+        /// Values the general, view, search, TalleLix, interested-record, programme list, My
+        /// Search and channel sheets file under their own names, applied as those sheets apply
+        /// them, are saved and read back where the program reads them: the settings manager's
+        /// getters, and the names the popular programmes, the guide, Home's My Search, the settings
+        /// window and the channel sheet read them by. Home is told to filter its popular programmes
+        /// again and to read the My Search conditions again.
         /// </summary>
         [Fact]
         public void SheetValues_AreSavedWhereTheirReadersReadThem()
         {
-            var viewModel = new AppSettingViewModel(null);
+            var receiver = new Receiver();
+            var viewModel = HandedOnTo(receiver);
             viewModel.ApplySettings(null, new Dictionary<AppSettingCategoryID, object>
             {
+                { AppSettingCategoryID.FONTSIZE, new AppFontSize { Fontsize = FontSize.FontSizeLargest } },
+                { AppSettingCategoryID.EPGLIST_LIMITVIEWING, new AppSettingEPGLimitAge { LimitAge = LimitAge.LimitAge_15_16_MST } },
+                { AppSettingCategoryID.INTERESTRECORDSETTING, new Dictionary<ContentSort, bool> { { ContentSort.DRAMA, true }, { ContentSort.NHK, false } } },
+                // The My Search sheet's first tab: its conditions and, apart, its time lengths.
+                { AppSettingCategoryID.MySearchSetting, new AppSetMySearchRecord
+                    {
+                        SearchRecord = new Dictionary<AppSetMySearchRecordEnum, AppSetMySearchSearchInfo> { { AppSetMySearchRecordEnum.RecordingManagement1, new AppSetMySearchSearchInfo { AndLogicString = "news", OrLogicString = new List<string>(), ExceptString = new List<string>() } } },
+                        SettingChangedList = new List<AppSetMySearchRecordEnum> { AppSetMySearchRecordEnum.RecordingManagement1 },
+                    } },
+                { AppSettingCategoryID.MySearchItemSetting, new AppMySearchTimeLengthConditionClass { TimeLengthDict = new Dictionary<AppSetMySearchRecordEnum, List<PlayTime>> { { AppSetMySearchRecordEnum.RecordingManagement1, new List<PlayTime> { PlayTime.Onehour } } } } },
                 { AppSettingCategoryID.AppFront, true },
                 { AppSettingCategoryID.AppRePlayValue, 1.5 },
                 { AppSettingCategoryID.KeyWordLink, false },
@@ -197,10 +209,22 @@ namespace Obrinix.Tests.AppSetting
             Assert.True(settings.GetSettingValue(SettingPropertyKey.SP_1AS27001_MyChannelTable, out value));
             Assert.Equal(new[] { 1024 }, ((AppMyChannelSetting)value).myChannel[BroadcastingType.TD]);
             Assert.Equal(1024, viewModel.GetRemoteControlSettingValue()[BroadcastingType.TD][DigitalKey.One]);
-            settings.GetSettingValue(SettingPropertyKey.MySearch, out value);
-            Assert.IsType<AppSetMySearchRecord>(value);
-            settings.GetSettingValue(SettingPropertyKey.SETTING_MYSEARCH_CONDITION, out value);
-            Assert.IsType<SettingMySearchValue>(value);
+            Assert.Equal(FontSize.FontSizeLargest, viewModel.GetAppFontSize());
+            LimitAge age;
+            Assert.True(settings.GetAppSettingLimitAge(out age));
+            Assert.Equal(LimitAge.LimitAge_15_16_MST, age);
+            List<ContentSort> interests;
+            Assert.True(settings.GetAppSettingInterestedRecordContent(out interests));
+            Assert.Contains(ContentSort.DRAMA, interests);
+            Assert.DoesNotContain(ContentSort.NHK, interests);
+            // Home's My Search tab of the sheet's first tab reads its conditions and time lengths.
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.SETTING_MYSEARCH_CONDITION, out value));
+            var mySearch = (SettingMySearchValue)value;
+            Assert.Contains(AppSetMySearchRecordEnum.RECENTRECORD_NONE, mySearch.SettingChangedList);
+            Assert.Equal("news", mySearch.SearchRecord[AppSetMySearchRecordEnum.RECENTRECORD_NONE].AndLogicString);
+            Assert.Equal(PlayTime.Onehour, Assert.Single(mySearch.SearchRecord[AppSetMySearchRecordEnum.RECENTRECORD_NONE].TimeLengthList));
+            Assert.Equal(new[] { EVENTID.EVENTID_seachconditionchanged, EVENTID.EVENTID_typechanged, EVENTID.EVENTID_typechanged },
+                receiver.Received.Select(r => r.Item1).OrderBy(id => id.ToString()).ToArray());
         }
     }
 }
