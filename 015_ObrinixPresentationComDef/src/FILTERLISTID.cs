@@ -47,12 +47,10 @@ namespace Obrinix.Presentation.ComDef
         OBRINIX_GENRE0_1_FILTER,
         OBRINIX_GENRE1_0_FILTER,
         OBRINIX_GENRE1_1_FILTER,
-        OBRINIX_RECORDED_FILTER_VALUE_DATETIME,
         OBRINIX_ROW0_DATETIME_FILTER,
         OBRINIX_ROW0_RECORDED_DATETIME_FILTER,
         OBRINIX_ROW1_END_DATETIME_FILTER,
         OBRINIX_ROW1_START_DATETIME_FILTER,
-        OBRINIX_TITLE_RECORDED_FILTER,
         Priority,
         RECENTLYRECORDED2,
         RegistDateTime,
@@ -86,5 +84,9 @@ namespace Obrinix.Presentation.ComDef
         RecordStartTime = ColIndex_RECENTMONTH_TOMOROW,
         Error_Title = ColIndex_CANCEL,
         Error_StartTime = ColIndex_RECORDING_FAIL,
+        // The reservation list's condition filter: the entries after "all" keep the recorder's
+        // automatic reservations (0300) and the others (0400).
+        OBRINIX_RECORDED_FILTER_VALUE_DATETIME = ConditionFilterFRM_0300WINDOW_RESULT_004_LIST_EX,
+        OBRINIX_TITLE_RECORDED_FILTER = ConditionFilterFRM_0400WINDOW_RESULT_004_LIST_EX,
     }
 }

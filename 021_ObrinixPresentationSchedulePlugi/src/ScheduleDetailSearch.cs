@@ -152,12 +152,12 @@ namespace Obrinix.Presentation.SchedulePlugin
         private bool MultiKeyFilter( RecordingSchedule record )
         {
             int id;
-            // 0xff means no genre is selected. Only the first genre entry is checked, so
-            // record.genre must hold at least one element here.
+            // 0xff means no genre is selected. Only the first genre entry is checked; a record
+            // without genre matches no genre.
             if ( 0xff != (int)this.DetailSearchFilterValue.Category )
             {
                 bool category = false;
-                id = (int)record.genre[0].id;
+                id = ( record.genre != null && record.genre.Length != 0 ) ? (int)record.genre[0].id : -1;
                 // The genre category is read from the top bits of the id. For example, 0x5123 >>
                 // 12 gives 5.
                 id >>= 12;

@@ -134,8 +134,8 @@ namespace Obrinix.Presentation.SchedulePlugin
             ListCollectionView newView = CollectionViewSource.GetDefaultView(ScheduleListViewControl.ItemsSource) as ListCollectionView;
             if (newView != null)
             {
-                // The device filter replaces the view's filter with assignment, while the genre,
-                // order and condition handlers add the same delegate with +=.
+                // The list's one filter reads every choice (device, genre, order, condition,
+                // keyword), so each handler sets it again; that also ends a detail search.
                 newView.Filter = ShowNormalListOnlyBargainsFilter;
                 // IndexOf returns -1 when nothing is selected, which still passes this check, so
                 // ScrollIntoView may receive null.
@@ -202,7 +202,7 @@ namespace Obrinix.Presentation.SchedulePlugin
             newView = CollectionViewSource.GetDefaultView(ScheduleListViewControl.ItemsSource) as ListCollectionView;
             if (newView != null)
             {
-                newView.Filter += ShowNormalListOnlyBargainsFilter;
+                newView.Filter = ShowNormalListOnlyBargainsFilter;
                 ScheduleListViewControl.ScrollIntoView(ScheduleListViewControl.SelectedItem);
             }
             SchedulePluginViewModel viewModel = this.DataContext as SchedulePluginViewModel;
@@ -248,7 +248,7 @@ namespace Obrinix.Presentation.SchedulePlugin
             newView = CollectionViewSource.GetDefaultView(ScheduleListViewControl.ItemsSource) as ListCollectionView;
             if (newView != null)
             {
-                newView.Filter += ShowNormalListOnlyBargainsFilter;
+                newView.Filter = ShowNormalListOnlyBargainsFilter;
                 ScheduleListViewControl.ScrollIntoView(ScheduleListViewControl.SelectedItem);
             }
             SchedulePluginViewModel viewModel = this.DataContext as SchedulePluginViewModel;
@@ -979,9 +979,9 @@ namespace Obrinix.Presentation.SchedulePlugin
             ListCollectionView newView = CollectionViewSource.GetDefaultView(ScheduleListViewControl.ItemsSource) as ListCollectionView;
             if (newView != null)
             {
-                // The filter is added to the schedule list view, not to a separate condition list,
-                // so the condition choice affects the same view that the other filters use.
-                newView.Filter += ShowNormalListOnlyBargainsFilter;
+                // The filter is set on the schedule list view, not on a separate condition list,
+                // so the condition choice applies with the other filters of that view.
+                newView.Filter = ShowNormalListOnlyBargainsFilter;
                 ScheduleListViewControl.ScrollIntoView(ScheduleListViewControl.SelectedItem);
             }
 

@@ -822,11 +822,13 @@ namespace Obrinix.Presentation.SchedulePlugin
 
             //Get the data filter
             System.Windows.Data.ListCollectionView collectionView = null;
+            Predicate<object> listFilter = ShowNormalListOnlyBargainsFilter;
             
             //Register the filter
             if (FILTERLISTID.ColIndex_RECORDING_FAIL == _DetailSearch.FilterTargetPropertyName || FILTERLISTID.ColIndex_CANCEL == _DetailSearch.FilterTargetPropertyName)
             {
                 collectionView = CollectionViewSource.GetDefaultView(this.ScheduleErrorListView.ItemsSource) as ListCollectionView;
+                listFilter = ShowErrorListOnlyBargainsFilter;
             }
             else
             {
@@ -835,9 +837,10 @@ namespace Obrinix.Presentation.SchedulePlugin
 
             if (null != collectionView)
             {
-                // Adds the detail filter alongside any filter already on the view. The criteria
+                // The detail filter applies together with the list's own filter (a Predicate
+                // combined with += would return the detail filter's answer alone). The criteria
                 // are read from _DetailSearch, which is set above.
-                collectionView.Filter += _DetailSearch.ShowOnlyDetailSearchBargainsFilter;
+                collectionView.Filter = t => listFilter(t) && _DetailSearch.ShowOnlyDetailSearchBargainsFilter(t);
             }
         }
     }
