@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Business;
@@ -54,33 +53,18 @@ namespace Obrinix.Tests.VideoPlugin
             return records;
         }
 
-        static object NewModel()
-        {
-            return Activator.CreateInstance(typeof(VideoPluginViewModel).Assembly.GetType("Obrinix.Presentation.VideoPlugin.VideoPluginModel"), true);
-        }
-
-        static void On<T>(object model, string name, EventHandler<T> handler) where T : EventArgs
-        {
-            model.GetType().GetEvent(name).AddEventHandler(model, handler);
-        }
-
-        static void Call(object model, string name, params object[] args)
-        {
-            model.GetType().GetMethod(name).Invoke(model, args);
-        }
-
         /// <summary>As the view copies a record for a change (VideoPluginView.CopyRecordasCondition).</summary>
         static Record Copy(Record record)
         {
             return new Record { id = record.id, deviceType = record.deviceType, title = record.title, protectFlag = record.protectFlag, newFlag = record.newFlag, IsFavorite = record.IsFavorite, IsWatchLater = record.IsWatchLater };
         }
 
-        static void Modify(object model, Record record, Record changed)
+        static void Modify(VideoPluginModel model, Record record, Record changed)
         {
             var done = new ManualResetEventSlim();
             AsyncEventWithDataArgs<TitleUpdateResponse> result = null;
-            On<AsyncEventWithDataArgs<TitleUpdateResponse>>(model, "TitleModify", (s, e) => { result = e; done.Set(); });
-            Call(model, "ModifyRecord", record, changed);
+            model.TitleModify += (s, e) => { result = e; done.Set(); };
+            model.ModifyRecord(record, changed);
             Assert.True(done.Wait(Wait), "no modify result");
             Assert.Null(result.Error);
         }
@@ -94,12 +78,12 @@ namespace Obrinix.Tests.VideoPlugin
                 var record = Title(recorder, "Mystery Drama #4");
                 // The list enables delete for it (VideoPluginView.isForCommandRecord, DeleteVideo).
                 Assert.True(recorder.Properties.IsUpdateTitleSupport && !string.IsNullOrEmpty(record.xsrsId));
-                var model = NewModel();
+                var model = new VideoPluginModel();
                 var done = new ManualResetEventSlim();
                 object sender = null;
-                On<AsyncEventWithNoDataArgs>(model, "TitleDeleteComplete", (s, e) => { sender = s; done.Set(); });
+                model.TitleDeleteComplete += (s, e) => { sender = s; done.Set(); };
 
-                Call(model, "DeleteRecord", new List<Record> { record });
+                model.DeleteRecord(new List<Record> { record });
 
                 Assert.True(done.Wait(Wait), "delete not completed");
                 Assert.Same(model, sender);
@@ -107,20 +91,20 @@ namespace Obrinix.Tests.VideoPlugin
             }
         }
 
-        static void Delete(object model, Record record)
+        static void Delete(VideoPluginModel model, Record record)
         {
             var done = new ManualResetEventSlim();
             EventHandler<AsyncEventWithNoDataArgs> handler = (s, e) => done.Set();
-            On(model, "TitleDeleteComplete", handler);
-            Call(model, "DeleteRecord", new List<Record> { record });
+            model.TitleDeleteComplete += handler;
+            model.DeleteRecord(new List<Record> { record });
             Assert.True(done.Wait(Wait), "delete not completed");
-            model.GetType().GetEvent("TitleDeleteComplete").RemoveEventHandler(model, handler);
+            model.TitleDeleteComplete -= handler;
         }
 
         [Fact]
         public void DeleteRecord_AfterADeleteTheRecorderDidNotAnswer_ReportsOnlyTheNextTitle()
         {
-            var model = NewModel();
+            var model = new VideoPluginModel();
             Record[] records;
             using (var server = RecorderServer.Start())
             {
@@ -132,7 +116,7 @@ namespace Obrinix.Tests.VideoPlugin
             using (var server = RecorderServer.Start())
             {
                 var reported = new List<Record>();
-                On<AsyncEventWithDataArgs<KeyValuePair<Record, AsyncEventWithDataArgs<TitleDeleteResponse>>>>(model, "TitleDelete", (s, e) => reported.Add(e.Data.Key));
+                model.TitleDelete += (s, e) => reported.Add(e.Data.Key);
 
                 Delete(model, records[1]);
 
@@ -149,7 +133,7 @@ namespace Obrinix.Tests.VideoPlugin
                 var changed = Copy(record);
                 changed.protectFlag = 1;
 
-                Modify(NewModel(), record, changed);
+                Modify(new VideoPluginModel(), record, changed);
 
                 Assert.Equal(1, server.Titles.Single(t => (string)t["id"] == "1001")["protectFlag"]);
             }
@@ -164,7 +148,7 @@ namespace Obrinix.Tests.VideoPlugin
                 var changed = Copy(record);
                 changed.title = "Mystery Drama #4 (final)";
 
-                Modify(NewModel(), record, changed);
+                Modify(new VideoPluginModel(), record, changed);
 
                 Assert.Equal("Mystery Drama #4 (final)", server.Titles.Single(t => (string)t["id"] == "1001")["title"]);
             }
