@@ -45,12 +45,7 @@ namespace Obrinix.Tests.VideoPlugin
             titles.Completed += (s, e) => done.Set();
             titles.UpdateAsync();
             Assert.True(done.Wait(Wait), "no titles");
-            var records = names.Select(name => titles.Items.First(r => r.title == name)).ToArray();
-            foreach (var record in records)
-            {
-                record.DeviceId = recorder.Properties.Id;
-            }
-            return records;
+            return names.Select(name => titles.Items.First(r => r.title == name)).ToArray();
         }
 
         /// <summary>As the view copies a record for a change (VideoPluginView.CopyRecordasCondition).</summary>
