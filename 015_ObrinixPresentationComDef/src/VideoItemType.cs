@@ -11,9 +11,9 @@ namespace Obrinix.Presentation.ComDef
         Single      = 1,
         GroupHeader = 2,
         Child = 3,
-        Div = 4,
+        Div = GroupHeader,
         GROUP_HEADER = GroupHeader,
-        Header = 5,
+        Header = GroupHeader,
         Scheduled = 6,
     }
 }

@@ -139,6 +139,7 @@ namespace Obrinix.Presentation.VideoPlugin
             }
 
             this.MainVideoListViewControl.RenameEvent += this.RenameTitle;
+            this.VideoGridView.SetSelectedColumnHeaderDescendingStyle(this.GridViewHeaderStartDateTimeColumn, this._VideoSortInfo.sortMode);
         }
 
         /// <summary>A duration in seconds as the list shows it.</summary>
