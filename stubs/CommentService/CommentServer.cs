@@ -58,7 +58,9 @@ namespace Obrinix.Stubs.CommentService
         CommentServer()
         {
             DateTime start = DateTime.UtcNow.AddMinutes(-5);
-            ChannelState one = new ChannelState { Type = "tv", Id = "jk1", Title = "Standin One", Number = "1", Force = 12, ThreadId = 1001, ThreadStart = start }
+            // A TV channel's title is one the NicoNico settings sheet lists (it leaves out others), and
+            // the sheet's entries stand for fixed numbers: its first, "NHK 総合", for channel 1.
+            ChannelState one = new ChannelState { Type = "tv", Id = "jk1", Title = "NHK 総合", Number = "1", Force = 12, ThreadId = 1001, ThreadStart = start }
                 .Say(150, "u-aoi", "good evening").Say(420, "u-ken", "it starts").Say(610, "u-mio", "no spoiler please").Say(980, "u-aoi", "what a goal");
             one.Filters.Add(new[] { "word", "spoiler", "false" });
             one.Filters.Add(new[] { "word", "^[0-9]+$", "true" });

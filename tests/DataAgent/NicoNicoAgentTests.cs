@@ -38,11 +38,11 @@ namespace Obrinix.Tests.DataAgent
                 var agent = (NicoNicoAgent)nico;
                 var channels = new ObservableCollection<NicoChannel>();
                 nico.NicoChannelCollection = channels;
-                nico.NicoChannelName = "Standin One";
+                nico.NicoChannelName = "NHK 総合";
                 nico.GetNicoChannels();
                 // The list is filled, then each channel's filters; the BS channel comes last.
                 Assert.True(SpinWait.SpinUntil(() => channels.Count == 3 && channels[2].FiltersDictionary.Count == 2, Wait), "channels not loaded");
-                NicoChannel one = channels.Single(c => c.ChannelTitle == "Standin One");
+                NicoChannel one = channels.Single(c => c.ChannelTitle == "NHK 総合");
 
                 var comments = new ConcurrentQueue<string>();
                 NicoNicoAgent.GetCommentEventHandle onComment = chat => comments.Enqueue(chat.comment);

@@ -99,9 +99,10 @@ namespace Obrinix.Tests.TVPlugin
         }
 
         /// <summary>
-        /// With the NicoNico setting on and a comment channel set for the channel, playing it turns
-        /// the comments on for that comment channel and fetches the comment channels; when the
-        /// player then starts the agent, the feed of that channel arrives.
+        /// With the NicoNico setting on and the recorder's channel 011 set to the settings sheet's
+        /// first comment channel (NHK総合, the service's "NHK 総合"), playing it turns the comments on
+        /// for that comment channel and fetches the comment channels; when the player then starts
+        /// the agent, the feed of that channel arrives.
         /// </summary>
         [Fact]
         public void ChannelPlay_WithCommentsOn_StartsTheFeed()
@@ -142,7 +143,7 @@ namespace Obrinix.Tests.TVPlugin
                     agent.start(null, nico.AppNicoChannelNumber);
 
                     WaitUntil(() => comments.Count >= 4, "comments not received");
-                    Assert.Equal("Standin One", nico.NicoChannelName);
+                    Assert.Equal("NHK 総合", nico.NicoChannelName);
                     Assert.Equal("good evening", comments.First());
                 }
                 finally
