@@ -38,6 +38,11 @@ namespace Obrinix.Presentation.GuidePlugin
             // A keyword picked in the search box's history list searches again.
             this.PluginSearchComboBox.ItemContainerStyle = new Style(typeof(ComboBoxItem));
             this.PluginSearchComboBox.ItemContainerStyle.Setters.Add(new EventSetter(PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(OnHistroyKeyWordDownEvent)));
+            // A result row: a click selects it, a double click opens its detail, keys reach its buttons.
+            this.SearchResult.ItemContainerStyle = new Style(typeof(ListBoxItem));
+            this.SearchResult.ItemContainerStyle.Setters.Add(new EventSetter(PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(OpenItemClick)));
+            this.SearchResult.ItemContainerStyle.Setters.Add(new EventSetter(Control.MouseDoubleClickEvent, new MouseButtonEventHandler(OnMouseButtonDownEPGItem)));
+            this.SearchResult.ItemContainerStyle.Setters.Add(new EventSetter(PreviewKeyDownEvent, new KeyEventHandler(SetCurrentEPGFocus)));
         }
 
         #region Fields
@@ -513,6 +518,19 @@ namespace Obrinix.Presentation.GuidePlugin
             if (EPGSearchMouseDoubleClickDelegate != null)
             {
                 EPGSearchMouseDoubleClickDelegate();
+            }
+        }
+
+        /// <summary>A result row's record, play and info buttons and its keywords (named as SetCurrentItemButtonFocus finds them).</summary>
+        private void OnRowButtonClick(object sender, RoutedEventArgs e)
+        {
+            FrameworkElement button = e.OriginalSource as FrameworkElement;
+            switch (button == null ? null : button.Name)
+            {
+                case "ScheduleButton": ReservedBut_Click(button, e); break;
+                case "EPGPlayButton": EPGPlayButton_Click(button, e); break;
+                case "ReservedInfoButton": ReservedInfo_Click(button, e); break;
+                case "KeyWordButton": ChangeKeyWord(button, e); break;
             }
         }
 
