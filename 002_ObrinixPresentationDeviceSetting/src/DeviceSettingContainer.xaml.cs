@@ -293,6 +293,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
             // page.
             var tvi = new TreeViewItem { Tag = sheet };
             tvi.Header = sheet.Name;
+            tvi.MouseDoubleClick += Tvi_MouseDoubleClick;
 
             // Each sheet is wired to the container's shared handlers. A sheet added under several
             // parents gets subscribed once per placement.
