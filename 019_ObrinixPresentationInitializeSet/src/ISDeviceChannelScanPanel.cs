@@ -87,8 +87,8 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             e.CanExecute = true;
         }
         /// <summary>
-        /// Next, Finish and Finish2 all share NextCommand, so this runs for any of them. If
-        /// DataContext is not an ISDeviceChannelScanViewModel, the cast gives null and this throws.
+        /// Next and Finish2 share NextCommand, so this runs for either of them. If DataContext is
+        /// not an ISDeviceChannelScanViewModel, the cast gives null and this throws.
         /// </summary>
         private void NextButton_Executed(object sender, ExecutedRoutedEventArgs e)
         {

@@ -105,5 +105,46 @@ namespace Obrinix.Tests.InitializeSetting
                 Assert.True(recorder.IsRegistered);
             }
         }
+
+        /// <summary>
+        /// The BS/CS scan panel's Next (and 002's BS/CS scan button) scans BS/CS, starts the CS scan from its
+        /// success, then reads the lists that panel files under BS/CS and CS.
+        /// </summary>
+        [Fact]
+        public void BsCsScanStep_StartsTheCsScanFromTheBsCsSuccess_AndReadsBothLists()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var recorder = StandInRecorder.Find(server);
+                var model = new InitializeSettingModel();
+                InitializeSettingErrorData error = null;
+                model.DeviceSettingError += (s, e) => error = e.Data;
+                model.SetSelectedDevice(new List<DeviceService> { recorder });
+                model.UnSetup();
+
+                var scanned = new List<BroadcastingType>();
+                var csScanned = new ManualResetEventSlim();
+                model.ChannelScanSuccess += (s, e) =>
+                {
+                    scanned.Add(e.Data);
+                    if (e.Data == BroadcastingType.Satellite_BSCS)
+                        model.ScanChannelList(BroadcastingType.Satellite_CS);
+                    else
+                        csScanned.Set();
+                };
+                model.ScanChannelList(BroadcastingType.Satellite_BSCS);
+                Wait(csScanned, "CS scan success");
+                Assert.Equal(new[] { BroadcastingType.Satellite_BSCS, BroadcastingType.Satellite_CS }, scanned.ToArray());
+
+                Dictionary<BroadcastingType, List<Channel>> lists = null;
+                var listed = new ManualResetEventSlim();
+                model.ChannelListGetSuccessEx += (s, e) => { lists = e.Data; listed.Set(); };
+                model.GetChannelList(BroadcastingType.Satellite_BSCS);
+                Wait(listed, "channel list");
+                Assert.NotEmpty(lists[BroadcastingType.Satellite_BSCS]);
+                Assert.NotEmpty(lists[BroadcastingType.Satellite_CS]);
+                Assert.Null(error);
+            }
+        }
     }
 }
