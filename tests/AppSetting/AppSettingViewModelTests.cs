@@ -182,6 +182,13 @@ namespace Obrinix.Tests.AppSetting
                     } },
                 { AppSettingCategoryID.MySearchItemSetting, new AppMySearchTimeLengthConditionClass { TimeLengthDict = new Dictionary<AppSetMySearchRecordEnum, List<PlayTime>> { { AppSetMySearchRecordEnum.RecordingManagement1, new List<PlayTime> { PlayTime.Onehour } } } } },
                 { AppSettingCategoryID.AppFront, true },
+                // The general sheet's check boxes, each away from its default.
+                { AppSettingCategoryID.AppFrontFullScreen, false },
+                { AppSettingCategoryID.AppFrontMini, false },
+                { AppSettingCategoryID.PlayFlickControl, true },
+                { AppSettingCategoryID.LiveMouseControl, true },
+                { AppSettingCategoryID.IsSearchHistoryNeedRemember, false },
+                { AppSettingCategoryID.IsSearchHistoryNeedDelete, false },
                 { AppSettingCategoryID.AppRePlayValue, 1.5 },
                 { AppSettingCategoryID.KeyWordLink, false },
                 { AppSettingCategoryID.TalleLixAccount, "viewer" },
@@ -196,6 +203,12 @@ namespace Obrinix.Tests.AppSetting
             double replay;
             string account;
             Assert.True(settings.GetAppSettingViewIsFront(out flag) && flag);
+            Assert.True(settings.GetAppSettingViewFullScreenIsFront(out flag) && !flag);
+            Assert.True(settings.GetAppSettingViewIsFrontMini(out flag) && !flag);
+            Assert.True(viewModel.ReloadAppFlickControlValue());
+            Assert.True(viewModel.GetAppLiveMouseControl());
+            Assert.False(settings.IsSearchHistoryNeedRemember);
+            Assert.False(settings.IsSearchHistoryNeedDelete);
             Assert.True(settings.GetAppSettingReplayValue(out replay));
             Assert.Equal(1.5, replay);
             Assert.True(settings.GetKeyWordLink(out flag) && !flag);
