@@ -228,13 +228,14 @@ namespace Obrinix.Presentation.GuidePlugin
         private void SetDataBindingAndEvents()
         {
             // model → view
-            _model.RefreshEPGData = OnEPGDataLoaded;
+            // the programmes are in (or a manual refresh failed): the refresh button's animation stops and it may refresh again
+            _model.RefreshEPGData = () => { _view.TopToolControl.StopRefreshImageAnimation(); OnEPGDataLoaded(); };
             _model.RefreshEPGChannel = OnEPGChannelLoaded;
             _model.RefreshDateTime = _view.RefreshTopControlDateComboBox;
             _model.RefreshNetEPG = () => _view.RefreshNetEPGByAll(_model.EPGDeviceManager.NetEPGResult, _dataSourceListForChannel, _dataSourceListForWeek);
             _model.StartRefreshButtonAnimation = () =>
             {
-                if (!_view.TopToolControl.IsRefreshData)
+                if (_view.TopToolControl.IsRefreshData)
                 {
                     return false;
                 }
@@ -248,6 +249,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 return (_uiPluginMgr == null) ? VNTERRORCODE.DEFVNTERR_E_FAIL : _uiPluginMgr.SendMassMessage(PLUGINID.ALL, inVar, out outVar, eventId);
             };
             _model.EPGDeviceManager.UpdateEPGCallback = _model.RefreshEPGCallback;
+            _model.EPGDeviceManager.CallBackRefreshError = _view.TopToolControl.StopRefreshImageAnimation;
 
             // top bar → view and model
             TopToolControl top = _view.TopToolControl;

@@ -547,6 +547,14 @@ namespace Obrinix.Presentation.GuidePlugin
         }
         
         /// <summary>
+        /// 刷新按钮: the guide's manual refresh (the plugin hands in its model's RefreshDataByManual).
+        /// </summary>
+        private void RefreshButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.DelegateRefreshDataByManual(sender, e);
+        }
+
+        /// <summary>
         /// 开始刷新按钮动画
         /// </summary>
         internal void StartRefreshAnimation()
