@@ -2143,7 +2143,7 @@ namespace Obrinix.Presentation.ComDef
         Default = Light,
         LIGHT = Light,
         LightTheme = Light,
-        NULL = 2,
+        NULL = Light,
         Normal = Light,
         Original = Light,
         White = Light,

@@ -8,6 +8,6 @@ namespace Obrinix.Presentation.ComDef
         S_320_180 = 0,
         M_480_270,
         L_640_360,
-        Level_0 = 3,
+        Level_0 = S_320_180,
     }
 }

@@ -117,6 +117,26 @@ namespace Obrinix.Tests.AppSetting
         }
 
         /// <summary>
+        /// The video sheet's theme entries file DARK (ダーク) and NULL (ライト); each reads back as
+        /// the entry it was chosen from (GetAppTheme true: ThemeIndex 0, ダーク; false: 1, ライト),
+        /// when the sheet opens again after the restart a theme change makes, and ライト as the light
+        /// mode the program's colours test for.
+        /// </summary>
+        [Fact]
+        public void ThemeEntries_ReadBackAsTheEntryChosen()
+        {
+            var viewModel = new AppSettingViewModel(null);
+            foreach (var mode in new[] { ApplicationThemeMode.DARK, ApplicationThemeMode.NULL })
+            {
+                viewModel.ApplySettings(null, new Dictionary<AppSettingCategoryID, object> { { AppSettingCategoryID.APPTHEME, new ApplicationTheme { ThemeMode = mode } } });
+                Assert.Equal(mode == ApplicationThemeMode.DARK, new AppSettingViewModel(null).GetAppTheme());
+            }
+            // Where GetApplicationThemeMode reads it.
+            var stored = AppSettingMgr.GetInstance().LoadAppSetting(new List<Type> { typeof(ApplicationTheme) });
+            Assert.Equal(ApplicationThemeMode.Light, ((ApplicationTheme)stored[typeof(ApplicationTheme)]).ThemeMode);
+        }
+
+        /// <summary>
         /// Comments turned on and a channel mapped to a comment channel in the NicoNico sheet are
         /// saved by its OK/Apply, are what the TV plugin reads when that channel plays, and are
         /// what the sheet shows when opened again.
