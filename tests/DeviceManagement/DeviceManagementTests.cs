@@ -90,7 +90,7 @@ namespace Obrinix.Tests.DeviceManagement
                 AsyncEventWithNoDataArgs result = null;
                 agent.Updated += (s, e) => { if (e.Data != null) failed.AddRange(e.Data); };
                 agent.Completed += (s, e) => { result = e; completed.Set(); };
-                agent.GetAsync();
+                UIPosts.OnUIThread(() => agent.GetAsync());
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "no Completed event");
                 Assert.Null(result.Error);
                 Assert.Contains(failed, f => f.id == "9001" && f.title == "Late Concert" && f.IsActive);
@@ -125,7 +125,7 @@ namespace Obrinix.Tests.DeviceManagement
                 var completed = new ManualResetEventSlim();
                 agent.Updated += (s, e) => { if (e.Data != null) channels.AddRange(e.Data); };
                 agent.Completed += (s, e) => completed.Set();
-                agent.GetAsync();
+                UIPosts.OnUIThread(() => agent.GetAsync());
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "no Completed event");
                 Assert.Contains(channels, c => c.serviceId == 101 && c.serviceName == "Standin BS");
                 Assert.DoesNotContain(channels, c => c.serviceName == "Standin One");
@@ -141,7 +141,7 @@ namespace Obrinix.Tests.DeviceManagement
                 var completed = new ManualResetEventSlim();
                 AsyncEventWithNoDataArgs result = null;
                 agent.Completed += (s, e) => { result = e; completed.Set(); };
-                agent.GetAsync();
+                UIPosts.OnUIThread(() => agent.GetAsync());
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(30)), "no Completed event");
                 Assert.Null(result.Error);
 
