@@ -65,15 +65,15 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
                     InitializeCommandBindings();
 
-                    // The DataContext is set before PrepareData. The values PrepareData assigns
-                    // then raise PropertyChanged into live bindings, and the view shows the stored
-                    // settings at once.
-                    _control.DataContext = this;
-
                     // Loading the stored keyword list goes through the ExceptTBnString setters. As
                     // a result, the INTERESTRECORDSETTING_EXCEPT entry is already present in
                     // SheetModifiedValue after this call.
                     PrepareData();
+
+                    // The DataContext is set after PrepareData, so the bindings show the stored
+                    // settings, and the area list, built when its binding first reads it, selects
+                    // the stored area (PrepareAreaInfo only reads it).
+                    _control.DataContext = this;
 
                     // The view raises UIChanged for area selection. It is subscribed last, so
                     // nothing done during setup above is reported as an area change.

@@ -26,7 +26,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             // The first selection change comes from setting the initial area, so it is swallowed
             // and only later user changes notify the host.
-            if (!_isFirstUIStart)
+            if (!_isFirstUIStart && AreaComboBox.SelectedIndex >= 0)
             {
                 var id = AreaId.UnknownArea;
                 // The combo box items must stay in the same order as AreaIdItem.AreaIds, because

@@ -173,7 +173,8 @@ namespace Obrinix.Tests.AppSetting
             {
                 { AppSettingCategoryID.FONTSIZE, new AppFontSize { Fontsize = FontSize.FontSizeLargest } },
                 { AppSettingCategoryID.EPGLIST_LIMITVIEWING, new AppSettingEPGLimitAge { LimitAge = LimitAge.LimitAge_15_16_MST } },
-                { AppSettingCategoryID.INTERESTRECORDSETTING, new Dictionary<ContentSort, bool> { { ContentSort.DRAMA, true }, { ContentSort.NHK, false } } },
+                // The interested-record sheet's News, free and pay check boxes file NHK, FREE and NOTFREE.
+                { AppSettingCategoryID.INTERESTRECORDSETTING, new Dictionary<ContentSort, bool> { { ContentSort.DRAMA, true }, { ContentSort.NHK, true }, { ContentSort.FREE, true }, { ContentSort.NOTFREE, false } } },
                 // The My Search sheet's first tab: its conditions and, apart, its time lengths.
                 { AppSettingCategoryID.MySearchSetting, new AppSetMySearchRecord
                     {
@@ -228,8 +229,12 @@ namespace Obrinix.Tests.AppSetting
             Assert.Equal(LimitAge.LimitAge_15_16_MST, age);
             List<ContentSort> interests;
             Assert.True(settings.GetAppSettingInterestedRecordContent(out interests));
+            // Home's popular programmes keep a genre by its genre number and free or pay
+            // programmes by Public and ValuablePublic.
             Assert.Contains(ContentSort.DRAMA, interests);
-            Assert.DoesNotContain(ContentSort.NHK, interests);
+            Assert.Contains(ContentSort.News, interests);
+            Assert.Contains(ContentSort.Public, interests);
+            Assert.DoesNotContain(ContentSort.ValuablePublic, interests);
             // Home's My Search tab of the sheet's first tab reads its conditions and time lengths.
             Assert.True(settings.GetSettingValue(SettingPropertyKey.SETTING_MYSEARCH_CONDITION, out value));
             var mySearch = (SettingMySearchValue)value;
