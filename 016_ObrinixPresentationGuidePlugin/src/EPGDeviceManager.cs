@@ -420,28 +420,7 @@ namespace Obrinix.Presentation.GuidePlugin
                             && (null != e)
                             && (null != e.Error))
                         {
-                            if (e.Error.Message.Contains("416") || e.Error.Message.Contains("503"))
-                            {
-                                MessageDialogWithURL dialog = new MessageDialogWithURL();
-                                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_700") as string, DeviceService.Properties.Name, Environment.NewLine),
-                                    OBRINIXTool.GetObrinixExecutePath() + @"\Help\contents\qa401_guide.html",
-                                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00") as string,
-                                    DialogType.DeviceNotRegisterWarning,
-                                    Application.Current.MainWindow,
-                                    IconType.None,
-                                    true);
-                            }
-                            else if (e.Error.Message.Contains("500"))
-                            {
-                                MessageDialogWithURL dialog = new MessageDialogWithURL();
-                                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_701") as string, DeviceService.Properties.Name, Environment.NewLine),
-                                    OBRINIXTool.GetObrinixExecutePath() + @"\Help\contents\qa401_guide.html",
-                                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00") as string,
-                                    DialogType.DeviceNotRegisterWarning,
-                                    Application.Current.MainWindow,
-                                    IconType.None,
-                                    true);
-                            }
+                            ShowUpdateErrorDialog(e.Error);
                         }
 
 
@@ -470,6 +449,36 @@ namespace Obrinix.Presentation.GuidePlugin
 
                 EPGUICommon.Log.Info("<EPGDeviceManager.cs> [UpdateEPGData] end", this);
                 method.Result(string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The dialog of a failed manual update (a method of its own, so that the update's
+        /// completion handler compiles where the dialog's type does not load).
+        /// </summary>
+        private void ShowUpdateErrorDialog(Exception error)
+        {
+            if (error.Message.Contains("416") || error.Message.Contains("503"))
+            {
+                MessageDialogWithURL dialog = new MessageDialogWithURL();
+                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_700") as string, DeviceService.Properties.Name, Environment.NewLine),
+                    OBRINIXTool.GetObrinixExecutePath() + @"\Help\contents\qa401_guide.html",
+                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00") as string,
+                    DialogType.DeviceNotRegisterWarning,
+                    Application.Current.MainWindow,
+                    IconType.None,
+                    true);
+            }
+            else if (error.Message.Contains("500"))
+            {
+                MessageDialogWithURL dialog = new MessageDialogWithURL();
+                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_701") as string, DeviceService.Properties.Name, Environment.NewLine),
+                    OBRINIXTool.GetObrinixExecutePath() + @"\Help\contents\qa401_guide.html",
+                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00") as string,
+                    DialogType.DeviceNotRegisterWarning,
+                    Application.Current.MainWindow,
+                    IconType.None,
+                    true);
             }
         }
 
