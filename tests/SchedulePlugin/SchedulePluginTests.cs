@@ -36,7 +36,9 @@ namespace Obrinix.Tests.SchedulePlugin
                 var model = new SchedulePluginModelEx();
                 var failed = new ManualResetEventSlim();
                 model.FailRecordCollectComplete += (s, e) => failed.Set();
-                Assert.Equal(VNTERRORCODE.OBRINIX_E_OK, model.SearchFailRecordList(ds));
+                var code = VNTERRORCODE.E_FAIL;
+                UIPosts.OnUIThread(() => code = model.SearchFailRecordList(ds));
+                Assert.Equal(VNTERRORCODE.OBRINIX_E_OK, code);
                 Assert.True(failed.Wait(TimeSpan.FromSeconds(30)), "failed-recording list not loaded");
 
                 Assert.Equal(new[] { "Late Concert" }, model.FailRecordCollection.Select(r => r.FailRecord.title).ToArray());
@@ -54,7 +56,7 @@ namespace Obrinix.Tests.SchedulePlugin
             {
                 var ds = StandInRecorder.Register(server);
                 var plugin = new SchedulePluginViewModel();
-                ds.FailRecordingService.UpdateAsync(false);
+                UIPosts.OnUIThread(() => ds.FailRecordingService.UpdateAsync(false));
                 Assert.True(SpinWait.SpinUntil(() => plugin.FailRecordCollection.Count == 1, TimeSpan.FromSeconds(30)), "failed-recording list not loaded");
 
                 plugin.DeleteFailRecord(new List<FailRecord> { plugin.FailRecordCollection[0].FailRecord });
