@@ -41,19 +41,29 @@ namespace Obrinix.Tests.InitializeSetting
             Assert.True(done.IsSet, "no " + what);
         }
 
+        /// <summary>
+        /// The wizard's model with the stand-in recorder chosen on its select panel; errors
+        /// collects the setting errors the model reports.
+        /// </summary>
+        static InitializeSettingModel SelectRecorder(RecorderServer server, List<InitializeSettingErrorData> errors, out DeviceService recorder)
+        {
+            recorder = StandInRecorder.Find(server);
+            var model = new InitializeSettingModel();
+            model.DeviceSettingError += (s, e) => errors.Add(e.Data);
+            model.SetSelectedDevice(new List<DeviceService> { recorder });
+            model.UnSetup();
+            return model;
+        }
+
         [Fact]
         public void Wizard_RegistersTheSelectedRecorder_NamesIt_SetsItsArea_ScansItsChannels_AndFinishes()
         {
             using (var server = RecorderServer.Start())
             {
-                var recorder = StandInRecorder.Find(server);
-                var model = new InitializeSettingModel();
-                InitializeSettingErrorData error = null;
-                model.DeviceSettingError += (s, e) => error = e.Data;
-
+                DeviceService recorder;
+                var errors = new List<InitializeSettingErrorData>();
                 // Select panel: the chosen recorder becomes the current device.
-                model.SetSelectedDevice(new List<DeviceService> { recorder });
-                model.UnSetup();
+                var model = SelectRecorder(server, errors, out recorder);
                 Assert.Same(recorder, ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.CurrentDevice);
                 var autoRegister = new ManualResetEventSlim();
                 model.DeviceDmpAutoRegisterGetSuccess += (s, e) => autoRegister.Set();
@@ -98,7 +108,7 @@ namespace Obrinix.Tests.InitializeSetting
                 Wait(finished, "finish setup");
                 Assert.Equal(1, Convert.ToInt32(server.Status("isFinishSetup")["finishSetUpFlag"]));
                 model.AddRecordDeviceValue();
-                Assert.Null(error);
+                Assert.Empty(errors);
 
                 bool internalDisk;
                 Assert.True(AppSettingMgr.GetInstance().GetAppSettingRecordDeviceValue(recorder.Properties.Id, out internalDisk));
@@ -115,12 +125,9 @@ namespace Obrinix.Tests.InitializeSetting
         {
             using (var server = RecorderServer.Start())
             {
-                var recorder = StandInRecorder.Find(server);
-                var model = new InitializeSettingModel();
-                InitializeSettingErrorData error = null;
-                model.DeviceSettingError += (s, e) => error = e.Data;
-                model.SetSelectedDevice(new List<DeviceService> { recorder });
-                model.UnSetup();
+                DeviceService recorder;
+                var errors = new List<InitializeSettingErrorData>();
+                var model = SelectRecorder(server, errors, out recorder);
 
                 var scanned = new List<BroadcastingType>();
                 var csScanned = new ManualResetEventSlim();
@@ -143,7 +150,7 @@ namespace Obrinix.Tests.InitializeSetting
                 Wait(listed, "channel list");
                 Assert.NotEmpty(lists[BroadcastingType.Satellite_BSCS]);
                 Assert.NotEmpty(lists[BroadcastingType.Satellite_CS]);
-                Assert.Null(error);
+                Assert.Empty(errors);
             }
         }
     }
