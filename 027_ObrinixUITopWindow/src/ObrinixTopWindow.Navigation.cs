@@ -50,7 +50,7 @@ namespace Obrinix.UITopWindow
             }
 
             // A click in a panel may change its own navigation item (a list's filter or order).
-            PanelHost.AddHandler(MouseUpEvent, new MouseButtonEventHandler((s, e) => UpdateNaviItems(_pluginMgr.ActivePluginID)), true);
+            _panelWindow.PanelHost.AddHandler(MouseUpEvent, new MouseButtonEventHandler((s, e) => UpdateNaviItems(_pluginMgr.ActivePluginID)), true);
         }
 
         private UserControl GetPanel(PLUGINID id)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -11,7 +12,8 @@ using Obrinix.UIPluginManager;
 namespace Obrinix.UITopWindow
 {
     /// <summary>
-    /// The program's main window: shows the plugins' panels one at a time, switched by the plugin
+    /// The program's main window: shows the plugins' panels one at a time (TV here, the others in
+    /// the panel window it owns), switched by the plugin
     /// manager from the title bar's navigation (ObrinixTopWindow.Navigation.cs), and holds the TV
     /// and video control bars, which the plugin manager drives as its player (IPlayController).
     /// </summary>
@@ -25,6 +27,12 @@ namespace Obrinix.UITopWindow
         private readonly Dictionary<PLUGINID, UserControl> _panels = new Dictionary<PLUGINID, UserControl>();
 
         /// <summary>
+        /// The window of the panels other than TV, over this window's panel area.
+        /// </summary>
+        private readonly ObrinixPanelWindow _panelWindow;
+        private bool _isClosing = false;
+
+        /// <summary>
         /// The style and state to go back to when full screen ends.
         /// </summary>
         private WindowStyle _styleBeforeFullScreen = WindowStyle.SingleBorderWindow;
@@ -35,6 +43,8 @@ namespace Obrinix.UITopWindow
         {
             InitializeComponent();
             _pluginMgr = pluginMgr;
+            // Made after this window, which stays the program's first window (Windows[0]).
+            _panelWindow = new ObrinixPanelWindow();
 
             // The control bars report their clicks through this, unchecked.
             ITelemetry telemetry = Telemetry.CreateTelemetry();
@@ -42,15 +52,30 @@ namespace Obrinix.UITopWindow
             PlayVideoController.Telemetry = telemetry;
             PlayVideoController.FullScreenButtonClickEvent += OnWindowStateButtonClick;
 
+            // TV shows here, under the player's pages; the other panels in the panel window,
+            // which this window owns once it has its own window (the plugins' dialogs look for it).
             _pluginMgr.GetUiPanelList(_panels);
-            foreach (UserControl panel in _panels.Values)
+            foreach (KeyValuePair<PLUGINID, UserControl> panel in _panels)
             {
-                if (null != panel)
+                if (null != panel.Value)
                 {
-                    panel.Visibility = Visibility.Collapsed;
-                    PanelHost.Children.Add(panel);
+                    panel.Value.Visibility = Visibility.Collapsed;
+                    ((PLUGINID.TV == panel.Key) ? PanelHost : _panelWindow.PanelHost).Children.Add(panel.Value);
                 }
             }
+            SourceInitialized += (s, e) => _panelWindow.Follow(this, PanelHost);
+            Loaded += (s, e) => ShowPanelWindow();
+            _panelWindow.PreviewKeyDown += Window_PreviewKeyDown;
+            // Alt+F4 in the panels closes the program, as the close button does.
+            Closing += (s, e) => _isClosing = true;
+            _panelWindow.Closing += (s, e) =>
+            {
+                if (!_isClosing)
+                {
+                    e.Cancel = true;
+                    Dispatcher.BeginInvoke(new Action(Close));
+                }
+            };
 
             _pluginMgr.OnSwitchPluginEvent += ShowPanel;
             InitializePlayer();
@@ -81,6 +106,19 @@ namespace Obrinix.UITopWindow
                 }
             }
             TVController.Visibility = (PLUGINID.TV == id) ? Visibility.Visible : Visibility.Collapsed;
+            ShowPanelWindow();
+        }
+
+        /// <summary>
+        /// The panel window shows while one of its panels is shown, and hides for TV.
+        /// </summary>
+        private void ShowPanelWindow()
+        {
+            if (null != _panelWindow.Owner)
+            {
+                bool shown = _panelWindow.PanelHost.Children.Cast<UIElement>().Any(panel => Visibility.Visible == panel.Visibility);
+                _panelWindow.Visibility = shown ? Visibility.Visible : Visibility.Hidden;
+            }
         }
 
         /// <summary>
