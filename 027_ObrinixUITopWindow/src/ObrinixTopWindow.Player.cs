@@ -195,7 +195,8 @@ namespace Obrinix.UITopWindow
         }
 
         /// <summary>
-        /// Mini mode: a small window on top with the picture and the mini bar of what plays.
+        /// Mini mode: a small window with the picture and the mini bar of what plays, of the size
+        /// the app settings choose and on top where they say so.
         /// </summary>
         private void SetMiniMode(bool mini)
         {
@@ -203,10 +204,14 @@ namespace Obrinix.UITopWindow
             {
                 _sizeBeforeMiniMode = new Size(Width, Height);
             }
+            AppSettingMgr setting = AppSettingMgr.GetInstance();
+            System.Drawing.Size miniSize = setting.AppMiniWindowSize;
+            bool isFrontMini;
+            setting.GetAppSettingViewIsFrontMini(out isFrontMini);
             OBRINIXUtil.IsMiniMode = mini;
-            Topmost = mini;
-            Width = mini ? 480 : _sizeBeforeMiniMode.Width;
-            Height = mini ? 320 : _sizeBeforeMiniMode.Height;
+            Topmost = mini && isFrontMini;
+            Width = mini ? miniSize.Width : _sizeBeforeMiniMode.Width;
+            Height = mini ? miniSize.Height : _sizeBeforeMiniMode.Height;
             ShowBars(PlayMediaType);
         }
 
