@@ -2606,8 +2606,8 @@ namespace Obrinix.Presentation.HomePlugin
                 _obrinixDetailInformation.ReservedDelDelegate = DeleteOrderProgram;
                 _obrinixDetailInformation.PlayingDelegate = DetailPlay;
 
-                // The dialog is owned by the main window's first owned window. This throws if the
-                // main window owns none.
+                // The dialog is owned by the main window's first owned window, the panels' window
+                // (027 ObrinixPanelWindow).
                 Window _owner = Application.Current.MainWindow.OwnedWindows[0];
                 _obrinixDetailInformation.Owner = _owner;
                 _obrinixDetailInformation.ShowDialog();

@@ -71,8 +71,8 @@ namespace Obrinix.Presentation.SchedulePlugin
         private bool IsNetWorkConnected()
         {
             MessageDialog dialog = new MessageDialog();
-            // Uses the first window owned by the main window as owner; this throws if the main
-            // window owns none.
+            // Uses the first window owned by the main window, the panels' window (027
+            // ObrinixPanelWindow), as owner.
             dialog.Owner = Application.Current.MainWindow.OwnedWindows[0];
             bool isConnected = CheckMoudle.Instance.CheckNetworkState();
 

@@ -661,7 +661,7 @@ namespace Obrinix.Presentation.VideoPlugin
                             //「複数台の機器をつないだ場合はMACアドレス設定が被ったりして正常動作しないので、機器毎にMACアドレスを変えてください\nUSBで接続している機器：#0#\nこのパソコンのMACアドレス：#1#\nこのパソコンからの切断を試みます」
                             MessageDialog dlg = new MessageDialog();
                             // The dialog is modeless and owned by the first window the main window
-                            // owns. If no owned window exists, the index throws.
+                            // owns, the panels' window (027 ObrinixPanelWindow).
                             dlg.ObrinixMessageModelessDialog(string.Format((string)GetString.GetResourceFromResourceDictionary("D_SET_INIT_DMP_MACEMPTY_BDR"),
                                             "\r\n", x.Properties.Name, title, MacAddress), System.Windows.Application.Current.MainWindow.OwnedWindows[0], IconType.IconInformation);
                         }

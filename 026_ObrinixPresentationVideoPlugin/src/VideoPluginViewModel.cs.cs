@@ -114,8 +114,8 @@ namespace Obrinix.Presentation.VideoPlugin
             this._obrinixProgressBar = null;
             string progressMessage = Obrinix.Presentation.ComDef.GetString.GetResourceFromResourceDictionary("M_VIDEOLIST_02_02_01") as string;
             ErrorMessageDialog dialog = new ErrorMessageDialog(progressMessage, this._errorMessageList);
-            // The error dialog is owned by the first window owned by the main window, not by the
-            // main window itself. This throws if the main window owns no windows at this point.
+            // The error dialog is owned by the first window owned by the main window (the panels'
+            // window, 027 ObrinixPanelWindow), not by the main window itself.
             Window mainWindow = System.Windows.Application.Current.MainWindow.OwnedWindows[0];
             dialog.Owner = mainWindow;
             dialog.ShowDialog();
