@@ -59,6 +59,7 @@ namespace Obrinix.UITopWindow
             pluginMgr.SetIUIPluginMgr();
             TuningStatusHandler.GetInstance().SetUIPluginMgr(pluginMgr);
             TvTimerInfoStatusHandler.GetInstance().SetUIPluginMgr(pluginMgr);
+            HandOnMainDevice(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager);
 
             ObrinixTopWindow topWindow = new ObrinixTopWindow(pluginMgr);
             MainWindow = topWindow;
@@ -113,6 +114,17 @@ namespace Obrinix.UITopWindow
         /// The first-start wizard (App.FirstStart.cs); sets initialized when the user finished it.
         /// </summary>
         partial void RunFirstStartWizard(ref bool initialized);
+
+        /// <summary>
+        /// The start and the first-start wizard set the main device before the plugins existed,
+        /// without notice; it is handed on to them now as a change of main device (Home takes its
+        /// main device, and loads its on-air list, only from that notice). The notice is posted to
+        /// the UI thread, so it reaches the panels the top window sets up.
+        /// </summary>
+        internal static void HandOnMainDevice(IDeviceManager dm)
+        {
+            dm.SetMainDevice(dm.MainDevice, false, true);
+        }
 
         /// <summary>
         /// Carries out what the last run asked for before it restarted the program: the settings
