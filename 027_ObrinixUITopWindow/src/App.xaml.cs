@@ -60,6 +60,7 @@ namespace Obrinix.UITopWindow
             TuningStatusHandler.GetInstance().SetUIPluginMgr(pluginMgr);
             TvTimerInfoStatusHandler.GetInstance().SetUIPluginMgr(pluginMgr);
             HandOnMainDevice(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager);
+            AnswerKeyRequests();
 
             ObrinixTopWindow topWindow = new ObrinixTopWindow(pluginMgr);
             MainWindow = topWindow;
@@ -114,6 +115,11 @@ namespace Obrinix.UITopWindow
         /// The first-start wizard (App.FirstStart.cs); sets initialized when the user finished it.
         /// </summary>
         partial void RunFirstStartWizard(ref bool initialized);
+
+        /// <summary>
+        /// The plugins' key requests are answered from here on (App.KeyRequests.cs).
+        /// </summary>
+        partial void AnswerKeyRequests();
 
         /// <summary>
         /// The start and the first-start wizard set the main device before the plugins existed,

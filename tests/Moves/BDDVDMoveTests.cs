@@ -4,12 +4,14 @@ using System.Threading.Tasks;
 using Obrinix.Business;
 using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
+using Obrinix.UITopWindow;
 using Xunit;
 
 namespace Obrinix.Tests.Moves
 {
     // BDDVDMoveViewMode's SeeQVault key step (nsmKeyDownload) goes through the business layer's
-    // player management, tested here.
+    // player management, and its disc key step (allKeyDownloadHelper) asks ObrinixDLKeyEvent,
+    // which the start answers (App.KeyRequests.cs); both tested here (the view model is a window's).
     public class BDDVDMoveTests
     {
         [Fact]
@@ -35,6 +37,46 @@ namespace Obrinix.Tests.Moves
             finally
             {
                 players.NsmDownloadCompleted -= completed;
+            }
+        }
+
+        /// <summary>
+        /// The disc key step as allKeyDownloadHelper runs it for every product but VP: the licence
+        /// parameters asked (none held), then the DTCP key; the key server stand-in refuses, and
+        /// Fail comes back, on which the step shows M_EXPORT_111.
+        /// </summary>
+        [Fact]
+        public void DiscKeyStep_EndsInFail_WhenTheKeyServerRefuses()
+        {
+            TestFolders.Use();
+            AppSettingMgr.GetInstance();
+            UIPosts.RunAtOnce();
+
+            var hub = ObrinixDLKeyEvent.Instance;
+            var done = new ManualResetEventSlim();
+            ACKeyDLParamter parameters = null;
+            DTCPKeyError? result = null;
+            EventHandler<AsyncEventWithDataArgs<ACKeyDLParamter>> parametersBack = (s, e) => { parameters = e.Data; hub.DownlaodDTCPKey(); };
+            EventHandler<AsyncEventWithDataArgs<DTCPKeyError>> keyBack = (s, e) => { result = e.Data; done.Set(); };
+            hub.DownloadACKeyParamterGetEvent += App.AnswerACKeyParamter;
+            hub.DownloadDTCPKeyEvent += App.AnswerDTCPKeyDownload;
+            hub.DownloadACKeyParamterGetBackEvent += parametersBack;
+            hub.DownloadDTCPKeyCompleteEvent += keyBack;
+            try
+            {
+                hub.GetDownloadACKeyParamter();
+
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no key download result");
+                Assert.Null(parameters.ID);
+                Assert.Null(parameters.Ver);
+                Assert.Equal(DTCPKeyError.Fail, result);
+            }
+            finally
+            {
+                hub.DownloadACKeyParamterGetEvent -= App.AnswerACKeyParamter;
+                hub.DownloadDTCPKeyEvent -= App.AnswerDTCPKeyDownload;
+                hub.DownloadACKeyParamterGetBackEvent -= parametersBack;
+                hub.DownloadDTCPKeyCompleteEvent -= keyBack;
             }
         }
     }
