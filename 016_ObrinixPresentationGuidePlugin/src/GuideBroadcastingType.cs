@@ -4,8 +4,9 @@ namespace Obrinix.Presentation.GuidePlugin
 {
     /// <summary>
     /// 番組表上の放送種別: the broadcast kinds the guide switches between. The kinds of the
-    /// database keep BroadcastingType's numbers, since the guide casts one into the other; the
-    /// my-channel list and "all" stand apart.
+    /// database keep BroadcastingType's numbers, since the guide casts one into the other; "all"
+    /// stands apart. MYCHANNEL is the top bar's terrestrial entry (BroadcastingType.City), whose
+    /// grid and channels the guide keeps under TD.
     /// </summary>
     public enum GuideBroadcastingType
     {
@@ -17,7 +18,7 @@ namespace Obrinix.Presentation.GuidePlugin
         CATV = BroadcastingType.CATV,
         STB = BroadcastingType.STB,
         Custom = BroadcastingType.Custom,
-        MYCHANNEL = 2000,
+        MYCHANNEL = TD,
         ALL = 2001,
     }
 }

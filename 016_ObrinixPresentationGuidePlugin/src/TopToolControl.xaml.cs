@@ -262,6 +262,12 @@ namespace Obrinix.Presentation.GuidePlugin
                 List<BroadcastingType> bctTbl = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc.bctTbl;
                 foreach (BroadcastingType bctype in bctTbl)
                 {
+                    // Terrestrial (TD) is the first entry already (City); a type the table above
+                    // has no text for is not offered.
+                    if (bctype == BroadcastingType.City || !bctTblDic.ContainsKey(bctype))
+                    {
+                        continue;
+                    }
                     //Add判断
                     if (EPGUICommon.CurrentGuideBroadcastingType == (GuideBroadcastingType)bctype)
                     {
