@@ -400,12 +400,14 @@ namespace Obrinix.Presentation.GuidePlugin
 
         /// <summary>
         /// strMode must be an integer string, or int.Parse throws. The cast to EPGMode does not
-        /// check the range.
+        /// check the range. A mode chosen while the search view shows brings the grid back.
         /// </summary>
         public void SwitchEPGMode(string strMode, bool isFromTV = false)
         {
             int iMode = int.Parse(strMode);
             EPGMode modeChange = (EPGMode)iMode;
+            this.ShowTypeSize = 0;
+            this.InitializeEPGShow();
             EPGControl currentControl = this.GetCurrentEPGControl();
             if (currentControl != null)
             {

@@ -97,8 +97,9 @@ namespace Obrinix.Presentation.GuidePlugin
         /// (EVENTID_getepgitemfordetailinfo / getDetail), the programmes on air of a broadcast
         /// kind (EVENTID_getcurrentepgdata / getChannelDetail), a my-search mark to clear
         /// (EVENTID_clearEpgIsMySearchFlag), a programme seen (EVENTID_seteventisnew), a My
-        /// Search tab to run with Home's two callbacks (EVENTID_SendMySearch), and a reservation
-        /// of the reservation list to show in the guide (EVENTID_switchplugin).
+        /// Search tab to run with Home's two callbacks (EVENTID_SendMySearch), and the guide
+        /// entered (EVENTID_switchplugin: the grid shows again after a search), with a reservation
+        /// of the reservation list to show in it.
         /// </summary>
         public VNTERRORCODE SendMessage(object[] inVar, out object[] outVar, EVENTID eventId)
         {
@@ -149,6 +150,8 @@ namespace Obrinix.Presentation.GuidePlugin
                         }
                         break;
                     case EVENTID.EVENTID_switchplugin:
+                        _view.ShowTypeSize = 0;
+                        _view.InitializeEPGShow();
                         if (inVar != null && inVar.Length > 0 && inVar[0] is RecordingSchedule)
                         {
                             _view.ScheduleListConnection((RecordingSchedule)inVar[0]);
