@@ -866,6 +866,12 @@ namespace Obrinix.Presentation.GuidePlugin
                 // The caller's list is consumed: one item is removed per completed reservation, so
                 // the list is empty when the chain finishes.
                 createEPGRequestList.Remove(createEPGRequestList[0]);
+                // After the last answer the recorder's reservations are fetched again; the device
+                // manager's ScheduleUpdateEvent then brings the guide's marks up to date.
+                if (createEPGRequestList.Count == 0)
+                {
+                    this.DeviceService.RecordingScheduleService.UpdateAsync();
+                }
                 CreateEPGScheduleList(createEPGRequestList);
             };
 

@@ -463,6 +463,17 @@ namespace Obrinix.Presentation.GuidePlugin
             this.EPGDeviceManager.CreateEPGScheduleList(reservedInfoCreateRequestList);
         }
 
+        /// <summary>
+        /// The grid's Reserve button: the programmes chosen are reserved one after another through
+        /// CreateEPGScheduleListMgr, each with the request the search list's reserve button builds
+        /// (EPGSearchControl.CreateScheduleRequest).
+        /// </summary>
+        internal void CreateEPGScheduleByEPGItems(List<EPGItem> epgItems)
+        {
+            CreateEPGScheduleListMgr(epgItems.Select(i => new ReservedInfoCreateRequest(i.Title, i.StartDate.ToString("yyyy-MM-ddTHH:mm:sszzz"),
+                (int)i.Duration.TotalSeconds, "1", 100, (int)i.BroadcastingType, (int)i.ServiceId, (int)i.EventId, 1, 0, 2000, 1, null)).ToList());
+        }
+
         internal object AsynDetailSearch(Obrinix.Presentation.ComDef.SearchCondition sc,
             Action<AsyncEventWithDataArgs<KeyValuePair<AppSetMySearchRecordEnum, List<EPGSearchItem>>>> fun,
            Action<AsyncEventWithDataArgs<AppSetMySearchRecordEnum>> complate, AppSetMySearchRecordEnum searchid)

@@ -274,12 +274,25 @@ namespace Obrinix.Presentation.GuidePlugin
             _model.GetCallBackDoSearchData = exploration.AddSearchResult;
             _model.GetCallBackDoSearchDataCompleted = exploration.EndSearch;
             exploration.ChangeGenerColor = SetClassificationColor;
-            exploration.EPGExplorationPlayProgram = PlayExplorationProgram;
+            exploration.EPGExplorationPlayProgram = () => PlayProgramChannel(exploration.RightFocus == null ? null : exploration.RightFocus.EpgItem);
             exploration.OnGuide = (keyWord, bct) => _view.GuidePluginSearch(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } });
 
             // the search view's rows → reservation editor and detail, as Home's
             exploration.OrderProgram = () => ScheduleCommon.CreateRecordingSchedule(null, exploration.CurrentFouse.EpgItem, null);
             exploration.EPGSearchMouseDoubleClickDelegate = () => DetailInfoUtil.ShowEPGDetail(exploration.CurrentFouse.EpgItem, ScheduleCommon.GetTargetSchedule(exploration.CurrentFouse.EpgItem), PLUGINID.GUIDE);
+
+            // the grid's buttons: the selected programmes reserved (the marks follow through
+            // ScheduleUpdateEvent below), the first one's channel played, its details shown
+            _view.Reservebtn.Click += (s, e) => _model.CreateEPGScheduleByEPGItems(SelectedProgrammes());
+            _view.Playbtn.Click += (s, e) => PlayProgramChannel(SelectedProgrammes().FirstOrDefault());
+            _view.Detailbtn.Click += (s, e) =>
+            {
+                EPGItem item = SelectedProgrammes().FirstOrDefault();
+                if (item != null)
+                {
+                    DetailInfoUtil.ShowEPGDetail(item, ScheduleCommon.GetTargetSchedule(item), PLUGINID.GUIDE);
+                }
+            };
 
             // the recorders' reservations → the grid's reservation marks
             ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.ScheduleUpdateEvent += (s, e) => Task.Factory.ExecuteOnUIContext(RefreshScheduleMarks, DispatcherPriority.Background);
@@ -293,6 +306,14 @@ namespace Obrinix.Presentation.GuidePlugin
                 .Where(ds => ds.Properties.IsScheduleSupport && dm.IsConnected(ds) && ds.RecordingScheduleService != null)
                 .SelectMany(ds => ds.RecordingScheduleService.Items).ToList();
             _view.RefreshScheduleDateByAll(_model.EPGDeviceManager.RecordingScheduleList, _dataSourceListForChannel, _dataSourceListForWeek);
+        }
+
+        /// <summary>The programmes selected in the grid shown (its cells bind IsSelected).</summary>
+        private List<EPGItem> SelectedProgrammes()
+        {
+            EPGUIItemList columns = _view.EPGControl.EPGItemDataSource;
+            return (columns == null) ? new List<EPGItem>() : columns.Where(c => c.SubUIItems != null).SelectMany(c => c.SubUIItems)
+                .Where(i => i.IsSelected && i.EpgItem != null).Select(i => i.EpgItem).ToList();
         }
 
         /// <summary>The channel lists are in: the top bar offers them, the grid gets its columns.</summary>
@@ -439,16 +460,15 @@ namespace Obrinix.Presentation.GuidePlugin
         }
 
         /// <summary>
-        /// The search list's play button: the focused programme's channel plays in the TV panel, as
-        /// Home plays a channel.
+        /// The search list's and the grid's play buttons: the programme's channel plays in the TV
+        /// panel, as Home plays a channel.
         /// </summary>
-        private void PlayExplorationProgram()
+        private void PlayProgramChannel(EPGItem epgItem)
         {
-            EPGSearchItem focus = _view.EPGExplorationControl.RightFocus;
             var channels = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetAllChannelItem(GuideChannelMode.AllService);
             List<ChannelItem> list;
-            ChannelItem chItem = (focus == null || focus.EpgItem == null || channels == null || !channels.TryGetValue(focus.EpgItem.BroadcastingType, out list)) ? null
-                : list.FindMatched(c => c.channel != null && c.channel.serviceId == focus.EpgItem.ServiceId);
+            ChannelItem chItem = (epgItem == null || channels == null || !channels.TryGetValue(epgItem.BroadcastingType, out list)) ? null
+                : list.FindMatched(c => c.channel != null && c.channel.serviceId == epgItem.ServiceId);
             if (chItem != null && _uiPluginMgr != null)
             {
                 _uiPluginMgr.SendMessageSync(PLUGINID.OBRINIX_PLUGIN_TVPLAY, new object[] { chItem, GuideChannelMode.AllService }, EVENTID.EVENTID_playtv, PLUGINID.GUIDE);

@@ -9,6 +9,7 @@ using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.GuidePlugin;
+using Obrinix.Presentation.ScheduleDialog;
 using Obrinix.Stubs.Recorder;
 using Obrinix.Tests.ComDef;
 using Xunit;
@@ -40,6 +41,24 @@ namespace Obrinix.Tests.GuidePlugin
             return model;
         }
 
+        /// <summary>The model opened on the guide fetched earlier (the EPG database holds the recorder's guide), its programmes loaded.</summary>
+        static GuidePluginMode OpenLoaded(DeviceService ds)
+        {
+            var stored = new ManualResetEventSlim();
+            ds.EpgService.Completed += (s, e) => stored.Set();
+            UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
+            Assert.True(stored.Wait(TimeSpan.FromSeconds(30)), "guide not stored");
+
+            var loaded = new ManualResetEventSlim();
+            var model = Open(ds, m =>
+            {
+                var epg = m.EPGDeviceManager.EPGDictionary;
+                if (epg != null && epg.ContainsKey(BroadcastingType.BS) && epg[BroadcastingType.BS].Any(i => i.Title == "Travel Japan")) loaded.Set();
+            }, code => { });
+            Assert.True(loaded.Wait(TimeSpan.FromSeconds(60)), "programmes not loaded");
+            return model;
+        }
+
         /// <summary>
         /// The guide opens with the programmes of the recorder's EPG database, by broadcast kind
         /// and channel, with their times (what the grid lays out by channel and by date).
@@ -49,20 +68,7 @@ namespace Obrinix.Tests.GuidePlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var ds = StandInRecorder.Register(server);
-                // The guide fetched earlier: the EPG database holds the recorder's guide.
-                var stored = new ManualResetEventSlim();
-                ds.EpgService.Completed += (s, e) => stored.Set();
-                UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
-                Assert.True(stored.Wait(TimeSpan.FromSeconds(30)), "guide not stored");
-
-                var loaded = new ManualResetEventSlim();
-                var model = Open(ds, m =>
-                {
-                    var epg = m.EPGDeviceManager.EPGDictionary;
-                    if (epg != null && epg.ContainsKey(BroadcastingType.BS) && epg[BroadcastingType.BS].Any(i => i.Title == "Travel Japan")) loaded.Set();
-                }, code => { });
-                Assert.True(loaded.Wait(TimeSpan.FromSeconds(60)), "programmes not loaded");
+                var model = OpenLoaded(StandInRecorder.Register(server));
 
                 var travel = model.EPGDeviceManager.EPGDictionary[BroadcastingType.BS].Single(i => i.ServiceId == 101);
                 Assert.Equal("Travel Japan", travel.Title);
@@ -96,6 +102,44 @@ namespace Obrinix.Tests.GuidePlugin
                 Assert.Equal(new[] { 0, 0 }, codes.ToArray());
                 Assert.Empty(requests);
                 Assert.Contains(server.Reservations, r => (string)r["title"] == "Quiz Night");
+                Assert.Contains(server.Reservations, r => (string)r["title"] == "Travel Japan");
+            }
+        }
+
+        /// <summary>
+        /// The grid's Reserve button: a programme of the guide's model is reserved on the recorder
+        /// through CreateEPGScheduleListMgr, and the reservations fetched again after the answer mark
+        /// it (the rule by which GuidePluginView.RefreshScheduleDateByChannel sets IsScheduled, run on
+        /// the device manager's ScheduleUpdateEvent as the plugin runs it).
+        /// </summary>
+        [Fact]
+        public void GuidePluginMode_CreateEPGScheduleByEPGItems_ReservesAndMarksTheProgramme()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = StandInRecorder.Register(server);
+                var model = OpenLoaded(ds);
+                var travel = model.EPGDeviceManager.EPGDictionary[BroadcastingType.BS].Single(i => i.ServiceId == 101);
+                // The reservations as the recorder holds them now (an earlier test may have left its own).
+                var fetched = new ManualResetEventSlim();
+                ds.RecordingScheduleService.Completed += (s, e) => fetched.Set();
+                ds.RecordingScheduleService.UpdateAsync();
+                Assert.True(fetched.Wait(TimeSpan.FromSeconds(30)), "no reservations");
+                Assert.Null(ScheduleCommon.GetTargetSchedule(travel));
+
+                var marked = new ManualResetEventSlim();
+                EventHandler<AsyncEventWithDataArgs<DeviceEventData>> onUpdate = (s, e) => { if (ScheduleCommon.GetTargetSchedule(travel) != null) marked.Set(); };
+                var dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+                dm.ScheduleUpdateEvent += onUpdate;
+                try
+                {
+                    model.CreateEPGScheduleByEPGItems(new List<EPGItem> { travel });
+                    Assert.True(marked.Wait(TimeSpan.FromSeconds(60)), "programme not marked");
+                }
+                finally
+                {
+                    dm.ScheduleUpdateEvent -= onUpdate;
+                }
                 Assert.Contains(server.Reservations, r => (string)r["title"] == "Travel Japan");
             }
         }
