@@ -10,8 +10,8 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
     #region using_ButtonsAndImagesEnum
 
     /// <summary>
-    /// Only YesNo gets two buttons. Every other value shows a single close button, and only Ok
-    /// makes that button return Ok.
+    /// YesNo and OkCancel get two buttons (OkCancel's OK returns Ok). Every other value shows a
+    /// single close button, and only Ok makes that button return Ok.
     /// </summary>
     public enum SettingMsgBoxBtn
     {
@@ -151,7 +151,7 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
             ctrl.ShowDialog();
 
             SettingMsgBoxResult result = ctrl.MsgBoxReslut;
-            // The checkbox is read only for an Ok result, which needs btn Ok and the close button.
+            // The checkbox is read only for an Ok result: btn Ok's close button or OkCancel's OK.
             // Yes, No or closing from the title bar ignore it.
             if (isDontDisplayMessage && (result == SettingMsgBoxResult.SettingMsgBoxRes_Ok)) {
                 if (ctrl.DontDisplayMessageCheckBox.IsChecked == true)

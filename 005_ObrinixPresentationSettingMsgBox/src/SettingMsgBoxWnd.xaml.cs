@@ -97,10 +97,15 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
                     CancelBtn.Content = GetString.GetResourceFromResourceDictionary("SET_COMMON_2") + "(_N)";
                     CanShortCut = true;
                     break;
+                case SettingMsgBoxBtn.SettingMsgBoxBtn_OkCancel:
+                    // OK (left) and Cancel; OK gives Ok, Cancel gives No as the close button does.
+                    OkBtn.Content = GetString.GetResourceFromResourceDictionary("M_COMMON_013");
+                    CancelBtn.Content = GetString.GetResourceFromResourceDictionary("M_COMMON_012");
+                    break;
                 default:
                     // Hidden keeps the button's space, unlike Collapsed, so the single close
-                    // button stays in the same right-hand spot. Every value other than YesNo,
-                    // including OkCancel, shows only this one button.
+                    // button stays in the same right-hand spot. Every value other than YesNo and
+                    // OkCancel shows only this one button.
                     OkBtn.Visibility = Visibility.Hidden;                                                                                      //「memo:MsgBox」
                     CancelBtn.Content = GetString.GetResourceFromResourceDictionary("M_COMMON_013");  //「memo:MsgBox」
                     break;                                                                                                                     //「memo:MsgBox」
@@ -197,8 +202,8 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
             ///「step:2」Focusルールの作成
             if (OkBtn.Visibility == Visibility.Visible)
             {
-                // Built only when both Yes/No buttons are shown. With a single button there is
-                // nothing to move focus between.
+                // Built only when both buttons (Yes/No, OK/Cancel) are shown. With a single
+                // button there is nothing to move focus between.
                 List<ObrinixSettingFocusElement> list = new List<ObrinixSettingFocusElement>();
                 list.Add(new ObrinixSettingFocusElement(1, 0, OkBtn));
                 list.Add(new ObrinixSettingFocusElement(1, 1, CancelBtn));
@@ -238,7 +243,7 @@ namespace Obrinix.Presentation.SettingMsgBoxDialog
         /// <param name="e">添付プロパティ</param>
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
-            _msgboxres = SettingMsgBoxResult.SettingMsgBoxRes_Yes;   //「memo:MsgBox」
+            _msgboxres = (settingMsgBoxBtn == SettingMsgBoxBtn.SettingMsgBoxBtn_OkCancel) ? SettingMsgBoxResult.SettingMsgBoxRes_Ok : SettingMsgBoxResult.SettingMsgBoxRes_Yes;   //「memo:MsgBox」
             Close();
         }
 
