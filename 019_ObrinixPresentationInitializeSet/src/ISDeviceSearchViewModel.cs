@@ -239,7 +239,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             }
             CElevateWorkWarpper uacWarpper = new CElevateWorkWarpper();
             IsAdministratorDialog window = new IsAdministratorDialog();
-            if (SettingMsgBoxResult.Yes != window.Show("アプリの機能を利用するために、Windowsファイアウォールの設定が必要です。\n設定しますか？", wd))
+            if (SettingMsgBoxResult.OK != window.Show("アプリの機能を利用するために、Windowsファイアウォールの設定が必要です。\n設定しますか？", wd))
             {
                 _isNextCanClick = true;
                 return;
