@@ -7,6 +7,7 @@ using Obrinix.Common;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.ComDef.Utility;
+using Obrinix.UIPluginManager;
 
 namespace Obrinix.Presentation.AppSettingPlugin
 {
@@ -157,6 +158,15 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 case AppSettingValueChanged.VideoContentSortValueChanged:
                 case AppSettingValueChanged.PopEPGExcept:
                     eventId = EVENTID.EVENTID_typechanged;
+                    break;
+                // The channels shown, My Channel and the remote's channel keys: Home reads its
+                // channels again on EVENTID_epgModeChanged, the guide on the plugin manager's
+                // channel refresh (SCH_CH_AUTO_UPDATE, UP_GBLOCKING to Home and the guide).
+                case AppSettingValueChanged.ChannelDisplay:
+                case AppSettingValueChanged.AppMyChannelValueChanged:
+                case AppSettingValueChanged.RemoteControlChannelyValueChanged:
+                    eventId = EVENTID.EVENTID_epgModeChanged;
+                    ((PluginManager)_uiPluginMgr).RefreshData(PLUGINID.SCH_CH_AUTO_UPDATE);
                     break;
                 default:
                     return;

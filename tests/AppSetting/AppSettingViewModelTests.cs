@@ -182,7 +182,7 @@ namespace Obrinix.Tests.AppSetting
         /// them, are saved and read back where the program reads them: the settings manager's
         /// getters, and the names the popular programmes, the guide, Home's My Search, the settings
         /// window and the channel sheet read them by. Home is told to filter its popular programmes
-        /// again and to read the My Search conditions again.
+        /// again, to read the My Search conditions again and (My Channel, remote keys) its channels.
         /// </summary>
         [Fact]
         public void SheetValues_AreSavedWhereTheirReadersReadThem()
@@ -261,7 +261,7 @@ namespace Obrinix.Tests.AppSetting
             Assert.Contains(AppSetMySearchRecordEnum.RECENTRECORD_NONE, mySearch.SettingChangedList);
             Assert.Equal("news", mySearch.SearchRecord[AppSetMySearchRecordEnum.RECENTRECORD_NONE].AndLogicString);
             Assert.Equal(PlayTime.Onehour, Assert.Single(mySearch.SearchRecord[AppSetMySearchRecordEnum.RECENTRECORD_NONE].TimeLengthList));
-            Assert.Equal(new[] { EVENTID.EVENTID_seachconditionchanged, EVENTID.EVENTID_typechanged, EVENTID.EVENTID_typechanged },
+            Assert.Equal(new[] { EVENTID.EVENTID_epgModeChanged, EVENTID.EVENTID_epgModeChanged, EVENTID.EVENTID_seachconditionchanged, EVENTID.EVENTID_typechanged, EVENTID.EVENTID_typechanged },
                 receiver.Received.Select(r => r.Item1).OrderBy(id => id.ToString()).ToArray());
         }
     }
