@@ -48,7 +48,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             if (_control != null)
             {
-                _control.UpdateStartCheckVerson(ViewMode.GetStartVersionCheck());
+                _control.UpdateStartCheckVerson(ViewMode.GetIsStartUpdate());
             }
         }
 

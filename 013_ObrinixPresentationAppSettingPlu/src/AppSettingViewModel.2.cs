@@ -110,17 +110,6 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
 
 		/// <summary>
-		/// Whether a newer version is looked for at start, as stored (false when nothing is stored).
-		/// </summary>
-		public bool GetStartVersionCheck()
-		{
-			object stored = null;
-			AppSettingStartCheckVersion data = (_asDataDict != null && _asDataDict.TryGetValue(typeof(AppSettingStartCheckVersion), out stored))
-				? stored as AppSettingStartCheckVersion : null;
-			return data != null && data.IsStartChecked;
-		}
-
-		/// <summary>
 		///  开机时自动启动后进行最新软件版本确认的写值
 		/// </summary>
 		/// <param name="changeValueObj"></param>
