@@ -29,7 +29,9 @@ namespace Obrinix.Common
         Public = 24,
         Network = 25,
         UsbHdd = 26,
-        Wss = 27,
+        // The recorder, as 008's TitleService reads it: the Web API list merged with the
+        // ContentDirectory's play objects.
+        Wss = Nvr,
         ObrinixCm1 = 28,
         Sights = 29,
         DISC = 30,

@@ -4,7 +4,7 @@
 // (/upnp/control/ContentDirectory: Browse, GetSystemUpdateID, GetSearchCapabilities,
 // GetSortCapabilities), answering DIDL-Lite built from the held titles and channels.
 // Tree (containers found by dc:title): "0" root > "video" ビデオ > "video/all" すべて (the recordings,
-// "rec/<title id>"), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
+// "rec/id=<title id>", the form 010 reads a record's id from), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
 // ＢＳデジタル, "live/cs" １１０度ＣＳ (the channels, "ch/<service id>"). Items carry arib:objectType and a
 // DTCP-IP protocolInfo with DLNA.ORG_PN (a recording's res also an allowedUse naming MOVE and its copy
 // count); a channel's upnp:channelNr is remote key * 10000 + channel number * 10 + branch number.
@@ -114,6 +114,9 @@ namespace Obrinix.Stubs.Recorder
                                     "</TotalMatches><UpdateID>" + systemUpdateId + "</UpdateID>");
         }
 
+        // A recording's object id: 010 takes the digits after "id=" as the record's id, the id the Web API lists it by.
+        const string RecPrefix = "rec/id=";
+
         static readonly string[][] Tuners =
         {
             // object id, dc:title, broadcastingType, arib:objectType
@@ -140,7 +143,7 @@ namespace Obrinix.Stubs.Recorder
             {
                 case "0": return new List<string> { "video" };
                 case "video": return new List<string> { "video/all", "video/genre", "live" };
-                case "video/all": return List("titles").Cast<Obj>().Select(t => "rec/" + Str(t, "id")).ToList();
+                case "video/all": return List("titles").Cast<Obj>().Select(t => RecPrefix + Str(t, "id")).ToList();
                 case "video/genre": return new List<string>();
                 case "live": return Tuners.Select(t => t[0]).ToList();
             }
@@ -160,9 +163,9 @@ namespace Obrinix.Stubs.Recorder
             }
             var tuner = Tuners.FirstOrDefault(t => t[0] == id);
             if (tuner != null) return Container(tuner[0], "live", tuner[1], TunerChannels(id).Count());
-            if (id.StartsWith("rec/"))
+            if (id.StartsWith(RecPrefix))
             {
-                var t = Find("titles", id.Substring(4));
+                var t = Find("titles", id.Substring(RecPrefix.Length));
                 if (t == null) return null;
                 long size = Convert.ToInt64(((Obj)t["containerSize"])["main"], CultureInfo.InvariantCulture);
                 // ARIB component_type: 0xB?, 0xC?, 0xE? are HD.
