@@ -47,8 +47,10 @@ namespace Obrinix.Common
         LocalServer = 2033,
         CHGDEVICE = 2000,
         DeviceHttpImport = 2001,
-        DevicePlayer = 2002,
-        DeviceTypeDevice = 2003,
+        // Names 015's title state (ObrinixRecord.CanPlay/CanMove) reads: the PC's own titles
+        // (always playable) and the recorder's (resVal and play object checked).
+        DevicePlayer = Local,
+        DeviceTypeDevice = Nvr,
         DeviceTypePSSlave = 2004,
         DeviceTypeSmartPad = 2005,
         DeviceTypeSmartPhone = 2006,

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Obrinix.Business;
+using Obrinix.Common;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Stubs.Recorder;
 using Obrinix.Tests.ComDef;
@@ -19,6 +22,18 @@ namespace Obrinix.Tests.Business
             UIPosts.RunAtOnce();
         }
 
+        /// <summary>The recorder's titles once both lists (Web API, then ContentDirectory) are merged.</summary>
+        static IList<Obrinix.Common.Record> Fetch(DeviceService recorder)
+        {
+            var titles = recorder.TitleService;
+            var done = new ManualResetEventSlim();
+            titles.Completed += (s, e) => done.Set();
+            titles.UpdateAsync();
+            Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no titles");
+            Assert.True(SpinWait.SpinUntil(() => titles.Items.Any(r => r.PlayObject != null), TimeSpan.FromSeconds(30)), "no play object");
+            return titles.Items.ToList();
+        }
+
         /// <summary>
         /// The Web API list (xsrsId) and the ContentDirectory list (play object) merge by the
         /// record's id into one title.
@@ -28,18 +43,34 @@ namespace Obrinix.Tests.Business
         {
             using (var server = RecorderServer.Start())
             {
-                var titles = StandInRecorder.Find(server).TitleService;
-                var done = new ManualResetEventSlim();
-                titles.Completed += (s, e) => done.Set();
-                titles.UpdateAsync();
-                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no titles");
-                Assert.True(SpinWait.SpinUntil(() => titles.Items.Any(r => r.PlayObject != null), TimeSpan.FromSeconds(30)), "no play object");
+                var titles = Fetch(StandInRecorder.Find(server));
                 foreach (var id in server.Titles.Select(t => (string)t["id"]))
                 {
-                    var title = Assert.Single(titles.Items, r => r.id == id);
+                    var title = Assert.Single(titles, r => r.id == id);
                     Assert.Equal(id, title.xsrsId);
                     Assert.NotNull(title.PlayObject);
                 }
+            }
+        }
+
+        /// <summary>
+        /// A recorder title goes through the branch of 015 ObrinixRecord.CanPlay (and CanMove, by
+        /// the device's type) that reads resVal and the play object, and has what makes it Ready
+        /// there: recording ended and an uncreated DTCP play object (the recorder's ContentDirectory
+        /// gives no resVal). (ObrinixRecord is a WPF DependencyObject, which Mono can't create.)
+        /// </summary>
+        [Fact]
+        public void RecorderTitle_HasWhatCanPlaysRecorderBranchReads()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var recorder = StandInRecorder.Find(server);
+                var title = Fetch(recorder).First(r => r.id == "1001");
+                Assert.Equal(DeviceType.DeviceTypeDevice, title.deviceType);
+                Assert.Equal(DeviceType.DeviceTypeDevice, recorder.Properties.DeviceType);
+                Assert.Equal((int)RecordingFlag.EPG_RECORDING_STOPPED, title.recordingFlag);
+                Assert.False(title.PlayObject.IsCreatedRes);
+                Assert.True(title.PlayObject.IsDtcpRequired);
             }
         }
     }
