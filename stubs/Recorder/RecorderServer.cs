@@ -1,7 +1,7 @@
 // Stand-in for the TV recorder device: a small HTTP server on 127.0.0.1 that answers the recorder's
 // Web API (ports 64210 and 64220, UPnP on 64230; paths as 009's WebApi request classes name them) and a UPnP
 // MediaServer (device description and ContentDirectory Browse) from state it holds, seeded from
-// recorder-data.json. POSTs change the held state.
+// recorder-data.json (also the CS notices, which boardListGet and boardMessageGet answer). POSTs change the held state.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -212,6 +212,19 @@ namespace Obrinix.Stubs.Recorder
                     {
                         var c = FindChannel(Int(q, "networkId"), Int(q, "transportStreamId"), Int(q, "serviceId"));
                         return c == null ? Fail() : Ok("contract", c["contract"]);
+                    }
+                case "/status/boardListGet":
+                    {
+                        // The CS notices of the network asked for, without their text.
+                        var l = Boards(q).Select(b => new Obj { { "networkId", b["networkId"] }, { "informationId", b["informationId"] },
+                            { "informationType", b["informationType"] }, { "title", b["title"] } }).ToList();
+                        return Ok("number", l.Count, "board", l);
+                    }
+                case "/status/boardMessageGet":
+                    {
+                        var b = Boards(q).FirstOrDefault(x => Int(x, "informationId") == Int(q, "informationId"));
+                        return b == null ? Fail() : Ok("board", new Obj { { "networkId", b["networkId"] }, { "informationId", b["informationId"] },
+                            { "informationType", b["informationType"] }, { "text", b["text"] } });
                     }
                 case "/status/recNgListGet": return Ok("number", List("failed").Count, "item", List("failed"));
                 case "/status/HDDListGet":
@@ -545,6 +558,8 @@ namespace Obrinix.Stubs.Recorder
             list.Remove(hit);
             return Ok();
         }
+
+        IEnumerable<Obj> Boards(Dictionary<string, string> q) => List("boards").Cast<Obj>().Where(b => Int(b, "networkId") == Int(q, "networkId"));
 
         Obj FindChannel(int nid, int tsid, int sid) => List("channels").Cast<Obj>().FirstOrDefault(c =>
             Int(c, "networkId") == nid && Int(c, "transportStreamId") == tsid && Int(c, "serviceId") == sid);
