@@ -29,9 +29,7 @@ namespace Obrinix.Common
         Public = 24,
         Network = 25,
         UsbHdd = 26,
-        // The recorder, as 008's TitleService reads it: the Web API list merged with the
-        // ContentDirectory's play objects.
-        Wss = Nvr,
+        Wss = 27,
         ObrinixCm1 = 28,
         Sights = 29,
         DISC = 30,

@@ -998,6 +998,9 @@ namespace Obrinix.Business.DeviceManagement
                                         isDirectlyUpdateGenerationOfBoxStatusOfBdr = true;
                                     }
                                     break;
+                                // The recorder's ContentDirectory titles carry only the common
+                                // fields: like a BDR's, they add the play object to its Web API title.
+                                case DeviceType.Nvr:
                                 case DeviceType.BDR:
                                     // On a BDR, playCount is derived from newFlag: a new title
                                     // gets 0, and a non-new title with 0 plays gets 1.
