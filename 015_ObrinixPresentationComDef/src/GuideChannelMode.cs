@@ -21,16 +21,16 @@ namespace Obrinix.Presentation.ComDef
         MyChannel = 1000,
         MyChannels = MyChannel,
         MyChannelMode = MyChannel,
-        ALLTV,
-        AllService,
-        Radio,
+        ALLTV = AllChannel,
+        AllService = AllChannel,
+        Radio = 1003,
         BS_CS,
         BS_CS_4K,
         Air1,
         Air2,
         Air3,
         Web,
-        FirstNetTv_TV_RADIO,
-        GuideChannelMode_None
+        FirstNetTv_TV_RADIO = AllChannel,
+        GuideChannelMode_None = 1011
     }
 }
