@@ -207,15 +207,15 @@ namespace Obrinix.Presentation.ComDef
         /// H.264/AVC(3倍)
         /// </summary>
         H264_AVC_THREE,
-        Audio = 3,
-        ENUM_HP = 4,
-        ENUM_LP = 5,
-        ENUM_SP = 6,
-        High = 7,
-        Low = 8,
-        Middle = 9,
-        Video = 10,
-        YES = 11,
+        Audio = H264_AVC,
+        ENUM_HP = MPEG2,
+        ENUM_LP = H264_AVC,
+        ENUM_SP = H264_AVC_THREE,
+        High = MPEG2,
+        Low = H264_AVC,
+        Middle = H264_AVC_THREE,
+        Video = MPEG2,
+        YES = High,
     }
 
     /// <summary>
@@ -1064,8 +1064,8 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         PCM,
         All = 2,
-        Stereo = 3,
-        YES = 4,
+        Stereo = PCM,
+        YES = AAC,
     }
 
     /// <summary>

@@ -52,8 +52,8 @@ namespace Obrinix.Presentation.TVPlugin
         }
         public void Initialize()
         {           
-            // Audio mode is DOLBY only for YES. Any other value, including the PCM default when
-            // the setting is not written, gives DTS.
+            // Audio mode is DOLBY only for YES (the sheet's AAC). Any other value, including the
+            // PCM default when the setting is not written, gives DTS.
             AppSettingVoiceFormatEnum enVoiceFormat = AppSettingVoiceFormatEnum.All;
             AppSettingMgr.GetInstance().GetAppSettingVoiceFormat(out enVoiceFormat);         
             //不开D3D
@@ -81,8 +81,8 @@ namespace Obrinix.Presentation.TVPlugin
         public Ildb IsHightQuality()
         {
             Ildb result = Ildb.Normal;
-            // Only YES gives HiRes. Any other value, including the default the setting manager
-            // gives when nothing is stored, gives Normal.
+            // Only YES (the sheet's High) gives HiRes. Any other value gives Normal; with nothing
+            // stored the setting manager gives High except on a lower-spec PC.
             AppSettingAudioQualityEnum viewQuality = AppSettingAudioQualityEnum.YES;
             AppSettingMgr.GetInstance().GetAppSettingViewQuality(out viewQuality);
             if (viewQuality == AppSettingAudioQualityEnum.YES)
