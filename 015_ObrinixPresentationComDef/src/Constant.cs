@@ -1431,12 +1431,12 @@ namespace Obrinix.Presentation.ComDef
         /// TVP-2
         /// </summary>
         ThirdEpgList,
-        CurrentKey = 3,
-        Next = 4,
-        NextKey = 5,
-        NextNextKey = 6,
-        Nnext = 7,
-        Now = 8,
+        CurrentKey = FirstEpgList,
+        Next = SecondEpgList,
+        NextKey = SecondEpgList,
+        NextNextKey = ThirdEpgList,
+        Nnext = ThirdEpgList,
+        Now = FirstEpgList,
     }
 
     /// <summary>
@@ -1678,13 +1678,13 @@ namespace Obrinix.Presentation.ComDef
         /// 日曜日
         /// </summary>
         Sunday,
-        FRI = 8,
-        MON = 9,
-        SAT = 10,
-        SUN = 11,
-        THU = 12,
-        TUE = 13,
-        WED = 14,
+        FRI = Friday,
+        MON = Monday,
+        SAT = Saturday,
+        SUN = Sunday,
+        THU = Thursday,
+        TUE = Tuesday,
+        WED = Wednesday,
     }
 
     /// <summary>
