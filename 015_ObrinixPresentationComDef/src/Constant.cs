@@ -1678,13 +1678,13 @@ namespace Obrinix.Presentation.ComDef
         /// 日曜日
         /// </summary>
         Sunday,
-        FRI = Friday,
-        MON = Monday,
-        SAT = Saturday,
-        SUN = Sunday,
-        THU = Thursday,
-        TUE = Tuesday,
-        WED = Wednesday,
+        FRI = 8,
+        MON = 9,
+        SAT = 10,
+        SUN = 11,
+        THU = 12,
+        TUE = 13,
+        WED = 14,
     }
 
     /// <summary>
