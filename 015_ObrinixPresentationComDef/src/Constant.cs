@@ -1431,12 +1431,12 @@ namespace Obrinix.Presentation.ComDef
         /// TVP-2
         /// </summary>
         ThirdEpgList,
-        CurrentKey = FirstEpgList,
-        Next = SecondEpgList,
-        NextKey = SecondEpgList,
-        NextNextKey = ThirdEpgList,
-        Nnext = ThirdEpgList,
-        Now = FirstEpgList,
+        CurrentKey = 3,
+        Next = 4,
+        NextKey = 5,
+        NextNextKey = 6,
+        Nnext = 7,
+        Now = 8,
     }
 
     /// <summary>
