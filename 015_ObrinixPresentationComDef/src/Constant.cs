@@ -1631,7 +1631,7 @@ namespace Obrinix.Presentation.ComDef
         OTHER = Other,
         Others = 22,
         PPV = 23,
-        RT_ALL = 24,
+        RT_ALL = ALL,
         ReRelay = 25,
         Rebroadcast = 26,
         Record = 27,
@@ -2163,11 +2163,11 @@ namespace Obrinix.Presentation.ComDef
         /// 透明モード
         /// </summary>
         Transparent,
-        DARK_OPACITY = 2,
-        Darken = 3,
+        DARK_OPACITY = Dark,
+        Darken = Dark,
         Fifty = 4,
-        NONE = 5,
+        NONE = Dark,
         NORMAL = 6,
-        OpacityEnable = 7,
+        OpacityEnable = Dark,
     }
 }
