@@ -305,18 +305,18 @@ namespace Obrinix.Presentation.ComDef
         [StringValue("無料公開")]
         Free = 0xe18d,
         Kw1Seg = 57750,
-        KwAbbtLast = 57751,
-        KwAbbtNews = 57752,
-        KwAbbtRerun = 57753,
+        KwAbbtLast = End,
+        KwAbbtNews = News,
+        KwAbbtRerun = RePlay,
         KwCastDataBroad = 57754,
         KwDataBroadcast = 57755,
-        KwFree = 57756,
+        KwFree = Free,
         KwMutil = 57757,
-        Live1 = 57758,
-        Live2 = 57759,
-        Live3 = 57760,
-        Live4 = 57761,
-        New = 57762,
+        Live1 = Subtitle,
+        Live2 = Interpretation,
+        Live3 = Multilanguage,
+        Live4 = Two,
+        New = News,
     }
 
     public enum SearchDomainType
