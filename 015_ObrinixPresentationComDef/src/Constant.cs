@@ -101,7 +101,7 @@ namespace Obrinix.Presentation.ComDef
         /// APP起動時最初表示されるテレビ
         /// </summary>
         AppStart_TV,
-        Schedule = 5,
+        Schedule = AppStart_Reservation,
     }
 
     /// <summary>
