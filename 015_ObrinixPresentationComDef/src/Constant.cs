@@ -1901,8 +1901,8 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         TimestampCheckError = 2,
         NoError = Success,
-        None = 4,
-        TimezoneError = 5,
+        None = Success,
+        TimezoneError = TimestampCheckError,
     }
 
     /// <summary>
