@@ -101,7 +101,7 @@ namespace Obrinix.Presentation.ComDef
         /// APP起動時最初表示されるテレビ
         /// </summary>
         AppStart_TV,
-        Schedule = 5,
+        Schedule = AppStart_Reservation,
     }
 
     /// <summary>
@@ -207,15 +207,15 @@ namespace Obrinix.Presentation.ComDef
         /// H.264/AVC(3倍)
         /// </summary>
         H264_AVC_THREE,
-        Audio = 3,
-        ENUM_HP = 4,
-        ENUM_LP = 5,
-        ENUM_SP = 6,
-        High = 7,
-        Low = 8,
-        Middle = 9,
-        Video = 10,
-        YES = 11,
+        Audio = H264_AVC,
+        ENUM_HP = MPEG2,
+        ENUM_LP = H264_AVC,
+        ENUM_SP = H264_AVC_THREE,
+        High = MPEG2,
+        Low = H264_AVC,
+        Middle = H264_AVC_THREE,
+        Video = MPEG2,
+        YES = High,
     }
 
     /// <summary>
@@ -931,18 +931,18 @@ namespace Obrinix.Presentation.ComDef
         /// 色なし
         /// </summary>
         NoColor,
-        Blue = 6,
+        Blue = LightBlue,
         Crimson = 7,
         Cyan = 8,
         Gray = 9,
         Green = 10,
-        Lucent = 11,
-        Orange = 12,
-        Pink = 13,
-        Purple = 14,
+        Lucent = NoColor,
+        Orange = LightOrange,
+        Pink = LightPink,
+        Purple = LightPurple,
         Purpulish_red = 15,
         Red = 16,
-        Yellow = 17,
+        Yellow = LightYellow,
     }
 
     /// <summary>
@@ -1020,33 +1020,33 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         Othor,
         Action = 14,
-        AnimationID = 15,
+        AnimationID = Animation,
         Anime = 16,
         Bus = 17,
         Comedy = 18,
         Comic = 19,
         Darland = 20,
-        DocumentaryID = 21,
-        DramaID = 22,
-        HobbyID = 23,
+        DocumentaryID = Documentary,
+        DramaID = Drama,
+        HobbyID = Hobby,
         Horkaku = 24,
         Horror = 25,
-        InformationID = 26,
-        Movies = 27,
-        MoviesID = 28,
-        MusicID = 29,
-        News = 30,
-        NewsID = 31,
-        Others = 32,
-        OthersID = 33,
+        InformationID = Information,
+        Movies = Movie,
+        MoviesID = Movie,
+        MusicID = Music,
+        News = NewReport,
+        NewsID = NewReport,
+        Others = Othor,
+        OthersID = Othor,
         School = 34,
         Sci = 35,
-        Sports = 36,
-        SportsID = 37,
-        Theatre = 38,
-        TheatreID = 39,
-        VarietyID = 40,
-        WelfareID = 41,
+        Sports = Sport,
+        SportsID = Sport,
+        Theatre = Theater,
+        TheatreID = Theater,
+        VarietyID = Variety,
+        WelfareID = Welfare,
     }
 
     /// <summary>
@@ -1064,8 +1064,8 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         PCM,
         All = 2,
-        Stereo = 3,
-        YES = 4,
+        Stereo = PCM,
+        YES = AAC,
     }
 
     /// <summary>
@@ -1631,7 +1631,7 @@ namespace Obrinix.Presentation.ComDef
         OTHER = Other,
         Others = 22,
         PPV = 23,
-        RT_ALL = 24,
+        RT_ALL = ALL,
         ReRelay = 25,
         Rebroadcast = 26,
         Record = 27,
@@ -1901,8 +1901,8 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         TimestampCheckError = 2,
         NoError = Success,
-        None = 4,
-        TimezoneError = 5,
+        None = Success,
+        TimezoneError = TimestampCheckError,
     }
 
     /// <summary>
@@ -2107,8 +2107,8 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         DataSource_Local,
         DataFromMemory = 4,
-        DataSource_Db = 5,
-        DataSource_Service = 6,
+        DataSource_Db = DataSource_Cache,
+        DataSource_Service = DataSource_Online,
         Database = DataSource_Local, // the PC's titles: the only ones whose validity period can be renewed
         FromDeviceDb = 8,
         FromDeviceDbByInteral = 9,
@@ -2163,11 +2163,11 @@ namespace Obrinix.Presentation.ComDef
         /// 透明モード
         /// </summary>
         Transparent,
-        DARK_OPACITY = 2,
-        Darken = 3,
+        DARK_OPACITY = Dark,
+        Darken = Dark,
         Fifty = 4,
-        NONE = 5,
+        NONE = Dark,
         NORMAL = 6,
-        OpacityEnable = 7,
+        OpacityEnable = Dark,
     }
 }
