@@ -67,7 +67,8 @@ namespace Obrinix.Tests.AppSetting
         /// <summary>
         /// A change the settings dialog applies goes to all the panels, through the plugin manager
         /// the settings plugin was given at start, under the name the panels handle; the current
-        /// programmes' change carries the broadcast kinds. A change no panel handles goes nowhere.
+        /// programmes' change carries the broadcast kinds, the channels shown go as the channel
+        /// change Home reads its channels again on. A change no panel handles goes nowhere.
         /// </summary>
         [Fact]
         public void SettingChanged_IsHandedOnToThePanels()
@@ -78,10 +79,10 @@ namespace Obrinix.Tests.AppSetting
             // What ApplySettings raises once it has saved these settings.
             viewModel.RaiseEvent(AppSettingValueChanged.CurrentEPG);
             viewModel.RaiseEvent(AppSettingValueChanged.FontSizeChanged);
+            viewModel.RaiseEvent(AppSettingValueChanged.ChannelDisplay);
 
-            var received = Assert.Single(receiver.Received);
-            Assert.Equal(EVENTID.EVENTID_appCurrentEPGChanged, received.Item1);
-            Assert.Equal(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc.bctTbl, Assert.IsType<List<BroadcastingType>>(received.Item2[0]));
+            Assert.Equal(new[] { EVENTID.EVENTID_appCurrentEPGChanged, EVENTID.EVENTID_epgModeChanged }, receiver.Received.Select(r => r.Item1).ToArray());
+            Assert.Equal(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc.bctTbl, Assert.IsType<List<BroadcastingType>>(receiver.Received[0].Item2[0]));
         }
 
         /// <summary>
