@@ -19,7 +19,7 @@ namespace Obrinix.Tests.Start
     /// The plugin manager as the start joins it: PluginManager.Instance loads the plugins beside
     /// the program, SetIUIPluginMgr hands them the manager, and the top window listens to
     /// OnSwitchPluginEvent (here a list stands in for the window's ShowPanel).
-    /// Of the plugins in the test folder only the settings plugin can be created here: the others
+    /// Of the plugins in the test folder only the settings and schedule plugins can be created here (the schedule plugin laid out first, WpfHolders): the others
     /// hold a field of their view type (a UserControl), and no UIElement loads under Mono (Visual's
     /// field BitmapEffectStateField is of WindowsBase's UncommonField`1, which Mono's WindowsBase
     /// lacks); the video plugin's library does not load at all (ICollectionViewLiveShaping).
