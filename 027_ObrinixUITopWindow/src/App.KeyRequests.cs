@@ -9,12 +9,15 @@ namespace Obrinix.UITopWindow
     {
         /// <summary>
         /// The BD/DVD write asks ObrinixDLKeyEvent for the licence parameters and the DTCP key
-        /// before it writes, and waits for the answers; the program answers them.
+        /// before it writes, and ObrinixDLNsmKeyEvent to check and download the SeeQVault key, and
+        /// waits for the answers; the program answers them.
         /// </summary>
         partial void AnswerKeyRequests()
         {
             ObrinixDLKeyEvent.Instance.DownloadACKeyParamterGetEvent += AnswerACKeyParamter;
             ObrinixDLKeyEvent.Instance.DownloadDTCPKeyEvent += AnswerDTCPKeyDownload;
+            ObrinixDLNsmKeyEvent.Instance.CheckKeyEvent += AnswerNsmKeyCheck;
+            ObrinixDLNsmKeyEvent.Instance.DownloadKeyEvent += AnswerNsmKeyDownload;
         }
 
         /// <summary>
@@ -27,8 +30,7 @@ namespace Obrinix.UITopWindow
         }
 
         /// <summary>
-        /// Downloads the DTCP key through the player management and reports the result: NoError,
-        /// TimezoneError where the key server found the PC's time wrong, otherwise Fail.
+        /// Downloads the DTCP key through the player management and reports the result.
         /// </summary>
         internal static void AnswerDTCPKeyDownload(object sender, AsyncEventWithNoDataArgs e)
         {
@@ -37,18 +39,46 @@ namespace Obrinix.UITopWindow
             players.DownloadCompleted += completed = (s, result) =>
             {
                 players.DownloadCompleted -= completed;
-                DTCPKeyError error = DTCPKeyError.NoError;
-                if (result.Error is InvalidTimeZoneException)
-                {
-                    error = DTCPKeyError.TimezoneError;
-                }
-                else if ((null != result.Error) || result.Cancelled)
-                {
-                    error = DTCPKeyError.Fail;
-                }
-                ObrinixDLKeyEvent.Instance.DownloadDTCPKeyComplete(error);
+                ObrinixDLKeyEvent.Instance.DownloadDTCPKeyComplete(KeyError(result));
             };
             players.DownloadKeyAsync();
+        }
+
+        /// <summary>
+        /// The SeeQVault key check: None where the player management holds the key, otherwise
+        /// Fail, on which the write downloads it.
+        /// </summary>
+        internal static void AnswerNsmKeyCheck(object sender, AsyncEventWithNoDataArgs e)
+        {
+            ObrinixDLNsmKeyEvent.Instance.CheckKeyComplete(BusinessFactoryGetter.Instance.PlayerManagement.HasNsmKey ? DTCPKeyError.None : DTCPKeyError.Fail);
+        }
+
+        /// <summary>
+        /// Downloads the SeeQVault key through the player management and reports the result.
+        /// </summary>
+        internal static void AnswerNsmKeyDownload(object sender, AsyncEventWithNoDataArgs e)
+        {
+            IPlayerManagementService players = BusinessFactoryGetter.Instance.PlayerManagement;
+            EventHandler<AsyncEventWithNoDataArgs> completed = null;
+            players.NsmDownloadCompleted += completed = (s, result) =>
+            {
+                players.NsmDownloadCompleted -= completed;
+                ObrinixDLNsmKeyEvent.Instance.DownloadKeyComplete(KeyError(result));
+            };
+            players.DownloadNsmKeyAsync();
+        }
+
+        /// <summary>
+        /// A key download's result: NoError, TimezoneError where the key server found the PC's
+        /// time wrong, otherwise Fail.
+        /// </summary>
+        private static DTCPKeyError KeyError(AsyncEventWithNoDataArgs result)
+        {
+            if (result.Error is InvalidTimeZoneException)
+            {
+                return DTCPKeyError.TimezoneError;
+            }
+            return ((null != result.Error) || result.Cancelled) ? DTCPKeyError.Fail : DTCPKeyError.NoError;
         }
     }
 }

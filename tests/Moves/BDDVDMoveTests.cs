@@ -9,34 +9,46 @@ using Xunit;
 
 namespace Obrinix.Tests.Moves
 {
-    // BDDVDMoveViewMode's SeeQVault key step (nsmKeyDownload) goes through the business layer's
-    // player management, and its disc key step (allKeyDownloadHelper) asks ObrinixDLKeyEvent,
-    // which the start answers (App.KeyRequests.cs); both tested here (the view model is a window's).
+    // BDDVDMoveViewMode's SeeQVault key step (nsmKeyCheck, nsmKeyActivate) asks ObrinixDLNsmKeyEvent
+    // and its disc key step (allKeyDownloadHelper) ObrinixDLKeyEvent, which the start answers
+    // (App.KeyRequests.cs); both tested here (the view model is a window's).
     public class BDDVDMoveTests
     {
+        /// <summary>
+        /// The SeeQVault key step: the check finds no key held, so the key is downloaded; the key
+        /// server stand-in refuses, and Fail comes back, on which the step shows M_EXPORT_111.
+        /// </summary>
         [Fact]
-        public void SeeQVaultKeyDownload_EndsInError_AndNoKeyIsHeld_WhenTheKeyServerRefuses()
+        public void SeeQVaultKeyStep_EndsInFail_AndNoKeyIsHeld_WhenTheKeyServerRefuses()
         {
             TestFolders.Use();
             AppSettingMgr.GetInstance();
             UIPosts.RunAtOnce();
 
-            var players = BusinessFactoryGetter.Instance.PlayerManagement;
+            var hub = ObrinixDLNsmKeyEvent.Instance;
             var done = new ManualResetEventSlim();
-            AsyncEventWithNoDataArgs result = null;
-            EventHandler<AsyncEventWithNoDataArgs> completed = (s, e) => { result = e; done.Set(); };
-            players.NsmDownloadCompleted += completed;
+            DTCPKeyError? checkResult = null, result = null;
+            EventHandler<AsyncEventWithDataArgs<DTCPKeyError>> checkBack = (s, e) => { checkResult = e.Data; hub.DownlaodKey(); };
+            EventHandler<AsyncEventWithDataArgs<DTCPKeyError>> keyBack = (s, e) => { result = e.Data; done.Set(); };
+            hub.CheckKeyEvent += App.AnswerNsmKeyCheck;
+            hub.DownloadKeyEvent += App.AnswerNsmKeyDownload;
+            hub.CheckKeyCompleteEvent += checkBack;
+            hub.DownloadKeyCompleteEvent += keyBack;
             try
             {
-                players.DownloadNsmKeyAsync();
+                hub.CheckKey();
 
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no key download result");
-                Assert.NotNull(result.Error);
-                Assert.False(players.HasNsmKey);
+                Assert.Equal(DTCPKeyError.Fail, checkResult);
+                Assert.Equal(DTCPKeyError.Fail, result);
+                Assert.False(BusinessFactoryGetter.Instance.PlayerManagement.HasNsmKey);
             }
             finally
             {
-                players.NsmDownloadCompleted -= completed;
+                hub.CheckKeyEvent -= App.AnswerNsmKeyCheck;
+                hub.DownloadKeyEvent -= App.AnswerNsmKeyDownload;
+                hub.CheckKeyCompleteEvent -= checkBack;
+                hub.DownloadKeyCompleteEvent -= keyBack;
             }
         }
 
