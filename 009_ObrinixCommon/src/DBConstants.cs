@@ -94,7 +94,8 @@ namespace Obrinix.Common
         CSTl = 107,
         CSn = CS12x,
         GRDTl = 109,
-        GROUND,
+        // The ground (terrestrial) type 015's channel scan cancel sends before any scan began.
+        GROUND = TD,
         LDT = BS,
         NHKBS = 112,
         SAT_4K8K,

@@ -43,7 +43,8 @@ namespace Obrinix.Common.Move
 
         BusyWritingDisc = 1002,
 
-        Free = 1003,
+        // An idle drive after its selection (010), the disc the BD/DVD move (014) reads as ContentSpace.
+        Free = NoError,
 
         InsertedIntoDriveAndInitializedForSeeQVault = 1004,
 

@@ -297,7 +297,9 @@ namespace Obrinix.Common.Move
 
         COMPLETED_FINALIZING = 1006,
 
-        COMPLETED_FORMATTING = 1007,
+        // 010 reports the drive's format end, format progress and disc recording progress under these;
+        // 008's writing handler reads them as FormatEnd, FormatProgress and WritingProgress.
+        COMPLETED_FORMATTING = FormatEnd,
 
         COMPLETED_RECORDING = 1008,
 
@@ -411,11 +413,11 @@ namespace Obrinix.Common.Move
 
         PROGRESS_FINALIZING = 1063,
 
-        PROGRESS_FORMATTING = 1064,
+        PROGRESS_FORMATTING = FormatProgress,
 
         PROGRESS_INDEXING = 1065,
 
-        PROGRESS_RECORDING = 1066,
+        PROGRESS_RECORDING = WritingProgress,
 
         START_ENCODING = 1067,
 

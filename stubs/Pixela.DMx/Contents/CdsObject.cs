@@ -11,7 +11,8 @@ namespace Pixela.DMx.Contents
         Unknown,
         TD,
         BS,
-        BShi,
+        // ARIB_BS, the one BS type: 010 reads it as BShi for the recorder's titles and as BS for the PC's own.
+        BShi = BS,
         CS,
     }
 
