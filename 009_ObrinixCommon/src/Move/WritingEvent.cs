@@ -309,7 +309,10 @@ namespace Obrinix.Common.Move
 
         Complete = 1011,
 
-        Completed = 1012,
+        // The SeeQVault agent (010 PxSqvMoveAgent) ends each write with Completed, after an abort's
+        // Canceled too, and answers CloseDisc with Done; 008's writing handler reads them as
+        // FinishWriting (one write ended, whatever its end) and DetectingProgressFinished.
+        Completed = WritingTaskFinish,
 
         CopyProtectionCannot = 1013,
 
@@ -317,7 +320,7 @@ namespace Obrinix.Common.Move
 
         DiscNotInitialized = 1015,
 
-        Done = 1016,
+        Done = DiscClosed,
 
         DownloadGnpAttent = 1017,
 
