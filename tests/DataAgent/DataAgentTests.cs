@@ -60,19 +60,26 @@ namespace Obrinix.Tests.DataAgent
             }
         }
 
-        [Fact]
-        public void LocalDevice_ListsRenamesAndDeletesContents()
+        /// <summary>
+        /// 010's local device over a new local store holding one recording, file a.ts, described by
+        /// the content element's inner XML.
+        /// </summary>
+        static IPxDevice LocalDeviceWith(string content)
         {
             string storage = Path.Combine(Path.GetTempPath(), "obrinix-tests", Guid.NewGuid().ToString("N"), "Storage");
             Directory.CreateDirectory(storage);
             Environment.SetEnvironmentVariable("OBRINIX_DMX_DATA", Path.Combine(storage, "..", "dmx"));
             Environment.SetEnvironmentVariable("OBRINIX_LOCAL_STORAGE", storage);
             File.WriteAllBytes(Path.Combine(storage, "a.ts"), new byte[188 * 10]);
-            File.WriteAllText(Path.Combine(storage, "contents.xml"),
-                "<contents><content id=\"L1\"><title>Old Name</title><file>a.ts</file><date>2025-01-03T20:00:00+09:00</date>" +
+            File.WriteAllText(Path.Combine(storage, "contents.xml"), "<contents><content id=\"L1\">" + content + "<file>a.ts</file>" +
                 "<protocolInfo>http-get:*:video/mpeg:DLNA.ORG_PN=MPEG_TS_JP_T</protocolInfo><duration>0:30:00.000</duration></content></contents>");
+            return PxDeviceFinderFactory.DeviceFinder.CreateLocalDevice();
+        }
 
-            IPxDevice local = PxDeviceFinderFactory.DeviceFinder.CreateLocalDevice();
+        [Fact]
+        public void LocalDevice_ListsRenamesAndDeletesContents()
+        {
+            IPxDevice local = LocalDeviceWith("<title>Old Name</title><date>2025-01-03T20:00:00+09:00</date>");
             Record title = local.GetTitleList(false).Single();
             Assert.Equal("Old Name", title.title);
 
@@ -85,6 +92,18 @@ namespace Obrinix.Tests.DataAgent
             Assert.True(deleted.Wait(TimeSpan.FromSeconds(10)));
             Assert.Equal(0, response.errorcode);
             Assert.Empty(local.GetTitleList(false));
+        }
+
+        /// <summary>
+        /// A PC recording stored as ARIB_BS is listed as BS (the SDK stand-in's one BS type, which
+        /// 010 reads as BS for the PC's own titles).
+        /// </summary>
+        [Fact]
+        public void LocalDevice_ListsABsTitleAsBs()
+        {
+            IPxDevice local = LocalDeviceWith("<title>BS Title</title><objectType>ARIB_BS</objectType>");
+
+            Assert.Equal((int)BroadcastingType.BS, local.GetTitleList(false).Single().broadcastingType);
         }
 
         [Fact]
