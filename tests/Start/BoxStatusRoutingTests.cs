@@ -46,6 +46,10 @@ namespace Obrinix.Tests.Start
                 mgr.StartBoxStatusCheck();
                 object recordId;
                 Assert.True(SpinWait.SpinUntil(() => BoxStatusChecker.Instance.GetProperty(recorder, StatusPropertyType.V_REC_ID, out recordId) == VNTERRORCODE.S_OK, TimeSpan.FromSeconds(30)), "no box status");
+                // A checker an earlier test started holds the status of that test's stand-in, whose
+                // reservation generation this one's delete may reach; past one polling interval (5 s
+                // for a recorder) the status compared with is this stand-in's.
+                Thread.Sleep(TimeSpan.FromSeconds(6));
 
                 StandInRecorder.Find(server).RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(id, 0, null));
 
