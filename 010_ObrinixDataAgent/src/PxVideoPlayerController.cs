@@ -364,7 +364,7 @@ namespace Obrinix.Data.Agent
         /// </summary>
         /// <param name="res"></param>
         /// <returns></returns>
-        private bool canSeek(Res res)
+        internal static bool canSeek(Res res)
         {
             if (res.TimeBasedSeekAvailability != SeekAvailability.Available)
             {

@@ -86,9 +86,17 @@ namespace Obrinix.Data.DeviceManagement
             OnDownloadUpdatedRaised(new AsyncEventWithDataArgs<IList<T>>(e.Data, e.Error, e.Cancelled, "web", null));
         }
 
+        // As TitleAgent: a web pass that ends well goes on to the cds pass, whose end ends the run.
         protected virtual void webAgentCompleted(object s, AsyncEventWithNoDataArgs e)
         {
-            OnDownloadCompletedRaised(e);
+            if (e.Error == null && !e.Cancelled && cdsAgent != null)
+            {
+                cdsAgent.GetAsync();
+            }
+            else
+            {
+                OnDownloadCompletedRaised(e);
+            }
         }
 
         protected virtual void cdsAgentUpdated(object s, AsyncEventWithDataArgs<IList<T>> e)

@@ -5,9 +5,9 @@
 // GetSortCapabilities), answering DIDL-Lite built from the held titles and channels.
 // Tree (containers found by dc:title): "0" root > "video" ビデオ > "video/all" すべて (the recordings,
 // "rec/id=<title id>", the form 010 reads a record's id from), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
-// ＢＳデジタル, "live/cs" １１０度ＣＳ (the channels, "ch/<service id>"). Items carry arib:objectType and a
-// DTCP-IP protocolInfo with DLNA.ORG_PN (a recording's res also an allowedUse naming MOVE and its copy
-// count); a channel's upnp:channelNr is remote key * 10000 + channel number * 10 + branch number.
+// ＢＳデジタル, "live/cs" １１０度ＣＳ (the channels, "ch/svid=<service id, hexadecimal>"). Items carry arib:objectType and a
+// DTCP-IP protocolInfo with DLNA.ORG_PN (a recording's res seekable, with an allowedUse naming MOVE and its copy
+// count; a channel's a live stream's); a channel's upnp:channelNr is remote key * 10000 + channel number * 10 + branch number.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -128,8 +128,13 @@ namespace Obrinix.Stubs.Recorder
         static string ObjectType(int broadcastingType) =>
             Tuners.FirstOrDefault(t => t[2] == broadcastingType.ToString(CultureInfo.InvariantCulture))?[3] ?? "";
 
-        static string ProtocolInfo(string pn) =>
-            "http-get:*:application/x-dtcp1;CONTENTFORMAT=video/mpeg:DLNA.ORG_PN=" + pn + ";DLNA.ORG_OP=01;DLNA.ORG_FLAGS=0d100000000000000000000000000000";
+        // A finished recording seeks by time and byte and neither end grows; a live stream has no time seek and grows at both ends.
+        static string ProtocolInfo(string pn, bool live) =>
+            "http-get:*:application/x-dtcp1;CONTENTFORMAT=video/mpeg:DLNA.ORG_PN=" + pn +
+            (live ? ";DLNA.ORG_OP=01;DLNA.ORG_FLAGS=0d100000000000000000000000000000" : ";DLNA.ORG_OP=11;DLNA.ORG_FLAGS=01100000000000000000000000000000");
+
+        // A channel's object id: 010 takes its id and service id from the hexadecimal after "svid=".
+        static string ChannelId(Obj c) => "ch/svid=" + Int(c, "serviceId").ToString("x", CultureInfo.InvariantCulture);
 
         IEnumerable<Obj> TunerChannels(string tunerId)
         {
@@ -147,7 +152,7 @@ namespace Obrinix.Stubs.Recorder
                 case "video/genre": return new List<string>();
                 case "live": return Tuners.Select(t => t[0]).ToList();
             }
-            if (Tuners.Any(t => t[0] == id)) return TunerChannels(id).Select(c => "ch/" + Str(c, "serviceId")).ToList();
+            if (Tuners.Any(t => t[0] == id)) return TunerChannels(id).Select(ChannelId).ToList();
             return Entry(id, true) == null ? null : new List<string>();
         }
 
@@ -176,14 +181,14 @@ namespace Obrinix.Stubs.Recorder
                        "<dc:description>" + Esc(Str(t, "description")) + "</dc:description>" +
                        "<arib:objectType>" + ObjectType(Int(t, "broadcastingType")) + "</arib:objectType>" +
                        "<upnp:channelName>" + Esc(Str(t, "channelName")) + "</upnp:channelName><upnp:channelNr>" + Int(t, "channelNumber") + "</upnp:channelNr>" +
-                       "<res protocolInfo=\"" + ProtocolInfo(pn) + "\" size=\"" + size + "\" duration=\"" + Duration(Int(t, "duration")) + "\"" +
+                       "<res protocolInfo=\"" + ProtocolInfo(pn, false) + "\" size=\"" + size + "\" duration=\"" + Duration(Int(t, "duration")) + "\"" +
                        // A recording may be moved (DTCP-IP); the last field is its copy count.
                        " allowedUse=\"MOVE:1:" + Int(t, "copyCount") + "\">" +
                        Base + "/upnp/content/" + Esc(Str(t, "id")) + "</res></item>";
             }
             if (id.StartsWith("ch/"))
             {
-                var c = List("channels").Cast<Obj>().FirstOrDefault(x => Str(x, "serviceId") == id.Substring(3));
+                var c = List("channels").Cast<Obj>().FirstOrDefault(x => ChannelId(x) == id);
                 if (c == null) return null;
                 string parent = Tuners.FirstOrDefault(x => x[2] == Int(c, "broadcastingType").ToString(CultureInfo.InvariantCulture))?[0] ?? "live";
                 return "<item id=\"" + Esc(id) + "\" parentID=\"" + parent + "\" restricted=\"1\"><dc:title>" + Esc(Str(c, "serviceName")) + "</dc:title>" +
@@ -191,7 +196,7 @@ namespace Obrinix.Stubs.Recorder
                        "<arib:objectType>" + ObjectType(Int(c, "broadcastingType")) + "</arib:objectType>" +
                        "<upnp:channelName>" + Esc(Str(c, "serviceName")) + "</upnp:channelName><upnp:channelNr>" +
                        (Int(c, "remoteControlKeyId") * 10000 + Int(c, "channelNumber") * 10 + Int(c, "branchNumber")) + "</upnp:channelNr>" +
-                       "<res protocolInfo=\"" + ProtocolInfo("MPEG_TS_HD_NA_ISO") + "\">" + Base + "/upnp/live/" + Int(c, "serviceId") + "</res></item>";
+                       "<res protocolInfo=\"" + ProtocolInfo("MPEG_TS_HD_NA_ISO", true) + "\">" + Base + "/upnp/live/" + Int(c, "serviceId") + "</res></item>";
             }
             return null;
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Obrinix.Business;
 using Obrinix.Common;
+using Obrinix.Common.Player;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Stubs.Recorder;
 using Obrinix.Tests.ComDef;
@@ -71,6 +72,20 @@ namespace Obrinix.Tests.Business
                 Assert.Equal((int)RecordingFlag.EPG_RECORDING_STOPPED, title.recordingFlag);
                 Assert.False(title.PlayObject.IsCreatedRes);
                 Assert.True(title.PlayObject.IsDtcpRequired);
+            }
+        }
+
+        /// <summary>
+        /// A finished recording can seek: 010's player controller finds its res and judges it
+        /// seekable (the bar's slider and skip buttons, its position and the pause keep-alive need it).
+        /// </summary>
+        [Fact]
+        public void RecorderTitle_CanSeek()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var title = Fetch(StandInRecorder.Find(server)).First(r => r.id == "1001");
+                Assert.True(Obrinix.Data.Agent.PxVideoPlayerController.canSeek(Obrinix.Data.Agent.PxUtility.GetResForPlayEx(title, ContentQuality.High, QualityMode.None)));
             }
         }
     }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Business;
 using Obrinix.Common;
+using Obrinix.Common.Player;
 using Obrinix.Data;
 using Obrinix.Data.Agent;
 using Obrinix.Presentation.ComDef;
@@ -46,8 +47,10 @@ namespace Obrinix.Tests.TVPlugin
         }
 
         /// <summary>
-        /// A play request hands the player the channel with its stream; a channel with none, whose
-        /// recorder has none either, can't play (Home asks that before it plays).
+        /// A play request hands the player the channel with its stream. Once the recorder's channels
+        /// are fetched (its Web API list, then its ContentDirectory's, which gives each its stream), a
+        /// terrestrial and a BS channel asked without one play: the model hands on the recorder's
+        /// channel, in which 010's player controller finds the live res to play, one that can't seek.
         /// </summary>
         [Fact]
         public void PlayRequest_IsTheChannelWithItsStream()
@@ -58,9 +61,25 @@ namespace Obrinix.Tests.TVPlugin
                 var model = new TVPluginMode();
                 var streamed = StandinOne(recorder.Properties.Id);
                 streamed.channel.resVal1 = "http://127.0.0.1:64230/upnp/live/1024";
-
                 Assert.Same(streamed, model.PlayableChannel(streamed));
-                Assert.Null(model.PlayableChannel(StandinOne(recorder.Properties.Id)));
+
+                IChannelService channels = recorder.ChannelService;
+                channels.Initialize();
+                var fetched = new ManualResetEventSlim();
+                channels.Completed += (s, e) => fetched.Set();
+                UIPosts.OnUIThread(() => channels.UpdateAsync(true));
+                Assert.True(fetched.Wait(Wait), "no channels");
+
+                var bs = new ChannelItem(new Channel { serviceId = 101, channelNumber = 101, serviceName = "Standin BS", DeviceId = recorder.Properties.Id }, BroadcastingType.BS);
+                foreach (var asked in new[] { StandinOne(recorder.Properties.Id), bs })
+                {
+                    ChannelItem playable = null;
+                    WaitUntil(() => (playable = model.PlayableChannel(asked)) != null, asked.channel.serviceName + " has no stream");
+                    Assert.Equal(asked.channel.serviceName, playable.channel.serviceName);
+                    Pixela.DMx.Contents.Res res = PxUtility.GetResForPlayEx(playable.channel, ContentQuality.High, QualityMode.None);
+                    Assert.Equal("http://127.0.0.1:64230/upnp/live/" + asked.channel.serviceId, res.Value);
+                    Assert.False(PxVideoPlayerController.canSeek(res));
+                }
             }
         }
 
@@ -102,7 +121,8 @@ namespace Obrinix.Tests.TVPlugin
         /// With the NicoNico setting on and the recorder's channel 011 set to the settings sheet's
         /// first comment channel (NHK総合, the service's "NHK 総合"), playing it turns the comments on
         /// for that comment channel and fetches the comment channels; when the player then starts
-        /// the agent, the feed of that channel arrives.
+        /// the agent, the feed of that channel arrives; a switch of the comment channel while they are
+        /// on starts the feed of the new one.
         /// </summary>
         [Fact]
         public void ChannelPlay_WithCommentsOn_StartsTheFeed()
@@ -137,6 +157,7 @@ namespace Obrinix.Tests.TVPlugin
                 var comments = new ConcurrentQueue<string>();
                 NicoNicoAgent.GetCommentEventHandle onComment = chat => comments.Enqueue(chat.comment);
                 agent.GetCommentEvent += onComment;
+                EventHandler<AsyncEventWithDataArgs<bool>> onEnabled = (s, e) => { if (e.Data) agent.start(null, nico.AppNicoChannelNumber); };
                 try
                 {
                     // As the player starts it (nicoStart → Start) once the channel's picture buffers.
@@ -145,9 +166,19 @@ namespace Obrinix.Tests.TVPlugin
                     WaitUntil(() => comments.Count >= 4, "comments not received");
                     Assert.Equal("NHK 総合", nico.NicoChannelName);
                     Assert.Equal("good evening", comments.First());
+
+                    // The TV bar's menu switches the comment channel while they are on (the top
+                    // window's ShowNicoNicoChoice); the player's handler (nicoAgent_EnableChanged →
+                    // nicoStart → Start) starts the feed of the chosen channel.
+                    agent.EnableChanged += onEnabled;
+                    nico.AppNicoChannelNumber = 4;
+                    nico.IsEnabled = true;
+                    WaitUntil(() => comments.Contains("weather looks fine"), "the new channel's comments not received");
+                    Assert.Equal("Standin Four", nico.NicoChannelName);
                 }
                 finally
                 {
+                    agent.EnableChanged -= onEnabled;
                     agent.GetCommentEvent -= onComment;
                     agent.Disconnect();
                     settings.SetNicoNicoPlayerState(false);
