@@ -575,7 +575,8 @@ namespace Obrinix.Data.Agent
                     bool old = this.isEnabled;
                     this.isEnabled = value;
                     //通知内容が変わったら即連絡
-                    if (old != value)
+                    // Turned on for another channel than the one playing is a change too: the player restarts the feed on it.
+                    if (old != value || (value && this.AppNicoChannelNumber != this.playingAppNicoChannelNo))
                     {
                         Task.Run(() =>
                         {

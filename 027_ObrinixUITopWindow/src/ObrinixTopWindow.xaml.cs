@@ -51,6 +51,7 @@ namespace Obrinix.UITopWindow
             TVController.Telemetry = telemetry;
             PlayVideoController.Telemetry = telemetry;
             PlayVideoController.FullScreenButtonClickEvent += OnWindowStateButtonClick;
+            TVController.FullToggleButton.Click += (s, e) => OnWindowStateButtonClick(enWindowStateControlButtonName.FullScreenButton);
 
             // TV shows here, under the player's pages; the other panels in the panel window,
             // which this window owns once it has its own window (the plugins' dialogs look for it).
