@@ -206,13 +206,34 @@ namespace Obrinix.UITopWindow
             }
             AppSettingMgr setting = AppSettingMgr.GetInstance();
             System.Drawing.Size miniSize = setting.AppMiniWindowSize;
-            bool isFrontMini;
-            setting.GetAppSettingViewIsFrontMini(out isFrontMini);
             OBRINIXUtil.IsMiniMode = mini;
-            Topmost = mini && isFrontMini;
+            SetTopmost();
             Width = mini ? miniSize.Width : _sizeBeforeMiniMode.Width;
             Height = mini ? miniSize.Height : _sizeBeforeMiniMode.Height;
             ShowBars(PlayMediaType);
+        }
+
+        /// <summary>
+        /// On top as the app settings say for the view shown: the mini window, full screen or the
+        /// normal view.
+        /// </summary>
+        private void SetTopmost()
+        {
+            AppSettingMgr setting = AppSettingMgr.GetInstance();
+            bool isFront;
+            if (OBRINIXUtil.IsMiniMode)
+            {
+                setting.GetAppSettingViewIsFrontMini(out isFront);
+            }
+            else if (_isFullScreen)
+            {
+                setting.GetAppSettingViewFullScreenIsFront(out isFront);
+            }
+            else
+            {
+                setting.GetAppSettingViewIsFront(out isFront);
+            }
+            Topmost = isFront;
         }
 
         #region Playing

@@ -81,6 +81,7 @@ namespace Obrinix.UITopWindow
             InitializePlayer();
             _pluginMgr.SetControllerValue(this);
             InitializeNavigation();
+            SetTopmost();
 
             // The start panel is entered as the navigation enters a panel (Home loads its devices).
             _pluginMgr.SendMessageSync(_pluginMgr.GetStartUpPluginID(), null, EVENTID.EVENTID_switchplugin);
@@ -188,6 +189,7 @@ namespace Obrinix.UITopWindow
                 WindowState = _stateBeforeFullScreen;
             }
             _isFullScreen = fullScreen;
+            SetTopmost();
             SetWindowButtonsNormalState(!fullScreen);
         }
 
