@@ -182,16 +182,27 @@ namespace Obrinix.UITopWindow
         }
 
         /// <summary>
-        /// The device settings of the main device, over the top window.
+        /// The device settings of the main device, over the top window. A sheet that starts a
+        /// channel scan hides the window and takes its container off (HideCurrentWnd), which ends
+        /// the show: the container shows again in a new window, until the user closes one.
         /// </summary>
         private void DeviceSettingMenu_Click(object sender, RoutedEventArgs e)
         {
             DeviceService mainDevice = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.MainDevice;
             if (null != mainDevice)
             {
-                DeviceSettingWnd wnd = new DeviceSettingWnd(mainDevice);
-                wnd.Owner = this;
-                wnd.ShowDeviceSettingDialog();
+                DeviceSettingWnd wnd = null;
+                do
+                {
+                    if (null != wnd)
+                    {
+                        wnd.Close();
+                    }
+                    wnd = new DeviceSettingWnd(mainDevice, (null == wnd) ? null : wnd.Container);
+                    wnd.Owner = this;
+                    wnd.ShowDeviceSettingDialog();
+                }
+                while (null == wnd.Container.Parent);
             }
         }
 
