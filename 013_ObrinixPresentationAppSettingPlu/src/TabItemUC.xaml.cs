@@ -2636,17 +2636,12 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
                 foreach (var oneEnum in _currentTabSearchInfo.RecordType2List)
                 {
-                    // The list-box position is the enum's numeric value except for two entries.
-                    // FreeProgram goes one slot later and MultiBroadCast two slots earlier,
-                    // mirroring FindShowRecordType2, where item 4 is saved as MultiBroadCast and
-                    // item 5 as FreeProgram. The two methods agree only while FreeProgram's value
-                    // is 4 and MultiBroadCast's value is 6, so a change to either value needs both
-                    // methods changed together.
+                    // The list-box position is the enum's numeric value except for FreeProgram
+                    // (Free, 6), which goes one slot earlier, mirroring FindShowRecordType2, where
+                    // item 4 is saved as MultiBroadCast (SpecialRecord, 4) and item 5 as FreeProgram.
                     var oneIndex = (int) oneEnum;
                     if (AppMSRecordType.FreeProgram == oneEnum)
-                        RecordType2ListBox.SelectedItems.Add(RecordType2ListBox.Items[oneIndex + 1]);
-                    else if (AppMSRecordType.MultiBroadCast == oneEnum)
-                        RecordType2ListBox.SelectedItems.Add(RecordType2ListBox.Items[oneIndex - 2]);
+                        RecordType2ListBox.SelectedItems.Add(RecordType2ListBox.Items[oneIndex - 1]);
                     else
                         RecordType2ListBox.SelectedItems.Add(RecordType2ListBox.Items[oneIndex]);
                 }
@@ -2678,7 +2673,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     if (RecordType2ListBox.SelectedItems.Contains(RecordType2ListBox.Items[i]))
                     {
                         // Items 1 to 3 map to the enum value with the same number; items 4 and 5
-                        // are remapped below to match the offsets used in DisplayRecordType2.
+                        // are saved as MultiBroadCast and FreeProgram, as DisplayRecordType2 reads them.
                         var recordType2Enum = (AppMSRecordType) i;
                         if (i == 4)
                             recordType2Enum = AppMSRecordType.MultiBroadCast;

@@ -267,12 +267,12 @@ namespace Obrinix.Presentation.ComDef
         TimeAll = All,
         TwoToTenMin = 14,
         UnderTwoMin = 15,
-        long1 = 16,
-        lsMovie = 17,
-        movie = 18,
+        long1 = Onehour,
+        lsMovie = Halfanhour,
+        movie = Tenminutes,
         playAll = All,
-        shortTime = 20,
-        shotLong = 21,
+        shortTime = Twohours,
+        shotLong = Longtime,
     }
 
     /// <summary>
