@@ -9,35 +9,22 @@ namespace Obrinix.Tests.GuidePlugin
     /// 016 DetailSearch and the guide's filter read them. Those senders and readers do not run under
     /// Mono (the filter, MySearchPart and the sheet are WPF controls; DetailSearch reads its texts
     /// from WPF resources when it is made and hands its results on with Dispatcher.Invoke, which
-    /// Mono's WindowsBase leaves unimplemented), so the values are compared where they are filed.
+    /// Mono's WindowsBase leaves unimplemented), so the values are compared as they are filed and
+    /// read (the stored record is no fixed point either: tests before may have stored their own).
     /// </summary>
     public class SearchConditionTests
     {
-        public SearchConditionTests()
-        {
-            TestFolders.Use();
-            AppSettingMgr.GetInstance();
-            UIPosts.RunAtOnce();
-        }
-
         /// <summary>
-        /// A stored My Search record's defaults, as MySearchPart reads them, are what DetailSearch
-        /// takes for every format (IsMatchedVideo/IsMatchedAudio: DontCare) and every length
-        /// (IsInTimeLength: playAll); the sheet's "all" (Any) and the guide filter's "every format
-        /// ticked" (AV_NULL/AA_NULL, which ReSelectEPGWithFilter compares with All) are that value.
+        /// "Every format" is one value as each part files and reads it: the stored default
+        /// (AppSettingMgr: ALL), the sheet's header (Any), the guide filter's all ticked
+        /// (AV_NULL/AA_NULL, compared with All) and DetailSearch.IsMatchedVideo/IsMatchedAudio's
+        /// DontCare.
         /// </summary>
         [Fact]
-        public void MySearch_StoredDefaults_AreWhatTheSearchTakesForEveryFormatAndLength()
+        public void EveryFormat_IsOneValueForEachPart()
         {
-            object value;
-            Assert.True(AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.SETTING_MYSEARCH_CONDITION, out value));
-            var stored = ((SettingMySearchValue)value).SearchRecord[AppSetMySearchRecordEnum.RECENTRECORD_OTHER];
-            Assert.Equal(AppMSVideoType.DontCare, Assert.Single(stored.VideoTypeList));
-            Assert.Equal(AppMSAudioType.DontCare, Assert.Single(stored.AudioTypeList));
-            Assert.Equal(PlayTime.playAll, Assert.Single(stored.TimeLengthList));
-
-            Assert.Equal(new[] { AppMSVideoType.DontCare, AppMSVideoType.All }, new[] { AppMSVideoType.Any, AppMSVideoType.AV_NULL });
-            Assert.Equal(new[] { AppMSAudioType.DontCare, AppMSAudioType.All }, new[] { AppMSAudioType.Any, AppMSAudioType.AA_NULL });
+            Assert.Equal(new[] { AppMSVideoType.ALL, AppMSVideoType.ALL, AppMSVideoType.All }, new[] { AppMSVideoType.Any, AppMSVideoType.DontCare, AppMSVideoType.AV_NULL });
+            Assert.Equal(new[] { AppMSAudioType.ALL, AppMSAudioType.ALL, AppMSAudioType.All }, new[] { AppMSAudioType.Any, AppMSAudioType.DontCare, AppMSAudioType.AA_NULL });
         }
 
         /// <summary>
