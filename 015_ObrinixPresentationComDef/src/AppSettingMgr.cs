@@ -318,6 +318,27 @@ namespace Obrinix.Presentation.ComDef
             return false;
         }
 
+        /// <summary>
+        /// The start page the general sheet stored (AppSettingStartPage); false when none is stored.
+        /// </summary>
+        public bool GetAppSettingStartPage(out AppStartViewID startPage)
+        {
+            startPage = AppStartViewID.AppStart_Home;
+            List<Type> keys = new List<Type>();
+            keys.Add(typeof(AppSettingStartPage));
+            Dictionary<Type, object> loadedDict = LoadAppSetting(keys);
+            if (loadedDict != null)
+            {
+                AppSettingStartPage setting = loadedDict.FindMatched(t => t.Key.Equals(typeof(AppSettingStartPage))).Value as AppSettingStartPage;
+                if (setting != null)
+                {
+                    startPage = setting.AppStartIndex;
+                    return true;
+                }
+            }
+            return false;
+        }
+
 
         /// <summary>
         /// 保存配置文件

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Obrinix.Business;
 using Obrinix.Common;
+using Obrinix.Presentation.AppSettingPlugin;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.UIPluginManager;
 using Obrinix.Stubs.Recorder;
@@ -128,11 +129,12 @@ namespace Obrinix.Tests.Start
         }
 
         /// <summary>
-        /// With no panel named on the command line (the test host's args[1] is none), the start
-        /// panel follows the main device: a recorder with a home screen starts on HOME.
+        /// With no panel named on the command line (the test host's args[1] is none of them), the
+        /// start panel is the start page the app settings stored, where the main device has it: the
+        /// guide (番組表) for a recorder with a guide.
         /// </summary>
         [Fact]
-        public void GetStartUpPluginID_FollowsTheMainDevice()
+        public void GetStartUpPluginID_TakesTheStoredStartPage()
         {
             using (var server = RecorderServer.Start())
             {
@@ -141,8 +143,10 @@ namespace Obrinix.Tests.Start
                 IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
                 dm.SetMainDevice(recorder, false, false);
                 ((DeviceManager)dm).SetDevicesOnStartup(null, new List<DeviceService> { recorder });
+                // As the general sheet's start page is applied.
+                new AppSettingViewModel(null).ApplySettings(null, new Dictionary<AppSettingCategoryID, object> { { AppSettingCategoryID.AppSet_AppStart, AppStartViewID.AppStart_ProgramTable } });
 
-                Assert.Equal(PLUGINID.HOME, ((PluginManager)PluginManager.Instance).GetStartUpPluginID());
+                Assert.Equal(PLUGINID.GUIDE, ((PluginManager)PluginManager.Instance).GetStartUpPluginID());
             }
         }
     }

@@ -294,9 +294,31 @@ namespace Obrinix.UIPluginManager
                 {
                     var global = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc;
                     PLUGINID ret = (global.home) ? PLUGINID.HOME : PLUGINID.VIDEO;
+                    // The start page the app settings' general sheet stored is taken first, on the
+                    // same conditions as a name on the command line; its Home keeps HOME or VIDEO.
+                    AppStartViewID page;
+                    if (AppSettingMgr.GetInstance().GetAppSettingStartPage(out page))
+                    {
+                        if (AppStartViewID.AppStart_TV == page)
+                        {
+                            ret = PLUGINID.TV;
+                        }
+                        else if ((AppStartViewID.AppStart_ProgramTable == page) && (global.guide))
+                        {
+                            ret = PLUGINID.GUIDE;
+                        }
+                        else if (AppStartViewID.AppStart_Video == page)
+                        {
+                            ret = PLUGINID.VIDEO;
+                        }
+                        else if ((AppStartViewID.AppStart_Reservation == page) && (global.schedule))
+                        {
+                            ret = PLUGINID.SCHEDULE;
+                        }
+                    }
                     // args[0] is the program path, so the panel name is expected in args[1]. GUIDE
                     // and SCHEDULE are taken only when enabled; an unknown or disabled name keeps
-                    // HOME or VIDEO.
+                    // the page above.
                     var args = System.Environment.GetCommandLineArgs();
                     if ((null != args) && (1 < args.Length))
                     {
