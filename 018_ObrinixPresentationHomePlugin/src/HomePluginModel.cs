@@ -177,7 +177,7 @@ namespace Obrinix.Presentation.HomePlugin
 
                 foreach (HDDInfoGetResponse.Hdd hdd in hdds)
                 {
-                    if (hdd.internalFlag == 1)
+                    if (hdd.internalFlag == 0)
                     {
                         single.InnerHDDTotal += hdd.totalVolumeSize / BytesPerGB;
                         single.InnerHDDUsed += hdd.usedVolumeSize / BytesPerGB;

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Business;
 using Obrinix.Common;
+using Obrinix.Common.Setting.WebApi;
 using Obrinix.Data;
 using Obrinix.Data.Agent;
 using Obrinix.Data.DeviceManagement;
@@ -37,6 +38,36 @@ namespace Obrinix.Tests.ComDef
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no reply");
                 Assert.Null(reply.Error);
                 Assert.Equal("Living room", (string)server.Status("boxNameGet")["name"]);
+                op.UnSetup();
+            }
+        }
+
+        /// <summary>
+        /// The device settings' HDD page (002 HDDInfoSheet) asks its operator for the HDD list,
+        /// then each disk's information: the recorder's one disk comes back as internal
+        /// (internalFlag 0, as 009 HDDListGetResponse reads it, and as the page shows a disk
+        /// under internal), so the page has no external disk, and its information is the
+        /// internal disk's.
+        /// </summary>
+        [Fact]
+        public void HDDList_ReadsTheRecordersDiskAsInternal()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var op = new DeviceOperator(StandInRecorder.Find(server));
+                var done = new ManualResetEventSlim();
+                AsyncEventWithDataArgs<object> reply = null;
+                op.HDDListGetUpdate += (s, e) => { reply = e; done.Set(); };
+                op.HDDListGet();
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no HDD list");
+                var disk = Assert.Single(((HDDListGetResponse)reply.Data).HDD);
+                Assert.Equal(0, disk.internalFlag);
+
+                done.Reset();
+                op.HDDInfoGetUpdate += (s, e) => { reply = e; done.Set(); };
+                op.HDDInfoGet(disk.id);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no HDD info");
+                Assert.Equal("Internal HDD", ((HDDInfoGetResponse)reply.Data).HDD.name);
                 op.UnSetup();
             }
         }
