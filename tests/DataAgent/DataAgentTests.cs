@@ -18,8 +18,10 @@ namespace Obrinix.Tests.DataAgent
         public DataAgentTests()
         {
             TestFolders.Use();
-            // No UI thread here: what the agents post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(dis: (priority, method) => { method.DynamicInvoke(); return null; });
+            // No UI thread here: what the agents post to the UI context runs at once. All the
+            // hooks are set: with no synchronous one, a call waits on its own thread's dispatcher,
+            // which under Mono never returns (the box status checker an earlier test started hung).
+            UIPosts.RunAtOnce();
         }
 
         [Fact]

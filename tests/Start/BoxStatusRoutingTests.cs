@@ -44,12 +44,18 @@ namespace Obrinix.Tests.Start
                 var mgr = (PluginManager)PluginManager.Instance;
                 mgr.SetIUIPluginMgr();
                 mgr.StartBoxStatusCheck();
-                object recordId;
-                Assert.True(SpinWait.SpinUntil(() => BoxStatusChecker.Instance.GetProperty(recorder, StatusPropertyType.V_REC_ID, out recordId) == VNTERRORCODE.S_OK, TimeSpan.FromSeconds(30)), "no box status");
                 // A checker an earlier test started holds the status of that test's stand-in, whose
-                // reservation generation this one's delete may reach; past one polling interval (5 s
-                // for a recorder) the status compared with is this stand-in's.
-                Thread.Sleep(TimeSpan.FromSeconds(6));
+                // reservation generation this one's delete may reach: the delete waits until the
+                // checker has stored a status read since then, from this stand-in (one polling
+                // interval, 5 s for a recorder, however long a read takes).
+                var checker = (BoxStatusChecker)BoxStatusChecker.Instance;
+                var earlier = checker.GetBoxStatusItem(recorder);
+                Assert.True(SpinWait.SpinUntil(() =>
+                {
+                    Thread.Sleep(100);
+                    var status = checker.GetBoxStatusItem(recorder);
+                    return status != null && status != earlier;
+                }, TimeSpan.FromSeconds(30)), "no box status");
 
                 StandInRecorder.Find(server).RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(id, 0, null));
 

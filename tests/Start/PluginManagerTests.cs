@@ -43,6 +43,18 @@ namespace Obrinix.Tests.Start
             return mgr;
         }
 
+        /// <summary>
+        /// The stand-in recorder registered and connected. TV opens only where a connected recorder
+        /// plays live once a device search has completed: an earlier test's search may have, its
+        /// recorder gone since (or timed out by the box status checker it left running).
+        /// </summary>
+        static void ConnectRecorder(RecorderServer server)
+        {
+            var recorder = StandInRecorder.Register(server);
+            IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => dm.IsConnected(recorder), TimeSpan.FromSeconds(30)), "recorder not connected");
+        }
+
         /// <summary>A message for a plugin id reaches the loaded plugin of that id and brings its panel up.</summary>
         [Fact]
         public void SendMessageSync_ReachesThePluginWithThatId()
@@ -84,6 +96,8 @@ namespace Obrinix.Tests.Start
         [Fact]
         public void SendMessageSync_PreviousGoesBackToThePanelBeforeTV()
         {
+            using var server = RecorderServer.Start();
+            ConnectRecorder(server);
             var shown = new List<PLUGINID>();
             var mgr = StartedManager(shown);
             try
@@ -108,6 +122,8 @@ namespace Obrinix.Tests.Start
         [Fact]
         public void NavigationButtons_EnterTheirPanels()
         {
+            using var server = RecorderServer.Start();
+            ConnectRecorder(server);
             var shown = new List<PLUGINID>();
             var mgr = StartedManager(shown);
             try
