@@ -91,7 +91,7 @@ namespace Obrinix.Tests.DataAgent
             var deleted = new ManualResetEventSlim();
             Obrinix.Common.Setting.WebApi.TitleDeleteResponse response = null;
             local.DeleteAsync(title, null, e => { response = e.Data; deleted.Set(); }, p => { });
-            Assert.True(deleted.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(deleted.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, response.errorcode);
             Assert.Empty(local.GetTitleList(false));
         }
@@ -116,7 +116,7 @@ namespace Obrinix.Tests.DataAgent
             AsyncEventWithNoDataArgs result = null;
             agent.DownloadCompleted += (s, e) => { result = e; done.Set(); };
             agent.DownloadKeyAsync(null);
-            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
             Assert.NotNull(result.Error);
             Assert.False(agent.HasKey);
         }

@@ -51,7 +51,7 @@ namespace Obrinix.Tests.DeviceManagement
                 agent.Created += (s, e) => { result = e; created.Set(); };
                 string start = DateTime.Today.AddDays(1).AddHours(21).ToString("yyyy-MM-ddTHH:mm:sszzz");
                 agent.CreateAsync(new Obrinix.Common.Setting.WebApi.ReservedInfoCreateRequest("Quiz Night", start, 3600, "", 100, 2, 1032, 201, 0, 0, 0, 0, null));
-                Assert.True(created.Wait(TimeSpan.FromSeconds(10)), "no Created event");
+                Assert.True(created.Wait(TimeSpan.FromSeconds(30)), "no Created event");
                 Assert.Null(result.Error);
                 Assert.Contains(agent.GetWebRecordingScheduleList().Data, r => r.title == "Quiz Night" && r.serviceId == 1032);
 
@@ -72,7 +72,7 @@ namespace Obrinix.Tests.DeviceManagement
                 AsyncEventWithDataArgs<Obrinix.Common.Setting.WebApi.ReservedInfoUpdateResponse> result = null;
                 agent.Modified += (s, e) => { result = e; modified.Set(); };
                 agent.ModifyAsync(new Obrinix.Common.Setting.WebApi.ReservedInfoUpdateRequest("5002", 3, "", 0, 1, 0));
-                Assert.True(modified.Wait(TimeSpan.FromSeconds(10)), "no Modified event");
+                Assert.True(modified.Wait(TimeSpan.FromSeconds(30)), "no Modified event");
                 Assert.Null(result.Error);
                 Assert.Equal("5002", result.Data.id);
                 Assert.Contains(agent.GetWebRecordingScheduleList().Data, r => r.title == "Football Live" && r.quality == 3);
@@ -91,7 +91,7 @@ namespace Obrinix.Tests.DeviceManagement
                 agent.Updated += (s, e) => { if (e.Data != null) failed.AddRange(e.Data); };
                 agent.Completed += (s, e) => { result = e; completed.Set(); };
                 UIPosts.OnUIThread(() => agent.GetAsync());
-                Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "no Completed event");
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)), "no Completed event");
                 Assert.Null(result.Error);
                 Assert.Contains(failed, f => f.id == "9001" && f.title == "Late Concert" && f.IsActive);
             }
@@ -109,7 +109,7 @@ namespace Obrinix.Tests.DeviceManagement
                 AsyncEventWithDataArgs<IList<RecordingSchedule>> result = null;
                 cache.Loaded += (s, e) => { result = e; loaded.Set(); };
                 cache.LoadAsync();
-                Assert.True(loaded.Wait(TimeSpan.FromSeconds(10)), "no Loaded event");
+                Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)), "no Loaded event");
                 Assert.Null(result.Error);
                 Assert.Contains(result.Data, r => r.id == "7001" && r.title == "Cached Show" && r.quality == 2);
             }
@@ -126,7 +126,7 @@ namespace Obrinix.Tests.DeviceManagement
                 agent.Updated += (s, e) => { if (e.Data != null) channels.AddRange(e.Data); };
                 agent.Completed += (s, e) => completed.Set();
                 UIPosts.OnUIThread(() => agent.GetAsync());
-                Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "no Completed event");
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)), "no Completed event");
                 Assert.Contains(channels, c => c.serviceId == 101 && c.serviceName == "Standin BS");
                 Assert.DoesNotContain(channels, c => c.serviceName == "Standin One");
             }

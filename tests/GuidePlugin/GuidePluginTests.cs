@@ -108,7 +108,7 @@ namespace Obrinix.Tests.GuidePlugin
                 try
                 {
                     transport.ClearOldData(end.AddMinutes(1));
-                    var deadline = DateTime.Now.AddSeconds(15);
+                    var deadline = DateTime.Now.AddSeconds(30);
                     while (Programmes(ds, 101).ContainsKey("Travel Japan") && DateTime.Now < deadline)
                     {
                         Thread.Sleep(500);

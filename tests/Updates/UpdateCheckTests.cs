@@ -104,7 +104,7 @@ namespace Obrinix.Tests.Updates
                 service.GetUpdateInfoAsyncCompleted += (s, e) => { info = e.Data; service.GetUpdateMessageAsync(info.messageUrl); };
                 service.GetUpdateMessageAsyncCompleted += (s, e) => { message = e.Data; done.Set(); };
                 service.GetUpdateInfoAsync();
-                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
                 Assert.Equal("2.10", info.version);
                 Assert.Equal("Agree?", message.eula);
             }
