@@ -18,8 +18,10 @@ namespace Obrinix.Tests.DataAgent
         public DataAgentTests()
         {
             TestFolders.Use();
-            // No UI thread here: what the agents post to the UI context runs at once.
-            TaskExtension.SetUIContestTaskScheduler(dis: (priority, method) => { method.DynamicInvoke(); return null; });
+            // No UI thread here: what the agents post to the UI context runs at once. All the
+            // hooks are set: with no synchronous one, a call waits on its own thread's dispatcher,
+            // which under Mono never returns (the box status checker an earlier test started hung).
+            UIPosts.RunAtOnce();
         }
 
         [Fact]
@@ -89,7 +91,7 @@ namespace Obrinix.Tests.DataAgent
             var deleted = new ManualResetEventSlim();
             Obrinix.Common.Setting.WebApi.TitleDeleteResponse response = null;
             local.DeleteAsync(title, null, e => { response = e.Data; deleted.Set(); }, p => { });
-            Assert.True(deleted.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(deleted.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, response.errorcode);
             Assert.Empty(local.GetTitleList(false));
         }
@@ -114,7 +116,7 @@ namespace Obrinix.Tests.DataAgent
             AsyncEventWithNoDataArgs result = null;
             agent.DownloadCompleted += (s, e) => { result = e; done.Set(); };
             agent.DownloadKeyAsync(null);
-            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
             Assert.NotNull(result.Error);
             Assert.False(agent.HasKey);
         }

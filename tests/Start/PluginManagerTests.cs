@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Obrinix.Business;
 using Obrinix.Common;
+using Obrinix.Presentation.AppSettingPlugin;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Presentation.UIPluginManager;
 using Obrinix.Stubs.Recorder;
@@ -40,6 +41,18 @@ namespace Obrinix.Tests.Start
             Assert.Equal(VNTERRORCODE.SUCCEED, mgr.SetIUIPluginMgr());
             mgr.OnSwitchPluginEvent += shown.Add;
             return mgr;
+        }
+
+        /// <summary>
+        /// The stand-in recorder registered and connected. TV opens only where a connected recorder
+        /// plays live once a device search has completed: an earlier test's search may have, its
+        /// recorder gone since (or timed out by the box status checker it left running).
+        /// </summary>
+        static void ConnectRecorder(RecorderServer server)
+        {
+            var recorder = StandInRecorder.Register(server);
+            IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => dm.IsConnected(recorder), TimeSpan.FromSeconds(30)), "recorder not connected");
         }
 
         /// <summary>A message for a plugin id reaches the loaded plugin of that id and brings its panel up.</summary>
@@ -83,6 +96,8 @@ namespace Obrinix.Tests.Start
         [Fact]
         public void SendMessageSync_PreviousGoesBackToThePanelBeforeTV()
         {
+            using var server = RecorderServer.Start();
+            ConnectRecorder(server);
             var shown = new List<PLUGINID>();
             var mgr = StartedManager(shown);
             try
@@ -107,6 +122,8 @@ namespace Obrinix.Tests.Start
         [Fact]
         public void NavigationButtons_EnterTheirPanels()
         {
+            using var server = RecorderServer.Start();
+            ConnectRecorder(server);
             var shown = new List<PLUGINID>();
             var mgr = StartedManager(shown);
             try
@@ -128,11 +145,12 @@ namespace Obrinix.Tests.Start
         }
 
         /// <summary>
-        /// With no panel named on the command line (the test host's args[1] is none), the start
-        /// panel follows the main device: a recorder with a home screen starts on HOME.
+        /// With no panel named on the command line (the test host's args[1] is none of them), the
+        /// start panel is the start page the app settings stored, where the main device has it: the
+        /// guide (番組表) for a recorder with a guide.
         /// </summary>
         [Fact]
-        public void GetStartUpPluginID_FollowsTheMainDevice()
+        public void GetStartUpPluginID_TakesTheStoredStartPage()
         {
             using (var server = RecorderServer.Start())
             {
@@ -141,8 +159,10 @@ namespace Obrinix.Tests.Start
                 IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
                 dm.SetMainDevice(recorder, false, false);
                 ((DeviceManager)dm).SetDevicesOnStartup(null, new List<DeviceService> { recorder });
+                // As the general sheet's start page is applied.
+                new AppSettingViewModel(null).ApplySettings(null, new Dictionary<AppSettingCategoryID, object> { { AppSettingCategoryID.AppSet_AppStart, AppStartViewID.AppStart_ProgramTable } });
 
-                Assert.Equal(PLUGINID.HOME, ((PluginManager)PluginManager.Instance).GetStartUpPluginID());
+                Assert.Equal(PLUGINID.GUIDE, ((PluginManager)PluginManager.Instance).GetStartUpPluginID());
             }
         }
     }
