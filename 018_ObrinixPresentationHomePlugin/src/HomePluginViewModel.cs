@@ -1330,15 +1330,16 @@ namespace Obrinix.Presentation.HomePlugin
 
         private void UpdateHomeScheduleList(object ScheduleListObject)
         {
-            // Only network schedules are kept. Any other payload type yields an empty list, which
-            // clears every schedule badge.
+            // Only the recorders' schedules are kept: those the schedule plugin fetched from a
+            // recorder and those it loaded from the stored copy. Any other payload type yields an
+            // empty list, which clears every schedule badge.
             ObservableCollection<ObrinixRecordingSchedule> homeScheduleObserList = ScheduleListObject as ObservableCollection<ObrinixRecordingSchedule>;
             List<RecordingSchedule> homeScheduleList = new List<RecordingSchedule>();
             if (homeScheduleObserList != null)
             {
                 foreach (var item in homeScheduleObserList)
                 {
-                    if (DataSource.NETWORK == item.DataType)
+                    if (DataSource.FromDeviceDb == item.DataType || DataSource.FromDeviceDbByInteral == item.DataType)
                     {
                         homeScheduleList.Add(item.RecordingSchedule);
                     }
@@ -2602,8 +2603,10 @@ namespace Obrinix.Presentation.HomePlugin
 
                 _obrinixDetailInformation.IsHomePlugin = true;
                 _obrinixDetailInformation.IsOnline = IsOnline;
-                _obrinixDetailInformation.ReservedDelegate = OrderProgram;
-                _obrinixDetailInformation.ReservedDelDelegate = DeleteOrderProgram;
+                // The dialog hands its reservation on to the schedule list and the player only;
+                // Home's change and delete take the one found above.
+                _obrinixDetailInformation.ReservedDelegate = rs => OrderProgram(rs ?? targetschedule);
+                _obrinixDetailInformation.ReservedDelDelegate = rs => DeleteOrderProgram(rs ?? targetschedule);
                 _obrinixDetailInformation.PlayingDelegate = DetailPlay;
 
                 // The dialog is owned by the main window's first owned window, the panels' window

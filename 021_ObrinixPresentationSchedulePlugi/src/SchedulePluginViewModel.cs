@@ -31,6 +31,23 @@ namespace Obrinix.Presentation.SchedulePlugin
         public SchedulePluginViewModel()
         {
             _failRecordModel.FailRecordDeleted += FailRecordDeleted;
+            _model.RecordingScheduleCollectUpdate += RecordingScheduleCollectUpdate;
+            _model.FailRecordCollectUpdate += (s, e) => FailRecordCollection.DeposeFailedCollection();
+        }
+
+        /// <summary>
+        /// A recorder's new reservation list: the rows get what the list shows and its commands
+        /// read (device, channel, times, warnings, genre colours), as the Video list prepares its
+        /// titles, and Home is handed the list for its reservation marks.
+        /// </summary>
+        private void RecordingScheduleCollectUpdate(object sender, AsyncEventWithNoDataArgs e)
+        {
+            ScheduleCollection.DeposeScheduleCollection();
+            if (_uiPluginMgr != null)
+            {
+                object[] outVar;
+                _uiPluginMgr.SendMassMessage(PLUGINID.HOME, new object[] { ScheduleCollection }, out outVar, EVENTID.EVENTID_homeScheduleListUpdated);
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
