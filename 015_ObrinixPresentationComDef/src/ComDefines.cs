@@ -100,7 +100,6 @@ namespace Obrinix.Presentation.ComDef
         DETAIL,
         DUMMY,
         GBLOCKING,
-        GRID,
         OBRINIX_PLUGIN_DEFAULT,
         OBRINIX_PLUGIN_SETTING,
         OBRINIX_TOPWINDOW_PLUGIN,
@@ -108,7 +107,6 @@ namespace Obrinix.Presentation.ComDef
         PLUGIN_WINDOWMSG,
         PluginRecSet,
         PluginSchedDetail,
-        RECORD,
         RESERVATION,
         SCH_CH_AUTO_UPDATE,
         TVPlayer,
@@ -130,6 +128,10 @@ namespace Obrinix.Presentation.ComDef
         EPG_PLUGIN = GUIDEPLUGIN,
         GUIDE = GUIDEPLUGIN,
         GUIDE_PLUGIN_VIEW = GUIDEPLUGIN,
+        // The detail dialog's callers: the guide's grid (the guide and Home pass the guide) and
+        // the recorded list (the Video list).
+        GRID = GUIDEPLUGIN,
+        RECORD = VIDEOPLUGIN,
         HOME = HOMEPLUGIN,
         LAUNCHER = HOMEPLUGIN,
         NEWIPODMUSIC = TVPLUGIN,

@@ -456,8 +456,10 @@ namespace Obrinix.Presentation.ScheduleDialog
             new ObrinixDetailInformation(detailItem, plugin, epgItem, rs)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
-                ReservedDelegate = schedule => ScheduleCommon.CreateRecordingSchedule(schedule, epgItem, null),
-                ReservedDelDelegate = ScheduleCommon.Delete,
+                // The dialog hands rs on for the schedule list only; for the guide its change
+                // and delete take rs here (its reserve button shows only where rs is null).
+                ReservedDelegate = schedule => ScheduleCommon.CreateRecordingSchedule(plugin == PLUGINID.SCHEDULE ? schedule : rs, epgItem, null),
+                ReservedDelDelegate = schedule => ScheduleCommon.Delete(schedule ?? rs),
             }.ShowDialog();
         }
 
