@@ -612,12 +612,13 @@ namespace Obrinix.UIPluginManager
                                             }
                                         }
                                         break;
+                                    case UPDATESERVICE.TITLESERVICE_UPDATE:
                                     case UPDATESERVICE.GET_GBLOCK_CHARASSIGN:
                                         foreach (IBasePlugin plugin in _pluginCollection)
                                         {
                                             if (PLUGINID.VIDEO == plugin.GetPluginID())
                                             {
-                                                plugin.RefreshData(UPDATESERVICE.GET_GBLOCK_CHARASSIGN, result.Key);
+                                                plugin.RefreshData(result.Value[i], result.Key);
                                                 break;
                                             }
                                         }
