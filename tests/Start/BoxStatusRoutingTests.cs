@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Obrinix.Business;
+using Obrinix.Common;
 using Obrinix.Common.Setting.WebApi;
 using Obrinix.Presentation.ComDef;
 using Obrinix.Stubs.Recorder;
@@ -38,23 +40,78 @@ namespace Obrinix.Tests.Start
                 UIPosts.OnUIThread(() => schedules.UpdateAsync());
                 Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)), "no reservations");
                 string id = schedules.Items.First(r => r.title == "Mystery Drama").id;
-
-                // As App starts it, for the registered recorders; the first status read is the one
-                // later reads are compared with.
-                var mgr = (PluginManager)PluginManager.Instance;
-                mgr.SetIUIPluginMgr();
-                mgr.StartBoxStatusCheck();
-                object recordId;
-                Assert.True(SpinWait.SpinUntil(() => BoxStatusChecker.Instance.GetProperty(recorder, StatusPropertyType.V_REC_ID, out recordId) == VNTERRORCODE.S_OK, TimeSpan.FromSeconds(30)), "no box status");
-                // A checker an earlier test started holds the status of that test's stand-in, whose
-                // reservation generation this one's delete may reach; past one polling interval (5 s
-                // for a recorder) the status compared with is this stand-in's.
-                Thread.Sleep(TimeSpan.FromSeconds(6));
+                StartCheck(recorder);
 
                 StandInRecorder.Find(server).RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(id, 0, null));
 
                 Assert.True(SpinWait.SpinUntil(() => schedules.Items.All(r => r.id != id), TimeSpan.FromSeconds(30)), "reservations not reloaded");
             }
+        }
+
+        /// <summary>
+        /// A title renamed on the recorder by another client: the box status checker reports the
+        /// recorder's changed titles, and the plugin manager hands them on to the Video panel
+        /// under TITLESERVICE, the value its RefreshData reloads the titles on. (The Video panel
+        /// itself can't be created under Mono, its library does not load: the report reaches the
+        /// manager's handler here, the rest is followed by reading.)
+        /// </summary>
+        [Fact]
+        public void TitleChangeOnTheRecorder_IsReportedAsTheVideoPanelsReload()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var recorder = StandInRecorder.Register(server);
+                var reported = new ManualResetEventSlim();
+                EventHandler<AsyncEventWithDataArgs<Dictionary<DeviceService, List<UPDATESERVICE>>>> seen = (s, e) =>
+                {
+                    if (e.Data.Any(d => d.Key.Properties.Id == recorder.Properties.Id && d.Value.Contains(UPDATESERVICE.TITLESERVICE)))
+                    {
+                        reported.Set();
+                    }
+                };
+                // The Video panel has loaded the titles (until then the checker asks for them on
+                // every poll).
+                Loaded(recorder.TitleService);
+                StartCheck(recorder);
+                BoxStatusChecker.Instance.BoxStatusCheckCompleted += seen;
+                try
+                {
+                    var elsewhere = Loaded(StandInRecorder.Find(server).TitleService);
+                    elsewhere.ModifyAsync(new TitleModifyRequest(elsewhere.Items[0], "Renamed Elsewhere", 0, 0, false, false));
+
+                    Assert.True(reported.Wait(TimeSpan.FromSeconds(30)), "title change not reported");
+                }
+                finally
+                {
+                    BoxStatusChecker.Instance.BoxStatusCheckCompleted -= seen;
+                }
+            }
+        }
+
+        static ITitleService Loaded(ITitleService titles)
+        {
+            var loaded = new ManualResetEventSlim();
+            titles.Completed += (s, e) => loaded.Set();
+            UIPosts.OnUIThread(() => titles.UpdateAsync());
+            Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)), "no titles");
+            return titles;
+        }
+
+        /// <summary>
+        /// Starts the box status check as App does, for the registered recorders; the first status
+        /// read is the one later reads are compared with.
+        /// </summary>
+        static void StartCheck(DeviceService recorder)
+        {
+            var mgr = (PluginManager)PluginManager.Instance;
+            mgr.SetIUIPluginMgr();
+            mgr.StartBoxStatusCheck();
+            object recordId;
+            Assert.True(SpinWait.SpinUntil(() => BoxStatusChecker.Instance.GetProperty(recorder, StatusPropertyType.V_REC_ID, out recordId) == VNTERRORCODE.S_OK, TimeSpan.FromSeconds(30)), "no box status");
+            // A checker an earlier test started holds the status of that test's stand-in, whose
+            // generations this one's change may reach; past one polling interval (5 s for a
+            // recorder) the status compared with is this stand-in's.
+            Thread.Sleep(TimeSpan.FromSeconds(6));
         }
     }
 }
