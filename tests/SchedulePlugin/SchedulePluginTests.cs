@@ -67,6 +67,31 @@ namespace Obrinix.Tests.SchedulePlugin
         }
 
         /// <summary>
+        /// The reservation list's delete command (SchedulePluginViewModel.ExecuteListCommand hands
+        /// the rows' reservations to ScheduleEditor.DeleteRecordSchedule) deletes them on their
+        /// recorder. (The rows themselves, ObrinixRecordingSchedule, and their preparation,
+        /// DeposeScheduleCollection, touch WPF brushes and images, which Mono lacks.)
+        /// </summary>
+        [Fact]
+        public void DeleteCommand_DeletesTheReservationOnItsRecorder()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = StandInRecorder.Register(server);
+                var schedules = ds.RecordingScheduleService;
+                var loaded = new ManualResetEventSlim();
+                schedules.Completed += (s, e) => loaded.Set();
+                UIPosts.OnUIThread(() => schedules.UpdateAsync());
+                Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)), "no reservations");
+                var reservation = schedules.Items.First(r => r.title == "Mystery Drama");
+
+                new ScheduleEditor().DeleteRecordSchedule(new List<RecordingSchedule> { reservation });
+
+                Assert.True(SpinWait.SpinUntil(() => server.Reservations.All(r => (string)r["id"] != reservation.id), TimeSpan.FromSeconds(30)), "reservation kept on the recorder");
+            }
+        }
+
+        /// <summary>
         /// Each entry of the reservation list's genre filter keeps its own large genre class. (The
         /// order filter's entries are string resources, which do not load under Mono.)
         /// </summary>
