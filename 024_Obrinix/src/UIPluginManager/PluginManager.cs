@@ -294,47 +294,38 @@ namespace Obrinix.UIPluginManager
                 {
                     var global = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc;
                     PLUGINID ret = (global.home) ? PLUGINID.HOME : PLUGINID.VIDEO;
-                    // The start page the app settings' general sheet stored is taken first, on the
-                    // same conditions as a name on the command line; its Home keeps HOME or VIDEO.
+                    // The start page the app settings' general sheet stored names a panel as the
+                    // command line does (AppStartViewID's order; its Home names none), and a name on
+                    // the command line, read after it, wins.
+                    var names = new List<string>();
                     AppStartViewID page;
                     if (AppSettingMgr.GetInstance().GetAppSettingStartPage(out page))
                     {
-                        if (AppStartViewID.AppStart_TV == page)
-                        {
-                            ret = PLUGINID.TV;
-                        }
-                        else if ((AppStartViewID.AppStart_ProgramTable == page) && (global.guide))
-                        {
-                            ret = PLUGINID.GUIDE;
-                        }
-                        else if (AppStartViewID.AppStart_Video == page)
-                        {
-                            ret = PLUGINID.VIDEO;
-                        }
-                        else if ((AppStartViewID.AppStart_Reservation == page) && (global.schedule))
-                        {
-                            ret = PLUGINID.SCHEDULE;
-                        }
+                        names.Add(new[] { "HOME", "VIDEO", "GUIDE", "SCHEDULE", "TV" }.ElementAtOrDefault((int)page));
                     }
                     // args[0] is the program path, so the panel name is expected in args[1]. GUIDE
                     // and SCHEDULE are taken only when enabled; an unknown or disabled name keeps
-                    // the page above.
+                    // the panel before it.
                     var args = System.Environment.GetCommandLineArgs();
                     if ((null != args) && (1 < args.Length))
                     {
-                        if ("TV" == args[1])
+                        names.Add(args[1]);
+                    }
+                    foreach (string name in names)
+                    {
+                        if ("TV" == name)
                         {
                             ret = PLUGINID.TV;
                         }
-                        else if (("GUIDE" == args[1]) && (global.guide))
+                        else if (("GUIDE" == name) && (global.guide))
                         {
                             ret = PLUGINID.GUIDE;
                         }
-                        else if ("VIDEO" == args[1])
+                        else if ("VIDEO" == name)
                         {
                             ret = PLUGINID.VIDEO;
                         }
-                        else if (("SCHEDULE" == args[1]) && (global.schedule))
+                        else if (("SCHEDULE" == name) && (global.schedule))
                         {
                             ret = PLUGINID.SCHEDULE;
                         }
