@@ -31,7 +31,7 @@ namespace Obrinix.Tests.Schedule
         /// The stand-in recorder registered with the program's device manager as at start-up and
         /// made the main device, as the device manager hands it out, with its reservations loaded.
         /// </summary>
-        static DeviceService MainRecorder(RecorderServer server)
+        internal static DeviceService MainRecorder(RecorderServer server)
         {
             var ds = StandInRecorder.Register(server);
             var loaded = new ManualResetEventSlim();

@@ -77,13 +77,7 @@ namespace Obrinix.Tests.SchedulePlugin
         {
             using (var server = RecorderServer.Start())
             {
-                var ds = StandInRecorder.Register(server);
-                var schedules = ds.RecordingScheduleService;
-                var loaded = new ManualResetEventSlim();
-                schedules.Completed += (s, e) => loaded.Set();
-                UIPosts.OnUIThread(() => schedules.UpdateAsync());
-                Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)), "no reservations");
-                var reservation = schedules.Items.First(r => r.title == "Mystery Drama");
+                var reservation = Schedule.ScheduleCommonTests.MainRecorder(server).RecordingScheduleService.Items.First(r => r.title == "Mystery Drama");
 
                 new ScheduleEditor().DeleteRecordSchedule(new List<RecordingSchedule> { reservation });
 
