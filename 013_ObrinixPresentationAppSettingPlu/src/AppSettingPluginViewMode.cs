@@ -168,6 +168,13 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     eventId = EVENTID.EVENTID_epgModeChanged;
                     ((PluginManager)_uiPluginMgr).RefreshData(PLUGINID.SCH_CH_AUTO_UPDATE);
                     break;
+                // Stay on top in the normal view, full screen and mini mode: the top window reads
+                // its settings again.
+                case AppSettingValueChanged.FrontSettingValue:
+                case AppSettingValueChanged.FrontFullScreenSettingValue:
+                case AppSettingValueChanged.FrontMini:
+                    eventId = EVENTID.readSetting;
+                    break;
                 default:
                     return;
             }

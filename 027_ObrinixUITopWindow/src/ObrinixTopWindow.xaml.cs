@@ -125,8 +125,9 @@ namespace Obrinix.UITopWindow
 
         /// <summary>
         /// Commands from the plugin manager to the player: TV_START_CMD shows the TV bar while the
-        /// TV panel is shown, TV_END_CMD hides the bars, TV_NOP does nothing; the play requests are
-        /// handled in ObrinixTopWindow.Player.cs.
+        /// TV panel is shown, TV_END_CMD hides the bars, TV_NOP does nothing, readSetting (the app
+        /// settings changed stay-on-top) sets on top again; the play requests are handled in
+        /// ObrinixTopWindow.Player.cs.
         /// </summary>
         public VNTERRORCODE SentPlayerCommandFromMgr(EVENTID eventId, ref object[] outVar)
         {
@@ -140,6 +141,9 @@ namespace Obrinix.UITopWindow
                     PlayVideoController.Visibility = Visibility.Collapsed;
                     return VNTERRORCODE.DEFVNTERR_OK;
                 case EVENTID.TV_NOP:
+                    return VNTERRORCODE.DEFVNTERR_OK;
+                case EVENTID.readSetting:
+                    SetTopmost();
                     return VNTERRORCODE.DEFVNTERR_OK;
                 default:
                     return SentPlayCommand(eventId, ref outVar);

@@ -68,7 +68,8 @@ namespace Obrinix.Tests.AppSetting
         /// A change the settings dialog applies goes to all the panels, through the plugin manager
         /// the settings plugin was given at start, under the name the panels handle; the current
         /// programmes' change carries the broadcast kinds, the channels shown go as the channel
-        /// change Home reads its channels again on. A change no panel handles goes nowhere.
+        /// change Home reads its channels again on, a stay-on-top change as readSetting, on which
+        /// the top window sets its stay-on-top again. A change no panel handles goes nowhere.
         /// </summary>
         [Fact]
         public void SettingChanged_IsHandedOnToThePanels()
@@ -80,8 +81,9 @@ namespace Obrinix.Tests.AppSetting
             viewModel.RaiseEvent(AppSettingValueChanged.CurrentEPG);
             viewModel.RaiseEvent(AppSettingValueChanged.FontSizeChanged);
             viewModel.RaiseEvent(AppSettingValueChanged.ChannelDisplay);
+            viewModel.RaiseEvent(AppSettingValueChanged.FrontMini);
 
-            Assert.Equal(new[] { EVENTID.EVENTID_appCurrentEPGChanged, EVENTID.EVENTID_epgModeChanged }, receiver.Received.Select(r => r.Item1).ToArray());
+            Assert.Equal(new[] { EVENTID.EVENTID_appCurrentEPGChanged, EVENTID.EVENTID_epgModeChanged, EVENTID.readSetting }, receiver.Received.Select(r => r.Item1).ToArray());
             Assert.Equal(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc.bctTbl, Assert.IsType<List<BroadcastingType>>(receiver.Received[0].Item2[0]));
         }
 
@@ -183,7 +185,8 @@ namespace Obrinix.Tests.AppSetting
         /// them, are saved and read back where the program reads them: the settings manager's
         /// getters, and the names the popular programmes, the guide, Home's My Search, the settings
         /// window and the channel sheet read them by. Home is told to filter its popular programmes
-        /// again, to read the My Search conditions again and (My Channel, remote keys) its channels.
+        /// again, to read the My Search conditions again and (My Channel, remote keys) its channels,
+        /// the top window (the three stay-on-top values) to set its stay-on-top again.
         /// </summary>
         [Fact]
         public void SheetValues_AreSavedWhereTheirReadersReadThem()
@@ -262,7 +265,7 @@ namespace Obrinix.Tests.AppSetting
             Assert.Contains(AppSetMySearchRecordEnum.RECENTRECORD_NONE, mySearch.SettingChangedList);
             Assert.Equal("news", mySearch.SearchRecord[AppSetMySearchRecordEnum.RECENTRECORD_NONE].AndLogicString);
             Assert.Equal(PlayTime.Onehour, Assert.Single(mySearch.SearchRecord[AppSetMySearchRecordEnum.RECENTRECORD_NONE].TimeLengthList));
-            Assert.Equal(new[] { EVENTID.EVENTID_epgModeChanged, EVENTID.EVENTID_epgModeChanged, EVENTID.EVENTID_seachconditionchanged, EVENTID.EVENTID_typechanged, EVENTID.EVENTID_typechanged },
+            Assert.Equal(new[] { EVENTID.EVENTID_epgModeChanged, EVENTID.EVENTID_epgModeChanged, EVENTID.EVENTID_seachconditionchanged, EVENTID.EVENTID_typechanged, EVENTID.EVENTID_typechanged, EVENTID.readSetting, EVENTID.readSetting, EVENTID.readSetting },
                 receiver.Received.Select(r => r.Item1).OrderBy(id => id.ToString()).ToArray());
         }
     }
