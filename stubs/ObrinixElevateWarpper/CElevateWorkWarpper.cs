@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Xml;
 
 namespace ObrinixElevateWarpper
 {
@@ -30,12 +31,20 @@ namespace ObrinixElevateWarpper
         }
 
         /// <summary>
-        /// Registers exePath with arguments to start at sign-in after delay (mmmm:ss), run elevated.
+        /// Registers exePath with arguments to start at sign-in after delay, run elevated. The delay
+        /// comes as the task's XML holds it (PT1M), which IsAutoStartRegistered reads back; schtasks
+        /// takes it as mmmm:ss (0001:00).
         /// </summary>
         public long SetUpAutoStart(IntPtr hWnd, string title, string exePath, string arguments, string delay)
         {
+            string schtasksDelay = string.Empty;
+            if (!string.IsNullOrEmpty(delay))
+            {
+                TimeSpan span = XmlConvert.ToTimeSpan(delay);
+                schtasksDelay = " /delay " + string.Format("{0:0000}:{1:00}", (int)span.TotalMinutes, span.Seconds);
+            }
             return RunElevated(hWnd, "/c schtasks /create /f /rl highest /sc onlogon /tn " + AutoStartTaskName
-                + " /tr \"\\\"" + exePath + "\\\"" + arguments + "\"" + (string.IsNullOrEmpty(delay) ? "" : " /delay " + delay));
+                + " /tr \"\\\"" + exePath + "\\\"" + arguments + "\"" + schtasksDelay);
         }
 
         /// <summary>
