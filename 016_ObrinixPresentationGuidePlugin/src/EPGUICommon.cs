@@ -215,8 +215,14 @@ namespace Obrinix.Presentation.GuidePlugin
             set { _nowDay = value; }
         }
 
-        /// <summary>EPG从几点开始显示</summary>
-        public static int StartHour = DateTime.Now.Hour;
+        /// <summary>
+        /// EPG从几点开始显示: NowDay's hour, the guide's current hour, where the channel columns
+        /// (GuidePluginViewModel.BuildDataSource) begin as well.
+        /// </summary>
+        public static int StartHour
+        {
+            get { return NowDay.Hour; }
+        }
         /// <summary>EPG到几点结束显示</summary>
         public static int EndHour
         {

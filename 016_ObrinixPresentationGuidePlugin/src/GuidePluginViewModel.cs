@@ -376,7 +376,8 @@ namespace Obrinix.Presentation.GuidePlugin
             var epg = _model.EPGDeviceManager.EPGDictionary;
             var channels = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetAllChannelItem(GuideChannelMode.ALLTV);
             var calculator = new EPGHeightCalculator();
-            DateTime now = DateTime.Now;
+            // The guide's current hour, at which its time axis begins (EPGUICommon.StartHour).
+            DateTime now = EPGUICommon.NowDay;
 
             _dataSourceListForChannel.Clear();
             _dataSourceListForWeek.Clear();
