@@ -152,9 +152,9 @@ namespace Obrinix.Presentation.GuidePlugin
         #endregion
 
         /// <summary>
-        /// Fills the filter lists: genres by their names, broadcast kinds by theirs, and the other
-        /// lists in the order their conversions (FilterNameToTimePeriod, FilterTimeLong, ...) read
-        /// them by index.
+        /// Fills the filter lists: each row shows the text of what it keeps, in the order the
+        /// conditions (FilterBroadcastingTypeCondition, FilterTimeCondition, ...) read the rows by
+        /// index; the broadcast rows' texts are also their kinds (UpdateFilterList).
         /// </summary>
         private void InitFilterLists()
         {
@@ -164,14 +164,18 @@ namespace Obrinix.Presentation.GuidePlugin
                 FilterList.Add(new EPGFilter((string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_" + i)));
             }
 
-            filterBroadcastingTypeMatchingTbl[SettingBroadcastType.TD] = (string)GetString.GetResourceFromResourceDictionary("W_G_COMMON_BROAD_SHORT_04");
-            filterBroadcastingTypeMatchingTbl[SettingBroadcastType.BS] = (string)GetString.GetResourceFromResourceDictionary("W_G_COMMON_TV_01");
-            filterBroadcastingTypeMatchingTbl[SettingBroadcastType.CS] = (string)GetString.GetResourceFromResourceDictionary("W_G_COMMON_TV_02");
-            FilterListBroadcastingType = filterBroadcastingTypeMatchingTbl.Values.Select(v => new EPGFilter(v)).ToList();
+            FilterListBroadcastingType = new List<EPGFilter>();
+            foreach (var row in EPGFilter.BroadcastRows)
+            {
+                filterBroadcastingTypeMatchingTbl[row.Key] = (string)GetString.GetResourceFromResourceDictionary(row.Value);
+                FilterListBroadcastingType.Add(new EPGFilter(filterBroadcastingTypeMatchingTbl[row.Key]));
+            }
 
-            FilterListTime = new[] { TimePeriod.LatelyTime, TimePeriod.ThreeDays, TimePeriod.OneWeek, TimePeriod.MONTH }.Select(t => new EPGFilter(t.ToString())).ToList();
-            FilterListLong = new[] { PlayTime.ALL, PlayTime.SHORT, PlayTime.MEDIUM, PlayTime.Marathon, PlayTime.LONG }.Select(t => new EPGFilter(t.ToString())).ToList();
-            FilterListFree = new[] { SettingRecordType.NoFree, SettingRecordType.OnlyFree }.Select(t => new EPGFilter(t.ToString())).ToList();
+            // Start hours 5-12, 11-18, 17-24, 23-5; lengths 0-15, 15-45, 45-90, 90-180, 180- minutes; free, pay.
+            Func<string, EPGFilter> filter = key => new EPGFilter((string)GetString.GetResourceFromResourceDictionary(key));
+            FilterListTime = Enumerable.Range(19, 4).Select(i => filter("M_GUIDE_SEARCHRESULT_Filter_" + i)).ToList();
+            FilterListLong = new[] { "D_MySearch_05", "D_MySearch_01", "D_MySearch_02", "D_MySearch_03", "D_MySearch_04" }.Select(filter).ToList();
+            FilterListFree = new[] { "D_SET_APP_11_04_03", "D_SET_APP_11_04_04" }.Select(filter).ToList();
             FilterListRecordType = Enumerable.Range(0, 6).Select(i => new EPGFilter(FilterNameToRecordType(i).ToString())).ToList();
             FilterListVideoType = new[] { "SD", "HD", "2K", "4K" }.Select(t => new EPGFilter(t)).ToList();
             FilterListAudioType = Enumerable.Range(0, 4).Select(i => new EPGFilter(FilterNameToAudioType(i).ToString())).ToList();
@@ -326,9 +330,10 @@ namespace Obrinix.Presentation.GuidePlugin
             SetAllFilters(false);
         }
 
+        /// <summary>The lists the panels show; the kind and format lists, which none shows, stay all ticked.</summary>
         private void SetAllFilters(bool isSelected)
         {
-            foreach (var list in new[] { FilterList, FilterListBroadcastingType, FilterListTime, FilterListFree, FilterListLong, FilterListRecordType, FilterListVideoType, FilterListAudioType })
+            foreach (var list in new[] { FilterList, FilterListBroadcastingType, FilterListTime, FilterListFree, FilterListLong })
             {
                 foreach (var filter in list)
                 {

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.ComponentModel;
+using Obrinix.Presentation.ComDef;
 
 namespace Obrinix.Presentation.GuidePlugin
 {
@@ -9,6 +11,20 @@ namespace Obrinix.Presentation.GuidePlugin
     public class EPGFilter : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The broadcast rows of the search results' filter, each as the kind it counts as and the
+        /// key of its text, in the order EPGExplorationControl.FilterBroadcastingTypeCondition reads
+        /// them: BS, CS, terrestrial (Ground), and last the others (Media_Program, and any programme
+        /// on a channel the recorder holds).
+        /// </summary>
+        internal static readonly KeyValuePair<SettingBroadcastType, string>[] BroadcastRows =
+        {
+            new KeyValuePair<SettingBroadcastType, string>(SettingBroadcastType.BS, "W_G_COMMON_TV_01"),
+            new KeyValuePair<SettingBroadcastType, string>(SettingBroadcastType.CS, "W_G_COMMON_TV_02"),
+            new KeyValuePair<SettingBroadcastType, string>(SettingBroadcastType.TD, "W_G_COMMON_BROAD_SHORT_04"),
+            new KeyValuePair<SettingBroadcastType, string>(SettingBroadcastType.Unknown, "M_GUIDE_SEARCHRESULT_Filter_14"),
+        };
 
         public EPGFilter(string keyword)
         {
