@@ -242,12 +242,12 @@ namespace Obrinix.Presentation.GuidePlugin
             }
         }
 
-        /// <summary>A page of results of the running search.</summary>
+        /// <summary>The results of the running search so far (DetailSearch hands on all it has found each time).</summary>
         internal void AddSearchResult(List<EPGSearchItem> found)
         {
             if (found != null)
             {
-                _epgSearchSavedDate.AddRange(found);
+                _epgSearchSavedDate = found;
             }
             UpdateEPGSearchResultByFilter();
         }
@@ -310,7 +310,7 @@ namespace Obrinix.Presentation.GuidePlugin
             string keyWord = this.PluginSearchComboBox.ChildTextBox.Text;
             if (!string.IsNullOrEmpty(keyWord))
             {
-                GetEPGSearchDate(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } }, true);
+                GetEPGSearchDate(keyWord, GuidePluginMode.KeywordSearch(keyWord), true);
             }
         }
 
@@ -568,7 +568,7 @@ namespace Obrinix.Presentation.GuidePlugin
             string keyWord = (button == null) ? null : button.Content as string;
             if (!string.IsNullOrEmpty(keyWord))
             {
-                GetEPGSearchDate(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } }, true);
+                GetEPGSearchDate(keyWord, GuidePluginMode.KeywordSearch(keyWord), true);
             }
         }
 
@@ -579,7 +579,7 @@ namespace Obrinix.Presentation.GuidePlugin
             if (!string.IsNullOrEmpty(keyWord))
             {
                 this.PluginSearchComboBox.ChildTextBox.Text = keyWord;
-                GetEPGSearchDate(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } }, true);
+                GetEPGSearchDate(keyWord, GuidePluginMode.KeywordSearch(keyWord), true);
             }
         }
 

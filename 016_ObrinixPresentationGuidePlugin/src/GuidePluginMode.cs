@@ -328,6 +328,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 }
                 if (term != null)
                 {
+                    ReadDetailConditions(term, keyObj, ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.IsEnabledGlobalFunc.bctTbl);
                     if (term.WeekList == null)
                     {
                         term.WeekList = new List<AppMSDisplayDay>();
@@ -348,8 +349,12 @@ namespace Obrinix.Presentation.GuidePlugin
                         term.timelimite = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetDeviceTime(deviceService);
                     }
                       
+                    // Each update holds all the programmes found so far that meet the conditions; the
+                    // completion's list holds every keyword match, so the updates' list is handed on.
+                    List<EPGSearchItem> found = null;
                     EventHandler<AsyncEventWithDataArgs<List<EPGSearchItem>>> hander = ((s, e) =>
                     {
+                        found = e.Data;
                         if (this.GetCallBackDoSearchData != null)
                         {
                             this.GetCallBackDoSearchData(e.Data);
@@ -364,7 +369,7 @@ namespace Obrinix.Presentation.GuidePlugin
                         detailSearchObj.EPGSearchComplate -= complatehander;
                         if (this.GetCallBackDoSearchDataCompleted != null)
                         {
-                            this.GetCallBackDoSearchDataCompleted(e.Data);
+                            this.GetCallBackDoSearchDataCompleted(found ?? e.Data);
                         }
                     });
                     detailSearchObj.EPGSearchUpdate += hander;
@@ -383,6 +388,37 @@ namespace Obrinix.Presentation.GuidePlugin
                 return resultItems;
             }
         }
+        /// <summary>
+        /// A search for a keyword alone: the detail search dialog's values for nothing chosen
+        /// (DetailSearchDLG.SearchBtn_Click).
+        /// </summary>
+        internal static DetailSearchEventArgs KeywordSearch(string keyWord)
+        {
+            return new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord }, Mode = SearchMode.AND, Category = ContentSort.AllGenre, TimeSlot = TimePeriod.AllDay, Broadcasting = BroadcastingType.All };
+        }
+
+        /// <summary>
+        /// The detail search dialog's conditions as DetailSearch reads them: AND or OR over the
+        /// keywords, the genre, the time slot, the broadcast type (none chosen: every type searched,
+        /// so the conditions apply to each), the channel and the pay flag; every length, kind and format.
+        /// </summary>
+        internal static void ReadDetailConditions(SearchCondition term, DetailSearchEventArgs keyObj, List<BroadcastingType> searched)
+        {
+            term.SearchModeType = (keyObj.Mode == SearchMode.OR) ? SearchCondition.SearchMode.Or : SearchCondition.SearchMode.And;
+            term.Content = new List<ContentSort>() { keyObj.Category };
+            term.TimeArea = new List<TimePeriod>() { keyObj.TimeSlot };
+            term.Broadcast = (keyObj.Broadcasting == BroadcastingType.All) ? new List<BroadcastingType>(searched) : new List<BroadcastingType>() { keyObj.Broadcasting };
+            term.ServiceID = (keyObj.ChannelItemInfo == null) ? 0 : keyObj.ChannelItemInfo.channel.serviceId;
+            if (keyObj.IsChargingBroadcast)
+            {
+                term.IsCAMode = SettingRecordType.NotFreeMode;
+            }
+            term.TimeLength = new List<PlayTime>() { PlayTime.playAll };
+            term.SpeciesList = new List<AppMSRecordType>() { AppMSRecordType.All };
+            term.VideoTypeList = new List<AppMSVideoType>() { AppMSVideoType.DontCare };
+            term.AudioTypeList = new List<AppMSAudioType>() { AppMSAudioType.DontCare };
+        }
+
         internal void DoSearchExtendData(string[] keyWords) {
             using (var m = new MethodInOut("[GuidePluginMode] DoSearchExtendData()")) {
                 // A null keyword array means cancel: any running extend-data lookup is stopped and

@@ -118,7 +118,7 @@ namespace Obrinix.Presentation.GuidePlugin
                             string keyWord = (inVar != null && inVar.Length > 0) ? inVar[0] as string : null;
                             if (!string.IsNullOrEmpty(keyWord))
                             {
-                                var keyObj = new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } };
+                                var keyObj = GuidePluginMode.KeywordSearch(keyWord);
                                 _view.GuidePluginSearch(keyWord, keyObj);
                             }
                         }
@@ -275,7 +275,7 @@ namespace Obrinix.Presentation.GuidePlugin
             _model.GetCallBackDoSearchDataCompleted = exploration.EndSearch;
             exploration.ChangeGenerColor = SetClassificationColor;
             exploration.EPGExplorationPlayProgram = () => PlayProgramChannel(exploration.RightFocus == null ? null : exploration.RightFocus.EpgItem);
-            exploration.OnGuide = (keyWord, bct) => _view.GuidePluginSearch(keyWord, new DetailSearchEventArgs() { SearchKey = new List<string>() { keyWord } });
+            exploration.OnGuide = (keyWord, bct) => _view.GuidePluginSearch(keyWord, GuidePluginMode.KeywordSearch(keyWord));
 
             // the search view's rows → reservation editor and detail, as Home's
             exploration.OrderProgram = () => ScheduleCommon.CreateRecordingSchedule(null, exploration.CurrentFouse.EpgItem, null);

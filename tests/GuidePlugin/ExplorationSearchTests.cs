@@ -27,5 +27,37 @@ namespace Obrinix.Tests.GuidePlugin
             Assert.Equal(new[] { SettingBroadcastType.BS, SettingBroadcastType.CS, SettingBroadcastType.TD, SettingBroadcastType.Unknown }, EPGFilter.BroadcastRows.Select(r => r.Key).ToArray());
             Assert.Equal(new[] { "W_G_COMMON_TV_01", "W_G_COMMON_TV_02", "W_G_COMMON_BROAD_SHORT_04", "M_GUIDE_SEARCHRESULT_Filter_14" }, EPGFilter.BroadcastRows.Select(r => r.Value).ToArray());
         }
+
+        /// <summary>
+        /// The detail search dialog's OR, time slot, broadcast type, channel and pay flag reach the
+        /// search (DoSearch): a programme that meets them is kept and one that misses any one is
+        /// not; a keyword search alone keeps them all.
+        /// </summary>
+        [Fact]
+        public void DetailSearchConditions_KeepTheProgrammesThatMeetThem()
+        {
+            Func<BroadcastingType, int, int, int, EPGItem> programme = (type, service, hour, ca) => new EPGItem
+            {
+                BroadcastingType = type, ServiceId = service, StartDate = DateTime.Today.AddHours(hour), Duration = TimeSpan.FromHours(1), Free_CA_mode = ca,
+            };
+            var met = programme(BroadcastingType.BS, 101, 20, 1);
+            var missed = new[] { programme(BroadcastingType.BS, 101, 8, 1), programme(BroadcastingType.CS, 101, 20, 1), programme(BroadcastingType.BS, 102, 20, 1), programme(BroadcastingType.BS, 101, 20, 0) };
+            var searched = new List<BroadcastingType> { BroadcastingType.TD, BroadcastingType.BS, BroadcastingType.CS };
+
+            var term = new SearchCondition(SearchCondition.SearchMode.And, new List<string> { "A", "B" });
+            GuidePluginMode.ReadDetailConditions(term, new DetailSearchEventArgs
+            {
+                SearchKey = term.KeyWord, Mode = SearchMode.OR, Category = ContentSort.AllGenre, TimeSlot = TimePeriod.Night, Broadcasting = BroadcastingType.BS,
+                ChannelItemInfo = new ChannelItem(new Channel { serviceId = 101 }, BroadcastingType.BS), IsChargingBroadcast = true,
+            }, searched);
+            Func<EPGItem, bool> kept = item => OBRINIXTool.IsInTimer(item, term) && OBRINIXTool.IsSearchChannel(item, term) && OBRINIXTool.IsFreeItem(item, term) && OBRINIXTool.IsContent(item, term);
+            Assert.Equal(SearchCondition.SearchMode.Or, term.SearchModeType);
+            Assert.True(kept(met));
+            Assert.DoesNotContain(missed, item => kept(item));
+
+            term = new SearchCondition(SearchCondition.SearchMode.And, new List<string> { "A" });
+            GuidePluginMode.ReadDetailConditions(term, GuidePluginMode.KeywordSearch("A"), searched);
+            Assert.All(missed.Concat(new[] { met }), item => Assert.True(kept(item)));
+        }
     }
 }
