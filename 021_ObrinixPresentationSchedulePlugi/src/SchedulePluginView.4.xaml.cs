@@ -242,9 +242,14 @@ namespace Obrinix.Presentation.SchedulePlugin
             };
         }
 
-        /// <summary>Puts the keyboard focus on the selected row of a list, else on the list.</summary>
+        /// <summary>
+        /// Puts the keyboard focus on the selected row of a list, else on the list. The dialogs the
+        /// reservation list opens (delete confirmation, reservation editor) pass null as they
+        /// close: the focus goes back to the reservation list.
+        /// </summary>
         public void setScheduleListDefaultFocus(ListView listview)
         {
+            listview = listview ?? this.ScheduleListViewControl;
             ListViewItem item = null;
             if (listview.SelectedItem != null)
             {
