@@ -34,6 +34,7 @@ namespace Obrinix.UITopWindow
                 needInitialize = true;
             }
 
+            IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
             if (needInitialize)
             {
                 // The wizard registers the device it set up (and makes it the main device).
@@ -45,10 +46,10 @@ namespace Obrinix.UITopWindow
                     return;
                 }
                 appSetting.SaveAppSettingEx(null);
+                SetDevicesAfterWizard(dm);
             }
             else
             {
-                IDeviceManager dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
                 LoadRegisteredDevices(dm);
                 dm.SearchDevice();
             }
@@ -59,7 +60,7 @@ namespace Obrinix.UITopWindow
             pluginMgr.SetIUIPluginMgr();
             TuningStatusHandler.GetInstance().SetUIPluginMgr(pluginMgr);
             TvTimerInfoStatusHandler.GetInstance().SetUIPluginMgr(pluginMgr);
-            HandOnMainDevice(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager);
+            HandOnMainDevice(dm);
             AnswerKeyRequests();
 
             ObrinixTopWindow topWindow = new ObrinixTopWindow(pluginMgr);
@@ -177,6 +178,15 @@ namespace Obrinix.UITopWindow
 
             appSetting.IsAppInitialized = AppInitializedAction.AppInit_Normal;
             return needInitialize;
+        }
+
+        /// <summary>
+        /// After the first-start wizard, which has listed the device it registered: the devices
+        /// are set as the normal start sets them (LoadRegisteredDevices), with this PC's device.
+        /// </summary>
+        internal static void SetDevicesAfterWizard(IDeviceManager dm)
+        {
+            ((DeviceManager)dm).SetDevicesOnStartup(BusinessFactoryGetter.Instance.DeviceFinder.CreateLocalDevice(), new List<DeviceService>(dm.AllDeviceCollection));
         }
 
         /// <summary>

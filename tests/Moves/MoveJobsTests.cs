@@ -24,8 +24,8 @@ namespace Obrinix.Tests.Moves
     // HDDMoveMgr and BDDVDMoveBoot.FilterRecordsAndShowUpAsync take the video list's
     // ObrinixRecords, whose type does not load under Mono (015's ObrinixRecord holds WPF Brush
     // fields, a PresentationCore type Mono cannot set up: TypeLoadException), so the jobs run here
-    // from the plugins' classes below those entries: BDDVDMoveBoot's checks, HDDMoveViewMode's
-    // free space, and HDDMoveMode's move.
+    // from the plugins' classes below those entries: BDDVDMoveBoot's checks and HDDMoveMode's move
+    // (HDDMoveViewMode's free space: tests/Start/FirstStartTests).
     public class MoveJobsTests
     {
         static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
@@ -103,23 +103,6 @@ namespace Obrinix.Tests.Moves
             }
         }
 
-        // The PC move's free space is that of the drive holding the local storage folder of the
-        // local device the program starts with (App: DeviceManager.SetDevicesOnStartup).
-        [Fact]
-        public void HDDFreeSpace_IsThatOfTheLocalStorageDrive()
-        {
-            var finder = BusinessFactoryGetter.Instance.DeviceFinder;
-            var local = finder.CreateLocalDevice();
-            ((DeviceManager)ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager).SetDevicesOnStartup(local, new List<DeviceService>());
-            string drive = Path.GetPathRoot(local.TitleService.LocalStorageDir);
-
-            long free;
-            new HDDMoveViewMode(new List<MoveRecord>()).GetDiskFreeSize(out free);
-
-            Assert.True(free > 0);
-            Assert.Equal(DriveInfo.GetDrives().Single(d => d.Name == drive).AvailableFreeSpace, free, new Tolerance());
-        }
-
         // The PC move of a recorder's title, as HDDMoveViewMode.HDDMove asks it of HDDMoveMode,
         // reaches the content key, which the key server stand-in refuses at the start of the move
         // (completing it at once, as on the UI thread): the title is listed as failed with the
@@ -163,13 +146,6 @@ namespace Obrinix.Tests.Moves
                     found.IsRegistered = false;
                 }
             }
-        }
-
-        /// <summary>Free space moves a little while the tests run.</summary>
-        class Tolerance : IEqualityComparer<long>
-        {
-            public bool Equals(long x, long y) { return Math.Abs(x - y) < 64L * 1024 * 1024; }
-            public int GetHashCode(long v) { return 0; }
         }
     }
 }
