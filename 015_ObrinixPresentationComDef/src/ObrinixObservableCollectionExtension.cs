@@ -506,7 +506,8 @@ namespace Obrinix.Presentation.ComDef
         /// Change Schedule data convert to property on UI for display.
         /// </summary>
         /// <param name="collection">The specified collection</param>
-        public static void DeposeScheduleCollection(this ObservableCollection<ObrinixRecordingSchedule> collection)
+        /// <param name="prepared">Called once the rows have their values (after the devices' HDD information)</param>
+        public static void DeposeScheduleCollection(this ObservableCollection<ObrinixRecordingSchedule> collection, Action prepared = null)
         {
             if (collection == null)
             {
@@ -611,6 +612,7 @@ namespace Obrinix.Presentation.ComDef
                         }
                     }
                 }
+                prepared?.Invoke();
             };
             // Subscribe before starting the request so that the completion event cannot fire
             // before the handler is attached.

@@ -38,11 +38,20 @@ namespace Obrinix.Presentation.SchedulePlugin
         /// <summary>
         /// A recorder's new reservation list: the rows get what the list shows and its commands
         /// read (device, channel, times, warnings, genre colours), as the Video list prepares its
-        /// titles, and Home is handed the list for its reservation marks.
+        /// titles, and Home is handed the list for its reservation marks. The view's filter ran
+        /// as each row was added, before the rows had those values (the warning filter reads
+        /// them): once they have them, the list is filtered again under the chosen filter, which
+        /// sets its status text.
         /// </summary>
         private void RecordingScheduleCollectUpdate(object sender, AsyncEventWithNoDataArgs e)
         {
-            ScheduleCollection.DeposeScheduleCollection();
+            ScheduleCollection.DeposeScheduleCollection(() =>
+            {
+                if (_view != null)
+                {
+                    _view.FilterListView(new FilterPropertyArgs() { enPropertyID = _view.NormalFilterTargetPropertyName }, true);
+                }
+            });
             if (_uiPluginMgr != null)
             {
                 object[] outVar;
