@@ -97,7 +97,8 @@ namespace Obrinix.Presentation.SchedulePlugin
 
         /// <summary>
         /// The device filter's entries: all recorders (empty id) and each recorder that keeps
-        /// reservations.
+        /// reservations. A device keeps the entry it had, so the view's boxes find the entry
+        /// chosen before (SetDeviceFilterSelectedIndex) among the new list.
         /// </summary>
         public List<DeviceFilterItem> DeviceFilterCollection
         {
@@ -112,9 +113,11 @@ namespace Obrinix.Presentation.SchedulePlugin
                         list.Add(new DeviceFilterItem(ds.Properties.Name, ds.Properties.Id));
                     }
                 }
-                return list;
+                _deviceFilterCollection = list.ConvertAll(n => _deviceFilterCollection.Find(o => o.DeviceId == n.DeviceId) ?? n);
+                return _deviceFilterCollection;
             }
         }
+        private List<DeviceFilterItem> _deviceFilterCollection = new List<DeviceFilterItem>();
 
         public string ScheduleDataListStatusDes
         {
@@ -311,6 +314,12 @@ namespace Obrinix.Presentation.SchedulePlugin
                 return VNTERRORCODE.DEFVNTERR_E_FAIL;
             }
             OnPropertyChanged("DeviceFilterCollection");
+            if (_view != null)
+            {
+                // The device boxes got new entries: each chooses again the device chosen before.
+                _view.SetDeviceFilterSelectedIndex();
+                _view.SetErrroDeviceFilterSelectedIndex();
+            }
             DeviceService ds = objVal as DeviceService;
             if (ds != null)
             {

@@ -269,7 +269,10 @@ namespace Obrinix.Presentation.VideoPlugin
             }
         }
 
-        /// <summary>The device filter: all devices, then each current device.</summary>
+        /// <summary>
+        /// The device filter: all devices, then each current device. Once made, the list is
+        /// changed in place, so the box keeps the device chosen while that device is listed.
+        /// </summary>
         private void UpdateDeviceInforForUI()
         {
             var items = new ObservableCollection<DeviceFilterItem>();
@@ -286,7 +289,19 @@ namespace Obrinix.Presentation.VideoPlugin
                     }
                 }
             }
-            this.DeviceInforForUI = items;
+            if (this.DeviceInforForUI == null)
+            {
+                this.DeviceInforForUI = items;
+                return;
+            }
+            foreach (DeviceFilterItem gone in this.DeviceInforForUI.Where(o => !items.Any(n => n.DeviceId == o.DeviceId)).ToList())
+            {
+                this.DeviceInforForUI.Remove(gone);
+            }
+            foreach (DeviceFilterItem added in items.Where(n => !this.DeviceInforForUI.Any(o => o.DeviceId == n.DeviceId)))
+            {
+                this.DeviceInforForUI.Add(added);
+            }
         }
 
         /// <summary>The list's selection is kept on the titles, so it survives a re-sort.</summary>
