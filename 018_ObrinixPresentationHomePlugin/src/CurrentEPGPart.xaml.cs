@@ -250,6 +250,7 @@ namespace Obrinix.Presentation.HomePlugin
 
         /// <summary>
         /// Opens the context menu of the chosen programme: the recording one while it records.
+        /// Shift+F10 (Home's EVENTID_ShortcutkeyCancel) and a right click on a row open it.
         /// </summary>
         public void SetContextMenuByShortcutkeys()
         {
@@ -363,6 +364,34 @@ namespace Obrinix.Presentation.HomePlugin
             {
                 OnPlayProgram(RightFocus, _currentBroadcastingType);
             }
+        }
+
+        /// <summary>
+        /// A right click chooses the row (SelectionChanged makes it RightFocus) and opens its menu
+        /// there, as Shift+F10 opens it on the chosen row.
+        /// </summary>
+        private void CurrentEPGItem_RightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ListBoxItem item = sender as ListBoxItem;
+            if (item != null && item.Content is HomeCurrentEPG)
+            {
+                homeCurrentEPGContent.SelectedItem = item.Content;
+                SetContextMenuByShortcutkeys();
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// The row's details button: Home opens the programme's detail dialog (OnCurrentEPGInfo).
+        /// </summary>
+        private void CurrentEPGInfo_Click(object sender, RoutedEventArgs e)
+        {
+            HomeCurrentEPG currentEPG = ((FrameworkElement)sender).DataContext as HomeCurrentEPG;
+            if (currentEPG != null && OnCurrentEPGInfo != null)
+            {
+                OnCurrentEPGInfo(currentEPG);
+            }
+            e.Handled = true;
         }
 
         private void homeCurrentEPGContent_GotFocus(object sender, KeyboardFocusChangedEventArgs e)
