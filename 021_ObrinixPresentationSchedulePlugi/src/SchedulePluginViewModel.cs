@@ -38,11 +38,20 @@ namespace Obrinix.Presentation.SchedulePlugin
         /// <summary>
         /// A recorder's new reservation list: the rows get what the list shows and its commands
         /// read (device, channel, times, warnings, genre colours), as the Video list prepares its
-        /// titles, and Home is handed the list for its reservation marks.
+        /// titles, and Home is handed the list for its reservation marks. The view's filter ran
+        /// as each row was added, before the rows had those values (the warning filter reads
+        /// them): once they have them, the list is filtered again under the chosen filter, which
+        /// sets its status text.
         /// </summary>
         private void RecordingScheduleCollectUpdate(object sender, AsyncEventWithNoDataArgs e)
         {
-            ScheduleCollection.DeposeScheduleCollection();
+            ScheduleCollection.DeposeScheduleCollection(() =>
+            {
+                if (_view != null)
+                {
+                    _view.FilterListView(new FilterPropertyArgs() { enPropertyID = _view.NormalFilterTargetPropertyName }, true);
+                }
+            });
             if (_uiPluginMgr != null)
             {
                 object[] outVar;
@@ -88,7 +97,8 @@ namespace Obrinix.Presentation.SchedulePlugin
 
         /// <summary>
         /// The device filter's entries: all recorders (empty id) and each recorder that keeps
-        /// reservations.
+        /// reservations. A device keeps the entry it had, so the view's boxes find the entry
+        /// chosen before (SetDeviceFilterSelectedIndex) among the new list.
         /// </summary>
         public List<DeviceFilterItem> DeviceFilterCollection
         {
@@ -103,9 +113,11 @@ namespace Obrinix.Presentation.SchedulePlugin
                         list.Add(new DeviceFilterItem(ds.Properties.Name, ds.Properties.Id));
                     }
                 }
-                return list;
+                _deviceFilterCollection = list.ConvertAll(n => _deviceFilterCollection.Find(o => o.DeviceId == n.DeviceId) ?? n);
+                return _deviceFilterCollection;
             }
         }
+        private List<DeviceFilterItem> _deviceFilterCollection = new List<DeviceFilterItem>();
 
         public string ScheduleDataListStatusDes
         {
@@ -302,6 +314,12 @@ namespace Obrinix.Presentation.SchedulePlugin
                 return VNTERRORCODE.DEFVNTERR_E_FAIL;
             }
             OnPropertyChanged("DeviceFilterCollection");
+            if (_view != null)
+            {
+                // The device boxes got new entries: each chooses again the device chosen before.
+                _view.SetDeviceFilterSelectedIndex();
+                _view.SetErrroDeviceFilterSelectedIndex();
+            }
             DeviceService ds = objVal as DeviceService;
             if (ds != null)
             {
