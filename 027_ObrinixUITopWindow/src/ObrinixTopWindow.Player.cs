@@ -57,6 +57,9 @@ namespace Obrinix.UITopWindow
 
         private IPlayerService _braviaService;
         private Size _sizeBeforeMiniMode;
+        private WindowState _stateBeforeMiniMode = WindowState.Normal;
+        private bool _fullScreenBeforeMiniMode = false;
+        private bool _isSliderHeld = false;
 
         private void InitializePlayer()
         {
@@ -76,8 +79,11 @@ namespace Obrinix.UITopWindow
             VideoMiniController.FlashRightButton.Click += (s, e) => Flash(VideoMiniController.FlashPlusPosition.Value);
             PlayVideoController.SliderClickEvent += _videoPlayer.Seek;
             VideoMiniController.SliderClickEvent += _videoPlayer.Seek;
-            PlayVideoController.SliderDragCompletedEvent += () => _videoPlayer.Seek((long)PlayVideoController.PlayVideoSlider.Value);
-            VideoMiniController.SliderDragCompletedEvent += () => _videoPlayer.Seek((long)VideoMiniController.PlayVideoSlider.Value);
+            // While the thumb is held the position report leaves the slider alone; its release seeks.
+            PlayVideoController.SliderDragStartedEvent += () => _isSliderHeld = true;
+            VideoMiniController.SliderDragStartedEvent += () => _isSliderHeld = true;
+            PlayVideoController.SliderDragCompletedEvent += () => { _isSliderHeld = false; _videoPlayer.Seek((long)PlayVideoController.PlayVideoSlider.Value); };
+            VideoMiniController.SliderDragCompletedEvent += () => { _isSliderHeld = false; _videoPlayer.Seek((long)VideoMiniController.PlayVideoSlider.Value); };
             PlayVideoController.VolumnSilderValueChangeEvent += _videoPlayer.SetVolume;
             PlayVideoController.ControlBarMenuItemClickEvent += OnBarMenuItemClick;
             PlayVideoController.SceneSearchButtonClickEvent += bar => ShowSceneSearch();
@@ -107,7 +113,8 @@ namespace Obrinix.UITopWindow
             CurrentEPG.DeleteScheduleEvent += item => ScheduleCommon.Delete(ScheduleCommon.GetTargetSchedule(item.BaseItem));
             CurrentEPG.RaisePriorityScheduleEvent += item => ScheduleCommon.RaisePriority(ScheduleCommon.GetTargetSchedule(item.BaseItem));
             PlayListPanel.ListBoxItemMouseDoubleClick += record => PlayRecord(record, true);
-            SceneSearch.SceneItemClickEvent += _videoPlayer.Seek;
+            // The scene's id is its thumbnail's: one every 15 seconds of the recording (ShowSceneSearch).
+            SceneSearch.SceneItemClickEvent += id => _videoPlayer.Seek(id * 15000);
             SceneSearch.SceneSearchCloseEvent += () => SceneSearch.Visibility = Visibility.Collapsed;
             OptionPanel.OnOptionChangedEvent += (s, index) => _optionChosen(index);
             BraviaPage.BraviaReturnEvent += StopBravia;
@@ -196,12 +203,21 @@ namespace Obrinix.UITopWindow
 
         /// <summary>
         /// Mini mode: a small window with the picture and the mini bar of what plays, of the size
-        /// the app settings choose and on top where they say so.
+        /// the app settings choose and on top where they say so. It is entered from any view (full
+        /// screen and a maximized window first go back to the normal window, whose size alone can
+        /// be set), and leaving it gives back the view before.
         /// </summary>
         private void SetMiniMode(bool mini)
         {
             if (mini)
             {
+                _fullScreenBeforeMiniMode = _isFullScreen;
+                if (_isFullScreen)
+                {
+                    SetFullScreen(false);
+                }
+                _stateBeforeMiniMode = WindowState;
+                WindowState = WindowState.Normal;
                 _sizeBeforeMiniMode = new Size(Width, Height);
             }
             AppSettingMgr setting = AppSettingMgr.GetInstance();
@@ -210,6 +226,14 @@ namespace Obrinix.UITopWindow
             SetTopmost();
             Width = mini ? miniSize.Width : _sizeBeforeMiniMode.Width;
             Height = mini ? miniSize.Height : _sizeBeforeMiniMode.Height;
+            if (!mini)
+            {
+                WindowState = _stateBeforeMiniMode;
+                if (_fullScreenBeforeMiniMode)
+                {
+                    SetFullScreen(true);
+                }
+            }
             ShowBars(PlayMediaType);
         }
 
@@ -381,7 +405,10 @@ namespace Obrinix.UITopWindow
             foreach (Slider slider in new Slider[] { PlayVideoController.PlayVideoSlider, VideoMiniController.PlayVideoSlider })
             {
                 slider.Maximum = length;
-                slider.Value = position;
+                if (!_isSliderHeld)
+                {
+                    slider.Value = position;
+                }
             }
             PlayVideoController.TimeInfoText.Text = time;
         }
