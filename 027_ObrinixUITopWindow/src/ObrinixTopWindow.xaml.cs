@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using Obrinix.Common.Telemetry;
 using Obrinix.Common.Utility;
 using Obrinix.Presentation.ComDef;
@@ -30,6 +31,13 @@ namespace Obrinix.UITopWindow
         /// The window of the panels other than TV, over this window's panel area.
         /// </summary>
         private readonly ObrinixPanelWindow _panelWindow;
+
+        /// <summary>
+        /// The window of the player's pages that must show over the picture (PlayerOverlayPages),
+        /// over the panel area while TV shows: transparent but for its pages, it takes no focus
+        /// when it shows.
+        /// </summary>
+        private readonly ObrinixPanelWindow _playerOverlay;
         private bool _isClosing = false;
 
         /// <summary>
@@ -45,6 +53,9 @@ namespace Obrinix.UITopWindow
             _pluginMgr = pluginMgr;
             // Made after this window, which stays the program's first window (Windows[0]).
             _panelWindow = new ObrinixPanelWindow();
+            _playerOverlay = new ObrinixPanelWindow() { AllowsTransparency = true, Background = Brushes.Transparent, ShowActivated = false, DataContext = this };
+            ((Panel)PlayerOverlayPages.Parent).Children.Remove(PlayerOverlayPages);
+            _playerOverlay.PanelHost.Children.Add(PlayerOverlayPages);
 
             // The control bars report their clicks through this, unchecked.
             ITelemetry telemetry = Telemetry.CreateTelemetry();
@@ -64,19 +75,26 @@ namespace Obrinix.UITopWindow
                     ((PLUGINID.TV == panel.Key) ? PanelHost : _panelWindow.PanelHost).Children.Add(panel.Value);
                 }
             }
-            SourceInitialized += (s, e) => _panelWindow.Follow(this, PanelHost);
-            Loaded += (s, e) => ShowPanelWindow();
-            _panelWindow.PreviewKeyDown += Window_PreviewKeyDown;
-            // Alt+F4 in the panels closes the program, as the close button does.
-            Closing += (s, e) => _isClosing = true;
-            _panelWindow.Closing += (s, e) =>
+            SourceInitialized += (s, e) =>
             {
-                if (!_isClosing)
-                {
-                    e.Cancel = true;
-                    Dispatcher.BeginInvoke(new Action(Close));
-                }
+                _panelWindow.Follow(this, PanelHost);
+                _playerOverlay.Follow(this, PanelHost);
             };
+            Loaded += (s, e) => ShowPanelWindow();
+            // Alt+F4 in the panels or the player's pages closes the program, as the close button does.
+            Closing += (s, e) => _isClosing = true;
+            foreach (ObrinixPanelWindow window in new ObrinixPanelWindow[] { _panelWindow, _playerOverlay })
+            {
+                window.PreviewKeyDown += Window_PreviewKeyDown;
+                window.Closing += (s, e) =>
+                {
+                    if (!_isClosing)
+                    {
+                        e.Cancel = true;
+                        Dispatcher.BeginInvoke(new Action(Close));
+                    }
+                };
+            }
 
             _pluginMgr.OnSwitchPluginEvent += ShowPanel;
             InitializePlayer();
@@ -112,7 +130,8 @@ namespace Obrinix.UITopWindow
         }
 
         /// <summary>
-        /// The panel window shows while one of its panels is shown, and hides for TV.
+        /// The panel window shows while one of its panels is shown, and hides for TV, for which
+        /// the player's overlay shows.
         /// </summary>
         private void ShowPanelWindow()
         {
@@ -120,6 +139,7 @@ namespace Obrinix.UITopWindow
             {
                 bool shown = _panelWindow.PanelHost.Children.Cast<UIElement>().Any(panel => Visibility.Visible == panel.Visibility);
                 _panelWindow.Visibility = shown ? Visibility.Visible : Visibility.Hidden;
+                _playerOverlay.Visibility = shown ? Visibility.Hidden : Visibility.Visible;
             }
         }
 
