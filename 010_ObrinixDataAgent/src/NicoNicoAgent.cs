@@ -70,6 +70,15 @@ namespace Obrinix.Data.Agent
 
         private static NicoNicoAgent instance = null;
 
+        /// <summary>
+        /// The last fetch of the comment channels (GetNicoChannels), which empties their list first.
+        /// </summary>
+        private Task channelsFetch;
+        /// <summary>
+        /// Counts the stops, which a start waiting for the comment channels looks at.
+        /// </summary>
+        private int stopCount;
+
         private string Postmessage;
         private object Locker = new object();
         private Socket _socket;
@@ -516,6 +525,7 @@ namespace Obrinix.Data.Agent
         {
             using (MethodInOut m = new MethodInOut("[nico][NicoNicoAgent] stop()"))
             {
+                Interlocked.Increment(ref this.stopCount);
                 try
                 {
                     // The comment feed of the display panel ends with the overlay window.
@@ -669,6 +679,22 @@ namespace Obrinix.Data.Agent
 				    //ニコ生再生チャンネルを取得
                     //指定したチャンネルのニコ生再生チャンネルがなかった場合は、NULL
                     this.stop();
+                    // While the comment channels are being fetched this start goes on once they are
+                    // in, unless the agent is stopped or started again meanwhile.
+                    Task fetch = this.channelsFetch;
+                    if (fetch != null && !fetch.IsCompleted)
+                    {
+                        int stops = this.stopCount;
+                        fetch.ContinueWith(t =>
+                        {
+                            if (stops == this.stopCount)
+                            {
+                                this.start(panel, appNicoChNum);
+                            }
+                        }, TaskScheduler.Default);
+                        m.Result("waits for the comment channels");
+                        return;
+                    }
                     // The comment service's channel of this number is shown in the display panel,
                     // its comments fetched by this agent; the overlay window serves the others.
                     NicoChannel feedChannel = (this.NicoChannelCollection == null) ? null
@@ -1123,7 +1149,8 @@ namespace Obrinix.Data.Agent
             {
                 try
                 {
-                    Task.Run(() =>
+                    // Known before it runs, as a start may come at once.
+                    (this.channelsFetch = new Task(() =>
                     {
                         OBRINIXUtil.SetCurrentThreadCultureInfo();
                         Console.WriteLine("Get channels.");
@@ -1232,7 +1259,7 @@ namespace Obrinix.Data.Agent
                             // The loaded channel list goes to those waiting for it (the settings sheet).
                             NicoUpdate();
                         }
-                    });
+                    })).Start(TaskScheduler.Default);
                 }
                 catch (Exception ex)
                 {

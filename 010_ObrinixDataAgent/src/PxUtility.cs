@@ -104,7 +104,8 @@ namespace Obrinix.Data.Agent
                                                      , quality
                                                      , encodeType))
             {
-                IPlayItem plItem = item.PlayObject;
+                // A channel read from the cache has its stream (resVal) but no play object.
+                IPlayItem plItem = item.PlayObject ?? ((item is Channel) ? PxVideoPlayerManager.Instance.AttachChannelPlayObject(null, (Channel)item) : null);
                 Res retRes = null;
                 if (null != plItem)
                 {

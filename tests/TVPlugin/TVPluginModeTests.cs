@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -80,7 +82,28 @@ namespace Obrinix.Tests.TVPlugin
                     Assert.Equal("http://127.0.0.1:64230/upnp/live/" + asked.channel.serviceId, res.Value);
                     Assert.False(PxVideoPlayerController.canSeek(res));
                 }
+
+                // At the next start, before the fetch ends, the channels are those the cache gives
+                // back: their stream, no play object. The player finds the stream in them too.
+                Channel cached = null;
+                WaitUntil(() => (cached = CachedChannel(server, 1024)) != null, "the cache has no stream");
+                Assert.Null(cached.PlayObject);
+                Assert.Equal("http://127.0.0.1:64230/upnp/live/1024", PxUtility.GetResForPlayEx(cached, ContentQuality.High, QualityMode.None).Value);
             }
+        }
+
+        /// <summary>
+        /// A channel with its stream as a new start's channel service of the recorder reads it from
+        /// the cache (the last fetch saves it, and the saving ends after the fetch); null while the
+        /// cache has none.
+        /// </summary>
+        static Channel CachedChannel(RecorderServer server, int serviceId)
+        {
+            IChannelService channels = StandInRecorder.Find(server).ChannelService;
+            var loaded = new ManualResetEventSlim();
+            channels.Loaded += (s, e) => { if (e.Data.Any(c => c.serviceId == serviceId)) loaded.Set(); };
+            channels.Initialize();
+            return loaded.Wait(TimeSpan.FromSeconds(5)) ? channels.GetCanPlayChannel(BroadcastingType.TD, serviceId) : null;
         }
 
         /// <summary>
@@ -120,9 +143,10 @@ namespace Obrinix.Tests.TVPlugin
         /// <summary>
         /// With the NicoNico setting on and the recorder's channel 011 set to the settings sheet's
         /// first comment channel (NHK総合, the service's "NHK 総合"), playing it turns the comments on
-        /// for that comment channel and fetches the comment channels; when the player then starts
-        /// the agent, the feed of that channel arrives; a switch of the comment channel while they are
-        /// on starts the feed of the new one.
+        /// for that comment channel and fetches the comment channels, which a first start has none of;
+        /// when the player then starts the agent at once, before they have arrived, the feed of that
+        /// channel arrives once they have; a switch of the comment channel while they are on starts
+        /// the feed of the new one.
         /// </summary>
         [Fact]
         public void ChannelPlay_WithCommentsOn_StartsTheFeed()
@@ -143,13 +167,6 @@ namespace Obrinix.Tests.TVPlugin
                     },
                 });
 
-                new TVPluginMode().SetNicoNico(channel);
-
-                INicoNicoService nico = BusinessFactoryGetter.Instance.NicoNico;
-                Assert.True(nico.IsEnabled);
-                Assert.Equal(1, nico.AppNicoChannelNumber);
-                WaitUntil(() => nico.NicoChannelCollection.Count == 3 && nico.NicoChannelCollection[2].FiltersDictionary.Count == 2, "comment channels not loaded");
-
                 // Drawing a comment is WPF: what the agent posts to the UI is only kept.
                 var posted = new ConcurrentQueue<Delegate>();
                 TaskExtension.SetUIContestTaskScheduler(TaskScheduler.Default, (priority, method) => { posted.Enqueue(method); return null; }, (priority, method) => method.DynamicInvoke());
@@ -157,13 +174,22 @@ namespace Obrinix.Tests.TVPlugin
                 var comments = new ConcurrentQueue<string>();
                 NicoNicoAgent.GetCommentEventHandle onComment = chat => comments.Enqueue(chat.comment);
                 agent.GetCommentEvent += onComment;
+                INicoNicoService nico = BusinessFactoryGetter.Instance.NicoNico;
                 EventHandler<AsyncEventWithDataArgs<bool>> onEnabled = (s, e) => { if (e.Data) agent.start(null, nico.AppNicoChannelNumber); };
                 try
                 {
-                    // As the player starts it (nicoStart → Start) once the channel's picture buffers.
-                    agent.start(null, nico.AppNicoChannelNumber);
+                    // As the program starts: no comment channels yet. The player starts the agent
+                    // (nicoStart → Start) once the channel's picture buffers: here as soon as the fetch
+                    // of the comment channels has begun, which empties the list first.
+                    var none = new ObservableCollection<NicoChannel>();
+                    none.CollectionChanged += (s, e) => { if (NotifyCollectionChangedAction.Reset == e.Action) agent.start(null, nico.AppNicoChannelNumber); };
+                    nico.NicoChannelCollection = none;
+                    new TVPluginMode().SetNicoNico(channel);
 
+                    Assert.True(nico.IsEnabled);
+                    Assert.Equal(1, nico.AppNicoChannelNumber);
                     WaitUntil(() => comments.Count >= 4, "comments not received");
+                    Assert.Equal(3, nico.NicoChannelCollection.Count);
                     Assert.Equal("NHK 総合", nico.NicoChannelName);
                     Assert.Equal("good evening", comments.First());
 
