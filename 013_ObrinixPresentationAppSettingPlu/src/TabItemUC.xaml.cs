@@ -1965,10 +1965,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 foreach (var oneEnum in _currentTabSearchInfo.ContentTypeList)
                 {
                     var index = 0;
-                    // ContentSort.None is always shown on the last item. Every other value sits
-                    // one past its numeric value because item 0 is the header, so value 0 lands on
-                    // item 1.
-                    if (ContentSort.None == oneEnum)
+                    // ContentSort.Others (その他) is always shown on the last item. Every other value
+                    // sits one past its numeric value because item 0 is the header, so value 0
+                    // lands on item 1.
+                    if (ContentSort.Others == oneEnum)
                         index = ContentTypeListBox.Items.Count - 1;
                     else
                         index = Convert.ToInt32(oneEnum) + 1;
@@ -1999,11 +1999,12 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     if (ContentTypeListBox.SelectedItems.Contains(ContentTypeListBox.Items[i]))
                     {
                         ContentSort sortEnum;
-                        // Index 13 is the last item and pairs with the Items.Count - 1 used for
-                        // None in DisplayContentType. It has to stay equal to CONTENTSORTENUMCOUNT
-                        // - 1 if items are added or removed.
+                        // Index 13 is the last item, その他 (the genre code IsContent reads as
+                        // Others), and pairs with the Items.Count - 1 used for Others in
+                        // DisplayContentType. It has to stay equal to CONTENTSORTENUMCOUNT - 1 if
+                        // items are added or removed.
                         if (13 == i)
-                            sortEnum = ContentSort.None;
+                            sortEnum = ContentSort.Others;
                         else
                             sortEnum = (ContentSort) (i - 1);
                         resList.Add(sortEnum);

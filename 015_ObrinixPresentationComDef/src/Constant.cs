@@ -1563,14 +1563,16 @@ namespace Obrinix.Presentation.ComDef
         All = ALL,
         Any = ALL,
         DontCare = ALL,
-        FourK = 13,
+        // DetailSearch.IsMatchedVideo's FourK, Hd, OneSegment and Sd test the component codes that
+        // the guide filter reads as HD720P, HD1080I, SD480I and SD480P.
+        FourK = VideoType_720p,
         HD1080I = VideoType_1080i,
         HD720P = VideoType_720p,
-        Hd = 16,
-        OneSegment = 17,
+        Hd = VideoType_1080i,
+        OneSegment = VideoType_480i,
         SD480I = VideoType_480i,
         SD480P = VideoType_480p,
-        Sd = 20,
+        Sd = VideoType_480p,
     }
 
     /// <summary>

@@ -150,31 +150,37 @@ namespace Obrinix.Presentation.ComDef
         CS = 3,           //CS
         MyCHANNEL = 4,    //Myチャンネルのみ
         TalleLix = 5,      //光テレビ
+        // The My Search sheet's items 1-5 file Winepg, GRhythmECO, FreeCSECO, WineTAKECard and
+        // HKuroTV: MySearchUI's TD, BS, CS, MyCHANNEL and TalleLix.
         BCT_ALL = ALL,
         BCT_BS = BS,
         BCT_CS = CS,
         BCT_HIKARI = TalleLix,
         BCT_MYCHANNEL = MyCHANNEL,
         BCT_TERRESTRIAL = TD,
-        FreeCSECO = 12,
-        GRhythmECO = 13,
-        HKuroTV = 14,
+        FreeCSECO = CS,
+        GRhythmECO = BS,
+        HKuroTV = TalleLix,
         Unknown = ALL,
-        WineTAKECard = 16,
-        Winepg = 17,
+        WineTAKECard = MyCHANNEL,
+        Winepg = TD,
     }
 
+    /// <summary>
+    /// The My Search sheet's free/paid items 0-2 file Auto, Manual and Batch: MySearchUI's
+    /// NoSet (no choice, what the store files), FreeMode and NotFreeMode.
+    /// </summary>
     public enum SettingRecordType
     {
         NoSet = 0,              //未确认
         FreeMode = 1,           //只显示未加密节目(自由)
         NotFreeMode = 2,        //只显示加密节目〈非自由）
         NullMode = 3,            //显示所有节目
-        ALL = NullMode,
-        Auto = 5,
-        Batch = 6,
-        CA_ALL = NullMode,
-        Manual = 8,
+        ALL = NoSet,
+        Auto = NoSet,
+        Batch = NotFreeMode,
+        CA_ALL = NoSet,
+        Manual = FreeMode,
         NoFree = NotFreeMode,
         Normal = 10,
         NotSelect = NoSet,
@@ -210,7 +216,7 @@ namespace Obrinix.Presentation.ComDef
         ALL = All,
         ALLALL = All,
         AllDay = All,
-        AnySection = 0x0020,
+        AnySection = All,
         Goldentime = Morning,
         Kache = Afternoon,
         LatelyTime = 0x0100,
