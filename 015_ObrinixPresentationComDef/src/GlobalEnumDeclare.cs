@@ -168,7 +168,9 @@ namespace Obrinix.Presentation.ComDef
 
     /// <summary>
     /// The My Search sheet's free/paid items 0-2 file Auto, Manual and Batch: MySearchUI's
-    /// NoSet (no choice, what the store files), FreeMode and NotFreeMode.
+    /// NoSet (no choice, what the store files), FreeMode and NotFreeMode. The guide filter's
+    /// both rows ticked (Normal) is that "all", which its check for no filter reads as 0; no row
+    /// ticked (NotSelect) keeps nothing.
     /// </summary>
     public enum SettingRecordType
     {
@@ -182,8 +184,8 @@ namespace Obrinix.Presentation.ComDef
         CA_ALL = NoSet,
         Manual = FreeMode,
         NoFree = NotFreeMode,
-        Normal = 10,
-        NotSelect = NoSet,
+        Normal = NoSet,
+        NotSelect = 10,
         OnlyFree = FreeMode,
     }
 
