@@ -425,6 +425,11 @@ namespace Obrinix.Presentation.TVPlugin
                     return _model.StartRecord(chItem, (outVar.Length > 1) ? outVar[1] as EPGItem : null) ? VNTERRORCODE.SUCCEED : VNTERRORCODE.NODEIVECIEDNOTFOUND;
                 case EVENTID.EVENT_RECORD_END:
                     return _model.StopRecord(chItem) ? VNTERRORCODE.SUCCEED : VNTERRORCODE.NODEIVECIEDNOTFOUND;
+                case EVENTID.EVENTID_switchplugin:
+                    // Entering TV shows the player's panel as a play does (PLAY_INITIALIZE), so it
+                    // is laid out with the view and has its handle when its Loaded initializes it.
+                    _TVPluginView.AddPlayPanel();
+                    break;
             }
             return VNTERRORCODE.NODEIVECIEDNOTFOUND;
         }
