@@ -160,7 +160,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         public void Close()
         {
             // The touch drive is stopped and titles are updated before the dialog closes. This is
-            // the Close that ExitApp and ESCExit call.
+            // the Close that the close button, ExitApp and ESCExit call.
             using (MethodInOut mi = new MethodInOut("[223039][BDDVDMoveView] Close()"))
             {
                 _logger.Info("BDDVDMoveView.Close();");
@@ -786,7 +786,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         {
             e.CanExecute = true;
         }
-        private void ExitApp_Executed(object sender, ExecutedRoutedEventArgs e)
+        protected override void ExitApp_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             this.Close();   
         }
@@ -794,9 +794,14 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         {
             e.CanExecute = true;
         }
-        private void ESCExit_Executed(object sender, ExecutedRoutedEventArgs e)
+        protected override void ESCExit_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             this.Close();  
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
         }
 
         //禁止ALT+F4退出

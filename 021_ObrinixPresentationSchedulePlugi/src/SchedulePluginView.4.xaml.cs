@@ -139,9 +139,11 @@ namespace Obrinix.Presentation.SchedulePlugin
 
         /// <summary>
         /// Shows the rows of a list again through its filter; the reservation list takes the
-        /// filter id given.
+        /// filter id given. An update of the rows (keepFilter) shows them under the filter the
+        /// list has, a detail search's included; otherwise the list's own filter is set, which
+        /// ends a detail search.
         /// </summary>
-        public void FilterListView(FilterPropertyArgs args, bool isRefresh)
+        public void FilterListView(FilterPropertyArgs args, bool isRefresh, bool keepFilter = false)
         {
             ListView listView;
             Predicate<object> filter;
@@ -160,7 +162,10 @@ namespace Obrinix.Presentation.SchedulePlugin
             ListCollectionView view = CollectionViewSource.GetDefaultView(listView.ItemsSource) as ListCollectionView;
             if (view != null)
             {
-                view.Filter = filter;
+                if (!keepFilter || view.Filter == null)
+                {
+                    view.Filter = filter;
+                }
                 if (isRefresh)
                 {
                     view.Refresh();

@@ -40,8 +40,8 @@ namespace Obrinix.Presentation.SchedulePlugin
         /// read (device, channel, times, warnings, genre colours), as the Video list prepares its
         /// titles, and Home is handed the list for its reservation marks. The view's filter ran
         /// as each row was added, before the rows had those values (the warning filter reads
-        /// them): once they have them, the list is filtered again under the chosen filter, which
-        /// sets its status text.
+        /// them): once they have them, the list is filtered again under the filter it has (a
+        /// detail search's included), which sets its status text.
         /// </summary>
         private void RecordingScheduleCollectUpdate(object sender, AsyncEventWithNoDataArgs e)
         {
@@ -49,7 +49,7 @@ namespace Obrinix.Presentation.SchedulePlugin
             {
                 if (_view != null)
                 {
-                    _view.FilterListView(new FilterPropertyArgs() { enPropertyID = _view.NormalFilterTargetPropertyName }, true);
+                    _view.FilterListView(new FilterPropertyArgs() { enPropertyID = _view.NormalFilterTargetPropertyName }, true, true);
                 }
             });
             if (_uiPluginMgr != null)
