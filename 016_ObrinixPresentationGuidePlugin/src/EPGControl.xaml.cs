@@ -138,15 +138,16 @@ namespace Obrinix.Presentation.GuidePlugin
         {
             double rate = (this.ProgramScroll.ExtentHeight > 0) ? this.ProgramScroll.VerticalOffset / this.ProgramScroll.ExtentHeight : 0;
             ApplyZoom();
+            InitializeTimeArea();
             this.ProgramScroll.UpdateLayout();
             this.ProgramScroll.ScrollToVerticalOffset(rate * this.ProgramScroll.ExtentHeight);
         }
 
-        /// <summary>The time column on the left follows the current day and hour.</summary>
+        /// <summary>The time column on the left: from the current hour, or from the 05:00 that opens each day (date mode).</summary>
         public void InitializeTimeArea()
         {
             this.TimeList.Items.Clear();
-            int firstHour = (EPGUICommon.EPGMode == EPGMode.DateMode) ? 0 : EPGUICommon.StartHour;
+            int firstHour = (EPGUICommon.EPGMode == EPGMode.DateMode) ? 5 : EPGUICommon.StartHour;
             int hours = (int)(ColumnMinutes() / 60);
             for (int i = 0; i < hours; i++)
             {

@@ -137,6 +137,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                             resultList.Add(new EPGUIItem());
                             resultList.Last().InitSubUIItems();
                             resultList.Last().DateOrServiceId = GetProperDay(zeroTimeOfIndexDay);
+                            resultList.Last().StartTime = zeroTimeOfIndexDay;
                             resultList.Last().SubUIItems.Add((EPGUIItem)thisItem.Clone());
                             //添加多个。。。。若节目有连续多天情况
                             resultList.Last().SubUIItems.Last().Use(p =>
@@ -235,6 +236,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                                     resultList.Add(new EPGUIItem());
                                     resultList.Last().InitSubUIItems();
                                     resultList.Last().DateOrServiceId = GetProperDay(item.StartTime); 
+                                    resultList.Last().StartTime = CookupZeroTime(item.StartTime);
                                 }
                                 appendUIItem(item);
                             }
@@ -248,6 +250,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                         resultList.Add(new EPGUIItem());
                         resultList.Last().InitSubUIItems();
                         resultList.Last().DateOrServiceId = GetProperDay(list[chIndex].StartDate); 
+                        resultList.Last().StartTime = zeroTimeOfItemStart;
                     }
                     var thisItem = new EPGUIItem();
                     thisItem.StartTime = list[chIndex].StartDate;
@@ -355,6 +358,8 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                     var end = resultList[i].SubUIItems.Last();
                     var insert = new EPGUIItem();
                     insert.DateOrServiceId = GetProperDay(end.StartTime);
+                    // The inserted day is the one its filler covers, from the previous day's end.
+                    insert.StartTime = CookupZeroTime(end.EndTime);
                     insert.InitSubUIItems();
                     insert.SubUIItems.Add(new EPGUIItem());
                     insert.SubUIItems.First().StartTime = end.EndTime;
