@@ -206,7 +206,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 _histroyIndex = _histroyList.Count - 1;
                 this.PrevBtn.IsEnabled = _histroyIndex > 0;
                 this.NextBtn.IsEnabled = false;
-                if (!string.IsNullOrEmpty(keyWord))
+                if (!string.IsNullOrEmpty(keyWord) && AppSettingMgr.GetInstance().IsSearchHistoryNeedRemember)
                 {
                     _historyManager.HistoryList.Remove(keyWord);
                     _historyManager.HistoryList.Insert(0, keyWord);

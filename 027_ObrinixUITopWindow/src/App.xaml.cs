@@ -109,7 +109,22 @@ namespace Obrinix.UITopWindow
 
         private void Application_Exit(object sender, ExitEventArgs e)
         {
+            DeleteSearchHistoryOnExit(AppSettingMgr.GetInstance());
             ImprovementTools.Finalize();
+        }
+
+        /// <summary>
+        /// Where the settings ask for it (IsSearchHistoryNeedDelete), the search history of Home
+        /// (SearchHistoryManager) and of the guide (TansakuSearchHistoryManager) is stored empty,
+        /// as Home's clear button stores it.
+        /// </summary>
+        internal static void DeleteSearchHistoryOnExit(AppSettingMgr appSetting)
+        {
+            if (appSetting.IsSearchHistoryNeedDelete)
+            {
+                new SearchHistoryManager().SaveSearchHistoryList(new List<string>());
+                new TansakuSearchHistoryManager().SaveSearchHistoryList(new List<string>());
+            }
         }
 
         /// <summary>

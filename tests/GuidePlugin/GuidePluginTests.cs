@@ -11,6 +11,7 @@ using Obrinix.Presentation.GuidePlugin;
 using Obrinix.Presentation.GuidePlugin.GuidePluginUILogic;
 using Obrinix.Stubs.Recorder;
 using Obrinix.Tests.ComDef;
+using Obrinix.UITopWindow;
 using Xunit;
 
 namespace Obrinix.Tests.GuidePlugin
@@ -37,6 +38,29 @@ namespace Obrinix.Tests.GuidePlugin
 
             var stored = new DataFactory().CreateSettingManager().Load(new List<Type> { typeof(GuideTansakuSearchHistroyInfo) })[typeof(GuideTansakuSearchHistroyInfo)] as GuideTansakuSearchHistroyInfo;
             Assert.Equal(new[] { "Quiz Night", "News" }, stored.CurrInfoList);
+        }
+
+        /// <summary>
+        /// The program's exit step: with "delete search history on exit" off, Home's and the
+        /// guide's stored search histories stay; with it on, both are stored empty.
+        /// </summary>
+        [Fact]
+        public void DeleteSearchHistoryOnExit_EmptiesBothHistoriesOnlyWhileTheSettingIsOn()
+        {
+            AppSettingMgr settings = AppSettingMgr.GetInstance();
+            var words = new List<string> { "Quiz Night" };
+            new SearchHistoryManager().SaveSearchHistoryList(words);
+            new TansakuSearchHistoryManager().SaveSearchHistoryList(words);
+
+            settings.SaveValueToDBSyn(new List<object> { new AppSettingISSearchHistoryNeedDeleteState { IsOn = false } });
+            App.DeleteSearchHistoryOnExit(settings);
+            Assert.Equal(words, new SearchHistoryManager().HistoryList);
+            Assert.Equal(words, new TansakuSearchHistoryManager().HistoryList);
+
+            settings.SaveValueToDBSyn(new List<object> { new AppSettingISSearchHistoryNeedDeleteState { IsOn = true } });
+            App.DeleteSearchHistoryOnExit(settings);
+            Assert.Empty(new SearchHistoryManager().HistoryList);
+            Assert.Empty(new TansakuSearchHistoryManager().HistoryList);
         }
 
         /// <summary>A reservation picked in the guide reaches the recorder and its answer comes back.</summary>
