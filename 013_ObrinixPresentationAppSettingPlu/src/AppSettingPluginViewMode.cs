@@ -175,6 +175,21 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 case AppSettingValueChanged.FrontMini:
                     eventId = EVENTID.readSetting;
                     break;
+                // Recordings imported from another folder, or the folder moved (the export
+                // sheet raises this for both): the Video plugin searches the PC's list again.
+                case AppSettingValueChanged.ASSheetImportComplete:
+                    eventId = EVENTID.RECORDCHANGE_REFRESH;
+                    break;
+                // A genre colour edited, or an area's genre colours ticked on or off: the panels
+                // read the colours and their areas again.
+                case AppSettingValueChanged.TryToImprotingElseGenreColor:
+                case AppSettingValueChanged.UpdateInfoArea1Value:
+                case AppSettingValueChanged.UpdateInfoArea2Value:
+                case AppSettingValueChanged.UpdateInfoArea3Value:
+                case AppSettingValueChanged.UpdateInfoArea4Value:
+                case AppSettingValueChanged.UpdateInfoArea5Value:
+                    eventId = EVENTID.CLASSIFICATION_COLOR_CHANGE;
+                    break;
                 default:
                     return;
             }

@@ -401,9 +401,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
 					}
 					_asSavingValueList.Add(curData);
 
-					// The extra notification is raised only for the import category. Ordinary
-					// colour edits save without it.
-					if (changedType.Equals(AppSettingCategoryID.ColorTryToImprotingValue))
+					// A colour edit (the video sheet files it as FILTER_COLOR) tells the panels to
+					// recolour.
+					if (changedType.Equals(AppSettingCategoryID.AppSet_HighlightGenreColor))
 					{
 						_eventRaiseList.Add(AppSettingValueChanged.TryToImprotingElseGenreColor);
 					}

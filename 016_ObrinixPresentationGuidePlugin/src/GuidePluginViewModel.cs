@@ -31,6 +31,8 @@ namespace Obrinix.Presentation.GuidePlugin
         private readonly Dictionary<BroadcastingType, EPGUIItemList> _dataSourceListForChannel = new Dictionary<BroadcastingType, EPGUIItemList>();
         /// <summary>The columns of date mode (the days of the current channel), by broadcast kind.</summary>
         private readonly Dictionary<GuideBroadcastingType, EPGUIItemList> _dataSourceListForWeek = new Dictionary<GuideBroadcastingType, EPGUIItemList>();
+        /// <summary>Whether the guide area shows genre colours, read with the colours at each recolouring.</summary>
+        private bool _isGenreChecked;
 
         public ITelemetry Telemetry
         {
@@ -99,7 +101,8 @@ namespace Obrinix.Presentation.GuidePlugin
         /// (EVENTID_clearEpgIsMySearchFlag), a programme seen (EVENTID_seteventisnew), a My
         /// Search tab to run with Home's two callbacks (EVENTID_SendMySearch), and the guide
         /// entered (EVENTID_switchplugin: the grid shows again after a search), with a reservation
-        /// of the reservation list to show in it.
+        /// of the reservation list to show in it; and the settings' genre colour or area change
+        /// (CLASSIFICATION_COLOR_CHANGE: the grid's programmes are recoloured).
         /// </summary>
         public VNTERRORCODE SendMessage(object[] inVar, out object[] outVar, EVENTID eventId)
         {
@@ -172,6 +175,9 @@ namespace Obrinix.Presentation.GuidePlugin
                                 inVar[1] as Action<AsyncEventWithDataArgs<KeyValuePair<AppSetMySearchRecordEnum, List<EPGSearchItem>>>>,
                                 inVar[2] as Action<AsyncEventWithDataArgs<AppSetMySearchRecordEnum>>, mySearch.MySearchNameEnum);
                         }
+                        break;
+                    case EVENTID.CLASSIFICATION_COLOR_CHANGE:
+                        RefreshClassificationColor();
                         break;
                 }
                 m.Result();
@@ -430,6 +436,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 }
                 _dataSourceListForWeek[guideType] = days;
             }
+            RefreshClassificationColor();
         }
 
         /// <summary>Shows the columns of the current broadcast kind and mode in the grid.</summary>
@@ -450,13 +457,34 @@ namespace Obrinix.Presentation.GuidePlugin
             _view.EPGControl.DateSelectionChanged(false);
         }
 
-        /// <summary>Gives a programme cell or a search result the colour of its genre.</summary>
+        /// <summary>
+        /// Reads the guide area's check and the genre colours again, and gives every programme of
+        /// the columns built the colour of its genre.
+        /// </summary>
+        private void RefreshClassificationColor()
+        {
+            _isGenreChecked = ClassificationColor.GetInstance().GetIsChecked();
+            ClassificationColor.GetInstance().SetLargeClassificationColor();
+            foreach (EPGUIItem cell in _dataSourceListForChannel.Values.Concat(_dataSourceListForWeek.Values).SelectMany(column => column).Where(column => column.SubUIItems != null).SelectMany(column => column.SubUIItems))
+            {
+                SetClassificationColor(cell);
+            }
+        }
+
+        /// <summary>
+        /// Gives a programme cell the colour of its genre while the guide area is checked (a
+        /// search result has no colour to bind): the first genre that is not 12 to 14 decides, a
+        /// programme without one takes 15, the other genres.
+        /// </summary>
         private void SetClassificationColor(object item)
         {
             EPGUIItem uiItem = item as EPGUIItem;
-            if (uiItem != null)
+            if (uiItem != null && uiItem.EpgItem != null)
             {
-                uiItem.IsShowClassificationColor = true;
+                var colors = ClassificationColor.GetInstance().LargeClassificationColor;
+                long genre = (uiItem.EpgItem.ContentList ?? new List<EPGItem.ContentDescriptor>()).Select(c => c.ContentNibbleLevel1).Where(g => g < 12 || g > 14).DefaultIfEmpty(15).First();
+                uiItem.ClassificationColor = (_isGenreChecked && colors.ContainsKey(genre)) ? colors[genre] : null;
+                uiItem.IsShowClassificationColor = uiItem.ClassificationColor != null;
             }
         }
 

@@ -740,6 +740,8 @@ namespace Obrinix.Presentation.HomePlugin
             {
                 case EVENTID.EVENTID_playbackfinished:
                 case EVENTID.EVENTID_createrecordingschedule:
+                // A genre colour or an area's colours changed in the settings.
+                case EVENTID.CLASSIFICATION_COLOR_CHANGE:
                     // The color table is reloaded before the lists redraw so they use the new
                     // colors.
                     GetClassificationColor();

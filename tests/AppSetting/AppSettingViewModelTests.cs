@@ -88,6 +88,31 @@ namespace Obrinix.Tests.AppSetting
         }
 
         /// <summary>
+        /// Recordings imported from another folder, or the folder moved, as the export sheet
+        /// reports it, reach the panels as the Video plugin's reload of the PC's list; a genre
+        /// colour edited on the video sheet, and apart an area ticked off, as the recolour the
+        /// Video plugin handles.
+        /// </summary>
+        [Fact]
+        public void ImportAndGenreColourChanges_AreHandedOnUnderTheVideoPluginsIds()
+        {
+            var receiver = new Receiver();
+            var viewModel = HandedOnTo(receiver);
+
+            // What the export sheet raises once the folder dialog reports ImportRecordComplete.
+            viewModel.RaiseEvent(AppSettingValueChanged.ASSheetImportComplete);
+            // The video sheet reads the stored colours when it opens, and files an edit as
+            // FILTER_COLOR, an area's check box as FILTER_AREA.
+            AppGenreColorSetting colours = viewModel.GetAppRecordColorValue();
+            colours.genreColorDict[AppSettingEPGHighColorEnum.Drama] = AppSettingGenerColorEnum.LightPink;
+            viewModel.ApplySettings(null, new Dictionary<AppSettingCategoryID, object> { { AppSettingCategoryID.FILTER_COLOR, colours } });
+            colours.filterAreaValue.GuideArea = !colours.filterAreaValue.GuideArea;
+            viewModel.ApplySettings(null, new Dictionary<AppSettingCategoryID, object> { { AppSettingCategoryID.FILTER_AREA, colours } });
+
+            Assert.Equal(new[] { EVENTID.RECORDCHANGE_REFRESH, EVENTID.CLASSIFICATION_COLOR_CHANGE, EVENTID.CLASSIFICATION_COLOR_CHANGE }, receiver.Received.Select(r => r.Item1).ToArray());
+        }
+
+        /// <summary>
         /// The My Search sheet's sort order, the popular programmes' sort order and the opacity,
         /// applied as their sheets apply them, are saved, reach the panels as the changes they
         /// handle, and read back under the names Home reads them by on those changes; the My
