@@ -147,7 +147,7 @@ namespace Obrinix.UITopWindow
             if (_itemsPanel != null && _scrollViewer != null)
             {
 
-                // The focus is taken from the bound playback position before the lists are
+                // The focus is taken from the given playback position before the lists are
                 // rebuilt, since the rebuild anchors the interval steps on it.
                 _currentSelectIndex = GetSelectedIndex();
                 _logger.Info(string.Format("ObrinixSceneSearchController ShowSceneSearchController():Dbg currentSelectIndex = {0}", _currentSelectIndex));
@@ -443,12 +443,6 @@ namespace Obrinix.UITopWindow
                     _scrollViewer.RepeatButtonClickWithMinLengthEvent += new ActionWithTwoParameters(_scrollViewer_RepeatButtonClickWithMinLengthScrollViewerEvent);
                     _scrollViewer.ScrollChanged += new ScrollChangedEventHandler(_scrollViewer_ScrollChanged);
                 }
-
-                //Binding
-                Binding b = new Binding("Position");
-                b.Source = DataContext;
-                b.Mode = BindingMode.Default;
-                SetBinding(CurrentPositionProperty, b);
 
                 // 挂上左右RepeatButton的Click事件响应函数
                 if (LButton != null && RButton != null)

@@ -246,6 +246,12 @@ namespace Obrinix.UITopWindow
             DependencyProperty.Register("VolumnTooTipPosition", typeof(double),
                 typeof(VolumnSeekBar));
 
+        public VolumnSeekBar()
+        {
+            // The whole range of the player's volume (IOutputController.Volume, 0 to 10000).
+            Maximum = MAX_VOLUMN_LENGTH;
+        }
+
         public double VolumnLength
         {
             get 
