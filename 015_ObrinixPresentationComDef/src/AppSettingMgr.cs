@@ -1465,12 +1465,79 @@ namespace Obrinix.Presentation.ComDef
                 // Records five to eight are added, and Add throws if any of them already exists.
                 if (mysearchinfo.SearchRecord.Count < 8)
                 {
+                    for (AppSetMySearchRecordEnum record = AppSetMySearchRecordEnum.FifthRecord; record <= AppSetMySearchRecordEnum.EighthRecord; record++)
+                    {
+                        AppSetMySearchSearchInfo initialItem = new AppSetMySearchSearchInfo();
+                        initialItem.IsAndLogic = true;
+                        initialItem.AndLogicString = string.Empty;
+                        initialItem.OrLogicString = new List<string>();
+                        // A blank record has ten empty OR strings and eighteen empty exception
+                        // strings, the same counts the padding above produces.
+                        for (int i = 0; i < 10; i++)
+                        {
+                            initialItem.OrLogicString.Add(string.Empty);
+                        }
+                        if (initialItem.ContentTypeList == null)
+                        {
+                            initialItem.ContentTypeList = new List<ContentSort>();
+                        }
+                        initialItem.ContentTypeList.Add(ContentSort.ALL);
+                        if (initialItem.TimeInfoList == null)
+                        {
+                            initialItem.TimeInfoList = new List<TimePeriod>();
+                        }
+                        initialItem.TimeInfoList.Add(TimePeriod.All);
+                        if (initialItem.BroadCastInfoList == null)
+                        {
+                            initialItem.BroadCastInfoList = new List<SettingBroadcastType>();
+                        }
+                        initialItem.BroadCastInfoList.Add(SettingBroadcastType.ALL);
+                        initialItem.RecordType = SettingRecordType.NoSet;
+                        if (initialItem.RecordType2List == null)
+                        {
+                            initialItem.RecordType2List = new List<AppMSRecordType>();
+                        }
+                        initialItem.RecordType2List.Add(AppMSRecordType.ALL);
+                        if (initialItem.VideoTypeList == null)
+                        {
+                            initialItem.VideoTypeList = new List<AppMSVideoType>();
+                        }
+                        initialItem.VideoTypeList.Add(AppMSVideoType.ALL);
+                        if (initialItem.AudioTypeList == null)
+                        {
+                            initialItem.AudioTypeList = new List<AppMSAudioType>();
+                        }
+                        initialItem.AudioTypeList.Add(AppMSAudioType.ALL);
+                        initialItem.DayOfWeek = new List<AppMSDisplayDay>();
+                        // Days 1 to 7 are all selected, so a blank record matches every weekday.
+                        for (int i = 1; i <= 7; i++)
+                        {
+                            initialItem.DayOfWeek.Add((AppMSDisplayDay)i);
+                        }
+                        initialItem.ExceptString = new List<string>();
+                        for (int i = 0; i < 18; i++)
+                        {
+                            initialItem.ExceptString.Add(string.Empty);
+                        }
+                        mysearchinfo.SearchRecord.Add(record, initialItem);
+                    }
+                }
+                // Upgrades made above are not saved here; they are applied again on each load
+                // until something saves the record.
+                valueGetted = true;
+            }
+            else
+            {
+                mysearchinfo = new AppSetMySearchRecord();
+                mysearchinfo.SearchRecord = new Dictionary<AppSetMySearchRecordEnum, AppSetMySearchSearchInfo>();
+                // Each record is an object of its own: each tab of the My Search sheet writes its
+                // condition into the record it shows.
+                for (AppSetMySearchRecordEnum record = AppSetMySearchRecordEnum.FirstRecord; record <= AppSetMySearchRecordEnum.EighthRecord; record++)
+                {
                     AppSetMySearchSearchInfo initialItem = new AppSetMySearchSearchInfo();
                     initialItem.IsAndLogic = true;
                     initialItem.AndLogicString = string.Empty;
                     initialItem.OrLogicString = new List<string>();
-                    // A blank record has ten empty OR strings and eighteen empty exception
-                    // strings, the same counts the padding above produces.
                     for (int i = 0; i < 10; i++)
                     {
                         initialItem.OrLogicString.Add(string.Empty);
@@ -1507,7 +1574,6 @@ namespace Obrinix.Presentation.ComDef
                     }
                     initialItem.AudioTypeList.Add(AppMSAudioType.ALL);
                     initialItem.DayOfWeek = new List<AppMSDisplayDay>();
-                    // Days 1 to 7 are all selected, so a blank record matches every weekday.
                     for (int i = 1; i <= 7; i++)
                     {
                         initialItem.DayOfWeek.Add((AppMSDisplayDay)i);
@@ -1517,77 +1583,8 @@ namespace Obrinix.Presentation.ComDef
                     {
                         initialItem.ExceptString.Add(string.Empty);
                     }
-                    // The same initialItem instance is stored under all four new keys.
-                    mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.FifthRecord, initialItem);
-                    mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.SixthRecord, initialItem);
-                    mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.SeventhRecord, initialItem);
-                    mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.EighthRecord, initialItem);
+                    mysearchinfo.SearchRecord.Add(record, initialItem);
                 }
-                // Upgrades made above are not saved here; they are applied again on each load
-                // until something saves the record.
-                valueGetted = true;
-            }
-            else
-            {
-                mysearchinfo = new AppSetMySearchRecord();
-                mysearchinfo.SearchRecord = new Dictionary<AppSetMySearchRecordEnum, AppSetMySearchSearchInfo>();
-                AppSetMySearchSearchInfo initialItem = new AppSetMySearchSearchInfo();
-                initialItem.IsAndLogic = true;
-                initialItem.AndLogicString = string.Empty;
-                initialItem.OrLogicString = new List<string>();
-                for (int i = 0; i < 10; i++)
-                {
-                    initialItem.OrLogicString.Add(string.Empty);
-                }
-                if (initialItem.ContentTypeList == null)
-                {
-                    initialItem.ContentTypeList = new List<ContentSort>();
-                }
-                initialItem.ContentTypeList.Add(ContentSort.ALL);
-                if (initialItem.TimeInfoList == null)
-                {
-                    initialItem.TimeInfoList = new List<TimePeriod>();
-                }
-                initialItem.TimeInfoList.Add(TimePeriod.All);
-                if (initialItem.BroadCastInfoList == null)
-                {
-                    initialItem.BroadCastInfoList = new List<SettingBroadcastType>();
-                }
-                initialItem.BroadCastInfoList.Add(SettingBroadcastType.ALL);
-                initialItem.RecordType = SettingRecordType.NoSet;
-                if (initialItem.RecordType2List == null)
-                {
-                    initialItem.RecordType2List = new List<AppMSRecordType>();
-                }
-                initialItem.RecordType2List.Add(AppMSRecordType.ALL);
-                if (initialItem.VideoTypeList == null)
-                {
-                    initialItem.VideoTypeList = new List<AppMSVideoType>();
-                }
-                initialItem.VideoTypeList.Add(AppMSVideoType.ALL);
-                if (initialItem.AudioTypeList == null)
-                {
-                    initialItem.AudioTypeList = new List<AppMSAudioType>();
-                }
-                initialItem.AudioTypeList.Add(AppMSAudioType.ALL);
-                initialItem.DayOfWeek = new List<AppMSDisplayDay>();
-                for (int i = 1; i <= 7; i++)
-                {
-                    initialItem.DayOfWeek.Add((AppMSDisplayDay)i);
-                }
-                initialItem.ExceptString = new List<string>();
-                for (int i = 0; i < 18; i++)
-                {
-                    initialItem.ExceptString.Add(string.Empty);
-                }
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.FirstRecord, initialItem);
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.SecondRecord, initialItem);
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.ThirdRecord, initialItem);
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.ForthRecord, initialItem);
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.FifthRecord, initialItem);
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.SixthRecord, initialItem);
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.SeventhRecord, initialItem);
-                mysearchinfo.SearchRecord.Add(AppSetMySearchRecordEnum.EighthRecord, initialItem);
                 mysearchinfo.SettingChangedList = new List<AppSetMySearchRecordEnum>();
                 List<object> changedsettingList = new List<object>();
                 changedsettingList.Add(mysearchinfo);

@@ -180,6 +180,51 @@ namespace Obrinix.Tests.AppSetting
         }
 
         /// <summary>
+        /// On a start with no My Search record stored, or with the four records of an older version
+        /// stored, the record the program files holds eight records of their own: a condition a tab
+        /// of the sheet writes into its record and saves is read back on that tab alone, by Home
+        /// and by the sheet opened again.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 0)]
+        [InlineData(true, 4)]
+        public void MySearchRecords_KeepEachTabsOwnCondition(bool olderFourRecordsStored, int tab)
+        {
+            AppSettingMgr settings = AppSettingMgr.GetInstance();
+            var store = BusinessFactoryGetter.Instance.ApplicationSetting;
+            // Another test may have saved My Search conditions and time lengths.
+            store.Delete(new List<Type> { typeof(AppSetMySearchRecord), typeof(AppMySearchTimeLengthConditionClass) });
+            if (olderFourRecordsStored)
+            {
+                var older = new AppSetMySearchRecord { SearchRecord = new Dictionary<AppSetMySearchRecordEnum, AppSetMySearchSearchInfo>(), SettingChangedList = new List<AppSetMySearchRecordEnum>() };
+                for (var record = AppSetMySearchRecordEnum.FirstRecord; record <= AppSetMySearchRecordEnum.ForthRecord; record++)
+                    older.SearchRecord.Add(record, new AppSetMySearchSearchInfo { AndLogicString = "", OrLogicString = new List<string>(), ExceptString = new List<string>() });
+                store.Save(new List<object> { older });
+            }
+            object value;
+            // Home's My Search asks at the start (MySearchPart.CreateHomeMySearch).
+            settings.GetSettingValue(SettingPropertyKey.SETTING_MYSEARCH_CONDITION, out value);
+
+            // The sheet hands each tab its record (PrepareData); the tab writes its keyword into it
+            // (TabItemUC.CombinationData), the others write back what they show, and Save files
+            // the eight records with every tab marked changed (CombineUIData).
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.MySearch, out value));
+            var records = ((AppSetMySearchRecord)value).SearchRecord;
+            Assert.Equal(8, records.Count);
+            records[(AppSetMySearchRecordEnum)tab].AndLogicString = "news";
+            new AppSettingViewModel(null).ApplySettings(null, new Dictionary<AppSettingCategoryID, object>
+            {
+                { AppSettingCategoryID.MySearchSetting, new AppSetMySearchRecord { SearchRecord = new Dictionary<AppSetMySearchRecordEnum, AppSetMySearchSearchInfo>(records), SettingChangedList = records.Keys.ToList() } },
+            });
+
+            var expected = Enumerable.Range(0, 8).Select(i => i == tab ? "news" : "").ToArray();
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.SETTING_MYSEARCH_CONDITION, out value));
+            Assert.Equal(expected, ((SettingMySearchValue)value).SearchRecord.OrderBy(r => r.Key).Select(r => r.Value.AndLogicString).ToArray());
+            Assert.True(settings.GetSettingValue(SettingPropertyKey.MySearch, out value));
+            Assert.Equal(expected, ((AppSetMySearchRecord)value).SearchRecord.OrderBy(r => r.Key).Select(r => r.Value.AndLogicString).ToArray());
+        }
+
+        /// <summary>
         /// Values the general, view, search, TalleLix, interested-record, programme list, My
         /// Search and channel sheets file under their own names, applied as those sheets apply
         /// them, are saved and read back where the program reads them: the settings manager's
