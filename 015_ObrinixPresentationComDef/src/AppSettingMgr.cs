@@ -1467,59 +1467,7 @@ namespace Obrinix.Presentation.ComDef
                 {
                     for (AppSetMySearchRecordEnum record = AppSetMySearchRecordEnum.FifthRecord; record <= AppSetMySearchRecordEnum.EighthRecord; record++)
                     {
-                        AppSetMySearchSearchInfo initialItem = new AppSetMySearchSearchInfo();
-                        initialItem.IsAndLogic = true;
-                        initialItem.AndLogicString = string.Empty;
-                        initialItem.OrLogicString = new List<string>();
-                        // A blank record has ten empty OR strings and eighteen empty exception
-                        // strings, the same counts the padding above produces.
-                        for (int i = 0; i < 10; i++)
-                        {
-                            initialItem.OrLogicString.Add(string.Empty);
-                        }
-                        if (initialItem.ContentTypeList == null)
-                        {
-                            initialItem.ContentTypeList = new List<ContentSort>();
-                        }
-                        initialItem.ContentTypeList.Add(ContentSort.ALL);
-                        if (initialItem.TimeInfoList == null)
-                        {
-                            initialItem.TimeInfoList = new List<TimePeriod>();
-                        }
-                        initialItem.TimeInfoList.Add(TimePeriod.All);
-                        if (initialItem.BroadCastInfoList == null)
-                        {
-                            initialItem.BroadCastInfoList = new List<SettingBroadcastType>();
-                        }
-                        initialItem.BroadCastInfoList.Add(SettingBroadcastType.ALL);
-                        initialItem.RecordType = SettingRecordType.NoSet;
-                        if (initialItem.RecordType2List == null)
-                        {
-                            initialItem.RecordType2List = new List<AppMSRecordType>();
-                        }
-                        initialItem.RecordType2List.Add(AppMSRecordType.ALL);
-                        if (initialItem.VideoTypeList == null)
-                        {
-                            initialItem.VideoTypeList = new List<AppMSVideoType>();
-                        }
-                        initialItem.VideoTypeList.Add(AppMSVideoType.ALL);
-                        if (initialItem.AudioTypeList == null)
-                        {
-                            initialItem.AudioTypeList = new List<AppMSAudioType>();
-                        }
-                        initialItem.AudioTypeList.Add(AppMSAudioType.ALL);
-                        initialItem.DayOfWeek = new List<AppMSDisplayDay>();
-                        // Days 1 to 7 are all selected, so a blank record matches every weekday.
-                        for (int i = 1; i <= 7; i++)
-                        {
-                            initialItem.DayOfWeek.Add((AppMSDisplayDay)i);
-                        }
-                        initialItem.ExceptString = new List<string>();
-                        for (int i = 0; i < 18; i++)
-                        {
-                            initialItem.ExceptString.Add(string.Empty);
-                        }
-                        mysearchinfo.SearchRecord.Add(record, initialItem);
+                        mysearchinfo.SearchRecord.Add(record, CreateBlankMySearchSearchInfo());
                     }
                 }
                 // Upgrades made above are not saved here; they are applied again on each load
@@ -1534,56 +1482,7 @@ namespace Obrinix.Presentation.ComDef
                 // condition into the record it shows.
                 for (AppSetMySearchRecordEnum record = AppSetMySearchRecordEnum.FirstRecord; record <= AppSetMySearchRecordEnum.EighthRecord; record++)
                 {
-                    AppSetMySearchSearchInfo initialItem = new AppSetMySearchSearchInfo();
-                    initialItem.IsAndLogic = true;
-                    initialItem.AndLogicString = string.Empty;
-                    initialItem.OrLogicString = new List<string>();
-                    for (int i = 0; i < 10; i++)
-                    {
-                        initialItem.OrLogicString.Add(string.Empty);
-                    }
-                    if (initialItem.ContentTypeList == null)
-                    {
-                        initialItem.ContentTypeList = new List<ContentSort>();
-                    }
-                    initialItem.ContentTypeList.Add(ContentSort.ALL);
-                    if (initialItem.TimeInfoList == null)
-                    {
-                        initialItem.TimeInfoList = new List<TimePeriod>();
-                    }
-                    initialItem.TimeInfoList.Add(TimePeriod.All);
-                    if (initialItem.BroadCastInfoList == null)
-                    {
-                        initialItem.BroadCastInfoList = new List<SettingBroadcastType>();
-                    }
-                    initialItem.BroadCastInfoList.Add(SettingBroadcastType.ALL);
-                    initialItem.RecordType = SettingRecordType.NoSet;
-                    if (initialItem.RecordType2List == null)
-                    {
-                        initialItem.RecordType2List = new List<AppMSRecordType>();
-                    }
-                    initialItem.RecordType2List.Add(AppMSRecordType.ALL);
-                    if (initialItem.VideoTypeList == null)
-                    {
-                        initialItem.VideoTypeList = new List<AppMSVideoType>();
-                    }
-                    initialItem.VideoTypeList.Add(AppMSVideoType.ALL);
-                    if (initialItem.AudioTypeList == null)
-                    {
-                        initialItem.AudioTypeList = new List<AppMSAudioType>();
-                    }
-                    initialItem.AudioTypeList.Add(AppMSAudioType.ALL);
-                    initialItem.DayOfWeek = new List<AppMSDisplayDay>();
-                    for (int i = 1; i <= 7; i++)
-                    {
-                        initialItem.DayOfWeek.Add((AppMSDisplayDay)i);
-                    }
-                    initialItem.ExceptString = new List<string>();
-                    for (int i = 0; i < 18; i++)
-                    {
-                        initialItem.ExceptString.Add(string.Empty);
-                    }
-                    mysearchinfo.SearchRecord.Add(record, initialItem);
+                    mysearchinfo.SearchRecord.Add(record, CreateBlankMySearchSearchInfo());
                 }
                 mysearchinfo.SettingChangedList = new List<AppSetMySearchRecordEnum>();
                 List<object> changedsettingList = new List<object>();
@@ -1592,6 +1491,66 @@ namespace Obrinix.Presentation.ComDef
                 SaveValueToDBSyn(changedsettingList);
             }
             return valueGetted;
+        }
+        /// <summary>
+        /// A blank My Search condition: every list at its "all" value and every weekday. Each
+        /// call makes a new object, so each record of the sheet is one of its own.
+        /// </summary>
+        private static AppSetMySearchSearchInfo CreateBlankMySearchSearchInfo()
+        {
+            AppSetMySearchSearchInfo initialItem = new AppSetMySearchSearchInfo();
+            initialItem.IsAndLogic = true;
+            initialItem.AndLogicString = string.Empty;
+            initialItem.OrLogicString = new List<string>();
+            // A blank record has ten empty OR strings and eighteen empty exception
+            // strings, the counts GetMySerachSettingValue pads a stored record to.
+            for (int i = 0; i < 10; i++)
+            {
+                initialItem.OrLogicString.Add(string.Empty);
+            }
+            if (initialItem.ContentTypeList == null)
+            {
+                initialItem.ContentTypeList = new List<ContentSort>();
+            }
+            initialItem.ContentTypeList.Add(ContentSort.ALL);
+            if (initialItem.TimeInfoList == null)
+            {
+                initialItem.TimeInfoList = new List<TimePeriod>();
+            }
+            initialItem.TimeInfoList.Add(TimePeriod.All);
+            if (initialItem.BroadCastInfoList == null)
+            {
+                initialItem.BroadCastInfoList = new List<SettingBroadcastType>();
+            }
+            initialItem.BroadCastInfoList.Add(SettingBroadcastType.ALL);
+            initialItem.RecordType = SettingRecordType.NoSet;
+            if (initialItem.RecordType2List == null)
+            {
+                initialItem.RecordType2List = new List<AppMSRecordType>();
+            }
+            initialItem.RecordType2List.Add(AppMSRecordType.ALL);
+            if (initialItem.VideoTypeList == null)
+            {
+                initialItem.VideoTypeList = new List<AppMSVideoType>();
+            }
+            initialItem.VideoTypeList.Add(AppMSVideoType.ALL);
+            if (initialItem.AudioTypeList == null)
+            {
+                initialItem.AudioTypeList = new List<AppMSAudioType>();
+            }
+            initialItem.AudioTypeList.Add(AppMSAudioType.ALL);
+            initialItem.DayOfWeek = new List<AppMSDisplayDay>();
+            // Days 1 to 7 are all selected, so a blank record matches every weekday.
+            for (int i = 1; i <= 7; i++)
+            {
+                initialItem.DayOfWeek.Add((AppMSDisplayDay)i);
+            }
+            initialItem.ExceptString = new List<string>();
+            for (int i = 0; i < 18; i++)
+            {
+                initialItem.ExceptString.Add(string.Empty);
+            }
+            return initialItem;
         }
         /// <summary>
         /// Returns false, with nine empty strings that are also saved, when nothing is stored. A
