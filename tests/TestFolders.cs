@@ -51,7 +51,9 @@ namespace Obrinix.Tests
 
             UIThread()
             {
-                thread = new System.Threading.Thread(() => { foreach (var post in posts.GetConsumingEnumerable()) post(); }) { IsBackground = true };
+                // A post that throws ends alone: under Mono a post may reach a WPF element, which
+                // can't be set up here, and the posts after it still run.
+                thread = new System.Threading.Thread(() => { foreach (var post in posts.GetConsumingEnumerable()) { try { post(); } catch (Exception) { } } }) { IsBackground = true };
                 thread.Start();
             }
 

@@ -30,11 +30,16 @@ namespace Obrinix.Stubs.Recorder
         readonly Obj data;
         readonly Dictionary<string, int[]> jobs = new Dictionary<string, int[]>(); // progress key -> {step}
         TimeSpan clockOffset = TimeSpan.Zero;
-        uint genTimer = 1, genRec = 1, genNg = 1, systemUpdateId = 1;
+        uint genTimer, genRec, genNg, systemUpdateId = 1;
         int nextId = 6000;
         readonly Dictionary<string, int> raised = new Dictionary<string, int>(); // reservation id -> when its priority was raised
 
-        RecorderServer(Obj data) { this.data = data; }
+        // Each stand-in starts its list generations above those of every earlier one in this process
+        // (a recorder's counters only go up), so a client that polled an earlier stand-in never takes
+        // a list of this one for the one it saw.
+        static int generationBase;
+
+        RecorderServer(Obj data) { this.data = data; genTimer = genRec = genNg = (uint)Interlocked.Add(ref generationBase, 1000); }
 
         /// <summary>Loads the seed (the given file, else the shipped recorder-data.json) and starts
         /// listening on 127.0.0.1:64210 and 127.0.0.1:64220 (Web API), 127.0.0.1:64230 (UPnP).</summary>

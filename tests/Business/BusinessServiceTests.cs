@@ -68,7 +68,7 @@ namespace Obrinix.Tests.Business
             using (var server = RecorderServer.Start())
             {
                 var titles = StandInRecorder.Find(server).TitleService;
-                Await(set => titles.Completed += (s, e) => set(), () => titles.UpdateAsync(), "no titles");
+                Await(set => titles.Completed += (s, e) => set(), () => UIPosts.OnUIThread(() => titles.UpdateAsync()), "no titles");
                 Assert.Contains(titles.Items, r => r.title == "Mystery Drama #4");
             }
         }
@@ -79,7 +79,7 @@ namespace Obrinix.Tests.Business
             using (var server = RecorderServer.Start())
             {
                 var schedules = StandInRecorder.Find(server).RecordingScheduleService;
-                Await(set => schedules.Completed += (s, e) => set(), () => schedules.UpdateAsync(), "no reservations");
+                Await(set => schedules.Completed += (s, e) => set(), () => UIPosts.OnUIThread(() => schedules.UpdateAsync()), "no reservations");
                 Assert.Contains(schedules.Items, r => r.title == "Mystery Drama");
             }
         }
@@ -90,7 +90,7 @@ namespace Obrinix.Tests.Business
             using (var server = RecorderServer.Start())
             {
                 var failed = StandInRecorder.Find(server).FailRecordingService;
-                Await(set => failed.Completed += (s, e) => set(), () => failed.UpdateAsync(), "no failed recordings");
+                Await(set => failed.Completed += (s, e) => set(), () => UIPosts.OnUIThread(() => failed.UpdateAsync()), "no failed recordings");
                 Assert.Contains(failed.Items, r => r.title == "Late Concert");
             }
         }
@@ -177,7 +177,7 @@ namespace Obrinix.Tests.Business
             {
                 var ds = StandInRecorder.Find(server);
                 var titles = ds.TitleService;
-                Await(set => titles.Completed += (s, e) => set(), () => titles.UpdateAsync(), "no titles");
+                Await(set => titles.Completed += (s, e) => set(), () => UIPosts.OnUIThread(() => titles.UpdateAsync()), "no titles");
                 // The title as the ContentDirectory lists it, which holds what a move reads.
                 var record = titles.Items.First(r => r.title == "Mystery Drama #4" && r.PlayObject != null);
 

@@ -29,7 +29,7 @@ namespace Obrinix.Tests.Business
             var titles = recorder.TitleService;
             var done = new ManualResetEventSlim();
             titles.Completed += (s, e) => done.Set();
-            titles.UpdateAsync();
+            UIPosts.OnUIThread(() => titles.UpdateAsync());
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no titles");
             Assert.True(SpinWait.SpinUntil(() => titles.Items.Any(r => r.PlayObject != null), TimeSpan.FromSeconds(30)), "no play object");
             return titles.Items.ToList();

@@ -26,7 +26,12 @@ namespace Obrinix.Tests.GuidePlugin
             UIPosts.RunAtOnce();
         }
 
-        /// <summary>The model with the callbacks the view model sets; onData runs on each programme load.</summary>
+        /// <summary>
+        /// The model with the callbacks the view model sets, opened on ds by RefreshData's steps
+        /// but its channel step (UpdateEPGChannelInfo), which lays the main device's channels out
+        /// with their logos, WPF images that can't be made under Mono. onData runs on each
+        /// programme load.
+        /// </summary>
         static GuidePluginMode Open(DeviceService ds, Action<GuidePluginMode> onData, ScheduleDateCompleted onReserved)
         {
             var model = new GuidePluginMode();
@@ -37,7 +42,12 @@ namespace Obrinix.Tests.GuidePlugin
             model.RefreshNetEPG = () => { };
             model.GetCallBackCreateEPGScheduleListCompleted = onReserved;
             model.GetDBData();
-            model.RefreshData(ds);
+            var epg = model.EPGDeviceManager;
+            epg.CallBackEPGDateCompleted = new EPGDateCompleted(model.RefreshEPGData);
+            epg.CallBackDeviceDateTimeCompleted = new DelegateForNoParameter(model.RefreshDateTime);
+            epg.CallBackCreateEPGScheduleListCompleted = new ScheduleDateCompleted(model.GetCallBackCreateEPGScheduleListCompleted);
+            epg.SetEPGMainDevice(ds);
+            epg.UpdateEPGData(false);
             return model;
         }
 
@@ -123,7 +133,7 @@ namespace Obrinix.Tests.GuidePlugin
                 // The reservations as the recorder holds them now (an earlier test may have left its own).
                 var fetched = new ManualResetEventSlim();
                 ds.RecordingScheduleService.Completed += (s, e) => fetched.Set();
-                ds.RecordingScheduleService.UpdateAsync();
+                UIPosts.OnUIThread(() => ds.RecordingScheduleService.UpdateAsync());
                 Assert.True(fetched.Wait(TimeSpan.FromSeconds(30)), "no reservations");
                 Assert.Null(ScheduleCommon.GetTargetSchedule(travel));
 

@@ -60,7 +60,7 @@ namespace Obrinix.Tests.Moves
             var done = new ManualResetEventSlim();
             EventHandler<AsyncEventWithNoDataArgs> completed = (s, e) => done.Set();
             titles.Completed += completed;
-            titles.UpdateAsync();
+            UIPosts.OnUIThread(() => titles.UpdateAsync());
             Assert.True(done.Wait(Wait), "no titles");
             titles.Completed -= completed;
             return titles.Items.ToList();

@@ -37,7 +37,7 @@ namespace Obrinix.Tests.Schedule
             var loaded = new ManualResetEventSlim();
             EventHandler<AsyncEventWithNoDataArgs> onLoaded = (s, e) => loaded.Set();
             ds.RecordingScheduleService.Completed += onLoaded;
-            ds.RecordingScheduleService.UpdateAsync();
+            UIPosts.OnUIThread(() => ds.RecordingScheduleService.UpdateAsync());
             Assert.True(loaded.Wait(Wait), "no reservations");
             ds.RecordingScheduleService.Completed -= onLoaded;
             return ds;

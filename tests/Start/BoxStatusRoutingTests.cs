@@ -106,10 +106,9 @@ namespace Obrinix.Tests.Start
             var mgr = (PluginManager)PluginManager.Instance;
             mgr.SetIUIPluginMgr();
             mgr.StartBoxStatusCheck();
-            // A checker an earlier test started holds the status of that test's stand-in, whose
-            // generations this one's change may reach: the change waits until the checker has
-            // stored a status read since then, from this stand-in (one polling interval, 5 s for a
-            // recorder, however long a read takes).
+            // A checker an earlier test started holds the status of that test's stand-in: the
+            // change waits until the checker has stored a status read since then, from this
+            // stand-in (one polling interval, 5 s for a recorder, however long a read takes).
             var checker = (BoxStatusChecker)BoxStatusChecker.Instance;
             var earlier = checker.GetBoxStatusItem(recorder);
             Assert.True(SpinWait.SpinUntil(() =>

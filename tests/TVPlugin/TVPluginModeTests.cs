@@ -131,7 +131,7 @@ namespace Obrinix.Tests.TVPlugin
                 var loaded = new ManualResetEventSlim();
                 EventHandler<AsyncEventWithNoDataArgs> onLoaded = (s, e) => loaded.Set();
                 recorder.RecordingScheduleService.Completed += onLoaded;
-                recorder.RecordingScheduleService.UpdateAsync();
+                UIPosts.OnUIThread(() => recorder.RecordingScheduleService.UpdateAsync());
                 Assert.True(loaded.Wait(Wait), "no reservations");
                 recorder.RecordingScheduleService.Completed -= onLoaded;
 

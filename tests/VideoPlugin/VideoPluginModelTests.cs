@@ -43,7 +43,7 @@ namespace Obrinix.Tests.VideoPlugin
             var titles = recorder.TitleService;
             var done = new ManualResetEventSlim();
             titles.Completed += (s, e) => done.Set();
-            titles.UpdateAsync();
+            UIPosts.OnUIThread(() => titles.UpdateAsync());
             Assert.True(done.Wait(Wait), "no titles");
             return names.Select(name => titles.Items.First(r => r.title == name)).ToArray();
         }
