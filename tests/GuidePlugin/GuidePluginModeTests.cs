@@ -27,23 +27,20 @@ namespace Obrinix.Tests.GuidePlugin
         }
 
         /// <summary>
-        /// The model with the callbacks the view model sets, opened on ds by RefreshData's steps
-        /// but its channel step (UpdateEPGChannelInfo), which lays the main device's channels out
-        /// with their logos, WPF images that can't be made under Mono. onData runs on each
-        /// programme load.
+        /// The model with the callbacks the view model sets that these steps read, opened on ds by
+        /// RefreshData's steps but its channel step (UpdateEPGChannelInfo), which lays the main
+        /// device's channels out with their logos, WPF images that can't be made under Mono.
+        /// onData runs on each programme load (GetDBData hands it to the device manager).
         /// </summary>
         static GuidePluginMode Open(DeviceService ds, Action<GuidePluginMode> onData, ScheduleDateCompleted onReserved)
         {
             var model = new GuidePluginMode();
             model.EPGDeviceManager = new EPGDeviceManager();
             model.RefreshEPGData = () => onData(model);
-            model.RefreshEPGChannel = () => { };
             model.RefreshDateTime = () => { };
-            model.RefreshNetEPG = () => { };
             model.GetCallBackCreateEPGScheduleListCompleted = onReserved;
             model.GetDBData();
             var epg = model.EPGDeviceManager;
-            epg.CallBackEPGDateCompleted = new EPGDateCompleted(model.RefreshEPGData);
             epg.CallBackDeviceDateTimeCompleted = new DelegateForNoParameter(model.RefreshDateTime);
             epg.CallBackCreateEPGScheduleListCompleted = new ScheduleDateCompleted(model.GetCallBackCreateEPGScheduleListCompleted);
             epg.SetEPGMainDevice(ds);
