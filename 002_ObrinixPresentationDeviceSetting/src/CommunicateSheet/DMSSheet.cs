@@ -171,9 +171,12 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                 // Setting the property rather than the field raises change notification. Since the
                 // value equals the original, it does not mark the page modified.
                 IsDMPAutoRegister = _isDMPAutoRegisterOfOrgin; //restore before data,if cancel
-                CopyDataToUIBinding();
-                // The UI list was rebuilt, so the local PC's row has to be disabled again.
-                SetPCMacItemDisable();
+                if (_dmplistoforgin != null)
+                {
+                    CopyDataToUIBinding();
+                    // The UI list was rebuilt, so the local PC's row has to be disabled again.
+                    SetPCMacItemDisable();
+                }
                 FireValueSaved(this, null, true);
                 return;
             }
@@ -664,9 +667,10 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
         #region SetDmpRegisterOrRelease
         private void SetDmpRegisterOrRelease()
         {
-            // With an empty UI list nothing is sent, and FireValueSaved is not raised.
+            // With an empty UI list nothing is sent, and the save is reported as successful.
             if (_dmpList == null || _dmpList.Count == 0)
             {
+                FireValueSaved(this, null, true);
                 return;
             }
             _registerDMPS = new List<DMPListGetResponse.DMP>();
