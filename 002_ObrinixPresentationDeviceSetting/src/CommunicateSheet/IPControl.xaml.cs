@@ -222,8 +222,8 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             StringBuilder sb = new StringBuilder();
             foreach (char c in str)
             {
-                // Char.IsNumber also matches non-ASCII digits, which Convert.ToInt32 can reject.
-                if (Char.IsNumber(c))
+                // Only ASCII digits are kept, since Convert.ToInt32 rejects other digit forms.
+                if (c >= '0' && c <= '9')
                 {
                     sb.Append(c);
                 }
