@@ -226,8 +226,8 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
                 if (_currentSheet != null)
                 {
                     // With edits pending, OK only saves. The window closes later in
-                    // sheetValueSaved, once the sheet reports its save result and _isOkBtnClick is
-                    // set.
+                    // sheetValueSaved once the sheet reports a successful save; a failed save
+                    // clears _isOkBtnClick and keeps the window open with the edits.
                     _currentSheet.Save(this.ApplyButton.IsEnabled);
                 }
             }
@@ -518,7 +518,11 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
                                  if (_isOkBtnClick)
                                  {
                                      /// <summary> click ok btn</summary>
-                                     Window.GetWindow(this).Close();
+                                     _isOkBtnClick = false;
+                                     if (!this.ApplyButton.IsEnabled)
+                                     {
+                                         Window.GetWindow(this).Close();
+                                     }
                                  }
                              }
                          }
