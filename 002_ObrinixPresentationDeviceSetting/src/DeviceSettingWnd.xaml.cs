@@ -80,21 +80,27 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
                  #region 画面解像度状態に合ってない対応
                  float dpiXRatio = g.DpiX;
                  float dpiYRatio = g.DpiY;
-                 // Converts screen width and height from pixels to WPF units for 120, 144 and 192
+                 // Converts screen bounds from pixels to WPF units for 120, 144 and 192
                  // DPI only. For example, 1920 wide at 144 DPI becomes 1280. Other DPI values
-                 // leave the size unscaled. Left and Top are never scaled.
+                 // leave the bounds unscaled. Left and Top are scaled the same way as the size.
                  if (dpiXRatio == 120) 
                  {
+                     screen.X = (int)(screen.X / 1.25);
+                     screen.Y = (int)(screen.Y / 1.25);
                      screen.Width = (int)(screen.Width / 1.25);
                      screen.Height = (int)(screen.Height / 1.25);
                  }
                  else if (dpiXRatio == 144) 
                  {
+                     screen.X = (int)(screen.X / 1.5);
+                     screen.Y = (int)(screen.Y / 1.5);
                      screen.Width = (int)(screen.Width / 1.5);
                      screen.Height = (int)(screen.Height / 1.5);
                  }
                  else if (dpiXRatio == 192) 
                  {
+                     screen.X = screen.X / 2;
+                     screen.Y = screen.Y / 2;
                      screen.Width = screen.Width / 2;
                      screen.Height = screen.Height / 2;
                  }
