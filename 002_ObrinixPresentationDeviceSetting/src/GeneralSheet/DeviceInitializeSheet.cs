@@ -644,7 +644,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
         }
         /// <summary>
         /// The HDD timer is created once. Each call adds another progress handler, which is removed
-        /// only on COMPLETE, BCAS_NOT_FOUND or AUTHORIZE_ERROR.
+        /// on COMPLETE, BCAS_NOT_FOUND, AUTHORIZE_ERROR or a failed reply.
         /// </summary>
         private void StartToGetInitializeHddProgress()
         {
@@ -667,8 +667,10 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 
                 if (e.Error != null || response.errorcode != (int)ResponseErrorCode.NO_ERROR)
                 {
-                    // On a failed reply the progress window and timer stay active and the handler
-                    // stays attached, so the same error can be reported again on later ticks.
+                    // On a failed reply the handler is detached and the progress window and timer
+                    // are closed before the error is reported.
+                    this._settingViewModel.InitializeHDDProcessGetUpdate -= progressgetHandler;
+                    this.CloseProgressWnd();
                     InitializeHDDProgressError(response.errorcode, 0, e.Error);
                     return;
                 }
