@@ -159,11 +159,11 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             }
             if (version.Length >= 4)
             {
-                result = result + "." + version.Substring(2, 2);
+                result = result + "." + Convert.ToInt32(version.Substring(2, 2)).ToString();
             }
-            if (version.Length >= 5)
+            if (version.Length >= 6)
             {
-                result = result + version.Substring(4, 1);
+                result = result + "." + Convert.ToInt32(version.Substring(4, 2)).ToString();
             }
             return result;
         }
