@@ -410,7 +410,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
             if (e.Data.Equals("ChannelReceptionLevel"))
             {
                 // The combo box selection takes precedence. The text box item is used only when no
-                // combo item has ever been set, and it must then be non-null.
+                // combo item is set for the open window, and it must then be non-null.
                 if (_channelselectedcbitem != null)
                 {
                     ReceptionLevel = _channelselectedcbitem.ChannelReceptionLevel;
@@ -688,6 +688,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
                 // The reference is cleared first so that an error arriving during shutdown does
                 // not show a box over a closed window.
                 _physicalinfownd = null;
+                _channelselectedcbitem = null;
                 _channelInfoWarpper.ChannelPhysicalInfoGetStop();
 
                 _channelInfoWarpper.PropertyChangedEvent -= ChannelInfoWarpper_PropertyChangedEvent;
