@@ -350,14 +350,14 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
         ChannelPhysicalInfo _channelselectedcbitem = null;
         ChannelPhysicalInfo _channelselectednumtbitem = null;
         /// <summary>
-        /// The level is copied from whichever item is selected. The combo box selection is checked
-        /// first, so once it is set it is always preferred, even in number-list mode.
+        /// The level is copied from whichever item is selected. The combo box selection is used
+        /// only while the default list is shown; in number-list mode the number item is used.
         /// </summary>
         private void ChannelInfoWarpper_PropertyChangedEvent(object sender, AsyncEventWithDataArgs<string> e)
         {
             if (e.Data.Equals("ChannelReceptionLevel")) // TD信道时为ChannelReceptionLevel
             {
-                if (this._channelselectedcbitem != null)
+                if (this._channelselectedcbitem != null && this.ChannelPhysicalInfoCollection == this._defaultphysicalinfo)
                     this.ReceptionLevel = this._channelselectedcbitem.ChannelReceptionLevel;
                 else
                     this.ReceptionLevel = this._channelselectednumtbitem.ChannelReceptionLevel;
