@@ -272,9 +272,9 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
 
                 TestDataForCsBoard(ref res);
 
-                // A null or empty list for either network ends the whole chain, so CS2 is not
-                // asked and no notice text is fetched.
-                if (res.board == null || res.board.Count() == 0)
+                // The chain ends here only when neither network has any notice, so no notice text
+                // is fetched.
+                if ((res.board == null || res.board.Count() == 0) && _currentNetId == CSBoardNetWorkId.CS2 && _boardexCollection.Count == 0)
                 {
                     _log.Info("BoardListGetResponse null or empty", this);
                     CloseProgressWnd();
@@ -282,7 +282,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
                 }
 
                 // 広報情報をリストに更新
-                for (int i = 0; i < res.board.Count(); i++)
+                for (int i = 0; res.board != null && i < res.board.Count(); i++)
                 {
                     _boardexCollection.Add(new BoardEx(res.board[i], string.Empty));
                     string strlog = "BoardListGetResponse.Board:informationId=" + res.board[i].informationId + 
