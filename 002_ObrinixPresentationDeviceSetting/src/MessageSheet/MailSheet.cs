@@ -393,6 +393,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
         /// </summary>
         private void DeleteMail()
         {
+            MailInfoGetResponse.Mail deleteitem = SelectMailItem;
             EventHandler<AsyncEventWithDataArgs<MailDeleteResponse>> maildeleteHandler = null;
             maildeleteHandler = (s, e) =>
             {
@@ -401,6 +402,10 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
                 if (e.Data.errorcode != 0)
                 {
                     MessageBox.Show("MailDeleteResponse Error", "Error");
+                }
+                else
+                {
+                    _mailCollection.Remove(deleteitem);
                 }
             };
 
