@@ -110,7 +110,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
                 cancel.IsEnabled = isCancelEnabled;
             }
 
-            _bIsCloseButtonEnabled = isCancelEnabled;
+            _bIsCloseButtonEnabled = isCloseEnabled;
 
             //设定文字
             if (strText.Length > 0)
