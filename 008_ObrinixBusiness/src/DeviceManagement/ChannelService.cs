@@ -406,7 +406,7 @@ namespace Obrinix.Business.DeviceManagement
                 {
                     foreach (var helper in this.helpers.Values)
                     {
-                        exLast = this.subGetAsync(mio, helper);
+                        exLast = this.subGetAsync(mio, helper) ?? exLast;
                     }
                 }
                 else
@@ -415,7 +415,7 @@ namespace Obrinix.Business.DeviceManagement
                     {
                         if (!helper.IsCompleted)
                         {
-                            exLast = this.subGetAsync(mio, helper);
+                            exLast = this.subGetAsync(mio, helper) ?? exLast;
                         }
                     }
                 }
