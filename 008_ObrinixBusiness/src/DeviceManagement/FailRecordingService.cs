@@ -139,7 +139,7 @@ namespace Obrinix.Business.DeviceManagement
 
 			agent.Completed += (s, e) =>
 			{
-				if (e.Error == null)
+				if (e.Error == null && !e.Cancelled)
 				{
 					// Only a successful fetch may drop entries, since a failed or partial one
 					// cannot prove an entry is gone.
@@ -147,8 +147,8 @@ namespace Obrinix.Business.DeviceManagement
 				}
 				else
 				{
-					// On error all entries are restored to active, so nothing is lost and no entry
-					// stays marked stale.
+					// On error or cancel all entries are restored to active, so nothing is lost and
+					// no entry stays marked stale.
 					this.enableTitles();
 				}
 				this.OnUpdatedCompletedRaised(e);
@@ -176,7 +176,7 @@ namespace Obrinix.Business.DeviceManagement
 		private void PrepareUpdateTitle()
 		{
 			// Marks every entry stale; entries the device still reports are made active again in
-			// Update, and the rest are dropped when the fetch completes without error.
+			// Update, and the rest are dropped when the fetch completes without error or cancel.
 			this.DisableTitles();
 
 			// A null-data Updated event tells listeners a refresh has begun before any result
