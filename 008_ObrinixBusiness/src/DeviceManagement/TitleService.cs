@@ -595,57 +595,60 @@ namespace Obrinix.Business.DeviceManagement
 
                         try
                         {
-                            if (!this.iDevice.Properties.IsUpdateTitleSupport)
-                            {
-                                // (1) ref check
-                                var deletedTitles = this.titles.FindMatchedAll(t => !t.IsActive);
-                                // Inactive titles left after a full fetch were not reported by the
-                                // device, so they are treated as deleted.
-                                if (deletedTitles != null)
-                                {
-                                    var updatedTitles = new List<Record>();
-                                    foreach (var t in deletedTitles)
-                                    {
-                                        mio.Info("detect deleted video ({0})", t.title);
-                                        t.deleted = true;
-
-                                        updatedTitles.Add(t);
-                                        this.titles.Remove(t);
-                                    }
-
-                                    this.OnUpdatedRaised(new AsyncEventWithDataArgs<IList<Record>>(
-                                        updatedTitles, null, false, null, null));
-                                }
-                            }
-
-                            // Thumbnails of titles no longer held are removed in one batch call.
-                            if (this.iDevice.Properties.DeviceType != DeviceType.Local && this.iDevice.Properties.IsThumbnailSupport)
-                            {
-                                // まとめて確認する
-                                if (this.titles != null && 0 < this.titles.Count)
-                                {
-                                    var recordIdlist = new List<string>();
-                                    foreach (var t in this.titles)
-                                    {
-                                        recordIdlist.Add(t.id);
-                                    }
-
-                                    VideoThumbDB.Instance.DeletedCheckAndDelete(this.iDevice.Properties.Id, recordIdlist);
-                                }
-                            }
-
-                            // Recording flags are resynced under the lock because UpdateSchedule
-                            // may change the schedules concurrently.
                             lock (this.titles)
                             {
-                                if (this.iDevice.Properties.DeviceType != DeviceType.BDR && this.iDevice.Properties.IsScheduleSupport)
+                                if (!this.iDevice.Properties.IsUpdateTitleSupport)
                                 {
-                                    var changeds = this.updateRecordingFlag();
-                                    if (0 < changeds.Count)
+                                    // (1) ref check
+                                    var deletedTitles = this.titles.FindMatchedAll(t => !t.IsActive);
+                                    // Inactive titles left after a full fetch were not reported by the
+                                    // device, so they are treated as deleted.
+                                    if (deletedTitles != null)
                                     {
-                                        mio.Info("[223477] changed recordingFlag! (exec OnUpdatedRaised)");
+                                        var updatedTitles = new List<Record>();
+                                        foreach (var t in deletedTitles)
+                                        {
+                                            mio.Info("detect deleted video ({0})", t.title);
+                                            t.deleted = true;
+
+                                            updatedTitles.Add(t);
+                                            this.titles.Remove(t);
+                                        }
+
                                         this.OnUpdatedRaised(new AsyncEventWithDataArgs<IList<Record>>(
-                                            changeds, null, false, null, null));
+                                            updatedTitles, null, false, null, null));
+                                    }
+                                }
+
+                                // Thumbnails of titles no longer held are removed in one batch call.
+                                if (this.iDevice.Properties.DeviceType != DeviceType.Local && this.iDevice.Properties.IsThumbnailSupport)
+                                {
+                                    // まとめて確認する
+                                    if (this.titles != null && 0 < this.titles.Count)
+                                    {
+                                        var recordIdlist = new List<string>();
+                                        foreach (var t in this.titles)
+                                        {
+                                            recordIdlist.Add(t.id);
+                                        }
+
+                                        VideoThumbDB.Instance.DeletedCheckAndDelete(this.iDevice.Properties.Id, recordIdlist);
+                                    }
+                                }
+
+                                // Recording flags are resynced under the lock because UpdateSchedule
+                                // may change the schedules concurrently.
+                                lock (this.titles)
+                                {
+                                    if (this.iDevice.Properties.DeviceType != DeviceType.BDR && this.iDevice.Properties.IsScheduleSupport)
+                                    {
+                                        var changeds = this.updateRecordingFlag();
+                                        if (0 < changeds.Count)
+                                        {
+                                            mio.Info("[223477] changed recordingFlag! (exec OnUpdatedRaised)");
+                                            this.OnUpdatedRaised(new AsyncEventWithDataArgs<IList<Record>>(
+                                                changeds, null, false, null, null));
+                                        }
                                     }
                                 }
                             }
