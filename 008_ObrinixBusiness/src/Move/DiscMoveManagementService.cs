@@ -483,9 +483,9 @@ namespace Obrinix.Business.Move
             logger.Info(this.GetType().ToString() + ":" + MethodBase.GetCurrentMethod().Name + ":[IN]");
 
             // Cancelling takes one of three paths. An active disc write is cancelled directly. A
-            // copy that runs before any write began is reported as cancelled at once. A copy after
-            // writing has started closes the disc, and the cancelled notice then follows from the
-            // disc events.
+            // copy that runs before any write began ends the run and is reported as cancelled at
+            // once, so its late completion is ignored. A copy after writing has started closes the
+            // disc, and the cancelled notice then follows from the disc events.
             if (this.discMove.IsWriting)
             {
                 logger.Info(this.GetType().ToString() + ":" + MethodBase.GetCurrentMethod().Name + ": cancel writing.");
@@ -497,6 +497,7 @@ namespace Obrinix.Business.Move
                 this.pcmove.CancelPcMoveAsync();
                 if (!this.isWriteStarted)
                 {
+                    this.FinishMoveAndWriting();
                     this.NotifyCancelWriting();
                 }
                 else
@@ -1017,10 +1018,15 @@ namespace Obrinix.Business.Move
 
                         if (this.IsAllTaskFinished())
                         {
-                            // Completion is not reported here. Closing the disc later raises
-                            // DetectingProgressFinished, which notifies listeners and resets the
-                            // state.
-                            this.discMove.CloseDisc();
+                            // Closing the disc later raises DetectingProgressFinished, which
+                            // notifies listeners and resets the state. If CloseDisc reports that
+                            // no close started, that happens here.
+                            if (!this.discMove.CloseDisc())
+                            {
+                                this.FinishMoveAndWriting();
+                                this.EjectDisc();
+                                this.NotifyFinishWriting();
+                            }
                         }
                         else
                         {
