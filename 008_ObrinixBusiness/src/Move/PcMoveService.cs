@@ -345,10 +345,10 @@ namespace Obrinix.Business.Move
 
                     averageBitrate = 0;
 
-                    // All three guards prevent a division by zero or a null dereference. The
+                    // These guards prevent a division by zero or a null dereference. The
                     // result stays 0 until at least one whole second has passed and some progress
                     // has been reported.
-                    if (this.Progress > 0 && this.target != null && elapsedTime > 0)
+                    if (this.Progress > 0 && this.target != null && this.target.Target.containerSize != null && elapsedTime > 0)
                     {
                         // The moved size is taken from the MAIN container size whatever quality or
                         // encoding was chosen, assuming progress is proportional to bytes.
