@@ -40,9 +40,11 @@ namespace Obrinix.Common
                 if (!System.IO.Directory.Exists(userDirPath))
                 {
                     var folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
-                    // Grants full control to the current account, System and Administrators.
-                    // Subfolders and files inherit it.
+                    // Grants full control to the current account, System and Administrators only:
+                    // rules inherited from the parent folders are dropped. Subfolders and files
+                    // inherit these.
                     System.Security.AccessControl.DirectorySecurity dSecurity = new System.Security.AccessControl.DirectorySecurity();
+                    dSecurity.SetAccessRuleProtection(true, false);
 
                     // 現在のユーザ…Full
                     dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(
