@@ -138,9 +138,9 @@ namespace Obrinix.Common
                             int length = "StreamCruiser Smart TV".Length;
                             // Takes the four characters after the prefix and one separator
                             // character, so "StreamCruiser Smart TV 1234" becomes "ST-1234". A
-                            // name shorter than prefix length plus five throws
-                            // ArgumentOutOfRangeException.
-                            this.Name = "ST-" + this.OriginalName.Substring(length + 1, 4);
+                            // name shorter than prefix length plus five keeps the raw name.
+                            if (this.OriginalName.Length >= length + 5)
+                                this.Name = "ST-" + this.OriginalName.Substring(length + 1, 4);
                         }
                         else if (this.OriginalName.StartsWith("AM900"))
                         {
