@@ -60,9 +60,8 @@ namespace Obrinix.Common
                             }
                             mio.Info("NvrDeviceNetworkInfoList : Udn({0}), IPAddress({1}), MacAddress({2})",
                                 info.Udn, info.IPAddress, info.MacAddress);
-                            // Dictionary.Add throws on a duplicate key, so adding the same device
-                            // twice fails.
-                            Items.Add(item.Key, info);
+                            // Adding the same device again replaces its earlier entry.
+                            Items[item.Key] = info;
                         }
                     }
                 }
