@@ -40,15 +40,15 @@ namespace Obrinix.Common
                                 ret = regkey.GetValue("ProxyServer");
                                 if (ret != null && ret is String)
                                 {
-                                    // Expects exactly "host:port". Example: "proxy:8080" gives
-                                    // address "proxy" and port "8080". A list of several entries
-                                    // splits into more than two parts and returns null.
+                                    // Expects "host:port", optionally prefixed by "protocol=". Example:
+                                    // "http=proxy:8080" gives address "proxy" and port "8080". A list of
+                                    // several entries splits into more than two parts and returns null.
                                     String[] list = ((String)ret).Split(':');
                                     if (list.Length == 2 && list != null)
                                     {
                                         // Name and password are not stored in this registry value,
                                         // so they are always empty.
-                                        proxy = new Proxy(list[0], list[1], String.Empty, String.Empty);
+                                        proxy = new Proxy(list[0].Substring(list[0].IndexOf('=') + 1), list[1], String.Empty, String.Empty);
                                     }
                                 }
                             }
