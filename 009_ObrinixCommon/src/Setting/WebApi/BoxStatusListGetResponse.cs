@@ -81,6 +81,7 @@ namespace Obrinix.Common.Setting.WebApi
             /// <summary>
             /// 外部HDD状態
             /// </summary>
+            [DataMember]
             public int status { get; set; }
         }
 
