@@ -76,12 +76,12 @@ namespace Obrinix.Common.Telemetry
 
                             string oemName = deviceContextReader.GetOemName();
                             string deviceName = DeviceTelemetryInitializer.AdjustDeviceModel(deviceContextReader.GetDeviceModel(), oemName);
-                            // Written without taking the global lock, unlike UpdateNetworkType.
-                            _defaultGlobalProperties["DeviceName"] = deviceName;
+                            // Written under the global lock, as in UpdateNetworkType.
+                            lock (_defaultGlobalSyncObj) { _defaultGlobalProperties["DeviceName"] = deviceName; }
                         }
                         else
                         {
-                            _defaultGlobalProperties.Remove("DeviceName");
+                            lock (_defaultGlobalSyncObj) { _defaultGlobalProperties.Remove("DeviceName"); }
                         }
                     }
 
@@ -91,11 +91,11 @@ namespace Obrinix.Common.Telemetry
                         {
                             var deviceContextReader = DeviceContextReader.Instance;
                             string manufacturerName = deviceContextReader.GetOemName();
-                            _defaultGlobalProperties["DeviceManufacturer"] = manufacturerName;
+                            lock (_defaultGlobalSyncObj) { _defaultGlobalProperties["DeviceManufacturer"] = manufacturerName; }
                         }
                         else
                         {
-                            _defaultGlobalProperties.Remove("DeviceManufacturer");
+                            lock (_defaultGlobalSyncObj) { _defaultGlobalProperties.Remove("DeviceManufacturer"); }
                         }
                     }
                 }
