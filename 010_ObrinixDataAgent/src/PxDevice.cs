@@ -3198,7 +3198,7 @@ namespace Obrinix.Data.Agent
                                 {
                                     // Toshiba USB containers are titled like "USB01：ＨＤＤ". The text
                                     // after the colon, in either width, becomes the storage name.
-                                    System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"(usb|ｕｓｂ)\d(:|：)(?<hddname>(\w|\W)+$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                                    System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"(usb|ｕｓｂ)\d+(:|：)(?<hddname>(\w|\W)+$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                                     usbHddName = r.Match(targetContainer.Dc_title).Groups["hddname"].Value;
                                 }
                             }
