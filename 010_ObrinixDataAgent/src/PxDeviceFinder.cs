@@ -443,7 +443,7 @@ namespace Obrinix.Data.Agent
                                             // Only ZBT90 devices are kept by UDN. A later Removed
                                             // event is reported only for UDNs kept here; other
                                             // devices never raise Removed.
-                                            this.dmrTbl[di.Udn.ToString()] = di;   // Zero-configで検索されたデバイスを参照しておこう。
+                                            lock (this.dmrTbl) { this.dmrTbl[di.Udn.ToString()] = di; }   // Zero-configで検索されたデバイスを参照しておこう。
                                             break;
                                         case DeviceType.Transcoder:
                                         case DeviceType.ZmpTranscoder:
@@ -547,10 +547,13 @@ namespace Obrinix.Data.Agent
 								IPxDevice pxDev = null;
 								// Only UDNs stored on Added produce a Removed event, and each
 								// entry is deleted so a repeated Removed reports nothing.
-								if (this.dmrTbl.ContainsKey(e.DeviceInfo.Udn.ToString()))
+								lock (this.dmrTbl)
 								{
-									pxDev = new PxDevice(this.dmrTbl[e.DeviceInfo.Udn.ToString()]);
-									this.dmrTbl.Remove(e.DeviceInfo.Udn.ToString());
+									if (this.dmrTbl.ContainsKey(e.DeviceInfo.Udn.ToString()))
+									{
+										pxDev = new PxDevice(this.dmrTbl[e.DeviceInfo.Udn.ToString()]);
+										this.dmrTbl.Remove(e.DeviceInfo.Udn.ToString());
+									}
 								}
 								if (pxDev != null)
 								{
