@@ -387,7 +387,7 @@ namespace Obrinix.Data.Agent
         {
             logger.Info(this.GetType().ToString() + ":" + MethodInfo.GetCurrentMethod().Name + ":[IN]");
 
-            if (!IsFatalErrorOccurred)
+            if (!IsFatalErrorOccurred || playbackStatus == PlaybackStatus.FatalErrorServerResponceCodeOK)
             {
                 // 再生中だったアイテムのresume positionを登録しておく
                 if (this.item is Record)
@@ -942,9 +942,10 @@ namespace Obrinix.Data.Agent
                     {
                         // A STOPPED event within 2 s of the duration counts as Completed. For
                         // example, 3598500 against 3600000 is 1500 ms apart. If the position is
-                        // unknown (below 0), the event is treated as a plain stop.
+                        // unknown (below 0) or the resource has no duration, the event is treated
+                        // as a plain stop.
                         long position = InternalCurrentPosition;
-                        if (position < 0)
+                        if (position < 0 || playItem.Duration == null)
                         {
                             OnPlaybackStatusChangedRaised(PlaybackStatus.Stopped);
                             break;
