@@ -371,15 +371,14 @@ namespace Obrinix.Data.Agent
                             logger.Info(this.GetType().ToString() + ":" + System.Reflection.MethodBase.GetCurrentMethod().Name + ": cdsObj.Upnp_channelNr = " + cdsObj.Upnp_channelNr);
                         }
 
-                        // Res[0] is indexed here without the null and count checks used for the
-                        // duration further down. A recording with no resources throws at this line
-                        // and aborts the whole list build, not just this entry.
-                        title.resumePosition = (cdsObj.Res[0].ResumeMarker != null) ? (long)cdsObj.Res[0].ResumeMarker.Value.TotalMilliseconds : 0;
+                        // Res[0] is indexed only after the same null and count checks used for the
+                        // duration further down. A recording with no resources gets position 0.
+                        title.resumePosition = (cdsObj.Res != null && 0 < cdsObj.Res.Count && cdsObj.Res[0].ResumeMarker != null) ? (long)cdsObj.Res[0].ResumeMarker.Value.TotalMilliseconds : 0;
                         title.containerSize = new Record.ContainerSize((ulong)lcc.GetLocalContentSize(cdsObj), 0, 0);
 
                         // quality
                         // PCMoveされたBDRタイトル
-                        title.quality = (cdsObj.Res[0].DlnaMediaFormat == Pixela.DMx.Contents.DlnaMediaFormat.Video_HDM_MPEG4_P10_TS)
+                        title.quality = (cdsObj.Res != null && 0 < cdsObj.Res.Count && cdsObj.Res[0].DlnaMediaFormat == Pixela.DMx.Contents.DlnaMediaFormat.Video_HDM_MPEG4_P10_TS)
                             ? ItemQuality.BDRIP : ItemQuality.BDROLD;
 
                         // 追加情報
