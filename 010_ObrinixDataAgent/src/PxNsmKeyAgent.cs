@@ -11,6 +11,7 @@ namespace Obrinix.Data.Agent
     internal sealed class PxNsmKeyAgent : Obrinix.Common.Utility.EventRaiserBase, IKeyAgent
     {
         private IAsyncMonitor monitor;
+        private object downloadToken;
 
         public PxNsmKeyAgent()
         {
@@ -45,6 +46,9 @@ namespace Obrinix.Data.Agent
                 throw new InvalidOperationException();
             }
 
+            var token = new object();
+            downloadToken = token;
+
             // The monitor comes back through the out parameter and is the handle that cancellation
             // uses.
             NsmKey.BeginDownloadKey(pxProxy, result =>
@@ -60,37 +64,40 @@ namespace Obrinix.Data.Agent
                     // InvalidOperationException.
                     if (e.ErrorType == KeyServerErrorType.InvalidTime)
                     {
-                        OnDownloadKeyCompletedRaised(new InvalidTimeZoneException("NsmKey.EndDownloadKey exception\n" + e.Message + " " + e.ErrorType.ToString("G")), false);
+                        OnDownloadKeyCompletedRaised(new InvalidTimeZoneException("NsmKey.EndDownloadKey exception\n" + e.Message + " " + e.ErrorType.ToString("G")), false, token);
                     }
                     else if (e.ErrorType == KeyServerErrorType.Others)
                     {
-                        OnDownloadKeyCompletedRaised(e, false);
+                        OnDownloadKeyCompletedRaised(e, false, token);
                     }
                     else
                     {
-                        OnDownloadKeyCompletedRaised(new InvalidOperationException("NsmKey.EndDownloadKey exception\n" + e.Message + " " + e.ErrorType.ToString("G")), false);
+                        OnDownloadKeyCompletedRaised(new InvalidOperationException("NsmKey.EndDownloadKey exception\n" + e.Message + " " + e.ErrorType.ToString("G")), false, token);
                     }
                     return;
                 }
                 catch (OperationCanceledException)
                 {
                     // Cancellation is reported with no exception and the cancelled flag set.
-                    OnDownloadKeyCompletedRaised(null, true);
+                    OnDownloadKeyCompletedRaised(null, true, token);
                     return;
                 }
                 catch (Exception e)
                 {
-                    OnDownloadKeyCompletedRaised(new InvalidOperationException("NsmKey.EndDownloadKey exception\n" + e.Message), false);
+                    OnDownloadKeyCompletedRaised(new InvalidOperationException("NsmKey.EndDownloadKey exception\n" + e.Message), false, token);
                     return;
                 }
                 finally
                 {
                     // Clears the monitor on every path, success included, before any outcome is
-                    // reported.
-                    monitor = null;
+                    // reported, unless a newer download now holds it.
+                    if (downloadToken == token)
+                    {
+                        monitor = null;
+                    }
                 }
                 // Success is reported with no exception and not cancelled.
-                OnDownloadKeyCompletedRaised(null);
+                OnDownloadKeyCompletedRaised(null, false, token);
             }, null, out monitor);
         }
 
@@ -105,13 +112,16 @@ namespace Obrinix.Data.Agent
             }
         }
 
-        private void OnDownloadKeyCompletedRaised(Exception e, bool isCancelled = false)
+        private void OnDownloadKeyCompletedRaised(Exception e, bool isCancelled, object token)
         {
             // The event is raised on the UI context at Background priority, and the monitor is
-            // cleared there too.
+            // cleared there too, unless a newer download now holds it.
             Task.Factory.ExecuteOnUIContext(() =>
             {
-                monitor = null;
+                if (downloadToken == token)
+                {
+                    monitor = null;
+                }
                 this.FireEvent(DownloadCompleted, new Obrinix.Common.AsyncEventWithNoDataArgs(e, isCancelled, null));
             }, DispatcherPriority.Background);
         }
