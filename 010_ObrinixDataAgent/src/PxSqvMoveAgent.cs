@@ -1769,7 +1769,7 @@ namespace Obrinix.Data.Agent
                 }
 
                 // 取得したNsmDeviceInfoからNsmDriveInfoを作成して、返す
-                foreach (NsmDeviceInfo deviceInfo in nsmDeviceInfoList)
+                foreach (NsmDeviceInfo deviceInfo in nsmDeviceInfoList ?? new ReadOnlyCollection<NsmDeviceInfo>(new List<NsmDeviceInfo>()))
                 {
                     try
                     {
