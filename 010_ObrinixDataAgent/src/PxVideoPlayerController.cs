@@ -2007,7 +2007,7 @@ namespace Obrinix.Data.Agent
                     {
                         using (var mio2 = new MethodInOut("[PxVideoPlayerController] SetPlayItem() - record.DurationUpadated"))
                         {
-                            if ((this.IsPlaying == true) && (((Record)this.item).recordingFlag == (uint)RecordingFlag.Recording))
+                            if ((this.IsPlaying == true) && (this.item is Record) && (((Record)this.item).recordingFlag == (uint)RecordingFlag.Recording))
                             {
                                 try
                                 {
