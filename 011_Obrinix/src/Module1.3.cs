@@ -1398,7 +1398,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool TreeIteratorEquals(std.lc* h, std.lc* _Right)
     {
-        return h->_Mynode != _Right->_Mynode;
+        return h->_Mynode == _Right->_Mynode;
     }
 
     internal static unsafe std.ld* SetTreeNodeIterator(std.ld* h, std.qt* _Pnode, std.ru* _Plist)
@@ -1415,7 +1415,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool TreeIteratorEquals(std.ld* h, std.ld* _Right)
     {
-        return h->_Mynode != _Right->_Mynode;
+        return h->_Mynode == _Right->_Mynode;
     }
 
     /// <summary>
