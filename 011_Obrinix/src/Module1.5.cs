@@ -582,9 +582,9 @@ internal partial class Module1 {
     [return: MarshalAs(UnmanagedType.U2)]
     internal static char HighSurrogate(uint codepoint)
     {
-        // 55296 is 0xD800, the base of the high-surrogate range. The bits above the low ten are
-        // ORed into it.
-        return (char)(codepoint >> 10 | 55296);
+        // 55296 is 0xD800, the base of the high-surrogate range. 65536 is subtracted first, and
+        // the bits above the low ten are ORed into it.
+        return (char)((codepoint - 65536) >> 10 | 55296);
     }
 
     [return: MarshalAs(UnmanagedType.U2)]
@@ -623,7 +623,7 @@ internal partial class Module1 {
                     }
                     else
                     {
-                        PushBackChar(strout, (char)((_Ch >> 10) | 55296));
+                        PushBackChar(strout, (char)(((_Ch - 65536) >> 10) | 55296));
                         PushBackChar(strout, (char)((_Ch & 1023) | 56320));
                     }
                 }
