@@ -7,13 +7,15 @@ using Obrinix.Data.ObrinixDBWrapper;
 internal partial class Module1
 {
 	/// <summary>
-	/// The level is always stored at offset 4. When the level is enabled and a message is given,
-	/// owned copies of module and message are made, a start entry is written and the start clock is
-	/// stored at offset 12. When the level is disabled, both string fields are zeroed.
+	/// The level is always stored at offset 4 and both string fields start zeroed. When the level is
+	/// enabled and a message is given, owned copies of module and message are made, a start entry is
+	/// written and the start clock is stored at offset 12.
 	/// </summary>
 	internal static unsafe EitCoreLogger* StartLogEntry(EitCoreLogger* h, int level, char* module, char* str)
 	{
 		*(int*)((nint)h + 4) = level;
+		*(int*)((nint)h + 8) = 0;
+		*(int*)h = 0;
 		if (IsLogLevelEnabled(level))
 		{
 			if (str != null)
@@ -229,7 +231,11 @@ internal partial class Module1
 
 	internal static unsafe SharedPtr* AssignSharedPtr(SharedPtr* h, SharedPtr* _Right)
 	{
-		MoveOwnedPtr((OwnedPtr*)h, (OwnedPtr*)_Right);
+		if (h != _Right)
+		{
+			ReleaseSharedCount(h);
+			MoveOwnedPtr((OwnedPtr*)h, (OwnedPtr*)_Right);
+		}
 		return h;
 	}
 
