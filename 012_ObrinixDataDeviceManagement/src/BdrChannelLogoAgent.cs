@@ -64,9 +64,12 @@ namespace Obrinix.Data.DeviceManagement
                         queue.Execute();
                     }
                 }
-                // Completed is raised here every time, even when no fetch started or one was just
-                // queued. A started fetch raises Completed again when its last band finishes.
-                OnCompleted(new AsyncEventWithNoDataArgs(null, false, null));
+                else
+                {
+                    // Completed is raised here only when EPG is not supported. A started fetch
+                    // raises Completed when its last band finishes.
+                    OnCompleted(new AsyncEventWithNoDataArgs(null, false, null));
+                }
 
                 inout.Result("");
             }
