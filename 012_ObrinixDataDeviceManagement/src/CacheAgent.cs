@@ -32,8 +32,7 @@ namespace Obrinix.Data.DeviceManagement
         {
             public void Write(string path, MemoryStream mem)
             {
-                // Overwrites the whole file in one call; a MemoryStream of null throws here, which
-                // is how an empty image list reaches the writer.
+                // Overwrites the whole file in one call; a MemoryStream of null throws here.
                 File.WriteAllBytes(path, mem.ToArray());
             }
 
@@ -312,6 +311,13 @@ namespace Obrinix.Data.DeviceManagement
 
         private void Write(string filePath, MemoryStream mem)
         {
+            // An empty image list gives no stream: the file is removed, so the next load reads an
+            // empty cache, as it was saved.
+            if (mem == null)
+            {
+                File.Delete(filePath);
+                return;
+            }
             this.readerWriter.Write(filePath, mem);
         }
 
