@@ -110,9 +110,8 @@ namespace Obrinix.Data.DeviceManagement
                             {
                                 using (var mio2 = new MethodInOut("[{0}][NvrCdsChannelAgent] GetAsync() - task2", this.iPxDevice.FriendlyName))
                                 {
-                                    // If cancelled after the fetch, neither Updated nor Completed
-                                    // is raised and getTitleTask is never cleared, so IsGetting
-                                    // stays true and later GetAsync calls are ignored.
+                                    // If cancelled after the fetch, Updated is not raised; only
+                                    // Completed is raised, carrying OperationCanceledException.
                                     if (!this.getTokenSource.IsCancellationRequested)
                                     {
                                         try
@@ -129,6 +128,10 @@ namespace Obrinix.Data.DeviceManagement
                                             list.Clear();
                                         }
                                     }
+                                    else
+                                    {
+                                        this.OnTitleDownloadCompletedRaised(new AsyncEventWithNoDataArgs(workException ?? new OperationCanceledException()));
+                                    }
 
                                     mio2.Result("");
                                 }
@@ -137,7 +140,7 @@ namespace Obrinix.Data.DeviceManagement
 
                             mio1.Result("");
                         }                        
-                    }, this.getTokenSource.Token);
+                    }, System.Threading.CancellationToken.None);
                 }
 
                 mio.Result("");
