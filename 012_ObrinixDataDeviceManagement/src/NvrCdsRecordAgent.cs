@@ -119,7 +119,7 @@ namespace Obrinix.Data.DeviceManagement
 
                         mio1.Result("");
                     }
-                }, this.getTokenSource.Token);
+                }, System.Threading.CancellationToken.None);
 
                 mio.Result("");
             }
@@ -171,7 +171,7 @@ namespace Obrinix.Data.DeviceManagement
 
                         mio1.Result("");
                     }
-                }, this.getTokenSource.Token);
+                }, System.Threading.CancellationToken.None);
 
                 mio.Result("");
             }
