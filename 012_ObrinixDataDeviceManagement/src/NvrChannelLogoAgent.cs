@@ -65,6 +65,10 @@ namespace Obrinix.Data.DeviceManagement
                 var request = new ChannelLogoDataGetRequest((int)type);
                 queue.ProcessAsync(request, null, e =>
                 {
+                    if (this.queue != queue)
+                    {
+                        return;
+                    }
                     var response = (ChannelLogoDataGetResponse)e.Data;
                     if (e.Error == null && response != null)
                     {
@@ -78,9 +82,8 @@ namespace Obrinix.Data.DeviceManagement
                             this.CacheAgentList[type].SaveAsync(memoryStreamList);
                             this.CacheMemorytList[type] = response.Data;
                             this.OnUpdated(new AsyncEventWithDataArgs<IList<ChannelLogo>>(list));
-                            // The captured queue is checked, not the field, so a callback that
-                            // arrives after a cancel can still clear the field or run the next
-                            // task.
+                            // A callback from a cancelled queue has already returned above, so the
+                            // captured queue is the live one here.
                             if (queue.IsEmpty)
                             {
                                 this.queue = null;
