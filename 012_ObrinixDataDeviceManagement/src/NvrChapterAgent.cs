@@ -151,9 +151,9 @@ namespace Obrinix.Data.DeviceManagement
                                     for (int i = 0; i < chapt.Count; i++)
                                     {
                                         // A chapter at the same position as the one before it is
-                                        // skipped, so it keeps its default TimePosition instead of
+                                        // skipped, so it takes the previous TimePosition instead of
                                         // being converted again.
-                                        if (0 < i && chapt[i].Position == chapt[i - 1].Position) continue;
+                                        if (0 < i && chapt[i].Position == chapt[i - 1].Position) { chapt[i].TimePosition = chapt[i - 1].TimePosition; continue; }
 
                                         var chap_pos = chapt[i].Position;
 
