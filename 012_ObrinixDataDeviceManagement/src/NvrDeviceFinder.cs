@@ -370,10 +370,10 @@ namespace Obrinix.Data.DeviceManagement
                                 succeeded = updateDevice_Bdr(updDevInfo, false);
                                 break;
 
-                            // WirelessDevice has no case here, unlike the first attempt in
-                            // deviceFinderUpdated, so a retry thread for it loops without calling
-                            // any update.
+                            // WirelessDevice is handled like NonSupportNetworkDms, as in the first
+                            // attempt in deviceFinderUpdated.
                             case DeviceType.NonSupportNetworkDms:
+                            case DeviceType.WirelessDevice:
                                 succeeded = updateDevice_NonSupportNetworkDms(updDevInfo, false);
                                 break;
                         }
