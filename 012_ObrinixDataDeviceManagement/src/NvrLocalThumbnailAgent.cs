@@ -52,7 +52,17 @@ namespace Obrinix.Data.DeviceManagement
                 Task.Factory.ExecuteStartNew(() =>
                 {
                     OBRINIXUtil.SetCurrentThreadCultureInfo();
-                    var map = CreateThumbnailMap(record);
+                    ThumbnailMap map;
+                    Exception error = null;
+                    try
+                    {
+                        map = CreateThumbnailMap(record);
+                    }
+                    catch (Exception ce)
+                    {
+                        error = ce;
+                        map = new ThumbnailMap(record, new ReadOnlyCollection<ThumbnailMap.Item>(new List<ThumbnailMap.Item>()));
+                    }
                     Task.Factory.ExecuteOnUIContext(() =>
                     {
                         // Cancellation only suppresses the completion event; the map has already
@@ -60,8 +70,9 @@ namespace Obrinix.Data.DeviceManagement
                         // it sees a Cancel issued there before this callback ran.
                         if (!tokenSource.IsCancellationRequested)
                         {
-                            FireEvent(GetThumbnailMapCompleted,
-                                new AsyncEventWithDataArgs<ThumbnailMap>(map));
+                            FireEvent(GetThumbnailMapCompleted, error == null
+                                ? new AsyncEventWithDataArgs<ThumbnailMap>(map)
+                                : new AsyncEventWithDataArgs<ThumbnailMap>(map, error));
                         }
                     }, DispatcherPriority.Background);
                 });
