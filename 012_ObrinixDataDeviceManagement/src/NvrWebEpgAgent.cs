@@ -201,7 +201,7 @@ namespace Obrinix.Data.DeviceManagement
                 // Cancelling marks the token that pending replies carry, so late replies are
                 // ignored. Clearing the queue and the callback stops anything further from being
                 // started.
-                this.cancellationTokenSource.Cancel();
+                this.cancellationTokenSource?.Cancel();
                 this.cancellationTokenSource = null;
                 this.actionQueue.Clear();
                 this.callback = null;
@@ -732,7 +732,7 @@ namespace Obrinix.Data.DeviceManagement
                                 mio.Info("[223042] url={0}", strUrl);
 
                                 #region サーバ通信
-                                WebResponse rsp = this.DoGet(strUrl);
+                                using (WebResponse rsp = this.DoGet(strUrl))
                                 if (rsp != null)
                                 {
                                     mio.Info("root (null != rsp)");
