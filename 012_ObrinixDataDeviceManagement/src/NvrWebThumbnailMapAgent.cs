@@ -122,9 +122,9 @@ namespace Obrinix.Data.DeviceManagement
                 }
 
                 // Position deltas are converted to milliseconds. For example, a delta of 180 gives
-                // 180 * 512 * 1000 / 90000 = 1024 ms. The product is uint, so any delta above 8388
-                // wraps before the division.
-                deltaTime = (deltaTime * 512) * 1000 / 90000;
+                // 180 * 512 * 1000 / 90000 = 1024 ms. The product is computed as ulong, so it does
+                // not wrap before the division.
+                deltaTime = (uint)(((ulong)deltaTime * 512) * 1000 / 90000);
                 // Times accumulate, so each item's TimePosition is the sum of all earlier deltas
                 // rather than its own delta.
                 uint dtTime = tempTime + deltaTime;
