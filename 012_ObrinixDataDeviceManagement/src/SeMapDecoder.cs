@@ -155,9 +155,9 @@ namespace Obrinix.Data.DeviceManagement
                 uint reserved = (uint)(temp_number_of_SE_coarse_entries & 0xFFFC);
 
                 // The coarse count is split across two words: the low 2 bits of the first word
-                // become bits 12..13 and the top 14 bits of the second word give the rest. The low
+                // become bits 14..15 and the top 14 bits of the second word give the rest. The low
                 // 18 bits of the second word are the fine count.
-                uint number_of_SE_fine_temp = (uint)((3 & temp_number_of_SE_coarse_entries) << 12);
+                uint number_of_SE_fine_temp = (uint)((3 & temp_number_of_SE_coarse_entries) << 14);
                 uint temp = (temp_number_of_SE_fine_entries & 0xFFFC0000) >> 18;
                 ushort number_of_SE_coarse_entries = (ushort)(number_of_SE_fine_temp + temp);
                 uint number_of_SE_fine_entries = (temp_number_of_SE_fine_entries & 0x0003FFFF);
