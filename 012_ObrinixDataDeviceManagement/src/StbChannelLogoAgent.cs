@@ -302,7 +302,7 @@ namespace Obrinix.Data.DeviceManagement
                         }
                         m2.Result();
                     }
-                }, this.cts.Token);
+                });
                 m.Result();
             }            
         }
