@@ -720,6 +720,7 @@ namespace Obrinix.Data.DeviceManagement
 				catch (Exception e)
 				{
 					__trace.Error(e);
+					error = e;
 				}
 
 				__trace.Result();
