@@ -111,7 +111,8 @@ namespace Obrinix.Data.DeviceManagement {
                         func.Info("skip (IsGetting)");
                     } else {
                         // 取得中にする
-                        getHandle = new CancellationTokenSource();
+                        var handle = new CancellationTokenSource();
+                        getHandle = handle;
 
                         try {
                             Task.Run(() => {
@@ -121,7 +122,7 @@ namespace Obrinix.Data.DeviceManagement {
                                         // The fetch runs on a pool thread and only the result is
                                         // marshalled to the UI thread, so the Updated and
                                         // Completed events always fire on the dispatcher.
-                                        var e = getWebTitleList(0, (CancellationTokenSource)getHandle, true);
+                                        var e = getWebTitleList(0, handle, true);
 
                                         // スレッドからUIスレッドにコンテキストの切り替え
                                         Task.Factory.ExecuteOnUIContext(() => {
@@ -136,7 +137,9 @@ namespace Obrinix.Data.DeviceManagement {
                                                     FireEvent<AsyncEventWithNoDataArgs>(Completed, new AsyncEventWithNoDataArgs(e.Error, e.Cancelled, e.UserState));
                                                 } finally {
                                                     // 取得中解除
-                                                    getHandle = null;
+                                                    if (getHandle == handle) {
+                                                        getHandle = null;
+                                                    }
                                                 }
                                                 uiContextFunc.Result();
                                             }
@@ -146,7 +149,9 @@ namespace Obrinix.Data.DeviceManagement {
                                         runFunc.Error(ex, null);
 
                                         // 取得中解除
-                                        getHandle = null;
+                                        if (getHandle == handle) {
+                                            getHandle = null;
+                                        }
                                     }
                                     runFunc.Result();
                                 }
@@ -174,9 +179,11 @@ namespace Obrinix.Data.DeviceManagement {
         public void CancelGetAsync() {
             // 取得中なら
             if (IsGetting) {
-                // The pass-through agent is cancelled with the same object that was handed to
-                // getWebTitleList. Clearing it here lets a new fetch begin before the cancelled
-                // task has delivered its result.
+                // The token handed to getWebTitleList is cancelled, so its paging loop stops and
+                // the result is marked cancelled. Clearing it here lets a new fetch begin before
+                // the cancelled task has delivered its result; that task then leaves the new
+                // handle alone.
+                ((CancellationTokenSource)getHandle).Cancel();
                 getAgent.Cancel(getHandle);
                 getHandle = null;
             }
