@@ -71,10 +71,10 @@ namespace Obrinix.Data.DeviceManagement
 
             using (var udpSoc = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {
-                // Joining the multicast group before binding, on any local interface, lets group
+                // Joining the multicast group after binding, on any local interface, lets group
                 // traffic reach this socket.
-                udpSoc.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(groupEP.Address, IPAddress.Any));
                 udpSoc.Bind(localEP);
+                udpSoc.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(groupEP.Address, IPAddress.Any));
                 Console.WriteLine("UDP-Socket setup done...\r\n");
 
                 udpSoc.SendTo(Encoding.UTF8.GetBytes(MSearchCommand), SocketFlags.None, groupEP);
@@ -84,11 +84,24 @@ namespace Obrinix.Data.DeviceManagement
                 // datagram beyond that is lost.
                 byte[] buf = new byte[4096];
                 int len = 0;
-                // This loop has no exit condition, so the method returns only if Receive throws.
-                // The timeoutMilliseconds parameter is never applied to the socket.
+                // This loop ends once timeoutMilliseconds has passed since the request was sent.
+                DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
                 for (; ; )
                 {
-                    len = udpSoc.Receive(buf, SocketFlags.None);
+                    int remaining = (int)(deadline - DateTime.Now).TotalMilliseconds;
+                    if (remaining <= 0)
+                        break;
+                    udpSoc.ReceiveTimeout = remaining;
+                    try
+                    {
+                        len = udpSoc.Receive(buf, SocketFlags.None);
+                    }
+                    catch (SocketException ex)
+                    {
+                        if (ex.SocketErrorCode == SocketError.TimedOut)
+                            break;
+                        throw;
+                    }
                     Console.WriteLine("M-Search received...\r\n");
 
                     if (len > 0)
