@@ -2136,7 +2136,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
             #endregion
 
-            uc.ReleaseChannelComboBoxChanged();
+            uc.ReleaseMyChannelChangedFromData();
         }
 
         private void PrepareCheckChannelList()
