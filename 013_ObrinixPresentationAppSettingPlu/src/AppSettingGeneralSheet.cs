@@ -622,7 +622,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                             // The target must both match the ID and be of a type the manager
                             // supports as a main device; a device with the right ID but an
                             // unsupported type leaves the current main device unchanged.
-                            DeviceService deviceService = dm.AllDeviceCollection.FindMatched(d => d.Properties.Id == mdservice.MainDeviceServiceID && dm.IsMainDevSupport(d.Properties.DeviceType));
+                            DeviceService deviceService = (dm.AllDeviceCollection != null) ? dm.AllDeviceCollection.FindMatched(d => d.Properties != null && d.Properties.Id == mdservice.MainDeviceServiceID && dm.IsMainDevSupport(d.Properties.DeviceType)) : null;
 
                             if (deviceService != null)
                             {
@@ -1678,8 +1678,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
             //自动启动的设定返回
             string delayTimeStr;
             // Undo reloads every item from ViewMode and AppSettingMgr through the setters. Entries
-            // already in SheetModifiedValue are overwritten by stored values rather than removed,
-            // and the tracked setters re-add them.
+            // for auto-start, live mouse and main device are removed from SheetModifiedValue; the
+            // tracked setters re-add the others with stored values.
             this.AppAutoStart = this.ViewMode.GetAppAutoStart(out delayTimeStr);
             this.AutoStartDelayIndex = this.ViewMode.ConvertDelayTime2Index(delayTimeStr);
 
@@ -1714,6 +1714,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
             this.ISSearchHistoryRemember = AppSettingMgr.GetInstance().IsSearchHistoryNeedRemember;
             //检索履历全部删除检测设定的返回
             this.ISSearchHistoryDelete = AppSettingMgr.GetInstance().IsSearchHistoryNeedDelete;
+            SheetModifiedValue.Remove(AppSettingCategoryID.AppAutoStart);
+            SheetModifiedValue.Remove(AppSettingCategoryID.LiveMouseControl);
+            SheetModifiedValue.Remove(AppSettingCategoryID.MainDevice);
         }
 
         /// <summary>
