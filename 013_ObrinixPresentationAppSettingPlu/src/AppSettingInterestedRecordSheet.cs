@@ -296,6 +296,12 @@ namespace Obrinix.Presentation.AppSettingPlugin
             this.AS_Video_CS_CBCmdBinding = new CommandBinding(this.AS_Video_CS_CBCommand, AS_Video_CS_CBCmdBinding_Executed, AS_Video_CS_CmdBinding_CanExecute); 
 
 
+            this.AS_Video_CS12x_CBCommand = new RoutedCommand();
+            this.AS_Video_CS12x_CBCmdBinding = new CommandBinding(this.AS_Video_CS12x_CBCommand, AS_Video_CS12x_CBCmdBinding_Executed, AS_Video_CS12x_CmdBinding_CanExecute);
+
+            this.AS_Video_TalleLix_CBCommand = new RoutedCommand();
+            this.AS_Video_TalleLix_CBCmdBinding = new CommandBinding(this.AS_Video_TalleLix_CBCommand, AS_Video_TalleLix_CBCmdBinding_Executed, AS_Video_TalleLix_CmdBinding_CanExecute);
+
             this.AS_EPG_FREE_CBCommand = new RoutedCommand();
             this.AS_EPG_FREE_CBCmdBinding = new CommandBinding(this.AS_EPG_FREE_CBCommand, AS_EPG_FREE_CBCmdBinding_Executed, AS_EPG_FREE_CmdBinding_CanExecute);
 
@@ -335,6 +341,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
             _control.CommandBindings.Add(this.AS_Video_TD_CBCmdBinding);
             _control.CommandBindings.Add(this.AS_Video_BS_CBCmdBinding);
             _control.CommandBindings.Add(this.AS_Video_CS_CBCmdBinding);
+            _control.CommandBindings.Add(this.AS_Video_CS12x_CBCmdBinding);
+            _control.CommandBindings.Add(this.AS_Video_TalleLix_CBCmdBinding);
 
             _control.CommandBindings.Add(this.AS_EPG_FREE_CBCmdBinding);
             _control.CommandBindings.Add(this.AS_EPG_NOTFREE_CBCmdBinding);
@@ -538,6 +546,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                  InitialiseDefaultDictionary(_uichangedDictionary);
                  UpdateContentSortUISourceValue(_uichangedDictionary);
             this.SortModeDate=true;
+            this.SortModeScore = false;
+            this.SortModeChannel = false;
+            UpdateSortMode();
           
 
             // Each keyword assignment goes through its setter. That records
