@@ -418,7 +418,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         }
 
         /// <summary>
-        /// Restores defaults in the first four tabs and sets the sort box to index 1, which
+        /// Restores defaults in all eight tabs and sets the sort box to index 1, which
         /// FormatSortModeDBToUI maps to ByDateTimeInvert.
         /// </summary>
         private void AS_Default_CmdBinding_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -432,6 +432,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
             mySearch.SecondTabItem.SetMySearchUIDefaultValue();
             mySearch.ThirdTabItem.SetMySearchUIDefaultValue();
             mySearch.FourthTabItem.SetMySearchUIDefaultValue();
+            mySearch.FifthTabItem.SetMySearchUIDefaultValue();
+            mySearch.SixthTabItem.SetMySearchUIDefaultValue();
+            mySearch.SeventhTabItem.SetMySearchUIDefaultValue();
+            mySearch.EighthTabItem.SetMySearchUIDefaultValue();
 
             mySearch.SortComboBox.SelectedIndex = 1;
         }
