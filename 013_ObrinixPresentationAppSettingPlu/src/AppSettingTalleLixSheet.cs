@@ -85,12 +85,16 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // not taken as a user edit.
                 IsFirstStartTVSheet = true;
                 SetPasswordDefalutValue();
+                IsFirstStartTVSheet = false;
                 //hyperlink設定
                 pnl.hyperlink.NavigateUri = new System.Uri(String.Format("https://www.tallelix.net/support/member/02/"));
+                pnl.hyperlink.RequestNavigate -= hyperlink_RequestNavigate;
                 pnl.hyperlink.RequestNavigate += hyperlink_RequestNavigate;
-                // These handlers are added on every Loaded, so a control loaded more than once
-                // gets duplicate subscriptions.
+                // These handlers are removed before being added on every Loaded, so a control
+                // loaded more than once keeps a single subscription.
+                pnl.TalleLixIDBox.TextChanged -= new TextChangedEventHandler(TalleLixIDBox_TextChanged);
                 pnl.TalleLixIDBox.TextChanged += new TextChangedEventHandler(TalleLixIDBox_TextChanged);
+                pnl.TalleLixPasswordBox.PasswordChanged -= new RoutedEventHandler(PasswordBoxPasswordChanged);
                 pnl.TalleLixPasswordBox.PasswordChanged += new RoutedEventHandler(PasswordBoxPasswordChanged);
             }
         }
@@ -261,8 +265,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             PasswordBox pb = sender as PasswordBox;
             var bindedPassword = GetBindedPassword(pb);
-            // The first change after load is skipped, and only text that differs from the bound
-            // copy is treated as an edit.
+            // The change raised while Loaded assigns the stored password is skipped, and only text
+            // that differs from the bound copy is treated as an edit.
             if (!IsFirstStartTVSheet && string.Compare(bindedPassword, pb.Password) != 0)
             {
 
