@@ -796,8 +796,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // to an integer, and the nested call only restores the flag.
                 if (isShouldChangeProperty)
                 {
+                    int newOpacityValue = converOpacityToInt(_opacityValueStr);
                     isShouldChangeProperty = false;
-                    OpacityValue = converOpacityToInt(_opacityValueStr);
+                    OpacityValue = newOpacityValue;
                 }
                 else
                 {
