@@ -392,8 +392,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     return returnValue;
                 }
 
-                // Replaces the shared operator. GetHDDList and the per-disk handlers all act on
-                // whichever device this field holds when they run.
+                // Replaces the shared operator. GetHDDList acts on whichever device this field
+                // holds when it runs; a per-disk query keeps the operator it was sent on and
+                // drops its answer once the field holds another one.
                 VMDeviceOperator = new DeviceOperator(aDeviceService);
 
                 GetHDDList();
@@ -502,11 +503,16 @@ namespace Obrinix.Presentation.AppSettingPlugin
             // read are the ones from the list response, not from the info response.
             HDDListGetResponse.Hdd item = hddinfolist.ElementAt(0);
 
+            var infoOperator = VMDeviceOperator;
             EventHandler<AsyncEventWithDataArgs<object>> hddinfogetHandler = null;
 
             hddinfogetHandler = (d, args) =>
             {
-                VMDeviceOperator.HDDInfoGetUpdate -= hddinfogetHandler;
+                infoOperator.HDDInfoGetUpdate -= hddinfogetHandler;
+                if (!ReferenceEquals(infoOperator, VMDeviceOperator))
+                {
+                    return;
+                }
 
                 HDDInfoGetResponse response = args.Data as HDDInfoGetResponse;
 
@@ -550,9 +556,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 }
             };
 
-            VMDeviceOperator.HDDInfoGetUpdate += hddinfogetHandler;
+            infoOperator.HDDInfoGetUpdate += hddinfogetHandler;
 
-            VMDeviceOperator.HDDInfoGet(item.id);
+            infoOperator.HDDInfoGet(item.id);
         }
 
         public bool IsSelectedRDHasExternalDevice
