@@ -378,16 +378,22 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 {
                     proc.Width = (int)(proc.Width / 1.25);
                     proc.Height = (int)(proc.Height / 1.25);
+                    proc.X = (int)(proc.X / 1.25);
+                    proc.Y = (int)(proc.Y / 1.25);
                 }
                 else if (graph.DpiX == 144)
                 {
                     proc.Width = (int)(proc.Width / 1.5);
                     proc.Height = (int)(proc.Height / 1.5);
+                    proc.X = (int)(proc.X / 1.5);
+                    proc.Y = (int)(proc.Y / 1.5);
                 }
                 else if (graph.DpiX == 192)
                 {
                     proc.Width = (int)(proc.Width / 2);
                     proc.Height = (int)(proc.Height / 2);
+                    proc.X = (int)(proc.X / 2);
+                    proc.Y = (int)(proc.Y / 2);
                 }
             }
 
