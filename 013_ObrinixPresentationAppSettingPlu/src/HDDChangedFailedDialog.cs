@@ -19,7 +19,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             get { return _DataSource; }
             // Replacing the list raises change notification. The list itself is not observable, so
             // adding items to it does not notify.
-            set { _DataSource = value; if (PropertyChanged != null) { PropertyChanged(this, new PropertyChangedEventArgs("DataSource")); } }
+            set { _DataSource = value; MainListView.ItemsSource = value; if (PropertyChanged != null) { PropertyChanged(this, new PropertyChangedEventArgs("DataSource")); } }
         }
         private Stopwatch _stopwatchStartup = new Stopwatch();
         private Stopwatch _stopwatchStayPage = new Stopwatch();
