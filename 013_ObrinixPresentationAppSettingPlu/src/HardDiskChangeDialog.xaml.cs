@@ -292,6 +292,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 }
                 catch (Exception)
                 {
+                    OKBtn.IsEnabled = false;
                     string dialogMsg = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_121");
                     ShowErrorDialog(dialogMsg, SettingMsgBoxImg.MessageBoxMircoPhoneEx);
                     OpenFilebtn.Focus();
@@ -310,6 +311,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 }
                 catch (Exception ex)
                 {
+                    OKBtn.IsEnabled = false;
                     this.handleCalContentException(ex);
                     OpenFilebtn.Focus();
                     return;
