@@ -18,6 +18,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             set
             {
                 _RecordCollection = value;
+                RecordListview.ItemsSource = _RecordCollection;
                 OnPropertyChanged("RecordCollection");
             }
         }
