@@ -354,7 +354,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     {
                         if (dc.ChannelServiceType.Equals(1) || dc.ChannelServiceType.Equals(161))
                         {
-                            ListViewItem lvi = BSListView.ItemContainerGenerator.ContainerFromItem(tdChannelCollection.IndexOf(dc)) as ListViewItem;
+                            ListViewItem lvi = TDListView.ItemContainerGenerator.ContainerFromItem(dc) as ListViewItem;
                             if ((lvi != null) && lvi.IsLoaded)
                             {
                                 lvi.IsEnabled = false;
@@ -534,7 +534,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 {
                     if (MyChannelCheckBoxChanged != null)
                     {
-                        KeyValuePair<AppSettingCategoryID, object> keyValue = new KeyValuePair<AppSettingCategoryID, object>(AppSettingCategoryID.AstChannelDispTdList, obj);
+                        KeyValuePair<AppSettingCategoryID, object> keyValue = new KeyValuePair<AppSettingCategoryID, object>(categoryID, obj);
                         MyChannelCheckBoxChanged(this, new AsyncEventWithDataArgs<KeyValuePair<AppSettingCategoryID, object>>(keyValue, null, false, null, null));
                     }
                 }
