@@ -32,6 +32,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         private AppSetMySearchSearchInfo _currentTabSearchInfo;
         private PlayTime _currentTabTimeLength;
+        private bool _mainDeviceChangedSubscribed;
         /// <summary>
         /// True while the controls are being filled from code; NoticeUIValueChanged does nothing
         /// while it is set.
@@ -183,17 +184,21 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
             // This keeps AudioVideoIsEnabled in step with later changes of main device, using the
             // same rule as above.
-            deviceManager.MainDeviceChangedEvent += (s, e) =>
+            if (!_mainDeviceChangedSubscribed)
             {
-                if (deviceManager != null && deviceManager.MainDevice != null && deviceManager.MainDevice.Properties.DeviceType == Common.DeviceType.EDDDMSC1)
+                _mainDeviceChangedSubscribed = true;
+                deviceManager.MainDeviceChangedEvent += (s, e) =>
                 {
-                    AudioVideoIsEnabled = false;
-                }
-                else
-                {
-                    AudioVideoIsEnabled = true;
-                }
-            };
+                    if (deviceManager != null && deviceManager.MainDevice != null && deviceManager.MainDevice.Properties.DeviceType == Common.DeviceType.EDDDMSC1)
+                    {
+                        AudioVideoIsEnabled = false;
+                    }
+                    else
+                    {
+                        AudioVideoIsEnabled = true;
+                    }
+                };
+            }
 
             // updateDayCheckBoxState only ever sets a box to true, so all seven are cleared first.
             // Days absent from the list stay unchecked, and an empty list leaves every day off.
@@ -379,6 +384,11 @@ namespace Obrinix.Presentation.AppSettingPlugin
             OrThirdLogicSring = string.Empty;
             OrFourthLogicString = string.Empty;
             OrFifthLogicString = string.Empty;
+            OrSixthLogicString = string.Empty;
+            OrSeventhLogicString = string.Empty;
+            OrEighthLogicString = string.Empty;
+            OrNinthLogicString = string.Empty;
+            OrTenthLogicString = string.Empty;
 
             ContentTypeHeaderIsChecked = true;
 
@@ -1542,11 +1552,11 @@ namespace Obrinix.Presentation.AppSettingPlugin
             var changes = new TextChange[e.Changes.Count];
             e.Changes.CopyTo(changes, 0);
 
-            // Text longer than C_TEXTMAXINPUT characters is cut back at the end of the first
-            // change. With no spaces, typing 3 characters at offset 19 gives 22 characters. Then
+            // Text with more than C_TEXTMAXINPUT non-space characters is cut back at the end of the
+            // first change. With no spaces, typing 3 characters at offset 19 gives 22 characters. Then
             // c1 = 19 + 3 - (22 - 20) = 20, the 2 characters from position 20 are removed, and the
             // caret is put at 20, keeping the first 20 characters.
-            if (tb.Text.Length > C_TEXTMAXINPUT)
+            if (getTextBoxStringRealLength(tb.Text) > C_TEXTMAXINPUT)
             {
                 var offset = changes[0].Offset;
 
