@@ -353,7 +353,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                 for (int i=0; i<movelist.Count;i++)
                 {
                     // Matched by both device id and record id. The first match wins.
-                    if (r.RecordItem.Record.DeviceId.Equals(movelist[i].Record.DeviceId) && r.RecordItem.Record.id.Equals(movelist[i].Record.id))
+                    if (string.Equals(r.RecordItem.Record.DeviceId, movelist[i].Record.DeviceId) && r.RecordItem.Record.id.Equals(movelist[i].Record.id))
                     {
                         r.RecordItem.Record.title = movelist[i].Record.title;
                         r.RecordItem.Title = movelist[i].Record.title;
