@@ -301,6 +301,12 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
             catch (Exception ex)
             {
                 _logger.Info(string.Format("[137818][getChapter] getObrinixRecordChp(moveRec) Exception! {0}\r\n{1}", ex, ex.StackTrace));
+
+                // A request that could not be started is marked Failed so the timer retries it.
+                if (moveRec != null && moveRec.ChapterStatus == BDDVDMoveRecord.ChapterState.Inprogress)
+                {
+                    moveRec.ChapterStatus = BDDVDMoveRecord.ChapterState.Failed;
+                }
             }
         }
 
