@@ -134,7 +134,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                                             _mainwnd.SwitchContentPage(BDDVDMoveView.DiscExportSubPages.WarningMessage, this.S("M_EXPORT_54"));
                                             BDDVDMove_BeginCommand.RaiseCanExecuteChanged();
                                         }
-                                        else if (ValidDiscInfo.DiscType == DiscType.BD && ValidDiscInfo.SeeQVault.IsWriteProtected)
+                                        else if (ValidDiscInfo.DiscType == DiscType.BD && ValidDiscInfo.SeeQVault != null && ValidDiscInfo.SeeQVault.IsWriteProtected)
                                         {
                                             isSQVTemp = true;
                                             RefreshRecordListAccordingToDiscType(CurrentDiscStatus.SQV);
