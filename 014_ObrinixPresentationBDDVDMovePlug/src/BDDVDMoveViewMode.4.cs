@@ -722,12 +722,6 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
 
                 foreach (var dmi in selectItems)
                 {
-                    // Once the target index reaches 0 the loop stops, so the remaining selected
-                    // items are neither removed nor moved.
-                    if (index == 0)
-                    {
-                        break;
-                    }
                     selectItemIndex = IndexOfByContentID(this.MoveRecordCol, dmi);
                     if (derection == Direction.UP)
                     {
