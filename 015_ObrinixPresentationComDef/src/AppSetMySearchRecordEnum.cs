@@ -27,6 +27,7 @@ namespace Obrinix.Presentation.ComDef
     /// <summary>
     /// 条件項目のクラス
     /// </summary>
+    [DataContract]
     public class SettingMySearchItemValue
     {
         /// <summary>
