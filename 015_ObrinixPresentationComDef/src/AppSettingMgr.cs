@@ -583,20 +583,19 @@ namespace Obrinix.Presentation.ComDef
         }
 
         /// <summary>
-        /// Defaults to SR. The key requested is the enum type AppSettingBdrRecordModeEnum, while
-        /// the stored value is cast to AppSettingBdrRecordMode, so the lookup succeeds only if
-        /// storage files the record under the enum type.
+        /// Defaults to SR. The record is requested and matched under its own type,
+        /// AppSettingBdrRecordMode.
         /// </summary>
         public bool GetAppSettingBdrRecordMode(out AppSettingBdrRecordModeEnum mode)
         {
             bool getRet = false;
             mode = AppSettingBdrRecordModeEnum.SR;
             List<Type> result4Keys = new List<Type>();
-            result4Keys.Add(typeof(AppSettingBdrRecordModeEnum));
+            result4Keys.Add(typeof(AppSettingBdrRecordMode));
             Dictionary<Type, object> LoadedRecordModes = LoadAppSetting(result4Keys);
             if (LoadedRecordModes != null)
             {
-                KeyValuePair<Type, object> appIsInitialized = LoadedRecordModes.FindMatched(t => t.Key.Equals(typeof(AppSettingBdrRecordModeEnum)));
+                KeyValuePair<Type, object> appIsInitialized = LoadedRecordModes.FindMatched(t => t.Key.Equals(typeof(AppSettingBdrRecordMode)));
                 if (appIsInitialized.Key != null && appIsInitialized.Value != null)
                 {
                     AppSettingBdrRecordMode newMode = appIsInitialized.Value as AppSettingBdrRecordMode;
@@ -1608,6 +1607,7 @@ namespace Obrinix.Presentation.ComDef
                 if (mainDeviceSetting != null)
                 {
                     getValue = true;
+                    SettedDeviceID = mainDeviceSetting.MainDeviceServiceID;
                     GetAppSettingRecordDeviceValue(mainDeviceSetting.MainDeviceServiceID, out isSettedInteralDisk);
                 }
             }
