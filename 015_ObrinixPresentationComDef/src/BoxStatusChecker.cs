@@ -952,21 +952,21 @@ namespace Obrinix.Presentation.ComDef
                     else if (ds.ChannelService.NumberOfUpdatingFailures != 0)
                     {
                         //サービス異常
-                        isChannelLoadedForNotNvr = false;
+                        setChannelLoaded(ds, false);
                         LogUtil.WriteInfo(string.Format("[{0}] CHANNELSERVICE_UPDATE : NumberOfUpdatingFailures={1}", ds.Properties.Name, ds.ChannelService.NumberOfUpdatingFailures));
                         _retList.Add(UPDATESERVICE.CHANNELSERVICE_UPDATE);
                     }
                     else if (src.dtvChannelList != dec.dtvChannelList || src.bsChannelList != dec.bsChannelList || src.csChannelList != dec.csChannelList)
                     {
-                        isChannelLoadedForNotNvr = true;
+                        setChannelLoaded(ds, true);
                         LogUtil.WriteInfo(string.Format("[{0}] CHANNELSERVICE_UPDATE (td=({1}, {2}), bs=({3}, {4}), cs=({5}, {6}))", ds.Properties.Name, src.dtvChannelList, dec.dtvChannelList, src.bsChannelList, dec.bsChannelList, src.csChannelList, dec.csChannelList));
                         _retList.Add(UPDATESERVICE.CHANNELSERVICE_UPDATE);
                     }
-                    else if (ds.Properties.DeviceType != DeviceType.RecBox && !isChannelLoadedForNotNvr)
+                    else if (ds.Properties.DeviceType != DeviceType.RecBox && !isChannelLoaded(ds))
                     {
                         //STB/TVならチャンネルサービス更新処理を必ず一回は行う
-                        isChannelLoadedForNotNvr = true;
-                        LogUtil.WriteInfo(string.Format("[{0}] CHANNELSERVICE_UPDATE : (!Nvr && !isChannelLoadedForNotNvr)", ds.Properties.Name));
+                        setChannelLoaded(ds, true);
+                        LogUtil.WriteInfo(string.Format("[{0}] CHANNELSERVICE_UPDATE : (!Nvr && !isChannelLoaded)", ds.Properties.Name));
                         _retList.Add(UPDATESERVICE.CHANNELSERVICE_UPDATE);
 
                     }
@@ -1067,9 +1067,32 @@ namespace Obrinix.Presentation.ComDef
         }
 
         /// <summary>
-        /// This flag is shared by every device thread, see CompareBoxStatusItem.
+        /// Ids of devices whose channel service was loaded at least once, see CompareBoxStatusItem.
         /// </summary>
-        bool isChannelLoadedForNotNvr = false;
+        readonly HashSet<string> channelLoadedDeviceIds = new HashSet<string>();
+
+        private bool isChannelLoaded(DeviceService ds)
+        {
+            lock (channelLoadedDeviceIds)
+            {
+                return channelLoadedDeviceIds.Contains(ds.Properties.Id);
+            }
+        }
+
+        private void setChannelLoaded(DeviceService ds, bool loaded)
+        {
+            lock (channelLoadedDeviceIds)
+            {
+                if (loaded)
+                {
+                    channelLoadedDeviceIds.Add(ds.Properties.Id);
+                }
+                else
+                {
+                    channelLoadedDeviceIds.Remove(ds.Properties.Id);
+                }
+            }
+        }
 
         /// <summary>
         /// Describes one recording start or end for the playback plugin. rs can be null if the
