@@ -25,8 +25,8 @@ namespace Obrinix.Presentation.ComDef
         public static bool IsQuitApp = false;
 
         /// <summary>
-        /// Reports connectivity in the ref flags; this class declares it but only IsNetworkAlive is
-        /// called in the methods shown.
+        /// Reports connectivity in the ref flags; the connection status check reads these flags
+        /// with the constants below.
         /// </summary>
         [DllImport("wininet.dll")] 
         private static extern bool InternetGetConnectedState(ref int connectionDescription, int dwReserved);
@@ -95,7 +95,7 @@ namespace Obrinix.Presentation.ComDef
 
             // Flags are checked in order modem, LAN, proxy, busy; a value with both the modem and
             // LAN bits set is reported as modem.
-            if (!IsNetworkAlive(out IntPtrFlags))
+            if (!InternetGetConnectedState(ref IntPtrFlags, 0))
             {
                 status = NetworkConStatus.Network_DisConnect;
             }
