@@ -400,7 +400,8 @@ namespace Obrinix.Presentation.ComDef
             }
             else
             {
-                if (deviceServicey.Properties.DeviceType == (Obrinix.Common.DeviceType)((int)DeviceType.BCAS))
+                if (deviceServicey.Properties.DeviceType == (Obrinix.Common.DeviceType)((int)DeviceType.BCAS) ||
+                    !deviceServicey.Properties.IsNetworkDms)
                 {
                     return CompareCommon.VideoStartDateTimeDescendingSortCompare(x, y);
                 }
@@ -542,7 +543,8 @@ namespace Obrinix.Presentation.ComDef
             }
             else
             {
-                if (deviceServicey.Properties.DeviceType == (Obrinix.Common.DeviceType)((int)DeviceType.BCAS))
+                if (deviceServicey.Properties.DeviceType == (Obrinix.Common.DeviceType)((int)DeviceType.BCAS) ||
+                    !deviceServicey.Properties.IsNetworkDms)
                 {
                     return CompareCommon.VideoStartDateTimeDescendingSortCompare(obrinixRecordx, obrinixRecordy);
                 }
