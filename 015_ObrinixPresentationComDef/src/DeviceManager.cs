@@ -110,8 +110,12 @@ namespace Obrinix.Presentation.ComDef
                     DeviceService sameDevice = _allDeviceCollection.FindMatched(t => t.Properties.Id == ds.Properties.Id);
                     if (null == sameDevice) {
                         _allDeviceCollection.Add(ds);
-                        // Sort returns a new collection, which replaces the field.
-                        _allDeviceCollection = DeviceSorter.Sort(_allDeviceCollection);
+                        // Sort returns a new collection, whose order is copied back into the field's collection.
+                        List<DeviceService> sorted = DeviceSorter.Sort(_allDeviceCollection).ToList();
+                        _allDeviceCollection.Clear();
+                        foreach (DeviceService sortedDevice in sorted) {
+                            _allDeviceCollection.Add(sortedDevice);
+                        }
                     }
                 }
             }
@@ -136,7 +140,7 @@ namespace Obrinix.Presentation.ComDef
                         DmrDeviceCollectionChangedEvent(this, null);
                     }
                     if (null != DeviceSearchUpdateEvent) {
-                        DeviceSearchUpdateEvent(this, new AsyncEventWithDataArgs<ObservableCollection<DeviceService>>(new ObservableCollection<DeviceService>(e.Data)));
+                        DeviceSearchUpdateEvent(this, new AsyncEventWithDataArgs<ObservableCollection<DeviceService>>((null != e.Data) ? new ObservableCollection<DeviceService>(e.Data) : new ObservableCollection<DeviceService>()));
                     }
                 }
                 method.Result();
