@@ -749,7 +749,7 @@ namespace Obrinix.Presentation.ComDef
         {
             _log.Info("HDDRegisterProgress", this);
             HDDRegisterProgressGetRequest hddregisterprogressgetRequest = new HDDRegisterProgressGetRequest(
-                1);
+                id);
             DoProcessAsync(hddregisterprogressgetRequest);
         }
         /// <summary>
