@@ -94,15 +94,17 @@ namespace Obrinix.Presentation.ComDef
                                         "the device: " + ds.Properties.Name +
                                         ", its HDD count is :" + hddr.HDD.Length.ToString());
 
-                            // Each disk overwrites the entry, so the last disk in the array
-                            // decides. Example: disks with ids 1 and 2 end at 0, because disk 2
-                            // fails the id check.
+                            // Each disk writes the entry, but once an attached disk is seen the
+                            // entry stays 1 for the rest of the array. Example: disks with ids 1
+                            // and 2 end at 1.
+                            bool attached = false;
                             foreach (Obrinix.Common.Setting.WebApi.HDDListGetResponse.Hdd h in hddr.HDD)
                             {
                                 // Attached means id 1, registered and mounted, all three equal to
                                 // 1.
-                                if ((h.id.Equals(1)) && (h.registerFlag.Equals(1)) && (h.mountStatus.Equals(1)))
+                                if (attached || ((h.id.Equals(1)) && (h.registerFlag.Equals(1)) && (h.mountStatus.Equals(1))))
                                 {
+                                    attached = true;
                                     if (DeviceServiceInfo.ContainsKey(ds))
                                     {
                                         DeviceServiceInfo[ds] = 1;
@@ -196,9 +198,9 @@ namespace Obrinix.Presentation.ComDef
                 devOp.HDDListGetUpdate -= handler;
                 if (e.Data == null)
                 {
-                    // With no data the device is added as 0; Add throws if an entry already
-                    // exists.
-                    DeviceServiceInfo.Add(ds, 0);
+                    // With no data the device is recorded as 0, replacing any entry that
+                    // already exists.
+                    DeviceServiceInfo[ds] = 0;
                 }
                 else if (e.Data is Obrinix.Common.Setting.WebApi.HDDListGetResponse)
                 {
@@ -225,6 +227,11 @@ namespace Obrinix.Presentation.ComDef
                             }
                         }
                     }
+                }
+                // Any other reply still records the device as 0.
+                if (!DeviceServiceInfo.ContainsKey(ds))
+                {
+                    DeviceServiceInfo.Add(ds, 0);
                 }
                 // Completion fires once the cache holds as many entries as there are current NVRs;
                 // a device that never answers keeps it from firing.
