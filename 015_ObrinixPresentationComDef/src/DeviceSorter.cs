@@ -54,8 +54,8 @@ namespace Obrinix.Presentation.ComDef
         /// <returns></returns>
         public static ObservableCollection<DeviceService> Sort(ObservableCollection<DeviceService> origList)
         {
-            // The collection overload returns null both for null input and when no saved order
-            // exists, unlike the list overload, which returns a copy.
+            // The collection overload returns null for null input and otherwise a copy, like the
+            // list overload, even when no saved order exists.
             if (origList == null)
             {
                 return null;
@@ -86,7 +86,7 @@ namespace Obrinix.Presentation.ComDef
                 return retList;
             }
 
-            return null;
+            return new ObservableCollection<DeviceService>(origList);
         }
 
         /// <summary>
