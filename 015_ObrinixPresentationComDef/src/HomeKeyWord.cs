@@ -102,9 +102,9 @@ namespace Obrinix.Presentation.ComDef
         {   // for make UI. time can't set null
             get
             {
-                // "hh" is a 12-hour clock with no AM/PM marker and uses the current thread
-                // culture, so 14:05 shows as "02:05".
-                this._uiShowHour = this.AddDataTime.ToString("hh:mm");
+                // "HH" is a 24-hour clock and uses the current thread
+                // culture, so 14:05 shows as "14:05".
+                this._uiShowHour = this.AddDataTime.ToString("HH:mm");
                 return this._uiShowHour;
             }
         }
