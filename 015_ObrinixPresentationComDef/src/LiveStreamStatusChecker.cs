@@ -151,6 +151,7 @@ namespace Obrinix.Presentation.ComDef
                     this.deviceService = ds;
                     this.passThroughAccess = ds.CreateConfigService();
                     createTimerIfDoesExist(CheckInterval);
+                    ret = VNTERRORCODE.S_OK;
                 }
                 catch (Exception ex)
                 {
@@ -216,6 +217,10 @@ namespace Obrinix.Presentation.ComDef
                         break;
                     default:
                         break;
+                    }
+                    if (outVal != null)
+                    {
+                        ret = VNTERRORCODE.S_OK;
                     }
                 }
             }
