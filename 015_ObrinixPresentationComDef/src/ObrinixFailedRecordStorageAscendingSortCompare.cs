@@ -54,8 +54,11 @@ namespace Obrinix.Presentation.ComDef
                 return 1;
             }
 
-            // Only the x item's device is tested. For network devices, the lower DeviceIndex comes
+            // Network devices sort ahead of other devices. For network devices, the lower DeviceIndex comes
             // first.
+            if ( xds.Properties.IsNetworkDms != yds.Properties.IsNetworkDms ) {
+                return xds.Properties.IsNetworkDms ? -1 : 1;
+            }
             if ( xds.Properties.IsNetworkDms ) {
                 if ( failx.DeviceIndex < faily.DeviceIndex ) {
                     return -1;
