@@ -556,7 +556,7 @@ namespace Obrinix.Presentation.ComDef {
                 _currentFocusElementPos = getPos;
             }
 
-            if (_isRestartKeyCircle)
+            if (_isRestartKeyCircle && null != _totalFocusElements)
             {
                 _isRestartKeyCircle = false;
                 // Throws if any registered Element is null, as Equals is called on each entry.
@@ -570,7 +570,7 @@ namespace Obrinix.Presentation.ComDef {
                 {
                     // One less than the target because the Tab handler advances before focusing;
                     // e.g. start at 5 gives 4, then Tab focuses 5.
-                    _currentFocusElementPos = movingPos - 1 /*current++ */;
+                    _currentFocusElementPos = (0 < movingPos ? movingPos : _totalFocusElements.Count) - 1 /*current++ */;
                 }
                 else
                 {
@@ -622,8 +622,8 @@ namespace Obrinix.Presentation.ComDef {
 
             if (null != _currentCustomTabControlElement)
             {
-                // Compares the wrapper object with a FrameworkElement.
-                if (_currentCustomTabControlElement.Equals(_totalFocusElements[_currentFocusElementPos].Element))
+                // Compares the wrapper object with the current entry.
+                if (_currentCustomTabControlElement.Equals(_totalFocusElements[_currentFocusElementPos]))
                 {
                     _currentCustomTabControlElement.ElementTabFunction(new CustomTabControlEventArgs(e, null));
                     return;
@@ -654,7 +654,7 @@ namespace Obrinix.Presentation.ComDef {
             if (null != _currentCustomTabControlElement)
             {
 
-                if (_currentCustomTabControlElement.Equals(_totalFocusElements[_currentFocusElementPos].Element))
+                if (_currentCustomTabControlElement.Equals(_totalFocusElements[_currentFocusElementPos]))
                 {
                     _currentCustomTabControlElement.ElementTabFunction(new CustomTabControlEventArgs(e, null));
                     return;
@@ -794,8 +794,8 @@ namespace Obrinix.Presentation.ComDef {
                             {
                                 if (IsTargetFocusable(item.Element))
                                 {
-                                    Keyboard.Focus(_scopeList[_currentGroupId][1].Element);
-                                    FireSetKeyboardFocusEvent(_scopeList[_currentGroupId][1].Element, e);
+                                    Keyboard.Focus(item.Element);
+                                    FireSetKeyboardFocusEvent(item.Element, e);
                                     e.Handled = true;
                                     break;
                                 }
