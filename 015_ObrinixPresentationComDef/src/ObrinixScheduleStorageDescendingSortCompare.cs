@@ -55,8 +55,13 @@ namespace Obrinix.Presentation.ComDef
                 return -1;
             }
 
-            // Only the x item's device is tested here. For network devices, the higher DeviceIndex
-            // sorts first, then the higher storageId.
+            // Network devices sort after devices that are not network devices, the reverse of
+            // the ascending storage sorts. For network devices, the higher DeviceIndex sorts
+            // first, then the higher storageId.
+            if ( xds.Properties.IsNetworkDms != yds.Properties.IsNetworkDms ) {
+                return xds.Properties.IsNetworkDms ? 1 : -1;
+            }
+
             if ( xds.Properties.IsNetworkDms ) {
                 if ( schedx.DeviceIndex < schedy.DeviceIndex ) {
                     return 1;
