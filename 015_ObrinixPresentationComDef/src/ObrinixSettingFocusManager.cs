@@ -160,7 +160,7 @@ namespace Obrinix.Presentation.ComDef
             }
 
             Control current = Keyboard.FocusedElement as Control;
-            if (current == null)
+            if (current == null || this._scopeList.Count == 0)
                 return;
 
             // currentのGroupIdとTabIndexを見つける
