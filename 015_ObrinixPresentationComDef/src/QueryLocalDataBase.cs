@@ -444,6 +444,7 @@ namespace Obrinix.Presentation.ComDef
         {
             foreach (var item in cancelTokenForHitCountList)
             {
+                targetdevice.EpgService.ExecutedQuery -= item.Value;
                 if (item.Key != null)
                 {
                     var obj = item.Key as CancellationTokenSource;
@@ -459,7 +460,7 @@ namespace Obrinix.Presentation.ComDef
 
             // Resetting the accumulated results stops a later batch from mixing in entries from
             // the cancelled one.
-            hitResultlist.Clear();
+            hitResultlist = new List<HitCount>();
         }
         public void QueryHitCountList(List<AssociatedWord> keylist, Dictionary<AssociatedWord, List<Channel>> channellist, SearchCondition term, Dictionary<BroadcastingType, List<ChannelItem>> allowChannellist)
         {
@@ -468,6 +469,7 @@ namespace Obrinix.Presentation.ComDef
                 FireEvent(GetHitCountListComplete, new AsyncEventWithDataArgs<List<HitCount>>(new List<HitCount>()));
                 return;
             }
+            hitResultlist = new List<HitCount>();
             stepQueryHitCount(keylist, channellist, term, allowChannellist);
         }
 
@@ -620,12 +622,18 @@ namespace Obrinix.Presentation.ComDef
 
             SqlFactory sql= new SqlFactory();
             string sqlstr = sql.GetDetailSql(netitem.Item);
+            Object own = null;
 
             EventHandler<AsyncEventWithDataArgs<Object>> handle = null;
             handle = delegate(Object s, AsyncEventWithDataArgs<Object> e)
             {
                 if (e != null)
                 {
+                    if (own != null && own != cancelTokenForGetDetail)
+                    {
+                        targetdevice.EpgService.ExecutedQuery -= handle;
+                        return;
+                    }
                     var running = e.UserState as CancellationTokenSource;
                     var local = cancelTokenForGetDetail as CancellationTokenSource;
                     if (running == null || local == null)
@@ -677,6 +685,7 @@ namespace Obrinix.Presentation.ComDef
                 }
                 return items;
             });
+            own = cancelTokenForGetDetail;
             return cancelTokenForGetDetail;
         }
 
@@ -1200,6 +1209,10 @@ namespace Obrinix.Presentation.ComDef
             {
                 if (e != null)
                 {
+                    if (((AsyncCompletedEventArgs)e).UserState == cancelobject)
+                    {
+                        targetdevice.EpgService.ExecutedQuery -= handle;
+                    }
                     var k = e.Data as SelectItem;
                     if (k != null)
                     {
