@@ -543,6 +543,7 @@ namespace Obrinix.Presentation.ComDef
                 return;
             }
 
+            this.hitResultlist = new List<HitCount>();
             stepQueryHitCount(keylist, channellist, term, allowChannellist);
         }
         private void stepQueryHitCount(List<AssociatedWord> keylist, Dictionary<AssociatedWord, List<Channel>> channellist, SearchCondition term, Dictionary<Obrinix.Common.BroadcastingType, List<ChannelItem>> allowChannellist)
@@ -1066,6 +1067,7 @@ namespace Obrinix.Presentation.ComDef
             else
             {
                 this.ClearCancelToken(e.UserState);
+                this.RemoveTask(null);
             }
         }
 
@@ -1113,6 +1115,8 @@ namespace Obrinix.Presentation.ComDef
             // Captures the dispatcher of the calling thread. The finally block posts RemoveTask
             // back to it, so completion bookkeeping runs on that thread.
             var uiDispatcher = Dispatcher.CurrentDispatcher;
+            var epgMap = this.epgMap;
+            var epgData = this.epgData;
             Action action = () =>
             {
                 OBRINIXUtil.SetCurrentThreadCultureInfo();
@@ -1135,7 +1139,7 @@ namespace Obrinix.Presentation.ComDef
                                 // In the full-load path every descriptor's event id must be in
                                 // epgMap. A missing id throws, is caught below, and stops the rest
                                 // of this table's descriptors from being applied.
-                                this.JudgmentProperty<T>(data.GetTableName(), data, this.epgMap[data.GetEventsID()]);
+                                this.JudgmentProperty<T>(data.GetTableName(), data, epgMap[data.GetEventsID()]);
                             }
                             else
                             {
@@ -1148,7 +1152,7 @@ namespace Obrinix.Presentation.ComDef
                             // LDT extended rows are matched on description id and service id
                             // against all LDT events, so one row can be added to several events.
                             // FindAll never returns null.
-                            var extenditem = this.epgData[Common.BroadcastingType.LDT].FindAll((extends) =>
+                            var extenditem = epgData[Common.BroadcastingType.LDT].FindAll((extends) =>
 
                                    {
                                        if (extends.Description_id == id &&
@@ -1205,6 +1209,10 @@ namespace Obrinix.Presentation.ComDef
                 if (this.resultCollection.Contains(item))
                 {
                     this.resultCollection.Remove(item);
+                }
+                else if (item != null)
+                {
+                    return;
                 }
                 // The UI is told everything is done only when no insert task is pending and all
                 // five table queries have cleared their tokens.
@@ -1421,7 +1429,7 @@ namespace Obrinix.Presentation.ComDef
                     {
                         if (this.epgData.Count > 0)
                         {
-                            this.epgData.Clear();
+                            this.epgData = new Dictionary<Obrinix.Common.BroadcastingType, List<EPGItem>>();
                         }
 
                         if (this.epgItemList.Count > 0)
@@ -1439,7 +1447,7 @@ namespace Obrinix.Presentation.ComDef
                         // The lists and map are rebuilt from scratch. Events of any type other
                         // than the five listed are not grouped, but they still go into epgMap.
                         this.epgItemList = events.Items;
-                        this.epgMap.Clear();
+                        this.epgMap = new Dictionary<long, EPGItem>();
                         foreach (EPGItem value in events.Items)
                         {
                             switch (value.BroadcastingType)
