@@ -200,17 +200,17 @@ namespace Obrinix.Presentation.ComDef
 
         public void DeleteRecordSchedule(List<RecordingSchedule> rsList, bool isDeleteSeriesSchedule = true)
         {
+            // The loop works on a copy, so changes the caller makes to rsList after this
+            // call returns do not affect which schedules are deleted.
+            var rsList2 = new List<RecordingSchedule>(rsList);
+
             Task.Run(() =>
             {
-                using (MethodInOut clazz = new MethodInOut("[ScheduleEditor] DeleteRecordSchedule(rsList.Count={0}, {1})", rsList.Count(), isDeleteSeriesSchedule))
+                using (MethodInOut clazz = new MethodInOut("[ScheduleEditor] DeleteRecordSchedule(rsList.Count={0}, {1})", rsList2.Count(), isDeleteSeriesSchedule))
                 {
                     // Task.Run executes on a pool thread that does not inherit the caller's
                     // culture, so it is set before any formatting or parsing happens.
                     OBRINIXUtil.SetCurrentThreadCultureInfo();
-
-                    // The loop works on a copy, so changes the caller makes to rsList after this
-                    // call starts do not affect which schedules are deleted.
-                    var rsList2 = new List<RecordingSchedule>(rsList);
 
                     // SetRecordingStoppedからTitleのWeb更新できるようにDevice毎に持っておく
                     Dictionary<DeviceService, List<RecordingSchedule>> deviceRs = new Dictionary<DeviceService, List<RecordingSchedule>>();
