@@ -377,7 +377,7 @@ namespace Obrinix.Presentation.ComDef
                 {
                     strsql += " and ";
                 }
-                strsql += string.Format("(short_event_name like '%{0}%' or short_event_text like '%{0}% ')", OBRINIXTool.GetChangeString(keyword));
+                strsql += string.Format("(short_event_name like '%{0}%' or short_event_text like '%{0}%')", OBRINIXTool.GetChangeString(keyword));
             }
             return strsql;
         }
