@@ -143,8 +143,8 @@ namespace Obrinix.Presentation.ComDef
             {
                 RecordStatusChangeEvent(this, new AsyncEventWithDataArgs<Dictionary<RecordingSchedule, UPDATESERVICE>>(_updateDeviceList));
             }
-            // result is never set to success on this path, so callers get E_FAIL even after a
-            // normal comparison.
+            // A completed comparison is reported as success.
+            result = VNTERRORCODE.S_OK;
             return result;
         }
         
@@ -193,7 +193,7 @@ namespace Obrinix.Presentation.ComDef
                     {
                         // The lookup uses the old state's nowId, since the recording that just
                         // stopped is identified by the previous status.
-                        schedule = GetNextSchedule(device, src.tvTimerInfoStatus.nowId, enUpdateType);
+                        schedule = GetNextSchedule(device, src.tvTimerInfoStatus.nowId, UPDATESERVICE.EVENT_RECORD_END);
                         //录制
                         if (IsExistInNgList(device, schedule))
                         {
@@ -267,6 +267,16 @@ namespace Obrinix.Presentation.ComDef
                         }
                         if (RecordStatusChangeEvent != null && recSchedule != null)
                         {
+                            if (enTempUpdateType == UPDATESERVICE.EVENT_RECORD_END)
+                            {
+                                // A stopped recording is checked against fail records; when no
+                                // local match exists, the fail record request reports the outcome.
+                                if (!IsExistInNgList(device, recSchedule))
+                                {
+                                    return;
+                                }
+                                enTempUpdateType = UPDATESERVICE.EVENT_RECORD_INTERRUPT;
+                            }
                             // Remove before Add because the synchronous path may already have
                             // added the same schedule, and Add would throw on a duplicate.
                             _updateDeviceList.Remove(recSchedule);
