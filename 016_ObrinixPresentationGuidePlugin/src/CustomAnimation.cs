@@ -78,11 +78,11 @@ namespace Obrinix.Presentation.GuidePlugin
             {
                 case EdgeBehaviorEnum.easeInOutCirc:
 
-                    rv = CustomAnimation.EaseInOutCirc((double)clock.CurrentProgress, defaultOriginValue, (double)To - defaultOriginValue, this.Duration.TimeSpan.TotalSeconds);
+                    rv = CustomAnimation.EaseInOutCirc((double)clock.CurrentProgress, defaultOriginValue, (double)To - defaultOriginValue, 1.0);
                     break;
                 default:
 
-                    rv = CustomAnimation.EaseInOutCirc((double)clock.CurrentProgress, defaultOriginValue, (double)To - defaultOriginValue, this.Duration.TimeSpan.TotalSeconds);
+                    rv = CustomAnimation.EaseInOutCirc((double)clock.CurrentProgress, defaultOriginValue, (double)To - defaultOriginValue, 1.0);
                     break;
             }
 
@@ -100,8 +100,8 @@ namespace Obrinix.Presentation.GuidePlugin
         private static double EaseInOutCirc(double t, double b, double c, double d)
         {
             double rv = 0;
-            if ((t /= d / 2) < 1) rv = -c / (2 * (Math.Sqrt(1 - t * t) - 1)) + b;
-            rv = c / (2 * (Math.Sqrt(1 - (t -= 2) * t) + 1)) + b;
+            if ((t /= d / 2) < 1) rv = -c / 2 * (Math.Sqrt(1 - t * t) - 1) + b;
+            else rv = c / 2 * (Math.Sqrt(1 - (t -= 2) * t) + 1) + b;
             return rv;
         }
     }
