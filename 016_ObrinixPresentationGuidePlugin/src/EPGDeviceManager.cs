@@ -1095,9 +1095,9 @@ namespace Obrinix.Presentation.GuidePlugin
             EPGUICommon.Log.Info("<EPGDeviceManager.cs> [GetEPGItem] IN", this);
 
             // This reads the backing field directly. When EPGDictionary has been set to null,
-            // ContainsKey throws here, whereas GetCurrentEPG checks for null first. A key present
-            // with a null list also throws at Find.
-            if (_epgDictionary.ContainsKey(bct))
+            // this returns null, as GetCurrentEPG does. A key present with a null list throws at
+            // Find.
+            if (null != _epgDictionary && _epgDictionary.ContainsKey(bct))
             {
                 List<EPGItem> itemList = _epgDictionary[bct];
 
