@@ -40,9 +40,11 @@ namespace Obrinix.Presentation.GuidePlugin
                 case Key.Right:
                 case Key.Down:
 
-                    // This stays 0 when no row is flagged. That is why the branches below also
-                    // check focusItem for null and do not rely on the index alone.
+                    // This stays 0 when no row is flagged. focusItem is cleared first, so a
+                    // row kept from an earlier key press is not taken for row 0; the branches
+                    // below check it for null and do not rely on the index alone.
                     int focusItemNumber = 0;
+                    focusItem = null;
                     ListBox item = VisualTreeUtilities.FindVisualChildByName(_currentExploreItem, "ExplorationItemListBox") as ListBox;
                     if (item != null)
                     {
@@ -51,9 +53,9 @@ namespace Obrinix.Presentation.GuidePlugin
                             for (int i = 0; i < item.Items.Count; i++)
                             {
                                 ObrinixListBoxItem currentItem = item.ItemContainerGenerator.ContainerFromIndex(i) as ObrinixListBoxItem;
-                                // This assumes every realized container is a ObrinixListBoxItem.
-                                // A container that is not yet generated comes back as null here.
-                                if (currentItem.IsSelectedByEPG)
+                                // A container that is not yet generated, or is not a
+                                // ObrinixListBoxItem, comes back as null here and is skipped.
+                                if (currentItem != null && currentItem.IsSelectedByEPG)
                                 {
                                     focusItemNumber = i;
                                     // focusItem is a field, so a row found here stays in place
