@@ -50,7 +50,7 @@ namespace Obrinix.Presentation.GuidePlugin
             set
             {
                 _width = value;
-                OnPropertyChanged("Width");
+                OnPropertyChanged("UIWidth");
             }
         }
 
