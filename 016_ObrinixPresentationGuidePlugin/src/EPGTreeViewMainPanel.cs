@@ -13,8 +13,8 @@ namespace Obrinix.Presentation.GuidePlugin
         }
         /// <summary>
         /// Each child is measured against the full available size, not what remains. Widths are
-        /// summed. Because the loop runs backwards, the height ends up as Children[0]'s. For
-        /// example, heights 20 and 30 give 20. With no children the result is 0 by 0.
+        /// summed. The height is that of the tallest child. For
+        /// example, heights 20 and 30 give 30. With no children the result is 0 by 0.
         /// </summary>
         protected override Size MeasureOverride(Size availableSize)
         {
@@ -25,7 +25,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 UIElement child = Children[i - 1];
                 child.Measure(availableSize);
                 panelDesiredSize.Width += child.DesiredSize.Width;
-                panelDesiredSize.Height = child.DesiredSize.Height;
+                panelDesiredSize.Height = System.Math.Max(panelDesiredSize.Height, child.DesiredSize.Height);
             }
 
             return panelDesiredSize;
