@@ -173,7 +173,7 @@ namespace Obrinix.Presentation.GuidePlugin
             set
             {
                 _subUIItems = value;
-                this.OnPropertyChanged("SubEPGItemList");
+                this.OnPropertyChanged("SubUIItems");
             }
         }
 
