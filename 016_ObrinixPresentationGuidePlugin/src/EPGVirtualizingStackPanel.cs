@@ -50,6 +50,11 @@ namespace Obrinix.Presentation.GuidePlugin
         private void EPGVirtualizingStackPanel_Unloaded(object sender, RoutedEventArgs e)
         {
             EPGUICommon.BroadcastingTypeChange -= OnEPGUICommonBroadcastingTypeChanged;
+            if (_scrollData._ScrollOwner != null)
+            {
+                _scrollData._ScrollOwner.ScrollChanged -= OnScrollOwnerScrollChanged;
+                _scrollData._ScrollOwner = null;
+            }
         }
         /// <summary>
         /// 节目表类型改变事件
@@ -376,8 +381,11 @@ namespace Obrinix.Presentation.GuidePlugin
                     break;
                 }
             }
-            // If no item reaches the viewport bottom, _EndIndex stays null and the caller
-            // generates nothing.
+            // If no item reaches the viewport bottom, _EndIndex is the last item.
+            if (!newRange._EndIndex.HasValue)
+            {
+                newRange._EndIndex = _itemsHost.Items.Count - 1;
+            }
             return newRange;
         }
         /// <summary>
@@ -446,7 +454,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 _scrollData._ScrollOwner = FindVisualParent<ScrollViewer>(this);
                 if (_scrollData._ScrollOwner != null)
                 {
-                    // Subscribed only once, when the owner is first found.
+                    // Subscribed when the owner is found; the Unloaded handler removes it.
                     _scrollData._ScrollOwner.ScrollChanged += new ScrollChangedEventHandler(OnScrollOwnerScrollChanged);
                 }
             }
