@@ -184,7 +184,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                             }
                             else
                             {
-                                tmpitem.EndTime = chZeroTime;
+                                tmpitem.EndTime = chZeroTime.AddDays(1);
                             }
                             if ((tmpitem.EndTime - tmpitem.StartTime).TotalSeconds >= 60)
                             {
@@ -357,7 +357,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                 {
                     var end = resultList[i].SubUIItems.Last();
                     var insert = new EPGUIItem();
-                    insert.DateOrServiceId = GetProperDay(end.StartTime);
+                    insert.DateOrServiceId = GetProperDay(end.EndTime);
                     // The inserted day is the one its filler covers, from the previous day's end.
                     insert.StartTime = CookupZeroTime(end.EndTime);
                     insert.InitSubUIItems();
