@@ -111,6 +111,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                     if (flag == 1)
                     {
                         eventPays[CurrentEpgKey.NextKey].Add(null);
+                        eventPays[CurrentEpgKey.NextNextKey].Add(null);
                     }
                     else if (flag == 2)
                     {
@@ -170,6 +171,15 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
 
                     }
                 }
+            }
+            if (flag == 1)
+            {
+                eventPays[CurrentEpgKey.NextKey].Add(null);
+                eventPays[CurrentEpgKey.NextNextKey].Add(null);
+            }
+            else if (flag == 2)
+            {
+                eventPays[CurrentEpgKey.NextNextKey].Add(null);
             }
             return eventPays;
         }
@@ -657,6 +667,10 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
 
         public bool IsContainsInDetail(EPGItem items, string str)
         {
+            if (items.ExtendList == null)
+            {
+                return false;
+            }
             foreach (EPGItem.ExtendedEventDescriptor descriptor in items.ExtendList)
             {
                 if (descriptor.EqualityItemChar.Contains(str) || descriptor.EqualityItemDescriptionChar.Contains(str))
