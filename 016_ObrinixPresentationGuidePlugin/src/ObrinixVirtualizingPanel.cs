@@ -27,7 +27,7 @@ namespace Obrinix.Presentation.GuidePlugin
             }
 
             // The desired size is measured once and cached; only a DataContext change on the items
-            // host clears it, so item width changes alone do not remeasure.
+            // host or a change to its items clears it, so item width changes alone do not remeasure.
             if (!_panelDesireSize.HasValue)
             {
                 _children = InternalChildren;
@@ -142,6 +142,13 @@ namespace Obrinix.Presentation.GuidePlugin
 
         private void OnItemsHost_SourceUpdated(object sender, DependencyPropertyChangedEventArgs e)
         {
+            _panelDesireSize = null;
+            InvalidateMeasure();
+        }
+
+        protected override void OnItemsChanged(object sender, ItemsChangedEventArgs args)
+        {
+            base.OnItemsChanged(sender, args);
             _panelDesireSize = null;
             InvalidateMeasure();
         }
