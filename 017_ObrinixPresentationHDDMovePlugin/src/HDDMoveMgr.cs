@@ -81,6 +81,10 @@ namespace Obrinix.Presentation.HDDMovePlugin
             }
 
             PreparMoveRecordData(movelist);
+            if (_hddMoveRecordTools == null)
+            {
+                return;
+            }
 
             if (_hddmoveviewmode == null)
             {
