@@ -251,10 +251,11 @@ namespace Obrinix.Presentation.HDDMovePlugin
             if (BusinessFactoryGetter.Instance.PcMove.IsMoving == true)
             {
                 BusinessFactoryGetter.Instance.PcMove.CancelPcMoveAsync();
-                // MovingOneCompleted is not unsubscribed here, and Completed is unsubscribed
+                // All handlers are unsubscribed here, and Completed is unsubscribed
                 // before it fires, so after a cancel this class raises no Completed event.
                 BusinessFactoryGetter.Instance.PcMove.Updated -= updateHandler;
                 BusinessFactoryGetter.Instance.PcMove.Completed -= completedHandler;
+                BusinessFactoryGetter.Instance.PcMove.MovingOneCompleted -= movingOneCompletedHandler;
                 if (hddMoveList != null)
                 {
                     // This is the list the caller passed to PcMove, so clearing it also empties
