@@ -147,9 +147,8 @@ namespace Obrinix.Presentation.HDDMovePlugin
                 IsParentRatingInfoGetComplete = true;
 
                 // Closing the waiting dialog raises DataPreparComplete from its Closed handler.
-                // After the first response the dialog is cleared there, so later responses no
-                // longer raise the event.
-                if (waitingForParentalRatingDlg != null)
+                // The dialog is closed only after the last device has answered.
+                if (_devicelist.Count == 0 && waitingForParentalRatingDlg != null)
                 {
                     waitingForParentalRatingDlg.IsCancelClicked = false;
                     waitingForParentalRatingDlg.CloseDialog();
@@ -193,9 +192,11 @@ namespace Obrinix.Presentation.HDDMovePlugin
             };
 
             // Cancels the pending query once, then closes the dialog through the dispatcher so the
-            // close happens after the cancel handler returns.
+            // close happens after the cancel handler returns. The devices not yet asked are
+            // dropped, so a late answer starts no further query and no new waiting dialog.
             waitingForParentalRatingDlg.CancelPressed += (s, e) =>
             {
+                _devicelist.Clear();
                 if (dop != null && _parentalRatingCancelToken != null)
                 {
                     HDDMoveTool.LOG.Info("* HDDMove * CheckTools * waitingDialog cancelDoProgressAsync " + _parentalRatingCancelToken.ToString(), this);
