@@ -143,10 +143,9 @@ namespace Obrinix.Presentation.HomePlugin
                         curIndex++;
                     }
                 }
-                // curIndex is not increased here, so the first device button gets the same number
-                // as the clear history button. If there are no device buttons, the left unplayed
-                // arrow shares that number instead.
-                fiveWayFocusList.Add(new ObrinixFocusElement(curIndex, curIndex, this.SearchControlPartControl.ClearHistoryButton));
+                // The clear history button takes the next number after the history buttons, and
+                // the device buttons follow it.
+                fiveWayFocusList.Add(new ObrinixFocusElement(curIndex, curIndex, this.SearchControlPartControl.ClearHistoryButton)); curIndex++;
 
                 for (int i = 0; i < this.DeviceControlPartControl.DeviceNamePanel.Children.Count; i++)
                 {
