@@ -2982,6 +2982,14 @@ namespace Obrinix.Presentation.HomePlugin
                 return;
             }
 
+            // With no matching schedule, ScheduleCommon.Delete shows that the programme is not
+            // found and deletes nothing, as DeleteRecordingScheduleByDetail does on no match.
+            if (recordingSchedule == null)
+            {
+                ScheduleCommon.Delete(null);
+                return;
+            }
+
             // 処理に移りますか？
             MessageDialog Delete = new MessageDialog();
             Delete.Owner = Application.Current.MainWindow;
