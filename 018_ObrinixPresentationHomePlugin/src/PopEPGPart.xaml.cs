@@ -758,8 +758,8 @@ namespace Obrinix.Presentation.HomePlugin
                 return;
             }
 
-            NetEPGItem = item.Content as NetEPGItem;
-            if (null == NetEPGItem)
+            NetEPGItem clickedItem = item.Content as NetEPGItem;
+            if (null == clickedItem)
             {
                 return;
             }
@@ -787,6 +787,7 @@ namespace Obrinix.Presentation.HomePlugin
                 // it.
                 _selectedIndex = this.homeAttationEPGContent.SelectedIndex;
             }
+            NetEPGItem = clickedItem;
             IsCurrentEPGEnabled();
 
             CurrentBroadcastingType = NetEPGItem.Item.BroadcastingType;
