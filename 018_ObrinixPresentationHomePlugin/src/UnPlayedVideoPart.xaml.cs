@@ -497,7 +497,7 @@ namespace Obrinix.Presentation.HomePlugin
                 if (_videoGroupIndex == 1)
                 {
                     _videoGroupIndex = _videoGroup;
-                    MoveAnimation(_scrollViewer.HorizontalOffset, _videoGroup*2*PlayWidth, 1000);
+                    MoveAnimation(_scrollViewer.HorizontalOffset, (_videoGroup - 1)*2*PlayWidth, 1000);
                 }
                 else
                 {
