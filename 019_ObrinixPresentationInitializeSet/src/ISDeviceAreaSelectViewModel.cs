@@ -844,18 +844,22 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         {
             // Unregist  Asy Device Initial Setting  Command
             UnReg_AsyDeviceInitialSetting_Event();
+            UnReg_DeviceAreaSelectPanel_Event();
         }
 
         private void IsDeviceAreaSelect_SelectCmdBinding_Executed(object _control, ExecutedRoutedEventArgs e)
         {
-            // A selection is required; a null DeviceAreaSelect throws here. This path saves the
+            // Without a selection the save is skipped and NextCmdExecuted handles it. This path saves the
             // area synchronously before moving on. The double-click path calls NextCmdExecuted
             // directly without this save.
-            AreaId areaId = (AreaId)this._deviceAreaSelect.AreaIdentifierCode;
+            if (null != this._deviceAreaSelect)
+            {
+                AreaId areaId = (AreaId)this._deviceAreaSelect.AreaIdentifierCode;
 
                 AppDeviceAreaInfo areaInfo = new AppDeviceAreaInfo { DeviceAreaID = areaId };
 
                 AppSettingMgr.GetInstance().SaveAppSettingValueSyn(typeof(AppDeviceAreaInfo), areaInfo);
+            }
 
                 NextCmdExecuted();
         }
