@@ -49,6 +49,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             _focusManager.CreateRule(elements);
             // The manager is only subscribed here, so arrow-key focus moves do nothing until the
             // panel has loaded and UserControl_KeyDown finds no handler before then.
+            KeyDownEvent -= _focusManager.KeyDownHandler;
             KeyDownEvent += _focusManager.KeyDownHandler;
             // ***************************************************************************
         }
