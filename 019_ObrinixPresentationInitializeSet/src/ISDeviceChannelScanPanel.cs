@@ -73,8 +73,9 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             }
             // Rules have to be built before the handler is attached, so a key press never reaches
             // the manager while it has no rules. Loaded can fire again if the control is reloaded,
-            // and each time adds one more subscription.
+            // so any earlier subscription is removed first to keep a single one.
             this._focusManager.CreateRule(tmpList, null);
+            this.KeyDownEvent -= this._focusManager.KeyDownHandler;
             this.KeyDownEvent += this._focusManager.KeyDownHandler;
         }
 
