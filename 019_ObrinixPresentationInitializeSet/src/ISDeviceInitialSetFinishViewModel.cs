@@ -251,8 +251,8 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                 }
                 // Setting the type raises change notifications for the note title, notes,
                 // visibility and height. The name raises none of its own.
-                obrinixDeviceType = obrinixDevType;
                 obrinixDeviceName = deviceName;
+                obrinixDeviceType = obrinixDevType;
             }
         }
 
@@ -289,6 +289,8 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             {
                 _obrinixDeviceType = value;
                 OnPropertyChanged("VisibilityOfEachDeviceType");
+                OnPropertyChanged("VisiblityOfNvrDevice");
+                OnPropertyChanged("VisiblityOfOtherDevice");
                 OnPropertyChanged("NoteTitleOfBorder");
                 OnPropertyChanged("Note1OfBorder");
                 OnPropertyChanged("Note2OfBorder");
