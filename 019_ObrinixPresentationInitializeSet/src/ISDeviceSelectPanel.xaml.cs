@@ -169,13 +169,14 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         }
 
         /// <summary>
-        /// An invalid name sets Cancel, which keeps the cell in edit mode. A valid name goes to
+        /// A cancelled edit (Escape) sends nothing and is not validated. On a commit, an invalid
+        /// name sets Cancel, which keeps the cell in edit mode. A valid name goes to
         /// UpdateName, and its callback stores the name in Properties.Name on success. On failure
         /// it copies Properties.Name back to DeviceName, so the grid shows the last accepted name.
         /// </summary>
         private void DeviceList_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            if (!e.Cancel)
+            if (!e.Cancel && e.EditAction == DataGridEditAction.Commit)
             {
                 ISDeviceSelectViewModel ctx = this.DataContext as ISDeviceSelectViewModel;
                 if (null != ctx)
