@@ -196,6 +196,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                     }
                 }
 
+                if (DeviceSelectedItem != null && DeviceSelectedItem.Properties != null)
                 switch (DeviceSelectedItem.Properties.DeviceType)
                 {
                     case DeviceType.E_DEVICETYPE_DMPD3:
