@@ -158,7 +158,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             }
             // The telemetry event records the panel being left, so _activeID must be updated only
             // after it is sent.
-            if (_transferEvent != null && mode.Control != null)
+            if (_transferEvent != null && mode != null && mode.Control != null)
             {
                 this.Telemetry.TrackEvent("EasySettingNext", Obrinix.Common.Telemetry.TriggerType.Click, "CurrentPanel", this._activeID.ToString(), "NextPanel", tempCurrentPanel.ToString());
                 _activeID = tempCurrentPanel;
