@@ -212,8 +212,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         private void Setup()
         {
             // The channel service is captured together with the config service. GetChannelList
-            // relies on this, so it needs DeviceConfig to have been touched first or
-            // _deviceChannelService is null.
+            // relies on this, so it reads DeviceConfig first to run this setup.
             if (_deviceConfig == null)
             {
                 var ds = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.CurrentDevice;
@@ -380,8 +379,11 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
 
                     // The MAC is passed both in the request and as the user state of the async
                     // call.
-                    DeviceConfig.ProcessAsync(new Obrinix.Common.Setting.WebApi.DMPRegisterRequest(MAC),
-                                              MAC);
+                    if (DeviceConfig != null)
+                    {
+                        DeviceConfig.ProcessAsync(new Obrinix.Common.Setting.WebApi.DMPRegisterRequest(MAC),
+                                                  MAC);
+                    }
                 }
                 else
                 {
@@ -486,7 +488,10 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         {
             LOG.Info("DeviceDmpAutoRegisterStatus get begin", this);
 
-            DeviceConfig.ProcessAsync(new Obrinix.Common.Setting.WebApi.DMPAutoRegisterInfoGetRequest(), null);
+            if (DeviceConfig != null)
+            {
+                DeviceConfig.ProcessAsync(new Obrinix.Common.Setting.WebApi.DMPAutoRegisterInfoGetRequest(), null);
+            }
         }
 
         /// <summary>
@@ -727,6 +732,10 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
         public void GetChannelList(BroadcastingType type)
         {
             LOG.Info("GetChannelList Begin " + type.ToString(), this);
+            if (DeviceConfig == null || _deviceChannelService == null)
+            {
+                return;
+            }
             EventHandler<AsyncEventWithNoDataArgs> channelgetCompleteHandler = null;
             // This is a one-shot handler that detaches on the first completion. The error path
             // uses the TD channel-list error code for every broadcasting type, and the type
