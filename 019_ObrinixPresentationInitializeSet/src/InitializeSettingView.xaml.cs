@@ -21,6 +21,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
     {
         public InitializeSettingView()
         {
+            InitializeComponent();
         }
 
     }
