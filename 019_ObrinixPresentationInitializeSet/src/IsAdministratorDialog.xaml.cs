@@ -137,8 +137,9 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
 
         private void CancelButton_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            // Leaves _clickbtn unchanged, which keeps whatever it held before; on a first use that
-            // is Cancel.
+            // Set here because a command's sender is the window, not a button, so the button
+            // checks in CloseButton_Click match nothing.
+            _clickbtn = SettingMsgBoxBtn.Cancel;
             CloseButton_Click(sender, e);
         }
 
