@@ -304,6 +304,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                     Owner = OBRINIXUtil.DefaultOrner;
 
                     this.ChannelItem = channelItem;
+                    this.epgItem = epgItem;
 
                     if (rs == null)
                     {
@@ -499,7 +500,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                 this.reqDuration = rs.duration;
                 // When the stored title is the fixed age-restriction text, the real title is read
                 // from the main device's EPG database.
-                this.reqTitle = (rs.title == "視聴年齢制限番組") ? this.getOriginalEpgTitle(epgItem) : rs.title;
+                this.reqTitle = (rs.title == "視聴年齢制限番組") ? this.getOriginalEpgTitle(rs) : rs.title;
                 this.reqParentalRate = rs.parentalRate;
             }
             else if( epgItem != null)
@@ -917,6 +918,8 @@ namespace Obrinix.Presentation.ScheduleDialog
                             return;
                         }
                     }
+                    // The chosen device's quality replaces that of the last device checked above.
+                    this.currentQuality = ReservedSettingMrg.GetInstance().GetAppSettingsRecodeQualityMode(ds2.Properties.Id);
                     this.CreateReservedInfoCreateRequest(item.Key.StorageId, tokenForStb);
                     this.CreateSchedule(this.reservedInfoCreateRequestList, item.Value);
 
