@@ -116,7 +116,9 @@ namespace Obrinix.Presentation.ScheduleDialog
             if (sender is TextBlock)
             {
                 string displayStr = (sender as TextBlock).Text.Trim();
-                Uri gotolink = new Uri(displayStr.Substring(1, displayStr.Length - 2));
+                Uri gotolink;
+                if (!Uri.TryCreate(displayStr.Substring(1, displayStr.Length - 2), UriKind.Absolute, out gotolink))
+                    return;
                 System.Diagnostics.Process.Start(gotolink.AbsoluteUri);
             }
         }
