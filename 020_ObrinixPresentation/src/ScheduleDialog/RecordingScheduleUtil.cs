@@ -98,15 +98,15 @@ namespace Obrinix.Presentation.ScheduleDialog
                     {
                         using (var Log2 = new MethodInOut("[RecordingScheduleUtil] Delete() - scheduleEditor.RecordScheduleDeleted"))
                         {
-                            // The event args are checked for null, but e.Data is read without a
-                            // check, so a null Data throws.
+                            // The event args are checked for null, and a reply without data is
+                            // reported as a failure.
                             if (e != null)
                             {
                                 if (e.Data.Value != null)
                                 {
                                     // Any nonzero errorcode counts as failure and shows one fixed
                                     // text, not the parser's message.
-                                    if (e.Data.Value.Data.errorcode != 0)
+                                    if (e.Data.Value.Data == null || e.Data.Value.Data.errorcode != 0)
                                     {
                                         // 失敗時 削除に失敗で報告
                                         string message = "Delete Failed!";
