@@ -306,10 +306,15 @@ namespace Obrinix.Presentation.ScheduleDialog
         /// <returns>録画モード</returns>
         public int GetAppSettingsRecodeQualityMode(string deviceId)
         {
-            // The indexer throws KeyNotFoundException when deviceId has no entry. That happens for
+            // When deviceId has no entry, STD is returned, the same as Follow. That happens for
             // a recorder type that is not listed above and has no app setting, for one marked
             // DeviceLimit, or when InitializeData has not been called.
-            return (int)appSettingsRecodeQualityMode[deviceId];
+            QualityMode quality;
+            if (!appSettingsRecodeQualityMode.TryGetValue(deviceId, out quality))
+            {
+                quality = QualityMode.STD;
+            }
+            return (int)quality;
         }
 
         /// <summary>
