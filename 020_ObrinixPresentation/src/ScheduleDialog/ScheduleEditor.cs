@@ -66,6 +66,7 @@ namespace Obrinix.Presentation.ScheduleDialog
 
                             // [予約録画指定削除]サーバ処理呼び出し.
                             var wret = ds.RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(rs.id, nForceFlag, token));
+                            bool loginCancelled = false;
                             if (wret != null && wret.Error == null && wret.Data != null)
                             {
                                 // Error code -4 opens the login dialog in Client mode and 4200
@@ -90,6 +91,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                                             // If the login is cancelled, the result becomes an
                                             // empty response with no error. The loop goes on to
                                             // the next item instead of breaking.
+                                            loginCancelled = true;
                                             wret = new AsyncEventWithDataArgs<ReservedInfoDeleteResponse>(new ReservedInfoDeleteResponse(), null);
                                         }
                                     });
@@ -103,11 +105,11 @@ namespace Obrinix.Presentation.ScheduleDialog
 
                             // Only the first error stops the loop. Items after it are neither
                             // deleted nor reported.
-                            if (wret.Error == null)
+                            if (wret == null || wret.Error == null)
                             {
-                                // Only schedules flagged as recording (recordingFlag 1) are queued
-                                // for marking their titles as stopped.
-                                if (rs.recordingFlag == 1)
+                                // Only schedules flagged as recording (recordingFlag 1) that were
+                                // deleted successfully are queued for marking their titles as stopped.
+                                if (rs.recordingFlag == 1 && wret != null && !loginCancelled && wret.Data != null && wret.Data.errorcode == 0)
                                 {
                                     if (!saveRecordScheduleMap.ContainsKey(ds))
                                         saveRecordScheduleMap.Add(ds, new List<RecordingSchedule>());
