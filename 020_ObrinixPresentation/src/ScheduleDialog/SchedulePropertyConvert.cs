@@ -141,7 +141,7 @@ namespace Obrinix.Presentation.ScheduleDialog
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             string result = null;
-            if (values == null || values.Length == 0 || values[0] == null)
+            if (values == null || values.Length == 0 || !(values[0] is DateTime) || values[1] == DependencyProperty.UnsetValue)
             {
                 return result;
             }
