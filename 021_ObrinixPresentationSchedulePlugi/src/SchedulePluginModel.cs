@@ -21,6 +21,7 @@ namespace Obrinix.Presentation.SchedulePlugin
         {
             // Works on a copy because entries are removed as they finish, leaving the caller's
             // list untouched.
+            _IsStopDelete = false;
             List<FailRecord> lst = new List<FailRecord>();
             foreach (FailRecord fr in failrcList)
             {
@@ -97,19 +98,19 @@ namespace Obrinix.Presentation.SchedulePlugin
                             }
                         }
                     }
+                    // An error clears the remaining list, so the next recursive call only
+                    // raises the completion event with a null sender.
+                    if (e.Error != null)
+                    {
+                        _IsStopDelete = true;
+                        failrcListT.Clear();
+                    }
+                    else
+                    {
+                        failrcListT.Remove(frc);
+                    }
                     if (FailRecordDeleted != null)
                     {
-                        // An error clears the remaining list, so the next recursive call only
-                        // raises the completion event with a null sender.
-                        if (e.Error != null)
-                        {
-                            _IsStopDelete = true;
-                            failrcListT.Clear();
-                        }
-                        else
-                        {
-                            failrcListT.Remove(frc);
-                        }
                         FailRecordDeleted(frc, new AsyncEventWithDataArgs<KeyValuePair<FailRecord, AsyncEventWithDataArgs<RecNgListDeleteResponse>>>(new KeyValuePair<FailRecord, AsyncEventWithDataArgs<RecNgListDeleteResponse>>(frc, e)));
                     }
                     DeleteFailRecordEx(failrcListT);
