@@ -59,7 +59,7 @@ namespace Obrinix.Presentation.SpecialPlugin
             if (deviceManager != null)
             {
                 MainDevice = deviceManager.MainDevice;
-                _log.Info(string.Format("<SpecialPluginMode.cs> [GetMainDevice] IDeviceManager.MainDevice.Properties.id=[{0}]", MainDevice.Properties.Id), this);
+                _log.Info(string.Format("<SpecialPluginMode.cs> [GetMainDevice] IDeviceManager.MainDevice.Properties.id=[{0}]", MainDevice?.Properties.Id), this);
             }
             else
             {
