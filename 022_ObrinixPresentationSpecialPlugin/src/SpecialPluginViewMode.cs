@@ -235,9 +235,9 @@ namespace Obrinix.Presentation.SpecialPlugin
                     }
 
                     _log.Info(string.Format("<SpecialPluginViewMode.cs> [SendMessage] _uiPluginMgr.ActivePluginID=[{0}] start", PLUGINID.special), this);
-                    if (outVar != null && outVar.Length > 0)
+                    if (inVar != null && inVar.Length > 0)
                     {
-                        DeviceService deviceService = outVar[0] as DeviceService;
+                        DeviceService deviceService = inVar[0] as DeviceService;
                         if (deviceService == null)
                         {
                             break;
@@ -257,12 +257,12 @@ namespace Obrinix.Presentation.SpecialPlugin
 
                     break;
                 case EVENTID.beforethreeRecording:
-                    if (this._uiPluginMgr.ActivePluginID != PLUGINID.special || outVar == null || outVar.Length <= 0)
+                    if (this._uiPluginMgr.ActivePluginID != PLUGINID.special || inVar == null || inVar.Length <= 0)
                     {
                         break;
                     }
 
-                    RecordingSchedule recordingSchedule = outVar[0] as RecordingSchedule;
+                    RecordingSchedule recordingSchedule = inVar[0] as RecordingSchedule;
                     if (recordingSchedule == null || !IsMainDevice(recordingSchedule.DeviceId))
                     {
                         break;
@@ -286,12 +286,12 @@ namespace Obrinix.Presentation.SpecialPlugin
 
                     break;
                 case EVENTID.recStart:
-                    if (outVar == null || outVar.Length <= 0)
+                    if (inVar == null || inVar.Length <= 0)
                     {
                         break;
                     }
 
-                    RecordingSchedule schedule = outVar[0] as RecordingSchedule;
+                    RecordingSchedule schedule = inVar[0] as RecordingSchedule;
 
                     if (schedule == null || !IsMainDevice(schedule.DeviceId))
                     {
@@ -302,12 +302,12 @@ namespace Obrinix.Presentation.SpecialPlugin
                     break;
 
                 case EVENTID.recInterrupt:
-                    if (outVar == null || outVar.Length <= 0)
+                    if (inVar == null || inVar.Length <= 0)
                     {
                         break;
                     }
 
-                    RecordingSchedule recordSchedule = outVar[0] as RecordingSchedule;
+                    RecordingSchedule recordSchedule = inVar[0] as RecordingSchedule;
 
                     if (recordSchedule == null || !IsMainDevice(recordSchedule.DeviceId))
                     {
@@ -321,12 +321,12 @@ namespace Obrinix.Presentation.SpecialPlugin
                     break;
 
                 case EVENTID.recEnd:
-                    if (outVar == null || outVar.Length <= 0)
+                    if (inVar == null || inVar.Length <= 0)
                     {
                         break;
                     }
 
-                    RecordingSchedule recordSchedule1 = outVar[0] as RecordingSchedule;
+                    RecordingSchedule recordSchedule1 = inVar[0] as RecordingSchedule;
 
                     if (recordSchedule1 == null || !IsMainDevice(recordSchedule1.DeviceId))
                     {
@@ -509,7 +509,7 @@ namespace Obrinix.Presentation.SpecialPlugin
             handler = ((s, e) =>
                 {
                     rss.Deleted -= handler;
-                    if (e.Data.errorcode != 0)
+                    if (e != null && e.Data != null && e.Data.errorcode != 0)
                     {
                         _log.Info(string.Format("<SpecialPluginViewMode.cs> [DeleteRecordingSchedule] error: {0}", e.Data.errorcode), this);
                     }
