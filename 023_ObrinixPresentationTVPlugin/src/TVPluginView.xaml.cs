@@ -20,6 +20,7 @@ namespace Obrinix.Presentation.TVPlugin
         public delegate VNTERRORCODE MainGridClickEventHandler(object[] outVar, EVENTID eventId = EVENTID.EVENTID_CONST);
         
         private PlayService _playSev;
+        private PlayService _initializedPlaySev;
         /// <summary>
         /// Starts true so status queries made before the first panel load report that
         /// initialization is still in progress.
@@ -122,10 +123,9 @@ namespace Obrinix.Presentation.TVPlugin
                             double xMove;
                             double yMove;
 
-                            // Horizontal movement wins. Any nonzero X change tests only X, and Y
-                            // is tested only when X is exactly unchanged. A vertical drag with a
-                            // one-unit X drift therefore never gives Up or Down.
-                            if ((_ptCurPos.X - _orignalPos.Value.X) != 0)
+                            // The axis with the larger movement is tested. X is tested when its
+                            // change is at least as large as the Y change, otherwise Y is tested.
+                            if (Math.Abs(_ptCurPos.X - _orignalPos.Value.X) >= Math.Abs(_ptCurPos.Y - _orignalPos.Value.Y))
                             {
                                 xMove = (_ptCurPos.X - _orignalPos.Value.X);
 
@@ -213,11 +213,17 @@ namespace Obrinix.Presentation.TVPlugin
 
         /// <summary>
         /// The flag is cleared and the initialized callback fires only after Initialize returns. If
-        /// Initialize throws, the flag stays true.
+        /// Initialize throws, the flag stays true. A later Loaded of the same player (the panel
+        /// shown again) does nothing, so the player is initialized and subscribed only once.
         /// </summary>
         private void PlayPanel_Loaded(object sender, RoutedEventArgs e)
         {
+            if (_initializedPlaySev == _playSev)
+            {
+                return;
+            }
             _playSev.Initialize();
+            _initializedPlaySev = _playSev;
             _playSev.PlayServiceInstance.PanelEvent.TouchGestureDetected += new EventHandler<AsyncEventWithDataArgs<GestureInfo>>(PanelEvent_TouchGestureDetected);
             logger = LoggerManager.Create(LoggerConfig.DEVICEDISCOVERY);
             IsPlayControllerInitializing = false;
