@@ -558,6 +558,7 @@ namespace Obrinix.UIPluginManager
             {
                 setupBoxStatusCheck();
                 BoxStatusChecker.Instance.StartBoxStatusCheck(boxCollection.ToList());
+                _isBoxStatusCheckerStarted = true;
                 ret = VNTERRORCODE.DEFVNTERR_OK;
             }
 
