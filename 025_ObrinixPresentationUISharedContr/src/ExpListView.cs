@@ -114,11 +114,15 @@ namespace Obrinix.Presentation.UISharedControl
 
         /// <summary>
         /// IsEditing is cleared before the event fires so subscribers already see editing as
-        /// finished; the event is invoked without checking for subscribers.
+        /// finished; the event fires only when it has subscribers.
         /// </summary>
         private void OnRenameTextBoxLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             IsEditing = false;
+            if (null == this.m_renameEvent)
+            {
+                return;
+            }
             if (null != this.SelectedItems && 0 != this.SelectedItems.Count)
             {
                 this.m_renameEvent(true);
