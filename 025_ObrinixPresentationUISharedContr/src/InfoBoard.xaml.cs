@@ -56,6 +56,7 @@ namespace Obrinix.Presentation.UISharedControl
         public void Show(string str,bool underLineShow = false, bool autoClose = true, SolidColorBrush foreground = null, double autoCloseMilliseconds = 2000.0)
         {
             this.Visibility = Visibility.Visible;
+            this.InfoGrid.BeginAnimation(UIElement.VisibilityProperty, null);
 
             ObrinixNotifyControl notifyControl = new ObrinixNotifyControl(autoClose, autoCloseMilliseconds);
             notifyControl.MouseLeftButtonDown += new MouseButtonEventHandler(OnMouseLeftButtonDown);
