@@ -258,6 +258,8 @@ namespace Obrinix.Presentation.UISharedControl
             {
                 return;
             }
+            var previousState = GetColumnHeaderSortState(column);
+            this.Owner.SelectedColumn = column;
             //选择标题列，通过触发器来刷新升降序图标
             if (column.GetValue(PropertyPathProperty).Equals(TITLE_PROPERTY_PATH))
             {
@@ -284,6 +286,10 @@ namespace Obrinix.Presentation.UISharedControl
                     column.HeaderContainerStyle = this.ColumnHeaderContainerStyle_Down;
                     column.SetValue(ColumnHeaderSortStateProperty, EnumGridViewColumnSortState.Descending);
                 }
+            }
+            if (GetColumnHeaderSortState(column) == previousState)
+            {
+                OnColumnHeaderSortStatePropertyChanged(column, new DependencyPropertyChangedEventArgs(ColumnHeaderSortStateProperty, previousState, previousState));
             }
         }
         /// <summary>
