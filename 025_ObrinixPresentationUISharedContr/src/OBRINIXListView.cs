@@ -370,11 +370,16 @@ namespace Obrinix.Presentation.UISharedControl
         }
 
         /// <summary>
-        /// Losing focus ends the rename the same way Return does; unlike the key handler, this
-        /// invokes m_renameEvent without checking for subscribers.
+        /// Losing focus ends the rename the same way Return does; like the key handler, this
+        /// invokes m_renameEvent only when it has subscribers.
         /// </summary>
         private void OnRenameTextBoxLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
+            if (null == this.m_renameEvent)
+            {
+                return;
+            }
+
             if (null != this.SelectedItems && 0 != this.SelectedItems.Count)
             {
                 this.m_renameEvent(true);
