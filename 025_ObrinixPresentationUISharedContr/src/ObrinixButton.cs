@@ -48,7 +48,7 @@ namespace Obrinix.Presentation.UISharedControl
             set
             {
                 _isChecked = value;
-                this.OnPropertyChanged("IsSelected");
+                this.OnPropertyChanged("IsChecked");
             }
         } 
 
