@@ -13,7 +13,7 @@ namespace Obrinix.Presentation.UISharedControl
         public  static readonly DependencyProperty IsExtendProperty = DependencyProperty.Register("IsExtend",
                                                   typeof(bool),
                                                   typeof(ObrinixEaseInOutExpoDoubleAnimation),
-                                                  new PropertyMetadata(null));
+                                                  new PropertyMetadata(false));
         //Animation1.From=new Nullable<double>或Animation1.From=100，无论是否设定初始值，动画进度一样，只不过从哪个位置开始而已
         public static readonly DependencyProperty FromProperty = DependencyProperty.Register("From",
                                                    typeof(Nullable<double>),
