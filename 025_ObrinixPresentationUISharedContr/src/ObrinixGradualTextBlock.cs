@@ -16,7 +16,7 @@ namespace Obrinix.Presentation.UISharedControl
         #region Fields
 
         /// <summary>
-        /// Every created instance is kept in this static list and never removed; it is used to
+        /// Every loaded instance is kept in this static list and removed when unloaded; it is used to
         /// clear focus highlighting on the other instances.
         /// </summary>
         private static List<ObrinixGradualTextBlock> _InstanceList = new List<ObrinixGradualTextBlock>();
@@ -60,6 +60,14 @@ namespace Obrinix.Presentation.UISharedControl
             this.IsTabStop = false;
             // Registration order decides which instances OnGotKeyboardFocus clears.
             _InstanceList.Add(this);
+            this.Loaded += (s, e) =>
+            {
+                if (!_InstanceList.Contains(this))
+                {
+                    _InstanceList.Add(this);
+                }
+            };
+            this.Unloaded += (s, e) => _InstanceList.Remove(this);
         }
 
         #endregion
@@ -203,8 +211,8 @@ namespace Obrinix.Presentation.UISharedControl
             get { return _naviText; }
             set
             {
-                // Characters are appended without clearing, so setting the text twice shows both
-                // strings one after another; null throws.
+                // The current characters are replaced by the new ones; null throws.
+                Items.Clear();
                 foreach (char c in value)
                 {
                     Items.Add(c);
