@@ -188,6 +188,7 @@ namespace Obrinix.Presentation.UISharedControl
             handle = (s, ee) =>
             {
                 storyBoard.Completed -= handle;
+                if (IsMouseOver) return;
                 _blurEffect.Radius = 0;
                 _dropShadowEffect.BlurRadius = 0;
                 // The tile is pushed below its siblings and the parent reset only after the shrink
