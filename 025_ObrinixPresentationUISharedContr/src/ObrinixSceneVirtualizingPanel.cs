@@ -169,7 +169,7 @@ namespace Obrinix.Presentation.UISharedControl
                         // Items are placed by their slot index in ShowThumbnailList, not their
                         // item order. Items with no matching Id and record are not arranged at
                         // all.
-                        KeyValuePair<Record, KeyValuePair<int, int>> keyValue = ShowThumbnailList.Find(t => t.Value.Key == dataitem.Id);
+                        KeyValuePair<Record, KeyValuePair<int, int>> keyValue = ShowThumbnailList.Find(t => t.Value.Key == dataitem.Id && t.Key == dataitem.SSRecord);
                         if (dataitem.Id == keyValue.Value.Key && keyValue.Key == dataitem.SSRecord)
                         {
                             var childIndex = keyValue.Value.Value;
