@@ -218,6 +218,10 @@ namespace Obrinix.Presentation.UISharedControl
             // Later toggles go through the property change callback.
             if (this.PhysicsTouchMove && null != TouchMainPanel)
             {
+                TouchMainPanel.StylusDown -= _mainPanel_StylusDown;
+                TouchMainPanel.StylusMove -= _mainPanel_StylusMove;
+                TouchMainPanel.StylusUp -= _mainPanel_StylusUp;
+                TouchMainPanel.StylusLeave -= _mainPanel_StylusLeave;
                 TouchMainPanel.StylusDown += new StylusDownEventHandler(_mainPanel_StylusDown);
                 TouchMainPanel.StylusMove += new StylusEventHandler(_mainPanel_StylusMove);
                 TouchMainPanel.StylusUp += new StylusEventHandler(_mainPanel_StylusUp);
@@ -684,6 +688,7 @@ namespace Obrinix.Presentation.UISharedControl
                     scrollViewer.TouchMainPanel.StylusLeave -= scrollViewer._mainPanel_StylusLeave;
                     return;
                 }
+                scrollViewer.CanContentScroll = false;
                 scrollViewer.TouchMainPanel.StylusDown += scrollViewer._mainPanel_StylusDown;
                 scrollViewer.TouchMainPanel.StylusMove += scrollViewer._mainPanel_StylusMove;
                 scrollViewer.TouchMainPanel.StylusUp += scrollViewer._mainPanel_StylusUp;
