@@ -324,10 +324,11 @@ namespace Obrinix.Presentation.UISharedControl
                 {
                     // Items moved = pixel distance divided by the on-screen length of one step.
                     // Example: track 300, step 16, ScrollableHeight 800 gives 6 pixels per item,
-                    // so a 20 pixel move gives 3 items. If the step length truncates to 0 pixels,
-                    // this divides by zero.
-                    _dragMoveItemsCount = Math.Abs(_currentMousePosition.Y - _dragStartMousePosition.Y) /
-                                         (Int32)(ActualHeight * _minVerticalScrollValue.Value / ScrollParent.ScrollableHeight);
+                    // so a 20 pixel move gives 3 items. The step keeps its fraction; without a
+                    // minimum value no items are counted.
+                    _dragMoveItemsCount = _minVerticalScrollValue == null ? 0 :
+                                         (Int32)Math.Floor(Math.Abs(_currentMousePosition.Y - _dragStartMousePosition.Y) /
+                                         (ActualHeight * _minVerticalScrollValue.Value / ScrollParent.ScrollableHeight));
 
                     if (_minVerticalScrollValue != null && _dragMoveItemsCount > 0)
                     {
@@ -363,8 +364,9 @@ namespace Obrinix.Presentation.UISharedControl
 
                 if (ScrollParent != null && ScrollParent.MinHorizontalScrollLength != null)
                 {
-                    _dragMoveItemsCount = Math.Abs(_currentMousePosition.X - _dragStartMousePosition.X) /
-                                         (Int32)(ActualWidth * _minHorizontalScrollValue.Value / ScrollParent.ScrollableWidth);
+                    _dragMoveItemsCount = _minHorizontalScrollValue == null ? 0 :
+                                         (Int32)Math.Floor(Math.Abs(_currentMousePosition.X - _dragStartMousePosition.X) /
+                                         (ActualWidth * _minHorizontalScrollValue.Value / ScrollParent.ScrollableWidth));
 
                     if (_minHorizontalScrollValue != null && _dragMoveItemsCount > 0)
                     {
@@ -403,10 +405,11 @@ namespace Obrinix.Presentation.UISharedControl
 
                 if (ScrollParent != null && ScrollParent.MinVerticalScrollLength != null)
                 {
-                    // Same item count as in the mouse-move path; it needs a non-zero pixel step
-                    // and a set minimum value.
-                    _dragMoveItemsCount = Math.Abs(_currentMousePosition.Y - _dragStartMousePosition.Y) /
-                                         (Int32)(ActualHeight * _minVerticalScrollValue.Value / ScrollParent.ScrollableHeight);
+                    // Same item count as in the mouse-move path, using the fractional pixel step;
+                    // without a minimum value no items are counted.
+                    _dragMoveItemsCount = _minVerticalScrollValue == null ? 0 :
+                                         (Int32)Math.Floor(Math.Abs(_currentMousePosition.Y - _dragStartMousePosition.Y) /
+                                         (ActualHeight * _minVerticalScrollValue.Value / ScrollParent.ScrollableHeight));
 
                     if (_minVerticalScrollValue != null && _dragMoveItemsCount > 0)
                     {
