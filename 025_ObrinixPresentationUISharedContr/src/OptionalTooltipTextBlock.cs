@@ -23,10 +23,38 @@ namespace Obrinix.Presentation.UISharedControl
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
-            // The text's natural width is captured once at initialization with unbounded space, so
-            // later changes to Text do not update it.
+            // The text's natural width is captured at initialization with unbounded space, and
+            // captured again whenever Text changes.
             this.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
             _DesiredSize = this.DesiredSize;
+        }
+
+        /// <summary>
+        /// Text変更時の処理を登録する
+        /// </summary>
+        static OptionalTooltipTextBlock()
+        {
+            TextProperty.OverrideMetadata(typeof(OptionalTooltipTextBlock), new FrameworkPropertyMetadata(OnTextChanged));
+        }
+
+        /// <summary>
+        /// Text変更処理
+        /// </summary>
+        /// <param name="d">OptionalTooltipTextBlock</param>
+        /// <param name="e">DependencyPropertyChangedEventArgs</param>
+        private static void OnTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            OptionalTooltipTextBlock block = (OptionalTooltipTextBlock)d;
+            if (block.IsInitialized)
+            {
+                block.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
+                block._DesiredSize = block.DesiredSize;
+                block.InvalidateMeasure();
+                if (block.IsLoaded && block.ActualWidth < block._DesiredSize.Width)
+                {
+                    block.ToolTip = block.Text;
+                }
+            }
         }
 
         /// <summary>
