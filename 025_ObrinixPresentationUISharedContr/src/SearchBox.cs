@@ -136,8 +136,8 @@ namespace Obrinix.Presentation.UISharedControl
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             // The text box mirrors the selected item and the caret moves to the end. Even with
-            // nothing added, both popup flags are still cleared. The base handler is not called,
-            // so SelectionChanged is not raised.
+            // nothing added, both popup flags are still cleared. The base handler is called last,
+            // so SelectionChanged is raised.
             if (e.AddedItems.Count > 0)
             {
                 this.ChildTextBox.Text = e.AddedItems[0].ToString();
@@ -145,6 +145,7 @@ namespace Obrinix.Presentation.UISharedControl
             }
             this.IsPopupShow = false;
             this.ChildTextBox.IsPopupShow = false;
+            base.OnSelectionChanged(e);
         }
         
     
