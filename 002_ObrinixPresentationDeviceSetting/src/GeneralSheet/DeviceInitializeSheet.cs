@@ -144,8 +144,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 
         /// <summary>
         /// The timer is created once and reused. A fresh progress handler is attached on every call
-        /// and is removed only on COMPLETE or ERROR. The error-code path returns without removing
-        /// it.
+        /// and is removed on COMPLETE, ERROR or a failed reply.
         /// </summary>
         private void StartToGetInitializeProgress()
         {
@@ -174,6 +173,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 
                 if (e.Error != null || response.errorcode != (int)ResponseErrorCode.NO_ERROR)
                 {
+                    this._settingViewModel.InitializeDeviceProcessGetUpdate -= initializeprogressgetHandler;
                     this.CloseProgressWnd();
                     // Status 0 sends InitializeDeviceError to its error-code switch.
                     InitializeDeviceError(response.errorcode, 0, e.Error);
