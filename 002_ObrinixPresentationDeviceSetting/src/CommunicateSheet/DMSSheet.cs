@@ -214,10 +214,11 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                 }
 
                 // On failure the original value is not updated and no DMP changes are sent, so the
-                // page stays modified.
+                // page stays modified, and the save is reported as failed.
                 if (e.Error != null || response.errorcode != 0)
                 {
                     DMPAutoRegisterInfoSetError(response.errorcode, e.Error);
+                    FireValueSaved(this, null, false);
                     return;
                 }
                 // The switch is committed locally only after the device accepts it.
