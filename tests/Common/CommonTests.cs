@@ -40,6 +40,16 @@ namespace Obrinix.Tests.Common
         }
 
         [Fact]
+        public void BoxStatusListGetResponse_DecodesTheExternalDriveStatus()
+        {
+            var serializer = new DataContractJsonSerializer(typeof(BoxStatusListGetResponse));
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes("{\"externalHDDStatus\":{\"generation\":4,\"status\":2}}")))
+            {
+                Assert.Equal(2, ((BoxStatusListGetResponse)serializer.ReadObject(stream)).externalHDDStatus.status);
+            }
+        }
+
+        [Fact]
         public void MethodInOut_WritesItsScopeToTheLog()
         {
             TestFolders.Use();
