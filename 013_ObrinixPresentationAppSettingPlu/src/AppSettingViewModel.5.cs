@@ -392,9 +392,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     return returnValue;
                 }
 
-                // Replaces the shared operator. GetHDDList acts on whichever device this field
-                // holds when it runs; a per-disk query keeps the operator it was sent on and
-                // drops its answer once the field holds another one.
+                // Replaces the shared operator. The list query and each per-disk query keep the
+                // operator they were sent on and drop their answer once the field holds another.
                 VMDeviceOperator = new DeviceOperator(aDeviceService);
 
                 GetHDDList();
@@ -410,16 +409,22 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
         /// <summary>
         /// Asks the recorder for its disk list. The handler detaches itself on the first callback,
-        /// so each call handles exactly one response. On an error, a non-zero errorcode or a null
+        /// so each call handles exactly one response; an answer that comes after another device
+        /// was chosen is dropped. On an error, a non-zero errorcode or a null
         /// HDD array, nothing is reported and RecordDeviceHasExternDiskBack is not raised.
         /// </summary>
         private void GetHDDList()
         {
+            var listOperator = VMDeviceOperator;
             EventHandler<AsyncEventWithDataArgs<object>> hddlistgetHandler = null;
 
             hddlistgetHandler = (d, args) =>
             {
-                VMDeviceOperator.HDDListGetUpdate -= hddlistgetHandler;
+                listOperator.HDDListGetUpdate -= hddlistgetHandler;
+                if (!ReferenceEquals(listOperator, VMDeviceOperator))
+                {
+                    return;
+                }
 
                 HDDListGetResponse response = args.Data as HDDListGetResponse;
 
@@ -449,9 +454,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 }
             };
 
-            VMDeviceOperator.HDDListGetUpdate += hddlistgetHandler;
+            listOperator.HDDListGetUpdate += hddlistgetHandler;
 
-            VMDeviceOperator.HDDListGet();
+            listOperator.HDDListGet();
         }
 
         private void BeginInvokeToGetHDDInfo(HDDListGetResponse hddlist)
