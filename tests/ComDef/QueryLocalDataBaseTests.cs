@@ -20,6 +20,10 @@ namespace Obrinix.Tests.ComDef
             UIPosts.RunAtOnce();
         }
 
+        /// <summary>
+        /// A key in a programme's title ("Travel Japan") or only in its text ("Kyoto in winter.")
+        /// finds the programme.
+        /// </summary>
         [Fact]
         public void SelectKeyWord_FindsTheProgrammeInTheRecordersGuide()
         {
@@ -31,15 +35,17 @@ namespace Obrinix.Tests.ComDef
                 UIPosts.OnUIThread(() => ds.EpgService.UpdateAsync());
                 Assert.True(updated.Wait(TimeSpan.FromSeconds(60)), "guide not fetched");
 
-                QueryLocalDataBase.SelectItem found = null;
-                var queried = new ManualResetEventSlim();
-                ds.EpgService.ExecutedQuery += (s, e) => { found = e.Data as QueryLocalDataBase.SelectItem; queried.Set(); };
+                var found = new BlockingCollection<QueryLocalDataBase.SelectItem>();
+                ds.EpgService.ExecutedQuery += (s, e) => found.Add(e.Data as QueryLocalDataBase.SelectItem);
+                foreach (var key in new[] { "Travel", "Kyoto" })
+                {
+                    // The stand-in serves its guide moved to the days around today.
+                    new QueryLocalDataBase(ds).SelectKeyWord(key, DateTime.Today.AddDays(-1), 8, BroadcastingType.すべて);
 
-                // The stand-in serves its guide moved to the days around today.
-                new QueryLocalDataBase(ds).SelectKeyWord("Travel", DateTime.Today.AddDays(-1), 8, BroadcastingType.すべて);
-
-                Assert.True(queried.Wait(TimeSpan.FromSeconds(30)), "no query result");
-                Assert.Equal(new[] { "Travel Japan" }, found.Items.Select(i => i.Title).ToArray());
+                    QueryLocalDataBase.SelectItem result;
+                    Assert.True(found.TryTake(out result, TimeSpan.FromSeconds(30)), "no query result for " + key);
+                    Assert.Equal(new[] { "Travel Japan" }, result.Items.Select(i => i.Title).ToArray());
+                }
             }
         }
 
