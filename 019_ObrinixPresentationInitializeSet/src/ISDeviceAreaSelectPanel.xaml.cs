@@ -29,6 +29,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                 // The list box and the two buttons are registered with the focus manager so arrow
                 // keys move focus among them.
                 _focusManager.CreateRule(focuselementlist, null);
+                this.KeyDownEvent -= _focusManager.KeyDownHandler;
                 this.KeyDownEvent += _focusManager.KeyDownHandler;
             };
         }
