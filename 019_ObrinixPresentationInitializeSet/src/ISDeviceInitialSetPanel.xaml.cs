@@ -53,6 +53,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             // The focus manager uses this rule for the start and cancel buttons.
             _focusManager.CreateRule(list, null);
             //创建事件处理函数
+            KeyDownEvent -= _focusManager.KeyDownHandler;
             KeyDownEvent += _focusManager.KeyDownHandler;
         }
         #endregion
