@@ -51,6 +51,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             listEle.Add(new ObrinixSettingFocusElement(1, 3, CancelBtn));//Tabフォーカス順3番目
             listEle.Add(new ObrinixSettingFocusElement(1, 4, BackBtn));//Tabフォーカス順4番目
             _focusManager.CreateRule(listEle, null);
+            KeyDownEvent -= _focusManager.KeyDownHandler;
             KeyDownEvent += _focusManager.KeyDownHandler;
         }
         private void NextButton_CanExecute(object sender, CanExecuteRoutedEventArgs e)
