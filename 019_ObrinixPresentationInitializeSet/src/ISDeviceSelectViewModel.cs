@@ -859,6 +859,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             _isModel.DeviceSettingError -= asyInitializeSettingErrorHandler;
             _isModel.DownloadKeyComplete -= _downloadkeycompleteHandler;
             _isModel.DeviceBoxNameSetSuccess -= _namesetHandler;
+            _isModel.ACKeyDownloadCompleted -= downloadackeyhandler;
             _isModel.DeviceSearchCancelEvent -= _cancelsearchHandler;
             _isModel.DeviceDmpAutoRegisterGetSuccess -= _dmpautoregisterstatus;
         }
