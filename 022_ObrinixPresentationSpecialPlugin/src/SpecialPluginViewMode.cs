@@ -1606,14 +1606,14 @@ namespace Obrinix.Presentation.SpecialPlugin
             handler = ((s, e) =>
                 {
                     scheduleEditor.RecordScheduleDeleted -= handler;
-                    // Null args or a null inner Value end the handler silently. A non-zero
-                    // errorcode shows a fixed text dialog.
+                    // Null args or a null inner Value end the handler silently. A reply without
+                    // data or with a non-zero errorcode shows a fixed text dialog.
                     if (e == null || e.Data.Value == null)
                     {
                         return;
                     }
 
-                    if (e.Data.Value.Data.errorcode != 0)
+                    if (e.Data.Value.Data == null || e.Data.Value.Data.errorcode != 0)
                     {
                         MessageDialog messageDialog = new MessageDialog();
                         messageDialog.Owner = Application.Current.MainWindow;
