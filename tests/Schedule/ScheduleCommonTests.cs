@@ -108,5 +108,23 @@ namespace Obrinix.Tests.Schedule
                 Assert.Equal(0, Convert.ToInt32(server.Reservations.First(r => (string)r["id"] == rs.id)["conflictId"]));
             }
         }
+
+        /// <summary>
+        /// The reservation dialog reads the recording quality of each recorder it offers: one with
+        /// no model default and no recording-mode setting (the stand-in, as registered) gets the
+        /// Follow quality, STD.
+        /// </summary>
+        [Fact]
+        public void ReservedSettingMrg_GivesARecorderWithoutARecordingModeTheFollowQuality()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = StandInRecorder.Register(server);
+                var settings = ReservedSettingMrg.GetInstance();
+                settings.InitializeData(new List<DeviceService> { ds });
+
+                Assert.Equal((int)QualityMode.STD, settings.GetAppSettingsRecodeQualityMode(ds.Properties.Id));
+            }
+        }
     }
 }
