@@ -251,10 +251,10 @@ namespace Obrinix.Presentation.ComDef
 
                                 if (null == e.Error)
                                 {
-                                    // Only schedules that were recording when deleted are
-                                    // collected. Their matching recorded titles are marked as
-                                    // stopped after the loop.
-                                    if (rs.recordingFlag == (int)Consts.RecordingFlag.Doing)
+                                    // Only schedules that were recording when deleted, and that
+                                    // the recorder deleted, are collected. Their matching recorded
+                                    // titles are marked as stopped after the loop.
+                                    if (rs.recordingFlag == (int)Consts.RecordingFlag.Doing && e.Data != null && e.Data.errorcode == 0)
                                     {
                                         // Schedules are grouped per device so that each device's
                                         // title list is fetched once and SetRecordingStopped is
