@@ -158,6 +158,23 @@ namespace Obrinix.Tests.DeviceManagement
             }
         }
 
+        [Fact]
+        public void EpgAgent_CancelAfterTheFetchEnded_DoesNotThrow()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var agent = FindRecorder(server).EpgAgent;
+                var completed = new ManualResetEventSlim();
+                agent.Completed += (s, e) => completed.Set();
+                UIPosts.OnUIThread(() => agent.GetAsync());
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)), "no Completed event");
+
+                // As a screen does when it closes after the guide has been fetched.
+                UIPosts.OnUIThread(() => agent.CancelGetAsync());
+                Assert.False(agent.IsGetting);
+            }
+        }
+
         [System.Runtime.Serialization.DataContract]
         public class ViewSetting
         {
