@@ -472,6 +472,7 @@ namespace Obrinix.Data.DeviceManagement {
                     }
                 } catch (Exception e) {
                     func.Error(e);
+                    error = e;
                 }
 
                 func.Result();
