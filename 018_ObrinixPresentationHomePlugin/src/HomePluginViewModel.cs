@@ -3019,11 +3019,11 @@ namespace Obrinix.Presentation.HomePlugin
             bool findCount = false;
             List<RecordingSchedule> resultList = new List<RecordingSchedule>();
             RecordingSchedule tmpRecodingSchedule = null;
-            // The schedule is matched again in the current list. When nothing matches, null is
-            // passed to ScheduleCommon.Delete.
+            // The schedule is matched again in the current list. When nothing matches, or no
+            // schedule was given, null is passed to ScheduleCommon.Delete.
             foreach (RecordingSchedule item in _homeModel.ScheduleList)
             {
-                if (item.eventId == recordingSchedule.eventId
+                if (recordingSchedule != null && item.eventId == recordingSchedule.eventId
                     && item.serviceId == recordingSchedule.serviceId
                     && item.broadcastingType == recordingSchedule.broadcastingType
                     && OBRINIXTool.CovertDateTimeToJDataTime(DateTime.Parse(item.startDateTime)) == OBRINIXTool.CovertDateTimeToJDataTime(DateTime.Parse(recordingSchedule.startDateTime)))
