@@ -163,10 +163,12 @@ namespace Obrinix.Presentation.ComDef
             else
             {
                 //only hdd
-                if (yDevice.Properties.DeviceType == DeviceType.NT99510_DEVELOP_BOARD)
+                if (yDevice.Properties.DeviceType == DeviceType.NT99510_DEVELOP_BOARD ||
+                    !yDevice.Properties.IsNetworkDms)
                 {
-                    // When x is not a network DMS, it ties with an NT99510_DEVELOP_BOARD y, and
-                    // air date decides. Against anything else, x sorts after it.
+                    // When x is not a network DMS, it ties with an NT99510_DEVELOP_BOARD y or
+                    // another y that is not a network DMS, and air date decides. Against a
+                    // network DMS, x sorts after it.
                     return CompareCommon.VideoStartDateTimeAscendingSortCompare(x, y);
                 }
                 else
@@ -326,7 +328,8 @@ namespace Obrinix.Presentation.ComDef
             else
             {
                 //only hdd
-                if (yDevice.Properties.DeviceType == DeviceType.NT99510_DEVELOP_BOARD)
+                if (yDevice.Properties.DeviceType == DeviceType.NT99510_DEVELOP_BOARD ||
+                    !yDevice.Properties.IsNetworkDms)
                 {
                     return CompareCommon.VideoStartDateTimeAscendingSortCompare(obrinixRecordx, obrinixRecordy);
                 }
