@@ -48,9 +48,9 @@ namespace Obrinix.Presentation.ComDef
                 }
             }
 
-            // Negating the special title order reverses it; equal titles fall back to start time,
-            // descending.
-            int compareValue = -1 * CSpecialFontTitleSort.SpecialCompare(obrinixRecordx.RecordItem.Record.title, obrinixRecordy.RecordItem.Record.title);
+            // The title order is not negated: the export list's Sort picks the largest first for
+            // Descending, which reverses it. Equal titles fall back to start time, likewise.
+            int compareValue = CSpecialFontTitleSort.SpecialCompare(obrinixRecordx.RecordItem.Record.title, obrinixRecordy.RecordItem.Record.title);
             if ( compareValue != 0 ) {
                 return compareValue;
             }
