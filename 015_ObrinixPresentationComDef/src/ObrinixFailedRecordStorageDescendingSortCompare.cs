@@ -53,8 +53,12 @@ namespace Obrinix.Presentation.ComDef
                 return -1;
             }
 
-            // Only the x item's device is tested. For network devices, the higher DeviceIndex
-            // comes first, and HDD sorts before other destinations.
+            // Network devices sort after other devices, the reverse of the ascending sort. For
+            // network devices, the higher DeviceIndex comes first, and HDD sorts before other
+            // destinations.
+            if ( xds.Properties.IsNetworkDms != yds.Properties.IsNetworkDms ) {
+                return xds.Properties.IsNetworkDms ? 1 : -1;
+            }
             if ( xds.Properties.IsNetworkDms ) {
                 if ( failx.DeviceIndex < faily.DeviceIndex ) {
                     return 1;
