@@ -1277,8 +1277,13 @@ namespace Obrinix.Presentation.ComDef
             {
                 return 1;
             }
-            // For a network DMS device, a lower DeviceIndex comes first, then a lower storageId,
-            // then start time. Non-DMS devices are ordered by start time only.
+            // Network DMS devices sort ahead of other devices. For a network DMS device, a lower
+            // DeviceIndex comes first, then a lower storageId, then start time. Non-DMS devices
+            // are ordered by start time only.
+            if (deviceServiceX.Properties.IsNetworkDms != deviceServicey.Properties.IsNetworkDms)
+            {
+                return deviceServiceX.Properties.IsNetworkDms ? -1 : 1;
+            }
             if (deviceServiceX.Properties.IsNetworkDms)
             {
                 if (obrinixScheduleX.DeviceIndex < obrinixScheduley.DeviceIndex)
