@@ -34,6 +34,10 @@ namespace Obrinix.Tests.Start
             using (var server = RecorderServer.Start())
             {
                 var recorder = StandInRecorder.Register(server);
+                // The other client is found first, so that its delete (a POST) follows the load
+                // within seconds: Mono's listener drops a connection idle for 15 s, and a POST sent
+                // on it at that moment is lost.
+                var otherClient = StandInRecorder.Find(server);
                 var schedules = recorder.RecordingScheduleService;
                 var loaded = new ManualResetEventSlim();
                 schedules.Completed += (s, e) => loaded.Set();
@@ -42,7 +46,7 @@ namespace Obrinix.Tests.Start
                 string id = schedules.Items.First(r => r.title == "Mystery Drama").id;
                 StartCheck(recorder);
 
-                StandInRecorder.Find(server).RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(id, 0, null));
+                otherClient.RecordingScheduleService.Delete(new ReservedInfoDeleteRequest(id, 0, null));
 
                 Assert.True(SpinWait.SpinUntil(() => schedules.Items.All(r => r.id != id), TimeSpan.FromSeconds(30)), "reservations not reloaded");
             }
