@@ -595,6 +595,9 @@ namespace Obrinix.Business.DeviceManagement
 
                         try
                         {
+                            // The title list is read and changed under its lock; the thumbnail
+                            // database is asked after it, with the ids taken under it.
+                            List<string> recordIdlist = null;
                             lock (this.titles)
                             {
                                 if (!this.iDevice.Properties.IsUpdateTitleSupport)
@@ -626,31 +629,31 @@ namespace Obrinix.Business.DeviceManagement
                                     // まとめて確認する
                                     if (this.titles != null && 0 < this.titles.Count)
                                     {
-                                        var recordIdlist = new List<string>();
+                                        recordIdlist = new List<string>();
                                         foreach (var t in this.titles)
                                         {
                                             recordIdlist.Add(t.id);
                                         }
-
-                                        VideoThumbDB.Instance.DeletedCheckAndDelete(this.iDevice.Properties.Id, recordIdlist);
                                     }
                                 }
 
                                 // Recording flags are resynced under the lock because UpdateSchedule
                                 // may change the schedules concurrently.
-                                lock (this.titles)
+                                if (this.iDevice.Properties.DeviceType != DeviceType.BDR && this.iDevice.Properties.IsScheduleSupport)
                                 {
-                                    if (this.iDevice.Properties.DeviceType != DeviceType.BDR && this.iDevice.Properties.IsScheduleSupport)
+                                    var changeds = this.updateRecordingFlag();
+                                    if (0 < changeds.Count)
                                     {
-                                        var changeds = this.updateRecordingFlag();
-                                        if (0 < changeds.Count)
-                                        {
-                                            mio.Info("[223477] changed recordingFlag! (exec OnUpdatedRaised)");
-                                            this.OnUpdatedRaised(new AsyncEventWithDataArgs<IList<Record>>(
-                                                changeds, null, false, null, null));
-                                        }
+                                        mio.Info("[223477] changed recordingFlag! (exec OnUpdatedRaised)");
+                                        this.OnUpdatedRaised(new AsyncEventWithDataArgs<IList<Record>>(
+                                            changeds, null, false, null, null));
                                     }
                                 }
+                            }
+
+                            if (recordIdlist != null)
+                            {
+                                VideoThumbDB.Instance.DeletedCheckAndDelete(this.iDevice.Properties.Id, recordIdlist);
                             }
                         }
                         catch (Exception ex)
