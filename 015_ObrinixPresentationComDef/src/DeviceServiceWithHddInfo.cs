@@ -94,17 +94,14 @@ namespace Obrinix.Presentation.ComDef
                                         "the device: " + ds.Properties.Name +
                                         ", its HDD count is :" + hddr.HDD.Length.ToString());
 
-                            // Each disk writes the entry, but once an attached disk is seen the
-                            // entry stays 1 for the rest of the array. Example: disks with ids 1
-                            // and 2 end at 1.
-                            bool attached = false;
+                            // Each disk writes the entry until an attached disk sets 1 and ends the
+                            // loop. Example: disks with ids 1 and 2 end at 1.
                             foreach (Obrinix.Common.Setting.WebApi.HDDListGetResponse.Hdd h in hddr.HDD)
                             {
                                 // Attached means id 1, registered and mounted, all three equal to
                                 // 1.
-                                if (attached || ((h.id.Equals(1)) && (h.registerFlag.Equals(1)) && (h.mountStatus.Equals(1))))
+                                if ((h.id.Equals(1)) && (h.registerFlag.Equals(1)) && (h.mountStatus.Equals(1)))
                                 {
-                                    attached = true;
                                     if (DeviceServiceInfo.ContainsKey(ds))
                                     {
                                         DeviceServiceInfo[ds] = 1;
@@ -113,6 +110,7 @@ namespace Obrinix.Presentation.ComDef
                                     {
                                         DeviceServiceInfo.Add(ds, 1);
                                     }
+                                    break;
                                 }
                                 else
                                 {
