@@ -88,6 +88,21 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
             // means current was filled and next is due, 2 means next was filled and the one after
             // is due.
             int flag = 0;
+            // A channel that ended with a slot still due gets a null in that list before the next
+            // channel starts, and so does the last channel. This keeps the three lists aligned by
+            // index.
+            Action padDueSlots = () =>
+            {
+                if (flag == 1)
+                {
+                    eventPays[CurrentEpgKey.NextKey].Add(null);
+                    eventPays[CurrentEpgKey.NextNextKey].Add(null);
+                }
+                else if (flag == 2)
+                {
+                    eventPays[CurrentEpgKey.NextNextKey].Add(null);
+                }
+            };
             DateTime currenttime = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.GetDeviceTime(ds);
             foreach (var pair in epgDictionary)
             {
@@ -106,18 +121,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                     {
                         continue;
                     }
-                    // A channel that ended with a slot still due gets a null in that list before
-                    // the next channel starts. This keeps the three lists aligned by index.
-                    if (flag == 1)
-                    {
-                        eventPays[CurrentEpgKey.NextKey].Add(null);
-                        eventPays[CurrentEpgKey.NextNextKey].Add(null);
-                    }
-                    else if (flag == 2)
-                    {
-                        eventPays[CurrentEpgKey.NextNextKey].Add(null);
-                    }
-
+                    padDueSlots();
                     flag = 0;
                     foreach (var pItemUI in uipayitem.SubUIItems)
                     {
@@ -172,15 +176,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                     }
                 }
             }
-            if (flag == 1)
-            {
-                eventPays[CurrentEpgKey.NextKey].Add(null);
-                eventPays[CurrentEpgKey.NextNextKey].Add(null);
-            }
-            else if (flag == 2)
-            {
-                eventPays[CurrentEpgKey.NextNextKey].Add(null);
-            }
+            padDueSlots();
             return eventPays;
         }
 
