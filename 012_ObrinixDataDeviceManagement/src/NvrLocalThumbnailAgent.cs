@@ -70,9 +70,8 @@ namespace Obrinix.Data.DeviceManagement
                         // it sees a Cancel issued there before this callback ran.
                         if (!tokenSource.IsCancellationRequested)
                         {
-                            FireEvent(GetThumbnailMapCompleted, error == null
-                                ? new AsyncEventWithDataArgs<ThumbnailMap>(map)
-                                : new AsyncEventWithDataArgs<ThumbnailMap>(map, error));
+                            FireEvent(GetThumbnailMapCompleted,
+                                new AsyncEventWithDataArgs<ThumbnailMap>(map, error));
                         }
                     }, DispatcherPriority.Background);
                 });
