@@ -18,11 +18,12 @@ namespace Obrinix.Presentation.UISharedControl
     {
         #region 静态变量
         /// <summary>
-        /// Every constructed instance is added here and never removed, so a window mouse-down can
-        /// close the popup of all search boxes; the list keeps those instances reachable for the
-        /// life of the process.
+        /// Every constructed instance is added here and removed when it unloads (and added again
+        /// when it loads), so a window mouse-down can close the popup of all search boxes.
         /// </summary>
         private static List<SearchTextBox> _SearchTextBoxInstanceList = new List<SearchTextBox>();
+
+        private static int _IsWindowHandlerRegistered = 0;
         #endregion
 
         #region  Dependency Property Define
@@ -205,6 +206,8 @@ namespace Obrinix.Presentation.UISharedControl
         public SearchTextBox()
         {
             _SearchTextBoxInstanceList.Add(this);
+            Loaded += (s, args) => { if (!_SearchTextBoxInstanceList.Contains(this)) _SearchTextBoxInstanceList.Add(this); };
+            Unloaded += (s, args) => _SearchTextBoxInstanceList.Remove(this);
         }
         #endregion
 
@@ -235,11 +238,25 @@ namespace Obrinix.Presentation.UISharedControl
                 _SearchTextBoxIntializeCompleteEvent();
             }
 
-            // Class handlers apply to every Window and are registered again each time an instance
-            // initializes, so one click may run several of these handlers; passing true also
+            // Class handlers apply to every Window and are registered once for the type; the
+            // handler dispatches to each search box on the calling thread; passing true also
             // receives events already marked handled.
-            EventManager.RegisterClassHandler(typeof(Window), Mouse.PreviewMouseDownEvent, new MouseButtonEventHandler(OnWindowMouseDown), true);
-            EventManager.RegisterClassHandler(typeof(Window), Mouse.MouseDownEvent, new MouseButtonEventHandler(OnWindowMouseDown), true);
+            if (0 == System.Threading.Interlocked.CompareExchange(ref _IsWindowHandlerRegistered, 1, 0))
+            {
+                EventManager.RegisterClassHandler(typeof(Window), Mouse.PreviewMouseDownEvent, new MouseButtonEventHandler(OnAnyWindowMouseDown), true);
+                EventManager.RegisterClassHandler(typeof(Window), Mouse.MouseDownEvent, new MouseButtonEventHandler(OnAnyWindowMouseDown), true);
+            }
+        }
+
+        private static void OnAnyWindowMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            foreach (SearchTextBox searchTextBox in _SearchTextBoxInstanceList.ToArray())
+            {
+                if (searchTextBox.CheckAccess())
+                {
+                    searchTextBox.OnWindowMouseDown(sender, e);
+                }
+            }
         }
 
         private void OnWindowMouseDown(object sender, MouseEventArgs e)
@@ -379,7 +396,7 @@ namespace Obrinix.Presentation.UISharedControl
 
             // At MaxLength every key except Enter beeps; the base handler has already run, so this
             // does not block input itself.
-            if (Key.Return != e.Key && Text.Length >= MaxLength)
+            if (Key.Return != e.Key && MaxLength > 0 && Text.Length >= MaxLength)
             {
                 System.Media.SystemSounds.Beep.Play();
                 return;
