@@ -401,7 +401,7 @@ namespace Obrinix.Presentation.VideoPlugin
                         // A lone record's GroupSize is the same main plus mobile sum the header
                         // uses. For example, main 1.5 and mobile 0.5 give 2.0. Unlike the header
                         // sum, this one does not skip records whose recordingFlag is 1.
-                        mGroupMap[oneOrderListElement][0].GroupSize = mGroupMap[oneOrderListElement][0].Record.containerSize.main + mGroupMap[oneOrderListElement][0].Record.containerSize.mobile;
+                        mGroupMap[oneOrderListElement][0].GroupSize = (null != mGroupMap[oneOrderListElement][0].Record.containerSize) ? mGroupMap[oneOrderListElement][0].Record.containerSize.main + mGroupMap[oneOrderListElement][0].Record.containerSize.mobile : 0.0;
                         mGroupMap[oneOrderListElement][0].GroupNewestStartDateTime = mGroupMap[oneOrderListElement][0].Record.startDateTime;
                         mGroupMap[oneOrderListElement][0].GroupNewestDuration = mGroupMap[oneOrderListElement][0].Record.duration;
                     }
@@ -479,7 +479,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     mGroupMap[oneOrderListElement][0].ItemType = VideoItemType.Normal;
                     if (null != mGroupMap[oneOrderListElement][0].Record)
                     {
-                        mGroupMap[oneOrderListElement][0].GroupSize = mGroupMap[oneOrderListElement][0].Record.containerSize.main + mGroupMap[oneOrderListElement][0].Record.containerSize.mobile;
+                        mGroupMap[oneOrderListElement][0].GroupSize = (null != mGroupMap[oneOrderListElement][0].Record.containerSize) ? mGroupMap[oneOrderListElement][0].Record.containerSize.main + mGroupMap[oneOrderListElement][0].Record.containerSize.mobile : 0.0;
                         mGroupMap[oneOrderListElement][0].GroupNewestStartDateTime = mGroupMap[oneOrderListElement][0].Record.startDateTime;
                         mGroupMap[oneOrderListElement][0].GroupNewestDuration = mGroupMap[oneOrderListElement][0].Record.duration;
                     }
