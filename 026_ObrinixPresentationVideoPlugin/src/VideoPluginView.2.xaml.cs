@@ -118,8 +118,8 @@ namespace Obrinix.Presentation.VideoPlugin
                 return;
             }
 
-            // Only groups with a selected item are rechecked. A group whose last selected item was
-            // just cleared is left out of this list.
+            // Groups with a selected item are rechecked, and so are groups whose header is shown as
+            // selected, so a group whose last selected item was just cleared is rechecked too.
             List<string> groupNameList = new List<string>();
             if (_hostView.SelectedItems.Count != 0)
             {
@@ -134,6 +134,13 @@ namespace Obrinix.Presentation.VideoPlugin
                             groupNameList.Add(groupName);
                         }
                     }
+                }
+            }
+            foreach (KeyValuePair<string, HeaderInfo> pair in _headerStateStorage)
+            {
+                if (pair.Value.IsSelected && !groupNameList.Contains(pair.Key))
+                {
+                    groupNameList.Add(pair.Key);
                 }
             }
             CheckGroupSelectedState(groupNameList);
@@ -278,7 +285,7 @@ namespace Obrinix.Presentation.VideoPlugin
                         groupItemCount += 1;
                     }
 
-                    if (_headerStateStorage.ContainsKey(collection.Name.ToString())
+                    if (1 < collection.ItemCount && _headerStateStorage.ContainsKey(collection.Name.ToString())
                         && !_headerStateStorage[collection.Name.ToString()].IsExpaned)
                     {
                         shrinkItemCount += collection.ItemCount;
@@ -359,8 +366,8 @@ namespace Obrinix.Presentation.VideoPlugin
 
         /// <summary>
         /// Source changes have to be re-sent with flat indexes, because the ListView indexes rows
-        /// in the flattened layout, not in the source list. Replace, Remove and Move are not passed
-        /// on at all.
+        /// in the flattened layout, not in the source list. Replace is not passed on, and Remove and
+        /// Move are passed on as a reset, and so is an add that has no row of its own.
         /// </summary>
         protected override void OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
         {
@@ -368,6 +375,12 @@ namespace Obrinix.Presentation.VideoPlugin
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
                     int index = ConvertFromItemToFlat(args.NewStartingIndex, false);
+                    if (0 > index)
+                    {
+                        base.OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(
+                            System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
+                        break;
+                    }
 
                     // The row before the insert point is checked for a group. When that group's
                     // item count equals the number of new items, the group is new and its header
@@ -394,6 +407,8 @@ namespace Obrinix.Presentation.VideoPlugin
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Move:
+                    base.OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(
+                        System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
                     break;
                 default:
                     base.OnCollectionChanged(args);
@@ -403,30 +418,46 @@ namespace Obrinix.Presentation.VideoPlugin
 
         /// <summary>
         /// Walks the groups and returns a running count when the loop stops. The incoming index is
-        /// reset to 0 before use, so the caller's value does not affect the result. With removed
-        /// set, the upper bound is inclusive.
+        /// a source item index in group order, and the count is the flat row it maps to. It is -1
+        /// for an item without a row of its own: its group is collapsed, or it is the second item,
+        /// which turns the group's single row into a header. With removed set, the upper bound is
+        /// inclusive.
         /// </summary>
         private int ConvertFromItemToFlat(int index, bool removed)
         {
             ReadOnlyObservableCollection<object> parent = BaseGroups;
-            index = 0;
+            int itemIndex = index;
             if (parent != null)
             {
-                int previousIndex = 1;
+                index = 0;
+                int previousIndex = 0;
                 for (int i = 0; i < parent.Count; ++i)
                 {
                     CollectionViewGroup group = parent[i] as CollectionViewGroup;
                     if (group != null)
                     {
-                        index++;
+                        bool isShrunk = _headerStateStorage.ContainsKey(group.Name.ToString()) && !_headerStateStorage[group.Name.ToString()].IsExpaned;
                         int incrementValue = previousIndex + group.ItemCount;
-                        if (index >= previousIndex && (!removed && index < incrementValue || removed && index <= incrementValue))
+                        if (itemIndex >= previousIndex && (!removed && itemIndex < incrementValue || removed && itemIndex <= incrementValue))
                         {
+                            if (isShrunk || 2 == group.ItemCount)
+                            {
+                                index = -1;
+                            }
+                            else if (1 < group.ItemCount)
+                            {
+                                index += 1 + itemIndex - previousIndex;
+                            }
+                            else
+                            {
+                                index += itemIndex - previousIndex;
+                            }
                             break;
                         }
                         else
                         {
-                            previousIndex = incrementValue + 1;
+                            index += (1 == group.ItemCount || isShrunk) ? 1 : group.ItemCount + 1;
+                            previousIndex = incrementValue;
                         }
                     }
                 }
@@ -527,10 +558,11 @@ namespace Obrinix.Presentation.VideoPlugin
                 {
                     if (_headerStateStorage[info.KeyName].IsExpaned)
                     {
+                        int insertIndex = GetIndexOf(info);
                         foreach (object item in themeGroup.Items)
                         {
                             base.OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(
-                                   System.Collections.Specialized.NotifyCollectionChangedAction.Add, item, GetIndexOf(info)));
+                                   System.Collections.Specialized.NotifyCollectionChangedAction.Add, item, insertIndex++));
                         }
                     }
                     else
