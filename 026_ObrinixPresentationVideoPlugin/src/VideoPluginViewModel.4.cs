@@ -49,6 +49,10 @@ namespace Obrinix.Presentation.VideoPlugin
                     {
                         var device = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
                         var ds = device.GetDeviceServiceFromAllDeviceByID(records[0].DeviceId);
+                        if (ds == null)
+                        {
+                            return;
+                        }
                         MessageDialog messageDialog = new MessageDialog();
                         messageDialog.Owner = Application.Current.MainWindow.OwnedWindows[0];
                         string messageText = string.Format("{0}:{1} は録画を停止できません。{1} から録画を停止してください。", records[0].title, ds.Properties.Name);
