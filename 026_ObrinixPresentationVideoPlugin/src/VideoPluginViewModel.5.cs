@@ -209,7 +209,7 @@ namespace Obrinix.Presentation.VideoPlugin
             {
                 foreach (ObrinixRecord record in this.VideoCollection)
                 {
-                    if (record.Record.DeviceId.Equals(deviceManager.MainDevice.Properties.Id))
+                    if (object.Equals(record.Record.DeviceId, deviceManager.MainDevice.Properties.Id))
                     {
                         mainDeviceCount++;
                     }
