@@ -405,10 +405,9 @@ namespace Obrinix.Presentation.VideoPlugin
 
         private void ModifyIsWatchLater(AsyncEventWithDataArgs<TitleUpdateResponse> e, Record record, Record newRecord)
         {
-            // Here the head item is removed only on success. On failure the queues are left
-            // unchanged and ModifyRecord sends the same record again. The index is the record's
-            // position in VideoCollection. If the record is not found, it equals the collection
-            // count.
+            // The head item is removed whatever the result, and ModifyRecord then sends the next
+            // record. The index is the record's position in VideoCollection. If the record is not
+            // found, it equals the collection count.
             if ((((e != null) && (e.Data != null)) && (e.Data.errorcode == 0)) && (this.VideoCollection.Count != 0))
             {
                 int index = 0;
@@ -423,9 +422,9 @@ namespace Obrinix.Presentation.VideoPlugin
                 this.VideoCollection.RefreshVideoCollectionWatchLaterImage(index, newRecord.IsWatchLater);
                 this.IsModifying = false;
                 _videoPluginView.MainVideoListViewControl.Cursor = Cursors.Arrow;
-                this._modifySourceRecords.RemoveAt(0);
-                this._modifyTargetRecords.RemoveAt(0);
             }
+            this._modifySourceRecords.RemoveAt(0);
+            this._modifyTargetRecords.RemoveAt(0);
             this.ModifyRecord(this._modifySourceRecords, this._modifyTargetRecords, ModifyField.IsWatchLater, false);
         }
 
@@ -587,7 +586,7 @@ namespace Obrinix.Presentation.VideoPlugin
 
             foreach (var vr in records)
             {
-                if (vr.Record.DeviceId.Equals(newRecord.DeviceId) && vr.Record.id.Equals(newRecord.id))
+                if (string.Equals(vr.Record.DeviceId, newRecord.DeviceId) && vr.Record.id.Equals(newRecord.id))
                 {                    
                     vr.Record.title = newRecord.title;                    
                     break;
@@ -707,7 +706,7 @@ namespace Obrinix.Presentation.VideoPlugin
         {
             foreach (var existingRecord in this.VideoCollection)
             {
-                if (existingRecord.Record.DeviceId.Equals(record.Record.DeviceId)
+                if (string.Equals(existingRecord.Record.DeviceId, record.Record.DeviceId)
                     && existingRecord.Record.id.Equals(record.Record.id)
                     )
                 {
