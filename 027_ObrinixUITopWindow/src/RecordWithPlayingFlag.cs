@@ -76,7 +76,7 @@ namespace Obrinix.UITopWindow
                 {
                     BitmapImage bi = new BitmapImage();
                     bi.BeginInit();
-                    bi.UriSource = new Uri("pack://application:,,,../Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/VideoPlugin/thumbnail_videoDefault.png");
+                    bi.UriSource = new Uri("pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/VideoPlugin/thumbnail_videoDefault.png");
                     bi.EndInit();
                     _thumbnail = bi;
                 }
