@@ -31,7 +31,7 @@ namespace Obrinix.UITopWindow
                 int index = time.IndexOf("/");
                 if ((index > 0) && (time.Length - 1 > index))
                 {
-                    time = time.Substring(0, index - 1);
+                    time = time.Substring(0, index);
                 }
             }
 
