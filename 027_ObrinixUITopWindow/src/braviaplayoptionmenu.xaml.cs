@@ -176,6 +176,7 @@ namespace Obrinix.UITopWindow
 						if (OnMenuItemClickEvent != null)
 							OnMenuItemClickEvent(selectedMenuItem.DeviceId);
 					}
+					return;
 				}
 				else
 					return;
