@@ -650,7 +650,7 @@ namespace Obrinix.Presentation.VideoPlugin
 
             foreach (var vr in records)
             {
-                if (vr.Record.DeviceId.Equals(newRecord.DeviceId) && vr.Record.id.Equals(newRecord.id))
+                if (string.Equals(vr.Record.DeviceId, newRecord.DeviceId) && vr.Record.id.Equals(newRecord.id))
                 {                   
                     vr.Record.title = newRecord.title;
                     break;
