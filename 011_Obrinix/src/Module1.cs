@@ -81,11 +81,6 @@ internal partial class Module1
 				*(int*)((nint)h + 12) = clock();
 			}
 		}
-		else
-		{
-			*(int*)((nint)h + 8) = 0;
-			*(int*)h = 0;
-		}
 		return h;
 	}
 
