@@ -623,8 +623,8 @@ internal partial class Module1 {
                     }
                     else
                     {
-                        PushBackChar(strout, (char)(((_Ch - 65536) >> 10) | 55296));
-                        PushBackChar(strout, (char)((_Ch & 1023) | 56320));
+                        PushBackChar(strout, HighSurrogate(_Ch));
+                        PushBackChar(strout, LowSurrogate(_Ch));
                     }
                 }
             }
