@@ -663,18 +663,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
 
         public bool IsContainsInDetail(EPGItem items, string str)
         {
-            if (items.ExtendList == null)
-            {
-                return false;
-            }
-            foreach (EPGItem.ExtendedEventDescriptor descriptor in items.ExtendList)
-            {
-                if (descriptor.EqualityItemChar.Contains(str) || descriptor.EqualityItemDescriptionChar.Contains(str))
-                {
-                    return true;
-                }
-            }
-            return false;
+            return IsInExtend(items, str);
         }
 
         private List<Channel> GetFilterChannel(string str, List<ChannelItem> channellist)
