@@ -214,22 +214,11 @@ namespace Obrinix.Presentation.UISharedControl
                 TouchMainPanel = VisualTreeUtilities.FindVisualChild<Panel>(scrollContentPresenter);
             }
 
-            // Stylus handlers are attached only when PhysicsTouchMove is already true at load.
-            // Later toggles go through the property change callback.
+            // Stylus handlers are attached only when PhysicsTouchMove is already true at load,
+            // through the property change callback that also handles later toggles.
             if (this.PhysicsTouchMove && null != TouchMainPanel)
             {
-                TouchMainPanel.StylusDown -= _mainPanel_StylusDown;
-                TouchMainPanel.StylusMove -= _mainPanel_StylusMove;
-                TouchMainPanel.StylusUp -= _mainPanel_StylusUp;
-                TouchMainPanel.StylusLeave -= _mainPanel_StylusLeave;
-                TouchMainPanel.StylusDown += new StylusDownEventHandler(_mainPanel_StylusDown);
-                TouchMainPanel.StylusMove += new StylusEventHandler(_mainPanel_StylusMove);
-                TouchMainPanel.StylusUp += new StylusEventHandler(_mainPanel_StylusUp);
-                TouchMainPanel.StylusLeave += new StylusEventHandler(_mainPanel_StylusLeave);
-                // Offsets must be in device-independent pixels so the pointer delta maps one to
-                // one onto the scroll offset. With CanContentScroll true they would be counted in
-                // items instead.
-                this.CanContentScroll = false;
+                OnPhysicsTouchMovePropertyChanged(this, new DependencyPropertyChangedEventArgs());
             }
         }
 
@@ -688,6 +677,9 @@ namespace Obrinix.Presentation.UISharedControl
                     scrollViewer.TouchMainPanel.StylusLeave -= scrollViewer._mainPanel_StylusLeave;
                     return;
                 }
+                // Offsets must be in device-independent pixels so the pointer delta maps one to
+                // one onto the scroll offset. With CanContentScroll true they would be counted in
+                // items instead.
                 scrollViewer.CanContentScroll = false;
                 scrollViewer.TouchMainPanel.StylusDown += scrollViewer._mainPanel_StylusDown;
                 scrollViewer.TouchMainPanel.StylusMove += scrollViewer._mainPanel_StylusMove;
