@@ -133,7 +133,7 @@ namespace Obrinix.Tests.DeviceManagement
         }
 
         [Fact]
-        public void EpgAgent_StoresTheRecordersGuide_AndFindsItByQuery()
+        public void EpgAgent_StoresTheRecordersGuide_FindsItByQuery_AndCancelsAfterTheFetchEnded()
         {
             using (var server = RecorderServer.Start())
             {
@@ -155,19 +155,6 @@ namespace Obrinix.Tests.DeviceManagement
                     }
                 }
                 Assert.Contains("Travel Japan", names);
-            }
-        }
-
-        [Fact]
-        public void EpgAgent_CancelAfterTheFetchEnded_DoesNotThrow()
-        {
-            using (var server = RecorderServer.Start())
-            {
-                var agent = FindRecorder(server).EpgAgent;
-                var completed = new ManualResetEventSlim();
-                agent.Completed += (s, e) => completed.Set();
-                UIPosts.OnUIThread(() => agent.GetAsync());
-                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)), "no Completed event");
 
                 // As a screen does when it closes after the guide has been fetched.
                 UIPosts.OnUIThread(() => agent.CancelGetAsync());
