@@ -111,7 +111,8 @@ namespace Obrinix.Data.DeviceManagement
                                 using (var mio2 = new MethodInOut("[{0}][NvrCdsChannelAgent] GetAsync() - task2", this.iPxDevice.FriendlyName))
                                 {
                                     // If cancelled after the fetch, Updated is not raised; only
-                                    // Completed is raised, carrying OperationCanceledException.
+                                    // Completed is raised, carrying the fetch's error, or else
+                                    // OperationCanceledException.
                                     if (!this.getTokenSource.IsCancellationRequested)
                                     {
                                         try
