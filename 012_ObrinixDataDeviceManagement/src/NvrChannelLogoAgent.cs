@@ -65,10 +65,6 @@ namespace Obrinix.Data.DeviceManagement
                 var request = new ChannelLogoDataGetRequest((int)type);
                 queue.ProcessAsync(request, null, e =>
                 {
-                    if (this.queue != queue)
-                    {
-                        return;
-                    }
                     var response = (ChannelLogoDataGetResponse)e.Data;
                     if (e.Error == null && response != null)
                     {
@@ -82,8 +78,9 @@ namespace Obrinix.Data.DeviceManagement
                             this.CacheAgentList[type].SaveAsync(memoryStreamList);
                             this.CacheMemorytList[type] = response.Data;
                             this.OnUpdated(new AsyncEventWithDataArgs<IList<ChannelLogo>>(list));
-                            // A callback from a cancelled queue has already returned above, so the
-                            // captured queue is the live one here.
+                            // A cancelled queue drops its callbacks (AsyncTaskQueue), and a new queue
+                            // is made only once this one is cancelled or done, so the captured queue
+                            // is the live one.
                             if (queue.IsEmpty)
                             {
                                 this.queue = null;
