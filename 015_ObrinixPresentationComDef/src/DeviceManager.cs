@@ -111,7 +111,7 @@ namespace Obrinix.Presentation.ComDef
                     if (null == sameDevice) {
                         _allDeviceCollection.Add(ds);
                         // Sort returns a new collection, whose order is copied back into the field's collection.
-                        List<DeviceService> sorted = DeviceSorter.Sort(_allDeviceCollection).ToList();
+                        ObservableCollection<DeviceService> sorted = DeviceSorter.Sort(_allDeviceCollection);
                         _allDeviceCollection.Clear();
                         foreach (DeviceService sortedDevice in sorted) {
                             _allDeviceCollection.Add(sortedDevice);
