@@ -1,6 +1,6 @@
 // Stand-in for the cloud services on the CloudServiceHost setting: a small HTTP server on
 // 127.0.0.1:64260 that answers, from state it holds, the future programme ranking of an area
-// (/ranking/future.xml?area=, read by 012 MfAssociateAgent for the popular programmes) and the
+// (/ranking/future.xml?area=, read by Obrinix.Data.DeviceManagement MfAssociateAgent for the popular programmes) and the
 // metadata service's providers of a country and channels of a provider
 // (/v2/rest/tv/country/{country}/provider.json, /v2/rest/tv/provider/{id}/channel.json).
 // The seed matches the stand-in recorder's terrestrial channels and programmes, dated from

@@ -1,11 +1,11 @@
 // Stand-in for the TV recorder device: its programme guide answers (/status/EPGVersionInfoGet,
 // /chEpg/EPGGet, /chEpg/EITPFGet), built from the held events.
 //
-// What comes from the files: the EPGGet request body (012 EpgGetRequestCreater: header 1, 8, type,
+// What comes from the files: the EPGGet request body (Obrinix.Data.DeviceManagement EpgGetRequestCreater: header 1, 8, type,
 // 0, item count u16 BE, 0, 0; then per service 24 bytes: network id, TS id, service id (u16 BE),
 // LDT flag, pad, 8 bytes of EIT[schedule basic] table flags, 8 bytes of EIT[schedule extended]
-// flags, bit 0x80 of byte 0 = table index 0), and the fields of a version item (012
-// EpgVersionInfoDataItem). The parsers of the answers (012 EpgVersionInfoParser, 011's EIT parser)
+// flags, bit 0x80 of byte 0 = table index 0), and the fields of a version item (Obrinix.Data.DeviceManagement
+// EpgVersionInfoDataItem). The parsers of the answers (Obrinix.Data.DeviceManagement EpgVersionInfoParser, Obrinix.Data.EITCore's EIT parser)
 // are not in the files, so both answer layouts are this stand-in's own:
 //  - EPGVersionInfoGet: header 8 bytes: update date (u32 BE, seconds since 1970 UTC), broadcasting
 //    type, 0, item count (u16 BE); per service 136 bytes: network id, TS id, service id (u16 BE),
@@ -13,7 +13,7 @@
 //    EIT[schedule basic] versions (index = table_id - 0x50, 0xFF = table absent), 64 bytes of
 //    EIT[schedule extended] versions (all 0xFF).
 //  - EPGGet: the broadcasting type byte, then the sections as one block behind a 4-byte big-endian
-//    length (the framing 011's EitParser reads). EITPFGet: the sections alone. Both: standard EIT sections (ISO 13818-1 / ARIB STD-B10): table 0x50+
+//    length (the framing Obrinix.Data.EITCore's EitParser reads). EITPFGet: the sections alone. Both: standard EIT sections (ISO 13818-1 / ARIB STD-B10): table 0x50+
 //    (schedule basic, 4 days a table, 3-hour segments) or 0x4E (present/following), each event with
 //    a short_event_descriptor (0x4D) and a content_descriptor (0x54), CRC-32/MPEG-2; times in JST;
 //    text in ARIB 8-unit code as LS1 (0x0E, alphanumeric set) + ASCII (other characters become '?').
@@ -88,7 +88,7 @@ namespace Obrinix.Stubs.Recorder
             return Framed(body[2], ms);
         }
 
-        /// <summary>The framing 011's EPG store reads: the broadcasting type, then one block of
+        /// <summary>The framing Obrinix.Data.EITCore's EPG store reads: the broadcasting type, then one block of
         /// sections behind its 4-byte big-endian length.</summary>
         static byte[] Framed(byte type, MemoryStream sections)
         {

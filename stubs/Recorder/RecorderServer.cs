@@ -1,5 +1,5 @@
 // Stand-in for the TV recorder device: a small HTTP server on 127.0.0.1 that answers the recorder's
-// Web API (ports 64210 and 64220, UPnP on 64230; paths as 009's WebApi request classes name them) and a UPnP
+// Web API (ports 64210 and 64220, UPnP on 64230; paths as Obrinix.Common's WebApi request classes name them) and a UPnP
 // MediaServer (device description and ContentDirectory Browse) from state it holds, seeded from
 // recorder-data.json (also the CS notices, which boardListGet and boardMessageGet answer). POSTs change the held state.
 using System;

@@ -4,7 +4,7 @@
 // (/upnp/control/ContentDirectory: Browse, GetSystemUpdateID, GetSearchCapabilities,
 // GetSortCapabilities), answering DIDL-Lite built from the held titles and channels.
 // Tree (containers found by dc:title): "0" root > "video" ビデオ > "video/all" すべて (the recordings,
-// "rec/id=<title id>", the form 010 reads a record's id from), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
+// "rec/id=<title id>", the form Obrinix.Data.Agent reads a record's id from), "video/genre" ジャンル, "live" ライブチューナ > "live/td" 地上デジタル, "live/bs"
 // ＢＳデジタル, "live/cs" １１０度ＣＳ (the channels, "ch/svid=<service id, hexadecimal>"). Items carry arib:objectType and a
 // DTCP-IP protocolInfo with DLNA.ORG_PN (a recording's res seekable, with an allowedUse naming MOVE and its copy
 // count; a channel's a live stream's); a channel's upnp:channelNr is remote key * 10000 + channel number * 10 + branch number.
@@ -33,7 +33,7 @@ namespace Obrinix.Stubs.Recorder
             return null;
         }
 
-        // The model name that 010 takes for a network recorder: its own constant, read from the program beside this stand-in.
+        // The model name that Obrinix.Data.Agent takes for a network recorder: its own constant, read from the program beside this stand-in.
         static string ModelName => (string)Type.GetType("Obrinix.Data.Agent.PxDevice, Obrinix.Data.Agent", true)
             .GetField("NvrDeviceModelName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetRawConstantValue();
 
@@ -114,7 +114,7 @@ namespace Obrinix.Stubs.Recorder
                                     "</TotalMatches><UpdateID>" + systemUpdateId + "</UpdateID>");
         }
 
-        // A recording's object id: 010 takes the digits after "id=" as the record's id, the id the Web API lists it by.
+        // A recording's object id: Obrinix.Data.Agent takes the digits after "id=" as the record's id, the id the Web API lists it by.
         const string RecPrefix = "rec/id=";
 
         static readonly string[][] Tuners =
@@ -133,7 +133,7 @@ namespace Obrinix.Stubs.Recorder
             "http-get:*:application/x-dtcp1;CONTENTFORMAT=video/mpeg:DLNA.ORG_PN=" + pn +
             (live ? ";DLNA.ORG_OP=01;DLNA.ORG_FLAGS=0d100000000000000000000000000000" : ";DLNA.ORG_OP=11;DLNA.ORG_FLAGS=01100000000000000000000000000000");
 
-        // A channel's object id: 010 takes its id and service id from the hexadecimal after "svid=".
+        // A channel's object id: Obrinix.Data.Agent takes its id and service id from the hexadecimal after "svid=".
         static string ChannelId(Obj c) => "ch/svid=" + Int(c, "serviceId").ToString("x", CultureInfo.InvariantCulture);
 
         IEnumerable<Obj> TunerChannels(string tunerId)

@@ -1,9 +1,9 @@
 // Stand-in for the update and notice web servers: a small HTTP server on 127.0.0.1:64250 that
 // answers, from state it holds, the program's update information (/app/updateinfo.dat, read by
-// 025 CheckUpdateForSell), the self-update list (/vu5/updatelist.txt and its files, 025
-// VUSelfupdateControl), the notice (/NOCTURN/information.dat, 020 CheckNotification) and the
-// recorder firmware information (/device/updateInfo.txt and its message, 008 UpdateFirmwareService;
-// the same at /peripheral/device/updateInfo.js, 002 UpdateSheet).
+// Obrinix.Presentation.UISharedControl CheckUpdateForSell), the self-update list (/vu5/updatelist.txt and its files, Obrinix.Presentation.UISharedControl
+// VUSelfupdateControl), the notice (/NOCTURN/information.dat, Obrinix.Presentation CheckNotification) and the
+// recorder firmware information (/device/updateInfo.txt and its message, Obrinix.Business.Factory UpdateFirmwareService;
+// the same at /peripheral/device/updateInfo.js, Obrinix.Presentation.DeviceSettingPlugin UpdateSheet).
 // Each document carries a Last-Modified date; a request whose If-Modified-Since is not older gets 304.
 using System;
 using System.Collections.Generic;

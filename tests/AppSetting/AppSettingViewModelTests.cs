@@ -178,7 +178,7 @@ namespace Obrinix.Tests.AppSetting
             try
             {
                 // The "on" radio button, and what the channel row's combo box records when channel
-                // 011 takes the fourth entry (the panel is WPF).
+                // Obrinix.Data.EITCore takes the fourth entry (the panel is WPF).
                 sheet.AS_EnableNicoNicoPlayer = true;
                 var row = new DisplayChannel { ChannelDisplayNumber = "011" };
                 sheet.SheetModifiedValue[AppSettingCategoryID.NicoNicoPlayerService] = new AppNicoNicoChannelSetting

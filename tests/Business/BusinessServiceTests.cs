@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Obrinix.Tests.Business
 {
-    /// <summary>The business layer as 015 brings it up, down to the stand-in recorder.</summary>
+    /// <summary>The business layer as Obrinix.Presentation.ComDef brings it up, down to the stand-in recorder.</summary>
     public class BusinessServiceTests
     {
         static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Obrinix.Tests.Business
 {
-    /// <summary>008 TitleService against the stand-in recorder: its Web API list and its ContentDirectory list.</summary>
+    /// <summary>Obrinix.Business.Factory TitleService against the stand-in recorder: its Web API list and its ContentDirectory list.</summary>
     public class TitleServiceTests
     {
         public TitleServiceTests()
@@ -55,7 +55,7 @@ namespace Obrinix.Tests.Business
         }
 
         /// <summary>
-        /// A recorder title goes through the branch of 015 ObrinixRecord.CanPlay (and CanMove, by
+        /// A recorder title goes through the branch of Obrinix.Presentation.ComDef ObrinixRecord.CanPlay (and CanMove, by
         /// the device's type) that reads resVal and the play object, and has what makes it Ready
         /// there: recording ended and an uncreated DTCP play object (the recorder's ContentDirectory
         /// gives no resVal). (ObrinixRecord is a WPF DependencyObject, which Mono can't create.)
@@ -76,7 +76,7 @@ namespace Obrinix.Tests.Business
         }
 
         /// <summary>
-        /// A finished recording can seek: 010's player controller finds its res and judges it
+        /// A finished recording can seek: Obrinix.Data.Agent's player controller finds its res and judges it
         /// seekable (the bar's slider and skip buttons, its position and the pause keep-alive need it).
         /// </summary>
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Obrinix.Tests.ComDef
 {
     /// <summary>
-    /// The requests 002 CsBoardSheet makes through 015 DeviceOperator for the CS notices (the sheet
+    /// The requests Obrinix.Presentation.DeviceSettingPlugin CsBoardSheet makes through Obrinix.Presentation.ComDef DeviceOperator for the CS notices (the sheet
     /// itself builds its view, which Mono can't load).
     /// </summary>
     public class CsBoardTests

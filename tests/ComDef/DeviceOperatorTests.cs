@@ -43,9 +43,9 @@ namespace Obrinix.Tests.ComDef
         }
 
         /// <summary>
-        /// The device settings' HDD page (002 HDDInfoSheet) asks its operator for the HDD list,
+        /// The device settings' HDD page (Obrinix.Presentation.DeviceSettingPlugin HDDInfoSheet) asks its operator for the HDD list,
         /// then each disk's information: the recorder's one disk comes back as internal
-        /// (internalFlag 0, as 009 HDDListGetResponse reads it, and as the page shows a disk
+        /// (internalFlag 0, as Obrinix.Common HDDListGetResponse reads it, and as the page shows a disk
         /// under internal), so the page has no external disk, and its information is the
         /// internal disk's.
         /// </summary>

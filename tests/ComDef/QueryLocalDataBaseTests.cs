@@ -53,7 +53,7 @@ namespace Obrinix.Tests.ComDef
         /// The guide's two loads, the EPG database at start (QueryLocalDataBaseEx) and the
         /// recorder's guide after an update (QueryLocalDataBase), group the programmes under the
         /// networks the guide and Home look up (the stand-in's network recorder fetches BS and CS
-        /// guides: 012 NvrWebEpgAgent asks for no terrestrial one).
+        /// guides: Obrinix.Data.DeviceManagement NvrWebEpgAgent asks for no terrestrial one).
         /// </summary>
         [Fact]
         public void ExcutedQueryALLData_GroupsTheProgrammesByNetwork()

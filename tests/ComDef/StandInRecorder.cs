@@ -19,8 +19,8 @@ namespace Obrinix.Tests.ComDef
     {
         /// <summary>
         /// The stand-in recorder as the business layer holds it, found as a run finds it: the
-        /// business layer's device finder asks 012's NvrDeviceFinder, which takes the device that
-        /// 010's PxDeviceFinder reads through the SDK's discovery, checks it with a signed Web API
+        /// business layer's device finder asks Obrinix.Data.DeviceManagement's NvrDeviceFinder, which takes the device that
+        /// Obrinix.Data.Agent's PxDeviceFinder reads through the SDK's discovery, checks it with a signed Web API
         /// request and wraps it as a network recorder. The program keeps one device finder
         /// service for the process; a new one gives each test a device of its own.
         /// </summary>
@@ -72,7 +72,7 @@ namespace Obrinix.Tests.ComDef
         }
 
         /// <summary>
-        /// The stand-in recorder as 012's device finder reports it.
+        /// The stand-in recorder as Obrinix.Data.DeviceManagement's device finder reports it.
         /// </summary>
         public static NvrDevice FindNvrDevice(RecorderServer server)
         {

@@ -63,7 +63,7 @@ namespace Obrinix.Tests.DataAgent
         }
 
         /// <summary>
-        /// 010's local device over a new local store holding one recording, file a.ts, described by
+        /// Obrinix.Data.Agent's local device over a new local store holding one recording, file a.ts, described by
         /// the content element's inner XML.
         /// </summary>
         static IPxDevice LocalDeviceWith(string content)
@@ -98,7 +98,7 @@ namespace Obrinix.Tests.DataAgent
 
         /// <summary>
         /// A PC recording stored as ARIB_BS is listed as BS (the SDK stand-in's one BS type, which
-        /// 010 reads as BS for the PC's own titles).
+        /// Obrinix.Data.Agent reads as BS for the PC's own titles).
         /// </summary>
         [Fact]
         public void LocalDevice_ListsABsTitleAsBs()

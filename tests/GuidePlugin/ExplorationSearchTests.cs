@@ -9,10 +9,10 @@ using Xunit;
 namespace Obrinix.Tests.GuidePlugin
 {
     /// <summary>
-    /// The guide's keyword search (016 EPGExplorationControl, GuidePluginMode.DoSearch). The view is
+    /// The guide's keyword search (Obrinix.Presentation.GuidePlugin EPGExplorationControl, GuidePluginMode.DoSearch). The view is
     /// a WPF control and DetailSearch reads WPF resources when it is made, so neither runs under
     /// Mono: the rows the view builds its filter from, and the conditions DoSearch hands DetailSearch
-    /// as DetailSearch tests them (015 OBRINIXTool), are checked.
+    /// as DetailSearch tests them (Obrinix.Presentation.ComDef OBRINIXTool), are checked.
     /// </summary>
     public class ExplorationSearchTests
     {

@@ -8,7 +8,7 @@ namespace Obrinix.Tests.GuidePlugin
 {
     /// <summary>
     /// The search conditions the guide's filter, Home's My Search and the My Search sheet file, as
-    /// 016 DetailSearch and the guide's filter read them. Those senders and readers do not run under
+    /// Obrinix.Presentation.GuidePlugin DetailSearch and the guide's filter read them. Those senders and readers do not run under
     /// Mono (the filter, MySearchPart and the sheet are WPF controls; DetailSearch reads its texts
     /// from WPF resources when it is made and hands its results on with Dispatcher.Invoke, which
     /// Mono's WindowsBase leaves unimplemented), so the values are compared as they are filed and
@@ -31,7 +31,7 @@ namespace Obrinix.Tests.GuidePlugin
         }
 
         /// <summary>
-        /// The My Search sheet's lengths (013 TabItemUC: the items' Tags 5, 1, 2, 3, 4, "10分" to
+        /// The My Search sheet's lengths (Obrinix.Presentation.AppSettingPlugin TabItemUC: the items' Tags 5, 1, 2, 3, 4, "10分" to
         /// "長時間") are DetailSearch.IsInTimeLength's ranges 0-15 to 180+ minutes, and its kinds
         /// (items 1-3 as their numbers, item 4 MultiBroadCast, item 5 FreeProgram) are the kinds
         /// DetailSearch.IsSpecies tests (new, rerun, final, the broadcast marks, free).
@@ -83,7 +83,7 @@ namespace Obrinix.Tests.GuidePlugin
         }
 
         /// <summary>
-        /// What the sheet (013 TabItemUC) files is what Home and the search read: its "all times"
+        /// What the sheet (Obrinix.Presentation.AppSettingPlugin TabItemUC) files is what Home and the search read: its "all times"
         /// (AnySection) keeps programmes at any hour and is Home's "all"; its free/paid items 0-2
         /// (Auto, Manual, Batch) are Home's "all", free only and paid only; its broadcast items 1-5
         /// are the types MySearchPart turns into networks; its picture items 1-4 (480i to 1080i) are

@@ -117,7 +117,7 @@ namespace Obrinix.Tests.InitializeSetting
         }
 
         /// <summary>
-        /// The BS/CS scan panel's Next (and 002's BS/CS scan button) scans BS/CS, starts the CS scan from its
+        /// The BS/CS scan panel's Next (and Obrinix.Presentation.DeviceSettingPlugin's BS/CS scan button) scans BS/CS, starts the CS scan from its
         /// success, then reads the lists that panel files under BS/CS and CS.
         /// </summary>
         [Fact]

@@ -20,9 +20,9 @@ using Record = Obrinix.Common.Record;
 
 namespace Obrinix.Tests.Moves
 {
-    // The move jobs of 017 (PC move) and 014 (BD/DVD move) against the stand-in recorder.
+    // The move jobs of Obrinix.Presentation.HDDMovePlugin (PC move) and Obrinix.Presentation.BDDVDMovePlugin (BD/DVD move) against the stand-in recorder.
     // HDDMoveMgr and BDDVDMoveBoot.FilterRecordsAndShowUpAsync take the video list's
-    // ObrinixRecords, whose type does not load under Mono (015's ObrinixRecord holds WPF Brush
+    // ObrinixRecords, whose type does not load under Mono (Obrinix.Presentation.ComDef's ObrinixRecord holds WPF Brush
     // fields, a PresentationCore type Mono cannot set up: TypeLoadException), so the jobs run here
     // from the plugins' classes below those entries: BDDVDMoveBoot's checks and HDDMoveMode's move
     // (HDDMoveViewMode's free space: tests/Start/FirstStartTests).

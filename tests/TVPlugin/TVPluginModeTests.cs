@@ -52,7 +52,7 @@ namespace Obrinix.Tests.TVPlugin
         /// A play request hands the player the channel with its stream. Once the recorder's channels
         /// are fetched (its Web API list, then its ContentDirectory's, which gives each its stream), a
         /// terrestrial and a BS channel asked without one play: the model hands on the recorder's
-        /// channel, in which 010's player controller finds the live res to play, one that can't seek.
+        /// channel, in which Obrinix.Data.Agent's player controller finds the live res to play, one that can't seek.
         /// </summary>
         [Fact]
         public void PlayRequest_IsTheChannelWithItsStream()
@@ -141,7 +141,7 @@ namespace Obrinix.Tests.TVPlugin
         }
 
         /// <summary>
-        /// With the NicoNico setting on and the recorder's channel 011 set to the settings sheet's
+        /// With the NicoNico setting on and the recorder's channel Obrinix.Data.EITCore set to the settings sheet's
         /// first comment channel (NHK総合, the service's "NHK 総合"), playing it turns the comments on
         /// for that comment channel and fetches the comment channels, which a first start has none of;
         /// when the player then starts the agent at once, before they have arrived, the feed of that

@@ -11,7 +11,7 @@ namespace Pixela.DMx.Contents
         Unknown,
         TD,
         BS,
-        // ARIB_BS, the one BS type: 010 reads it as BShi for the recorder's titles and as BS for the PC's own.
+        // ARIB_BS, the one BS type: Obrinix.Data.Agent reads it as BShi for the recorder's titles and as BS for the PC's own.
         BShi = BS,
         CS,
     }
