@@ -216,7 +216,7 @@ namespace jkNiCOMLib
         public void add_ChangedPlayStatus(_IJKNiCOMEvents_ChangedPlayStatusEventHandler value)
         {
             _IJKNiCOMEvents_SinkHelper helper;
-            int num;
+            int cookie;
             bool lockTaken = false;
             try
             {
@@ -229,9 +229,9 @@ namespace jkNiCOMLib
                 // Each subscription gets its own sink and its own Advise cookie. Adding the same
                 // delegate twice connects two sinks, and it runs twice per event.
                 helper = new _IJKNiCOMEvents_SinkHelper();
-                num = 0;
-                this.m_ConnectionPoint.Advise(helper, out num);
-                helper.m_dwCookie = num;
+                cookie = 0;
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
                 helper.m_ChangedPlayStatusDelegate = value;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -247,7 +247,7 @@ namespace jkNiCOMLib
         public void add_Notify(_IJKNiCOMEvents_NotifyEventHandler value)
         {
             _IJKNiCOMEvents_SinkHelper helper;
-            int num;
+            int cookie;
             bool lockTaken = false;
             try
             {
@@ -257,9 +257,9 @@ namespace jkNiCOMLib
                     this.Init();
                 }
                 helper = new _IJKNiCOMEvents_SinkHelper();
-                num = 0;
-                this.m_ConnectionPoint.Advise(helper, out num);
-                helper.m_dwCookie = num;
+                cookie = 0;
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
                 helper.m_NotifyDelegate = value;
                 this.m_aEventSinkHelpers.Add(helper);
             }
@@ -293,8 +293,8 @@ namespace jkNiCOMLib
 
         public void remove_ChangedPlayStatus(_IJKNiCOMEvents_ChangedPlayStatusEventHandler value)
         {
-            int num;
-            int num2;
+            int count;
+            int index;
             _IJKNiCOMEvents_SinkHelper helper;
             bool lockTaken = false;
             try
@@ -304,23 +304,23 @@ namespace jkNiCOMLib
                 // nothing.
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    num = this.m_aEventSinkHelpers.Count;
-                    num2 = 0;
-                    while (num2 < num)
+                    count = this.m_aEventSinkHelpers.Count;
+                    index = 0;
+                    while (index < count)
                     {
-                        helper = (_IJKNiCOMEvents_SinkHelper) this.m_aEventSinkHelpers[num2];
+                        helper = (_IJKNiCOMEvents_SinkHelper) this.m_aEventSinkHelpers[index];
                         // Uses delegate equality, not reference equality, so an equal delegate
                         // built separately still matches.
                         if ((helper.m_ChangedPlayStatusDelegate != null) && helper.m_ChangedPlayStatusDelegate.Equals(value))
                         {
                             // The loop stops at the first match, so one call removes one
                             // subscription even if the same handler was added several times.
-                            this.m_aEventSinkHelpers.RemoveAt(num2);
+                            this.m_aEventSinkHelpers.RemoveAt(index);
                             this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
-                            // num is the count before the removal, so this is true when the list
+                            // count was taken before the removal, so this is true when the list
                             // just became empty. Releasing the connection point here makes the
                             // next add call Init again.
-                            if (num <= 1)
+                            if (count <= 1)
                             {
                                 Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                 this.m_ConnectionPoint = null;
@@ -328,7 +328,7 @@ namespace jkNiCOMLib
                             }
                             break;
                         }
-                        num2++;
+                        index++;
                     }
                 }
             }
@@ -343,8 +343,8 @@ namespace jkNiCOMLib
 
         public void remove_Notify(_IJKNiCOMEvents_NotifyEventHandler value)
         {
-            int num;
-            int num2;
+            int count;
+            int index;
             _IJKNiCOMEvents_SinkHelper helper;
             bool lockTaken = false;
             try
@@ -352,16 +352,16 @@ namespace jkNiCOMLib
                 Monitor.Enter(this, ref lockTaken);
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    num = this.m_aEventSinkHelpers.Count;
-                    num2 = 0;
-                    while (num2 < num)
+                    count = this.m_aEventSinkHelpers.Count;
+                    index = 0;
+                    while (index < count)
                     {
-                        helper = (_IJKNiCOMEvents_SinkHelper) this.m_aEventSinkHelpers[num2];
+                        helper = (_IJKNiCOMEvents_SinkHelper) this.m_aEventSinkHelpers[index];
                         if ((helper.m_NotifyDelegate != null) && helper.m_NotifyDelegate.Equals(value))
                         {
-                            this.m_aEventSinkHelpers.RemoveAt(num2);
+                            this.m_aEventSinkHelpers.RemoveAt(index);
                             this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
-                            if (num <= 1)
+                            if (count <= 1)
                             {
                                 Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                 this.m_ConnectionPoint = null;
@@ -369,7 +369,7 @@ namespace jkNiCOMLib
                             }
                             break;
                         }
-                        num2++;
+                        index++;
                     }
                 }
             }
