@@ -82,19 +82,19 @@ namespace jkNiCOMLib
         [DispId(2)]
         public virtual int Stop() { this.channel = null; this.PlayStatusChanged?.Invoke(TPlayStatus.Stop); return S_OK; }
         [DispId(11)]
-        public virtual int AttachWindowByTitle([In] string __MIDL__ICommentWindow0000) { this.attachedTitle = __MIDL__ICommentWindow0000; return S_OK; }
+        public virtual int AttachWindowByTitle([In] string title) { this.attachedTitle = title; return S_OK; }
         /// <summary>
         /// OLE_HANDLE is 32 bits wide, so the window handle is passed as an int.
         /// </summary>
         [DispId(12)]
-        public virtual int AttachWindowByHandle([In, ComAliasName("stdole.OLE_HANDLE")] int __MIDL__ICommentWindow0001) { this.attachedHandle = __MIDL__ICommentWindow0001; return S_OK; }
+        public virtual int AttachWindowByHandle([In, ComAliasName("stdole.OLE_HANDLE")] int handle) { this.attachedHandle = handle; return S_OK; }
         /// <summary>
         /// Returns no status, unlike the attach methods.
         /// </summary>
         [DispId(13)]
         public virtual void DetachWindow() { this.attachedTitle = null; this.attachedHandle = 0; }
         [DispId(14)]
-        public virtual int AttachWindow([In] string __MIDL__ICommentWindow0002) { this.attachedTitle = __MIDL__ICommentWindow0002; return S_OK; }
+        public virtual int AttachWindow([In] string windowName) { this.attachedTitle = windowName; return S_OK; }
 
         public virtual int X { get; set; }
         public virtual int Y { get; set; }
@@ -122,15 +122,15 @@ namespace jkNiCOMLib
         int Stop();
         [return: MarshalAs(UnmanagedType.Error)]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(11)]
-        int AttachWindowByTitle([In, MarshalAs(UnmanagedType.BStr)] string __MIDL__ICommentWindow0000);
+        int AttachWindowByTitle([In, MarshalAs(UnmanagedType.BStr)] string title);
         [return: MarshalAs(UnmanagedType.Error)]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(12)]
-        int AttachWindowByHandle([ComAliasName("stdole.OLE_HANDLE"), In] int __MIDL__ICommentWindow0001);
+        int AttachWindowByHandle([ComAliasName("stdole.OLE_HANDLE"), In] int handle);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(13)]
         void DetachWindow();
         [return: MarshalAs(UnmanagedType.Error)]
         [DispId(14), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        int AttachWindow([MarshalAs(UnmanagedType.BStr), In] string __MIDL__ICommentWindow0002);
+        int AttachWindow([MarshalAs(UnmanagedType.BStr), In] string windowName);
     }
 
     [Guid("09EDB78E-3DDC-491D-B030-F9969D970960"), TypeLibType((short) 4288), DefaultMember("Item"), ComImport]
