@@ -209,7 +209,7 @@ namespace jkNiCOMLib
             // to.
             Guid gUID = new Guid(new byte[] { 0x76, 12, 0xf9, 230, 0x3d, 250, 0x44, 0x4f, 0xba, 0x23, 0x7d, 0x44, 0x74, 0xbb, 0x1b, 12 });
             this.m_ConnectionPointContainer.FindConnectionPoint(ref gUID, out ppCP);
-            this.m_ConnectionPoint = (IConnectionPoint) ppCP;
+            this.m_ConnectionPoint = ppCP;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
