@@ -6,10 +6,7 @@ namespace jkNiCOMLib
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    /// <summary>
-    /// TypeLibType 4288 combines the dual, nonextensible and dispatchable flags.
-    /// </summary>
-    [Guid("A2E9C7BC-8CE2-4C42-BA34-31A800E603E5"), ComImport, TypeLibType((short) 4288), DefaultMember("Item")]
+    [Guid("A2E9C7BC-8CE2-4C42-BA34-31A800E603E5"), ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), DefaultMember("Item")]
     public interface IRadioChannelCollection : IEnumerable
     {
         [return: MarshalAs(UnmanagedType.Interface)]
@@ -21,7 +18,7 @@ namespace jkNiCOMLib
         IEnumerator GetEnumerator();
     }
 
-    [ComImport, Guid("3EF10A54-CAD2-498E-ABC9-FA2F4359D899"), TypeLibType((short) 4288), DefaultMember("Item")]
+    [ComImport, Guid("3EF10A54-CAD2-498E-ABC9-FA2F4359D899"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), DefaultMember("Item")]
     public interface IChannelCollection : IEnumerable
     {
         /// <summary>
@@ -38,12 +35,12 @@ namespace jkNiCOMLib
     }
 
     /// <summary>
-    /// Creatable coclass for the general channel list, since TypeLibType 2 is the can-create flag.
+    /// Creatable coclass for the general channel list.
     /// </summary>
     /// <remarks>
     /// Stand-in: no COM here, so a plain managed list of channels.
     /// </remarks>
-    [Guid("A8E557A0-4D0F-4BEC-9359-EF4DBD97AE55"), ClassInterface((short) 0), DefaultMember("Item"), TypeLibType((short) 2)]
+    [Guid("A8E557A0-4D0F-4BEC-9359-EF4DBD97AE55"), ClassInterface(ClassInterfaceType.None), DefaultMember("Item"), TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class ChannelCollectionClass : IChannelCollection, ChannelCollection, IEnumerable
     {
         private readonly System.Collections.Generic.List<Channel> items = new System.Collections.Generic.List<Channel>();
@@ -64,7 +61,7 @@ namespace jkNiCOMLib
     /// window here, so it only holds its state (position, size, flags, attached window, channel).
     /// hWnd is 0, as there is no window.
     /// </remarks>
-    [ClassInterface((short) 0), Guid("CD6175F0-E234-4652-91E9-87AED5B78865"), TypeLibType((short) 2)]
+    [ClassInterface(ClassInterfaceType.None), Guid("CD6175F0-E234-4652-91E9-87AED5B78865"), TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class CommentWindowClass : ICommentWindow, CommentWindow
     {
         private const int S_OK = 0;
@@ -111,7 +108,7 @@ namespace jkNiCOMLib
     /// These DispIds match those on CommentWindowClass. Keep them in step so late-bound and
     /// early-bound calls reach the same method.
     /// </summary>
-    [Guid("D2BB981E-B026-4557-AE68-BB758C294819"), ComImport, TypeLibType((short) 4288)]
+    [Guid("D2BB981E-B026-4557-AE68-BB758C294819"), ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface ICommentWindow
     {
         [return: MarshalAs(UnmanagedType.Error)]
@@ -133,7 +130,7 @@ namespace jkNiCOMLib
         int AttachWindow([MarshalAs(UnmanagedType.BStr), In] string windowName);
     }
 
-    [Guid("09EDB78E-3DDC-491D-B030-F9969D970960"), TypeLibType((short) 4288), DefaultMember("Item"), ComImport]
+    [Guid("09EDB78E-3DDC-491D-B030-F9969D970960"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), DefaultMember("Item"), ComImport]
     public interface IUserChannelCollection : IEnumerable
     {
         [return: MarshalAs(UnmanagedType.Interface)]
@@ -147,7 +144,7 @@ namespace jkNiCOMLib
     /// <summary>
     /// DispIds 6 and 8 repeat on JKNiCOMClass and must stay identical there.
     /// </summary>
-    [Guid("65ED6487-E8BA-4339-A3AD-87546225C019"), TypeLibType((short) 4288), ComImport]
+    [Guid("65ED6487-E8BA-4339-A3AD-87546225C019"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), ComImport]
     public interface IJKNiCOM
     {
         [DispId(6), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]

@@ -9,7 +9,7 @@ namespace jkNiCOMLib
     using System.Threading;
 
     /// <summary>
-    /// Coclass with no generated class interface (0 is ClassInterfaceType.None). Calls go through
+    /// Coclass with no generated class interface (ClassInterfaceType.None). Calls go through
     /// IJKNiCOM, and events go through the source interface named in ComSourceInterfaces, whose
     /// name list ends with two null characters.
     /// </summary>
@@ -17,7 +17,7 @@ namespace jkNiCOMLib
     /// Stand-in: there is no COM (and no native jkNiCOM object) on this machine, so this is a plain
     /// managed class holding the state of the channel list and the comment window.
     /// </remarks>
-    [ClassInterface((short) 0), Guid("93535D52-994D-4093-B329-ECDF8E7B3828"), TypeLibType((short) 2), ComSourceInterfaces("jkNiCOMLib._IJKNiCOMEvents\0\0")]
+    [ClassInterface(ClassInterfaceType.None), Guid("93535D52-994D-4093-B329-ECDF8E7B3828"), TypeLibType(TypeLibTypeFlags.FCanCreate), ComSourceInterfaces("jkNiCOMLib._IJKNiCOMEvents\0\0")]
     public class JKNiCOMClass : IJKNiCOM, JKNiCOM, _IJKNiCOMEvents_Event
     {
         /// <summary>
@@ -57,7 +57,7 @@ namespace jkNiCOMLib
     /// DefaultMember "Item" pairs with DispId 0 so late-bound callers can index the collection
     /// directly.
     /// </summary>
-    [Guid("CB0EA15F-72D9-46C9-97A3-D8EEA82A3AA1"), DefaultMember("Item"), ComImport, ClassInterface((short) 0), TypeLibType((short) 2)]
+    [Guid("CB0EA15F-72D9-46C9-97A3-D8EEA82A3AA1"), DefaultMember("Item"), ComImport, ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class RadioChannelCollectionClass : IRadioChannelCollection, RadioChannelCollection, IEnumerable
     {
         [return: MarshalAs(UnmanagedType.Interface)]
@@ -73,10 +73,9 @@ namespace jkNiCOMLib
     }
 
     /// <summary>
-    /// Source interface the native object calls back through IDispatch; TypeLibType 0x1000 marks it
-    /// dispatchable.
+    /// Source interface the native object calls back through IDispatch.
     /// </summary>
-    [Guid("E6F90C76-FA3D-4F44-BA23-7D4474BB1B0C"), ComImport, TypeLibType(0x1000), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [Guid("E6F90C76-FA3D-4F44-BA23-7D4474BB1B0C"), ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IJKNiCOMEvents
     {
         [DispId(1), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
@@ -134,7 +133,7 @@ namespace jkNiCOMLib
     [ComVisible(false)]
     public delegate void _IJKNiCOMEvents_NotifyEventHandler([MarshalAs(UnmanagedType.Error)] int no);
 
-    [DefaultMember("Item"), Guid("F84556BA-58AD-40BC-9C03-368EBB3FAE64"), TypeLibType((short) 2), ComImport, ClassInterface((short) 0)]
+    [DefaultMember("Item"), Guid("F84556BA-58AD-40BC-9C03-368EBB3FAE64"), TypeLibType(TypeLibTypeFlags.FCanCreate), ComImport, ClassInterface(ClassInterfaceType.None)]
     public class UserChannelCollectionClass : IUserChannelCollection, UserChannelCollection, IEnumerable
     {
         [return: MarshalAs(UnmanagedType.Interface)]
