@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Raw bytes are posted as application/binary rather than form fields.
     /// </summary>
-    [Request("/config/additionalInfoSet", "64210", HttpMethod.POST, DataType.Binary, "application/binary")]
+    [Request("/config/additionalInfoSet", PortType.WebApi, HttpMethod.POST, DataType.Binary, "application/binary")]
     public class AdditionalInfoSetRequest
     {
         /// <summary>

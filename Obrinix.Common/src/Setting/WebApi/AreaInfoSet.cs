@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機に地域識別・都道府県コード・郵便番号を設定するための 要求メッセージ
 	/// </summary>
-	[Request("/config/areaInfoSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/areaInfoSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class AreaInfoSetRequest
 	{
 

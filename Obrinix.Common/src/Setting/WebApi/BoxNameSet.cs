@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機名を取得・設定するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/boxNameSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/boxNameSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class BoxNameSetRequest
 	{
 		/// <summary>

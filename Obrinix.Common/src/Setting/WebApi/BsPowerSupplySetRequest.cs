@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Form-encoded POST to the settings port; the recorder reads enable as the string off or on.
     /// </summary>
-    [Request("/config/bsPowerSupplySet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/bsPowerSupplySet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class BsPowerSupplySetRequest
     {
         public BsPowerSupplySetRequest(string enable)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Logos are asked for one broadcasting type per request.
     /// </summary>
-    [Request("/chEpg/channelLogoDataGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/chEpg/channelLogoDataGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class ChannelLogoDataGetRequest
     {
         public ChannelLogoDataGetRequest(int broadcastingType)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機にチャンネルスキャン実行を要求するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/channelScanStart", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/channelScanStart", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	[DataContract]
 	public class ChannelScanStartRequest
 	{
@@ -52,7 +52,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機にチャンネルスキャン実行を要求するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/channelScanProgressGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+	[Request("/config/channelScanProgressGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
 	public class ChannelScanProgressGetRequest
 	{
 		/// <summary>
@@ -117,7 +117,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機にチャンネルスキャン実行を要求するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/channelScanCancel", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/channelScanCancel", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class ChannelScanCancelRequest
 	{
 		/// <summary>

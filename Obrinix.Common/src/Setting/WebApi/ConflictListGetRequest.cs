@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Asks which reservations would clash with the given time slot and service.
     /// </summary>
-    [Request("/schedule/conflictListGet", "64220", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/schedule/conflictListGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.TextQuery)]
     public class ConflictListGetRequest
     {
         /// <summary>

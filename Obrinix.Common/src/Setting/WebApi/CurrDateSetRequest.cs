@@ -6,7 +6,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The date string goes in the form body as given; no formatting or UTC conversion happens
     /// here.
     /// </summary>
-    [Request("/config/currDateSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/currDateSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class CurrDateSetRequest
     {
         /// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The constructor parameter no is stored as iconNo, the field name sent to the recorder.
     /// </summary>
-    [Request("/config/DLNAMediaServerIconSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/DLNAMediaServerIconSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class DLNAMediaServerIconSetRequest
     {
         public DLNAMediaServerIconSetRequest(int no)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 無検知接続管理に使用する情報を登録するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/DMPAutoRegisterInfoSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/DMPAutoRegisterInfoSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class DMPAutoRegisterInfoSetRequest
 	{
 		/// <summary>

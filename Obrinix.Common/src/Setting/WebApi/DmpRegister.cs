@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// DMP情報の登録を要求するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/DMPRegister", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/DMPRegister", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class DMPRegisterRequest
 	{
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 登録されているDMP情報の削除を要求するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/DMPRelease", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/DMPRelease", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class DMPReleaseRequest
 	{
 		/// <summary>

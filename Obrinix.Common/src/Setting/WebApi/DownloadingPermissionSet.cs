@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 録画結果の持ち出しへの許可状態を設定するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/downloadingPermissionSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/downloadingPermissionSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class DownloadingPermissionSetRequest
 	{
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 新しいDTLA認証を許可しないように状態遷移させるためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/dtcpipClientStop", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/dtcpipClientStop", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class DtcpipClientStopRequest
 	{
 		/// <summary>

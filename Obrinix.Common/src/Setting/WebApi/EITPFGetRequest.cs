@@ -7,7 +7,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The three ids pick one service; the DataMember tags change nothing in this class, which has
     /// no DataContract.
     /// </summary>
-    [Request("/chEpg/EITPFGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/chEpg/EITPFGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class EitPfGetRequest
     {
         /// <summary>

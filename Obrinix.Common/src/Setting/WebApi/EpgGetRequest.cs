@@ -6,7 +6,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The request body is a caller-built binary stream; there is no constructor, so Data must be
     /// set before sending.
     /// </summary>
-    [Request("/chEpg/EPGGet", "64210", HttpMethod.POST, DataType.Binary, "application/binary")]
+    [Request("/chEpg/EPGGet", PortType.WebApi, HttpMethod.POST, DataType.Binary, "application/binary")]
     public class EpgGetRequest
     {
         public MemoryStream Data { get; set; }

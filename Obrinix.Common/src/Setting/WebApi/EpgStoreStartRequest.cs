@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// withClear 1 clears the held guide area first, 0 keeps it.
     /// </summary>
-    [Request("/chEpg/EPGStoreStart", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/chEpg/EPGStoreStart", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class EpgStoreStartRequest
     {
         public EpgStoreStartRequest(int broadcastingType, int withClear)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The body always carries EPGStoreStop=0.
     /// </summary>
-    [Request("/chEpg/EPGStoreStop", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/chEpg/EPGStoreStop", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class EpgStoreStopRequest
     {
         public EpgStoreStopRequest()

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// イベントリレーの連動機能の有無を適用するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/eventRelayInfoSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/eventRelayInfoSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class EventRelayInfoSetRequest
 	{
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The body always carries finishSetup=0; the endpoint gets no other value from this class.
     /// </summary>
-    [Request("/config/finishSetup", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/finishSetup", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class FinishSetupRequest
     {
         public FinishSetupRequest()

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The mode number is forwarded without range checks.
     /// </summary>
-    [Request("/config/HDDPowerSavingModeSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/HDDPowerSavingModeSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class HDDPowerSavingModeSetRequest
     {
         public HDDPowerSavingModeSetRequest(int mode)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// HDDを登録するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/HDDRegister", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/HDDRegister", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class HDDRegisterRequest
 	{
 		/// <summary>
@@ -58,7 +58,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// レコーディングメタデータを取得要求メッセージ
 	/// </summary>
-	[Request("/config/HDDRegisterProgressGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+	[Request("/config/HDDRegisterProgressGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
 	public class HDDRegisterProgressGetRequest
 	{
 		/// <summary>
@@ -107,7 +107,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// HDDの登録を解除するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/HDDRelease", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/HDDRelease", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class HDDReleaseRequest
 	{
 		/// <summary>

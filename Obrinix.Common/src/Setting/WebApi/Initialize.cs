@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 機器の初期化要求を行うためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/initialize", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/initialize", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class InitializeRequest
 	{
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 機器の初期化進捗を取得するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/initializeProgressGet", "64210", HttpMethod.GET, DataType.None)]
+	[Request("/config/initializeProgressGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
 	public class InitializeProgressGetRequest
 	{
 	}

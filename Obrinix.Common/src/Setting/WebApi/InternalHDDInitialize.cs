@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 内蔵HDDの初期化開始要求を行うためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/internalHDDInitialize", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/internalHDDInitialize", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class InternalHDDInitializeRequest
 	{
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 内蔵HDDの初期化進捗を取得するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/internalHDDInitializeProgressGet", "64210", HttpMethod.GET, DataType.None)]
+	[Request("/config/internalHDDInitializeProgressGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
 	public class InternalHDDInitializeProgressGetRequest
 	{
 	}

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// GET with the four lamp states in the query string, all set in one call.
     /// </summary>
-    [Request("/config/LEDControl", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/config/LEDControl", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class LEDControlRequest
     {
         /// <summary>

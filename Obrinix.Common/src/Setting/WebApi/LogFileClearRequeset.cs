@@ -6,7 +6,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// No constructor; logName must be set, or no file is named for clearing.
     /// </summary>
-    [Request("/log/logFileClear", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/log/logFileClear", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class LogFileClearRequeset
     {
         /// <summary>

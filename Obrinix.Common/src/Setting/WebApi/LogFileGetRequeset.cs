@@ -7,7 +7,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// No constructor, so logName must be set before sending; it is a string here, while the list
     /// entries hold ints.
     /// </summary>
-    [Request("/log/logFileGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/log/logFileGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class LogFileGetRequeset
     {
         /// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// No parameters; the GET asks for the whole log list.
     /// </summary>
-    [Request("/log/logListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/log/logListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class LogListGetRequeset
     {
     }

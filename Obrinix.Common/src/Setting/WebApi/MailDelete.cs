@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 指定したメールを削除するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/mailDelete", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/mailDelete", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class MailDeleteRequest
 	{
 		/// <summary>

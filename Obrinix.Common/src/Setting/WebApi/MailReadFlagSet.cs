@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 指定したメールを読んだ状態にするように設定するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/mailReadFlagSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/mailReadFlagSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class MailReadFlagSetRequest
 	{
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Takes an int, unlike the string on and off used by the BS power request.
     /// </summary>
-    [Request("/config/NASEnableSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/NASEnableSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class NASEnableSetRequest
     {
         public NASEnableSetRequest(int enable)

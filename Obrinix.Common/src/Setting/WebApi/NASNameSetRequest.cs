@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The storage name is passed through as given, with no validation in this class.
     /// </summary>
-    [Request("/config/NASNameSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/NASNameSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class NASNameSetRequest
     {
         public NASNameSetRequest(string nasName)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Both id and sharedName go in one form body, so a share is renamed by its id.
     /// </summary>
-    [Request("/config/NASSharedNameSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/NASSharedNameSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class NASSharedNameSetRequest
     {
         public NASSharedNameSetRequest(int id, string sharedName)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The workgroup text is sent unchanged; no length or character check happens here.
     /// </summary>
-    [Request("/config/NASWorkgroupSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/NASWorkgroupSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class NASWorkgroupSetRequest
     {
         public NASWorkgroupSetRequest(string workgroup)

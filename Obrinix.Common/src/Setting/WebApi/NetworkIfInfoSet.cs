@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// ネットワーク設定情報を設定するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/networkIfInfoSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/networkIfInfoSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class NetworkIfInfoSetRequest
 	{
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The body always carries PINVerify=0.
     /// </summary>
-    [Request("/config/PINVerify", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/PINVerify", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class PINVerifyRequest
     {
         public PINVerifyRequest()

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 視聴可能なコンテンツのレーティングを設定するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/parentalRatingInfoSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/parentalRatingInfoSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class ParentalRatingInfoSetRequest
 	{
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// ペアレンタルロックのパスワードを変更するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/parentalRatingPasswordSet", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/parentalRatingPasswordSet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class ParentalRatingPasswordSetRequest
 	{
 		/// <summary>

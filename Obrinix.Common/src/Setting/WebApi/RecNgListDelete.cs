@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 指定した録画禁止情報を削除するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/recNgListDelete", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/recNgListDelete", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class RecNgListDeleteRequest
 	{
 		/// <summary>

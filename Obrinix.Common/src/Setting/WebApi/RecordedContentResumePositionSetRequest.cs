@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Stores where playback should resume for one title.
     /// </summary>
-    [Request("/recorded/recordedContentResumePositionSet", "64220", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/recorded/recordedContentResumePositionSet", PortType.NvrNonUpnp, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class RecordedContentResumePositionSetRequest
     {
         /// <summary>

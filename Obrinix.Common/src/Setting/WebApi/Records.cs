@@ -20,7 +20,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region PMTMap
 
-    [Request("/recorded/PMTMapGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/recorded/PMTMapGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
 	public class PmtMapGetRequest
 	{
 	    public PmtMapGetRequest(string id)
@@ -41,7 +41,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region ThumbnailMap
 
-    [Request("/recorded/thumbnailMapGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/recorded/thumbnailMapGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
 	public class ThumbnailMapGetRequest
 	{
 	    public ThumbnailMapGetRequest(string id)
@@ -62,7 +62,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region RecordedContentThumbnail
 
-    [Request("/recorded/recordedContentThumbnailGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/recorded/recordedContentThumbnailGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
 	public class RecordedContentThumbnailGetRequest
 	{
 	    public RecordedContentThumbnailGetRequest(string id, string thumbnailEntryId)
@@ -89,7 +89,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// Offset and length select a slice of the chapter data, so a large table is fetched as several
     /// requests. The size request below gives the total to page through.
     /// </summary>
-    [Request("/recorded/recordedContentChpDataGet", "64220", HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/recorded/recordedContentChpDataGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class RecordContentChpDataRequest
     {
         public RecordContentChpDataRequest(string id, int offset, int length)
@@ -118,7 +118,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// Returns the full size of the chapter data before any slice is fetched. While recordingFlag
     /// is 1 the size may still grow, so a size read earlier can fall short of the data now held.
     /// </summary>
-    [Request("/recorded/recordedContentChpDataSizeGet", "64220", HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/recorded/recordedContentChpDataSizeGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class RecordContentChpDataSizeRequest
     {
 
@@ -154,7 +154,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// data. Its size comes from the matching HlfDataSize request, not from the chapter size
     /// request.
     /// </summary>
-    [Request("/recorded/recordedContentChpHlfDataGet", "64220", HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/recorded/recordedContentChpHlfDataGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class RecordContentChpHlfDataRequest
     {
         public RecordContentChpHlfDataRequest(string id, int offset, int length)
@@ -182,7 +182,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// Returns the size of the Hlf chapter data. It is read the same way as the chapter size
     /// response, including the recording flag.
     /// </summary>
-    [Request("/recorded/recordedContentChpHlfDataSizeGet", "64220", HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/recorded/recordedContentChpHlfDataSizeGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class RecordContentChpHlfDataSizeRequest
     {
         public RecordContentChpHlfDataSizeRequest(string id)
@@ -237,7 +237,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region EPGVersionInfoGet
 
-    [Request("/status/EPGVersionInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/EPGVersionInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class EPGVersionInfoGetRequest
     {
         public EPGVersionInfoGetRequest(int broadcastingType)
@@ -267,7 +267,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The request sends no parameters. The response lists past stream stops, each with its reason
     /// code and the live service or title it concerns.
     /// </summary>
-    [Request("/status/dmsStreamStopReasonListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/dmsStreamStopReasonListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class DmsStreamStopReasonListGetRequest
     {
 
@@ -322,7 +322,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region areaInfoGet
 
-    [Request("/status/areaInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/areaInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class AreaInfoGetRequest
     {
 
@@ -354,7 +354,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The channel list is requested per broadcast type, so a full list takes one call for each
     /// type.
     /// </summary>
-    [Request("/status/channelListGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/channelListGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class ChannelListGetRequest
     {
         public ChannelListGetRequest(int broadcastingType)
@@ -383,7 +383,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region channelInfoGet
 
-    [Request("/status/channelInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/channelInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class ChannelInfoGetRequest
     {
         public ChannelInfoGetRequest(int networkId, int transportStreamId, int serviceId)
@@ -456,7 +456,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region channelContractInfoGet
 
-    [Request("/status/channelContractInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/channelContractInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class ChannelContractInfoGetRequest
     {
 
@@ -497,7 +497,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// then the get call is polled with those values, and the stop call ends the measurement. If a
     /// get is made without a start, or the stop is left out, the sequence is incomplete.
     /// </summary>
-    [Request("/status/channelPhysicalInfoGetStart", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/status/channelPhysicalInfoGetStart", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class ChannelPhysicalInfoGetStartRequest
     {
         public ChannelPhysicalInfoGetStartRequest(int broadcastingType, string freqChannelNo, string tp)
@@ -531,7 +531,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region channelPhysicalInfoGet
 
-    [Request("/status/channelPhysicalInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/channelPhysicalInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class ChannelPhysicalInfoGetRequest
     {
         public ChannelPhysicalInfoGetRequest(int broadcastingType, string freqChannelNo, string tp)
@@ -572,7 +572,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region channelPhysicalInfoGetStop
 
-    [Request("/status/channelPhysicalInfoGetStop", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/status/channelPhysicalInfoGetStop", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class ChannelPhysicalInfoGetStopRequest
     {
         public ChannelPhysicalInfoGetStopRequest(int broadcastingType, string freqChannelNo, string tp)
@@ -602,7 +602,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region BCASInfoGet
 
-    [Request("/status/BCASInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/BCASInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class BcasInfoGetRequest
     {
 
@@ -650,7 +650,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The list gives the IDs for each message. The text is fetched one message at a time through
     /// mailInfoGet, using the same three IDs.
     /// </summary>
-    [Request("/status/mailListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/mailListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class MailListGetRequest
     {
 
@@ -694,7 +694,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region mailInfoGet
 
-    [Request("/status/mailInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/mailInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class MailInfoGetRequest
     {
 
@@ -749,7 +749,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The bulletin board list follows the same start, get and stop sequence, keyed by network ID.
     /// The get and stop calls should pass the networkId given to start.
     /// </summary>
-    [Request("/status/boardListGetStart", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/status/boardListGetStart", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class BoardListGetStartRequest
     {
         public BoardListGetStartRequest(int networkId)
@@ -777,7 +777,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// The number of entries is reported next to the board array. A reader should not assume the
     /// two always agree.
     /// </summary>
-    [Request("/status/boardListGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/boardListGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class BoardListGetRequest
     {
         public BoardListGetRequest(int networkId)
@@ -817,7 +817,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region boardListGetStop
 
-    [Request("/status/boardListGetStop", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/status/boardListGetStop", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class BoardListGetStopRequest
     {
         public BoardListGetStopRequest(int networkId)
@@ -846,7 +846,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// is keyed by networkId only, while the get call also takes an informationId taken from the
     /// list.
     /// </summary>
-    [Request("/status/boardMessageGetStart", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/status/boardMessageGetStart", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class BoardMessageGetStartRequest
     {
         public BoardMessageGetStartRequest(int networkId)
@@ -870,7 +870,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region boardMessageGet
 
-    [Request("/status/boardMessageGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/boardMessageGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class BoardMessageGetRequest
     {
 
@@ -913,7 +913,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region boardMessageGetStop
 
-    [Request("/status/boardMessageGetStop", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/status/boardMessageGetStop", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class BoardMessageGetStopRequest
     {
         public BoardMessageGetStopRequest(int networkId)
@@ -940,7 +940,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Returns the cycle for the board list of one network. Nothing here states its unit.
     /// </summary>
-    [Request("/status/boardListCycleGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/boardListCycleGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class BoardListCycleGetRequest
     {
         public BoardListCycleGetRequest(int networkId)
@@ -966,7 +966,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region boardMessageCycleGet
 
-    [Request("/status/boardMessageCycleGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/boardMessageCycleGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class BoardMessageCycleGetRequest
     {
         public BoardMessageCycleGetRequest(int networkId)
@@ -991,7 +991,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region HDDListGet
 
-    [Request("/status/HDDListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/HDDListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class HDDListGetRequest
     {
 
@@ -1029,7 +1029,7 @@ namespace Obrinix.Common.Setting.WebApi
 
     #region HDDInfoGet
 
-    [Request("/status/HDDInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/HDDInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class HDDInfoGetRequest
     {
 

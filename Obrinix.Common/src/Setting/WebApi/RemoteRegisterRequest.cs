@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The remote-access password travels in the form body as given.
     /// </summary>
-    [Request("/config/remoteRegister", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/remoteRegister", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class RemoteRegisterRequest
     {
         public RemoteRegisterRequest(string password)

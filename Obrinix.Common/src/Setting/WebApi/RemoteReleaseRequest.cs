@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// The account id chosen here is released from remote access.
     /// </summary>
-    [Request("/config/remoteRelease", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/config/remoteRelease", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class RemoteReleaseRequest
     {
         public RemoteReleaseRequest(string id)

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// No parameters; the GET returns the recorder's bitrate table.
     /// </summary>
-    [Request("/schedule/reservedInfoBitrateGet", "64220", HttpMethod.GET, DataType.None)]
+    [Request("/schedule/reservedInfoBitrateGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.None)]
     public class ReservedInfoBitrateGetRequest
     {
     }

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Creates one reservation on the schedule port with a form-encoded body.
     /// </summary>
-    [Request("/schedule/reservedInfoCreate", "64220", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/schedule/reservedInfoCreate", PortType.NvrNonUpnp, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class ReservedInfoCreateRequest
     {
         /// <summary>

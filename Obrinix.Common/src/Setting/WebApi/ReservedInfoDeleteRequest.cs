@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Deletes one reservation by its string id.
     /// </summary>
-    [Request("/schedule/reservedInfoDelete", "64220", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/schedule/reservedInfoDelete", PortType.NvrNonUpnp, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class ReservedInfoDeleteRequest
     {
         /// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Changes quality, bitrate, priority and storage for one existing reservation.
     /// </summary>
-    [Request("/schedule/reservedInfoUpdate", "64220", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/schedule/reservedInfoUpdate", PortType.NvrNonUpnp, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class ReservedInfoUpdateRequest
     {
         /// <summary>

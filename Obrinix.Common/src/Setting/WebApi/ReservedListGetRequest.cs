@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Schedule calls use port 64220, not the settings port 64210.
     /// </summary>
-    [Request("/schedule/reservedListGet", "64220", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/schedule/reservedListGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.TextQuery)]
     public class ReservedListGetRequest
     {
         /// <summary>

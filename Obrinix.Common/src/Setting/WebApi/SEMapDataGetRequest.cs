@@ -6,7 +6,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// Goes to settings port 64210 even though its path is under recorded, unlike the other
     /// recorded calls on 64220.
     /// </summary>
-    [Request("/recorded/SEMapDataGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/recorded/SEMapDataGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class SeMapDataGetRequest
     {
         public SeMapDataGetRequest(string id)

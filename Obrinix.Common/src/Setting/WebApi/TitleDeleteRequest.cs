@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Deletes one recorded title by its string id.
     /// </summary>
-    [Request("/recorded/titleDelete", "64220", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/recorded/titleDelete", PortType.NvrNonUpnp, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class TitleDeleteRequest
     {
         public TitleDeleteRequest(string id)

@@ -4,7 +4,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Lists recorded titles from the schedule port, paged as in the reservation list.
     /// </summary>
-    [Request("/recorded/titleListGet", "64220", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/recorded/titleListGet", PortType.NvrNonUpnp, HttpMethod.GET, DataType.TextQuery)]
     public class TitleListGetRequest
     {
         /// <summary>

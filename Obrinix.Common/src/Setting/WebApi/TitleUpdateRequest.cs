@@ -6,7 +6,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// Only id, title, protectFlag and newFlag are sent; the two Ignore properties stay on the
     /// client.
     /// </summary>
-    [Request("/recorded/titleUpdate", "64220", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+    [Request("/recorded/titleUpdate", PortType.NvrNonUpnp, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
     public class TitleUpdateRequest
     {
         /// <summary>

@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機のソフトウェアアップデートを実行するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/updateFileDownload", "64210", HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
+	[Request("/config/updateFileDownload", PortType.WebApi, HttpMethod.POST, DataType.TextQuery, "application/x-www-form-urlencoded")]
 	public class UpdateFileDownloadRequest
 	{
 		/// <summary>

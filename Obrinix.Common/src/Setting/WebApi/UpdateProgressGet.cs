@@ -5,7 +5,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機のソフトウェアアップデート実施の進捗状態を取得するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/updateProgressGet", "64210", HttpMethod.GET, DataType.None)]
+	[Request("/config/updateProgressGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
 	public class UpdateProgressGetRequest
 	{
 	}

@@ -6,7 +6,7 @@ namespace Obrinix.Common.Setting.WebApi
 	/// <summary>
 	/// 受信機のソフトウェアアップデートを実行するためのリクエストメッセージ
 	/// </summary>
-	[Request("/config/updateFileUpload", "64210", HttpMethod.POST, DataType.TextQueryAndBinary, "application/binary")]
+	[Request("/config/updateFileUpload", PortType.WebApi, HttpMethod.POST, DataType.TextQueryAndBinary, "application/binary")]
 	public class UpdateFileUploadRequest
 	{
 		/// <summary>

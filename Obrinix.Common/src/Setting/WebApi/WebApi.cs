@@ -45,7 +45,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// Every request in this file targets port 64210 under /status. The port is passed as a string.
     /// </summary>
-    [Request("/status/HDDInfoListGetForBdr", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/HDDInfoListGetForBdr", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class HDDInfoListGetForBdr
     {
 
@@ -69,7 +69,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/recNgListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/recNgListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class RecNgListGetRequest
     {
         /// <summary>
@@ -93,7 +93,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/networkIfInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/networkIfInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class NetworkIfInfoGetRequest
     {
 
@@ -124,7 +124,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/boxNameGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/boxNameGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class BoxNameGetRequest
     {
 
@@ -141,7 +141,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/softwareVersionGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/softwareVersionGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class SoftwareVersionGetRequest
     {
 
@@ -159,7 +159,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/currDateGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/currDateGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class CurrDateGetRequest
     {
 
@@ -177,7 +177,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/localTimeOffsetInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/localTimeOffsetInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class LocalTimeOffsetInfoGetRequest
     {
 
@@ -212,7 +212,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/DMPAutoRegisterInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/DMPAutoRegisterInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class DMPAutoRegisterInfoGetRequest
     {
 
@@ -230,7 +230,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/DMPListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/DMPListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class DMPListGetRequest
     {
 
@@ -257,7 +257,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/DMPInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/DMPInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class DMPInfoGetRequest
     {
         /// <summary>
@@ -289,7 +289,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/dtcpipClientListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/dtcpipClientListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class DtcpipClientListGetRequest
     {
 
@@ -333,7 +333,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/eventRelayInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/eventRelayInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class EventRelayInfoGetRequest
     {
 
@@ -346,7 +346,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/parentalRatingInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/parentalRatingInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class ParentalRatingInfoGetRequest
     {
 
@@ -360,7 +360,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/parentalRatingPasswordGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/parentalRatingPasswordGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class ParentalRatingPasswordGetRequest
     {
 
@@ -376,7 +376,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/downloadingPermissionGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/downloadingPermissionGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class DownloadingPermissionGetRequest
     {
 
@@ -396,7 +396,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/liveStreamPCRGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/liveStreamPCRGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class LiveStreamPCRGetRequest
     {
         /// <summary>
@@ -427,7 +427,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/CAMsgInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/CAMsgInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class CAMsgInfoGetRequest
     {
         /// <summary>
@@ -463,7 +463,7 @@ namespace Obrinix.Common.Setting.WebApi
 
 
 
-    [Request("/status/EMMMsgInfoGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/EMMMsgInfoGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class EMMMsgInfoGetRequest
     {
         /// <summary>
@@ -499,7 +499,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/TOTStatusGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/TOTStatusGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class TOTStatusGetRequest
     {
 
@@ -512,7 +512,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/bsPowerSupplyGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/bsPowerSupplyGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class BsPowerSupplyGetRequest
     {
 
@@ -525,7 +525,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/isFinishSetup", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/isFinishSetup", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class IsFinishSetupRequest
     {
 
@@ -539,7 +539,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/NASInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/NASInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class NASInfoGetRequest
     {
 
@@ -563,7 +563,7 @@ namespace Obrinix.Common.Setting.WebApi
     }
 
 
-    [Request("/status/additionalInfoGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/additionalInfoGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class AdditionalInfoGetRequest
     {
 
@@ -586,7 +586,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// This request is marked TextQuery but has no properties, so no query values are added.
     /// </summary>
-    [Request("/status/HDDPowerSavingModeGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/HDDPowerSavingModeGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class HDDPowerSavingModeGetRequest
     {
 
@@ -602,7 +602,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// This request is marked TextQuery but has no properties, so no query values are added.
     /// </summary>
-    [Request("/status/DLNAMediaServerIconListGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/DLNAMediaServerIconListGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class DLNAMediaServerIconListGetRequest
     {
 
@@ -630,7 +630,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// This request is marked TextQuery but has no properties, so no query values are added.
     /// </summary>
-    [Request("/status/DLNAMediaServerIconGet", "64210", HttpMethod.GET, DataType.TextQuery)]
+    [Request("/status/DLNAMediaServerIconGet", PortType.WebApi, HttpMethod.GET, DataType.TextQuery)]
     public class DLNAMediaServerIconGetRequest
     {
 
@@ -658,7 +658,7 @@ namespace Obrinix.Common.Setting.WebApi
         [DataMember] public int depth { get; set; }
     }
 
-    [Request("/status/remoteListGet", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/remoteListGet", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class RemoteListGetRequest
     {
     }
@@ -683,7 +683,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// This is the only request here sent by POST, with the id form-encoded as
     /// application/x-www-form-urlencoded.
     /// </summary>
-    [Request("/status/remoteInfoGet", "64210", HttpMethod.POST, DataType.TextQuery , "application/x-www-form-urlencoded")]
+    [Request("/status/remoteInfoGet", PortType.WebApi, HttpMethod.POST, DataType.TextQuery , "application/x-www-form-urlencoded")]
     public class RemoteInfoGetRequest
     {
         public RemoteInfoGetRequest(string id) {this.id = id;}
@@ -722,7 +722,7 @@ namespace Obrinix.Common.Setting.WebApi
     /// <summary>
     /// This request defines no response type here.
     /// </summary>
-    [Request("/status/updateCheck", "64210", HttpMethod.GET, DataType.None)]
+    [Request("/status/updateCheck", PortType.WebApi, HttpMethod.GET, DataType.None)]
     public class UpdateCheckRequest
     { }
 
