@@ -45,7 +45,7 @@ namespace Obrinix.Common.Utility
         GuideWindow = 1100,
         TV = TVPlugin,
 
-        Main = 1000,
+        Main = MainWindow,
 
         Miracast = 1001,
 
