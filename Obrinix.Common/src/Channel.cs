@@ -232,7 +232,7 @@ namespace Obrinix.Common
         public static int ToThreeDigitBranchNumber(Channel ch)
         {
             // Example: channel 123 with branch 2 gives 1232. A null channel gives 0.
-            return (ch != null) ? (int)((ch.channelNumber * 10) + ch.branchNumber) : 0;
+            return (ch != null) ? ((ch.channelNumber * 10) + ch.branchNumber) : 0;
         }
 
         protected void NotifyPropertyChanged(string propertyName)
