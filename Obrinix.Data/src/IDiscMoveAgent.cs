@@ -30,16 +30,16 @@ namespace Obrinix.Data
         /// Defaults are air quality, 9300 kbps and H.264; the size and time estimates below use the
         /// same defaults, so pass equal values to match a write.
         /// </summary>
-        void StartWriting(Record target, ulong[] Chapters, bool isFormat = false, ContentQuality quality = ContentQuality.AirQuality, int kbps = 9300, EncodeType encodeType = EncodeType.H264);
+        void StartWriting(Record target, ulong[] Chapters, bool isFormat = false, ContentQuality quality = ContentQuality.AirQuality, int kbps = WritingDefinition.VideoBitrateHigh, EncodeType encodeType = EncodeType.H264);
         void CancelWriting();
         bool CloseDisc();
         void EjectDisc();
         /// <summary>
         /// Estimated size on the disc, while the next method gives the local space the write needs.
         /// </summary>
-        ulong CalculateWritingSize(Record record, DiscType discType, int kbps = 9300, EncodeType encodeType = EncodeType.H264);
-        ulong CalculateWritingNeedLocalSize(Record record, DiscType discType, int kbps = 9300, EncodeType encodeType = EncodeType.H264);
-        int EstimateTime(Record record, DiscType discType, int kbps = 9300, EncodeType encodeType = EncodeType.H264);
+        ulong CalculateWritingSize(Record record, DiscType discType, int kbps = WritingDefinition.VideoBitrateHigh, EncodeType encodeType = EncodeType.H264);
+        ulong CalculateWritingNeedLocalSize(Record record, DiscType discType, int kbps = WritingDefinition.VideoBitrateHigh, EncodeType encodeType = EncodeType.H264);
+        int EstimateTime(Record record, DiscType discType, int kbps = WritingDefinition.VideoBitrateHigh, EncodeType encodeType = EncodeType.H264);
 
         /// <summary>
         /// Optional byte parameters default to null.
