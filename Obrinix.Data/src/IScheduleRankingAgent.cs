@@ -13,6 +13,6 @@ namespace Obrinix.Data
         event System.EventHandler<AsyncEventWithDataArgs<IList<FuturePopularSchedule>>> FutureRankingCompleted;
 
         object GetFutureRankingAsync(string areaId);
-        void CancelGetFutureRankingAsync(object obj);
+        void CancelGetFutureRankingAsync(object handle);
     }
 }

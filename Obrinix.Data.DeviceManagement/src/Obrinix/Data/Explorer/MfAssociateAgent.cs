@@ -53,9 +53,9 @@ namespace Obrinix.Data.Explorer
             return cts;
         }
 
-        public void CancelGetFutureRankingAsync(object obj)
+        public void CancelGetFutureRankingAsync(object handle)
         {
-            var cts = obj as CancellationTokenSource;
+            var cts = handle as CancellationTokenSource;
             if (cts != null)
             {
                 cts.Cancel();
