@@ -89,7 +89,7 @@ namespace Obrinix.Common
 
             // Only schedules whose stbSyncStatus is 4 become failure records. Any other status
             // returns null. A null rs throws.
-            if (4 == rs.stbSyncStatus)
+            if ((int)RecordingScheduleEntry.STBSyncStatus.SendButListNG == rs.stbSyncStatus)
             {
                 ret = new FailRecord();
 
@@ -115,7 +115,7 @@ namespace Obrinix.Common
                 Int32 temp;
                 // The failure reason is stored negated. A reason of "12" gives -12, and a null or
                 // non-numeric reason gives -9.
-                ret.ngID = -1 * (Int32.TryParse(rs.stbSyncErrorReason, out temp) ? temp : 9);
+                ret.ngID = -1 * (Int32.TryParse(rs.stbSyncErrorReason, out temp) ? temp : (int)StbScheduleSyncErrorReason.UnknownError);
             }
 
             return ret;
