@@ -112,10 +112,10 @@ namespace Obrinix.Common
                 ret.reservationCreatorID = 0;
                 ret.recordDestinationID = 0;
                 ret.parentalRate = rs.parentalRate;
-                Int32 temp;
+                Int32 reason;
                 // The failure reason is stored negated. A reason of "12" gives -12, and a null or
                 // non-numeric reason gives -9.
-                ret.ngID = -1 * (Int32.TryParse(rs.stbSyncErrorReason, out temp) ? temp : (int)StbScheduleSyncErrorReason.UnknownError);
+                ret.ngID = -1 * (Int32.TryParse(rs.stbSyncErrorReason, out reason) ? reason : (int)StbScheduleSyncErrorReason.UnknownError);
             }
 
             return ret;
