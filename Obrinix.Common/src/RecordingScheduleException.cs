@@ -25,8 +25,8 @@ namespace Obrinix.Common
                 switch (_errorCode)
                 {
                     // -3 and -2 are the only codes treated as no response.
-                    case -3:
-                    case -2:
+                    case (int)StbScheduleErrorNo.ServerError:
+                    case (int)StbScheduleErrorNo.ConnectError:
                         { ret = true; break; }
                 
                     default:
@@ -45,11 +45,11 @@ namespace Obrinix.Common
                 {
                     // -4 plus 2200, 3200, 4200 and 5200 are the only codes treated as token
                     // errors. The two sets do not overlap.
-                    case -4:
-                    case 2200:
-                    case 3200:
-                    case 4200:
-                    case 5200:
+                    case (int)StbScheduleErrorNo.NoTokenError:
+                    case (int)StbScheduleErrorNo.Add_TokenError:
+                    case (int)StbScheduleErrorNo.List_TokenError:
+                    case (int)StbScheduleErrorNo.Del_TokenError:
+                    case (int)StbScheduleErrorNo.Link_TokenError:
                         { ret = true; break; }
 
                     default:
