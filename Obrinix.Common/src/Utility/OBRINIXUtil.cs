@@ -230,7 +230,7 @@ namespace Obrinix.Common.Utility
         {
             var table = bitrateTable ?? new Obrinix.Common.Setting.WebApi.ReservedInfoBitrateGetResponse();
             bool hd = IsHD(componentType);
-            bool dr = quality == 100;
+            bool dr = quality == (int)QualityMode.DR;
             int bitrate;
             switch (broadcastingType)
             {
