@@ -58,6 +58,7 @@ namespace Obrinix.Common.Move
         /// TSで転送 (パススルー)
         /// </summary>
         Tp = Through,
+        /// <summary>
         /// 自動 (変換しない、パススルーと同じ)
         /// </summary>
         Auto = Through,

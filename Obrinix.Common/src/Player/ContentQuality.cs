@@ -38,6 +38,7 @@ namespace Obrinix.Common.Player
         /// 標準 (移動・複製の既定: 放送画質と同じ)
         /// </summary>
         Normal = High,
+        /// <summary>
         /// 本編 (高品質と同じ)
         /// </summary>
         Main = High,
