@@ -110,8 +110,7 @@ namespace Obrinix.Common.Telemetry
         public static string GetUserSid()
         {
             // Reads the SID of the Windows account the process runs under.
-            var sid = System.Security.Principal.WindowsIdentity.GetCurrent().User.ToString();
-            return sid;
+            return System.Security.Principal.WindowsIdentity.GetCurrent().User.ToString();
         }
 
         #endregion
