@@ -100,7 +100,7 @@ namespace Obrinix.Common.Telemetry
                 // Reads the product version from the file resource of this assembly, not the
                 // assembly version.
                 var myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                componentVersion = myFileVersionInfo.ProductVersion.ToString(); ;
+                componentVersion = myFileVersionInfo.ProductVersion;
             }
             catch
             {
