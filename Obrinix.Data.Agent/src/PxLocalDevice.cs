@@ -306,13 +306,13 @@ namespace Obrinix.Data.Agent
                 }
                 catch (Exception ex)
                 {
-                    ((MethodInOutBase)mio).Error(ex, "lcc.GetChildren");
+                    mio.Error(ex, "lcc.GetChildren");
                     // The exception is rethrown after it is logged, so a failure to enumerate
                     // returns no partial list. A successful call that returns no objects gives an
                     // empty list, not null.
                     throw;
                 }
-                ((MethodInOutBase)mio).Info("containers.Count={0}, objects.Count={1}",
+                mio.Info("containers.Count={0}, objects.Count={1}",
                     (cdsContainers != null) ? cdsContainers.Count.ToString() : "null",
                     (cdsObjects != null) ? cdsObjects.Count.ToString() : "null");
 
@@ -442,7 +442,7 @@ namespace Obrinix.Data.Agent
                     }
                 }
 
-                ((MethodInOutBase)mio).Result(string.Format("titles.Count={0}", titles.Count));
+                mio.Result(string.Format("titles.Count={0}", titles.Count));
                 return titles;
             }
         }
@@ -637,7 +637,7 @@ namespace Obrinix.Data.Agent
                 // that is not a CdsObject, throws here instead of reaching completedAction.
                 var result = retryUpdateValidPeriodAsync(
                     (Pixela.DMx.Contents.CdsObject)record.PlayObject.PlayItem, proxy, completedAction, progressAction);
-                ((MethodInOutBase)mio).Result("");
+                mio.Result("");
                 return result;
             }
         }
@@ -653,7 +653,7 @@ namespace Obrinix.Data.Agent
             {
                 var result = retryUpdateValidPeriodAsync(
                     (Pixela.DMx.Contents.CdsObject)obj, proxy, completedAction, progressAction);
-                ((MethodInOutBase)mio).Result("");
+                mio.Result("");
                 return result;
             }
         }
@@ -675,7 +675,7 @@ namespace Obrinix.Data.Agent
                 }
                 catch (Exception e1)
                 {
-                    ((MethodInOutBase)mio).Error(e1, "e1");
+                    mio.Error(e1, "e1");
 
                     // Only a DMx internal error whose message contains "DMX_Err:0x17." is retried,
                     // once, after blocking the calling thread for 1 s. Any other error, or a
@@ -684,7 +684,7 @@ namespace Obrinix.Data.Agent
                     {
                         // 1.5.15 [WIN] 視聴データ転送完了時にエラー(DMX_Err:0x17.) [193716]
                         // (暫定) (DMX_Err:0x17.)が発生した場合でも再度処理することでタイトルのダウンロードが正常に完了される
-                        ((MethodInOutBase)mio).Info("sleep 1000ms and retry updateValidPeriodAsync()");
+                        mio.Info("sleep 1000ms and retry updateValidPeriodAsync()");
                         System.Threading.Thread.Sleep(1000);
                         try
                         {
@@ -692,18 +692,18 @@ namespace Obrinix.Data.Agent
                         }
                         catch (Exception e2)
                         {
-                            ((MethodInOutBase)mio).Error(e2, "e2");
-                            ((MethodInOutBase)mio).Info("completedAction(e2)");
+                            mio.Error(e2, "e2");
+                            mio.Info("completedAction(e2)");
                             completedAction(new AsyncEventWithNoDataArgs(e2, false, null));
                         }
                     }
                     else
                     {
-                        ((MethodInOutBase)mio).Info("completedAction(e1)");
+                        mio.Info("completedAction(e1)");
                         completedAction(new AsyncEventWithNoDataArgs(e1, false, null));
                     }
                 }
-                ((MethodInOutBase)mio).Result("");
+                mio.Result("");
                 return monitor;
             }
         }
@@ -727,14 +727,14 @@ namespace Obrinix.Data.Agent
                             {
                                 lcc.EndUpdateValidPeriod(ar);
                                 var validPeriod = Pixela.DMx.LocalContentsControl.Instance.GetValidPeriod(cdsObj);
-                                ((MethodInOutBase)mio2).Info("ValidPeriod={0}", validPeriod);
-                                ((MethodInOutBase)mio2).Info("completedAction(success)");
+                                mio2.Info("ValidPeriod={0}", validPeriod);
+                                mio2.Info("completedAction(success)");
                                 completedAction(new AsyncEventWithNoDataArgs(null, false, null));
                             }
                             catch (Pixela.DMx.KeyServerException e)
                             {
-                                ((MethodInOutBase)mio2).Error(e, null);
-                                ((MethodInOutBase)mio2).Info("completedAction(InvalidTimeZoneException)");
+                                mio2.Error(e, null);
+                                mio2.Info("completedAction(InvalidTimeZoneException)");
                                 // Any key server failure is passed to the caller as an
                                 // InvalidTimeZoneException, and the original exception is only
                                 // logged.
@@ -742,11 +742,11 @@ namespace Obrinix.Data.Agent
                             }
                             catch (Exception e)
                             {
-                                ((MethodInOutBase)mio2).Error(e, null);
-                                ((MethodInOutBase)mio2).Info("completedAction(e)");
+                                mio2.Error(e, null);
+                                mio2.Info("completedAction(e)");
                                 completedAction(new AsyncEventWithNoDataArgs(e, false, null));
                             }
-                            ((MethodInOutBase)mio2).Result("");
+                            mio2.Result("");
                         }
                     }, null, out monitor);
 
@@ -758,11 +758,11 @@ namespace Obrinix.Data.Agent
                     {
                         progressAction(new ProgressChangedEventArgs(
                             monitor.Progress, cdsObj));
-                        ((MethodInOutBase)mio2).Result("");
+                        mio2.Result("");
                     }
                 };
 
-                ((MethodInOutBase)mio).Result("");
+                mio.Result("");
                 return monitor;
             }
         }
@@ -785,7 +785,7 @@ namespace Obrinix.Data.Agent
                         cachedRecords.Add(cdsObj);
                     }
                 }
-                ((MethodInOutBase)mio).Result("");
+                mio.Result("");
                 return cachedRecords;
             }
         }
