@@ -742,7 +742,7 @@ namespace Obrinix.Data.Agent
                         case 210: //ムーブ済  ts MPEG-1/MPEG-2/AVC.filler/wrapped in mpeg-2 TS
                         case 220: //ムーブ済  ts MPEG-1/MPEG-2/AVC.filler/wrapped in mpeg-2 TSファイラー付き
                             transcodeOn = true;
-                            targetBitrateKbps = (uint)(Obrinix.Common.Utility.OBRINIXUtil.IsHD(record.componentType) ? HDMoveTranscodeBitrateKbps : SDMoveTranscodeBitrateKbps);
+                            targetBitrateKbps = Obrinix.Common.Utility.OBRINIXUtil.IsHD(record.componentType) ? HDMoveTranscodeBitrateKbps : SDMoveTranscodeBitrateKbps;
                             break;
                         default:
                             transcodeOn = false;
@@ -2861,7 +2861,7 @@ namespace Obrinix.Data.Agent
                         // of titles reaches the threshold. Below it, a requestedCount of 0 fetches
                         // everything at once.
                         bool isGenre = threshold <= this.privateVideoInfo;
-                        uint requestedCount = (uint)(isGenre ? RequestedCountForSplit : 0);
+                        uint requestedCount = isGenre ? RequestedCountForSplit : 0;
 
                         this.getAllVideoForTypeS(bypassCache, requestedCount, isGenre, updatedAction);
                         break;
@@ -2913,7 +2913,7 @@ namespace Obrinix.Data.Agent
                         //ここで、事前調査した件数によってジャンルで分割して検索するか分割しないか決める。
                         int threshold = this.thresholdPrivateVideoNum;
                         bool isGenre = threshold <= this.privateVideoInfo;
-                        uint requestedCount = (uint)(isGenre ? RequestedCountForSplit : 0);
+                        uint requestedCount = isGenre ? RequestedCountForSplit : 0;
 
                         this.getAllVideoForTypeS(bypassCache, requestedCount, isGenre, updatedAction);
                         break;
