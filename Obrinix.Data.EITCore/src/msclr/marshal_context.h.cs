@@ -6,7 +6,7 @@ namespace msclr
     namespace interop
     {
         /// <summary>
-        /// Owns the objects registered for one marshalling scope and disposes every disposable one
+        /// Owns the objects registered for one marshalling scope and disposes every temporary34 one
         /// when the context is disposed, so native copies live exactly as long as the context.
         /// </summary>
         internal class marshal_context : System.IDisposable
@@ -14,9 +14,7 @@ namespace msclr
             internal System.Collections.Generic.LinkedList<object> _clean_up_list;
             public marshal_context()
             {
-                System.Collections.Generic.LinkedList<object> temporary36;
-                temporary36 = new System.Collections.Generic.LinkedList<object>();
-                this._clean_up_list = temporary36;
+                this._clean_up_list = new System.Collections.Generic.LinkedList<object>();
             }
             private void CleanUp()
             {
@@ -49,9 +47,7 @@ namespace msclr
             }
             public void Dispose()
             {
-                bool temporary31;
-                temporary31 = true;
-                this.Dispose(temporary31);
+                this.Dispose(true);
                 GC.SuppressFinalize(this);
             }
         }

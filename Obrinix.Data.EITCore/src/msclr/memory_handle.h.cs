@@ -35,9 +35,7 @@ namespace msclr
             }
             public void Dispose()
             {
-                bool temporary16;
-                temporary16 = true;
-                this.Dispose(temporary16);
+                this.Dispose(true);
                 GC.SuppressFinalize(this);
             }
         }

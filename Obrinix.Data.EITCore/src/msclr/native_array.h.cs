@@ -15,10 +15,8 @@ namespace msclr
             private System.IntPtr _ip;
             public unsafe UnmanagedString(char** _to_object, string _from_object)
             {
-                System.IntPtr temporary11;
                 // A null string yields IntPtr.Zero, which FreeString then skips.
-                temporary11 = Marshal.StringToHGlobalUni(_from_object);
-                this._ip = temporary11;
+                this._ip = Marshal.StringToHGlobalUni(_from_object);
                 (*_to_object) = ((char*)this._ip);
             }
             private void DestroyString()
@@ -48,9 +46,7 @@ namespace msclr
             }
             public void Dispose()
             {
-                bool temporary8;
-                temporary8 = true;
-                this.Dispose(temporary8);
+                this.Dispose(true);
                 GC.SuppressFinalize(this);
             }
         }
