@@ -168,22 +168,22 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The object is always destroyed, but its memory is freed only when bit 0 of A_0 is set.
+	/// The object is always destroyed, but its memory is freed only when bit 0 of flags is set.
 	/// </summary>
-	internal static unsafe void* DeleteReaderWriterLock(CReaderWriterLock* h, uint A_0)
+	internal static unsafe void* DeleteReaderWriterLock(CReaderWriterLock* h, uint flags)
 	{
 		DestroyReaderWriterLock(h);
-		if ((A_0 & 1u) != 0)
+		if ((flags & 1u) != 0)
 		{
 			delete(h);
 		}
 		return h;
 	}
 
-	internal static unsafe void* DeleteStatement(CStatement* h, uint A_0)
+	internal static unsafe void* DeleteStatement(CStatement* h, uint flags)
 	{
 		DestroyStatement(h);
-		if ((A_0 & 1u) != 0)
+		if ((flags & 1u) != 0)
 		{
 			delete(h);
 		}
@@ -447,10 +447,10 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal static unsafe void* DeleteMultiDBManager(CMultiDBMgr* h, uint A_0)
+	internal static unsafe void* DeleteMultiDBManager(CMultiDBMgr* h, uint flags)
 	{
 		DestroyMultiDBManager(h);
-		if ((A_0 & 1u) != 0)
+		if ((flags & 1u) != 0)
 		{
 			delete(h);
 		}

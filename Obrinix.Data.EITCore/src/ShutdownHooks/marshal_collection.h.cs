@@ -34,13 +34,13 @@ namespace ShutdownHooks
         {
             // takeLock is set by Monitor.Enter only once the lock is held, so the finally releases
             // it only when it was really taken, even if a thread abort interrupts the call.
-            bool takeLock116;
-            takeLock116 = false;
+            bool takeLock;
+            takeLock = false;
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
                 RuntimeHelpers.PrepareConstrainedRegions();
-                Monitor.Enter(ModuleUninitializer._lock, ref takeLock116);
+                Monitor.Enter(ModuleUninitializer._lock, ref takeLock);
                 // Prepares the handler ahead of time so it can run inside the constrained region
                 // at shutdown.
                 RuntimeHelpers.PrepareDelegate(handler);
@@ -48,7 +48,7 @@ namespace ShutdownHooks
             }
             finally
             {
-                if (takeLock116)
+                if (takeLock)
                 {
                     Monitor.Exit(ModuleUninitializer._lock);
                 }
@@ -78,37 +78,37 @@ namespace ShutdownHooks
         [PrePrepareMethod()]
         private void SingletonDomainUnload(System.Object source, System.EventArgs arguments)
         {
-            bool takeLock117;
-            IEnumerator temporary113;
-            IDisposable temporary115;
-            takeLock117 = false;
+            bool takeLock;
+            IEnumerator handlers;
+            IDisposable disposable;
+            takeLock = false;
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
                 RuntimeHelpers.PrepareConstrainedRegions();
-                Monitor.Enter(ModuleUninitializer._lock, ref takeLock117);
-                temporary113 = this.GetEnumerator();
+                Monitor.Enter(ModuleUninitializer._lock, ref takeLock);
+                handlers = this.GetEnumerator();
                 try
                 {
                     // Stack enumeration yields the newest handler first, so handlers run in
                     // reverse registration order; an exception from one stops the rest.
-                    while (temporary113.MoveNext())
+                    while (handlers.MoveNext())
                     {
-                        ((System.EventHandler)(temporary113.Current))(source, arguments);
+                        ((System.EventHandler)(handlers.Current))(source, arguments);
                     }
                 }
                 finally
                 {
-                    temporary115 = (temporary113 as IDisposable);
-                    if (temporary115 != null)
+                    disposable = (handlers as IDisposable);
+                    if (disposable != null)
                     {
-                        temporary115.Dispose();
+                        disposable.Dispose();
                     }
                 }
             }
             finally
             {
-                if (takeLock117)
+                if (takeLock)
                 {
                     Monitor.Exit(ModuleUninitializer._lock);
                 }

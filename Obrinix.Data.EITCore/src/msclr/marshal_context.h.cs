@@ -6,7 +6,7 @@ namespace msclr
     namespace interop
     {
         /// <summary>
-        /// Owns the objects registered for one marshalling scope and disposes every temporary34 one
+        /// Owns the objects registered for one marshalling scope and disposes every disposable one
         /// when the context is disposed, so native copies live exactly as long as the context.
         /// </summary>
         internal class marshal_context : System.IDisposable
@@ -19,7 +19,7 @@ namespace msclr
             private void CleanUp()
             {
                 System.Collections.Generic.LinkedList<object>.Enumerator enumerator;
-                System.IDisposable temporary34;
+                System.IDisposable disposable;
                 enumerator = this._clean_up_list.GetEnumerator();
                 if (enumerator.MoveNext())
                 {
@@ -28,19 +28,19 @@ namespace msclr
                         // Entries that are not IDisposable are skipped without error; the list
                         // itself is never emptied here, so a second CleanUp disposes the same
                         // objects again.
-                        temporary34 = (enumerator.Current as System.IDisposable);
-                        if (temporary34 != null)
+                        disposable = (enumerator.Current as System.IDisposable);
+                        if (disposable != null)
                         {
-                            temporary34.Dispose();
+                            disposable.Dispose();
                         }
                     } while (enumerator.MoveNext());
                 }
             }
-            protected virtual void Dispose(bool A_0)
+            protected virtual void Dispose(bool disposing)
             {
                 // Only an explicit Dispose releases the list; no finalizer is declared, so an
                 // undisposed context never cleans up.
-                if (A_0)
+                if (disposing)
                 {
                     this.CleanUp();
                 }

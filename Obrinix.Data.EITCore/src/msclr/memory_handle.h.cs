@@ -20,11 +20,11 @@ namespace msclr
                 Module1.ikj(((void*)this._ptr));
             }
             [HandleProcessCorruptedStateExceptions]
-            protected virtual unsafe void Dispose(bool A_0)
+            protected virtual unsafe void Dispose(bool disposing)
             {
                 // Both branches pass the same pointer to Module1.ikj; the pointer is not cleared
                 // afterwards, so disposing twice passes it again.
-                if (A_0)
+                if (disposing)
                 {
                     Module1.ikj(((void*)this._ptr));
                 }

@@ -33,9 +33,9 @@ namespace msclr
                 }
             }
             [HandleProcessCorruptedStateExceptions]
-            protected virtual void Dispose(bool A_0)
+            protected virtual void Dispose(bool disposing)
             {
-                if (A_0)
+                if (disposing)
                 {
                     this.FreeString();
                 }
