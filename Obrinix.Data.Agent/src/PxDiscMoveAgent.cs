@@ -1072,8 +1072,7 @@ namespace Obrinix.Data.Agent
                             {
                                 // With kbps 9300: 9300 * 128 * 1.25 = 1488000 bytes per unit of
                                 // duration, truncated before the multiplication.
-                                var size1 = (ulong)record.duration * (ulong)(kbps * KiloBpsByByte * 1.25);
-                                size = size1;
+                                size = (ulong)record.duration * (ulong)(kbps * KiloBpsByByte * 1.25);
                             }
                         }
 
