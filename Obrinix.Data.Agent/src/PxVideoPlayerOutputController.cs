@@ -651,7 +651,7 @@ namespace Obrinix.Data.Agent
             // be cast to a meaningful int. Zero volume stays 0.
             if (val != 0)
             {
-                logVal = (Math.Log((double)val, 10000) * 10000);
+                logVal = (Math.Log(val, 10000) * 10000);
             }
 
             // The cast truncates toward zero. For example, 1000 gives 0.75 * 10000 = 7500.
