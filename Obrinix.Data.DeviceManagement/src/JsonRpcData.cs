@@ -197,7 +197,7 @@ namespace Obrinix.Data.DeviceManagement
                 {
                     // A slot already started but still airing counts as current, because the end
                     // time, not the start, is compared with now.
-                    if (daysOfWeek.Contains(startDt.DayOfWeek) && now < startDt.AddSeconds((double)duration))
+                    if (daysOfWeek.Contains(startDt.DayOfWeek) && now < startDt.AddSeconds(duration))
                     { 
                         startDateTime = startDt.ToString("s") + startDt.ToString("zzz"); 
                         break; 
