@@ -241,8 +241,7 @@ namespace Obrinix.Data.DeviceManagement
 				{
 					try
 					{
-						var file = tokenFilePath;
-						var lines = System.IO.File.ReadAllLines(file);
+						var lines = System.IO.File.ReadAllLines(tokenFilePath);
 						if (lines != null && 0 < lines.Length)
 							result = lines[0];
 					}

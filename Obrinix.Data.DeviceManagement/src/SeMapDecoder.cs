@@ -121,8 +121,7 @@ namespace Obrinix.Data.DeviceManagement
 
             // High 15 bits come from the coarse packet number and low 17 bits from the fine one.
             // Example: coarse 0x00034567 and fine 0x00001234 give 0x00021234.
-            uint pkn = ((seCoarsePkn & 0xFFFE0000) + seFinePkn);
-            return pkn;
+            return (seCoarsePkn & 0xFFFE0000) + seFinePkn;
         }
 
         /// <summary>

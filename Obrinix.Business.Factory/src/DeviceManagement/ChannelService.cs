@@ -487,8 +487,7 @@ namespace Obrinix.Business.DeviceManagement
             {
                 if (this.helpers.ContainsKey(bct))
                 {
-                    var b = this.helpers[bct].UpdateProgramName();
-                    if (b)
+                    if (this.helpers[bct].UpdateProgramName())
                     {
                         ret.Add(bct);
                     }
