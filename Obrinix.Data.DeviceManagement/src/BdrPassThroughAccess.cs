@@ -950,7 +950,7 @@ namespace Obrinix.Data.DeviceManagement
                         {
                             // recordingFlag 0 selects a finished recording; if none of the 5
                             // titles qualifies, the id is empty.
-                            var newest = res.Result.FindMatched(item => item.recordingFlag == 0);
+                            var newest = res.Result.FindMatched(item => item.recordingFlag == (int)RecordingFlag.OFF);
                             checkItem.newestRecordedXsrsId = newest == null ? "" : newest.xsrsId;
                         }
                     }
@@ -1053,7 +1053,7 @@ namespace Obrinix.Data.DeviceManagement
                         if (res.Result != null)
                         {
                             // Only schedules with recordingFlag 1 are compared between checks.
-                            var recordingRs = res.Result.FindMatchedAll(item => item.recordingFlag == 1);
+                            var recordingRs = res.Result.FindMatchedAll(item => item.recordingFlag == (int)RecordingFlag.ON);
                             if (recordingRs != null)
                             {
                                 checkItem.recordingRs = recordingRs;

@@ -200,15 +200,15 @@ namespace Obrinix.Data.DeviceManagement
         {
             if (bitrateTable != null)
             {
-                if (item.broadcastingType == 2)
+                if (item.broadcastingType == (int)BroadcastingType.TD)
                 {
                     return CalculateBitrateTD(item);
                 }
-                else if (item.broadcastingType == 3)
+                else if (item.broadcastingType == (int)BroadcastingType.BS)
                 {
                     return CalculateBitrateBS(item);
                 }
-                else if (item.broadcastingType == 4)
+                else if (item.broadcastingType == (int)BroadcastingType.CS)
                 {
                     return CalculateBitrateCS(item);
                 }
@@ -321,7 +321,7 @@ namespace Obrinix.Data.DeviceManagement
         /// </summary>
         private static bool IsDR(int quality)
         {
-            return (quality == 100);
+            return (quality == (int)QualityMode.DR);
         }
 
         static ILogger logger = LoggerManager.Create(LoggerConfig.PATH_DEVICEDATAIMPL);

@@ -84,7 +84,7 @@ namespace Obrinix.Data.DeviceManagement
                         t.deviceType = deviceInfo.DeviceType;
 
                         // TitleDeviceの場合、HashTableに存在しない番組のみ、TitleDevice処理を行う
-                        if (t.recordingFlag == 0 && t.broadcastingType != (int)BroadcastingType.TimeShiftTS
+                        if (t.recordingFlag == (int)RecordingFlag.OFF && t.broadcastingType != (int)BroadcastingType.TimeShiftTS
                             && !noCdsRecords.Contains(t.id))
                         {
                             bool isTarget = false;
