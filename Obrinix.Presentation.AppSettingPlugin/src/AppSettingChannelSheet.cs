@@ -2210,13 +2210,13 @@ namespace Obrinix.Presentation.AppSettingPlugin
                                 // if it has a remote key, or if no service in that group has one.
                                 // For example, with three services where one has key 4, only that
                                 // one is kept; with none keyed, all three are kept.
-                                List<DisplayChannel> list4 = list.FindMatchedAll(e => e.ChTransportStreamId == item.ChTransportStreamId);
-                                if (list4 != null && list4.Count > 1)
+                                List<DisplayChannel> sameStreamChannels = list.FindMatchedAll(e => e.ChTransportStreamId == item.ChTransportStreamId);
+                                if (sameStreamChannels != null && sameStreamChannels.Count > 1)
                                 {
                                     bool channelCondition = false;
-                                    foreach (var item4 in list4)
+                                    foreach (var sameStreamChannel in sameStreamChannels)
                                     {
-                                        if (!channelCondition && item4.ChRemoteControlKeyId != 0)
+                                        if (!channelCondition && sameStreamChannel.ChRemoteControlKeyId != 0)
                                         {
                                             channelCondition = true;
                                         }
@@ -2271,9 +2271,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 }
             }
 
-            List<DisplayChannel> list2 = this.FileChannel(list, BroadcastingType.BCT_TERRA);
+            List<DisplayChannel> filteredChannels = this.FileChannel(list, BroadcastingType.BCT_TERRA);
 
-            foreach (var dcItem in list2)
+            foreach (var dcItem in filteredChannels)
             {
                 // The entry is looked up by service ID alone, so with duplicate IDs the first
                 // match is updated.
@@ -2304,9 +2304,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 }
             }
 
-            List<DisplayChannel> list2 = this.FileChannel(list, BroadcastingType.BCT_BSCS);
+            List<DisplayChannel> filteredChannels = this.FileChannel(list, BroadcastingType.BCT_BSCS);
 
-            foreach (var dcItem in list2)
+            foreach (var dcItem in filteredChannels)
             {
                 DisplayChannel entry = _bsChannelCollection.FindMatched(t => t.ChannelServiceId.Equals(dcItem.ChannelServiceId));
                 entry.ChannelIsDisplay = true;

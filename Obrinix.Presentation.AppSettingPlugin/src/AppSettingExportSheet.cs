@@ -94,9 +94,9 @@ namespace Obrinix.Presentation.AppSettingPlugin {
             };
             changeDlg.PathChangedHandler += pathChangedHandler;
 
-            Window owner2 = Window.GetWindow(_control);
+            Window owner = Window.GetWindow(_control);
 
-            changeDlg.Owner = owner2;
+            changeDlg.Owner = owner;
             changeDlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             changeDlg.ShowDialog();
             // ShowDialog blocks until the dialog closes, so the handler is removed only after the

@@ -439,20 +439,20 @@ namespace Obrinix.Presentation.AppSettingPlugin
                              dm.IsMainDevSupport(d.Properties.DeviceType)
                              select d;
 
-            foreach (DeviceService ds2 in mainDevice)
+            foreach (DeviceService supportedDevice in mainDevice)
             {
                 // Devices already listed, such as the current main device, are skipped by ID so
                 // each ID appears once.
-                ASettingDeviceService matched = AS_DeviceCollection.FindMatched(a => a.DeviceID == ds2.Properties.Id);
+                ASettingDeviceService matched = AS_DeviceCollection.FindMatched(a => a.DeviceID == supportedDevice.Properties.Id);
 
                 if (matched == null)
                 {
-                    ASettingDeviceService settingService2 = new ASettingDeviceService();
-                    settingService2.DeviceID = ds2.Properties.Id;
-                    settingService2.DeviceName = ds2.Properties.Name;
-                    settingService2.Device = ds2;
+                    ASettingDeviceService supportedSettingService = new ASettingDeviceService();
+                    supportedSettingService.DeviceID = supportedDevice.Properties.Id;
+                    supportedSettingService.DeviceName = supportedDevice.Properties.Name;
+                    supportedSettingService.Device = supportedDevice;
 
-                    AS_DeviceCollection.Add(settingService2);
+                    AS_DeviceCollection.Add(supportedSettingService);
                 }
             }
         }

@@ -447,37 +447,37 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
             // ThemeIndex 0 corresponds to GetAppTheme() returning true, and 1 to false.
             // PrepareThemeValue uses the same mapping.
-            bool result;
+            bool themeValue;
             if (ThemeIndex == 0)
             {
-                result = true;
+                themeValue = true;
             }
             else
             {
-                result = false;
+                themeValue = false;
             }
 
             // PlayerOpacityIndex uses the same convention: index 0 means GetAppPlayerOpacity() is
             // true.
-            bool result1;
+            bool playerOpacityValue;
             if (PlayerOpacityIndex == 0)
             {
-                result1 = true;
+                playerOpacityValue = true;
             }
             else
             {
-                result1 = false;
+                playerOpacityValue = false;
             }
 
             // The prompt appears only when a theme or player-opacity entry is pending and its
             // index differs from the stored setting. Choosing an option and then switching back to
             // the original one does not prompt.
-            if ((SheetModifiedValue.ContainsKey(AppSettingCategoryID.APPTHEME) && result != ViewMode.GetAppTheme())
-              || (SheetModifiedValue.ContainsKey(AppSettingCategoryID.PLAYEROPACITY) && result1 != ViewMode.GetAppPlayerOpacity()))
+            if ((SheetModifiedValue.ContainsKey(AppSettingCategoryID.APPTHEME) && themeValue != ViewMode.GetAppTheme())
+              || (SheetModifiedValue.ContainsKey(AppSettingCategoryID.PLAYEROPACITY) && playerOpacityValue != ViewMode.GetAppPlayerOpacity()))
             {
-                SettingMsgBoxResult resul = SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_SET_THEME_01") as string, "\r\n"), string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.WARNING, OwnerWnd);
+                SettingMsgBoxResult confirmResult = SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_SET_THEME_01") as string, "\r\n"), string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.WARNING, OwnerWnd);
 
-                if (resul == SettingMsgBoxResult.OK)
+                if (confirmResult == SettingMsgBoxResult.OK)
                 {
 
                     // On OK, every pending change, including the theme, is applied before the

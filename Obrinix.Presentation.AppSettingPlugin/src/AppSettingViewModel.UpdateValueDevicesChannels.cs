@@ -257,9 +257,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // Saved at once like the other notice settings, but no event is raised, so
                 // listeners learn of this change only when they read the setting again.
                 case AppSettingCategoryID.AppSet_ChgVideoNotice:
-                    List<object> list5 = new List<object>();
-                    list5.Add(valueChanged.Value);
-                    SaveSettingImmediately(list5);
+                    List<object> videoNoticeList = new List<object>();
+                    videoNoticeList.Add(valueChanged.Value);
+                    SaveSettingImmediately(videoNoticeList);
                     break;
 
                 case AppSettingCategoryID.AppSet_LiveMouseControl:
@@ -306,41 +306,41 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
                 case AppSettingCategoryID.AppSet_AudioSoundNotice:
 
-                    List<object> list1 = new List<object>();
-                    list1.Add(valueChanged.Value);
-                    SaveSettingImmediately(list1);
+                    List<object> audioSoundNoticeList = new List<object>();
+                    audioSoundNoticeList.Add(valueChanged.Value);
+                    SaveSettingImmediately(audioSoundNoticeList);
                     RaiseEvent(AppSettingValueChanged.AppSetChanged_SendMutedNotice);
                     break;
 
                 // Saved at once with no event, like AppSet_ChgVideoNotice.
                 case AppSettingCategoryID.AppSet_AppNoticeSound:
 
-                    List<object> list6 = new List<object>();
-                    list6.Add(valueChanged.Value);
-                    SaveSettingImmediately(list6);
+                    List<object> noticeSoundList = new List<object>();
+                    noticeSoundList.Add(valueChanged.Value);
+                    SaveSettingImmediately(noticeSoundList);
                     break;
 
                 case AppSettingCategoryID.AppSet_AppNoticeLocation:
 
-                    List<object> list2 = new List<object>();
-                    list2.Add(valueChanged.Value);
-                    SaveSettingImmediately(list2);
+                    List<object> noticeLocationList = new List<object>();
+                    noticeLocationList.Add(valueChanged.Value);
+                    SaveSettingImmediately(noticeLocationList);
                     RaiseEvent(AppSettingValueChanged.AppSetChanged_SendNoticeSizeAndLocation);
                     break;
 
                 case AppSettingCategoryID.AppSet_AppNoticeSize:
 
-                    List<object> list3 = new List<object>();
-                    list3.Add(valueChanged.Value);
-                    SaveSettingImmediately(list3);
+                    List<object> noticeSizeList = new List<object>();
+                    noticeSizeList.Add(valueChanged.Value);
+                    SaveSettingImmediately(noticeSizeList);
                     RaiseEvent(AppSettingValueChanged.AppSetChanged_SendNoticeSize);
                     break;
 
                 case AppSettingCategoryID.AppSet_CommonNoticeDisplaySec:
 
-                    List<object> list4 = new List<object>();
-                    list4.Add(valueChanged.Value);
-                    SaveSettingImmediately(list4);
+                    List<object> noticeDisplaySecList = new List<object>();
+                    noticeDisplaySecList.Add(valueChanged.Value);
+                    SaveSettingImmediately(noticeDisplaySecList);
                     RaiseEvent(AppSettingValueChanged.AppSetChanged_SendNoticeDisplayTime);
                     break;
 

@@ -1554,17 +1554,17 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
             // Text with more than C_TEXTMAXINPUT non-space characters is cut back at the end of the
             // first change. With no spaces, typing 3 characters at offset 19 gives 22 characters. Then
-            // c1 = 19 + 3 - (22 - 20) = 20, the 2 characters from position 20 are removed, and the
+            // removeStart = 19 + 3 - (22 - 20) = 20, the 2 characters from position 20 are removed, and the
             // caret is put at 20, keeping the first 20 characters.
             if (getTextBoxStringRealLength(tb.Text) > C_TEXTMAXINPUT)
             {
                 var offset = changes[0].Offset;
 
-                var c1 = offset + changes[0].AddedLength -
+                var removeStart = offset + changes[0].AddedLength -
                          (tb.Text.Replace(" ", "").Length - C_TEXTMAXINPUT);
 
-                tb.Text = tb.Text.Remove(c1, tb.Text.Replace(" ", "").Length - C_TEXTMAXINPUT);
-                tb.Select(c1, 0);
+                tb.Text = tb.Text.Remove(removeStart, tb.Text.Replace(" ", "").Length - C_TEXTMAXINPUT);
+                tb.Select(removeStart, 0);
             }
             else
             {
