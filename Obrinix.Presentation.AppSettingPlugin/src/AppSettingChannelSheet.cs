@@ -93,7 +93,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         public override string SheetName
         {
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_04"); }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_04"); }
         }
 
         #endregion

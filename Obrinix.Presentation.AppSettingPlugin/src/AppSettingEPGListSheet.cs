@@ -23,10 +23,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// an enum by comparing item text with these strings, so the order and resource keys must
         /// match the XAML.
         /// </summary>
-        private string[] _defaultFontSizeText = {GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_03") as string,
-                                              GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_04") as string,
-                                              GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_05") as string,
-                                              GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_06") as string,
+        private string[] _defaultFontSizeText = {GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_03"),
+                                              GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_04"),
+                                              GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_05"),
+                                              GetString.GetResourceFromResourceDictionary("D_SET_APP_FontSize_06"),
                                               };
         /// <summary>
         /// Age limit labels, in the same order as the seventeen LimitAgeComboBox items. Index n
@@ -34,23 +34,23 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// value.
         /// </summary>
         private string[] _defaultLimitAgeText = 
-        { GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_1") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_2") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_3") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_4") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_5") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_6") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_7") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_8") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_9") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_10") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_11") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_12") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_13") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_14") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_15") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_16") as string,
-                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_17") as string,};
+        { GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_1"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_2"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_3"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_4"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_5"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_6"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_7"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_8"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_9"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_10"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_11"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_12"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_13"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_14"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_15"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_16"),
+                                             GetString.GetResourceFromResourceDictionary("D_SET_APP_EPGLIST_AGELIMITEPG_17"),};
         int _selectedLimitAge = 0;
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
         public override string SheetName
         {
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_13");  }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_13");  }
         }
 
         public override UserControl Control
@@ -341,7 +341,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         private void AS_GetAgeLimitEPG_CmdBinding_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_01_50"), string.Empty, SettingMsgBoxBtn.Ok, SettingMsgBoxImg.Warn, this.OwnerWnd);
+            SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_01_50"), string.Empty, SettingMsgBoxBtn.Ok, SettingMsgBoxImg.Warn, this.OwnerWnd);
             LOG.Info("AppSetting * EPGList Sheet * AS_GetAgeLimitEPG_CmdBinding_Executed", this);
             this.FireValueModified(this, null);
         }

@@ -165,8 +165,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // The resource text is read again on every get, so any value set through the
                 // setter is overwritten on the next read. A "%s" placeholder is filled with the
                 // application name.
-                _generalCheckBoxContent = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_01_02");
-                string appname = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+                _generalCheckBoxContent = GetString.GetResourceFromResourceDictionary("D_SET_APP_01_02");
+                string appname = GetString.GetResourceFromResourceDictionary("APP_NAME");
                 if (_generalCheckBoxContent.Contains("%s"))
                 {
                     _generalCheckBoxContent = _generalCheckBoxContent.Replace("%s", appname);
@@ -188,8 +188,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
             {
                 // Same pattern as GeneralCheckBoxContent: it is rebuilt from resources on every
                 // read, with "%s" replaced by the application name.
-                _generalBackgroundEffectText = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_01_13");
-                string appname = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+                _generalBackgroundEffectText = GetString.GetResourceFromResourceDictionary("D_SET_APP_01_13");
+                string appname = GetString.GetResourceFromResourceDictionary("APP_NAME");
                 if (_generalBackgroundEffectText.Contains("%s"))
                 {
                     _generalBackgroundEffectText = _generalBackgroundEffectText.Replace("%s", appname);
@@ -211,7 +211,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             get
             {
-                return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_01");
+                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_01");
             }
         }
         #endregion

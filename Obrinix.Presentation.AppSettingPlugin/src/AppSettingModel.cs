@@ -687,7 +687,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         private Boolean GetPCIsLowerSpec()
         {
             Boolean ret = false;
-            string RegistPath = (string)GetString.GetResourceFromResourceDictionary("APP_REGEDIT_PATH");
+            string RegistPath = GetString.GetResourceFromResourceDictionary("APP_REGEDIT_PATH");
 
             // Opened read-only under HKLM, so no elevation is needed.
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistPath, RegistryKeyPermissionCheck.ReadSubTree))

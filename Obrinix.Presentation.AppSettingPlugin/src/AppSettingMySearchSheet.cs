@@ -223,7 +223,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
         public override string SheetName
         {
-            get { return GetString.GetResourceFromResourceDictionary("D_SET_APP_11_01") as string; }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_APP_11_01"); }
         }
 
         /// <summary>
@@ -492,10 +492,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// FormatSortModeDBToUI, because FormatSelectedItemToEnum compares the selected text
         /// against them by position.
         /// </summary>
-        private string[] _defaultSortModeText ={	GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_08") as string,	// DateTime
-													GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_09") as string,	// DateTimeInvert
-													GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_10") as string,	// Word
-													GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_11") as string	// WordInvert
+        private string[] _defaultSortModeText ={	GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_08"),	// DateTime
+													GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_09"),	// DateTimeInvert
+													GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_10"),	// Word
+													GetString.GetResourceFromResourceDictionary("D_SET_APP_MySearch_11")	// WordInvert
 		};
 
         #endregion

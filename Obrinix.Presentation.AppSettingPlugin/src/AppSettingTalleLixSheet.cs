@@ -46,7 +46,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         public override string SheetName
         {
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_14"); }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_14"); }
         }
 
         #endregion Sheet

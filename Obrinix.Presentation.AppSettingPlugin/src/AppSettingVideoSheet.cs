@@ -63,11 +63,11 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// The resource strings are read once, when the instance is constructed, and are used to
         /// tell combo-box items apart by their displayed text.
         /// </summary>
-        string[] _defaultThemeText = { GetString.GetResourceFromResourceDictionary("D_SET_APP_01_46") as string,
-                                       GetString.GetResourceFromResourceDictionary("D_SET_APP_01_47") as string };
+        string[] _defaultThemeText = { GetString.GetResourceFromResourceDictionary("D_SET_APP_01_46"),
+                                       GetString.GetResourceFromResourceDictionary("D_SET_APP_01_47") };
 
-        string[] _defaultPlayerOpacityText = { GetString.GetResourceFromResourceDictionary("D_SET_APP_01_47") as string,
-                                               GetString.GetResourceFromResourceDictionary("D_SET_APP_01_53") as string };
+        string[] _defaultPlayerOpacityText = { GetString.GetResourceFromResourceDictionary("D_SET_APP_01_47"),
+                                               GetString.GetResourceFromResourceDictionary("D_SET_APP_01_53") };
 
         public override int SheetID
         {
@@ -81,7 +81,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             get
             {
-                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_06") as string;
+                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_06");
             }
         }
 
@@ -475,7 +475,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             if ((SheetModifiedValue.ContainsKey(AppSettingCategoryID.APPTHEME) && themeValue != ViewMode.GetAppTheme())
               || (SheetModifiedValue.ContainsKey(AppSettingCategoryID.PLAYEROPACITY) && playerOpacityValue != ViewMode.GetAppPlayerOpacity()))
             {
-                SettingMsgBoxResult confirmResult = SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_SET_THEME_01") as string, "\r\n"), string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.WARNING, OwnerWnd);
+                SettingMsgBoxResult confirmResult = SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_SET_THEME_01"), "\r\n"), string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.WARNING, OwnerWnd);
 
                 if (confirmResult == SettingMsgBoxResult.OK)
                 {
@@ -1139,8 +1139,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             get
             {
-                _generalDisable3DRadioContent = GetString.GetResourceFromResourceDictionary("D_SET_APP_01_15") as string;
-                string appName = GetString.GetResourceFromResourceDictionary("APP_NAME") as string;
+                _generalDisable3DRadioContent = GetString.GetResourceFromResourceDictionary("D_SET_APP_01_15");
+                string appName = GetString.GetResourceFromResourceDictionary("APP_NAME");
                 if (_generalDisable3DRadioContent.Contains("%s"))
                 {
                     _generalDisable3DRadioContent = _generalDisable3DRadioContent.Replace("%s", appName);
@@ -1158,8 +1158,8 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             get
             {
-                _generalBackgroundEffectText = GetString.GetResourceFromResourceDictionary("D_SET_APP_01_13") as string;
-                string appName = GetString.GetResourceFromResourceDictionary("APP_NAME") as string;
+                _generalBackgroundEffectText = GetString.GetResourceFromResourceDictionary("D_SET_APP_01_13");
+                string appName = GetString.GetResourceFromResourceDictionary("APP_NAME");
                 if (_generalBackgroundEffectText.Contains("%s"))
                 {
                     _generalBackgroundEffectText = _generalBackgroundEffectText.Replace("%s", appName);

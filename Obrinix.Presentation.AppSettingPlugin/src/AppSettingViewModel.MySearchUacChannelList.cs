@@ -715,7 +715,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             CElevateWorkWarpper uacWarpper = new CElevateWorkWarpper();
 
 			long iUacSetRet = 0;
-			string msg = (string)GetString.GetResourceFromResourceDictionary("MSG_APP_NAME");
+			string msg = GetString.GetResourceFromResourceDictionary("MSG_APP_NAME");
 
             // The helper runs on a worker thread that gets the app's culture, but Wait blocks the
             // calling thread until the UAC prompt is answered.

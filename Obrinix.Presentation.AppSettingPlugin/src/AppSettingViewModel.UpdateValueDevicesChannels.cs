@@ -844,9 +844,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // Each list is cleared and then given the "none" entry from the resources as its
                 // first item, so positions 1 and up hold the real channels.
                 NicoTDChannelCollection.Clear();
-                NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_CHANNEL_00"));
+                NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_CHANNEL_00"));
                 NicoBSChannelCollection.Clear();
-                NicoBSChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_CHANNEL_00"));
+                NicoBSChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_CHANNEL_00"));
                 ObservableCollection<NicoChannel> tempNicoChannelCollection = new ObservableCollection<NicoChannel>();
                 // With no argument, the channel list is read from the settings manager; a list
                 // passed in, for example from an update event, is used as given.
@@ -878,37 +878,37 @@ namespace Obrinix.Presentation.AppSettingPlugin
                             switch (nicochannel.ChannelTitle)
                             {
                                 case "NHK 総合":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_01"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_01"));
                                     break;
                                 case "Eテレ":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_02"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_02"));
                                     break;
                                 case "日本テレビ":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_04"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_04"));
                                     break;
                                 case "テレビ朝日":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_05"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_05"));
                                     break;
                                 case "TBS テレビ":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_06"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_06"));
                                     break;
                                 case "テレビ東京":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_07"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_07"));
                                     break;
                                 case "フジテレビ":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_08"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_08"));
                                     break;
                                 case "TOKYO MX":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_09"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_09"));
                                     break;
                                 case "テレ玉":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_10"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_10"));
                                     break;
                                 case "tvk":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_11"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_11"));
                                     break;
                                 case "チバテレビ":
-                                    NicoTDChannelCollection.Add((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_12"));
+                                    NicoTDChannelCollection.Add(GetString.GetResourceFromResourceDictionary("D_SET_APP_NICONICOPLAYER_TDCHANNEL_12"));
                                     break;
                                 default:
                                     break;

@@ -247,7 +247,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             if (this.ApplyButton.IsEnabled == true)
             { 
                 SettingMsgBoxResult result = SettingMsgBox.Show(
-                    string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_01"), Environment.NewLine), 
+                    string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_01"), Environment.NewLine), 
                     string.Empty, 
                     SettingMsgBoxBtn.YESNO, 
                     SettingMsgBoxImg.QUESTION, 
@@ -510,7 +510,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             // any other answer rolls its edits back, so nothing carries over to the next page.
             if (this.ApplyButton.IsEnabled)
             {
-                result = SettingMsgBox.Show(string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_02_01"), Environment.NewLine), 
+                result = SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_02_01"), Environment.NewLine), 
                     string.Empty, 
                     SettingMsgBoxBtn.YESNO, 
                     SettingMsgBoxImg.WARNING, 
@@ -1023,7 +1023,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             // The message box is owned by the current sheet's OwnerWnd, which CreateSettingSheet
             // sets to this window.
-            SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_01_18_03"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.INFO, this._currentSheet.OwnerWnd);
+            SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_01_18_03"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.INFO, this._currentSheet.OwnerWnd);
         }
     }
 }

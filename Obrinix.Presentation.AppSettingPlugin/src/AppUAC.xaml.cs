@@ -14,7 +14,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             this.InitializeComponent();
             // The window title comes from the APP_NAME resource rather than from XAML.
-            this.Title = ComDef.GetString.GetResourceFromResourceDictionary("APP_NAME") as string;
+            this.Title = ComDef.GetString.GetResourceFromResourceDictionary("APP_NAME");
             this.Closed += AppUAC_Closed;
         }
 

@@ -131,7 +131,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             this.Closed += HardDiskChangeDialog_Closed;
             this.Unloaded += HardDiskChangeDialog_Unloaded;
 
-            this.Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            this.Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             logger = LoggerManager.Create(LoggerConfig.Pvr_Setting);
             _appViewModel = viewMode;
             _changeType = changeType;
@@ -200,10 +200,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
             // and the target button hidden. Both buttons share OpenFilebtn_Click.
             if (_changeType == AppSettingHDDMoveChangeEnum.APPSET_STARTMERGEDIR)
             {
-                SourceFoldDesText.Text = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_19");
-                TargetFoldDesText.Text = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_20");
-                SizeWarningText.Text = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_22");
-                ExternDescription.Text = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_23");
+                SourceFoldDesText.Text = GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_19");
+                TargetFoldDesText.Text = GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_20");
+                SizeWarningText.Text = GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_22");
+                ExternDescription.Text = GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_23");
                 OpenFilebtn.Visibility = Visibility.Hidden;
                 OpenFilebtn1.Visibility = Visibility.Visible;
             }
@@ -293,7 +293,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 catch (Exception)
                 {
                     OKBtn.IsEnabled = false;
-                    string dialogMsg = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_121");
+                    string dialogMsg = GetString.GetResourceFromResourceDictionary("M_EXPORT_121");
                     ShowErrorDialog(dialogMsg, SettingMsgBoxImg.MessageBoxMircoPhoneEx);
                     OpenFilebtn.Focus();
                     return;
@@ -345,7 +345,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             if (!string.IsNullOrEmpty(errMsg))
             {
-                SettingMsgBox.Show(errMsg, (string)GetString.GetResourceFromResourceDictionary("APP_NAME"), SettingMsgBoxBtn.OK, img, this, 0, false, false);
+                SettingMsgBox.Show(errMsg, GetString.GetResourceFromResourceDictionary("APP_NAME"), SettingMsgBoxBtn.OK, img, this, 0, false, false);
             }
         }
         private void handleCalContentException(Exception sEx)
@@ -356,14 +356,14 @@ namespace Obrinix.Presentation.AppSettingPlugin
             ArgumentOutOfRangeException ex = sEx as ArgumentOutOfRangeException;
             if (ex != null)
             {
-                dialogetMsg = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_121_01");
+                dialogetMsg = GetString.GetResourceFromResourceDictionary("M_EXPORT_121_01");
                 ShowErrorDialog(dialogetMsg, SettingMsgBoxImg.MessageBoxMircoPhoneEx);
                 return;
             }
             ArgumentException argEx = sEx as ArgumentException;
             if (argEx != null)
             {
-                string formatstr = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_122_01");
+                string formatstr = GetString.GetResourceFromResourceDictionary("M_EXPORT_122_01");
                 // The format string's placeholder receives a line break.
                 dialogetMsg = String.Format(formatstr, "\r\n");
                 ShowErrorDialog(dialogetMsg, SettingMsgBoxImg.MessageBoxMircoPhone);
@@ -381,7 +381,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             InvalidOperationException invalidEx = sEx as InvalidOperationException;
             if (invalidEx != null)
             {
-                dialogetMsg = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_3_01");
+                dialogetMsg = GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_3_01");
                 ShowErrorDialog(dialogetMsg, SettingMsgBoxImg.MessageBoxMircoPhone);
             }
         }
@@ -418,7 +418,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             // unreachable since the dialog opened.
             if (!CheckLocalStorageDirExist())
             {
-                string formatstr = (string)GetString.GetResourceFromResourceDictionary("D_SET_APP_05_01");
+                string formatstr = GetString.GetResourceFromResourceDictionary("D_SET_APP_05_01");
                 string dialogMsg = String.Format(formatstr, "\r\n");
                 ShowErrorDialog(dialogMsg, SettingMsgBoxImg.MessageBoxMircoPhone);
                 return;
@@ -492,7 +492,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     // which is why CloseProgressWnd closes owned windows.
                     Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
                         {                            
-                            SettingMsgBoxResult result = SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_2"),
+                            SettingMsgBoxResult result = SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_2"),
                                                             string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.InformationMark, _progressWnd, 0, false, false);
                             // Declining the prompt leaves the merge running and the progress
                             // window open.
@@ -528,7 +528,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
                 {
 
-                    SettingMsgBoxResult result = SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_2"),
+                    SettingMsgBoxResult result = SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_2"),
                                                     string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.InformationMark, _progressWnd, 0, false, false);
                     if (result != SettingMsgBoxResult.OK)
                     {
@@ -596,7 +596,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                         // be tested first or it would get the ArgumentException message.
                         if (e.Error is ArgumentOutOfRangeException)
                         {
-                            SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_121_01"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
+                            SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("M_EXPORT_121_01"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
                                             0, false, false);
                             logger.Info("HardDiskChange:MergeHDDExportFile error, error reason:" + e.Error.Message.ToString());
                             return;
@@ -604,7 +604,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
                         if (e.Error is ArgumentException)
                         {
-                            string formatstr = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_122_01");
+                            string formatstr = GetString.GetResourceFromResourceDictionary("M_EXPORT_122_01");
                             string message = String.Format(formatstr, "\r\n");
                             SettingMsgBox.Show(message, string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhone, this.Owner,
                                                 0, false, false);
@@ -613,14 +613,14 @@ namespace Obrinix.Presentation.AppSettingPlugin
                         }
 
                         // Any other error gets the generic merge failure message.
-                        SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_3_01"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhone, this.Owner,
+                        SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_3_01"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhone, this.Owner,
                                                 0, false, false);
                         logger.Info("HardDiskChange:MergeHDDExportFile error");
 
                         return;
                     }
 
-                    SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_14_01"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
+                    SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_14_01"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
                                                0, false, false);
 
                     var temp = this.ImportRecordComplete;
@@ -665,7 +665,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     // checked before ArgumentException.
                     if (e.Error is ArgumentOutOfRangeException)
                     {
-                        SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_121"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
+                        SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("M_EXPORT_121"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
                                         0, false, false);
                         logger.Info("HardDiskChange:Change path error, error reason:" + e.Error.Message.ToString());
                         return;
@@ -673,7 +673,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
                     if (e.Error is ArgumentException)
                     {
-                        string formatstr = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_122");
+                        string formatstr = GetString.GetResourceFromResourceDictionary("M_EXPORT_122");
                         string message = string.Format(formatstr, "\r\n");
                         SettingMsgBox.Show(message, string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhone, this.Owner,
                                         0, false, false);
@@ -682,7 +682,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     }
 
                     // The resource format takes three line-break placeholders.
-                    string msg = string.Format((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_3"),
+                    string msg = string.Format(GetString.GetResourceFromResourceDictionary("D_SET_APP_03_03_3"),
                         "\r\n", "\r\n", "\r\n");
                     
                     SettingMsgBox.Show(msg, string.Empty,SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhone, this.Owner,
@@ -699,7 +699,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     this.PathChangedHandler(this, new AsyncEventWithDataArgs<string>(path, null, false, null, null));
                 }
 
-                SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_14"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
+                SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_06_01_14"), string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.MessageBoxMircoPhoneEx, this.Owner,
                                         0, false, false);
                 var temp = this.ImportRecordComplete;
                 if (temp != null)

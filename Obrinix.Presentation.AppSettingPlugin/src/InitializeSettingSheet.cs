@@ -23,7 +23,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             get
             {
-                return (string)ComDef.GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_08");
+                return ComDef.GetString.GetResourceFromResourceDictionary("D_SET_CMENU_02_08");
             }
         }
 
@@ -96,7 +96,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         public CommandBinding AS_InitializeApp_CmdBinding { get; private set; }
         private void AS_InitializeApp_CmdBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            SettingMsgBoxResult result = SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_09_01_01"),
+            SettingMsgBoxResult result = SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_09_01_01"),
                 string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.Message, _ownerWnd);
             if (result == SettingMsgBoxResult.OK)
             {
@@ -165,7 +165,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         public CommandBinding AS_RelieveApp_CmdBinding { get; private set; }
         private void AS_RelieveAllDevice_CmdBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            SettingMsgBoxResult result = SettingMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_09_14"),
+            SettingMsgBoxResult result = SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_09_14"),
                 string.Empty, SettingMsgBoxBtn.OKCancel, SettingMsgBoxImg.Message, _ownerWnd);
             if (result == SettingMsgBoxResult.OK)
             {

@@ -62,7 +62,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             this.Closed += ProgressWindow_Closed;
             this.Unloaded += ProgressWindow_Unloaded;   
             InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             PreviewKeyDown += ProgressWindow_PreviewKeyDown;
             PreviewKeyUp += ProgressWindow_PreviewKeyUp;
             if (isHaveProgress == true)

@@ -2748,7 +2748,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 // the backing field only holds the last result.
                 _recordType2Header_News = UnicodeToString(KeyWordEnum.KwAbbtNews.ToString("X"));
                 _recordType2Header_News =
-                    string.Format((string)GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_03_01"),
+                    string.Format(GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_03_01"),
                                            _recordType2Header_News);
 
                 return _recordType2Header_News;
@@ -2763,7 +2763,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             {
                 _recordType2Header_RePlay = UnicodeToString(KeyWordEnum.KwAbbtRerun.ToString("X"));
                 _recordType2Header_RePlay =
-                    string.Format((string) GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_04_01"),
+                    string.Format(GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_04_01"),
                                   _recordType2Header_RePlay);
 
                 return _recordType2Header_RePlay;
@@ -2778,7 +2778,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             {
                 _recordType2Header_End = UnicodeToString(KeyWordEnum.KwAbbtLast.ToString("X"));
                 _recordType2Header_End =
-                    string.Format((string) GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_05_01"),
+                    string.Format(GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_05_01"),
                                   _recordType2Header_End);
 
                 return _recordType2Header_End;
@@ -2793,7 +2793,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
             {
                 _recordType2Header_Free = UnicodeToString(KeyWordEnum.KwFree.ToString("X"));
                 _recordType2Header_Free =
-                    string.Format((string) GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_07_01"),
+                    string.Format(GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_07_01"),
                                   _recordType2Header_Free);
                 return _recordType2Header_Free;
             }
@@ -2812,7 +2812,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 var thridStr = UnicodeToString(KeyWordEnum.KwDataBroadcast.ToString("X"));
                 var fourStr = UnicodeToString(KeyWordEnum.KwCastDataBroad.ToString("X"));
                 _recordType2Header_Multi =
-                    string.Format((string) GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_06_01"),
+                    string.Format(GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_06_01"),
                                   fristStr, secondStr,
                                   thridStr, fourStr);
                 return _recordType2Header_Multi;

@@ -173,7 +173,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
                 if (!_isOkBtnClick)
                 {
                     string strContent = string.Format(
-                        GetString.GetResourceFromResourceDictionary("E_SET_DEV_01") as string,
+                        GetString.GetResourceFromResourceDictionary("E_SET_DEV_01"),
                         "\r\n");
 
                     SettingMsgBoxResult result = SettingMsgBox.Show(
@@ -790,7 +790,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
                     return;
                 }
                 ///<summary> edited and changed selected item</summary>
-                var strContent = GetString.GetResourceFromResourceDictionary("E_SET_DEV_02_01") as string;
+                var strContent = GetString.GetResourceFromResourceDictionary("E_SET_DEV_02_01");
 
                 var result = SettingMsgBox.Show(strContent,
                     string.Empty,

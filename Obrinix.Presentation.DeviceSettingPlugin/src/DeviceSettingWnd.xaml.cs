@@ -133,7 +133,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
             this.Unloaded += DeviceSettingWnd_Unloaded;
 
             this.InitializeComponent();
-            this.Title = String.Format((String)ComDef.GetString.GetResourceFromResourceDictionary("G_COMMON_TITLEBAR_03_01_02"), ds.Properties.Name);
+            this.Title = String.Format(ComDef.GetString.GetResourceFromResourceDictionary("G_COMMON_TITLEBAR_03_01_02"), ds.Properties.Name);
             this.DataContext = this;
 
             //WPF 高分辨率下的按钮大小问题

@@ -36,7 +36,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
             this.Closed += new EventHandler(this.ParentalControlChangeWindow_Closed);
             this.Unloaded += new RoutedEventHandler(ParentalControlChangeWindow_Unloaded);
             InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             OkBtn.IsEnabled = false;
             OkBtn.Click += new RoutedEventHandler(OkBtn_Click);
             CancelBtn.Click += new RoutedEventHandler(CancelBtn_Click);

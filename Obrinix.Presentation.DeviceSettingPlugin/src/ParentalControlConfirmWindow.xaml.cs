@@ -30,7 +30,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
             this.Closed += new EventHandler(this.ParentalControlConfirmWindow_Closed);
             this.Unloaded += new RoutedEventHandler(ParentalControlConfirmWindow_Unloaded);
             InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             OkBtn.Click += new RoutedEventHandler(OkBtn_Click);
             OkBtn.IsEnabled = false;
             CancelBtn.Click += new RoutedEventHandler(CancelBtn_Click);

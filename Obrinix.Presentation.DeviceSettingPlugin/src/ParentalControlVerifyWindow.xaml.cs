@@ -31,7 +31,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
             this.Closed += new EventHandler(this.ParentalControlVerifyWindow_Closed);
             this.Unloaded += new RoutedEventHandler(ParentalControlVerifyWindow_Unloaded);
             InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             OkBtn.Click += new RoutedEventHandler(OkBtn_Click);
             OkBtn.IsEnabled = false;
             CancelBtn.Click += new RoutedEventHandler(CancelBtn_Click);
@@ -190,7 +190,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
             {
                 //パスワードが合っていないのでアラートを出す
                 SettingMsgBoxDialog.SettingMsgBox.Show(
-                    String.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_10_01"), "\r\n"),
+                    String.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_10_01"), "\r\n"),
                     string.Empty,
                     SettingMsgBoxBtn.OK,
                     SettingMsgBoxImg.Info,

@@ -84,7 +84,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
 
             InitializeComponent();
 
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
 
             //宣布window事件
             this.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(ProgressWindow_PreviewKeyDown);

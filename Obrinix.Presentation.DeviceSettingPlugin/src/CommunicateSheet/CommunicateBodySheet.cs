@@ -30,7 +30,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
         {
             // The name is looked up in the resource dictionary, so it follows whichever strings
             // are loaded.
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_07"); }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_07"); }
         }
 
         public override bool IsRoot

@@ -64,7 +64,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
         {
             get
             {
-                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_09") as string; //$Localize id="D_SET_CMENU_01_09"
+                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_09"); //$Localize id="D_SET_CMENU_01_09"
             }
         }
 
@@ -132,7 +132,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                     // Registering does not prompt.
                     if (dmp.registerFlag == 1 && mydmp.registerFlag == 0)
                     {
-                        var result = SettingMsgBox.Show(String.Format(GetString.GetResourceFromResourceDictionary("D_SET_DEV_14_08") as string, "\r\n"), string.Empty,
+                        var result = SettingMsgBox.Show(String.Format(GetString.GetResourceFromResourceDictionary("D_SET_DEV_14_08"), "\r\n"), string.Empty,
                           SettingMsgBoxBtn.YesNo, SettingMsgBoxImg.Question, _ownerWnd, 0, false, false);
 
                         if (result != SettingMsgBoxResult.Yes)
@@ -432,23 +432,23 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             {
                 // A transport exception takes priority over the errorcode.
                 msg = String.Format(
-                    GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02") as string, "\r\n"); //$Localize id="E_SET_INIT_02_02" comment="DeviceSetting"
+                    GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n"); //$Localize id="E_SET_INIT_02_02" comment="DeviceSetting"
             }
             else
             {
                 switch (errorcode)
                 {
                     case 301:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002") as string, "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
                         break;
                     case 302:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003") as string, "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
                         break;
                     case 303:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004") as string, "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
                         break;
                     case 304:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005") as string, "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
                         break;
                     case 305:
                     case 306:
@@ -456,11 +456,11 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                     case 308:
                         break;
                     case 309:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006") as string, "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
                         break;
                     case 451:
                         // This message is formatted with the numeric code instead of a line break.
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008") as string, errorcode.ToString());
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         img = SettingMsgBoxImg.Error;
                         break;
                 }
@@ -480,16 +480,16 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             switch (errorcode)
             {
                 case 301:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002") as string, "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
                     break;
                 case 302:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003") as string, "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
                     break;
                 case 303:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004") as string, "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
                     break;
                 case 304:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005") as string, "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
                     break;
                 case 305:
                 case 306:
@@ -497,10 +497,10 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                 case 308:
                     break;
                 case 309:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006") as string, "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
                     break;
                 case 450:
-                    msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008") as string, errorcode.ToString());
+                    msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                     img = SettingMsgBoxImg.Error;
                     break;
             }
@@ -518,16 +518,16 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             switch (errorcode)
             {
                 case 301:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002") as string, "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
                     break;
                 case 302:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003") as string, "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
                     break;
                 case 303:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004") as string, "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
                     break;
                 case 304:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005") as string, "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
                     break;
                 case 305:
                 case 306:
@@ -535,10 +535,10 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                 case 308:
                     break;
                 case 309:
-                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006") as string, "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
+                    msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
                     break;
                 case 999:
-                    msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008") as string, errorcode.ToString());
+                    msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                     img = SettingMsgBoxImg.Error;
                     break;
             }
@@ -553,23 +553,23 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             SettingMsgBoxImg img = SettingMsgBoxImg.Information;
             if (e != null)
             {
-                msg = String.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02") as string, "\r\n"); //$Localize id="E_SET_INIT_02_02" comment="DeviceSetting"
+                msg = String.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n"); //$Localize id="E_SET_INIT_02_02" comment="DeviceSetting"
             }
             else
             {
                 switch (errorcode)
                 {
                     case 301:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002") as string, "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
                         break;
                     case 302:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003") as string, "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
                         break;
                     case 303:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004") as string, "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
                         break;
                     case 304:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005") as string, "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
                         break;
                     case 305:
                     case 306:
@@ -577,10 +577,10 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                     case 308:
                         break;
                     case 309:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006") as string, "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
                         break;
                     case 999:
-                        msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008") as string, errorcode.ToString());
+                        msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         img = SettingMsgBoxImg.Error;
                         break;
                 }
@@ -596,23 +596,23 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             SettingMsgBoxImg img = SettingMsgBoxImg.Information;
             if (e != null)
             {
-                msg = String.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02") as string, "\r\n"); //$Localize id="E_SET_INIT_02_02" comment="DeviceSetting"
+                msg = String.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n"); //$Localize id="E_SET_INIT_02_02" comment="DeviceSetting"
             }
             else
             {
                 switch (errorcode)
                 {
                     case 301:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002") as string, "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n"); //$Localize id="EAS_ERR_002" comment="3002:AtomOSから受信したレスポンスに対して異常が発生した。"
                         break;
                     case 302:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003") as string, "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n"); //$Localize id="EAS_ERR_003" comment="3003:AtomOSから受信したレスポンスに異常が発生した。"
                         break;
                     case 303:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004") as string, "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n"); //$Localize id="EAS_ERR_004" comment="3004:AtomOSからエラーレスポンスを受信した。"
                         break;
                     case 304:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005") as string, "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n"); //$Localize id="EAS_ERR_005" comment="3008:タイムアウトが発生した。"
                         break;
                     case 305:
                     case 306:
@@ -620,14 +620,14 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                     case 308:
                         break;
                     case 309:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006") as string, "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n"); //$Localize id="EAS_ERR_006" comment="3009:キャンセルが呼び出された。"
                         break;
                     case 400:
-                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_007") as string, "\r\n"); //$Localize id="EAS_ERR_007" comment="4000:DMSの登録に失敗した。原因はDMS未接続。"
+                        msg = String.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_007"), "\r\n"); //$Localize id="EAS_ERR_007" comment="4000:DMSの登録に失敗した。原因はDMS未接続。"
                         img = SettingMsgBoxImg.Error;
                         break;
                     case 999:
-                        msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008") as string, errorcode.ToString());
+                        msg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         img = SettingMsgBoxImg.Error;
                         break;
                 }

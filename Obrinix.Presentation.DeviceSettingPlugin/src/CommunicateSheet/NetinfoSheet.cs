@@ -72,7 +72,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
         {
             get
             {
-                return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_08");
+                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_08");
             }
         }
 
@@ -152,7 +152,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             {
                 // If the user does not confirm with Yes, nothing is sent and no saved or failed
                 // event is raised.
-                if (SettingMsgBoxResult.YES != SettingMsgBox.Show(string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_03_01"), "\r\n"), string.Empty, SettingMsgBoxBtn.YesNo, SettingMsgBoxImg.Question, _ownerWnd))
+                if (SettingMsgBoxResult.YES != SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_03_01"), "\r\n"), string.Empty, SettingMsgBoxBtn.YesNo, SettingMsgBoxImg.Question, _ownerWnd))
                 {
                     return;
                 }
@@ -440,25 +440,25 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             switch (errorcode)
             {
                 case 301:
-                    strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
+                    strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
                     break;
                 case 302:
-                    strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                    strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                     break;
                 case 303:
-                    strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                    strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                     break;
                 case 304:
-                    strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                    strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                     break;
                 case 309:
-                    strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                    strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                     break;
                 // These two codes show the numeric code with an error icon and return early, so
                 // the plain message box below is not shown.
                 case 998:
                 case 999:
-                    strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                    strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                     SettingMsgBox.Show(strErrMsg, string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.Error, _ownerWnd);
                     return;
                 default:
@@ -480,35 +480,35 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
             // and unknown codes show the numeric code with an error icon.
             if (null != e)
             {                
-                strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
                 switch (errorcode)
                 {
                     case 302:
-                        strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                        strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                         break;
                     case 303:
-                        strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                        strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                         break;
                     case 304:
-                        strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                        strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                         break;
                     case 306:
-                        strErrMsg = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_031");
+                        strErrMsg = GetString.GetResourceFromResourceDictionary("EAS_ERR_031");
                         break;
                     case 307:
-                        strErrMsg = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_032");
+                        strErrMsg = GetString.GetResourceFromResourceDictionary("EAS_ERR_032");
                         break;
                     case 308:
-                        strErrMsg = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_033");
+                        strErrMsg = GetString.GetResourceFromResourceDictionary("EAS_ERR_033");
                         break;
                     case 309:
-                        strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                        strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                         break; 
                     case 314:
-                        strErrMsg = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_314");
+                        strErrMsg = GetString.GetResourceFromResourceDictionary("EAS_ERR_314");
                         break;
                     case 305:
                     case 310:
@@ -517,7 +517,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
                     case 313:
                     case 451:
                     default:
-                        strErrMsg = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        strErrMsg = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         imgType = SettingMsgBoxImg.Error;
                         break;
                 }

@@ -30,7 +30,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
         {
             get
             {
-                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_06") as string;
+                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_06");
             }
         }
 
@@ -150,7 +150,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
                 CardID = string.Empty;
 
                 ErrorVisibility = true;
-                ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05") as string;
+                ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05");
 
                 return;
             }
@@ -158,22 +158,22 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             switch (status)
             {
                 case 0:
-                    errorinfo = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_06") as string;
+                    errorinfo = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_06");
                     CardType = string.Empty;
                     CardID = string.Empty;
 
                     ErrorVisibility = true;
-                    ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_06") as string;
+                    ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_06");
 
                     break;
 
                 case 2:
-                    errorinfo = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05") as string;
+                    errorinfo = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05");
                     CardType = string.Empty;
                     CardID = string.Empty;
 
                     ErrorVisibility = true;
-                    ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05") as string;
+                    ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05");
                     break;
 
                 default:
@@ -192,7 +192,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             CardID = string.Empty;
 
             ErrorVisibility = true;
-            ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05") as string;
+            ErrorText = GetString.GetResourceFromResourceDictionary("D_SET_DEV_11_05");
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 
         public override string Name
         {
-            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_03") as string; }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_03"); }
         }
 
         public override bool IsRoot

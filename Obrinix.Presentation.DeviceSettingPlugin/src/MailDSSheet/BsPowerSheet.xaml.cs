@@ -58,7 +58,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
         {
             get
             {
-                return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_12");
+                return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_12");
             }
         }
         /// <summary>
@@ -168,7 +168,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
             // communication message.
             if (e != null)
             {
-                sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
@@ -177,35 +177,35 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
                     // Codes not listed fall to the default branch. They leave the message empty
                     // and still show an OK box with the unknown image.
                     case 199:
-                        sMessage = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_198");
+                        sMessage = GetString.GetResourceFromResourceDictionary("EAS_ERR_198");
                         break;
                     // Only 451 and 999 show the error image and put the numeric code into the
                     // message.
                     case 451:
                     case 999:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         imgType = SettingMsgBoxImg.ID_SETTING_MSGBOX_IMG_ERROR;
                         break;
                     case 300:
-                        sMessage = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_025");
+                        sMessage = GetString.GetResourceFromResourceDictionary("EAS_ERR_025");
                         break;
                     case 301:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
                         break;
                     case 302:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                         break;
                     case 303:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                         break;
                     case 304:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                         break;
                     case 306:
-                        sMessage = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_031");
+                        sMessage = GetString.GetResourceFromResourceDictionary("EAS_ERR_031");
                         break;
                     case 309:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                         break;
                     default:
                         break;
@@ -306,7 +306,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
                 // assignment made while loading or cancelling, goes through without a prompt.
                 if (value && !_isBsPowerSavedByLoaded)
                 {
-                    var result = SettingMsgBox.Show(string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_08_02"), "\r\n"),
+                    var result = SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_08_02"), "\r\n"),
                                                     string.Empty,
                                                     SettingMsgBoxBtn.ID_SETTING_MSGBOX_BTN_YES_NO,
                                                     SettingMsgBoxImg.ID_SETTING_MSGBOX_IMG_QUESTION,
@@ -546,7 +546,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
 
         private void BsCsScanBtnCmdExcute(object sender, ExecutedRoutedEventArgs e)
         {
-            var result = SettingMsgBox.Show(string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_08_04"), "\r\n"),
+            var result = SettingMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_08_04"), "\r\n"),
                                              string.Empty,
                                              SettingMsgBoxBtn.ID_SETTING_MSGBOX_BTN_YES_NO,
                                               SettingMsgBoxImg.ID_SETTING_MSGBOX_IMG_QUESTION,
@@ -708,7 +708,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
             if (e.Error != null)
             {
                 _log.Info("PhysicalInfoGet Exception:" + e.Error.Message, this);
-                sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
@@ -716,32 +716,32 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
                 switch (e.Data)
                 {
                     case 100:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_01"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_01"), "\r\n");
                         break;
                     case 300:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_02"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_02"), "\r\n");
                         break;
                     case 301:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_03"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_03"), "\r\n");
                         break;
                     case 302:
                     case 304:
                     case 309:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_04"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_04"), "\r\n");
                         break;
                     case 303:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_05"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_05"), "\r\n");
                         break;
                     case 306:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_06"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_06"), "\r\n");
                         break;
                     case 120:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_07"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_07"), "\r\n");
                         break;
                     // Unlisted codes fall back to a generic reception error message rather than an
                     // empty one.
                     default:
-                        sMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_08"), "\r\n");
+                        sMessage = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_DEV_03_09_08"), "\r\n");
                         break;
                 }
             }
@@ -1178,7 +1178,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
         /// The resource template uses "%d" as the placeholder. It starts at 0 so the window shows a
         /// level before the first reply.
         /// </summary>
-        private string _receptionLevelstr = ((string)GetString.GetResourceFromResourceDictionary("D_SET_DEV_07_01_06")).Replace("%d", "0");
+        private string _receptionLevelstr = (GetString.GetResourceFromResourceDictionary("D_SET_DEV_07_01_06")).Replace("%d", "0");
         /// <summary>
         /// 受信レベル文字列
         /// </summary>
@@ -1192,7 +1192,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
             {
                 // The text is always rebuilt from the resource template, not from the previous
                 // text. If the template has no "%d", it is shown without the number.
-                _receptionLevelstr = (string)GetString.GetResourceFromResourceDictionary("D_SET_DEV_07_01_06");
+                _receptionLevelstr = GetString.GetResourceFromResourceDictionary("D_SET_DEV_07_01_06");
                 if (_receptionLevelstr.Contains("%d"))
                 {
                     _receptionLevelstr = _receptionLevelstr.Replace("%d", value.ToString());

@@ -22,7 +22,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
 
         public override string Name
         {
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_10"); }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_10"); }
         }
 
         public override bool IsRoot

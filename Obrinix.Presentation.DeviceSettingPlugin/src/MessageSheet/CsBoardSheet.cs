@@ -98,7 +98,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
         [SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "object")]
         public override string Name
         {
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_18"); }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_18"); }
         }
 
         /// <summary>
@@ -522,7 +522,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
             // communication message.
             if (e != null)
             {
-                str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                str_message = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
@@ -531,37 +531,37 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
                     case (int)BoardListGetStartErr.CmndErrorCommandAlreadyExecuted:
                         // The code is passed as the format argument so the message can show it,
                         // for example "100" if the device returned 100.
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_100"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_100"), errorcode.ToString());
                         break;
                     case (int)BoardListGetStartErr.CmndErrorCannotDetectDataDecoder:
-                        str_message = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_024");
+                        str_message = GetString.GetResourceFromResourceDictionary("EAS_ERR_024");
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                     case (int)BoardListGetStartErr.TargetErrorWLANCommError:
                         // "\r\n" is passed as the format argument so the resource text can break
                         // lines where its placeholder is.
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
                         break;
                     case (int)BoardListGetStartErr.TargetErrorNWConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                         break;
                     case (int)BoardListGetStartErr.TargetErrorOBRINIXConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                         break;
                     case (int)BoardListGetStartErr.TargetErrorOBRINIXNotConnect:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                         break;
                     case (int)BoardListGetStartErr.TargetErrorARTSDec:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                         break;
                     case (int)BoardListGetStartErr.GeneralError:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                     default:
                         // Any code not listed falls back to the general message with a warning
                         // icon and shows the numeric code.
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                 }
@@ -582,7 +582,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
             var ico_type = SettingMsgBoxImg.NONE;
             if (e != null)
             {
-                str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                str_message = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
@@ -591,22 +591,22 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
                 switch (errorcode)
                 {
                     case (int)BoardListGetErr.TargetErrorWLANCommError:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
                         break;
                     case (int)BoardListGetErr.TargetErrorNWConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                         break;
                     case (int)BoardListGetErr.TargetErrorOBRINIXConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                         break;
                     case (int)BoardListGetErr.TargetErrorOBRINIXNotConnect:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                         break;
                     case (int)BoardListGetErr.TargetErrorARTSDec:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                         break;
                     default:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                 }
@@ -625,40 +625,40 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
             var ico_type = SettingMsgBoxImg.NONE;
             if (e != null)
             {
-                str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                str_message = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
                 switch (errorcode)
                 {
                     case (int)BoardMsgGetStartErr.CmndErrorCommandAlreadyExecuted:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_100"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_100"), errorcode.ToString());
                         break;
                     case (int)BoardMsgGetStartErr.CmndErrorCannotDetectDataDecoder:
-                        str_message = (string)GetString.GetResourceFromResourceDictionary("EAS_ERR_024");
+                        str_message = GetString.GetResourceFromResourceDictionary("EAS_ERR_024");
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                     case (int)BoardMsgGetStartErr.TargetErrorWLANCommError:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
                         break;
                     case (int)BoardMsgGetStartErr.TargetErrorNWConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                         break;
                     case (int)BoardMsgGetStartErr.TargetErrorOBRINIXConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                         break;
                     case (int)BoardMsgGetStartErr.TargetErrorOBRINIXNotConnect:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                         break;
                     case (int)BoardMsgGetStartErr.TargetErrorARTSDec:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                         break;
                     case (int)BoardMsgGetStartErr.GeneralError:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                     default:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                 }
@@ -677,7 +677,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
             var ico_type = SettingMsgBoxImg.NONE;
             if (e != null)
             {
-                str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                str_message = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
@@ -686,22 +686,22 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
                 switch (errorcode)
                 {
                     case (int)BoardMsgGetErr.TargetErrorWLANCommError:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
                         break;
                     case (int)BoardMsgGetErr.TargetErrorNWConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                         break;
                     case (int)BoardMsgGetErr.TargetErrorOBRINIXConnectFaile:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                         break;
                     case (int)BoardMsgGetErr.TargetErrorOBRINIXNotConnect:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                         break;
                     case (int)BoardMsgGetErr.TargetErrorARTSDec:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                         break;
                     default:
-                        str_message = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        str_message = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         ico_type = SettingMsgBoxImg.WARNING;
                         break;
                 }
@@ -718,7 +718,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
         {
             // A new window is created on every call; the previous one is closed and set to null by
             // CloseProgressWnd.
-            _progressWnd = new ProgressWindow(true, (string)GetString.GetResourceFromResourceDictionary("D_SET_DEV_12_06"), true, true);
+            _progressWnd = new ProgressWindow(true, GetString.GetResourceFromResourceDictionary("D_SET_DEV_12_06"), true, true);
             if (_ownerWnd != null)
             {
                 _progressWnd.Owner = _ownerWnd;

@@ -26,7 +26,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
 
         public override string Name
         {
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_16"); }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_16"); }
         }
 
         public override bool IsRoot
@@ -68,7 +68,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
 
         public override string Name
         {
-            get { return (string)GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_17"); }
+            get { return GetString.GetResourceFromResourceDictionary("D_SET_CMENU_01_17"); }
         }
 
         public override bool IsRoot
@@ -240,34 +240,34 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
 
             if (httperror)
             {
-                strshowtext = string.Format((string)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
+                strshowtext = string.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02_02"), "\r\n");
             }
             else
             {
                 switch (errorcode)
                 {
                     case 301:
-                        strshowtext = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
+                        strshowtext = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_002"), "\r\n");
                         break;
 
                     case 302:
-                        strshowtext = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
+                        strshowtext = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_003"), "\r\n");
                         break;
 
                     case 303:
-                        strshowtext = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
+                        strshowtext = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_004"), "\r\n");
                         break;
 
                     case 304:
-                        strshowtext = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
+                        strshowtext = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_005"), "\r\n");
                         break;
 
                     case 309:
-                        strshowtext = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
+                        strshowtext = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_006"), "\r\n");
                         break;
 
                     default:
-                        strshowtext = string.Format((string)GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
+                        strshowtext = string.Format(GetString.GetResourceFromResourceDictionary("EAS_ERR_008"), errorcode.ToString());
                         mbi = SettingMsgBoxImg.Error;
                         break;
                 }
