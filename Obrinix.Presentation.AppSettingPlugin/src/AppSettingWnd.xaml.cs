@@ -390,10 +390,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 }
                 else if (graph.DpiX == 192)
                 {
-                    proc.Width = (int)(proc.Width / 2);
-                    proc.Height = (int)(proc.Height / 2);
-                    proc.X = (int)(proc.X / 2);
-                    proc.Y = (int)(proc.Y / 2);
+                    proc.Width = proc.Width / 2;
+                    proc.Height = proc.Height / 2;
+                    proc.X = proc.X / 2;
+                    proc.Y = proc.Y / 2;
                 }
             }
 

@@ -32,7 +32,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 case "ProgressValue":
                     // Gives the percent of values[0] over values[1], so 50 GiB over 200 GiB gives
                     // 25. A zero values[1] yields Infinity, or NaN if values[0] is also zero.
-                    dRtn = (double)freespace /(double) remainspace * 100.0f;
+                    dRtn = freespace / remainspace * 100.0f;
                     break;
             }
             
