@@ -85,7 +85,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         public override int SheetID
         {
             // This fixed ID identifies the channel sheet among the setting sheets.
-            get { return 2; }
+            get { return (int)AppSettingID.AppSet_DisplayChannel; }
         }
 
         /// <summary>

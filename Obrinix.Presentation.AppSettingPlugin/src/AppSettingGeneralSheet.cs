@@ -151,7 +151,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             get
             {
-                return 0;
+                return (int)AppSettingID.APPSet_General;
             }
         }
 

@@ -20,7 +20,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
     {
         public override int SheetID
         {
-            get { return 6; }
+            get { return (int)AppSettingID.AppSet_InterestedRecord; }
         }
 
         public override string SheetName

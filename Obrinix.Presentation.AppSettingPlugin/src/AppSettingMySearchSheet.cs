@@ -218,7 +218,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         public override int SheetID
         {
-            get { return 7; }
+            get { return (int)AppSettingID.AppSet_MySearch; }
         }
 
         public override string SheetName

@@ -32,7 +32,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
         public override int SheetID
         {
-            get { return 8; }
+            get { return (int)AppSettingID.AppSet_NicoNicoPlayer; }
         } 
         
         public override string SheetName

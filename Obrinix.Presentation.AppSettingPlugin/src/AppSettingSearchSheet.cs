@@ -37,7 +37,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
         public override int SheetID
         {
-            get { return 4; }
+            get { return (int)AppSettingID.AppSet_Search; }
         }
 
         public override string SheetName

@@ -38,7 +38,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         public override int SheetID
         {
-            get { return 9; }
+            get { return (int)AppSettingID.AppSet_TalleLix; }
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Obrinix.Presentation.AppSettingPlugin {
         //[DPT-918]No.4-(4)
         public override int SheetID {
             // Fixed identifier for this sheet among the setting sheets.
-            get { return 1; }
+            get { return (int)AppSettingID.AppSet_AudioVisUal; }
         }
 
         public override string SheetName {

@@ -16,7 +16,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
         public override int SheetID
         {
-            get { return 14; }
+            get { return (int)AppSettingID.AppSet_Initialize; }
         }
 
         public override string SheetName
