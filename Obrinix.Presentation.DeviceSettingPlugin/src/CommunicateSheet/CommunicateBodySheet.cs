@@ -24,7 +24,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
         }
         public override int Id
         {
-            get { return 6; }
+            get { return (int)SheetCategoryId.Communicate_Body; }
         }
         public override string Name
         {

@@ -57,7 +57,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
         #endregion
         public override int Id
         {
-            get { return 8; }
+            get { return (int)SheetCategoryId.Communicate_DMS; }
         }
 
         public override string Name

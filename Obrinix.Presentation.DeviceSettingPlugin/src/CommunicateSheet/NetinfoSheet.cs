@@ -64,7 +64,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.CommunicateSheet
         {
             get
             {
-                return 7;
+                return (int)SheetCategoryId.Communicate_NetInfo;
             }
         }
 

@@ -19,7 +19,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             get
             {
                 // Id sets this page's position among sibling pages.
-                return 5;
+                return (int)SheetCategoryId.General_BcasCard;
             }
         }
 

@@ -38,7 +38,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
 
         public override int Id
         {
-            get { return 1; }
+            get { return (int)SheetCategoryId.General_Name; }
         }
 
         public override string Name

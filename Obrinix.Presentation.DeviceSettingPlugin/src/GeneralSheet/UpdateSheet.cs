@@ -39,7 +39,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
         /// </summary>
         public override int Id
         {
-            get { return 3; }
+            get { return (int)SheetCategoryId.General_Update; }
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
         {
             get
             {
-                return 22;
+                return (int)SheetCategoryId.EpgBroadcast_BsPower;
             }
         }
         /// <summary>

@@ -36,7 +36,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
         /// </summary>
 		public override Int32 Id
 		{
-			get { return 21; }
+			get { return (int)SheetCategoryId.EpgBroadcast_Channel; }
 		}
 
 		/// <summary>

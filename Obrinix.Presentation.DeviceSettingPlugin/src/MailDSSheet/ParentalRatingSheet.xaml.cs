@@ -75,7 +75,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MailDSSheet
         public override int Id
         {
             // The fixed sheet ID that SettingSheetBase uses for this page.
-            get { return 26; }
+            get { return (int)SheetCategoryId.EpgBroadcast_ParentalReating; }
         }
 
         /// <summary>
