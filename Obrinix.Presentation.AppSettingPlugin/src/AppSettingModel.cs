@@ -241,8 +241,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// <returns></returns>
         public Dictionary<Type, object> LoadDBValue(List<Type> loadedKey)
         {
-            Dictionary<Type, object> loadedDict = this.Load(loadedKey);
-            return loadedDict;
+            return this.Load(loadedKey);
         }
 
         

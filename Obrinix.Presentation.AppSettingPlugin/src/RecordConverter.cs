@@ -11,8 +11,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string strRtn = null;
-            return (strRtn);
+            return null;
         }
 
         /// <summary>

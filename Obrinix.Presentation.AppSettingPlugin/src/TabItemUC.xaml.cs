@@ -2715,8 +2715,7 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 byteArray[3],
                 byteArray[2]
             };
-            var uniStr = System.Text.Encoding.Unicode.GetString(convertByte);
-            return uniStr;
+            return System.Text.Encoding.Unicode.GetString(convertByte);
         }
 
         private byte[] StringToByteArray(string str)

@@ -212,8 +212,7 @@ namespace Obrinix.Presentation.DeviceSettingPlugin
 
         protected int TestErrorCode(int orgincode)
         {
-            int codetodeal = orgincode;
-            return codetodeal;
+            return orgincode;
         }
 
         protected Cursor CurrentWndCursor
