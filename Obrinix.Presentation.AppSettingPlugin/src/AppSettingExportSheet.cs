@@ -419,12 +419,12 @@ namespace Obrinix.Presentation.AppSettingPlugin {
         /// </summary>
         void AS_BDDVDKeyEffective_CmdBinding_Executed(object sender, ExecutedRoutedEventArgs e) {
             EventHandler<AsyncEventWithDataArgs<Tuple<DiscMoveInterface.ACKeyDetectAndDownloadResultEnum, AsyncEventWithNoDataArgs>>> downloadKeyComplete
-                = (s, e1) => {
+                = (s, downloadArgs) => {
                     // Closing the progress window ends the modal ShowDialog started in
                     // ShowKeyDownLoadProgressWnd.
                     ViewMode.DownLoadAsKeyComplete -= _downLoadKeyComplete;
                     CloseProgressWnd();
-                    if (e1.Data.Item1.Equals(DiscMoveInterface.ACKeyDetectAndDownloadResultEnum.Success)) {
+                    if (downloadArgs.Data.Item1.Equals(DiscMoveInterface.ACKeyDetectAndDownloadResultEnum.Success)) {
                         SettingMsgBox.Show(GetString.GetResourceFromResourceDictionary("D_SET_APP_08_07")
                                     , string.Empty
                                     , SettingMsgBoxBtn.None
@@ -436,7 +436,7 @@ namespace Obrinix.Presentation.AppSettingPlugin {
                             , SettingMsgBoxBtn.None, SettingMsgBoxImg.Complete, _ownerWnd);
                     }
 
-                    LOG.Info("AACS/CPRM Key DownLoad Complete. " + e1.Data.ToString(), this);
+                    LOG.Info("AACS/CPRM Key DownLoad Complete. " + downloadArgs.Data.ToString(), this);
                 };
 
             ViewMode.DownLoadAsKeyComplete += downloadKeyComplete;

@@ -620,17 +620,17 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 {
                     if (item.Key == typeof(AppSettingRecordMode))
                     {
-                        AppSettingRecordMode temp = (AppSettingRecordMode)item.Value;
-                        if (temp != null)
+                        AppSettingRecordMode recordModeSetting = (AppSettingRecordMode)item.Value;
+                        if (recordModeSetting != null)
                         {
-                            if (temp.AllDeviceRecordMode == null || temp.AllDeviceRecordMode.Count == 0)
+                            if (recordModeSetting.AllDeviceRecordMode == null || recordModeSetting.AllDeviceRecordMode.Count == 0)
                             {
-                                IDeviceManager DeviceManager1 = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
-                                if (DeviceManager1 == null)
+                                IDeviceManager deviceManager = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+                                if (deviceManager == null)
                                 {
                                     break;
                                 }
-                                foreach (var deviceservice in DeviceManager1.CurrentDeviceCollection)
+                                foreach (var deviceservice in deviceManager.CurrentDeviceCollection)
                                 {
                                     if (deviceservice.Properties.IsScheduleSupport)
                                     {
@@ -644,25 +644,25 @@ namespace Obrinix.Presentation.AppSettingPlugin
                                         }
                                         else
                                         {
-                                            deviceRecordMode.Add(deviceservice.Properties.Id, temp.RecordMode);
+                                            deviceRecordMode.Add(deviceservice.Properties.Id, recordModeSetting.RecordMode);
                                         }
                                     }
                                 }
                             }
                             else
                             {
-                                IDeviceManager DeviceManager2 = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
-                                if (DeviceManager2 == null)
+                                IDeviceManager deviceManager = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+                                if (deviceManager == null)
                                 {
                                     break;
                                 }
-                                foreach (var deviceservice in DeviceManager2.CurrentDeviceCollection)
+                                foreach (var deviceservice in deviceManager.CurrentDeviceCollection)
                                 {
                                     if (deviceservice.Properties.IsScheduleSupport)
                                     {
-                                        if (temp.AllDeviceRecordMode.ContainsKey(deviceservice.Properties.Id))
+                                        if (recordModeSetting.AllDeviceRecordMode.ContainsKey(deviceservice.Properties.Id))
                                         {
-                                            deviceRecordMode.Add(deviceservice.Properties.Id, temp.AllDeviceRecordMode[deviceservice.Properties.Id]);
+                                            deviceRecordMode.Add(deviceservice.Properties.Id, recordModeSetting.AllDeviceRecordMode[deviceservice.Properties.Id]);
                                         }
                                         else
                                         {
@@ -675,10 +675,10 @@ namespace Obrinix.Presentation.AppSettingPlugin
                         }
                         else
                         {
-                            IDeviceManager DeviceManager3 = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
-                            if (DeviceManager3 != null)
+                            IDeviceManager deviceManager = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
+                            if (deviceManager != null)
                             {
-                                foreach (var deviceservice in DeviceManager3.CurrentDeviceCollection)
+                                foreach (var deviceservice in deviceManager.CurrentDeviceCollection)
                                 {
                                     if (deviceservice.Properties.IsScheduleSupport)
                                     {
@@ -688,9 +688,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                             }
                             // A null stored entry saves only the per-device map. The global
                             // RecordMode is left at its default.
-                            temp = new AppSettingRecordMode();
-                            temp.AllDeviceRecordMode = deviceRecordMode;
-                            _asSavingValueList.Add(temp);
+                            recordModeSetting = new AppSettingRecordMode();
+                            recordModeSetting.AllDeviceRecordMode = deviceRecordMode;
+                            _asSavingValueList.Add(recordModeSetting);
                             _isFirstSetUp = true;
                         }
                         break;

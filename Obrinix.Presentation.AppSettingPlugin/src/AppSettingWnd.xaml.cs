@@ -613,14 +613,14 @@ namespace Obrinix.Presentation.AppSettingPlugin
         {
             this._log.Info("* AppSetting * MainWindow * ShowDefault Sheet -> Begin", this);
             // 根据ID查询对应的sheettype
-            KeyValuePair<AppSettingID, Type> kvp1 = this._appSetID_SheetTypeDic.FindMatched(t => t.Key == this._appSettingStartSheetID);
-            if (kvp1.Value != null)
+            KeyValuePair<AppSettingID, Type> startSheetType = this._appSetID_SheetTypeDic.FindMatched(t => t.Key == this._appSettingStartSheetID);
+            if (startSheetType.Value != null)
             { 
                 // 查对应的sheet type和tree item  
-                KeyValuePair<Type, TreeViewItem> kvp2 = this._appSheetType_TreeViewItemDict.FindMatched(t => t.Key == kvp1.Value);
-                if (kvp2.Value != null)
+                KeyValuePair<Type, TreeViewItem> startSheetItem = this._appSheetType_TreeViewItemDict.FindMatched(t => t.Key == startSheetType.Value);
+                if (startSheetItem.Value != null)
                 { 
-                    TreeViewItem item = kvp2.Value;
+                    TreeViewItem item = startSheetItem.Value;
 
                     // 默认加载设置项
                     if (item != null)
