@@ -1516,12 +1516,12 @@ namespace Obrinix.Presentation.AppSettingPlugin
                 return;
             }
 
-            var cb = sender as TextBox;
+            var tb = sender as TextBox;
 
             // A change is reported only when the text differs from the saved And string.
-            if (cb != null)
+            if (tb != null)
                 if (!IsDataPrepared)
-                    if (cb.Text != _currentTabSearchInfo.AndLogicString)
+                    if (tb.Text != _currentTabSearchInfo.AndLogicString)
                         NoticeUIValueChanged();
         }
 
@@ -1831,9 +1831,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     {
                         // This is the inverse of the mapping in DisplayTimeZone: item i is saved
                         // as the value 2^(i-1), so item 1 gives 1 and item 4 gives 8.
-                        var y = Convert.ToInt32(
+                        var periodValue = Convert.ToInt32(
                             Math.Pow(2, i - 1));
-                        TimePeriod period = (TimePeriod) y;
+                        TimePeriod period = (TimePeriod) periodValue;
                         resList.Add(period);
                     }
             }
@@ -2191,9 +2191,9 @@ namespace Obrinix.Presentation.AppSettingPlugin
                     {
                         // Each item from 1 to PLAYTIMEENUMCOUNT - 1 needs a numeric string Tag,
                         // because int.Parse throws on anything else.
-                        var y = int.Parse(
+                        var playTimeValue = int.Parse(
                             (string) (TimeLengthListBox.Items[i] as ListBoxItem).Tag);
-                        resList.Add((PlayTime) y);
+                        resList.Add((PlayTime) playTimeValue);
                     }
             }
             else if ((bool) TimeLengthHeaderIsChecked)

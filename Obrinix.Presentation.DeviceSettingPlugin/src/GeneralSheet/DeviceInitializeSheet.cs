@@ -356,20 +356,20 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.GeneralSheet
             if (this._settingViewModel != null)
             {
                 EventHandler<AsyncEventWithDataArgs<Object>> initializedeviceHandler = null;
-                initializedeviceHandler = (s, ee) =>
+                initializedeviceHandler = (s, e) =>
                 {
                     this._settingViewModel.InitializeDeviceUpdate -= initializedeviceHandler;
 
-                    var e = ee.Data as InitializeResponse;
+                    var response = e.Data as InitializeResponse;
                     // If the reply cannot be parsed, the progress window is left open and no
                     // polling starts.
-                    if (e == null)
+                    if (response == null)
                         return;
 
-                    if (ee.Error != null || e.errorcode != (int)ResponseErrorCode.NO_ERROR)
+                    if (e.Error != null || response.errorcode != (int)ResponseErrorCode.NO_ERROR)
                     {
                         this.CloseProgressWnd();
-                        InitializeDeviceError(e.errorcode, 0, ee.Error);
+                        InitializeDeviceError(response.errorcode, 0, e.Error);
                         return;
                     }
 
