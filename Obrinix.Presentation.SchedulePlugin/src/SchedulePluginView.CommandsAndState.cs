@@ -15,7 +15,7 @@ using Obrinix.Presentation.VideoPlugin;
 namespace Obrinix.Presentation.SchedulePlugin
 {
     /// <summary>
-    /// Commands the list hands to the plugin (am).
+    /// Commands the list hands to the plugin (OnListCommand).
     /// </summary>
     public enum SCHEDULELISTCOMMAND
     {
@@ -60,13 +60,13 @@ namespace Obrinix.Presentation.SchedulePlugin
 
         #region Delegates to the plugin
         /// <summary>A command on the selected reservations (edit, delete, detail).</summary>
-        public Action<List<ObrinixRecordingSchedule>, SCHEDULELISTCOMMAND> am;
+        public Action<List<ObrinixRecordingSchedule>, SCHEDULELISTCOMMAND> OnListCommand;
         /// <summary>The item count of a filter list changed.</summary>
-        public Action<int, PLUGINID, FILTERLISTID> ao;
+        public Action<int, PLUGINID, FILTERLISTID> OnFilterListItemCountChange;
         /// <summary>The reservation list (0) or the failed-recording list (1) came up.</summary>
-        public Action<PLUGINID, int> aq = delegate { };
+        public Action<PLUGINID, int> OnListSwitched = delegate { };
         /// <summary>A row was selected.</summary>
-        public Action ar;
+        public Action OnRowSelected;
 
         public event Action<List<ObrinixRecordingSchedule>> ScheduleSelectionChangedEvent;
         public event Action<List<ObrinixFailRecord>> FailSelectionChangedEvent;

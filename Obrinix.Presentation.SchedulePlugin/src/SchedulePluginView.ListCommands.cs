@@ -63,13 +63,13 @@ namespace Obrinix.Presentation.SchedulePlugin
         {
             SetScheduleColumnHeaderCheckBoxStatus();
 
-            // ar runs only when something is selected, and it runs before the header checkbox
+            // OnRowSelected runs only when something is selected, and it runs before the header checkbox
             // state and the selection lists go out.
-            if ( ar != null )
+            if ( OnRowSelected != null )
             {
                 if ( 0 != this.ScheduleListViewControl.SelectedItems.Count )
                 {
-                    ar();
+                    OnRowSelected();
                 }
             }
 
@@ -96,11 +96,11 @@ namespace Obrinix.Presentation.SchedulePlugin
         {
             SetErrorColumnHeaderCheckBoxStatus();
 
-            if ( ar != null )
+            if ( OnRowSelected != null )
             {
                 if ( 0 != this.ScheduleErrorListView.SelectedItems.Count )
                 {
-                    ar();
+                    OnRowSelected();
                 }
             }
 
@@ -326,10 +326,10 @@ namespace Obrinix.Presentation.SchedulePlugin
                 return;
             }
 
-            if ( am != null )
+            if ( OnListCommand != null )
             {
                 Telemetry.TrackEvent("Schedule" + uiExtend, triggerType);
-                am( editRecordinglist, SCHEDULELISTCOMMAND.EditSchedule );
+                OnListCommand( editRecordinglist, SCHEDULELISTCOMMAND.EditSchedule );
             }
             e.Handled = true;
         }
@@ -389,10 +389,10 @@ namespace Obrinix.Presentation.SchedulePlugin
             // The delete is sent only from the dialog callback. It passes deleteRecordinglist
             // captured here and ignores the list the dialog hands back.
             dlg.ExecuteDeleteFunc += ( List<ObrinixRecordingSchedule> s ) => {
-                if ( am != null )
+                if ( OnListCommand != null )
                 {
                     Telemetry.TrackEvent("ScheduleDelete", TriggerType.Auto, "Count", (double)deleteRecordinglist.Count, null, null, null, null, null, null);
-                    am( deleteRecordinglist, SCHEDULELISTCOMMAND.DeleteSchedule );
+                    OnListCommand( deleteRecordinglist, SCHEDULELISTCOMMAND.DeleteSchedule );
                 }
             };
             // The dialog is modal, so Handled is set only after the dialog closes.
@@ -443,10 +443,10 @@ namespace Obrinix.Presentation.SchedulePlugin
                 return;
             }
 
-            if ( am != null )
+            if ( OnListCommand != null )
             {
                 Telemetry.TrackEvent("ScheduleConfirmFromGuide", TriggerType.Auto, "Count", (double)confimEpglist.Count, null, null, null, null, null, null);
-                am( confimEpglist, SCHEDULELISTCOMMAND.ConfirmEpg );
+                OnListCommand( confimEpglist, SCHEDULELISTCOMMAND.ConfirmEpg );
             }
 
         }
@@ -472,10 +472,10 @@ namespace Obrinix.Presentation.SchedulePlugin
                     return;
                 }
 
-                if ( am != null )
+                if ( OnListCommand != null )
                 {
                     Telemetry.TrackEvent("ScheduleDetail", TriggerType.Auto, "Count", (double)detailRecordinglist.Count, null, null, null, null, null, null);
-                    am( detailRecordinglist, SCHEDULELISTCOMMAND.DetailInformation );
+                    OnListCommand( detailRecordinglist, SCHEDULELISTCOMMAND.DetailInformation );
                 }
             }
         }
@@ -516,9 +516,9 @@ namespace Obrinix.Presentation.SchedulePlugin
                 return;
             }
             // The double-click edit sends no telemetry, unlike the Edit command.
-            if ( am != null )
+            if ( OnListCommand != null )
             {
-                am( editRecordinglist, SCHEDULELISTCOMMAND.EditSchedule );
+                OnListCommand( editRecordinglist, SCHEDULELISTCOMMAND.EditSchedule );
             }
         }
     }

@@ -553,10 +553,10 @@ namespace Obrinix.Presentation.SchedulePlugin
         /// <param name="newCount">messages of new count</param>
         public void FilterListItemCountChange(int newCount, PLUGINID pluginID, FILTERLISTID itemId)
         {
-            if (null != ao)
+            if (null != OnFilterListItemCountChange)
             {
-                // ao may be unset, in which case the count change is not reported.
-                ao(newCount, pluginID, itemId);
+                // OnFilterListItemCountChange may be unset, in which case the count change is not reported.
+                OnFilterListItemCountChange(newCount, pluginID, itemId);
             }
         }  
 
@@ -587,7 +587,7 @@ namespace Obrinix.Presentation.SchedulePlugin
                 this.SelectIndex = 0;
                 // Tells the frame which list is now shown: 0 is planned recordings and 1 is failed
                 // recordings.
-                aq(PLUGINID.SchedulePlugin, SelectIndex);
+                OnListSwitched(PLUGINID.SchedulePlugin, SelectIndex);
 
                 // Five-way focus navigation is switched to the elements of the list now shown.
                 ObrinixFocusManager.GetInstance().ReplaceRule(new ObrinixFocusElementsGroup(this.GetScheduleFiveWayFocusElementsList(), 1, 1));
@@ -606,7 +606,7 @@ namespace Obrinix.Presentation.SchedulePlugin
                 this.NormalGridFilterPanel.Visibility = System.Windows.Visibility.Collapsed;
                 this.ErrorGridFilterPanel.Visibility = System.Windows.Visibility.Visible;
                 this.SelectIndex = 1;
-                aq(PLUGINID.SchedulePlugin, SelectIndex);
+                OnListSwitched(PLUGINID.SchedulePlugin, SelectIndex);
                 ObrinixFocusManager.GetInstance().ReplaceRule(new ObrinixFocusElementsGroup(this.GetFailFiveWayFocusElementsList(), 1, 1));
                 this.setScheduleListDefaultFocus(ScheduleErrorListView);
             }
@@ -634,9 +634,9 @@ namespace Obrinix.Presentation.SchedulePlugin
                 ObrinixFocusManager.GetInstance().ReplaceRule(new ObrinixFocusElementsGroup(this.GetScheduleFiveWayFocusElementsList(), 1, 1));
             }
 
-            // When aq is unset, the grids and focus are still switched, but the frame is not told.
-            if (null == aq) { return; }
-            aq(PLUGINID.SchedulePlugin, SelectIndex);
+            // When OnListSwitched is unset, the grids and focus are still switched, but the frame is not told.
+            if (null == OnListSwitched) { return; }
+            OnListSwitched(PLUGINID.SchedulePlugin, SelectIndex);
         }
 
         public void SwitchToScheduleList()
@@ -645,10 +645,10 @@ namespace Obrinix.Presentation.SchedulePlugin
             NormalGrid.Visibility = System.Windows.Visibility.Visible;
             SelectIndex = 0;
             ObrinixFocusManager.GetInstance().ReplaceRule(new ObrinixFocusElementsGroup(this.GetScheduleFiveWayFocusElementsList(), 1, 1));
-            // When aq is unset, this returns here, so the button state, filter panels and status
+            // When OnListSwitched is unset, this returns here, so the button state, filter panels and status
             // text below are not updated.
-            if (null == aq) { return; }
-            aq(PLUGINID.SchedulePlugin, SelectIndex);
+            if (null == OnListSwitched) { return; }
+            OnListSwitched(PLUGINID.SchedulePlugin, SelectIndex);
 
             switch (NormalFilterTargetPropertyName)
             {

@@ -197,7 +197,7 @@ namespace Obrinix.Presentation.SchedulePlugin
         }
 
         /// <summary>
-        /// Runs a command of the reservation list on the rows the view passes (am): edit opens
+        /// Runs a command of the reservation list on the rows the view passes (OnListCommand): edit opens
         /// the reservation editor on the first row, delete removes every row on its recorder,
         /// detail shows the first row's programme, confirm shows it in the guide.
         /// </summary>
@@ -256,7 +256,7 @@ namespace Obrinix.Presentation.SchedulePlugin
         {
             _view = new SchedulePluginView(Telemetry);
             _view.DataContext = this;
-            _view.am = ExecuteListCommand;
+            _view.OnListCommand = ExecuteListCommand;
             return _view;
         }
 
