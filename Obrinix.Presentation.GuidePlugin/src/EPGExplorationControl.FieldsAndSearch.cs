@@ -147,7 +147,7 @@ namespace Obrinix.Presentation.GuidePlugin
         public DoSearch DoSearchDelegate { get; set; }
         public DelegateForChangeGenerColor ChangeGenerColor;
         /// <summary>The focus leaves the view (Tab past its first or last element).</summary>
-        public Action<KeyEventArgs, bool> cj;
+        public Action<KeyEventArgs, bool> OnFocusOut;
         public event CustomTabControlCompletedCallBack TabEndEvent;
         #endregion
 

@@ -237,21 +237,21 @@ namespace Obrinix.Presentation.GuidePlugin
                 else
                 {
                     // The container is not generated, for example because it is virtualized off
-                    // screen. The move is passed on through cj with the same direction.
-                    cj(e, e.KeyboardDevice.Modifiers == ModifierKeys.Shift ? false : true);
+                    // screen. The move is passed on through OnFocusOut with the same direction.
+                    OnFocusOut(e, e.KeyboardDevice.Modifiers == ModifierKeys.Shift ? false : true);
                 }
             }
             else
             {
                 // An empty or missing list passes the move on, with true for forward and false for
                 // Shift.
-                cj(e, e.KeyboardDevice.Modifiers == ModifierKeys.Shift ? false : true);
+                OnFocusOut(e, e.KeyboardDevice.Modifiers == ModifierKeys.Shift ? false : true);
             }
         }
 
         /// <summary>
         /// Tab and Shift+Tab step between keyword groups. At either end the focus is passed out
-        /// through cj. The other keys fall through and are handled elsewhere.
+        /// through OnFocusOut. The other keys fall through and are handled elsewhere.
         /// </summary>
         private void OnCurrentExploreItemPreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -282,12 +282,12 @@ namespace Obrinix.Presentation.GuidePlugin
                                 if (e.KeyboardDevice.Modifiers == ModifierKeys.Shift)
                                 {
                                     // On the first group, Shift+Tab leaves the list through
-                                    // cj(false) and exploreItem stays null.
+                                    // OnFocusOut(false) and exploreItem stays null.
                                     if (i == 0)
                                     {
-                                        if (cj != null)
+                                        if (OnFocusOut != null)
                                         {
-                                            cj(e, false);
+                                            OnFocusOut(e, false);
                                         }
                                     }
                                     else
@@ -297,21 +297,21 @@ namespace Obrinix.Presentation.GuidePlugin
                                 }
                                 else
                                 {
-                                    // On the last group, Tab leaves the list through cj(true).
+                                    // On the last group, Tab leaves the list through OnFocusOut(true).
                                     if (i != ExplorationResult.Items.Count - 1)
                                     {
                                         exploreItem = ExplorationResult.ItemContainerGenerator.ContainerFromIndex(i + 1) as ListBoxItem;
                                     }
                                     else
                                     {
-                                        if (cj != null)
+                                        if (OnFocusOut != null)
                                         {
-                                            cj(e, true);
+                                            OnFocusOut(e, true);
                                         }
                                     }
                                 }
 
-                                // The move was either passed to cj or the neighbour container is
+                                // The move was either passed to OnFocusOut or the neighbour container is
                                 // not generated. Either way, nothing is focused here.
                                 if (exploreItem == null)
                                 {
