@@ -361,11 +361,11 @@ namespace Obrinix.Presentation.GuidePlugin
                 // the settings on every get.
                 if (this._searchEPGOpacity == 0.0)
                 {
-                    object ao;
-                    if (AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.SearchEPGOpacity, out ao) == true)
+                    object opacitySetting;
+                    if (AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.SearchEPGOpacity, out opacitySetting) == true)
                     {
-                        AppOpacityValue abc = ao as AppOpacityValue;
-                        double opacityValue = abc.OpacityValue;
+                        AppOpacityValue opacity = opacitySetting as AppOpacityValue;
+                        double opacityValue = opacity.OpacityValue;
                         this._searchEPGOpacity = opacityValue;
                     }
                     else
