@@ -161,18 +161,18 @@ namespace Obrinix.Presentation.GuidePlugin
             FilterList = new List<EPGFilter>();
             for (int i = 2; i <= 14; i++)
             {
-                FilterList.Add(new EPGFilter((string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_" + i)));
+                FilterList.Add(new EPGFilter(GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_" + i)));
             }
 
             FilterListBroadcastingType = new List<EPGFilter>();
             foreach (var row in EPGFilter.BroadcastRows)
             {
-                filterBroadcastingTypeMatchingTbl[row.Key] = (string)GetString.GetResourceFromResourceDictionary(row.Value);
+                filterBroadcastingTypeMatchingTbl[row.Key] = GetString.GetResourceFromResourceDictionary(row.Value);
                 FilterListBroadcastingType.Add(new EPGFilter(filterBroadcastingTypeMatchingTbl[row.Key]));
             }
 
             // Start hours 5-12, 11-18, 17-24, 23-5; lengths 0-15, 15-45, 45-90, 90-180, 180- minutes; free, pay.
-            Func<string, EPGFilter> filter = key => new EPGFilter((string)GetString.GetResourceFromResourceDictionary(key));
+            Func<string, EPGFilter> filter = key => new EPGFilter(GetString.GetResourceFromResourceDictionary(key));
             FilterListTime = Enumerable.Range(19, 4).Select(i => filter("M_GUIDE_SEARCHRESULT_Filter_" + i)).ToList();
             FilterListLong = new[] { "D_MySearch_05", "D_MySearch_01", "D_MySearch_02", "D_MySearch_03", "D_MySearch_04" }.Select(filter).ToList();
             FilterListFree = new[] { "D_SET_APP_11_04_03", "D_SET_APP_11_04_04" }.Select(filter).ToList();

@@ -243,59 +243,59 @@ namespace Obrinix.Presentation.GuidePlugin
 
             // The match is on localized display text, so editing or translating these resources
             // changes which genre a filter selects.
-            if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_1"))
+            if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_1"))
             {
                 contentSort = ContentSort.ALL; //すべて
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_2"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_2"))
             {
                 contentSort = ContentSort.NEWS; //ニュース・報道
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_3"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_3"))
             {
                 contentSort = ContentSort.SPORTS; //スポーツ
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_4"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_4"))
             {
                 contentSort = ContentSort.INFORMATION;  //インフォメーション
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_5"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_5"))
             {
                 contentSort = ContentSort.DRAMA;    //ドラマ
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_6"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_6"))
             {
                 contentSort = ContentSort.MUSIC;    //音楽
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_7"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_7"))
             {
                 contentSort = ContentSort.VARIETY;  //バラエティ
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_8"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_8"))
             {
                 contentSort = ContentSort.MOVIE;    //映画
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_9"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_9"))
             {
                 contentSort = ContentSort.TOKUSATSU_ANIMATION;  //アニメ・特撮
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_10"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_10"))
             {
                 contentSort = ContentSort.DOCUMENTARY;  //ドキュメンタリー・教養
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_11"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_11"))
             {
                 contentSort = ContentSort.THEATER_PERFORMANCE;  //劇場・公演
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_12"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_12"))
             {
                 contentSort = ContentSort.EDUCATION_INTEREST;   //教育・趣味
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_13"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_13"))
             {
                 contentSort = ContentSort.WELFARE;  //福祉
             }
-            else if (filterName == (string)GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_14"))
+            else if (filterName == GetString.GetResourceFromResourceDictionary("M_GUIDE_SEARCHRESULT_Filter_14"))
             {
                 contentSort = ContentSort.OTHER;    //その他
             }

@@ -129,13 +129,13 @@ namespace Obrinix.Presentation.GuidePlugin
         private void SetZoomList()
         {
             this.zoomList.Clear();
-            this.zoomList.Add(new Zoom() { ZoomRate = (string)GetString.GetResourceFromResourceDictionary("W_M_GUIDE_004_01"), ZoomToHeight = 0.5 });
-            this.zoomList.Add(new Zoom() { ZoomRate = (string)GetString.GetResourceFromResourceDictionary("W_M_GUIDE_005_01"), ZoomToHeight = 1 });
-            this.zoomList.Add(new Zoom() { ZoomRate = (string)GetString.GetResourceFromResourceDictionary("W_M_GUIDE_006_01"), ZoomToHeight = 2 });
+            this.zoomList.Add(new Zoom() { ZoomRate = GetString.GetResourceFromResourceDictionary("W_M_GUIDE_004_01"), ZoomToHeight = 0.5 });
+            this.zoomList.Add(new Zoom() { ZoomRate = GetString.GetResourceFromResourceDictionary("W_M_GUIDE_005_01"), ZoomToHeight = 1 });
+            this.zoomList.Add(new Zoom() { ZoomRate = GetString.GetResourceFromResourceDictionary("W_M_GUIDE_006_01"), ZoomToHeight = 2 });
             if (!EPGUICommon.IsSaveZoom)
             {
-                EPGUICommon.CurrentZoom.ZoomRate = (string)GetString.GetResourceFromResourceDictionary("W_M_GUIDE_005");
-                EPGUICommon.PreviewZoom.ZoomRate = (string)GetString.GetResourceFromResourceDictionary("W_M_GUIDE_005");
+                EPGUICommon.CurrentZoom.ZoomRate = GetString.GetResourceFromResourceDictionary("W_M_GUIDE_005");
+                EPGUICommon.PreviewZoom.ZoomRate = GetString.GetResourceFromResourceDictionary("W_M_GUIDE_005");
             }
             else
             {
@@ -241,7 +241,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 (
                     new EPGBroadcastingType
                     {
-                        BroadcastingName = (string)GetString.GetResourceFromResourceDictionary("W_G_COMMON_BROAD_SHORT_05"),
+                        BroadcastingName = GetString.GetResourceFromResourceDictionary("W_G_COMMON_BROAD_SHORT_05"),
                         BroadcastingType = BroadcastingType.City, //地上
                         GuideBroadcastingType = GuideBroadcastingType.MYCHANNEL
                     }
@@ -273,7 +273,7 @@ namespace Obrinix.Presentation.GuidePlugin
                     {
                         isContain = true;
                     }
-                    this._epgBroadcastingTypeList.Add(new EPGBroadcastingType { BroadcastingName = (string)GetString.GetResourceFromResourceDictionary(bctTblDic[bctype]), BroadcastingType = bctype, GuideBroadcastingType = (GuideBroadcastingType)bctype });
+                    this._epgBroadcastingTypeList.Add(new EPGBroadcastingType { BroadcastingName = GetString.GetResourceFromResourceDictionary(bctTblDic[bctype]), BroadcastingType = bctype, GuideBroadcastingType = (GuideBroadcastingType)bctype });
                 }
                 this.BroadcastingTypeText.ItemsSource = this._epgBroadcastingTypeList;
 

@@ -166,7 +166,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
             // arrives in between will not find it by name and may start a duplicate search.
             searchthread.Name = searchid.ToString();
 
-            return (object)searchthread;
+            return searchthread;
         }
 
 
