@@ -162,7 +162,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                                                 {
                                                     if (!NeedFormatChecked)
                                                     {
-                                                        string needFormatMsg = String.Format((string)GetString.GetResourceFromResourceDictionary("E_ODD_FORMAT_02"), "\r\n");
+                                                        string needFormatMsg = String.Format(GetString.GetResourceFromResourceDictionary("E_ODD_FORMAT_02"), "\r\n");
                                                         MessageDialog dlg = new MessageDialog();
                                                         dlg.ObrinixMessageDialog(needFormatMsg, DialogType.OK, ScheduleDialog.IconType.WARNING);
                                                         dlg.Owner = _mainwnd;
@@ -204,14 +204,14 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                                                 isBDTemp = true;
                                                 RefreshRecordListAccordingToDiscType(CurrentDiscStatus.BD);
                                                 QualityComboBoxSource.Clear();
-                                                QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_127"));
+                                                QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_127"));
                                                 // If any record has quality 500, the second BD
                                                 // quality entry is left out, so the list has one
                                                 // item instead of two.
                                                 BDDVDMoveRecord fidelityRecord = MoveRecordCol.FindMatched(r => r.RecordItem.Record.quality == 500);
                                                 if (fidelityRecord == null)
                                                 {
-                                                    QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_128"));
+                                                    QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_128"));
                                                 }
                                                 DiscCfgPage.qualityCombo.IsEnabled = true;
 
@@ -240,10 +240,10 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                                                 isDVDTemp = true;
                                                 RefreshRecordListAccordingToDiscType(CurrentDiscStatus.DVD);
                                                 QualityComboBoxSource.Clear();
-                                                QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_19_1"));
-                                                QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_19_2"));
-                                                QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_19_3"));
-                                                QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_19_4"));
+                                                QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_19_1"));
+                                                QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_19_2"));
+                                                QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_19_3"));
+                                                QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_19_4"));
                                                 DiscCfgPage.qualityCombo.IsEnabled = true;
 
                                                 DiscCfgPage.AddComboEvents((s0, e0) =>
@@ -266,16 +266,16 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                                                 isSQVTemp = true;
                                                 RefreshRecordListAccordingToDiscType(CurrentDiscStatus.SQV);
                                                 QualityComboBoxSource.Clear();
-                                                QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_127"));
+                                                QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_127"));
                                                 BDDVDMoveRecord fidelityRecord = MoveRecordCol.FindMatched(r => r.RecordItem.Record.quality == 500);
                                                 if (fidelityRecord == null)
                                                 {
-                                                    QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_128"));
+                                                    QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_128"));
                                                 }
                                                 // The SeeQVault list ends with an extra entry,
                                                 // giving two or three items depending on the
                                                 // quality-500 check.
-                                                QualityComboBoxSource.Add((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_138"));
+                                                QualityComboBoxSource.Add(GetString.GetResourceFromResourceDictionary("M_EXPORT_138"));
                                                 DiscCfgPage.qualityCombo.IsEnabled = true;
 
                                                 DiscCfgPage.AddComboEvents((s0, e0) =>

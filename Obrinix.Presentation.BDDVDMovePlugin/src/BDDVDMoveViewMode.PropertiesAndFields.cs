@@ -220,21 +220,21 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                         // other SeeQVault media.
                         if (this.ValidDiscInfo.DiscType == DiscType.DVD_PLUSRDL)
                         {
-                            _progressDescription = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_52_05");
+                            _progressDescription = GetString.GetResourceFromResourceDictionary("M_EXPORT_52_05");
                         }
                         else
                         {
-                            _progressDescription = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_52_04");
+                            _progressDescription = GetString.GetResourceFromResourceDictionary("M_EXPORT_52_04");
                         }
                     }
                     if (DiscMoveInterface.instance.IsBD(this.ValidDiscInfo))
                     {
-                        _progressDescription = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_52_01");
+                        _progressDescription = GetString.GetResourceFromResourceDictionary("M_EXPORT_52_01");
                     }
 
                     if (DiscMoveInterface.instance.IsDVD(this.ValidDiscInfo))
                     {
-                        _progressDescription = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_52_02");
+                        _progressDescription = GetString.GetResourceFromResourceDictionary("M_EXPORT_52_02");
                     }
                 }
 
@@ -247,7 +247,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         /// <summary>
         /// The resource is resolved once, when the view model is created, not on each read.
         /// </summary>
-        private string _requireTime = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_130");
+        private string _requireTime = GetString.GetResourceFromResourceDictionary("M_EXPORT_130");
         public string RequireTime
         {
             get { return _requireTime; }
@@ -637,7 +637,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                         {
                             inOut.Info("_mainwnd is null or _mainwnd.IsLoaded = false");
                         }
-                        inOut.Result(string.Format("sqvKeyStatus={0}", (object)sqvKeyStatus));
+                        inOut.Result(string.Format("sqvKeyStatus={0}", sqvKeyStatus));
                     }
                 };
                 // Subscribe before starting the download so that a completion raised early is not

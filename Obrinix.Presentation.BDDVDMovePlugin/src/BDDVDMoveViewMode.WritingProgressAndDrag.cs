@@ -479,7 +479,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
             // At 99% or more on DVD, the description changes to a different resource text.
             if (WorkProgressValue >= 99 && DiscMoveInterface.instance.IsDVD(ValidDiscInfo))
             {
-                ProgressDescription = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_52_03"); 
+                ProgressDescription = GetString.GetResourceFromResourceDictionary("M_EXPORT_52_03"); 
             }
         }
 

@@ -37,7 +37,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
             : base(ActionType.Cancel)
         {
             InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
      
             this.ErrorDescription.Text = errorText;
 

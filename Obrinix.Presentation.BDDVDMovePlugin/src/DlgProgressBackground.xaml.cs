@@ -28,7 +28,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         {
             InitializeComponent();
 
-            this.Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            this.Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             // Null text is not equal to String.Empty, so it is assigned here as well; only an
             // empty string keeps the text from the markup.
             if (text != String.Empty)
