@@ -14,7 +14,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             base(ActionType.ESCAPEEXIT)
         {
             this.InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             cancelBtn.Focus();
         }
 

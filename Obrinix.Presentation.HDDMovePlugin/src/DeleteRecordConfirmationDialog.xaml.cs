@@ -13,7 +13,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             : base(ActionType.CANCELEXIT)
         {
             this.InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
         }
         /// <summary>
         /// Defaults to No, so a close that bypasses both buttons still reports No.

@@ -41,7 +41,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             : base(ActionType.CANCELEXIT)
         {
             this.InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             ErrorDescription.Text = errorText;
             // Starts false and only the Yes button sets it, so No, Escape and the exit command all
             // leave it false.

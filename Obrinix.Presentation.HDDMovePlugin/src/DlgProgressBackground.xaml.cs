@@ -20,7 +20,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             : base(ActionType.CANCELEXIT)
         {
             this.InitializeComponent();
-            Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             // An empty string keeps the current text; null is still assigned.
             if (text!=String.Empty)
             {

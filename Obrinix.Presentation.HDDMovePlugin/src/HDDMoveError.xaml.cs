@@ -30,7 +30,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
 
             InitializeComponent();
 
-            this.Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            this.Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             ErrorDescription.Text = errorText;
             ContinueButton.Content = errorButtonText;
             this.Topmost = true;

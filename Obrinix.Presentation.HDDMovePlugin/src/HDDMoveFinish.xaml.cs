@@ -13,7 +13,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
         {
             InitializeComponent();
 
-            this.Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            this.Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             OKBtn.Focus();
             this.Topmost = true;
         }

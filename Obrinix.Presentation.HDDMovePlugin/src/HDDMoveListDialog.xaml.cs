@@ -88,7 +88,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             DataContext = this;
             InitializeComponent();
 
-            this.Title = (string)GetString.GetResourceFromResourceDictionary("APP_NAME");
+            this.Title = GetString.GetResourceFromResourceDictionary("APP_NAME");
             OkBtn.Focus();
 
             if (owner != null)

@@ -315,7 +315,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 _bMoveListHasLocal = true;
                 moveRecord.IsRecordCanMove = false;
-                string Age_18 = (string)GetString.GetResourceFromResourceDictionary("E_VID_02_04_05");
+                string Age_18 = GetString.GetResourceFromResourceDictionary("E_VID_02_04_05");
                 moveRecord.CannotMoveReason = Age_18;
             }
         }
@@ -335,14 +335,14 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 _bMoveListHas1AndLockedRecord = true;
                 moveRecord.IsRecordCanMove = false;
-                moveRecord.CannotMoveReason = (string)GetString.GetResourceFromResourceDictionary("E_VID_02_05_04");
+                moveRecord.CannotMoveReason = GetString.GetResourceFromResourceDictionary("E_VID_02_05_04");
             }
             // Evaluated even after the locked test failed the record, so an export-banned record
             // that is also locked ends with the export-ban reason.
             if (Record.IsForbiddenExport(recordItem))
             {
                 moveRecord.IsRecordCanMove = false;
-                moveRecord.CannotMoveReason = (string)GetString.GetResourceFromResourceDictionary("E_VID_02_05_06_08010");
+                moveRecord.CannotMoveReason = GetString.GetResourceFromResourceDictionary("E_VID_02_05_06_08010");
             }
         }
 
@@ -361,13 +361,13 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 _bMoveListHasRecordingRecord = true;
                 moveRecord.IsRecordCanMove = false;
-                moveRecord.CannotMoveReason = (string)GetString.GetResourceFromResourceDictionary("E_VID_02_05_03");
+                moveRecord.CannotMoveReason = GetString.GetResourceFromResourceDictionary("E_VID_02_05_03");
                 return;
             }
             if (!recordItem.CanMove)
             {
                 moveRecord.IsRecordCanMove = false;
-                moveRecord.CannotMoveReason = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_98_0801");
+                moveRecord.CannotMoveReason = GetString.GetResourceFromResourceDictionary("M_EXPORT_98_0801");
             }
         }
 
@@ -558,7 +558,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
         private void ShowMoveDlg(Window window)
         {
             var moveProgressResult = MoveProgressviewMoveResult.HDD_MOVE_FAIL;
-            string message_wait = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_32");
+            string message_wait = GetString.GetResourceFromResourceDictionary("M_EXPORT_32");
             _moveProgressView = new HDDMoveProgress(message_wait, true, true);
 
             _hddmoveviewmode.InitHDDMoveProgressView(_moveProgressView, window);

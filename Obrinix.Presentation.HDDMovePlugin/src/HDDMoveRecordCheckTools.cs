@@ -241,7 +241,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
                             break;
                         }
                         item.IsRecordCanMove = false;
-                        item.CannotMoveReason = (string)GetString.GetResourceFromResourceDictionary("E_VID_02_05_05");
+                        item.CannotMoveReason = GetString.GetResourceFromResourceDictionary("E_VID_02_05_05");
                         _isHaveAgeLimitData = true;
                         break;
                     }

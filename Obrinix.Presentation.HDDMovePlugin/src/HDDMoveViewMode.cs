@@ -178,7 +178,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 if (CountMovableRecords() == 0)
                 {
-                    HDDMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_100"), string.Empty, HDDMsgBoxBtn.HDDMsgBoxBtn_Ok, HDDMsgBoxImg.HDDMsgBoxImg_Warning, _movepluginView);
+                    HDDMsgBox.Show(GetString.GetResourceFromResourceDictionary("M_EXPORT_100"), string.Empty, HDDMsgBoxBtn.HDDMsgBoxBtn_Ok, HDDMsgBoxImg.HDDMsgBoxImg_Warning, _movepluginView);
                     inout.Result("root no record");
                     return;
                 }
@@ -187,7 +187,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
                 GetDiskFreeSize(out freeSize);
                 if (freeSize <= 0 || (ulong)freeSize <= CurrentTotalSize)
                 {
-                    HDDMsgBox.Show((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_54"), string.Empty, HDDMsgBoxBtn.HDDMsgBoxBtn_Ok, HDDMsgBoxImg.HDDMsgBoxImg_Error, _movepluginView);
+                    HDDMsgBox.Show(GetString.GetResourceFromResourceDictionary("M_EXPORT_54"), string.Empty, HDDMsgBoxBtn.HDDMsgBoxBtn_Ok, HDDMsgBoxImg.HDDMsgBoxImg_Error, _movepluginView);
                     inout.Result("root disk space");
                     return;
                 }
@@ -253,7 +253,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             if (downloadError != null || !HDDMoveTool.HasEffectiveDTLKKey())
             {
                 HDDMoveTool.LOG.Info("DTCP-IP key download failed: " + (downloadError != null ? downloadError.Message : "no key"), this);
-                HDDMsgBox.Show(string.Format((string)GetString.GetResourceFromResourceDictionary("M_EXPORT_111"), "\r\n"), string.Empty, HDDMsgBoxBtn.HDDMsgBoxBtn_Ok, HDDMsgBoxImg.HDDMsgBoxImg_Error, _movepluginView);
+                HDDMsgBox.Show(string.Format(GetString.GetResourceFromResourceDictionary("M_EXPORT_111"), "\r\n"), string.Empty, HDDMsgBoxBtn.HDDMsgBoxBtn_Ok, HDDMsgBoxImg.HDDMsgBoxImg_Error, _movepluginView);
                 return false;
             }
             return true;
@@ -357,7 +357,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             HDDProgressCancel_CommandBinding = new CommandBinding(HDDProgressCancel_Command, HDDProgressCancel_Executed, (s, e) => e.CanExecute = true);
             _moveProgressView.CommandBindings.Add(HDDProgressCancel_CommandBinding);
             _moveProgressView.StopBtn.Command = HDDProgressCancel_Command;
-            _moveProgressView.DescriptionText.Text = (string)GetString.GetResourceFromResourceDictionary("M_EXPORT_32");
+            _moveProgressView.DescriptionText.Text = GetString.GetResourceFromResourceDictionary("M_EXPORT_32");
         }
 
         /// <summary>
