@@ -938,9 +938,9 @@ namespace Obrinix.Presentation.SchedulePlugin
                 // loading always resets the selection to the first entry.
                 if (conditionFilterList.Count == 0)
                 {
-                    conditionFilterList.Add(new ConditionFilterItem((string)GetString.GetResourceFromResourceDictionary("W_G_COMMON_FILTER_01")));
-                    conditionFilterList.Add(new ConditionFilterItem((string)GetString.GetResourceFromResourceDictionary("W_G_COMMON_SCHEDULE_07")));
-                    conditionFilterList.Add(new ConditionFilterItem((string)GetString.GetResourceFromResourceDictionary("W_G_COMMON_SCHEDULE_08")));
+                    conditionFilterList.Add(new ConditionFilterItem(GetString.GetResourceFromResourceDictionary("W_G_COMMON_FILTER_01")));
+                    conditionFilterList.Add(new ConditionFilterItem(GetString.GetResourceFromResourceDictionary("W_G_COMMON_SCHEDULE_07")));
+                    conditionFilterList.Add(new ConditionFilterItem(GetString.GetResourceFromResourceDictionary("W_G_COMMON_SCHEDULE_08")));
                 }
                 ConditionFilterComBox.ItemsSource = conditionFilterList;
                 ConditionFilterComBox.SelectedIndex = 0;
