@@ -461,9 +461,9 @@ namespace Obrinix.Presentation.GuidePlugin
             if (error.Message.Contains("416") || error.Message.Contains("503"))
             {
                 MessageDialogWithURL dialog = new MessageDialogWithURL();
-                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_700") as string, DeviceService.Properties.Name, Environment.NewLine),
+                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_700"), DeviceService.Properties.Name, Environment.NewLine),
                     OBRINIXTool.GetObrinixExecutePath() + @"\Help\contents\qa401_guide.html",
-                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00") as string,
+                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00"),
                     DialogType.DeviceNotRegisterWarning,
                     Application.Current.MainWindow,
                     IconType.None,
@@ -472,9 +472,9 @@ namespace Obrinix.Presentation.GuidePlugin
             else if (error.Message.Contains("500"))
             {
                 MessageDialogWithURL dialog = new MessageDialogWithURL();
-                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_701") as string, DeviceService.Properties.Name, Environment.NewLine),
+                dialog.Show(string.Format(GetString.GetResourceFromResourceDictionary("W_M_GUIDE_701"), DeviceService.Properties.Name, Environment.NewLine),
                     OBRINIXTool.GetObrinixExecutePath() + @"\Help\contents\qa401_guide.html",
-                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00") as string,
+                    GetString.GetResourceFromResourceDictionary("W_M_ERRORQALINK_00"),
                     DialogType.DeviceNotRegisterWarning,
                     Application.Current.MainWindow,
                     IconType.None,

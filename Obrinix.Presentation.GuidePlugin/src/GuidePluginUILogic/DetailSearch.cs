@@ -27,10 +27,10 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
 
         private Thread asycSearchHandle;
 
-        private String _newEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_03") as string; //"New Program"
-        private String _rePlayEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_04") as string;    //"Re-broadcast Program"
-        private String _endEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_05") as string;   //"Last Program"
-        private String _freeEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_07") as string;  //"Free Program"
+        private String _newEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_03"); //"New Program"
+        private String _rePlayEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_04");    //"Re-broadcast Program"
+        private String _endEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_05");   //"Last Program"
+        private String _freeEPG = GetString.GetResourceFromResourceDictionary("D_SET_APP_11_05_07");  //"Free Program"
 
         /// <summary>
         /// 構造関数
