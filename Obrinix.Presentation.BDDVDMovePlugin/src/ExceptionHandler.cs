@@ -25,7 +25,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
         {
             // A key that is missing or whose resource is not a string falls back to the key
             // itself, so a message is never null.
-            string resource = GetString.GetResourceFromResourceDictionary(key) as string;
+            string resource = GetString.GetResourceFromResourceDictionary(key);
             return resource ?? key;
         }
     }
