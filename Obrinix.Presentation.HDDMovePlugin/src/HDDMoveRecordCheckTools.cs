@@ -174,7 +174,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
                 HDDMoveTool.LOG.Info("* HDDMove * CheckTools * waitingDialog already exist.", this);
                 return;
             }
-            var description = GetString.GetResourceFromResourceDictionary("M_VIDEOLIST_02_04_01") as string;
+            var description = GetString.GetResourceFromResourceDictionary("M_VIDEOLIST_02_04_01");
             // If the resource text is missing, no dialog is shown. Without the dialog, Closed
             // never fires and DataPreparComplete is never raised for this chain.
             if (string.IsNullOrEmpty(description))
