@@ -365,8 +365,7 @@ namespace Obrinix.Presentation.GuidePlugin
                     if (AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.SearchEPGOpacity, out opacitySetting) == true)
                     {
                         AppOpacityValue opacity = opacitySetting as AppOpacityValue;
-                        double opacityValue = opacity.OpacityValue;
-                        this._searchEPGOpacity = opacityValue;
+                        this._searchEPGOpacity = opacity.OpacityValue;
                     }
                     else
                     {

@@ -653,8 +653,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
         private bool IsActiveItem(DateTime d1, DateTime d2)
         {
             // An end time equal to the limit still counts as active.
-            bool flag = (d1.CompareTo(d2) >= 0);
-            return flag;
+            return d1.CompareTo(d2) >= 0;
         }
         public bool IsMatchChannel(EPGItem item, List<Channel> flist)
         {
