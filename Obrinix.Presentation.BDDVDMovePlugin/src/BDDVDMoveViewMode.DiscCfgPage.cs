@@ -57,8 +57,7 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
                 {
                     // The multiplication happens in double, so the result is not truncated. It can
                     // exceed the bar width when neededBytes is larger than the capacity.
-                    double neededWidth = discCfg.CapacityIndicateBar.Width * neededBytes / discInfo.DiscCapacity;
-                    return neededWidth;
+                    return discCfg.CapacityIndicateBar.Width * neededBytes / discInfo.DiscCapacity;
                 }
                 else // Full
                 {
@@ -70,27 +69,23 @@ namespace Obrinix.Presentation.BDDVDMovePlugin
             Func<IList<Record>, EncodeType, string> estTimeBD = (IList<Record> recordList, EncodeType et) =>
             {
                 int timeSpan = DiscMoveInterface.instance.EstimateBDSumTime(recordList, discInfo.DiscType, et);
-                string timeSpanString = OBRINIXTool.SecondFormatTime(timeSpan);
-                return timeSpanString;
+                return OBRINIXTool.SecondFormatTime(timeSpan);
             };
 
             Func<IList<Record>, int, string> estTimeDVD = (IList<Record> recordList, int br) =>
             {
                 int timeSpan = DiscMoveInterface.instance.EstimateDVDSumTime(recordList, discInfo.DiscType, br);
-                string timeSpanString = OBRINIXTool.SecondFormatTime(timeSpan);
-                return timeSpanString;
+                return OBRINIXTool.SecondFormatTime(timeSpan);
             };
 
             Func<IList<Record>, EncodeType, ulong> calcBDSizeNeeded = (IList<Record> recordList, EncodeType et) =>
             {
-                ulong writableSize = DiscMoveInterface.instance.CalculateWritingBDSumSize(recordList, discInfo.DiscType, et);
-                return writableSize;
+                return DiscMoveInterface.instance.CalculateWritingBDSumSize(recordList, discInfo.DiscType, et);
             };
 
             Func<IList<Record>, int, ulong> CalcDVDSizeNeeded = (IList<Record> recordList, int br) =>
             {
-                ulong writableSize = DiscMoveInterface.instance.CalculateWritingDVDSumSize(recordList, discInfo.DiscType, br);
-                return writableSize;
+                return DiscMoveInterface.instance.CalculateWritingDVDSumSize(recordList, discInfo.DiscType, br);
             };
 
             Func<ulong, bool> discCapacityNotEnough = (ulong neededBytes) =>
