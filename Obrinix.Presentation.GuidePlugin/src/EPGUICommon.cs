@@ -282,12 +282,12 @@ namespace Obrinix.Presentation.GuidePlugin
                 EPGCurrentBroadcastingType ecbt = new EPGCurrentBroadcastingType(_currentBroadcastingType);
                 ProgramInfoSaver.Instance.UpdateEPGLastBroadcastType(ecbt);
 
-                // dw is read twice, once in this check and once in the call. A concurrent remove
+                // broadcastingTypeChangeHandlers is read twice, once in this check and once in the call. A concurrent remove
                 // between the two could leave it null; copying it to a local first would avoid
                 // that.
-                if (dw != null)
+                if (broadcastingTypeChangeHandlers != null)
                 {
-                    dw(_currentBroadcastingType);
+                    broadcastingTypeChangeHandlers(_currentBroadcastingType);
                 }
             }
         }
@@ -319,7 +319,7 @@ namespace Obrinix.Presentation.GuidePlugin
             set { _beforeGuideBroadcastingType = value; }
         }
 
-        private static BroadcastingTypeChangedHanlder dw = null;
+        private static BroadcastingTypeChangedHanlder broadcastingTypeChangeHandlers = null;
 
         /// <summary>
         /// 全体ガイド放送種別変更時的事件
@@ -329,45 +329,45 @@ namespace Obrinix.Presentation.GuidePlugin
             add
             {
                 // Lock-free add: combine the handler with the current delegate, then swap the
-                // result in only if dw has not changed meanwhile. If another thread changed it,
+                // result in only if broadcastingTypeChangeHandlers has not changed meanwhile. If another thread changed it,
                 // the loop retries with the newer delegate, so no subscription is lost.
-                BroadcastingTypeChangedHanlder pw = dw;
+                BroadcastingTypeChangedHanlder current = broadcastingTypeChangeHandlers;
 
-                BroadcastingTypeChangedHanlder nw;
+                BroadcastingTypeChangedHanlder expected;
 
                 do
                 {
-                    nw = pw;
+                    expected = current;
 
-                    BroadcastingTypeChangedHanlder tempdw =
+                    BroadcastingTypeChangedHanlder updated =
                         (BroadcastingTypeChangedHanlder)
-                        System.Delegate.Combine(nw, value);
+                        System.Delegate.Combine(expected, value);
 
-                    pw = System.Threading.Interlocked.
-                        CompareExchange<BroadcastingTypeChangedHanlder>(ref dw, tempdw, nw);
+                    current = System.Threading.Interlocked.
+                        CompareExchange<BroadcastingTypeChangedHanlder>(ref broadcastingTypeChangeHandlers, updated, expected);
 
-                } while (pw != nw);
+                } while (current != expected);
             }
             remove
             {
                 // Same compare-and-swap retry as in add, using Delegate.Remove. Removing a handler
-                // that was never added leaves dw as it was.
-                BroadcastingTypeChangedHanlder pw = dw;
+                // that was never added leaves broadcastingTypeChangeHandlers as it was.
+                BroadcastingTypeChangedHanlder current = broadcastingTypeChangeHandlers;
 
-                BroadcastingTypeChangedHanlder nw;
+                BroadcastingTypeChangedHanlder expected;
 
                 do
                 {
-                    nw = pw;
+                    expected = current;
 
-                    BroadcastingTypeChangedHanlder tempdw =
+                    BroadcastingTypeChangedHanlder updated =
                         (BroadcastingTypeChangedHanlder)
-                        System.Delegate.Remove(nw, value);
+                        System.Delegate.Remove(expected, value);
 
-                    pw = System.Threading.Interlocked.
-                        CompareExchange<BroadcastingTypeChangedHanlder>(ref dw, tempdw, nw);
+                    current = System.Threading.Interlocked.
+                        CompareExchange<BroadcastingTypeChangedHanlder>(ref broadcastingTypeChangeHandlers, updated, expected);
 
-                } while (pw != nw);
+                } while (current != expected);
             }
         }
 
