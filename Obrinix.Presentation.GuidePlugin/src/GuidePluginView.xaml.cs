@@ -1454,7 +1454,7 @@ namespace Obrinix.Presentation.GuidePlugin
         /// </summary>
         public void setEPGDefaultFoucus(ListView listview)
         {
-            bool flag = true;
+            bool nothingLoaded = true;
             isMoveToEPG = true;
             if (this.EPGControl.EPGItemDataSource != null)
             {
@@ -1464,12 +1464,12 @@ namespace Obrinix.Presentation.GuidePlugin
                     {
                         // One item with SubUIItems is enough to focus the guide. An empty or null
                         // source falls back to the broadcasting type text.
-                        flag = false;
+                        nothingLoaded = false;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (nothingLoaded)
             {
                 Keyboard.Focus(this.TopToolControl.BroadcastingTypeText);
                 return;

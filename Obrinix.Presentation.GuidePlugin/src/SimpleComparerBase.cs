@@ -22,17 +22,17 @@ namespace Obrinix.Presentation.GuidePlugin
 
         public int Compare(T simpleItem1, T simpleItem2)
         {
-            int num = 0;
-            num = CompareInner(simpleItem1, simpleItem2);
+            int result = 0;
+            result = CompareInner(simpleItem1, simpleItem2);
             if (_Direction == ListSortDirection.Descending)
             {
-                num = -num;
+                result = -result;
             }
-            if (num == 0 && _Component != null)
+            if (result == 0 && _Component != null)
             {
-                num = _Component.Compare(simpleItem1, simpleItem2);
+                result = _Component.Compare(simpleItem1, simpleItem2);
             }
-            return num;
+            return result;
         }
     }
 }

@@ -904,7 +904,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
         /// <returns></returns>
         private static bool IsInTimeLength(EPGItem item, SearchCondition term)
         {
-            bool flag = false;
+            bool matched = false;
             if (term != null)
             {   //Search画面表示で、チェックボックス全て未チェックだったらfalse
                 // A non-null term with no duration selected rejects everything. This matches the
@@ -958,12 +958,12 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                 // lsMovie.
                 if (item.Duration.TotalMinutes >= min && item.Duration.TotalMinutes < max)
                 {
-                    flag = true;
+                    matched = true;
                     break;
                 }
                 else if (playtime == PlayTime.shotLong && item.Duration.TotalMinutes >= min)
                 {
-                    flag = true;
+                    matched = true;
                     break;
                 }
                 else
@@ -972,7 +972,7 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
                 }
             }
 
-            return flag;
+            return matched;
         }
 
         /// <summary>

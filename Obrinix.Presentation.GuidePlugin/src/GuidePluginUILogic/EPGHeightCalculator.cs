@@ -21,23 +21,23 @@ namespace Obrinix.Presentation.GuidePlugin.GuidePluginUILogic
         public List<EPGItem> PickUpCurrentItems(List<EPGItem> list, DateTime currentTime)
         {
             List<EPGItem> ret = new List<EPGItem>();
-            bool flag = false;
+            bool currentAdded = false;
             for (int i = 0; i < list.Count; i++)
             {
-                if (flag)
+                if (currentAdded)
                 {
                     if (ret.Last().ServiceId == list[i].ServiceId)
                     {
                         ret.Add(list[i]);
                     }
-                    flag = false;
+                    currentAdded = false;
                 }
                 else  if (ret.Count > 0 && ret.Last().ServiceId != list[i].ServiceId || ret.Count == 0)
                 {
                     if (list[i].StartDate <= currentTime && list[i].EndDate >= currentTime)
                     {
                         ret.Add(list[i]);
-                        flag = true;
+                        currentAdded = true;
                     }
 
                 }
