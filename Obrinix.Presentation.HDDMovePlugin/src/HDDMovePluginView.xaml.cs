@@ -92,8 +92,8 @@ namespace Obrinix.Presentation.HDDMovePlugin
             // This steps to the next item and wraps to the first after the last. For example, with
             // 3 items and index 2, the result is (2+1+3)%3 = 0. An empty combo box would divide by
             // zero.
-            int num = (comboBox.SelectedIndex + 1 + comboBox.Items.Count) % comboBox.Items.Count;
-            comboBox.SelectedItem = comboBox.Items[num];
+            int nextIndex = (comboBox.SelectedIndex + 1 + comboBox.Items.Count) % comboBox.Items.Count;
+            comboBox.SelectedItem = comboBox.Items[nextIndex];
         }
         private void ComboBoxTextPress_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
