@@ -458,7 +458,7 @@ namespace Obrinix.Presentation.GuidePlugin
                 // Setting the focus always recomputes its record and play flags against the
                 // current device time.
                 this._rightFocus = value;
-                this.IsRightFocusePlayEnabled();
+                this.SetRightFocusEnabled();
             }
         }
         /// <summary>
@@ -483,7 +483,7 @@ namespace Obrinix.Presentation.GuidePlugin
         /// <summary>
         /// 设置 this.RightFocus.IsEnabled
         /// </summary>
-        private void IsRightFocusePlayEnabled()
+        private void SetRightFocusEnabled()
         {
             if (this.RightFocus == null || this.RightFocus.EpgItem == null)
             {
