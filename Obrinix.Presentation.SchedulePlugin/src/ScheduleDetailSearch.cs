@@ -157,7 +157,7 @@ namespace Obrinix.Presentation.SchedulePlugin
             if ( 0xff != (int)this.DetailSearchFilterValue.Category )
             {
                 bool category = false;
-                id = ( record.genre != null && record.genre.Length != 0 ) ? (int)record.genre[0].id : -1;
+                id = ( record.genre != null && record.genre.Length != 0 ) ? record.genre[0].id : -1;
                 // The genre category is read from the top bits of the id. For example, 0x5123 >>
                 // 12 gives 5.
                 id >>= 12;
@@ -312,7 +312,7 @@ namespace Obrinix.Presentation.SchedulePlugin
                     bool category = false;
                     for ( int i = 0; i < record.genredId.Length; i++ )
                     {
-                        id = (int)record.genredId[i].id;
+                        id = record.genredId[i].id;
                         id >>= 12;
                         if ( id == ( (int)this.DetailSearchFilterValue.Category ) )
                         {
