@@ -35,7 +35,7 @@ namespace Obrinix.Presentation.HDDMovePlugin
             {
                 MessageDialog msgDialog = new MessageDialog();
                 // "\r\n" fills the {0} placeholder in the resource string.
-                msgDialog.ObrinixMessageDialog(String.Format((String)GetString.GetResourceFromResourceDictionary("E_SET_INIT_02"), "\r\n"), DialogType.DLGTYPE_CLOSE, owner);
+                msgDialog.ObrinixMessageDialog(String.Format(GetString.GetResourceFromResourceDictionary("E_SET_INIT_02"), "\r\n"), DialogType.DLGTYPE_CLOSE, owner);
                 boolean = false;
             }
             return boolean;
