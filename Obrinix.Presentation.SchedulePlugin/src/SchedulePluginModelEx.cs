@@ -339,7 +339,7 @@ namespace Obrinix.Presentation.SchedulePlugin
                     // ErrorCode -2 shows the server-error message STB_E_SCH_161.
                     if (e1.ErrorCode == -2) // "서버 연결 에러가 발생했습니다. 지금은 녹화/ 예약 설정을 진행할 수 없습니다." stb_e_sch_161
                     {
-                        var msg = GetString.GetResourceFromResourceDictionary("STB_E_SCH_161") as string;
+                        var msg = GetString.GetResourceFromResourceDictionary("STB_E_SCH_161");
                         ScheduleCommon.ShowMessageAsync(msg, DialogType.OK, IconType.Info);
                     }
                     else if (e1.ErrorCode == 3200) // "유효하지 않은 토큰 정보입니다. 다시 로그인 하십시오."

@@ -105,7 +105,7 @@ namespace Obrinix.Presentation.SchedulePlugin
             get
             {
                 var list = new List<DeviceFilterItem>();
-                list.Add(new DeviceFilterItem(GetString.GetResourceFromResourceDictionary("W_G_COMMON_BROAD_SHORT_07") as string, string.Empty));
+                list.Add(new DeviceFilterItem(GetString.GetResourceFromResourceDictionary("W_G_COMMON_BROAD_SHORT_07"), string.Empty));
                 foreach (DeviceService ds in ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager.AllDeviceCollection)
                 {
                     if (ds.Properties != null && ds.Properties.IsScheduleSupport)
