@@ -94,7 +94,7 @@ namespace Obrinix.Presentation.HomePlugin
                     if (AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.OpacityOption, out pValue))
                     {
                         AppOpacityValue pOpacity = pValue as AppOpacityValue;
-                        this._currentEPGOpacity = (double)pOpacity.OpacityValue;
+                        this._currentEPGOpacity = pOpacity.OpacityValue;
                     }
                     else
                     {

@@ -193,7 +193,7 @@ namespace Obrinix.Presentation.HomePlugin
                     if (AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.OpacityOption, out pValue))
                     {
                         AppOpacityValue pOpacity = pValue as AppOpacityValue;
-                        this._popOpacity = (double)pOpacity.OpacityValue;
+                        this._popOpacity = pOpacity.OpacityValue;
                     }
                     else
                     {

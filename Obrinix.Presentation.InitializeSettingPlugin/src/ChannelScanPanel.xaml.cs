@@ -121,7 +121,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             }
             set
             {
-                _description = (string)value;
+                _description = value;
                 OnPropertyChanged("Description");
             }
         }
@@ -133,7 +133,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             }
             set
             {
-                _description1 = (string)value;
+                _description1 = value;
                 OnPropertyChanged("Description1");
             }
         }

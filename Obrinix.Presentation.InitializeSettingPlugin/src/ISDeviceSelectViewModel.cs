@@ -710,7 +710,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                     // set and the owner window is closed.
                     var ownerwnd = Window.GetWindow(_control);
                     var msg = (string)GetString.GetResourceFromResourceDictionary("D_SET_INIT_DMXERROR");
-                    msg = (string)string.Format(msg, "\r\n");
+                    msg = string.Format(msg, "\r\n");
                     SettingMsgBox.Show(msg, string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.IMG_WARNING, ownerwnd);
                     LOG.Err("SearchDevice exception=" + ex.Message.ToString(), this);
                     //[2014-6-11]DMXデバイス検索でエラーがあったとき、VNOの終了をキャンセルできないようにしました
@@ -801,7 +801,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                         var searchRegisteredItem = _tdeviceCollection.FindMatched(t => t == item);
                         if (searchRegisteredItem == null)
                         {
-                            LOG.Info("Device.Properties.Name" + (string)item.Properties.Name + "Device.Properties.IPAddress" + item.Properties.IPAddress, this);
+                            LOG.Info("Device.Properties.Name" + item.Properties.Name + "Device.Properties.IPAddress" + item.Properties.IPAddress, this);
                             _tdeviceCollection.Add(item);
                             OnPropertyChanged("DeviceCollection");
                             //Not default Focused

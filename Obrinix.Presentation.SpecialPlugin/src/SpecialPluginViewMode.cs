@@ -1552,14 +1552,14 @@ namespace Obrinix.Presentation.SpecialPlugin
                 // GetDetailInfo and OnReserved check the key before reaching here.
                 foreach (ChannelItem item in this._homeMode.ChannelDictionary[this._homePlugin.HomeMainControl.CurrentBroadcastingType])
                 {
-                    if (reservedEpgItem.serviceId == (int)item.channel.serviceId)
+                    if (reservedEpgItem.serviceId == item.channel.serviceId)
                     {
                         channelItem = item;
                         // Packs channel and branch into one number. For example, channel 234 and
                         // branch 5 give 2345, and GetChannelInfo splits it back the same way. The
                         // value stays at its default when no channel of the current broadcasting
                         // type has this service id.
-                        reservedEpgItem.channelNumber = (int)item.channel.channelNumber * 10 + (int)item.channel.branchNumber;
+                        reservedEpgItem.channelNumber = item.channel.channelNumber * 10 + item.channel.branchNumber;
                         break;
                     }
                 }

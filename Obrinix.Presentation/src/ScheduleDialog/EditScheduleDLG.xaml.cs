@@ -2235,10 +2235,10 @@ namespace Obrinix.Presentation.ScheduleDialog
                         }
                         break;
                     case DeviceType.DTVStation:
-                        this.QualityComboBox.Items.Add((string)"標準");
+                        this.QualityComboBox.Items.Add("標準");
                         break;
                     case DeviceType.Non:
-                        this.QualityComboBox.Items.Add((string)ReservedSettingMrg.GetInstance().QualityTextOfAutoSchedule);
+                        this.QualityComboBox.Items.Add(ReservedSettingMrg.GetInstance().QualityTextOfAutoSchedule);
                         break;
                     default:
                         break;
@@ -2427,9 +2427,9 @@ namespace Obrinix.Presentation.ScheduleDialog
                     // With no estimate available, the schedule's stored estimatedSize is shown
                     // instead. Without a schedule, 0 is shown.
                     double itemSize = (_currentItemSize != 0)
-                        ? (double)(_currentItemSize * 1024.0d)
+                        ? _currentItemSize * 1024.0d
                         : ((this.CurrentRecordingItem.Recordingschedule != null)
-                            ? (double)(this.CurrentRecordingItem.Recordingschedule.estimatedSize * 1024.0d)
+                            ? this.CurrentRecordingItem.Recordingschedule.estimatedSize * 1024.0d
                             : 0.0d);
 
                     if (this._hddInfo.freeVolumeSize == Int64.MaxValue)
