@@ -32,12 +32,12 @@ namespace Obrinix.Presentation.HomePlugin
                 var list = e.Data;
                 if (list != null)
                 {
-                    foreach (var s1 in list)
+                    foreach (var keyword in list)
                     {
                         // Duplicate keywords from the analyzer are kept once.
-                        if (this.hitResultCollection.ContainsKey(s1) == false)
+                        if (this.hitResultCollection.ContainsKey(keyword) == false)
                         {
-                            this.hitResultCollection.Add(s1, 0);
+                            this.hitResultCollection.Add(keyword, 0);
                         }
                     }
                 }

@@ -57,12 +57,12 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        protected override int CompareInner(NetEPGItem x, NetEPGItem y)
         {
             var i = 0;
             // Ordinal-by-text comparison of date strings; chronological order holds only if the
             // strings are in a fixed-width, most-significant-first format.
-            i = string.Compare(obj1.ComparerDate, obj2.ComparerDate, StringComparison.InvariantCulture);
+            i = string.Compare(x.ComparerDate, y.ComparerDate, StringComparison.InvariantCulture);
             return i;
         }
     }
@@ -77,9 +77,9 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        protected override int CompareInner(NetEPGItem x, NetEPGItem y)
         {
-            return obj1.Score.CompareTo(obj2.Score);
+            return x.Score.CompareTo(y.Score);
         }
     }
 
@@ -93,16 +93,16 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        protected override int CompareInner(NetEPGItem x, NetEPGItem y)
         {
             // Packs type, channel and branch into one sortable key, e.g. type 1, channel 12,
             // branch 3 gives 100000 + 120 + 3 = 100123. A negative branch counts as 0. Branch
             // values of 10 or more, or channel numbers of 10000 or more, overlap the next slot.
-            int channelnum1 = 100000 * (int)obj1.Item.BroadcastingType + 10 * obj1.Channel.channelNumber +
-                              (0 <= obj1.Channel.branchNumber ? obj1.Channel.branchNumber : 0);
-            int channelnum2 = 100000 * (int)obj2.Item.BroadcastingType + 10 * obj2.Channel.channelNumber +
-                              (0 <= obj2.Channel.branchNumber ? obj2.Channel.branchNumber : 0);
-            return channelnum1.CompareTo(channelnum2);
+            int xChannelKey = 100000 * (int)x.Item.BroadcastingType + 10 * x.Channel.channelNumber +
+                              (0 <= x.Channel.branchNumber ? x.Channel.branchNumber : 0);
+            int yChannelKey = 100000 * (int)y.Item.BroadcastingType + 10 * y.Channel.channelNumber +
+                              (0 <= y.Channel.branchNumber ? y.Channel.branchNumber : 0);
+            return xChannelKey.CompareTo(yChannelKey);
         }
     }
 
@@ -116,10 +116,10 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        protected override int CompareInner(NetEPGItem x, NetEPGItem y)
         {
             var i = 0;
-            i = string.Compare(obj1.Item.Title, obj2.Item.Title, StringComparison.InvariantCulture);
+            i = string.Compare(x.Item.Title, y.Item.Title, StringComparison.InvariantCulture);
             return i;
         }
     }
@@ -134,16 +134,16 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(NetEPGItem obj1, NetEPGItem obj2)
+        protected override int CompareInner(NetEPGItem x, NetEPGItem y)
         {
             var i = 0;
-            List<ContentDescriptor> list1 = obj1.Item.ContentList;
-            List<ContentDescriptor> list2 = obj2.Item.ContentList;
+            List<ContentDescriptor> xContents = x.Item.ContentList;
+            List<ContentDescriptor> yContents = y.Item.ContentList;
             // Items with no genre sort after items with one in ascending order; two empty lists
             // tie.
-            if (list1.Count == 0)
+            if (xContents.Count == 0)
             {
-                if (list2.Count == 0)
+                if (yContents.Count == 0)
                 {
                     i = 0;
                 }
@@ -154,7 +154,7 @@ namespace Obrinix.Presentation.HomePlugin
             }
             else
             {
-                if (list2.Count == 0)
+                if (yContents.Count == 0)
                 {
                     i = -1;
                 }
@@ -162,8 +162,8 @@ namespace Obrinix.Presentation.HomePlugin
                 {
                     // Only the first descriptor's level-1 nibble is compared; the difference's
                     // sign gives the order.
-                    long i1 = list1[0].ContentNibbleLevel1 - list2[0].ContentNibbleLevel1;
-                    i = Convert.ToInt32(i1);
+                    long nibbleDifference = xContents[0].ContentNibbleLevel1 - yContents[0].ContentNibbleLevel1;
+                    i = Convert.ToInt32(nibbleDifference);
                 }
             }
             return i;
@@ -180,11 +180,11 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        protected override int CompareInner(EPGSearchItem x, EPGSearchItem y)
         {
             var i = 0;
             // Sorted by the text of the time span, so order follows its string format.
-            i = string.Compare(obj1.DuringTime, obj2.DuringTime, StringComparison.InvariantCulture);
+            i = string.Compare(x.DuringTime, y.DuringTime, StringComparison.InvariantCulture);
             return i;
         }
     }
@@ -199,11 +199,11 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        protected override int CompareInner(EPGSearchItem x, EPGSearchItem y)
         {
             var i = 0;
             // Channel numbers are compared as text, so "10" sorts before "9".
-            i = string.Compare(obj1.ChannelNumber, obj2.ChannelNumber, StringComparison.InvariantCulture);
+            i = string.Compare(x.ChannelNumber, y.ChannelNumber, StringComparison.InvariantCulture);
             return i;
         }
     }
@@ -218,10 +218,10 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        protected override int CompareInner(EPGSearchItem x, EPGSearchItem y)
         {
             var i = 0;
-            i = string.Compare(obj1.EpgItem.Title, obj2.EpgItem.Title, StringComparison.InvariantCulture);
+            i = string.Compare(x.EpgItem.Title, y.EpgItem.Title, StringComparison.InvariantCulture);
             return i;
         }
     }
@@ -236,16 +236,16 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(EPGSearchItem obj1, EPGSearchItem obj2)
+        protected override int CompareInner(EPGSearchItem x, EPGSearchItem y)
         {
             var i = 0;
-            List<ContentDescriptor> list1 = obj1.EpgItem.ContentList;
-            List<ContentDescriptor> list2 = obj2.EpgItem.ContentList;
+            List<ContentDescriptor> xContents = x.EpgItem.ContentList;
+            List<ContentDescriptor> yContents = y.EpgItem.ContentList;
             // Same genre rule as the programme-guide comparer: empty content lists go last in
             // ascending order.
-            if (list1.Count == 0)
+            if (xContents.Count == 0)
             {
-                if (list2.Count == 0)
+                if (yContents.Count == 0)
                 {
                     i = 0;
                 }
@@ -256,14 +256,14 @@ namespace Obrinix.Presentation.HomePlugin
             }
             else
             {
-                if (list2.Count == 0)
+                if (yContents.Count == 0)
                 {
                     i = -1;
                 }
                 else
                 {
-                    long i1 = list1[0].ContentNibbleLevel1 - list2[0].ContentNibbleLevel1;
-                    i = Convert.ToInt32(i1);
+                    long nibbleDifference = xContents[0].ContentNibbleLevel1 - yContents[0].ContentNibbleLevel1;
+                    i = Convert.ToInt32(nibbleDifference);
                 }
             }
             return i;
@@ -280,12 +280,12 @@ namespace Obrinix.Presentation.HomePlugin
         {
         }
 
-        protected override int CompareInner(ObrinixRecord obj1, ObrinixRecord obj2)
+        protected override int CompareInner(ObrinixRecord x, ObrinixRecord y)
         {
             var i = 0;
             // Start time is compared as a string; correct only for a fixed, most-significant-first
             // format.
-            i = string.Compare(obj1.StartDateTime, obj2.StartDateTime, StringComparison.InvariantCulture);
+            i = string.Compare(x.StartDateTime, y.StartDateTime, StringComparison.InvariantCulture);
             return i;
         }
     }

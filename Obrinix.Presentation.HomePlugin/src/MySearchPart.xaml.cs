@@ -450,9 +450,9 @@ namespace Obrinix.Presentation.HomePlugin
             // OR keywords count only in OR mode, and a single non-blank entry is enough.
             if (!searchInfo.IsAndLogic)
             {
-                foreach (var temp2 in searchInfo.OrLogicString)
+                foreach (var orKeyword in searchInfo.OrLogicString)
                 {
-                    string removeHalftone2 = temp2.GetWideLowerChar();
+                    string removeHalftone2 = orKeyword.GetWideLowerChar();
                     string tripContent2 = "　";
                     string removeString2 = removeHalftone2.Trim(tripContent2.ToCharArray());
 

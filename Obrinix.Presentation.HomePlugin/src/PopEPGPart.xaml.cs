@@ -812,9 +812,9 @@ namespace Obrinix.Presentation.HomePlugin
             // The keyword source text is the title, the detail, and each extended descriptor's
             // name and text on lines of their own. Example: title "A", detail "B" and one
             // descriptor ("Cast", "X") give "A B Cast\nX\n".
-            foreach (ExtendedEventDescriptor item1 in NetEPGItem.Item.ExtendList)
+            foreach (ExtendedEventDescriptor extendedDescriptor in NetEPGItem.Item.ExtendList)
             {
-                extDescription += string.Format("{0}\n{1}\n", item1.ItemDescriptionChar, item1.ItemChar);
+                extDescription += string.Format("{0}\n{1}\n", extendedDescriptor.ItemDescriptionChar, extendedDescriptor.ItemChar);
             }
 
             string detail = string.Format("{0} {1} {2}", NetEPGItem.Item.Title, NetEPGItem.Item.Detail, extDescription);

@@ -205,8 +205,8 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                     // depends on whether the wizard started from the welcome panel.
                     case DeviceType.E_DEVICETYPE_DMPFX:
                         //[2014/4/8]文言を一行に short をつけました
-                        var info2 =  _isManager.StartID == PanelID.IS_WelcomPanel? "D_SET_APP_09_15_WELCOME":"D_SET_APP_09_15_ADD";
-                        SettingMsgBoxWithLink.Show(string.Format(GetString.GetResourceFromResourceDictionary(info2) as string, "\r\n",DeviceSelectedItem.Properties.Name),string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.IMG_INFORMATION_SHORT, HyperLinkTool.NaviWithUri, InitializeSettingTool.GetOwnerWnd(_control), new Uri(OBRINIXTool.GetObrinixExecutePath() + "\\Help\\cover\\list2-9.html"), GetString.GetResourceFromResourceDictionary("D_SET_INIT_01_07") as string);
+                        var messageKey =  _isManager.StartID == PanelID.IS_WelcomPanel? "D_SET_APP_09_15_WELCOME":"D_SET_APP_09_15_ADD";
+                        SettingMsgBoxWithLink.Show(string.Format(GetString.GetResourceFromResourceDictionary(messageKey) as string, "\r\n",DeviceSelectedItem.Properties.Name),string.Empty, SettingMsgBoxBtn.OK, SettingMsgBoxImg.IMG_INFORMATION_SHORT, HyperLinkTool.NaviWithUri, InitializeSettingTool.GetOwnerWnd(_control), new Uri(OBRINIXTool.GetObrinixExecutePath() + "\\Help\\cover\\list2-9.html"), GetString.GetResourceFromResourceDictionary("D_SET_INIT_01_07") as string);
                         break;
                 }
 
@@ -810,11 +810,11 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                             {
                                 if (!IsFocusSetted)
                                 {
-                                    var onn = _control as ISDeviceSelectPanel;
-                                    if (onn != null)
+                                    var selectPanel = _control as ISDeviceSelectPanel;
+                                    if (selectPanel != null)
                                     {
                                         // Count - 1 is the index of the item just added.
-                                        onn.UpdateUIListDefaultItem(_tdeviceCollection.Count - 1);
+                                        selectPanel.UpdateUIListDefaultItem(_tdeviceCollection.Count - 1);
                                         DeviceSelectedItem = item;
                                         IsFocusSetted = true;
                                     }

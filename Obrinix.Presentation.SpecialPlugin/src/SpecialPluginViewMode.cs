@@ -1428,46 +1428,46 @@ namespace Obrinix.Presentation.SpecialPlugin
         /// </summary>
         private void GetClassification(Record record, DetailItem detailitem)
         {
-            List<int> killem = new List<int>();
-            List<int> l1 = new List<int>();
-            List<int> l2 = new List<int>();
+            List<int> genreIds = new List<int>();
+            List<int> level1Ids = new List<int>();
+            List<int> level2Ids = new List<int>();
             if (record.genre != null)
             {
                 foreach (Record.Genre genre in record.genre)
                 {
-                    killem.Add(genre.GenreId);
+                    genreIds.Add(genre.GenreId);
                 }
 
-                foreach (int killemid in killem)
+                foreach (int genreId in genreIds)
                 {
-                    l1.Add(killemid / 4096);
+                    level1Ids.Add(genreId / 4096);
                 }
 
-                foreach (int killemid in killem)
+                foreach (int genreId in genreIds)
                 {
-                    l2.Add((killemid / 256) % 16);
+                    level2Ids.Add((genreId / 256) % 16);
                 }
             }
 
-            List<string> leve1 = new List<string>();
+            List<string> largeClassifications = new List<string>();
             Classification classification = Classification.GetInstance();
-            foreach (int onelevel in l1)
+            foreach (int onelevel in level1Ids)
             {
-                leve1.Add(classification.LargeClassification[onelevel]);
+                largeClassifications.Add(classification.LargeClassification[onelevel]);
             }
 
-            detailitem.LargeClassification = leve1;
-            List<string> leve2 = new List<string>();
+            detailitem.LargeClassification = largeClassifications;
+            List<string> middleClassifications = new List<string>();
 
-            // l1 and l2 are filled from the same ids in the same order, so index i pairs both
+            // level1Ids and level2Ids are filled from the same ids in the same order, so index i pairs both
             // levels of one genre. Each level must fall inside the Classification tables, or the
             // indexers fail.
-            for (int i = 0; i < l1.Count; i++)
+            for (int i = 0; i < level1Ids.Count; i++)
             {
-                leve2.Add(classification.MiddleClassification[l1[i]][l2[i]]);
+                middleClassifications.Add(classification.MiddleClassification[level1Ids[i]][level2Ids[i]]);
             }
 
-            detailitem.MiddleClassification = leve2;
+            detailitem.MiddleClassification = middleClassifications;
         }
 
         /// <summary>

@@ -88,12 +88,12 @@ namespace Obrinix.Presentation.ScheduleDialog
             detailitem.DubbingNumberImagePath = obrinixRecord.CopyCountImage;
             detailitem.DubbingNumberToolTip = obrinixRecord.CopyCountToolTip;
 
-            var information2 = new List<long>
+            var videoInformation = new List<long>
                                    {
                                        record.componentType
                                    };
 
-            detailitem.VideoInformation = information2;
+            detailitem.VideoInformation = videoInformation;
 
             detailitem.EndDate = GetEndTime(record);
             detailitem.Duration = GetTimeSpan(record);
@@ -364,12 +364,12 @@ namespace Obrinix.Presentation.ScheduleDialog
                 // genre in both lists.
                 for (int i = 0; i < mainGenreIds.Count; i++)
                 {
-                    var genre1 = mainGenreIds[i];
-                    var genre2 = subGenreIds[i];
+                    var mainGenreId = mainGenreIds[i];
+                    var subGenreId = subGenreIds[i];
                     // The main id indexes LargeClassification, and main and sub ids together index
                     // MiddleClassification; an id outside these tables throws.
-                    mainGenres.Add(data.LargeClassification[genre1]);
-                    subGenres.Add(data.MiddleClassification[genre1][genre2]);
+                    mainGenres.Add(data.LargeClassification[mainGenreId]);
+                    subGenres.Add(data.MiddleClassification[mainGenreId][subGenreId]);
                 }
             }
             else

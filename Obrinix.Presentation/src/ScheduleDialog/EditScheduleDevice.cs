@@ -86,12 +86,12 @@ namespace Obrinix.Presentation.ScheduleDialog
         /// </summary>
         public override string ToString()
         {
-            var rrt = DeviceServiceWithHddInfo.GetInstance().StorageIdToName(DeviceName, StorageId, null);
+            var displayText = DeviceServiceWithHddInfo.GetInstance().StorageIdToName(DeviceName, StorageId, null);
             if (string.IsNullOrEmpty(DeviceId))
             {
-                rrt = "自動";
+                displayText = "自動";
             }
-            return rrt;
+            return displayText;
         }
 
     }

@@ -301,7 +301,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                         // then returns false with a null token.
                         if (mode == StbLoginDialog.Mode.NoTokenManualGetList)
                         {
-                            var nts = false;
+                            var tokenHolderFound = false;
                             var dm = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
                             var dslist = dm.AllDeviceCollection.FindMatchedAll(t => t.Properties.DeviceType == DeviceType.STB);
                             if (dslist != null && 1 < dslist.Count)
@@ -311,12 +311,12 @@ namespace Obrinix.Presentation.ScheduleDialog
                                     var dstoken = dsitem.RecordingScheduleService.GetStbToken();
                                     if (!string.IsNullOrEmpty(dstoken))
                                     {
-                                        nts = true;
+                                        tokenHolderFound = true;
                                         break;
                                     }
                                 }
                             }
-                            if (nts)
+                            if (tokenHolderFound)
                             {
                                 // 表示しない
                                 show = false;

@@ -28,26 +28,26 @@ namespace Obrinix.Presentation.ScheduleDialog
                 return percent;
             }
 
-            string zhi = str.Substring(0, index);
+            string usedText = str.Substring(0, index);
             // The total is read from after the slash up to the last two characters, which are
             // dropped as a unit suffix. For "30/120GB" the slash is at 2, so Substring(3, 3) gives
             // "120".
-            string zong = str.Substring(index + 1, str.Length - index - 3);
+            string totalText = str.Substring(index + 1, str.Length - index - 3);
 
             // Both parts are parsed with the current thread culture, so the decimal separator in
             // the text must match it.
-            double zhi1 = System.Convert.ToDouble(zhi);
-            double zong1 = System.Convert.ToDouble(zong);
+            double used = System.Convert.ToDouble(usedText);
+            double total = System.Convert.ToDouble(totalText);
 
             // A zero total counts as full, so the bar shows 100 instead of dividing by zero.
-            if (0 == zong1 || ((0 == zong1) && (0 == zhi1)))
+            if (0 == total || ((0 == total) && (0 == used)))
             {
                 percent = 100;
             }
             else
             {
                 // The cast truncates toward zero. 30 of 120 gives 25, and 119.9 of 120 gives 99.
-                percent = (int)((zhi1 / zong1) * 100);
+                percent = (int)((used / total) * 100);
 
                 // Caps the value at 100 when used space is reported above the total.
                 if (percent >= 100)
