@@ -25,8 +25,7 @@ namespace Obrinix.Presentation.HomePlugin
 
         public int Compare(T simpleItem1, T simpleItem2)
         {
-            var i = 0;
-            i = this.CompareInner(simpleItem1, simpleItem2);
+            var i = this.CompareInner(simpleItem1, simpleItem2);
             // Only this comparer's own result is reversed; the chained comparer keeps its own
             // direction.
             if (this._Direction == ListSortDirection.Descending)
@@ -59,11 +58,9 @@ namespace Obrinix.Presentation.HomePlugin
 
         protected override int CompareInner(NetEPGItem x, NetEPGItem y)
         {
-            var i = 0;
             // Ordinal-by-text comparison of date strings; chronological order holds only if the
             // strings are in a fixed-width, most-significant-first format.
-            i = string.Compare(x.ComparerDate, y.ComparerDate, StringComparison.InvariantCulture);
-            return i;
+            return string.Compare(x.ComparerDate, y.ComparerDate, StringComparison.InvariantCulture);
         }
     }
 
@@ -118,9 +115,7 @@ namespace Obrinix.Presentation.HomePlugin
 
         protected override int CompareInner(NetEPGItem x, NetEPGItem y)
         {
-            var i = 0;
-            i = string.Compare(x.Item.Title, y.Item.Title, StringComparison.InvariantCulture);
-            return i;
+            return string.Compare(x.Item.Title, y.Item.Title, StringComparison.InvariantCulture);
         }
     }
 
@@ -182,10 +177,8 @@ namespace Obrinix.Presentation.HomePlugin
 
         protected override int CompareInner(EPGSearchItem x, EPGSearchItem y)
         {
-            var i = 0;
             // Sorted by the text of the time span, so order follows its string format.
-            i = string.Compare(x.DuringTime, y.DuringTime, StringComparison.InvariantCulture);
-            return i;
+            return string.Compare(x.DuringTime, y.DuringTime, StringComparison.InvariantCulture);
         }
     }
 
@@ -201,10 +194,8 @@ namespace Obrinix.Presentation.HomePlugin
 
         protected override int CompareInner(EPGSearchItem x, EPGSearchItem y)
         {
-            var i = 0;
             // Channel numbers are compared as text, so "10" sorts before "9".
-            i = string.Compare(x.ChannelNumber, y.ChannelNumber, StringComparison.InvariantCulture);
-            return i;
+            return string.Compare(x.ChannelNumber, y.ChannelNumber, StringComparison.InvariantCulture);
         }
     }
 
@@ -220,9 +211,7 @@ namespace Obrinix.Presentation.HomePlugin
 
         protected override int CompareInner(EPGSearchItem x, EPGSearchItem y)
         {
-            var i = 0;
-            i = string.Compare(x.EpgItem.Title, y.EpgItem.Title, StringComparison.InvariantCulture);
-            return i;
+            return string.Compare(x.EpgItem.Title, y.EpgItem.Title, StringComparison.InvariantCulture);
         }
     }
 
@@ -282,11 +271,9 @@ namespace Obrinix.Presentation.HomePlugin
 
         protected override int CompareInner(ObrinixRecord x, ObrinixRecord y)
         {
-            var i = 0;
             // Start time is compared as a string; correct only for a fixed, most-significant-first
             // format.
-            i = string.Compare(x.StartDateTime, y.StartDateTime, StringComparison.InvariantCulture);
-            return i;
+            return string.Compare(x.StartDateTime, y.StartDateTime, StringComparison.InvariantCulture);
         }
     }
 }

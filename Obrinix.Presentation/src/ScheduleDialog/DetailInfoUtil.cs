@@ -194,8 +194,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                 hour %= 24;
             }
 
-            var timespan = new TimeSpan(hour, min, sec);
-            return timespan;
+            return new TimeSpan(hour, min, sec);
         }
 
         /// <summary>

@@ -34,8 +34,7 @@ namespace Obrinix.Presentation.ScheduleDialog
         }
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var result = ((string)value).Split(' ');
-            return result;
+            return ((string)value).Split(' ');
         }
     }
 }
