@@ -599,7 +599,7 @@ namespace Obrinix.Presentation.HomePlugin
                                 // admits every program that has at least one descriptor. Otherwise
                                 // the first-level genre nibble must equal one of the interest
                                 // values.
-                                if (cd.ContentNibbleLevel1 == (int)interstSort || (int)interstSort == 255)
+                                if (cd.ContentNibbleLevel1 == (int)interstSort || interstSort == ContentSort.ContentAll)
                                 {
                                     interestFlg = true;
                                     break;
