@@ -46,7 +46,7 @@ namespace Obrinix.Presentation.UIPluginManager
         }        
 
         private static readonly string _uiPluginFileNamePattern = @"Obrinix.Presentation.*Plugin.dll";
-        private static readonly string _HomePluginDll = @"Obrinix.Presentation.SpecialPlugin.dll";
+        private static readonly string _SpecialPluginDll = @"Obrinix.Presentation.SpecialPlugin.dll";
         #endregion
 
         /// <summary>
@@ -72,9 +72,9 @@ namespace Obrinix.Presentation.UIPluginManager
             foreach (string fileName in arrFileNames)
             {
                 // The pattern is tested against the full path and is not anchored, and its dots
-                // match any character. The home plugin is excluded by a substring test on the same
+                // match any character. The Special plugin is excluded by a substring test on the same
                 // path.
-                if (Regex.IsMatch(fileName, _uiPluginFileNamePattern) && !fileName.Contains(_HomePluginDll))
+                if (Regex.IsMatch(fileName, _uiPluginFileNamePattern) && !fileName.Contains(_SpecialPluginDll))
                 {
                     try
                     {
