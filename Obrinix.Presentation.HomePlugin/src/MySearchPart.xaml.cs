@@ -476,11 +476,11 @@ namespace Obrinix.Presentation.HomePlugin
             bool recordFlag = false;
             if (exceptString != null)
             {
-                foreach (var temp in exceptString)
+                foreach (var exceptWord in exceptString)
                 {
                     // A whitespace-only entry counts as an except word, since only null and "" are
                     // skipped.
-                    if (!string.IsNullOrEmpty(temp))
+                    if (!string.IsNullOrEmpty(exceptWord))
                     {
                         recordFlag = true;
                         break;
@@ -533,11 +533,11 @@ namespace Obrinix.Presentation.HomePlugin
             else
             {
                 searchCondition.SearchModeType = SearchCondition.SearchMode.AndNot;
-                foreach (var temp in searchInfo.OrLogicString)
+                foreach (var orWord in searchInfo.OrLogicString)
                 {
-                    if (!string.IsNullOrEmpty(temp.Trim()))
+                    if (!string.IsNullOrEmpty(orWord.Trim()))
                     {
-                        keyWord.Add(temp.Trim());
+                        keyWord.Add(orWord.Trim());
                     }
                 }
             }
@@ -1188,9 +1188,9 @@ namespace Obrinix.Presentation.HomePlugin
 
             _epgSearchItem.KeyWordList.Clear();
 
-            foreach (var temp in KeyWordList)
+            foreach (var keyWordItem in KeyWordList)
             {
-                _epgSearchItem.KeyWordList.Add(temp.Keyword);
+                _epgSearchItem.KeyWordList.Add(keyWordItem.Keyword);
             }
             // The previously expanded item is collapsed and its data marked default, so only one
             // item shows the extended style at a time.

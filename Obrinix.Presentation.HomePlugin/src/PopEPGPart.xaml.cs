@@ -446,13 +446,13 @@ namespace Obrinix.Presentation.HomePlugin
             {
                 // The display name is filled into the W_M_HOME_013 format. An id not in
                 // AreaIdItem.AreaIds leaves AreaName unchanged.
-                foreach (AreaIdItem tmp in AreaIdItem.AreaIds)
+                foreach (AreaIdItem areaItem in AreaIdItem.AreaIds)
                 {
-                    if (tmp.Id == dbarea)
+                    if (areaItem.Id == dbarea)
                     {
                         this.AreaName =
                             string.Format((string)GetString.GetResourceFromResourceDictionary("W_M_HOME_013"),
-                                          tmp.Display);
+                                          areaItem.Display);
                         break;
                     }
                 }
@@ -656,15 +656,15 @@ namespace Obrinix.Presentation.HomePlugin
             if (null != exceptString)
             {
                 string channelNumberString;
-                foreach (string tmpSttr in exceptString)
+                foreach (string exceptWord in exceptString)
                 {
-                    if (!string.IsNullOrEmpty(tmpSttr))
+                    if (!string.IsNullOrEmpty(exceptWord))
                     {
                         channelNumberString = ChannelNumConveter(item);
-                        if ((!string.IsNullOrEmpty(item.Item.Detail) && item.Item.Detail.Contains(tmpSttr)) ||
-                            (!string.IsNullOrEmpty(item.Item.Title) && item.Item.Title.Contains(tmpSttr)) ||
-                            (!string.IsNullOrEmpty(item.Channel.serviceName) && item.Channel.serviceName.Contains(tmpSttr)) ||
-                            (!string.IsNullOrEmpty(channelNumberString) && channelNumberString.Contains(tmpSttr)))
+                        if ((!string.IsNullOrEmpty(item.Item.Detail) && item.Item.Detail.Contains(exceptWord)) ||
+                            (!string.IsNullOrEmpty(item.Item.Title) && item.Item.Title.Contains(exceptWord)) ||
+                            (!string.IsNullOrEmpty(item.Channel.serviceName) && item.Channel.serviceName.Contains(exceptWord)) ||
+                            (!string.IsNullOrEmpty(channelNumberString) && channelNumberString.Contains(exceptWord)))
                         {
                             isContain = true;
                             break;

@@ -114,7 +114,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             IInitializeSettingViewMode mode = null;
             PanelID tempCurrentPanel = PanelID.IS_InvalidedPanel;
             PanelID tempFromPanelID = PanelID.IS_InvalidedPanel;
-            Object temp = null;
+            Object panelMessage = null;
 
             // When obj is not a PanelMessageArgs, the target stays IS_InvalidedPanel;
             // CreateSettingPanel then returns null for it.
@@ -123,7 +123,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             {
                 tempCurrentPanel = args._panelToID;
                 tempFromPanelID = args._panelFromID;
-                temp = args.OtherObject;
+                panelMessage = args.OtherObject;
             }
 
             if (_viewModeDictionary != null)
@@ -142,11 +142,11 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
                         }
                         // A null message keeps the panel's previous PanelMessage rather than
                         // clearing it.
-                        if (temp == null)
+                        if (panelMessage == null)
                         {
                             break;
                         }
-                        mode.PanelMessage = temp;
+                        mode.PanelMessage = panelMessage;
                         break;
                     }
                 }
@@ -154,7 +154,7 @@ namespace Obrinix.Presentation.InitializeSettingPlugin
             // To Create New One
             if (mode == null)
             {
-                mode = CreateSettingPanel(tempCurrentPanel, tempFromPanelID, temp);
+                mode = CreateSettingPanel(tempCurrentPanel, tempFromPanelID, panelMessage);
             }
             // The telemetry event records the panel being left, so _activeID must be updated only
             // after it is sent.
