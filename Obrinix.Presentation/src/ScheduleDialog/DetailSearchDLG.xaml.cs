@@ -278,7 +278,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                 }
                 if (12 == this.Category.SelectedIndex)
                 {
-                    dse.Category = (ContentSort)15;
+                    dse.Category = ContentSort.Others;
                 }
             }
 

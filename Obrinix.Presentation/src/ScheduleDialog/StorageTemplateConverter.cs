@@ -18,8 +18,8 @@ namespace Obrinix.Presentation.ScheduleDialog
             if (values[0] == DependencyProperty.UnsetValue)
                 return null;
 
-            // Without a third value, 99 stands in, so the name lookup path is taken.
-            var deviceType = (values.Length == 3 && values[2] is DeviceType) ? (DeviceType)values[2] : (DeviceType)99;
+            // Without a third value, DeviceType.Null stands in, so the name lookup path is taken.
+            var deviceType = (values.Length == 3 && values[2] is DeviceType) ? (DeviceType)values[2] : DeviceType.Null;
             int storageId = (int)values[0];
             string deviceId = values[1].ToString();
 
