@@ -1538,7 +1538,7 @@ namespace Obrinix.Presentation.HomePlugin
                             if (ScheduleCommon.IsScheduledEPGItem(item.Item, schedule))
                             {
                                 isScheduled = 1;
-                                if (schedule.recordingFlag == 1)
+                                if (schedule.recordingFlag == (int)RecordingFlag.RECORDING)
                                 {
                                     isRecording = 1;
                                     isScheduled = 0;
@@ -2318,7 +2318,7 @@ namespace Obrinix.Presentation.HomePlugin
                 if (homeScheduleList != null)
                 {
                     // Only schedules that are recording now matter for the on-air list.
-                    recoSc = homeScheduleList.FindMatchedAll(rs => rs.recordingFlag == 1);
+                    recoSc = homeScheduleList.FindMatchedAll(rs => rs.recordingFlag == (int)RecordingFlag.RECORDING);
                 }
 
                 foreach (KeyValuePair<BroadcastingType, List<HomeCurrentEPG>> item in _homeModel.HomeCurrentEPGDictionary)
@@ -2391,7 +2391,7 @@ namespace Obrinix.Presentation.HomePlugin
                                 && searchitem.EpgItem.ServiceId == scheduleData.serviceId
                                 && (int)searchitem.EpgItem.BroadcastingType == scheduleData.broadcastingType)
                             {
-                                if (scheduleData.recordingFlag == 1)
+                                if (scheduleData.recordingFlag == (int)RecordingFlag.RECORDING)
                                 {
                                     isRecording = 1;
                                     break; // BCAS対応で isScheduledの判定に RecordingStatusは不要                            

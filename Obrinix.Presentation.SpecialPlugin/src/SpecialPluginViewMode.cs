@@ -1881,7 +1881,7 @@ namespace Obrinix.Presentation.SpecialPlugin
             // forces 0 whatever the condition. The flag is sent as the second argument of the
             // delete request.
             int nForceFlag = epgRecord.conditionId.Equals("1") ? 0 : 1;
-            if (epgRecord.recordingFlag == 1)
+            if (epgRecord.recordingFlag == (int)RecordingFlag.RECORDING)
             {
                 nForceFlag = 0;
             }

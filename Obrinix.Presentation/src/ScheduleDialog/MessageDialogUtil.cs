@@ -29,7 +29,7 @@ namespace Obrinix.Presentation.ScheduleDialog
             // Asks only for a BDR device when recordingFlag is 1 and conditionId is not "1"; every
             // other case returns true without a prompt.
             if (ds.Properties.DeviceType == DeviceType.BDR &&
-                rs.recordingFlag == 1 &&
+                rs.recordingFlag == (int)RecordingFlag.RECORDING &&
                 rs.conditionId != "1")
             {
                 var msg = string.Format(GetString.GetResourceFromResourceDictionary("W_M_TV_981") as string, Environment.NewLine);

@@ -126,7 +126,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                 list.Add(recordingSchedule);
                 // A recordingFlag of 1 sets ignoreTimeMargin; any other value, 0 included, keeps
                 // the margin.
-                bool ignoreTimeMargin = recordingSchedule.recordingFlag == 1;
+                bool ignoreTimeMargin = recordingSchedule.recordingFlag == (int)RecordingFlag.RECORDING;
                 scheduleEditor.DeleteRecordSchedule(list, ignoreTimeMargin);
                 Log.Result("");
             }

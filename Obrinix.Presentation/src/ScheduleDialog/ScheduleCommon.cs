@@ -789,7 +789,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                         // The second request argument is 0 when recordingFlag is 1 or conditionId
                         // is "1", and 1 otherwise. Example: recordingFlag 0 and conditionId "2"
                         // give 1.
-                        var ret = rs.recordingFlag == 1 ? 0 :
+                        var ret = rs.recordingFlag == (int)RecordingFlag.RECORDING ? 0 :
                               rs.conditionId.Equals("1") ? 0 : 1;
 
                         var request = new ReservedInfoDeleteRequest(rs.id, ret, token);
