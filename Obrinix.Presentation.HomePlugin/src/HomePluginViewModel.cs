@@ -3016,7 +3016,7 @@ namespace Obrinix.Presentation.HomePlugin
         /// <param name="recordingSchedule">recordingSchedule.</param>
         private void DeleteRecordingScheduleByDetail(RecordingSchedule recordingSchedule)
         {
-            bool findCount = false;
+            bool isFound = false;
             List<RecordingSchedule> resultList = new List<RecordingSchedule>();
             RecordingSchedule tmpRecodingSchedule = null;
             // The schedule is matched again in the current list. When nothing matches, or no
@@ -3029,11 +3029,11 @@ namespace Obrinix.Presentation.HomePlugin
                     && OBRINIXTool.CovertDateTimeToJDataTime(DateTime.Parse(item.startDateTime)) == OBRINIXTool.CovertDateTimeToJDataTime(DateTime.Parse(recordingSchedule.startDateTime)))
                 {
                     resultList.Add(item);
-                    findCount = true;
+                    isFound = true;
                 }
             }
 
-            if (findCount)
+            if (isFound)
             {
                 if (1 < resultList.Count)
                 {
