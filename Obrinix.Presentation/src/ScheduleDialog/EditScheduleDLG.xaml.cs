@@ -1197,7 +1197,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                             // request is sent again on a pool thread. In every case the method
                             // returns here, so none of the error or success handling below runs
                             // for this response.
-                            if (e.Error == null && e.Data != null && e.Data.errorcode == 2200)  // StbTokenChk
+                            if (e.Error == null && e.Data != null && e.Data.errorcode == (int)StbScheduleErrorNo.Add_TokenError)  // StbTokenChk
                             {
                                 StbLoginDialog dialog = new StbLoginDialog();
                                 MessageReturn ret = dialog.ShowLoginDialog(StbLoginDialog.Mode.TokenError, ds);

@@ -804,7 +804,7 @@ namespace Obrinix.Presentation.ScheduleDialog
                                 // After OK the whole Delete is rerun from the start, including the
                                 // sync-status checks and the FirstLogin token step.
                                 if (ds.Properties.DeviceType == DeviceType.STB && e != null && e.Data != null
-                                    && e.Data.errorcode == 4200)
+                                    && e.Data.errorcode == (int)StbScheduleErrorNo.Del_TokenError)
                                 {
                                     Task.Factory.ExecuteOnUIContext(() => {
                                         if (ScheduleCommon.GetTokenForStbForTokenErrorMode(ds, out token))
