@@ -10,52 +10,52 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         public static string SizeStringFormat(double numeratorSize, double denominatorSize)
         {
-            string str = "0.00 / 0.00 GB";
-            double num = (numeratorSize >= denominatorSize) ? numeratorSize : denominatorSize;
-            double num2 = (numeratorSize <= denominatorSize) ? numeratorSize : denominatorSize;
+            string result = "0.00 / 0.00 GB";
+            double largerSize = (numeratorSize >= denominatorSize) ? numeratorSize : denominatorSize;
+            double smallerSize = (numeratorSize <= denominatorSize) ? numeratorSize : denominatorSize;
             // Only the larger value picks the unit, which keeps both halves of the label on one
             // scale.
-            string str2 = SizeToStringWithTwoDecimals((double?) num, 1024.0);
-            if (str2 == null)
+            string largerLabel = SizeToStringWithTwoDecimals((double?) largerSize, 1024.0);
+            if (largerLabel == null)
             {
-                return str;
+                return result;
             }
             // The label always ends in " XX", a space and a two-letter unit, so the last two
             // characters are the unit and the rest before the space is the number.
-            string str3 = str2.Substring(str2.Length - 2, 2);
-            string str4 = str2.Substring(0, str2.Length - 3);
-            string str5 = string.Empty;
-            double num3 = 0.0;
-            string str6 = str3;
+            string unit = largerLabel.Substring(largerLabel.Length - 2, 2);
+            string largerNumber = largerLabel.Substring(0, largerLabel.Length - 3);
+            string smallerNumber = string.Empty;
+            double unitScale = 0.0;
+            string str6 = unit;
             if (str6 != null)
             {
                 if (str6 == "MB")
                 {
-                    num3 = 1048576.0;
+                    unitScale = 1048576.0;
                 }
                 else if (str6 == "GB")
                 {
-                    num3 = 1073741824.0;
+                    unitScale = 1073741824.0;
                 }
                 else if (str6 == "TB")
                 {
-                    num3 = 1099511627776.0;
+                    unitScale = 1099511627776.0;
                 }
             }
             // With a unit outside MB, GB and TB the divisor stays 0 and the quotient is infinite
             // or NaN.
-            str5 = string.Format("{0:N2}", num2 / num3);
+            smallerNumber = string.Format("{0:N2}", smallerSize / unitScale);
             // Puts the denominator last when it is the larger value; with equal inputs this branch
             // is always taken.
-            if (num == denominatorSize)
+            if (largerSize == denominatorSize)
             {
-                str = string.Format("{0} / {1} {2}", str5, str4, str3);
+                result = string.Format("{0} / {1} {2}", smallerNumber, largerNumber, unit);
             }
             else
             {
-                str = string.Format("{0} / {1} {2}", str4, str5, str3);
+                result = string.Format("{0} / {1} {2}", largerNumber, smallerNumber, unit);
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -149,34 +149,34 @@ namespace Obrinix.Presentation.ComDef
             {
                 return null;
             }
-            double num = units;
+            double unitScale = units;
             if (unitStr.ToUpper().Contains("TB"))
             {
-                num = units * units * units * units;
+                unitScale = units * units * units * units;
             }
             else if (unitStr.ToUpper().Contains("GB"))
             {
-                num = units * units * units;
+                unitScale = units * units * units;
             }
             else if (unitStr.ToUpper().Contains("MB"))
             {
-                num = units * units;
+                unitScale = units * units;
             }
             // If no known unit was found the scale stays at units, and the method returns null.
-            if (num != units)
+            if (unitScale != units)
             {
-                if ((molecular / num) < 10.0)
+                if ((molecular / unitScale) < 10.0)
                 {
-                    unitStr = string.Format("{0:N2}", molecular.Value / num) + " / " + unitStr;
+                    unitStr = string.Format("{0:N2}", molecular.Value / unitScale) + " / " + unitStr;
                     return unitStr;
                 }
-                if ((molecular / num) < 100.0)
+                if ((molecular / unitScale) < 100.0)
                 {
-                    unitStr = string.Format("{0:N1}", molecular.Value / num) + " / " + unitStr;
+                    unitStr = string.Format("{0:N1}", molecular.Value / unitScale) + " / " + unitStr;
                 }
                 else
                 {
-                    unitStr = string.Format("{0:N0}", molecular.Value / num) + " / " + unitStr;
+                    unitStr = string.Format("{0:N0}", molecular.Value / unitScale) + " / " + unitStr;
                 }
                 return unitStr;
             }
