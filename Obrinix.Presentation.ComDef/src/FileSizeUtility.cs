@@ -15,7 +15,7 @@ namespace Obrinix.Presentation.ComDef
             double smallerSize = (numeratorSize <= denominatorSize) ? numeratorSize : denominatorSize;
             // Only the larger value picks the unit, which keeps both halves of the label on one
             // scale.
-            string largerLabel = SizeToStringWithTwoDecimals((double?) largerSize, 1024.0);
+            string largerLabel = SizeToStringWithTwoDecimals(largerSize, 1024.0);
             if (largerLabel == null)
             {
                 return result;

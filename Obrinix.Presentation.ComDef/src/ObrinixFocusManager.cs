@@ -249,7 +249,7 @@ namespace Obrinix.Presentation.ComDef {
                 max_idnex = i;
                 for (int j = i + 1; j < group.ElementsList.Count; j++)
                 {
-                    if (group.ElementsList[j - 1].GroupId == (int)Group_GlobalMenu)
+                    if (group.ElementsList[j - 1].GroupId == Group_GlobalMenu)
                     {
                         continue;
                     }
@@ -690,7 +690,7 @@ namespace Obrinix.Presentation.ComDef {
             bool isInGroup = false;
 
             // 0 as Global Menu ID
-            for (_currentGroupId = (int)Group_GlobalMenu; _currentGroupId < _scopeList.Count; _currentGroupId++)
+            for (_currentGroupId = Group_GlobalMenu; _currentGroupId < _scopeList.Count; _currentGroupId++)
             {
                 foreach (var element in _scopeList[_currentGroupId])
                 {

@@ -407,7 +407,7 @@ namespace Obrinix.Presentation.ComDef
 				string name = null;
 				if (_CurrentDevice != null)
 				{
-					name = DeviceServiceWithHddInfo.GetInstance().StorageIdToName(_CurrentDevice, RecordingSchedule.storageId, true, (string)null);
+					name = DeviceServiceWithHddInfo.GetInstance().StorageIdToName(_CurrentDevice, RecordingSchedule.storageId, true, null);
 				}
 				else
 				{

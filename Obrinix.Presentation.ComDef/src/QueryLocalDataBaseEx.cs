@@ -622,7 +622,7 @@ namespace Obrinix.Presentation.ComDef
                         // Orders entries by the first row's hit count, highest first. Every entry
                         // must hold at least one row, because an empty Items list throws here and
                         // in the threshold search below.
-                        this.hitResultlist.Sort((sortitem1, sortitem2) => sortitem2.Items[0].HitCount.CompareTo((long)sortitem1.Items[0].HitCount));
+                        this.hitResultlist.Sort((sortitem1, sortitem2) => sortitem2.Items[0].HitCount.CompareTo(sortitem1.Items[0].HitCount));
                     }
                     
                     // Finds the first entry whose top hit count is under 60. With counts 120, 80,
