@@ -26,18 +26,17 @@ namespace Obrinix.Presentation.ComDef
             string largerNumber = largerLabel.Substring(0, largerLabel.Length - 3);
             string smallerNumber = string.Empty;
             double unitScale = 0.0;
-            string str6 = unit;
-            if (str6 != null)
+            if (unit != null)
             {
-                if (str6 == "MB")
+                if (unit == "MB")
                 {
                     unitScale = 1048576.0;
                 }
-                else if (str6 == "GB")
+                else if (unit == "GB")
                 {
                     unitScale = 1073741824.0;
                 }
-                else if (str6 == "TB")
+                else if (unit == "TB")
                 {
                     unitScale = 1099511627776.0;
                 }
