@@ -576,7 +576,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityLongTimeImage = new BitmapImage();
                     _qualityLongTimeImage.BeginInit();
                     _qualityLongTimeImage.UriSource = new Uri(
-                            ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                            (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                                 "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_long.png" :
                                 "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_long.png"));
                     _qualityLongTimeImage.EndInit();
@@ -596,7 +596,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityDRImage = new BitmapImage();
                     _qualityDRImage.BeginInit();
                     _qualityDRImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_dr.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_dr.png"));
                     _qualityDRImage.EndInit();
@@ -617,7 +617,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityThreeModeImage = new BitmapImage();
                     _qualityThreeModeImage.BeginInit();
                     _qualityThreeModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_3bai.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_3bai.png"));
                     _qualityThreeModeImage.EndInit();
@@ -638,7 +638,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityBdrAvcModeImage = new BitmapImage();
                     _qualityBdrAvcModeImage.BeginInit();
                     _qualityBdrAvcModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_avc.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_avc.png"));
                     _qualityBdrAvcModeImage.EndInit();
@@ -659,7 +659,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityXRModeImage = new BitmapImage();
                     _qualityXRModeImage.BeginInit();
                     _qualityXRModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_xr.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_xr.png"));
                     _qualityXRModeImage.EndInit();
@@ -680,7 +680,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityXSRModeImage = new BitmapImage();
                     _qualityXSRModeImage.BeginInit();
                     _qualityXSRModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_xsr.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_xsr.png"));
                     _qualityXSRModeImage.EndInit();
@@ -701,7 +701,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualitySRModeImage = new BitmapImage();
                     _qualitySRModeImage.BeginInit();
                     _qualitySRModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_sr.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_sr.png"));
                     _qualitySRModeImage.EndInit();
@@ -722,7 +722,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityLSRModeImage = new BitmapImage();
                     _qualityLSRModeImage.BeginInit();
                     _qualityLSRModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_lsr.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_lsr.png"));
                     _qualityLSRModeImage.EndInit();
@@ -743,7 +743,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityLRModeImage = new BitmapImage();
                     _qualityLRModeImage.BeginInit();
                     _qualityLRModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_lr.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_lr.png"));
                     _qualityLRModeImage.EndInit();
@@ -764,7 +764,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityERModeImage = new BitmapImage();
                     _qualityERModeImage.BeginInit();
                     _qualityERModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_er.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_er.png"));
                     _qualityERModeImage.EndInit();
@@ -785,7 +785,7 @@ namespace Obrinix.Presentation.ComDef
                     _qualityEERModeImage = new BitmapImage();
                     _qualityEERModeImage.BeginInit();
                     _qualityEERModeImage.UriSource = new Uri(
-                        ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0 ?
+                        (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light ?
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/WindowCommon/icon_mode_eer.png" :
                             "pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/WindowCommon/icon_mode_eer.png"));
                     _qualityEERModeImage.EndInit();
@@ -876,7 +876,7 @@ namespace Obrinix.Presentation.ComDef
             {
                 if (_themeModePath == null)
                 {
-                    _themeModePath = ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0) ? lightThemePath : darkThemePath;
+                    _themeModePath = (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light) ? lightThemePath : darkThemePath;
                 }
                 return _themeModePath;
             }
@@ -1245,7 +1245,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_1Image == null)
                     {
@@ -1277,7 +1277,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_2Image == null)
                     {
@@ -1309,7 +1309,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_3Image == null)
                     {
@@ -1341,7 +1341,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_4Image == null)
                     {
@@ -1374,7 +1374,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_5Image == null)
                     {
@@ -1406,7 +1406,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_6Image == null)
                     {
@@ -1438,7 +1438,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_7Image == null)
                     {
@@ -1471,7 +1471,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_8Image == null)
                     {
@@ -1504,7 +1504,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_9Image == null)
                     {
@@ -1535,7 +1535,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_copyCount_10Image == null)
                     {
@@ -1571,7 +1571,7 @@ namespace Obrinix.Presentation.ComDef
                 {
                     _copyCount_nImage = new BitmapImage();
                     _copyCount_nImage.BeginInit();
-                    _copyCount_nImage.UriSource = ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0) 
+                    _copyCount_nImage.UriSource = (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light) 
                                                 ? new Uri("pack://application:,,,../Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/VideoPlugin/icon_move_n.png") 
                                                 : new Uri("pack://application:,,,../Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/VideoPlugin/icon_move_n.png");
                     _copyCount_nImage.EndInit();
@@ -1624,7 +1624,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_lockImageSource == null)
                     {
@@ -1670,7 +1670,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_watchLaterImageSource == null)
                     {
@@ -1755,7 +1755,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_scheduleEverydayImageSource == null)
                     {
@@ -1787,7 +1787,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_scheduleEveryweekImageSource == null)
                     {
@@ -1819,7 +1819,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_scheduleMToFDayImageSource == null)
                     {
@@ -1851,7 +1851,7 @@ namespace Obrinix.Presentation.ComDef
         {
             get
             {
-                if ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                 {
                     if (_scheduleMToSDayImageSource == null)
                     {
@@ -1889,7 +1889,7 @@ namespace Obrinix.Presentation.ComDef
                 {
                     _scheduleBangumimeiImageSource = new BitmapImage();
                     _scheduleBangumimeiImageSource.BeginInit();
-                    _scheduleBangumimeiImageSource.UriSource = ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                    _scheduleBangumimeiImageSource.UriSource = (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                         ? new Uri("pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/SchedulePlugin/icon_schedule_bangumimei.png")
                         : new Uri("pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/SchedulePlugin/icon_schedule_bangumimei.png");
                     _scheduleBangumimeiImageSource.EndInit();
@@ -1909,7 +1909,7 @@ namespace Obrinix.Presentation.ComDef
                 {
                     _scheduleAutoImageSource = new BitmapImage();
                     _scheduleAutoImageSource.BeginInit();
-                    _scheduleAutoImageSource.UriSource = ((int)AppSettingMgr.GetInstance().GetApplicationThemeMode() == 0)
+                    _scheduleAutoImageSource.UriSource = (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
                         ? new Uri("pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary/SchedulePlugin/icon_schedule_auto.png")
                         : new Uri("pack://application:,,,/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/SchedulePlugin/icon_schedule_auto.png");
                     _scheduleAutoImageSource.EndInit();
