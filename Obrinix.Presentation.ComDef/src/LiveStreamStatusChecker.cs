@@ -30,7 +30,7 @@ namespace Obrinix.Presentation.ComDef
         public static readonly ILiveStreamStatusChecker Instance = new LiveStreamStatusChecker();
 
         /// <summary>
-        /// Guards every create, rearm, stop and dispose of timer2.
+        /// Guards every create, rearm, stop and dispose of pollTimer.
         /// </summary>
         private object timerLockObj = new object();
 
@@ -40,7 +40,7 @@ namespace Obrinix.Presentation.ComDef
 
         private DeviceService deviceService;
 
-        private Timer timer2;
+        private Timer pollTimer;
 
         /// <summary>
         /// One response plus the local time it was captured. The accessors read nested members
@@ -325,10 +325,10 @@ namespace Obrinix.Presentation.ComDef
         {
             lock(timerLockObj)
             {
-                if (this.timer2 != null)
+                if (this.pollTimer != null)
                 {
                     // Period Infinite makes each arming fire once. Update rearms it.
-                    this.timer2.Change(dueTimeMilliseconds, Timeout.Infinite);
+                    this.pollTimer.Change(dueTimeMilliseconds, Timeout.Infinite);
                 }
             }
         }
@@ -336,9 +336,9 @@ namespace Obrinix.Presentation.ComDef
         {
             lock (timerLockObj)
             {
-                if (this.timer2 != null)
+                if (this.pollTimer != null)
                 {
-                    this.timer2.Change(Timeout.Infinite, Timeout.Infinite);
+                    this.pollTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 }
             }
         }
@@ -346,11 +346,11 @@ namespace Obrinix.Presentation.ComDef
         {
             lock (timerLockObj)
             {
-                if (this.timer2 == null)
+                if (this.pollTimer == null)
                 {
                     // The callback runs on a thread-pool thread, which has its own culture, so the
                     // application culture is set first.
-                    this.timer2 = new Timer(
+                    this.pollTimer = new Timer(
                         (object s) =>
                         {
                             OBRINIXUtil.SetCurrentThreadCultureInfo();
@@ -362,17 +362,17 @@ namespace Obrinix.Presentation.ComDef
         }
         /// <summary>
         /// Stopping before Dispose prevents further firings. A poll already running then finds
-        /// timer2 null and does not rearm.
+        /// pollTimer null and does not rearm.
         /// </summary>
         private void timerRelease()
         {
             lock (timerLockObj)
             {
-                if (this.timer2 != null)
+                if (this.pollTimer != null)
                 {
-                    this.timer2.Change(Timeout.Infinite, Timeout.Infinite);
-                    this.timer2.Dispose();
-                    this.timer2 = null;
+                    this.pollTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                    this.pollTimer.Dispose();
+                    this.pollTimer = null;
                 }
             }
         }
