@@ -12,14 +12,14 @@ namespace Obrinix.Presentation.ComDef
         /// Returned for any hour outside 0 to 24, so callers can receive null.
         /// </summary>
         static private SolidColorBrush color = null;
-        static private SolidColorBrush color1 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)154, (Byte)91));
-        static private SolidColorBrush color2 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)15, (Byte)138, (Byte)171));
-        static private SolidColorBrush color3 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)196, (Byte)225));
-        static private SolidColorBrush color4 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)152, (Byte)221, (Byte)0));
-        static private SolidColorBrush color5 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)242, (Byte)167, (Byte)0));
-        static private SolidColorBrush color6 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)255, (Byte)0, (Byte)0));
-        static private SolidColorBrush color7 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)43, (Byte)50, (Byte)106));
-        static private SolidColorBrush color8 = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)102, (Byte)77, (Byte)158));
+        static private SolidColorBrush hours0To2Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)154, (Byte)91));
+        static private SolidColorBrush hours3To5Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)15, (Byte)138, (Byte)171));
+        static private SolidColorBrush hours6To8Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)196, (Byte)225));
+        static private SolidColorBrush hours9To11Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)152, (Byte)221, (Byte)0));
+        static private SolidColorBrush hours12To14Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)242, (Byte)167, (Byte)0));
+        static private SolidColorBrush hours15To17Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)255, (Byte)0, (Byte)0));
+        static private SolidColorBrush hours18To20Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)43, (Byte)50, (Byte)106));
+        static private SolidColorBrush hours21To23Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)102, (Byte)77, (Byte)158));
         /// <summary>
         /// Hour 24 shares the colour of hours 0 to 2, so an end-of-day value of 24 matches
         /// midnight. The same brush instances are returned on every call, so callers must not
@@ -34,56 +34,56 @@ namespace Obrinix.Presentation.ComDef
                 case 2:
                 case 24:
                 {
-                    return color1;
+                    return hours0To2Brush;
                 }
 
                 case 3:
                 case 4:
                 case 5:
                 {
-                    return color2;
+                    return hours3To5Brush;
                 }
 
                 case 6:
                 case 7:
                 case 8:
                 {
-                    return color3;
+                    return hours6To8Brush;
                 }
 
                 case 9:
                 case 10:
                 case 11:
                 {
-                    return color4;
+                    return hours9To11Brush;
                 }
 
                 case 12:
                 case 13:
                 case 14:
                 {
-                    return color5;
+                    return hours12To14Brush;
                 }
 
                 case 15:
                 case 16:
                 case 17:
                 {
-                    return color6;
+                    return hours15To17Brush;
                 }
 
                 case 18:
                 case 19:
                 case 20:
                 {
-                    return color7;
+                    return hours18To20Brush;
                 }
 
                 case 21:
                 case 22:
                 case 23:
                 {
-                    return color8;
+                    return hours21To23Brush;
                 }
 
                 default:
