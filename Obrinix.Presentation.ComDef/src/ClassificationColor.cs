@@ -99,13 +99,13 @@ namespace Obrinix.Presentation.ComDef
             // separate dark values.
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)209, (byte)240, (byte)235), 0));
-                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)178, (byte)230, (byte)221), 1));
+                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(209, 240, 235), 0));
+                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(178, 230, 221), 1));
             }
             else
             {
-                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)209), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)240), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)235)), 0));
-                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)178), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)230), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)221)), 1));
+                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(209), OBRINIXTool.ConvertColorFromThemeLightToDark(240), OBRINIXTool.ConvertColorFromThemeLightToDark(235)), 0));
+                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(178), OBRINIXTool.ConvertColorFromThemeLightToDark(230), OBRINIXTool.ConvertColorFromThemeLightToDark(221)), 1));
             }
 
             LinearGradientBrush colPur = new LinearGradientBrush();
@@ -113,13 +113,13 @@ namespace Obrinix.Presentation.ComDef
             colPur.EndPoint = new System.Windows.Point(0.5, 1);
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)225, (byte)209, (byte)240), 0));
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)210, (byte)178, (byte)230), 1));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(225, 209, 240), 0));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(210, 178, 230), 1));
             }
             else
             {
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)225), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)209), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)240)), 0));
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)210), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)178), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)230)), 1));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(225), OBRINIXTool.ConvertColorFromThemeLightToDark(209), OBRINIXTool.ConvertColorFromThemeLightToDark(240)), 0));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(210), OBRINIXTool.ConvertColorFromThemeLightToDark(178), OBRINIXTool.ConvertColorFromThemeLightToDark(230)), 1));
             }
 
             LinearGradientBrush colPin = new LinearGradientBrush();
@@ -127,13 +127,13 @@ namespace Obrinix.Presentation.ComDef
             colPin.EndPoint = new System.Windows.Point(0.5, 1);
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)194, (byte)209), 0));
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)153, (byte)178), 1));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 194, 209), 0));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 153, 178), 1));
             }
             else
             {
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)194), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)209)), 0));
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)153), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)178)), 1));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(194), OBRINIXTool.ConvertColorFromThemeLightToDark(209)), 0));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(153), OBRINIXTool.ConvertColorFromThemeLightToDark(178)), 1));
             }
 
             LinearGradientBrush colOra = new LinearGradientBrush();
@@ -142,13 +142,13 @@ namespace Obrinix.Presentation.ComDef
 
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)222, (byte)194), 0));
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)200, (byte)153), 1));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 222, 194), 0));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 200, 153), 1));
             }
             else
             {
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)222), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)194)), 0));
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)200), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)153)), 1));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(222), OBRINIXTool.ConvertColorFromThemeLightToDark(194)), 0));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(200), OBRINIXTool.ConvertColorFromThemeLightToDark(153)), 1));
             }
 
             LinearGradientBrush colYel = new LinearGradientBrush();
@@ -156,15 +156,15 @@ namespace Obrinix.Presentation.ComDef
             colYel.EndPoint = new System.Windows.Point(0.5, 1);
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)194), 0));
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)153), 1));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 255, 194), 0));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 255, 153), 1));
             }
             else
             {
                 // Yellow is the exception: its dark-theme stops are given directly and do not use
                 // the theme helper.
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)204, (byte)204, (byte)102), 0));
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)204, (byte)204, (byte)000), 1));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(204, 204, 102), 0));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(204, 204, 000), 1));
             }
 
 

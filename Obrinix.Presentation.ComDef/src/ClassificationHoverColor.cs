@@ -99,13 +99,13 @@ namespace Obrinix.Presentation.ComDef
             // theme helper.
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)145, (byte)219, (byte)207), 0));
-                colStart.GradientStops.Add (new GradientStop(System.Windows.Media.Color.FromRgb((byte)116, (byte)210, (byte)194),1));
+                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(145, 219, 207), 0));
+                colStart.GradientStops.Add (new GradientStop(System.Windows.Media.Color.FromRgb(116, 210, 194),1));
             }
             else
             {
-                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)145), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)219), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)207)), 0));
-                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)116), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)210), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)194)), 1));
+                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(145), OBRINIXTool.ConvertColorFromThemeLightToDark(219), OBRINIXTool.ConvertColorFromThemeLightToDark(207)), 0));
+                colStart.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(116), OBRINIXTool.ConvertColorFromThemeLightToDark(210), OBRINIXTool.ConvertColorFromThemeLightToDark(194)), 1));
             }
 
             LinearGradientBrush colPur = new LinearGradientBrush();
@@ -114,13 +114,13 @@ namespace Obrinix.Presentation.ComDef
 
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)189, (byte)142, (byte)218), 0));
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)172, (byte)113, (byte)209), 1));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(189, 142, 218), 0));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(172, 113, 209), 1));
             }
             else
             {
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)189), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)142), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)218)), 0));
-                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)172), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)113), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)209)), 1));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(189), OBRINIXTool.ConvertColorFromThemeLightToDark(142), OBRINIXTool.ConvertColorFromThemeLightToDark(218)), 0));
+                colPur.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(172), OBRINIXTool.ConvertColorFromThemeLightToDark(113), OBRINIXTool.ConvertColorFromThemeLightToDark(209)), 1));
             }
 
             LinearGradientBrush colPin = new LinearGradientBrush();
@@ -129,13 +129,13 @@ namespace Obrinix.Presentation.ComDef
 
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)113, (byte)147), 0));
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)75, (byte)118), 1));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 113, 147), 0));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 75, 118), 1));
             }
             else
             {
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)113), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)147)), 0));
-                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)75), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)118)), 1));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(113), OBRINIXTool.ConvertColorFromThemeLightToDark(147)), 0));
+                colPin.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(75), OBRINIXTool.ConvertColorFromThemeLightToDark(118)), 1));
             }
 
             LinearGradientBrush colOra = new LinearGradientBrush();
@@ -144,13 +144,13 @@ namespace Obrinix.Presentation.ComDef
 
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)177, (byte)113), 0));
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)154, (byte)71), 1));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 177, 113), 0));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 154, 71), 1));
             }
             else
             {
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)177), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)113)), 0));
-                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark((byte)255), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)154), OBRINIXTool.ConvertColorFromThemeLightToDark((byte)71)), 1));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(177), OBRINIXTool.ConvertColorFromThemeLightToDark(113)), 0));
+                colOra.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(OBRINIXTool.ConvertColorFromThemeLightToDark(255), OBRINIXTool.ConvertColorFromThemeLightToDark(154), OBRINIXTool.ConvertColorFromThemeLightToDark(71)), 1));
             }
 
 
@@ -159,14 +159,14 @@ namespace Obrinix.Presentation.ComDef
             colYel.EndPoint = new System.Windows.Point(0.5, 1);
             if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
             {
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)113), 0));
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)72), 1));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 255, 113), 0));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 255, 72), 1));
             }
             else
             {
                 // Yellow dark-theme stops are given directly, not converted with the theme helper.
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)255, (byte)255, (byte)102), 0));
-                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)230, (byte)230, (byte)000), 1));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(255, 255, 102), 0));
+                colYel.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(230, 230, 000), 1));
             }
 
 

@@ -12,14 +12,14 @@ namespace Obrinix.Presentation.ComDef
         /// Returned for any hour outside 0 to 24, so callers can receive null.
         /// </summary>
         static private SolidColorBrush color = null;
-        static private SolidColorBrush hours0To2Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)154, (Byte)91));
-        static private SolidColorBrush hours3To5Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)15, (Byte)138, (Byte)171));
-        static private SolidColorBrush hours6To8Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)0, (Byte)196, (Byte)225));
-        static private SolidColorBrush hours9To11Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)152, (Byte)221, (Byte)0));
-        static private SolidColorBrush hours12To14Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)242, (Byte)167, (Byte)0));
-        static private SolidColorBrush hours15To17Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)255, (Byte)0, (Byte)0));
-        static private SolidColorBrush hours18To20Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)43, (Byte)50, (Byte)106));
-        static private SolidColorBrush hours21To23Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((Byte)102, (Byte)77, (Byte)158));
+        static private SolidColorBrush hours0To2Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(0, 154, 91));
+        static private SolidColorBrush hours3To5Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(15, 138, 171));
+        static private SolidColorBrush hours6To8Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(0, 196, 225));
+        static private SolidColorBrush hours9To11Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(152, 221, 0));
+        static private SolidColorBrush hours12To14Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(242, 167, 0));
+        static private SolidColorBrush hours15To17Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 0, 0));
+        static private SolidColorBrush hours18To20Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(43, 50, 106));
+        static private SolidColorBrush hours21To23Brush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(102, 77, 158));
         /// <summary>
         /// Hour 24 shares the colour of hours 0 to 2, so an end-of-day value of 24 matches
         /// midnight. The same brush instances are returned on every call, so callers must not
