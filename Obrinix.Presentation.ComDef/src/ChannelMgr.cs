@@ -644,30 +644,26 @@ namespace Obrinix.Presentation.ComDef
 
         public static bool CanPlay(ChannelItem chItem)
         {
-            bool result = (chItem != null) && Channel.CanPlay(chItem.channel);
-            return result;
+            return (chItem != null) && Channel.CanPlay(chItem.channel);
         }
 
         public static bool IsSameChannel(ChannelItem src, ChannelItem dst)
         {
             // This is false if either item, or the target's channel, is null. The broadcasting
             // type must match as well as the channel identity.
-            bool ret = (dst != null) && (dst.channel != null)
+            return (dst != null) && (dst.channel != null)
                     && IsSameChannel(src, dst.broadcastingType, dst.channel.serviceId, dst.channel.channelNumber, dst.channel.branchNumber);
-            return ret;
         }
         public static bool IsSameChannel(ChannelItem src,  BroadcastingType dstBroadcastingType, int dstServiceId, int dstThreeDigitNumber, int dstBranchNumber)
         {
-            bool ret = (src != null) && (src.broadcastingType == dstBroadcastingType)
+            return (src != null) && (src.broadcastingType == dstBroadcastingType)
                     && Channel.IsSameChannel(src.channel, dstServiceId, dstThreeDigitNumber, dstBranchNumber);
-            return ret;
         }
 
         public static int ToThreeDigitBranchNumber(ChannelItem chItem)
         {
             // A null item gives 0.
-            int threeDigitBranchNumber = (chItem != null) ? Channel.ToThreeDigitBranchNumber(chItem.channel) : 0;
-            return threeDigitBranchNumber;
+            return (chItem != null) ? Channel.ToThreeDigitBranchNumber(chItem.channel) : 0;
         }
 
         #region INotifyPropertyChanged Members

@@ -23,20 +23,17 @@ namespace Obrinix.Presentation.ComDef
 
         public static int SubmitEventAsync(string key1, string key2, string key3, string key4)
         {
-            int ret = ImprovemtnFactory.Instance.SubmitEventAsync(key1, key2, key3, key4);
-            return ret;
+            return ImprovemtnFactory.Instance.SubmitEventAsync(key1, key2, key3, key4);
         }
 
         public static int SubmitEventAsync(string key1, string key2, string key3)
         {
-            int ret = ImprovemtnFactory.Instance.SubmitEventAsync(key1, key2, key3);
-            return ret;
+            return ImprovemtnFactory.Instance.SubmitEventAsync(key1, key2, key3);
         }
 
         public static int SubmitEventAsync(string key1, string key2)
         {
-            int ret = ImprovemtnFactory.Instance.SubmitEventAsync(key1, key2);
-            return ret;
+            return ImprovemtnFactory.Instance.SubmitEventAsync(key1, key2);
         }
 
         /// <summary>
@@ -45,8 +42,7 @@ namespace Obrinix.Presentation.ComDef
         /// <param name="value">ON:"0" OFF:"1" OR ユーザ入力</param>
         private static int SubmitSettingDiscreteAsync(string key1, string key2, string value, bool isOn = true)
         {
-            int ret = ImprovemtnFactory.Instance.SubmitSettingDiscreteAsync(key1, key2, value, isOn);
-            return ret;
+            return ImprovemtnFactory.Instance.SubmitSettingDiscreteAsync(key1, key2, value, isOn);
         }
 
         /// <summary>
@@ -54,8 +50,7 @@ namespace Obrinix.Presentation.ComDef
         /// </summary>
         private static int SubmitSettingConitnueAsync(string key1, string key2, int value)
         {
-            int ret = ImprovemtnFactory.Instance.SubmitSettingConitnueAsync(key1, key2, value);
-            return ret;
+            return ImprovemtnFactory.Instance.SubmitSettingConitnueAsync(key1, key2, value);
         }
 
         /// <summary>
@@ -68,8 +63,7 @@ namespace Obrinix.Presentation.ComDef
             // goes as a discrete setting with isOn left at true.
             string key3 = string.Empty;
             key3 = OBRINIXUtil.ObrinixVersionTxt;
-            int ret = SubmitSettingDiscreteAsync(key1, "Version", key3);
-            return ret;
+            return SubmitSettingDiscreteAsync(key1, "Version", key3);
         }
     }
 }

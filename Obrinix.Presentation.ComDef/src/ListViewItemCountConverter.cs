@@ -18,9 +18,7 @@ namespace Obrinix.Presentation.ComDef
         public object[] ConvertBack(object value, System.Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             // Splitting on spaces returns the pieces "3", "/", "12" and "番組", not the two counts.
-            string[] _value = ((string)value).Split(' ');
-
-            return _value;
+            return ((string)value).Split(' ');
         }
     }
 }

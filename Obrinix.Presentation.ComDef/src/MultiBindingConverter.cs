@@ -363,9 +363,7 @@ namespace Obrinix.Presentation.ComDef
 
         public object[] ConvertBack(object value, System.Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            string[] _value = ((string)value).Split(' ');
-
-            return _value;
+            return ((string)value).Split(' ');
         }
     }
 

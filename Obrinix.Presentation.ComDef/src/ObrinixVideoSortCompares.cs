@@ -1340,8 +1340,7 @@ namespace Obrinix.Presentation.ComDef
 
             // Groups are ordered by KeywordForGroup, descending, with no tie-break, so equal
             // keywords stay tied.
-            int result = -CSpecialFontTitleSort.SpecialCompareEx(obrinixRecordx.KeywordForGroup, obrinixRecordy.KeywordForGroup);
-            return result;
+            return -CSpecialFontTitleSort.SpecialCompareEx(obrinixRecordx.KeywordForGroup, obrinixRecordy.KeywordForGroup);
         }
     }
 

@@ -250,9 +250,7 @@ namespace Obrinix.Presentation.ComDef
                 }
             }
 
-            int lCompareResult = TimeCompare.Compare(xStartDateTime, xDuration, yStartDateTime, yDuration);
-
-            return lCompareResult;
+            return TimeCompare.Compare(xStartDateTime, xDuration, yStartDateTime, yDuration);
         }
     }
 }

@@ -215,9 +215,7 @@ namespace Obrinix.Presentation.ComDef
                 }
             }
 
-            int lCompareResult = CSpecialFontTitleSort.SpecialCompareEx(obrinixRecordx.KeywordForGroup, obrinixRecordy.KeywordForGroup);
-
-            return lCompareResult;
+            return CSpecialFontTitleSort.SpecialCompareEx(obrinixRecordx.KeywordForGroup, obrinixRecordy.KeywordForGroup);
         }
     }
 }

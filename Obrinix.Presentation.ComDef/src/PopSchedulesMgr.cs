@@ -522,8 +522,7 @@ namespace Obrinix.Presentation.ComDef
             TimeSpan span = local - local.ToUniversalTime();
             int difHour = 9 - span.Hours;
 
-            DateTime result = dt.AddHours(difHour);
-            return result;
+            return dt.AddHours(difHour);
         }
 
         /// <summary>

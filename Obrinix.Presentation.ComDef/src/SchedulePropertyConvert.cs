@@ -184,8 +184,7 @@ namespace Obrinix.Presentation.ComDef
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             string svalue = (string)value;
-            string[] values = svalue.Split(' ');
-            return values;
+            return svalue.Split(' ');
         }
 
         #endregion

@@ -403,9 +403,7 @@ namespace Obrinix.Presentation.ComDef
 
             string stime = OBRINIXTool.DateTimeToString(start);
 
-             var strsql = string.Format("datetime('{0}') < end_time and datetime('{1}','+{2} day') > events.start_time", stime, stime, iday);
-
-            return strsql;
+             return string.Format("datetime('{0}') < end_time and datetime('{1}','+{2} day') > events.start_time", stime, stime, iday);
         }
 
         private string JudgBroadcast(ref Boolean isAnd, BroadcastingType bct)
@@ -446,9 +444,7 @@ namespace Obrinix.Presentation.ComDef
             string stime = OBRINIXTool.DateTimeToString(start);
             string etime = OBRINIXTool.DateTimeToString(end);
 
-            var strsql = string.Format("start_time = datetime('{0}') and datetime('{1}') = end_time ", stime, etime);
-
-            return strsql;
+            return string.Format("start_time = datetime('{0}') and datetime('{1}') = end_time ", stime, etime);
         }
 
         private string JudeStartTimeAndEndTimeNoMinute(ref Boolean isAnd, DateTime start, DateTime end)
@@ -472,9 +468,7 @@ namespace Obrinix.Presentation.ComDef
             isAnd = true;
             string stime = OBRINIXTool.DateTimeToString(start);
 
-            var strsql = string.Format("start_time < datetime('{0}') and datetime('{0}') < end_time ", stime);
-
-            return strsql;
+            return string.Format("start_time < datetime('{0}') and datetime('{0}') < end_time ", stime);
         }
         private string GetSelectSQL(ref List<EPGItem> list, Boolean beit)
         {

@@ -406,8 +406,7 @@ namespace Obrinix.Presentation.ComDef
 		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
 		{
 
-			String[] splitArr = ((String)value).Split(' ');
-			return splitArr;
+			return ((String)value).Split(' ');
 
 		}
 
