@@ -10,7 +10,7 @@ namespace Obrinix.Presentation.ComDef
     /// </summary>
     public class InfoIcon : MarkupExtension
     {
-        private const int ERROR_SHIELD = 79;
+        private const int SIID_INFO = 79;
 
         private bool _small = true;
         private BitmapSource _bitmapSource;
@@ -41,7 +41,7 @@ namespace Obrinix.Presentation.ComDef
 
         protected internal static BitmapSource GetBitmapSource(StockIconOptions flags)
         {
-            BitmapSource source = (BitmapSource)InteropHelper.MakeImage(ERROR_SHIELD, StockIconOptions.Handle | flags);
+            BitmapSource source = (BitmapSource)InteropHelper.MakeImage(SIID_INFO, StockIconOptions.Handle | flags);
             source.Freeze();
             return source;
         }

@@ -10,7 +10,7 @@ namespace Obrinix.Presentation.ComDef
     /// </summary>
     public class WarnIcon : MarkupExtension
     {
-        private const int WARN_SHIELD = 78;
+        private const int SIID_WARNING = 78;
 
         private bool _small = true;
         private BitmapSource _bitmapSource;
@@ -41,7 +41,7 @@ namespace Obrinix.Presentation.ComDef
 
         protected internal static BitmapSource GetBitmapSource(StockIconOptions flags)
         {
-            BitmapSource source = (BitmapSource)InteropHelper.MakeImage(WARN_SHIELD, StockIconOptions.Handle | flags);
+            BitmapSource source = (BitmapSource)InteropHelper.MakeImage(SIID_WARNING, StockIconOptions.Handle | flags);
             source.Freeze();
             return source;
         }
