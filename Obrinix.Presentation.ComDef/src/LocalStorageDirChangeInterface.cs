@@ -157,11 +157,11 @@ namespace Obrinix.Presentation.ComDef
             DriveInfo[] drive = DriveInfo.GetDrives();
             String lookForDrive = Path.GetPathRoot(pathContainsDriveLetter).ToLower();
             long ret = -1;
-            for (int num = 0; num < drive.Length; num++)
+            for (int i = 0; i < drive.Length; i++)
             {
-                if (drive[num].Name.ToLower().Equals(lookForDrive))
+                if (drive[i].Name.ToLower().Equals(lookForDrive))
                 {
-                    ret = drive[num].AvailableFreeSpace;
+                    ret = drive[i].AvailableFreeSpace;
                     break;
                 }
             }
@@ -178,11 +178,11 @@ namespace Obrinix.Presentation.ComDef
             DriveInfo[] drive = DriveInfo.GetDrives();
             String lookForDrive = Path.GetPathRoot(pathContainsDriveLetter).ToLower();
             long result = -1;
-            for (int num = 0; num < drive.Length; num++)
+            for (int i = 0; i < drive.Length; i++)
             {
-                if (drive[num].Name.ToLower().Equals(lookForDrive))
+                if (drive[i].Name.ToLower().Equals(lookForDrive))
                 {
-                    result = drive[num].TotalSize;
+                    result = drive[i].TotalSize;
                     break;
                 }
             }
@@ -199,15 +199,15 @@ namespace Obrinix.Presentation.ComDef
             bool ret = false;
             DriveInfo[] drive = DriveInfo.GetDrives();
             String lookForDrive = Path.GetPathRoot(pathContainsDriveLetter).ToLower();
-            for (int num = 0; num < drive.Length; num++)
+            for (int i = 0; i < drive.Length; i++)
             {
-                if (drive[num].Name.ToLower().Equals(lookForDrive))
+                if (drive[i].Name.ToLower().Equals(lookForDrive))
                 {
                     // Only fixed and removable drives are checked. A matching network or optical
                     // drive keeps the loop going and ends with false.
-                    if (drive[num].DriveType == DriveType.Fixed || drive[num].DriveType == DriveType.Removable)
+                    if (drive[i].DriveType == DriveType.Fixed || drive[i].DriveType == DriveType.Removable)
                     {
-                        ret = drive[num].DriveFormat.ToUpper().Equals("NTFS") || drive[num].DriveFormat.ToUpper().Equals("FAT32");
+                        ret = drive[i].DriveFormat.ToUpper().Equals("NTFS") || drive[i].DriveFormat.ToUpper().Equals("FAT32");
                         break;
                     }
                 }
