@@ -3231,8 +3231,8 @@ namespace Obrinix.Presentation.ComDef
                 defaultRemoterValue.RC = new Dictionary<BroadcastingType, Dictionary<DigitalKey, int>>();
                 foreach (var item in allChannelList)
                 {
-                    bool flag = SetRemoterDefaultValueByType(item.Key, ref defaultRemoterValue, item.Value);
-                    changeFlag = changeFlag || flag;
+                    bool changed = SetRemoterDefaultValueByType(item.Key, ref defaultRemoterValue, item.Value);
+                    changeFlag = changeFlag || changed;
                 }
                 List<object> objectList = new List<object>();
                 if (changeFlag)

@@ -447,10 +447,10 @@ namespace Obrinix.Presentation.ComDef
                 targetdevice.EpgService.ExecutedQuery -= item.Value;
                 if (item.Key != null)
                 {
-                    var obj = item.Key as CancellationTokenSource;
-                    if (obj != null)
+                    var tokenSource = item.Key as CancellationTokenSource;
+                    if (tokenSource != null)
                     {
-                        obj.Cancel();
+                        tokenSource.Cancel();
                     }
                 }
             }

@@ -652,7 +652,7 @@ namespace Obrinix.Presentation.ComDef
             // 関連語句検索
             EPGDBWrapper.Instance.ExecutedQuery += handle;
 
-            object obj = EPGDBWrapper.Instance.ExecuteQueryAsync
+            object queryToken = EPGDBWrapper.Instance.ExecuteQueryAsync
               (
                   sqlfactory.GetWordInEvents(word.Word, channellist, term, allowChannellist),
                   (e) =>
@@ -670,8 +670,8 @@ namespace Obrinix.Presentation.ComDef
             log.Info(string.Format("QueryHitCount OUT"), this);
             // The token is registered after the query has started. A completion that arrives
             // before this Add fails the ContainsKey check and is dropped.
-            this.cancelTokenForHitCountList.Add(obj, handle);
-            return obj;
+            this.cancelTokenForHitCountList.Add(queryToken, handle);
+            return queryToken;
         }
 
         public void CancelGetDetail()
@@ -1324,11 +1324,11 @@ namespace Obrinix.Presentation.ComDef
                     SelectItem item = e.Data as SelectItem;
                     if (item != null)
                     {
-                        object obj = item.Cancel;
+                        object resultToken = item.Cancel;
 
                         // A result tagged with another query's token is ignored. Results that
                         // match are not passed on anywhere by this handler.
-                        if (obj != cancelobject)
+                        if (resultToken != cancelobject)
                         {
                             return;
                         }
