@@ -802,7 +802,7 @@ namespace Obrinix.Presentation.ComDef
         private void CallBackToUI()
         {
             log.Info("CallBackToUI", this);
-            FireEvent(ExecutedQueryAllDataCompeleted, new AsyncEventWithDataArgs<Object>((Object)epgData));
+            FireEvent(ExecutedQueryAllDataCompeleted, new AsyncEventWithDataArgs<Object>(epgData));
         }
 
         /// <summary>
@@ -1360,7 +1360,7 @@ namespace Obrinix.Presentation.ComDef
                     // The grouped programs are published before the descriptors are merged.
                     // Completion comes later through ExecutedQueryAllDataCompeleted, on the UI
                     // thread.
-                    FireEvent(ExecutedQueryAllDataHandle, new AsyncEventWithDataArgs<Object>((Object)epgData));
+                    FireEvent(ExecutedQueryAllDataHandle, new AsyncEventWithDataArgs<Object>(epgData));
                     if (!isOnlyEvents)
                     {
                         // When isOnlyEvents is true no sub-query runs, so
@@ -1377,8 +1377,8 @@ namespace Obrinix.Presentation.ComDef
             // left hanging.
             cancelToken = null;
             log.Warning(string.Format("ExecuteQueryAllDataEventHandler args is null ERROR : {0}", ((AsyncCompletedEventArgs)@event).Error), this);
-            FireEvent(ExecutedQueryAllDataHandle, new AsyncEventWithDataArgs<Object>((Object)epgData, ((AsyncCompletedEventArgs)@event).Error));
-            FireEvent(ExecutedQueryAllDataCompeleted, new AsyncEventWithDataArgs<Object>((Object)epgData, ((AsyncCompletedEventArgs)@event).Error));
+            FireEvent(ExecutedQueryAllDataHandle, new AsyncEventWithDataArgs<Object>(epgData, ((AsyncCompletedEventArgs)@event).Error));
+            FireEvent(ExecutedQueryAllDataCompeleted, new AsyncEventWithDataArgs<Object>(epgData, ((AsyncCompletedEventArgs)@event).Error));
             log.Warning("ExecuteQueryAllDataEventHandler OUT", this);
         }
         #endregion
