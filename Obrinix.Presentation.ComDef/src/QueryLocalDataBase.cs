@@ -389,7 +389,7 @@ namespace Obrinix.Presentation.ComDef
                     }
                     // Only the most recently issued PF query may deliver. Any older or cancelled
                     // completion returns here and leaves its handler attached.
-                    if (((AsyncCompletedEventArgs)e).UserState != of || running.IsCancellationRequested)
+                    if (e.UserState != of || running.IsCancellationRequested)
                     {
                         log.Info(string.Format("GetPFItem is cancel"), this);
                         return;
@@ -398,15 +398,15 @@ namespace Obrinix.Presentation.ComDef
 
                     var result = e.Data as PFEPG;
 
-                    if (result != null && ((AsyncCompletedEventArgs)e).Error == null)
+                    if (result != null && e.Error == null)
                     {
                         log.Info(string.Format("GetPFItem return : {0}", result.Items.Count), this);
                         FireEvent(GetPFItemComplete, new AsyncEventWithDataArgs<PFEPG>(result));
                     }
                     else
                     {
-                        log.Info(string.Format("GetPFItem ERROR : {0}", ((AsyncCompletedEventArgs)e).Error), this);
-                        FireEvent(GetPFItemComplete, new AsyncEventWithDataArgs<PFEPG>(null, ((AsyncCompletedEventArgs)e).Error));
+                        log.Info(string.Format("GetPFItem ERROR : {0}", e.Error), this);
+                        FireEvent(GetPFItemComplete, new AsyncEventWithDataArgs<PFEPG>(null, e.Error));
                     }
 
                 }
@@ -499,7 +499,7 @@ namespace Obrinix.Presentation.ComDef
             handle = delegate(Object s, AsyncEventWithDataArgs<Object> e)
             {
                 var running = e.UserState as CancellationTokenSource;
-                if (!cancelTokenForHitCountList.ContainsKey(((AsyncCompletedEventArgs)e).UserState) || running == null || running.IsCancellationRequested)
+                if (!cancelTokenForHitCountList.ContainsKey(e.UserState) || running == null || running.IsCancellationRequested)
                 {
                     // Results are accepted only while their token is still a key in
                     // cancelTokenForHitCountList; CancelQueryHitList clears the map, so late
@@ -507,13 +507,13 @@ namespace Obrinix.Presentation.ComDef
                     return;
                 }
                 //全検索が終わったことだから、値をリストに保存して新たにリストを作ってそれを通知するだけでいい。
-                if (e != null && e.Data != null && ((AsyncCompletedEventArgs)e).Error == null)
+                if (e != null && e.Data != null && e.Error == null)
                 {
                     var result = e.Data as HitCount;
                     if (result != null)
                     {
-                        targetdevice.EpgService.ExecutedQuery -= cancelTokenForHitCountList[((AsyncCompletedEventArgs)e).UserState];
-                        cancelTokenForHitCountList.Remove(((AsyncCompletedEventArgs)e).UserState);
+                        targetdevice.EpgService.ExecutedQuery -= cancelTokenForHitCountList[e.UserState];
+                        cancelTokenForHitCountList.Remove(e.UserState);
 
                         if (!hitResultlist.Contains(result))
                         {
@@ -525,13 +525,13 @@ namespace Obrinix.Presentation.ComDef
                 else
                 {
                     log.Info("[OBRINIX]this are ERROR", this);
-                    if (((AsyncCompletedEventArgs)e).Error != null)
+                    if (e.Error != null)
                     {
-                        log.Warning(string.Format("[OBRINIX]ERROR : {0} \n {1}", ((AsyncCompletedEventArgs)e).Error, ((AsyncCompletedEventArgs)e).Error.StackTrace), this);
+                        log.Warning(string.Format("[OBRINIX]ERROR : {0} \n {1}", e.Error, e.Error.StackTrace), this);
                     }
 
-                    targetdevice.EpgService.ExecutedQuery -= cancelTokenForHitCountList[((AsyncCompletedEventArgs)e).UserState];
-                    cancelTokenForHitCountList.Remove(((AsyncCompletedEventArgs)e).UserState);
+                    targetdevice.EpgService.ExecutedQuery -= cancelTokenForHitCountList[e.UserState];
+                    cancelTokenForHitCountList.Remove(e.UserState);
                 }
 
                 // The list is finalised only when the last outstanding keyword query has
@@ -641,7 +641,7 @@ namespace Obrinix.Presentation.ComDef
                         return;
                     }
 
-                    if (running.IsCancellationRequested || ((AsyncCompletedEventArgs)e).UserState != local)
+                    if (running.IsCancellationRequested || e.UserState != local)
                     {
                         return;
                     }
@@ -712,7 +712,7 @@ namespace Obrinix.Presentation.ComDef
                         return;
                     }
 
-                    if (running.IsCancellationRequested || ((AsyncCompletedEventArgs)e).UserState != local)
+                    if (running.IsCancellationRequested || e.UserState != local)
                     {
                         return;
                     }
@@ -824,7 +824,7 @@ namespace Obrinix.Presentation.ComDef
                          // The cast result is dereferenced without a null check, so UserState must
                          // always be a CancellationTokenSource for these handlers. The identity
                          // check drops results from superseded sub-queries.
-                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || ((AsyncCompletedEventArgs)e).UserState != cancelSubTokenContent)
+                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenContent)
                          {
                              return;
                          }
@@ -842,7 +842,7 @@ namespace Obrinix.Presentation.ComDef
 
                     handle = (s, e) =>
                     {
-                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || ((AsyncCompletedEventArgs)e).UserState != cancelSubTokenAudio)
+                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenAudio)
                         {
                             return;
                         }
@@ -858,7 +858,7 @@ namespace Obrinix.Presentation.ComDef
                 case EPGItem.Property.series:
                     handle = (s, e) =>
                     {
-                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || ((AsyncCompletedEventArgs)e).UserState != cancelSubTokenSeries)
+                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenSeries)
                         {
                             return;
                         }
@@ -875,7 +875,7 @@ namespace Obrinix.Presentation.ComDef
 
                     handle = (s, e) =>
                     {
-                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || ((AsyncCompletedEventArgs)e).UserState != cancelSubTokenExtend)
+                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenExtend)
                         {
                             return;
                         }
@@ -891,7 +891,7 @@ namespace Obrinix.Presentation.ComDef
 
                     handle = (s, e) =>
                     {
-                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || ((AsyncCompletedEventArgs)e).UserState != cancelSubTokenldt_extend)
+                        if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenldt_extend)
                         {
                             return;
                         }
@@ -934,15 +934,15 @@ namespace Obrinix.Presentation.ComDef
 
         private void ConverData<T>(AsyncEventWithDataArgs<Object> @event, List<EPGItem> exepglist) where T : EPGItem.IDescriptor, new()
         {
-            if (@event == null || ((AsyncCompletedEventArgs)@event).Error != null)
+            if (@event == null || @event.Error != null)
             {
                 if (@event == null)
                 {
                     log.Warning(string.Format("ExcutedQueryPropertyEventHandler @event is null."), this);
                 }
-                else if (((AsyncCompletedEventArgs)@event).Error != null)
+                else if (@event.Error != null)
                 {
-                    log.Warning(string.Format("ExcutedQueryPropertyEventHandler @event is ERROR : {0}", ((AsyncCompletedEventArgs)@event).Error), this);
+                    log.Warning(string.Format("ExcutedQueryPropertyEventHandler @event is ERROR : {0}", @event.Error), this);
                 }
             }
 
@@ -955,15 +955,15 @@ namespace Obrinix.Presentation.ComDef
                 log.Info(string.Format("ExcutedQueryPropertyEventHandler property:{0}", result.Items.GetType()), this);
                 // The token is cleared before the merge task starts, so RemoveTask's all-null
                 // condition depends on the task set from then on.
-                ClearCancelToken(((AsyncCompletedEventArgs)@event).UserState);
-                CreakeTaskForInsertEPG(result, ((AsyncCompletedEventArgs)@event).UserState, exepglist);
+                ClearCancelToken(@event.UserState);
+                CreakeTaskForInsertEPG(result, @event.UserState, exepglist);
                 log.Warning(("ExcutedQueryPropertyEventHandler OUT"), this);
 
 
             }
             else
             {
-                ClearCancelToken(((AsyncCompletedEventArgs)@event).UserState);
+                ClearCancelToken(@event.UserState);
             }
         }
 
@@ -1209,7 +1209,7 @@ namespace Obrinix.Presentation.ComDef
             {
                 if (e != null)
                 {
-                    if (((AsyncCompletedEventArgs)e).UserState == cancelobject)
+                    if (e.UserState == cancelobject)
                     {
                         targetdevice.EpgService.ExecutedQuery -= handle;
                     }
@@ -1282,19 +1282,19 @@ namespace Obrinix.Presentation.ComDef
             }
 
             var current = cancelToken as CancellationTokenSource;
-            var running = ((AsyncCompletedEventArgs)@event).UserState as CancellationTokenSource;
+            var running = @event.UserState as CancellationTokenSource;
             if (current == null || running == null)
             {
                 return;
             }
-            if (((AsyncCompletedEventArgs)@event).UserState != current || running.IsCancellationRequested)
+            if (@event.UserState != current || running.IsCancellationRequested)
             {
-                log.Warning(string.Format("ExecuteQueryAllDataEventHandler skip:{0},{1}", ((AsyncCompletedEventArgs)@event).UserState, cancelToken), this);
+                log.Warning(string.Format("ExecuteQueryAllDataEventHandler skip:{0},{1}", @event.UserState, cancelToken), this);
                 return;
             }
 
             var result = @event.Data as SelectEvents;
-            if (result != null && ((AsyncCompletedEventArgs)@event).Error == null)
+            if (result != null && @event.Error == null)
             {
                 log.Info("ExecuteQueryAllDataEventHandler IN", this);
                 // The handler is detached only on a successful result. On failure it stays
@@ -1376,9 +1376,9 @@ namespace Obrinix.Presentation.ComDef
             // This failure path raises both events, so listeners waiting for completion are not
             // left hanging.
             cancelToken = null;
-            log.Warning(string.Format("ExecuteQueryAllDataEventHandler args is null ERROR : {0}", ((AsyncCompletedEventArgs)@event).Error), this);
-            FireEvent(ExecutedQueryAllDataHandle, new AsyncEventWithDataArgs<Object>(epgData, ((AsyncCompletedEventArgs)@event).Error));
-            FireEvent(ExecutedQueryAllDataCompeleted, new AsyncEventWithDataArgs<Object>(epgData, ((AsyncCompletedEventArgs)@event).Error));
+            log.Warning(string.Format("ExecuteQueryAllDataEventHandler args is null ERROR : {0}", @event.Error), this);
+            FireEvent(ExecutedQueryAllDataHandle, new AsyncEventWithDataArgs<Object>(epgData, @event.Error));
+            FireEvent(ExecutedQueryAllDataCompeleted, new AsyncEventWithDataArgs<Object>(epgData, @event.Error));
             log.Warning("ExecuteQueryAllDataEventHandler OUT", this);
         }
         #endregion
