@@ -61,9 +61,7 @@ namespace Obrinix.Presentation.ComDef
         {
             // Reports the application version text under key "Version" for the feature key1. It
             // goes as a discrete setting with isOn left at true.
-            string key3 = string.Empty;
-            key3 = OBRINIXUtil.ObrinixVersionTxt;
-            return SubmitSettingDiscreteAsync(key1, "Version", key3);
+            return SubmitSettingDiscreteAsync(key1, "Version", OBRINIXUtil.ObrinixVersionTxt);
         }
     }
 }
