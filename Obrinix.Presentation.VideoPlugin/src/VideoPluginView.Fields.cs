@@ -29,30 +29,30 @@ namespace Obrinix.Presentation.VideoPlugin
         public delegate void RenameHandler(Record record, Record newRecord);
 
         /// <summary>A command on records (play, export, information ...).</summary>
-        private CommandHandler de;
+        private CommandHandler commandHandler;
 
         /// <summary>A change of one flag on records (protect, new, watch later).</summary>
-        private ModifyUnderlyingDataEventHandler dc;
+        private ModifyUnderlyingDataEventHandler modifyUnderlyingDataHandler;
 
         /// <summary>A rename of one record.</summary>
-        private RenameHandler dd;
+        private RenameHandler renameHandler;
 
         public event CommandHandler CommandEvent
         {
-            add { this.de += value; }
-            remove { this.de -= value; }
+            add { this.commandHandler += value; }
+            remove { this.commandHandler -= value; }
         }
 
         public event ModifyUnderlyingDataEventHandler ModifyUnderlyingDataEvent
         {
-            add { this.dc += value; }
-            remove { this.dc -= value; }
+            add { this.modifyUnderlyingDataHandler += value; }
+            remove { this.modifyUnderlyingDataHandler -= value; }
         }
 
         public event RenameHandler OnRenameEvent
         {
-            add { this.dd += value; }
-            remove { this.dd -= value; }
+            add { this.renameHandler += value; }
+            remove { this.renameHandler -= value; }
         }
 
         /// <summary>The list's selection, in the order the titles were selected.</summary>

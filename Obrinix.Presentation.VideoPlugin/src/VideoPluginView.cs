@@ -49,8 +49,8 @@ namespace Obrinix.Presentation.VideoPlugin
                             // The filter value is converted to an int and compared directly with
                             // newFlag. A value that cannot be converted throws here rather than
                             // simply hiding the row.
-                            int num = Convert.ToInt32(this.FilterTargetValue);
-                            if (@record.newFlag != num)
+                            int newFlagValue = Convert.ToInt32(this.FilterTargetValue);
+                            if (@record.newFlag != newFlagValue)
                             {
                                 return false;
                             }
@@ -59,11 +59,11 @@ namespace Obrinix.Presentation.VideoPlugin
                     case FILTERLISTID.LOCKFILTER:
                     case FILTERLISTID.LOCKFILTERLIST:
                         {
-                            int num2 = Convert.ToInt32(this.FilterTargetValue);
+                            int protectFlagValue = Convert.ToInt32(this.FilterTargetValue);
                             // The record is excluded when protectFlag equals the filter value,
                             // which is the opposite sense from the new-flag and watch-later cases,
                             // where an equal value is what keeps the record.
-                            if (@record.protectFlag == num2)
+                            if (@record.protectFlag == protectFlagValue)
                             {
                                 return false;
                             }
@@ -72,8 +72,8 @@ namespace Obrinix.Presentation.VideoPlugin
                     case FILTERLISTID.WATCHLATERFILTER:
                     case FILTERLISTID.WATCHLATERFILTERLIST:
                         {
-                            bool flag = Convert.ToBoolean(this.FilterTargetValue);
-                            if (@record.IsWatchLater != flag)
+                            bool watchLaterValue = Convert.ToBoolean(this.FilterTargetValue);
+                            if (@record.IsWatchLater != watchLaterValue)
                             {
                                 return false;
                             }
@@ -96,7 +96,7 @@ namespace Obrinix.Presentation.VideoPlugin
             // genre check entirely and passes it.
             if (255 != (int)this.DetailSearchFilterValue.Category && record.genre != null)
             {
-                bool flag = false;
+                bool genreMatched = false;
                 using (IEnumerator<Obrinix.Common.Record.Genre> enumerator = ((IEnumerable<Obrinix.Common.Record.Genre>)record.genre).GetEnumerator())
                 {
                     while (enumerator.MoveNext())
@@ -105,45 +105,45 @@ namespace Obrinix.Presentation.VideoPlugin
                          // pass.
                          if (enumerator.Current.MainGenreId == (int)this.DetailSearchFilterValue.Category)
                         {
-                            flag = true;
+                            genreMatched = true;
                             break;
                         }
                     }
                 }
-                if (!flag)
+                if (!genreMatched)
                 {
                     return false;
                 }
             }
 
             {
-                TimeSpan timeSpan;
-                TimeSpan timeSpan2;
+                TimeSpan slotStart;
+                TimeSpan slotEnd;
                 if (TimePeriod.All != this.DetailSearchFilterValue.TimeSlot)
                 {
-                    bool flag2 = false;
-                    timeSpan = default(System.TimeSpan);
-                    timeSpan2 = default(System.TimeSpan);
+                    bool slotCrossesMidnight = false;
+                    slotStart = default(System.TimeSpan);
+                    slotEnd = default(System.TimeSpan);
                     switch (this.DetailSearchFilterValue.TimeSlot)
                     {
                         case TimePeriod.Race:
-                            timeSpan = new TimeSpan(5, 0, 0);
-                            timeSpan2 = new TimeSpan(12, 0, 0);
+                            slotStart = new TimeSpan(5, 0, 0);
+                            slotEnd = new TimeSpan(12, 0, 0);
                             break;
                         case TimePeriod.Kache:
-                            timeSpan = new TimeSpan(11, 0, 0);
-                            timeSpan2 = new TimeSpan(18, 0, 0);
+                            slotStart = new TimeSpan(11, 0, 0);
+                            slotEnd = new TimeSpan(18, 0, 0);
                             break;
                         case TimePeriod.NightTime:
-                            timeSpan = new TimeSpan(17, 0, 0);
+                            slotStart = new TimeSpan(17, 0, 0);
                             // The end is 24:00, a TimeSpan of one day, so every start up to 23:59
                             // falls at or below it.
-                            timeSpan2 = new TimeSpan(24, 0, 0);
+                            slotEnd = new TimeSpan(24, 0, 0);
                             break;
                         case TimePeriod.NightTimeToRace:
-                            timeSpan = new TimeSpan(23, 0, 0);
-                            timeSpan2 = new TimeSpan(5, 0, 0);
-                            flag2 = true;
+                            slotStart = new TimeSpan(23, 0, 0);
+                            slotEnd = new TimeSpan(5, 0, 0);
+                            slotCrossesMidnight = true;
                             break;
                     }
 
@@ -152,26 +152,26 @@ namespace Obrinix.Presentation.VideoPlugin
                         // minutes, so seconds are dropped. A start of 16:59:45 is compared as
                         // 16:59.
                         string vTimeSpan = Convert.ToDateTime(record.startDateTime).ToString("HH:mm");
-                        int num = Convert.ToInt32(vTimeSpan.Substring(0, 2));
-                        int num2 = Convert.ToInt32(vTimeSpan.Substring(3, 2));
-                        TimeSpan timeSpan3 = new TimeSpan(num, num2, 0);
-                        if (!flag2)
+                        int startHour = Convert.ToInt32(vTimeSpan.Substring(0, 2));
+                        int startMinute = Convert.ToInt32(vTimeSpan.Substring(3, 2));
+                        TimeSpan startTime = new TimeSpan(startHour, startMinute, 0);
+                        if (!slotCrossesMidnight)
                         {
                             // Same-day slot: the start time must lie in the closed range [start,
                             // end]; only a start strictly after both bounds or strictly before
                             // both bounds is rejected. A record starting exactly at a boundary,
                             // such as 12:00 for the 5:00–12:00 slot, is kept, so neighbouring
                             // slots share their boundary minutes.
-                            if (TimeSpan.Compare(timeSpan, timeSpan3) == -1 && TimeSpan.Compare(timeSpan2, timeSpan3) == -1)
+                            if (TimeSpan.Compare(slotStart, startTime) == -1 && TimeSpan.Compare(slotEnd, startTime) == -1)
                             {
                                 return false;
                             }
-                            if (TimeSpan.Compare(timeSpan, timeSpan3) == 1 && TimeSpan.Compare(timeSpan2, timeSpan3) == 1)
+                            if (TimeSpan.Compare(slotStart, startTime) == 1 && TimeSpan.Compare(slotEnd, startTime) == 1)
                             {
                                 return false;
                             }
                         }
-                        else if (TimeSpan.Compare(timeSpan, timeSpan3) == 1 && TimeSpan.Compare(timeSpan2, timeSpan3) == -1)
+                        else if (TimeSpan.Compare(slotStart, startTime) == 1 && TimeSpan.Compare(slotEnd, startTime) == -1)
                         {
                             return false;
                         }
@@ -193,13 +193,13 @@ namespace Obrinix.Presentation.VideoPlugin
                 }
 
                 {
-                    bool flag3;
+                    bool keywordMatched;
                     // NarrowDown mode runs only SearchKey[0] as a single unsplit AND search. This
                     // assumes SearchKey holds at least one entry, because an empty list throws
                     // here.
                     if (SearchMode.NarrowDown == this.DetailSearchFilterValue.Mode)
                     {
-                        flag3 = ObrinixSearchTool.Search(SearchKeyWordSplitMode.NOSPLIT, SearchMode.AndSearch, this.DetailSearchFilterValue.SearchKey[0], new KeyValuePair<SearchDomainType, string>[]
+                        keywordMatched = ObrinixSearchTool.Search(SearchKeyWordSplitMode.NOSPLIT, SearchMode.AndSearch, this.DetailSearchFilterValue.SearchKey[0], new KeyValuePair<SearchDomainType, string>[]
 						{
 							new KeyValuePair<SearchDomainType, string>(SearchDomainType.TITLE, record.title),
 							new KeyValuePair<SearchDomainType, string>(SearchDomainType.DESCRIPTION, record.description)
@@ -208,23 +208,23 @@ namespace Obrinix.Presentation.VideoPlugin
                     else
                     {
                         // The other modes OR the keys together: the first key whose split AND
-                        // search matches ends the loop. An empty SearchKey list leaves flag3
+                        // search matches ends the loop. An empty SearchKey list leaves keywordMatched
                         // false, so every record is hidden.
-                        flag3 = false;
+                        keywordMatched = false;
                         for (int i = 0; i < this.DetailSearchFilterValue.SearchKey.Count; i++)
                         {
-                            flag3 = ObrinixSearchTool.Search(SearchKeyWordSplitMode.SPLIT, SearchMode.AndSearch, this.DetailSearchFilterValue.SearchKey[i], new KeyValuePair<SearchDomainType, string>[]
+                            keywordMatched = ObrinixSearchTool.Search(SearchKeyWordSplitMode.SPLIT, SearchMode.AndSearch, this.DetailSearchFilterValue.SearchKey[i], new KeyValuePair<SearchDomainType, string>[]
 							{
 								new KeyValuePair<SearchDomainType, string>(SearchDomainType.TITLE, record.title),
 								new KeyValuePair<SearchDomainType, string>(SearchDomainType.DESCRIPTION, record.description)
 							});
-                            if (flag3)
+                            if (keywordMatched)
                             {
                                 break;
                             }
                         }
                     }
-                    return flag3;
+                    return keywordMatched;
                 }
             }
         }
@@ -507,41 +507,41 @@ namespace Obrinix.Presentation.VideoPlugin
         private void Command_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = false;
-            string text = (e != null) ? (e.Parameter as string) : null;
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list2;
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list3 = this.getSelectedRecords(text, out list, out list2);
+            string cmd = (e != null) ? (e.Parameter as string) : null;
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> targetRecords;
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> selectedRecords = this.getSelectedRecords(cmd, out connectedRecords, out targetRecords);
             // Connected records are a subset of the selection, so this check also covers an empty
             // selection.
-            if (0 < list.Count)
+            if (0 < connectedRecords.Count)
             {
-                e.CanExecute = this.command_CanExecute(text, list3, list, list2);
+                e.CanExecute = this.command_CanExecute(cmd, selectedRecords, connectedRecords, targetRecords);
             }
         }
 
         /// <summary>
         /// Builds two parallel lists, the originals and copies with the flag flipped, at matching
-        /// indices, and passes both to dc. This relies on the filter having included only records
+        /// indices, and passes both to modifyUnderlyingDataHandler. This relies on the filter having included only records
         /// whose newFlag is 0.
         /// </summary>
         private void SetNewFlag_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
             List<Obrinix.Presentation.ComDef.ObrinixRecord> source;
-            this.getSelectedRecords("SetNewFlag", out list, out source);
-            List<Obrinix.Common.Record> list2 = new List<Obrinix.Common.Record>();
-            List<Obrinix.Common.Record> list3 = new List<Obrinix.Common.Record>();
+            this.getSelectedRecords("SetNewFlag", out connectedRecords, out source);
+            List<Obrinix.Common.Record> newRecords = new List<Obrinix.Common.Record>();
+            List<Obrinix.Common.Record> records = new List<Obrinix.Common.Record>();
             foreach (Obrinix.Presentation.ComDef.ObrinixRecord current in source)
             {
                 Obrinix.Common.Record record = current.Record;
-                Obrinix.Common.Record item;
-                this.CopyRecordasCondition(ModifyField.NewFlag, record, out item);
-                list3.Add(record);
-                list2.Add(item);
+                Obrinix.Common.Record newRecord;
+                this.CopyRecordasCondition(ModifyField.NewFlag, record, out newRecord);
+                records.Add(record);
+                newRecords.Add(newRecord);
             }
-            if (this.dc != null)
+            if (this.modifyUnderlyingDataHandler != null)
             {
-                this.dc(list3, list2, ModifyField.NewFlag, false);
+                this.modifyUnderlyingDataHandler(records, newRecords, ModifyField.NewFlag, false);
             }
         }
 
@@ -551,30 +551,30 @@ namespace Obrinix.Presentation.VideoPlugin
         /// </summary>
         private void ResetNewFlag_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
             List<Obrinix.Presentation.ComDef.ObrinixRecord> source;
-            this.getSelectedRecords("ResetNewFlag", out list, out source);
-            List<Obrinix.Common.Record> list2 = new List<Obrinix.Common.Record>();
-            List<Obrinix.Common.Record> list3 = new List<Obrinix.Common.Record>();
+            this.getSelectedRecords("ResetNewFlag", out connectedRecords, out source);
+            List<Obrinix.Common.Record> newRecords = new List<Obrinix.Common.Record>();
+            List<Obrinix.Common.Record> records = new List<Obrinix.Common.Record>();
             foreach (Obrinix.Presentation.ComDef.ObrinixRecord current in source)
             {
                 Obrinix.Common.Record record = current.Record;
-                Obrinix.Common.Record item;
-                this.CopyRecordasCondition(ModifyField.NewFlag, record, out item);
-                list3.Add(record);
-                list2.Add(item);
+                Obrinix.Common.Record newRecord;
+                this.CopyRecordasCondition(ModifyField.NewFlag, record, out newRecord);
+                records.Add(record);
+                newRecords.Add(newRecord);
             }
-            if (this.dc != null)
+            if (this.modifyUnderlyingDataHandler != null)
             {
-                this.dc(list3, list2, ModifyField.NewFlag, false);
+                this.modifyUnderlyingDataHandler(records, newRecords, ModifyField.NewFlag, false);
             }
         }
 
         private void DeleteVideo_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
             List<Obrinix.Presentation.ComDef.ObrinixRecord> selectedRecords;
-            this.getSelectedRecords("DeleteVideo", out list, out selectedRecords);
+            this.getSelectedRecords("DeleteVideo", out connectedRecords, out selectedRecords);
             Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", "Click", "Delete");
             // Telemetry is recorded even when no record qualifies, in which case the count is 0.
             this.TrackEvent("Delete", TriggerType.Click, "Count", (double)selectedRecords.Count, null, null, null, null);
@@ -587,52 +587,52 @@ namespace Obrinix.Presentation.VideoPlugin
 
         private void UpdateValidPeriod_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
             List<Obrinix.Presentation.ComDef.ObrinixRecord> selectedTargetRecords;
-            this.getSelectedRecords("UpdateValidPeriod", out list, out selectedTargetRecords);
+            this.getSelectedRecords("UpdateValidPeriod", out connectedRecords, out selectedTargetRecords);
             (base.DataContext as VideoPluginViewModel).DoUpdateValidPeriod(selectedTargetRecords);
             e.Handled = true;
         }
 
         public void BRAVIAMenuClick(object sender, RoutedEventArgs e)
         {
-            if (this.de != null)
+            if (this.commandHandler != null)
             {
-                List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
+                List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
                 List<Obrinix.Presentation.ComDef.ObrinixRecord> selectedTargets;
-                this.getSelectedRecords("PlayOnBRAVIA", out list, out selectedTargets);
-                string text = null;
+                this.getSelectedRecords("PlayOnBRAVIA", out connectedRecords, out selectedTargets);
+                string braviaUUID = null;
                 // The clicked menu item's Header carries the target DeviceService. Without an Id,
                 // nothing is sent, but the telemetry events are still submitted.
                 DeviceService deviceService = (e.OriginalSource as MenuItem).Header as DeviceService;
                 if (deviceService != null && deviceService.Properties != null && deviceService.Properties.Id != null)
                 {
-                    text = deviceService.Properties.Id;
+                    braviaUUID = deviceService.Properties.Id;
                 }
                 Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", "Right Click", "Throw");
-                this.TrackEvent("Throw", TriggerType.RightClick, "Count", (double)selectedTargets.Count, "ThrowTo", text, null, null);
-                if (text != null)
+                this.TrackEvent("Throw", TriggerType.RightClick, "Count", (double)selectedTargets.Count, "ThrowTo", braviaUUID, null, null);
+                if (braviaUUID != null)
                 {
-                    this.de(selectedTargets, Command_Enum.BRAVIA_Play, text);
+                    this.commandHandler(selectedTargets, Command_Enum.BRAVIA_Play, braviaUUID);
                 }
             }
         }
 
         private void DiskWriteOut_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            if (this.de != null)
+            if (this.commandHandler != null)
             {
-                List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
+                List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
                 List<Obrinix.Presentation.ComDef.ObrinixRecord> selectedTargets;
-                this.getSelectedRecords("DiskWriteOut", out list, out selectedTargets);
+                this.getSelectedRecords("DiskWriteOut", out connectedRecords, out selectedTargets);
                 // A Button as the source means a toolbar click; any other source is counted as a
                 // context-menu action.
                 Button button = e.OriginalSource as Button;
-                string text = (button != null) ? "Click" : "Right Click";
+                string triggerName = (button != null) ? "Click" : "Right Click";
                 TriggerType triggerType = (button != null) ? TriggerType.Click : TriggerType.RightClick;
-                Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", text, "ODD Exporter");
+                Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", triggerName, "ODD Exporter");
                 this.TrackEvent("ODDExporter", triggerType, "Count", (double)selectedTargets.Count, null, null, null, null);
-                this.de(selectedTargets, Command_Enum.Disk_Writeout, string.Empty);
+                this.commandHandler(selectedTargets, Command_Enum.Disk_Writeout, string.Empty);
             }
         }
 
@@ -676,16 +676,16 @@ namespace Obrinix.Presentation.VideoPlugin
             }
             if (record != null)
             {
-                Obrinix.Common.Record item;
-                this.CopyRecordasCondition(ModifyField.ProtectFlag, record, out item);
-                if (this.dc != null)
+                Obrinix.Common.Record newRecord;
+                this.CopyRecordasCondition(ModifyField.ProtectFlag, record, out newRecord);
+                if (this.modifyUnderlyingDataHandler != null)
                 {
-                    this.dc(new List<Obrinix.Common.Record>
+                    this.modifyUnderlyingDataHandler(new List<Obrinix.Common.Record>
 					{
 						record
 					}, new List<Obrinix.Common.Record>
 					{
-						item
+						newRecord
 					}, ModifyField.ProtectFlag, false);
                 }
             }
@@ -705,16 +705,16 @@ namespace Obrinix.Presentation.VideoPlugin
             }
             if (record != null)
             {
-                Obrinix.Common.Record item;
-                this.CopyRecordasCondition(ModifyField.IsFavourite, record, out item);
-                if (this.dc != null)
+                Obrinix.Common.Record newRecord;
+                this.CopyRecordasCondition(ModifyField.IsFavourite, record, out newRecord);
+                if (this.modifyUnderlyingDataHandler != null)
                 {
-                    this.dc(new List<Obrinix.Common.Record>
+                    this.modifyUnderlyingDataHandler(new List<Obrinix.Common.Record>
 					{
 						record
 					}, new List<Obrinix.Common.Record>
 					{
-						item
+						newRecord
 					}, ModifyField.IsFavourite, false);
                 }
             }
@@ -740,13 +740,13 @@ namespace Obrinix.Presentation.VideoPlugin
             listViewItem.IsSelected = true;
             Obrinix.Presentation.ComDef.ObrinixRecord obrinixRecord = this.MainVideoListViewControl.SelectedItem as Obrinix.Presentation.ComDef.ObrinixRecord;
             Obrinix.Common.Record record = null;
-            bool flag = false;
-            bool flag2 = false;
+            bool oldValue = false;
+            bool newValue = false;
             if (obrinixRecord != null)
             {
-                // Both flags start at the current value. flag2 takes the new value only when dc
+                // Both flags start at the current value. newValue takes the new value only when modifyUnderlyingDataHandler
                 // runs, so the telemetry count is 1 only if a change was actually sent.
-                flag2 = (flag = obrinixRecord.IsWatchLater);
+                newValue = (oldValue = obrinixRecord.IsWatchLater);
                 if (Obrinix.Presentation.ComDef.ObrinixRecord.IsDeviceConnected(obrinixRecord))
                 {
                     record = obrinixRecord.Record;
@@ -754,17 +754,17 @@ namespace Obrinix.Presentation.VideoPlugin
             }
             if (record != null)
             {
-                Obrinix.Common.Record item;
-                this.CopyRecordasCondition(ModifyField.IsWatchLater, record, out item);
-                if (this.dc != null)
+                Obrinix.Common.Record newRecord;
+                this.CopyRecordasCondition(ModifyField.IsWatchLater, record, out newRecord);
+                if (this.modifyUnderlyingDataHandler != null)
                 {
-                    flag2 = item.IsWatchLater;
-                    this.dc(new List<Obrinix.Common.Record>
+                    newValue = newRecord.IsWatchLater;
+                    this.modifyUnderlyingDataHandler(new List<Obrinix.Common.Record>
 					{
 						record
 					}, new List<Obrinix.Common.Record>
 					{
-						item
+						newRecord
 					}, ModifyField.IsWatchLater, false);
                 }
             }
@@ -772,7 +772,7 @@ namespace Obrinix.Presentation.VideoPlugin
             TriggerType triggerType2 = triggerType;
             string text3 = "Count";
             double count;
-            if (flag2 == flag)
+            if (newValue == oldValue)
             {
                 count = 0.0;
             }
@@ -780,7 +780,7 @@ namespace Obrinix.Presentation.VideoPlugin
             {
                 count = 1.0;
             }
-            this.TrackEvent(feature, triggerType2, text3, count, "NewValue", flag2.ToString(), "OldValue", flag.ToString());
+            this.TrackEvent(feature, triggerType2, text3, count, "NewValue", newValue.ToString(), "OldValue", oldValue.ToString());
         }
 
         /// <summary>
@@ -818,31 +818,31 @@ namespace Obrinix.Presentation.VideoPlugin
 
         /// <summary>
         /// Only records whose protectFlag is 0 are passed on, so every copy has the lock set. The
-        /// first list passed to dc holds the originals and the second holds the modified copies.
+        /// first list passed to modifyUnderlyingDataHandler holds the originals and the second holds the modified copies.
         /// </summary>
         private void Lock_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            string text = "Lock";
-            string text2 = "Right Click";
+            string feature = "Lock";
+            string triggerName = "Right Click";
             TriggerType triggerType = TriggerType.RightClick;
-            Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", text2, text);
-            List<Obrinix.Presentation.ComDef.ObrinixRecord> list;
+            Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", triggerName, feature);
+            List<Obrinix.Presentation.ComDef.ObrinixRecord> connectedRecords;
             List<Obrinix.Presentation.ComDef.ObrinixRecord> selectedTargets;
-            this.getSelectedRecords("Lock", out list, out selectedTargets);
-            List<Obrinix.Common.Record> list2 = new List<Obrinix.Common.Record>();
-            List<Obrinix.Common.Record> list3 = new List<Obrinix.Common.Record>();
+            this.getSelectedRecords("Lock", out connectedRecords, out selectedTargets);
+            List<Obrinix.Common.Record> records = new List<Obrinix.Common.Record>();
+            List<Obrinix.Common.Record> newRecords = new List<Obrinix.Common.Record>();
             foreach (Obrinix.Presentation.ComDef.ObrinixRecord current in selectedTargets)
             {
                 Obrinix.Common.Record record = current.Record;
-                Obrinix.Common.Record item;
-                this.CopyRecordasCondition(ModifyField.ProtectFlag, record, out item);
-                list2.Add(record);
-                list3.Add(item);
+                Obrinix.Common.Record newRecord;
+                this.CopyRecordasCondition(ModifyField.ProtectFlag, record, out newRecord);
+                records.Add(record);
+                newRecords.Add(newRecord);
             }
-            this.TrackEvent(text, triggerType, "Count", (double)list2.Count, null, null, null, null);
-            if (this.dc != null)
+            this.TrackEvent(feature, triggerType, "Count", (double)records.Count, null, null, null, null);
+            if (this.modifyUnderlyingDataHandler != null)
             {
-                this.dc(list2, list3, ModifyField.ProtectFlag, false);
+                this.modifyUnderlyingDataHandler(records, newRecords, ModifyField.ProtectFlag, false);
             }
         }
 

@@ -46,7 +46,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 Record r = vr.Record;
                 Record nowRecord;
                 // Each target copy is built from its source record for ProtectFlag. source and
-                // target stay index-aligned for dc.
+                // target stay index-aligned for modifyUnderlyingDataHandler.
                 CopyRecordasCondition(ModifyField.ProtectFlag, r, out nowRecord);
 
                 source.Add(r);
@@ -55,9 +55,9 @@ namespace Obrinix.Presentation.VideoPlugin
 
             TrackEvent(action, Telemetry.TriggerType.RightClickMenu, "Count", source.Count);
 
-            if(null!=dc)
+            if(null!=modifyUnderlyingDataHandler)
             {
-                dc(source, target, ModifyField.ProtectFlag, false);
+                modifyUnderlyingDataHandler(source, target, ModifyField.ProtectFlag, false);
             }
         }
 
@@ -92,7 +92,7 @@ namespace Obrinix.Presentation.VideoPlugin
             string action = "HDDExporter";
             var triggerType = (commandName == "Click") ? Telemetry.TriggerType.Click : Telemetry.TriggerType.RightClickMenu;
 
-            if (de != null)
+            if (commandHandler != null)
             {
                 List<ObrinixRecord> srcRecords;
                 List<ObrinixRecord> targetRecords;
@@ -102,7 +102,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 getSelectedRecords("DiskWriteOut", out srcRecords, out targetRecords);
                 TrackEvent(action, triggerType, "Count", targetRecords.Count);
 
-                de(targetRecords, Command_Enum.HDD_Writeout, String.Empty);
+                commandHandler(targetRecords, Command_Enum.HDD_Writeout, String.Empty);
             }
         }
 
@@ -191,9 +191,9 @@ namespace Obrinix.Presentation.VideoPlugin
                 }
             }
 
-            if (null != de)
+            if (null != commandHandler)
             {
-                de(records, Command_Enum.Delete, String.Empty);
+                commandHandler(records, Command_Enum.Delete, String.Empty);
             }
         }
 
@@ -224,7 +224,7 @@ namespace Obrinix.Presentation.VideoPlugin
         /// </summary>
         private void GroupStartPlayVideo_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (null != de)
+            if (null != commandHandler)
             {
                 List<ObrinixRecord> groupTitleRecords;
                 List<ObrinixRecord> recordsToBeEdit;
@@ -236,7 +236,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 {
                     return item1.StartDateTime.CompareTo(item2.StartDateTime);
                 });
-                de(recordsToBeEdit, Command_Enum.NovoPlay, String.Empty);
+                commandHandler(recordsToBeEdit, Command_Enum.NovoPlay, String.Empty);
             }
 
             e.Handled = true;
@@ -247,13 +247,13 @@ namespace Obrinix.Presentation.VideoPlugin
         /// </summary>
         private void GroupPcMove_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (null != de)
+            if (null != commandHandler)
             {
                 List<ObrinixRecord> groupTitleRecords;
                 List<ObrinixRecord> recordsToBeEdit;
                 ObrinixRecord groupTitleExecutingRecord;
                 getSelectedGroupRecords("DiskWriteOut", out groupTitleRecords, out recordsToBeEdit, out groupTitleExecutingRecord);
-                de(recordsToBeEdit, Command_Enum.HDD_Writeout, String.Empty);
+                commandHandler(recordsToBeEdit, Command_Enum.HDD_Writeout, String.Empty);
             }
 
             e.Handled = true;
@@ -264,13 +264,13 @@ namespace Obrinix.Presentation.VideoPlugin
         /// </summary>
         private void GroupMediaMove_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (null != de)
+            if (null != commandHandler)
             {
                 List<ObrinixRecord> groupTitleRecords;
                 List<ObrinixRecord> recordsToBeEdit;
                 ObrinixRecord groupTitleExecutingRecord;
                 getSelectedGroupRecords("WriteOut", out groupTitleRecords, out recordsToBeEdit, out groupTitleExecutingRecord);
-                de(recordsToBeEdit, Command_Enum.Disk_Writeout, String.Empty);
+                commandHandler(recordsToBeEdit, Command_Enum.Disk_Writeout, String.Empty);
             }
 
             e.Handled = true;
@@ -278,9 +278,9 @@ namespace Obrinix.Presentation.VideoPlugin
 
         /// <summary>
         /// Shared handler for flag changes. Each selected Record is paired with a copy built by
-        /// CopyRecordasCondition for modifyField, and dc receives the old and new lists in matching
+        /// CopyRecordasCondition for modifyField, and modifyUnderlyingDataHandler receives the old and new lists in matching
         /// order. For group commands the group header's New icon is updated at once for SetNewFlag
-        /// and ResetNewFlag. That update happens only when dc is set, and before dc runs.
+        /// and ResetNewFlag. That update happens only when modifyUnderlyingDataHandler is set, and before modifyUnderlyingDataHandler runs.
         /// </summary>
         private void modifyUnderlyingData(string cmd, ModifyField modifyField, bool isGroupCmd)
         {
@@ -312,7 +312,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 nowSource.Add(s);
             }
 
-            if(null!=dc)
+            if(null!=modifyUnderlyingDataHandler)
             {
                 if (null != groupExecutingRecord)
                 {
@@ -328,7 +328,7 @@ namespace Obrinix.Presentation.VideoPlugin
                             break;
                     }
                 }
-                dc(nowSource, nowTarget, modifyField, false);
+                modifyUnderlyingDataHandler(nowSource, nowTarget, modifyField, false);
             }
         }
 
@@ -355,14 +355,14 @@ namespace Obrinix.Presentation.VideoPlugin
         private void VideoInformationCommand_Execute(object sender, ExecutedRoutedEventArgs e)
         {
             ImprovementTools.SubmitEventAsync("Videolist", "Right Click", "Detail");
-            if (null != de)
+            if (null != commandHandler)
             {
                 List<ObrinixRecord> _;
                 List<ObrinixRecord> selectedRecords;
                 getSelectedRecords("Information", out _, out selectedRecords);
                 TrackEvent("Detail", Telemetry.TriggerType.RightClickMenu, "Count", selectedRecords.Count);
 
-                de(selectedRecords, Command_Enum.Information, String.Empty);
+                commandHandler(selectedRecords, Command_Enum.Information, String.Empty);
             }
         }
 
@@ -411,24 +411,24 @@ namespace Obrinix.Presentation.VideoPlugin
             string action = "Play";
             var triggerType = (commandName == "Click") ? Telemetry.TriggerType.Click : Telemetry.TriggerType.RightClickMenu;
 
-            if (de != null)
+            if (commandHandler != null)
             {
                 List<ObrinixRecord> _;
                 List<ObrinixRecord> selectedRecords;
                 getSelectedRecords(null, out _, out selectedRecords);
                 TrackEvent(action, triggerType, "Count", selectedRecords.Count);
-                de(selectedRecords, Command_Enum.ContinuePlay, String.Empty);
+                commandHandler(selectedRecords, Command_Enum.ContinuePlay, String.Empty);
             }
         }
 
         private void StopRecord_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            if (de != null)
+            if (commandHandler != null)
             {
                 List<ObrinixRecord> _;
                 List<ObrinixRecord> selectedRecords;
                 getSelectedRecords("StopRecord", out _, out selectedRecords);
-                de(selectedRecords, Command_Enum.StopRecord, String.Empty);
+                commandHandler(selectedRecords, Command_Enum.StopRecord, String.Empty);
             }
         }
 
@@ -438,7 +438,7 @@ namespace Obrinix.Presentation.VideoPlugin
         private void StartPlayVideoCommand_Execute(object sender, ExecutedRoutedEventArgs e)
         {
             ImprovementTools.SubmitEventAsync("Videolist", "Right Click", "Play from Begin");
-            if (null != de)
+            if (null != commandHandler)
             {
                 List<ObrinixRecord> groupTitleRecords;
                 List<ObrinixRecord> recordsToBeEdit;
@@ -446,7 +446,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 getSelectedGroupRecords(null, out groupTitleRecords, out recordsToBeEdit, out groupTitleExecutingRecord);
                 TrackEvent("PlayFromBegin", Telemetry.TriggerType.RightClickMenu, "Count", recordsToBeEdit.Count);
 
-                de(recordsToBeEdit, Command_Enum.NovoPlay, String.Empty);
+                commandHandler(recordsToBeEdit, Command_Enum.NovoPlay, String.Empty);
             }
         }
 
@@ -467,13 +467,13 @@ namespace Obrinix.Presentation.VideoPlugin
                     return;
                 }
             }
-            if (null != de)
+            if (null != commandHandler)
             {
                 List<ObrinixRecord> _;
                 List<ObrinixRecord> selectedRecords;
                 getSelectedRecords(null, out _, out selectedRecords);
 
-                de(selectedRecords, Command_Enum.ContinuePlay, String.Empty);
+                commandHandler(selectedRecords, Command_Enum.ContinuePlay, String.Empty);
             }
         }
         private void PressLRKey_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -748,7 +748,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     {
                         // Builds a fresh Record carrying only the id, flags, device identity and
                         // the new title. Any field not copied here is left at its default in the
-                        // record passed to dd.
+                        // record passed to renameHandler.
                         Record r = new Record();
                         r.id = record.Record.id;
                         r.protectFlag = record.Record.protectFlag;
@@ -761,9 +761,9 @@ namespace Obrinix.Presentation.VideoPlugin
                         source.Add(record.Record);
                         target.Add(r);
 
-                        if (null != dd)
+                        if (null != renameHandler)
                         {
-                            dd(record.Record, r);
+                            renameHandler(record.Record, r);
                         }
                     }
                 }

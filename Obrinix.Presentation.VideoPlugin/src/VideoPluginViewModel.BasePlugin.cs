@@ -242,7 +242,7 @@ namespace Obrinix.Presentation.VideoPlugin
             _videoPluginView.ModifyUnderlyingDataEvent += new VideoPluginView.ModifyUnderlyingDataEventHandler(this.PreModifyRecord);
             _videoPluginView.OnRenameEvent += new VideoPluginView.RenameHandler(this.RenameTitle);
             _videoPluginView.SelectionChangedEvent += new Action<List<ObrinixRecord>>(this.SetObrinixVideoCollectionIsSelectedProperty);
-            this.cf = new ItemCountChangedEventHandler(_videoPluginView.FilterItemCountChange);
+            this.itemCountChangedHandler = new ItemCountChangedEventHandler(_videoPluginView.FilterItemCountChange);
             this.RefreshDataCompletedEvent += new RefreshDataCompletedEventHandler(_videoPluginView.VideoListViewSourceChanged);
             // The view binds to this view model, so the handlers are attached before data can
             // arrive.
@@ -403,10 +403,10 @@ namespace Obrinix.Presentation.VideoPlugin
             {
                 case EVENTID.DEVICE_STATE_STOP:
                     {
-                        if (this.ce != null)
+                        if (this.refreshStatusHandler != null)
                         {
                             // False tells the view to refresh its status after the device stops.
-                            this.ce(false);// Notify the View to refresh status
+                            this.refreshStatusHandler(false);// Notify the View to refresh status
                         }
                     }
                     break;

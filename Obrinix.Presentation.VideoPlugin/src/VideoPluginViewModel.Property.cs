@@ -27,10 +27,10 @@ namespace Obrinix.Presentation.VideoPlugin
         public event Action<ObservableCollection<ObrinixRecord>> RefreshGroupHeadInfoEvent;
 
         /// <summary>Tells the view the item count of a navigation filter.</summary>
-        private ItemCountChangedEventHandler cf;
+        private ItemCountChangedEventHandler itemCountChangedHandler;
 
         /// <summary>Tells the view to refresh its status after a device stopped.</summary>
-        private Action<bool> ce;
+        private Action<bool> refreshStatusHandler;
 
         /// <summary>The titles of all devices.</summary>
         public ObservableCollection<ObrinixRecord> VideoCollection
@@ -316,10 +316,10 @@ namespace Obrinix.Presentation.VideoPlugin
         /// <summary>Tells the view how many titles the list holds.</summary>
         private void RefreshVideoNaviContentCount()
         {
-            if (this.cf != null)
+            if (this.itemCountChangedHandler != null)
             {
                 int count = this._videoCollection.Count(r => r.Record != null && !r.Record.deleted);
-                this.cf(count, PLUGINID.VIDEO, FILTERLISTID.DEVICEALL);
+                this.itemCountChangedHandler(count, PLUGINID.VIDEO, FILTERLISTID.DEVICEALL);
             }
         }
 
