@@ -239,10 +239,9 @@ namespace Obrinix.Presentation.VideoPlugin
 
         private void ListHeaderContextMenuCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            string s = e.Parameter.ToString();
             // The menu parameter has to be a numeric column id, because it is used as the
             // VideoListColumns index.
-            int columnId = Convert.ToInt32(s);
+            int columnId = Convert.ToInt32(e.Parameter.ToString());
             this.StorageListColumn(columnId);
             this.RefreshListViewColumn();
         }
@@ -722,10 +721,10 @@ namespace Obrinix.Presentation.VideoPlugin
 
         private void WatchLButtonDown_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            string text = "Later";
-            string text2 = "Click";
+            string feature = "Later";
+            string triggerName = "Click";
             TriggerType triggerType = TriggerType.Click;
-            Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", text2, text);
+            Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", triggerName, feature);
             this.ClearCheckedItems();
             ToggleButton toggleButton = e.OriginalSource as ToggleButton;
             if (toggleButton == null)
@@ -768,9 +767,6 @@ namespace Obrinix.Presentation.VideoPlugin
 					}, ModifyField.IsWatchLater, false);
                 }
             }
-            string feature = text;
-            TriggerType triggerType2 = triggerType;
-            string text3 = "Count";
             double count;
             if (newValue == oldValue)
             {
@@ -780,7 +776,7 @@ namespace Obrinix.Presentation.VideoPlugin
             {
                 count = 1.0;
             }
-            this.TrackEvent(feature, triggerType2, text3, count, "NewValue", newValue.ToString(), "OldValue", oldValue.ToString());
+            this.TrackEvent(feature, triggerType, "Count", count, "NewValue", newValue.ToString(), "OldValue", oldValue.ToString());
         }
 
         /// <summary>
@@ -798,8 +794,7 @@ namespace Obrinix.Presentation.VideoPlugin
             recordTemp.newFlag = record.newFlag;
             recordTemp.IsFavorite = record.IsFavorite;
             recordTemp.IsWatchLater = record.IsWatchLater;
-            ModifyField modifyField2 = modifyField;
-            switch (modifyField2)
+            switch (modifyField)
             {
                 case ModifyField.ProtectFlag:
                     recordTemp.protectFlag = ((record.protectFlag != 0) ? 0 : 1);
