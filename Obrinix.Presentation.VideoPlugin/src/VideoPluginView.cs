@@ -576,7 +576,7 @@ namespace Obrinix.Presentation.VideoPlugin
             this.getSelectedRecords("DeleteVideo", out connectedRecords, out selectedRecords);
             Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", "Click", "Delete");
             // Telemetry is recorded even when no record qualifies, in which case the count is 0.
-            this.TrackEvent("Delete", TriggerType.Click, "Count", (double)selectedRecords.Count, null, null, null, null);
+            this.TrackEvent("Delete", TriggerType.Click, "Count", selectedRecords.Count, null, null, null, null);
             if (0 < selectedRecords.Count)
             {
                 this.DoDelete(selectedRecords);
@@ -609,7 +609,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     braviaUUID = deviceService.Properties.Id;
                 }
                 Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", "Right Click", "Throw");
-                this.TrackEvent("Throw", TriggerType.RightClick, "Count", (double)selectedTargets.Count, "ThrowTo", braviaUUID, null, null);
+                this.TrackEvent("Throw", TriggerType.RightClick, "Count", selectedTargets.Count, "ThrowTo", braviaUUID, null, null);
                 if (braviaUUID != null)
                 {
                     this.commandHandler(selectedTargets, Command_Enum.BRAVIA_Play, braviaUUID);
@@ -630,7 +630,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 string triggerName = (button != null) ? "Click" : "Right Click";
                 TriggerType triggerType = (button != null) ? TriggerType.Click : TriggerType.RightClick;
                 Obrinix.Presentation.ComDef.ImprovementTools.SubmitEventAsync("Videolist", triggerName, "ODD Exporter");
-                this.TrackEvent("ODDExporter", triggerType, "Count", (double)selectedTargets.Count, null, null, null, null);
+                this.TrackEvent("ODDExporter", triggerType, "Count", selectedTargets.Count, null, null, null, null);
                 this.commandHandler(selectedTargets, Command_Enum.Disk_Writeout, string.Empty);
             }
         }
@@ -834,7 +834,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 records.Add(record);
                 newRecords.Add(newRecord);
             }
-            this.TrackEvent(feature, triggerType, "Count", (double)records.Count, null, null, null, null);
+            this.TrackEvent(feature, triggerType, "Count", records.Count, null, null, null, null);
             if (this.modifyUnderlyingDataHandler != null)
             {
                 this.modifyUnderlyingDataHandler(records, newRecords, ModifyField.ProtectFlag, false);

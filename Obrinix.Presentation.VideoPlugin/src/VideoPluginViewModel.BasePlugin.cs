@@ -281,7 +281,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 {
                     case ObrinixRecordChangeProperty.NEW_VALUE:
                     case ObrinixRecordChangeProperty.PLAY_COUNT:
-                        obrinixRecord.NewImageVisibility = GenerateListPropertyFactory.GenerateNewImageVisibility((int)obrinixRecord.Record.playCount, (int)obrinixRecord.Record.newFlag, obrinixRecord.DataType, obrinixRecord.Record.ValidPeriod);
+                        obrinixRecord.NewImageVisibility = GenerateListPropertyFactory.GenerateNewImageVisibility(obrinixRecord.Record.playCount, obrinixRecord.Record.newFlag, obrinixRecord.DataType, obrinixRecord.Record.ValidPeriod);
                         break;
                     case ObrinixRecordChangeProperty.PROTECT_FLAG:
                         // The lock image is rebuilt only when its presence no longer matches the

@@ -456,7 +456,7 @@ namespace Obrinix.Presentation.VideoPlugin
 
             this._obrinixProgressBar = new ObrinixProgressBar();
 
-            this._obrinixProgressBar.DeleteAllCount = (int)recordList.Count;
+            this._obrinixProgressBar.DeleteAllCount = recordList.Count;
             this._obrinixProgressBar.SetVPBMessage(progressbarType, recordList.Count);
             this._obrinixProgressBar.Owner = Application.Current.MainWindow.OwnedWindows[0];
             this._obrinixProgressBar.Cancel += new EventHandler(CencelDelete);
