@@ -94,7 +94,7 @@ namespace Obrinix.Presentation.VideoPlugin
         {
             // A Category value of 255 means any genre. A record whose genre list is null skips the
             // genre check entirely and passes it.
-            if (255 != (int)this.DetailSearchFilterValue.Category && record.genre != null)
+            if (ContentSort.ALL != this.DetailSearchFilterValue.Category && record.genre != null)
             {
                 bool genreMatched = false;
                 using (IEnumerator<Obrinix.Common.Record.Genre> enumerator = ((IEnumerable<Obrinix.Common.Record.Genre>)record.genre).GetEnumerator())
