@@ -23,7 +23,7 @@ namespace Obrinix.Presentation.UISharedControl
 		{
 			// Value must be a boxed int; any other type throws an invalid cast exception here,
 			// before the parameter is examined.
-			int value2 = (int)value;
+			int copyCount = (int)value;
 			// The converter parameter is required; a null parameter throws here.
 			String parameterString = parameter.ToString();
 			//e[h\̏ꍇ̓Visiblia
@@ -32,7 +32,7 @@ namespace Obrinix.Presentation.UISharedControl
 			{
 				// In "copyCounttext" mode the count label is shown only when the value is exactly
 				// 1; every other value, including 0 and negatives, collapses it.
-				if (value2 == 1)
+				if (copyCount == 1)
 				{
 					return Visibility.Visible;
 				}
@@ -40,7 +40,7 @@ namespace Obrinix.Presentation.UISharedControl
 			}
 
 			// Negative counts yield no image source, so the bound image stays empty.
-			if (value2 < 0)
+			if (copyCount < 0)
 			{
 				return null;
 			}
@@ -49,7 +49,7 @@ namespace Obrinix.Presentation.UISharedControl
 			// the dictionary folder differs between the two switches.
 			if (AppSettingMgr.GetInstance().GetApplicationThemeMode() == ApplicationThemeMode.Light)
 			{
-				switch (value2)
+				switch (copyCount)
 				{
 				// The mapping is offset by one: count 1 uses the "last" icon and count n from 2 to
 				// 10 uses icon_move_(n-1), so 5 gives icon_move_4.
@@ -77,7 +77,7 @@ namespace Obrinix.Presentation.UISharedControl
 			}
 			else
 			{
-				switch (value2)
+				switch (copyCount)
 				{
 				case 1:
 					return "/Obrinix.Presentation.UIPartsResource;component/UIPartsDictionary_Dark/VideoPlugin/icon_move_last.png";

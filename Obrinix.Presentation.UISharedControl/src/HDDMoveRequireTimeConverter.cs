@@ -71,7 +71,7 @@ namespace Obrinix.Presentation.UISharedControl
 			}
 
 			// Hour, minute and second texts are passed in the order that
-			// GetTimeInformationValueText treats as str1, str2 and str3.
+			// GetTimeInformationValueText treats as hourText, minuteText and secondText.
 			returnString = GetTimeInformationValueText(parameterString, hour, min, sec);
 
 			return returnString;
@@ -94,11 +94,11 @@ namespace Obrinix.Presentation.UISharedControl
 		/// l𕶎ɕϊ
 		/// </summary>
 		/// <param name="parameter">p[^</param>
-		/// <param name="str1">1Ԃo1</param>
-		/// <param name="str2">1Ԃo2</param>
-		/// <param name="str3">1Ԃo3</param>
+		/// <param name="hourText">1Ԃo1</param>
+		/// <param name="minuteText">1Ԃo2</param>
+		/// <param name="secondText">1Ԃo3</param>
 		/// <returns>\l</returns>
-		private string GetTimeInformationValueText(string parameter, string str1, string str2, string str3)
+		private string GetTimeInformationValueText(string parameter, string hourText, string minuteText, string secondText)
 		{
 			string str = string.Empty;
 
@@ -107,31 +107,31 @@ namespace Obrinix.Presentation.UISharedControl
 			switch (parameter)
 			{
 				case "H1":
-					str = CorrespondingString(TimeType.Ten, str1);
+					str = CorrespondingString(TimeType.Ten, hourText);
 					break;
 				case "H2":
-					str = CorrespondingString(TimeType.Bits, str1);
+					str = CorrespondingString(TimeType.Bits, hourText);
 					break;
 				case "Hour":
-					str = CorrespondingString(TimeType.Hour, str1);
+					str = CorrespondingString(TimeType.Hour, hourText);
 					break;
 				case "M1":
-					str = CorrespondingString(TimeType.Ten, str2);
+					str = CorrespondingString(TimeType.Ten, minuteText);
 					break;
 				case "M2":
-					str = CorrespondingString(TimeType.Bits, str2);
+					str = CorrespondingString(TimeType.Bits, minuteText);
 					break;
 				case "Minute":
-					str = CorrespondingString(TimeType.Minute, str2);
+					str = CorrespondingString(TimeType.Minute, minuteText);
 					break;
 				case "S1":
-					str = CorrespondingString(TimeType.Ten, str3);
+					str = CorrespondingString(TimeType.Ten, secondText);
 					break;
 				case "S2":
-					str = CorrespondingString(TimeType.Bits, str3);
+					str = CorrespondingString(TimeType.Bits, secondText);
 					break;
 				case "Second":
-					str = CorrespondingString(TimeType.Second, str3);
+					str = CorrespondingString(TimeType.Second, secondText);
 					break;
 				default:
 					str = "0";

@@ -60,8 +60,8 @@ namespace Obrinix.Presentation.UISharedControl
                 do
                 {
                     comparand = handler;
-                    SearchTextChangedEventHanlder value2 = (SearchTextChangedEventHanlder)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextChangedEvent, value2, comparand);
+                    SearchTextChangedEventHanlder newHandler = (SearchTextChangedEventHanlder)Delegate.Combine(comparand, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextChangedEvent, newHandler, comparand);
                 }
                 while (handler != comparand);
             }
@@ -73,8 +73,8 @@ namespace Obrinix.Presentation.UISharedControl
                 do
                 {
                     comparand = handler;
-                    SearchTextChangedEventHanlder value2 = (SearchTextChangedEventHanlder)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextChangedEvent, value2, comparand);
+                    SearchTextChangedEventHanlder newHandler = (SearchTextChangedEventHanlder)Delegate.Remove(comparand, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextChangedEvent, newHandler, comparand);
                 }
                 while (handler != comparand);
             }
@@ -92,8 +92,8 @@ namespace Obrinix.Presentation.UISharedControl
                 do
                 {
                     comparand = handler;
-                    SearchTextBoxIntializeCompleteEventHandler value2 = (SearchTextBoxIntializeCompleteEventHandler)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextBoxIntializeCompleteEvent, value2, comparand);
+                    SearchTextBoxIntializeCompleteEventHandler newHandler = (SearchTextBoxIntializeCompleteEventHandler)Delegate.Combine(comparand, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextBoxIntializeCompleteEvent, newHandler, comparand);
                 }
                 while (handler != comparand);
             }
@@ -104,8 +104,8 @@ namespace Obrinix.Presentation.UISharedControl
                 do
                 {
                     comparand = handler;
-                    SearchTextBoxIntializeCompleteEventHandler value2 = (SearchTextBoxIntializeCompleteEventHandler)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextBoxIntializeCompleteEvent, value2, comparand);
+                    SearchTextBoxIntializeCompleteEventHandler newHandler = (SearchTextBoxIntializeCompleteEventHandler)Delegate.Remove(comparand, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _SearchTextBoxIntializeCompleteEvent, newHandler, comparand);
                 }
                 while (handler != comparand);
             }

@@ -36,8 +36,8 @@ namespace Obrinix.Presentation.UISharedControl
                 do
                 {
                     comparand = handler;
-                    ToggleButtonClickEventHanlder value2 = (ToggleButtonClickEventHanlder)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _ToggleButtonClickEvent, value2, comparand);
+                    ToggleButtonClickEventHanlder newHandler = (ToggleButtonClickEventHanlder)Delegate.Combine(comparand, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _ToggleButtonClickEvent, newHandler, comparand);
                 }
                 while (handler != comparand);
             }
@@ -48,8 +48,8 @@ namespace Obrinix.Presentation.UISharedControl
                 do
                 {
                     comparand = handler;
-                    ToggleButtonClickEventHanlder value2 = (ToggleButtonClickEventHanlder)Delegate.Remove(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _ToggleButtonClickEvent, value2, comparand);
+                    ToggleButtonClickEventHanlder newHandler = (ToggleButtonClickEventHanlder)Delegate.Remove(comparand, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _ToggleButtonClickEvent, newHandler, comparand);
                 }
                 while (handler != comparand);
             }
