@@ -342,12 +342,12 @@ namespace Obrinix.Presentation.VideoPlugin
 
         static private void OnContainerLoaded(object sender, RoutedEventArgs e)
         {
-            FrameworkElement sender2 = (FrameworkElement)sender;
+            FrameworkElement element = (FrameworkElement)sender;
             // The handler detaches itself so each element is checked only once.
-            sender2.Loaded -= new RoutedEventHandler(OnContainerLoaded);
-            if (sender2.DataContext is CollectionViewGroup)
+            element.Loaded -= new RoutedEventHandler(OnContainerLoaded);
+            if (element.DataContext is CollectionViewGroup)
             {
-                GroupVirtualizationCollectionView.SetIsHeader(sender2, true);
+                GroupVirtualizationCollectionView.SetIsHeader(element, true);
             }
         }
 

@@ -170,13 +170,13 @@ namespace Obrinix.Presentation.VideoPlugin
            {              
                 if (this.diskboot != null)
                 {                    
-                    List<ObrinixRecord> records2 = new List<ObrinixRecord>();
+                    List<ObrinixRecord> selectedRecords = new List<ObrinixRecord>();
                     for (int j = 0; j < this._videoPluginView.MainVideoListViewControl.SelectedItems.Count; j++)
                     {
-                        ObrinixRecord item2 = this._videoPluginView.MainVideoListViewControl.SelectedItems[j] as ObrinixRecord;
-                        records2.Add(item2);
+                        ObrinixRecord selectedRecord = this._videoPluginView.MainVideoListViewControl.SelectedItems[j] as ObrinixRecord;
+                        selectedRecords.Add(selectedRecord);
                     }
-                    this.diskboot.RefreshBDDVDMoveRecord(records2);                                      
+                    this.diskboot.RefreshBDDVDMoveRecord(selectedRecords);                                      
                }
             };
 
@@ -411,9 +411,9 @@ namespace Obrinix.Presentation.VideoPlugin
             if ((((e != null) && (e.Data != null)) && (e.Data.errorcode == 0)) && (this.VideoCollection.Count != 0))
             {
                 int index = 0;
-                foreach (ObrinixRecord record2 in this.VideoCollection)
+                foreach (ObrinixRecord obrinixRecord in this.VideoCollection)
                 {
-                    if (((record2.Record != null) && (record2.Record.DeviceId == record.DeviceId)) && (record2.Record.id == record.id))
+                    if (((obrinixRecord.Record != null) && (obrinixRecord.Record.DeviceId == record.DeviceId)) && (obrinixRecord.Record.id == record.id))
                     {
                         break;
                     }
