@@ -582,15 +582,13 @@ namespace Obrinix.Presentation.UISharedControl
             /// </summary>
             public static bool IsIncompleteThumbnail(ObrinixRecord record)
             {
-                var result = (record != null) && (record.Record != null) && (record.Record.thumbnail == null) &&
+                return (record != null) && (record.Record != null) && (record.Record.thumbnail == null) &&
                     (record.CurrentDevice != null) && (record.CurrentDevice.Properties != null) && (record.CurrentDevice.Properties.IsThumbnailSupport) && (ObrinixRecord.IsDeviceConnected(record));
-                return result;
             }
             // ã‚¿ã‚¤ãƒˆãƒ«ï¼†èª¬æ˜Žæƒ…å ±ãŒãªã„å ´åˆã¯å–å¾—å¯¾è±¡ã«ã™ã‚‹ã€‚VOD/TSã®ã¿ æ¬¡æœŸå–ã‚Šè¾¼ã¿æƒ…å ±ç§ã¯è¦å¯¾å¿œ
             public static bool IsIncompleteTitleDetails(ObrinixRecord record)
             {
-                var result = (record != null) && (record.Record != null) && (record.Record.deviceType == Obrinix.Common.DeviceType.DeviceTypeDTCP) && (string.IsNullOrEmpty(record.Record.description) || (record.Record.description == " - "));
-                return result;
+                return (record != null) && (record.Record != null) && (record.Record.deviceType == Obrinix.Common.DeviceType.DeviceTypeDTCP) && (string.IsNullOrEmpty(record.Record.description) || (record.Record.description == " - "));
             }
 
             public void CancelForegrounfTask(ObrinixRecord record)
