@@ -79,9 +79,9 @@ namespace Obrinix.Presentation.UISharedControl
             if (timeFraction == duration)
                 return beginValue + changeinvalue;
             if ((timeFraction = timeFraction / (duration / 2)) < 1)
-                return changeinvalue / 2 * (double)Math.Pow(2, 10 * (timeFraction - 1)) + beginValue;
+                return changeinvalue / 2 * Math.Pow(2, 10 * (timeFraction - 1)) + beginValue;
             else
-                return changeinvalue / 2 * (-(double)Math.Pow(2, -10 * --timeFraction) + 2) + beginValue;
+                return changeinvalue / 2 * (-Math.Pow(2, -10 * --timeFraction) + 2) + beginValue;
         }
 
         protected override Freezable CreateInstanceCore()

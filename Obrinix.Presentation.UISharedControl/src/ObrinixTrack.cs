@@ -679,7 +679,7 @@ namespace Obrinix.Presentation.UISharedControl
             // With a parent, the range comes from the viewer's real scrollable extent rather than
             // the rescaled Maximum, so the thumb size reflects the real content.
             Double trackMaximum = ScrollParent == null ? Maximum : isVertical ? ScrollParent.ScrollableHeight : ScrollParent.ScrollableWidth;
-            Double scrollLength = Math.Max(0.0, (double)((double)trackMaximum - (double)trackMinimum));
+            Double scrollLength = Math.Max(0.0, trackMaximum - trackMinimum);
             // Thumb offset is capped at the scroll length so the decrease button never exceeds the
             // free space.
             Double thumbOffset = Math.Min(scrollLength, this.Value - trackMinimum);
@@ -752,7 +752,7 @@ namespace Obrinix.Presentation.UISharedControl
 
             Double trackMinimum = Minimum;
             Double trackMaximum = ScrollParent == null ? Maximum : isVertical ? ScrollParent.ScrollableHeight : ScrollParent.ScrollableWidth;
-            Double scrollLength = Math.Max(0.0, (double)((double)trackMaximum - (double)trackMinimum));
+            Double scrollLength = Math.Max(0.0, trackMaximum - trackMinimum);
             Double thumbOffset = Math.Min(scrollLength, this.Value - trackMinimum);
             Double viewportLength = Math.Max(0.0, scrollLength) + viewportSize;
 

@@ -27,9 +27,9 @@ namespace Obrinix.Presentation.UISharedControl
         #endregion
 
         #region  Dependency Property Define
-        public static readonly DependencyProperty IsTextEmptyProperty = DependencyProperty.Register("IsTextEmpty", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata((bool)true, IsTextEmptyPropertyChanged));
+        public static readonly DependencyProperty IsTextEmptyProperty = DependencyProperty.Register("IsTextEmpty", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata(true, IsTextEmptyPropertyChanged));
 
-        public static readonly DependencyProperty IsPopupShowProperty = DependencyProperty.Register("IsPopupShow", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata((bool)false, IsPopupShowPropertyChanged));
+        public static readonly DependencyProperty IsPopupShowProperty = DependencyProperty.Register("IsPopupShow", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata(false, IsPopupShowPropertyChanged));
 
         /// <summary>
         /// The registered name differs from the SearchPosition wrapper, so bindings and XAML must
@@ -37,7 +37,7 @@ namespace Obrinix.Presentation.UISharedControl
         /// </summary>
         public static readonly DependencyProperty SearchPositionProperty = DependencyProperty.Register("SearchPositon", typeof(string), typeof(SearchTextBox), new FrameworkPropertyMetadata(string.Empty));
 
-        public static readonly DependencyProperty IsSearchPositionShowProperty = DependencyProperty.Register("IsSearchPositionShow", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata((bool)false, IsSearchPositionShowPropertyChanged));
+        public static readonly DependencyProperty IsSearchPositionShowProperty = DependencyProperty.Register("IsSearchPositionShow", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata(false, IsSearchPositionShowPropertyChanged));
 
         /// <summary>
         /// Registered as attached so it can be set on each ComboBoxItem of the owner's list; it
@@ -45,7 +45,7 @@ namespace Obrinix.Presentation.UISharedControl
         /// </summary>
         public static readonly DependencyProperty IsKeyUpDownFocusProperty = DependencyProperty.RegisterAttached(
                                                       "IsKeyUpDownFocus", typeof(bool), typeof(SearchTextBox),
-                                                      new FrameworkPropertyMetadata((bool)false));
+                                                      new FrameworkPropertyMetadata(false));
         #endregion
 
         #region Public Event Define

@@ -15,7 +15,7 @@ namespace Obrinix.Presentation.UISharedControl
         /// <summary>
         /// Set by SearchTextBox whenever its own IsTextEmpty changes.
         /// </summary>
-        public static readonly DependencyProperty IsTextEmptyProperty = DependencyProperty.Register("IsTextEmpty", typeof(bool), typeof(SearchToggleButton), new FrameworkPropertyMetadata((bool)true));
+        public static readonly DependencyProperty IsTextEmptyProperty = DependencyProperty.Register("IsTextEmpty", typeof(bool), typeof(SearchToggleButton), new FrameworkPropertyMetadata(true));
         #endregion
 
         #region 私有变量
