@@ -312,12 +312,12 @@ namespace Obrinix.UITopWindow
 		{
 			get
 			{
-				if ((object)_itemmouseOverColor_black == null)
+				if (_itemmouseOverColor_black == null)
 				{
 					_itemmouseOverColor_black = new SolidColorBrush(Colors.Black);
 				}
 
-				if ((object)_itemmouseOverColor == null)
+				if (_itemmouseOverColor == null)
 				{
 					// The theme is read once, by whichever instance asks first, and the colour
 					// then stays for the life of the process. Mode 0 gives black at 0xcc alpha
