@@ -322,7 +322,7 @@ namespace Obrinix.UITopWindow
 					// The theme is read once, by whichever instance asks first, and the colour
 					// then stays for the life of the process. Mode 0 gives black at 0xcc alpha
 					// (about 80 %); other modes give white.
-					_itemmouseOverColor = new SolidColorBrush(0 == AppSettingMgr.GetInstance().GetApplicationThemeMode() ? (Color.FromArgb(0xcc, 0x00, 0x00, 0x00)) : (Colors.White));
+					_itemmouseOverColor = new SolidColorBrush(ApplicationThemeMode.Light == AppSettingMgr.GetInstance().GetApplicationThemeMode() ? (Color.FromArgb(0xcc, 0x00, 0x00, 0x00)) : (Colors.White));
 				}
 
 				// Entries drawn with a status colour always hover in solid black.
