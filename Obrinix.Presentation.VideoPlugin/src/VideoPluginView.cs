@@ -325,13 +325,13 @@ namespace Obrinix.Presentation.VideoPlugin
                         switch (cmd)
                         {
                             case "Unlock":
-                                if (connectedRecord.Record != null && connectedRecord.Record.protectFlag == 1)
+                                if (connectedRecord.Record != null && connectedRecord.Record.protectFlag == (int)PROTECT_STATE.STATE_ON)
                                 {
                                     result = true;
                                 }
                                 break;
                             case "Lock":
-                                if (connectedRecord.Record != null && connectedRecord.Record.protectFlag == 0)
+                                if (connectedRecord.Record != null && connectedRecord.Record.protectFlag == (int)PROTECT_STATE.STATE_OFF)
                                 {
                                     result = true;
                                 }

@@ -405,7 +405,7 @@ namespace Obrinix.Presentation.VideoPlugin
 
                 // Only the first record of the list is checked for protection; when it is
                 // protected a warning is shown and no confirmation dialog opens.
-                if (obrinixRecords[0].Record.protectFlag == 1)
+                if (obrinixRecords[0].Record.protectFlag == (int)PROTECT_STATE.STATE_ON)
                 {
                     MessageDialog warning = new MessageDialog();
                     string warningMessage = string.Format((string)GetString.GetResourceFromResourceDictionary("E_VIDEOLIST_03"), "\n");
