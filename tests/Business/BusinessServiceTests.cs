@@ -141,8 +141,7 @@ namespace Obrinix.Tests.Business
         [Fact]
         public void ApplicationSetting_SavesAndLoads()
         {
-            // SaveAsync and LoadAsync are empty in the first commit; the program saves and loads
-            // synchronously.
+            // SaveAsync and LoadAsync are empty; the program saves and loads synchronously.
             var setting = BusinessFactoryGetter.Instance.ApplicationSetting;
             setting.Save(new List<object> { new PlayerSetting { Volume = 9 } });
             var loaded = setting.Load(new List<Type> { typeof(PlayerSetting) });
