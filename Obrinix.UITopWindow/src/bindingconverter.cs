@@ -28,8 +28,8 @@ namespace Obrinix.UITopWindow
                     return true;
 
                 case "CustomWindowState":
-                    var windowstate1 = (CustomWindowState)value;
-                    if (windowstate1 == CustomWindowState.FullScreen)
+                    var customWindowState = (CustomWindowState)value;
+                    if (customWindowState == CustomWindowState.FullScreen)
                     {
                         return false;
                     }

@@ -216,13 +216,13 @@ namespace Obrinix.UITopWindow
 
 					// ContainerFromIndex returns null for a container not yet generated, and then
 					// no item is skipped.
-					DependencyObject nextInTabOrderObject = LevelHeader.ItemContainerGenerator.ContainerFromIndex(nChangeIndex);
-					MenuItem nextInTabOrder = nextInTabOrderObject as MenuItem;
-					if (nextInTabOrder != null)
+					DependencyObject previousInTabOrderObject = LevelHeader.ItemContainerGenerator.ContainerFromIndex(nChangeIndex);
+					MenuItem previousInTabOrder = previousInTabOrderObject as MenuItem;
+					if (previousInTabOrder != null)
 					{
 						// A neighbour that stays open on click is passed over. Only one such item
 						// is skipped, not a run of them.
-						if (nextInTabOrder.StaysOpenOnClick)
+						if (previousInTabOrder.StaysOpenOnClick)
 						{
 							nChangeIndex = (nChangeIndex - 1 + LevelHeader.Items.Count) % LevelHeader.Items.Count;
 						}
@@ -234,11 +234,11 @@ namespace Obrinix.UITopWindow
 					// Adding Count keeps this in the same form as Left. The result is the same as
 					// (n + 1) % Count.
 					nChangeIndex = (nCurrentIndex + 1 + LevelHeader.Items.Count) % LevelHeader.Items.Count;
-					DependencyObject nextInTabOrderObject2 = LevelHeader.ItemContainerGenerator.ContainerFromIndex(nChangeIndex);
-					MenuItem nextInTabOrder2 = nextInTabOrderObject2 as MenuItem;
-					if (nextInTabOrder2 != null)
+					DependencyObject nextInTabOrderObject = LevelHeader.ItemContainerGenerator.ContainerFromIndex(nChangeIndex);
+					MenuItem nextInTabOrder = nextInTabOrderObject as MenuItem;
+					if (nextInTabOrder != null)
 					{
-						if (nextInTabOrder2.StaysOpenOnClick)
+						if (nextInTabOrder.StaysOpenOnClick)
 						{
 							nChangeIndex = (nChangeIndex + 1 + LevelHeader.Items.Count) % LevelHeader.Items.Count;
 						}
