@@ -184,8 +184,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     // at least one such window exists when deleting. RenameTitle uses MainWindow
                     // itself as the owner.
                     dialog.Owner = Application.Current.MainWindow.OwnedWindows[0];
-                    string tmpStr = string.Format(GetString.GetResourceFromResourceDictionary("E_VIDEOLIST_03") as string, "\n");
-                    dialog.ObrinixMessageDialog(tmpStr, DialogType.OK, IconType.Error);
+                    dialog.ObrinixMessageDialog(string.Format(GetString.GetResourceFromResourceDictionary("E_VIDEOLIST_03") as string, "\n"), DialogType.OK, IconType.Error);
                     dialog.ShowDialog();
                     return;
                 }
@@ -743,8 +742,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 {
                     MessageDialog dialog = new MessageDialog();
                     dialog.Owner = Application.Current.MainWindow;
-                    string tmpStr = string.Format(GetString.GetResourceFromResourceDictionary("E_VIDEOLIST_RENAMECONFIRM") as string, "\r\n", record.Record.title, newTitleName);
-                    if (MessageReturn.YES == dialog.ObrinixMessageDialog(tmpStr, DialogType.YesNo, Application.Current.MainWindow))
+                    if (MessageReturn.YES == dialog.ObrinixMessageDialog(string.Format(GetString.GetResourceFromResourceDictionary("E_VIDEOLIST_RENAMECONFIRM") as string, "\r\n", record.Record.title, newTitleName), DialogType.YesNo, Application.Current.MainWindow))
                     {
                         // Builds a fresh Record carrying only the id, flags, device identity and
                         // the new title. Any field not copied here is left at its default in the

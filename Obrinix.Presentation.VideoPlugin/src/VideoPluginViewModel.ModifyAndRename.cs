@@ -116,8 +116,7 @@ namespace Obrinix.Presentation.VideoPlugin
             ErrorMessageDialog dialog = new ErrorMessageDialog(progressMessage, this._errorMessageList);
             // The error dialog is owned by the first window owned by the main window (the panels'
             // window, Obrinix.UITopWindow ObrinixPanelWindow), not by the main window itself.
-            Window mainWindow = System.Windows.Application.Current.MainWindow.OwnedWindows[0];
-            dialog.Owner = mainWindow;
+            dialog.Owner = System.Windows.Application.Current.MainWindow.OwnedWindows[0];
             dialog.ShowDialog();
         }
   

@@ -182,8 +182,7 @@ namespace Obrinix.Presentation.VideoPlugin
             // Unlike the watch-later dialog, this one receives the whole error list so every
             // failed record can be listed.
             var errDialog = new ErrorMessageDialog(dialogTitle, this._errorMessageList);
-            Window windowTemp = Application.Current.MainWindow.OwnedWindows[0];
-            errDialog.Owner = windowTemp;
+            errDialog.Owner = Application.Current.MainWindow.OwnedWindows[0];
             errDialog.ShowDialog();
         }
 
