@@ -81,7 +81,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 // Records whose recordingFlag is 1, and records with no containerSize, add nothing
                 // to the total.
                 if (oneRecord != null && 
-                    oneRecord.Record.recordingFlag != 1 && 
+                    oneRecord.Record.recordingFlag != (int)Obrinix.Common.RecordingFlag.ON && 
                     oneRecord.Record.containerSize != null)
                 {
                     // Each record counts as its main size plus its mobile size. For example, 1.5
@@ -99,7 +99,7 @@ namespace Obrinix.Presentation.VideoPlugin
             foreach (ObrinixRecord oneRecord in videoGroup)
             {
                 if (oneRecord != null && 
-                    oneRecord.Record.recordingFlag != 1 && 
+                    oneRecord.Record.recordingFlag != (int)Obrinix.Common.RecordingFlag.ON && 
                     oneRecord.Record.containerSize != null)
                 {
                     size += oneRecord.Record.containerSize.main + oneRecord.Record.containerSize.mobile;
@@ -116,7 +116,7 @@ namespace Obrinix.Presentation.VideoPlugin
                 ObrinixRecord obrinixRecord = videoGroup[i];
 
                 if (obrinixRecord != null && 
-                    obrinixRecord.Record.recordingFlag != 1 && 
+                    obrinixRecord.Record.recordingFlag != (int)Obrinix.Common.RecordingFlag.ON && 
                     obrinixRecord.Record.containerSize != null)
                 {
                     // Only records that pass the same filter as the size sum add their duration.

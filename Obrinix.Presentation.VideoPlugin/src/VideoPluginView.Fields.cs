@@ -370,7 +370,7 @@ namespace Obrinix.Presentation.VideoPlugin
             int duration = 0;
             foreach (ObrinixRecord record in selectedItems)
             {
-                if (record.Record == null || record.Record.recordingFlag == 1)
+                if (record.Record == null || record.Record.recordingFlag == (int)RecordingFlag.ON)
                 {
                     continue;
                 }

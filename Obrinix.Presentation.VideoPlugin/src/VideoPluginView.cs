@@ -302,7 +302,7 @@ namespace Obrinix.Presentation.VideoPlugin
             switch (cmd)
             {
                 case "StopRecord":
-                    if (connectedRecord.CurrentDevice.Properties.IsScheduleSupport && connectedRecord.Record != null && connectedRecord.Record.recordingFlag == 1)
+                    if (connectedRecord.CurrentDevice.Properties.IsScheduleSupport && connectedRecord.Record != null && connectedRecord.Record.recordingFlag == (int)RecordingFlag.ON)
                     {
                         result = true;
                     }
