@@ -28,21 +28,21 @@ namespace Obrinix.Presentation.VideoPlugin
         /// Record, are always hidden. Each flag filter first checks its own flag and then applies
         /// the shared detail-search criteria; any other filter id hides everything.
         /// </summary>
-        private bool ShowOnlyDetailSearchBarginFilter(object sender)
+        private bool ShowOnlyDetailSearchBarginFilter(object item)
         {
-            Obrinix.Presentation.ComDef.ObrinixRecord obrinixRecord = sender as Obrinix.Presentation.ComDef.ObrinixRecord;
-            Obrinix.Common.Record @record = null;
+            Obrinix.Presentation.ComDef.ObrinixRecord obrinixRecord = item as Obrinix.Presentation.ComDef.ObrinixRecord;
+            Obrinix.Common.Record record = null;
             if (obrinixRecord != null)
             {
-                @record = obrinixRecord.Record;
+                record = obrinixRecord.Record;
             }
-            if (@record != null)
+            if (record != null)
             {
                 switch (this.FilterTargetPropertyName)
                 {
                     case FILTERLISTID.DATEFILTER:
                     case FILTERLISTID.IMPORTANT:
-                        return this.MultiKeyFilter(@record);
+                        return this.MultiKeyFilter(record);
                     case FILTERLISTID.NEWFILTER:
                     case FILTERLISTID.NEWFILTERLIST:
                         {
@@ -50,11 +50,11 @@ namespace Obrinix.Presentation.VideoPlugin
                             // newFlag. A value that cannot be converted throws here rather than
                             // simply hiding the row.
                             int newFlagValue = Convert.ToInt32(this.FilterTargetValue);
-                            if (@record.newFlag != newFlagValue)
+                            if (record.newFlag != newFlagValue)
                             {
                                 return false;
                             }
-                            return this.MultiKeyFilter(@record);
+                            return this.MultiKeyFilter(record);
                         }
                     case FILTERLISTID.LOCKFILTER:
                     case FILTERLISTID.LOCKFILTERLIST:
@@ -63,21 +63,21 @@ namespace Obrinix.Presentation.VideoPlugin
                             // The record is excluded when protectFlag equals the filter value,
                             // which is the opposite sense from the new-flag and watch-later cases,
                             // where an equal value is what keeps the record.
-                            if (@record.protectFlag == protectFlagValue)
+                            if (record.protectFlag == protectFlagValue)
                             {
                                 return false;
                             }
-                            return this.MultiKeyFilter(@record);
+                            return this.MultiKeyFilter(record);
                         }
                     case FILTERLISTID.WATCHLATERFILTER:
                     case FILTERLISTID.WATCHLATERFILTERLIST:
                         {
                             bool watchLaterValue = Convert.ToBoolean(this.FilterTargetValue);
-                            if (@record.IsWatchLater != watchLaterValue)
+                            if (record.IsWatchLater != watchLaterValue)
                             {
                                 return false;
                             }
-                            return this.MultiKeyFilter(@record);
+                            return this.MultiKeyFilter(record);
                         }
                 }
                 return false;
