@@ -1147,9 +1147,9 @@ namespace Obrinix.UITopWindow
         /// </summary>
         private void EPGListPanel_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            int moveTimes = (int)Keyboard.Modifiers;
+            int modifiers = (int)Keyboard.Modifiers;
             int shiftModifier = (int)ModifierKeys.Shift;
-            if ((moveTimes & shiftModifier) <= 0)
+            if ((modifiers & shiftModifier) <= 0)
             {
                 if (e.Delta > 0)
                 {
