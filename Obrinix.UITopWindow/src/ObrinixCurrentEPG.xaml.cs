@@ -108,8 +108,7 @@ namespace Obrinix.UITopWindow
                     if (AppSettingMgr.GetInstance().GetSettingValue(SettingPropertyKey.CurrentEPGOpacity, out outValue))
                     {
                         AppOpacityValue appOpacity = outValue as AppOpacityValue;
-                        double tmp = appOpacity.OpacityValue;
-                        _currentepgOpacity = tmp;
+                        _currentepgOpacity = appOpacity.OpacityValue;
                     }
                     else
                     {
