@@ -392,7 +392,7 @@ namespace Obrinix.Presentation.UISharedControl
 
         public object DataDescriptionContent
         {
-            get { return (object)GetValue(DataDescriptionContentProperty); }
+            get { return GetValue(DataDescriptionContentProperty); }
             set { SetValue(DataDescriptionContentProperty, value); }
         }
 
