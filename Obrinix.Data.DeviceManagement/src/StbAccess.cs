@@ -230,10 +230,9 @@ namespace Obrinix.Data.DeviceManagement
                     if (0 != responseCode)
                         errorCode = responseCode;
                 }
-                else if (stbResponse.exception != null && stbResponse.exception is WebException)
+                else if (stbResponse.exception is WebException webE)
                 {
                     errorCode = -2; // STBイベント予約Webメソッドの管理している以外のエラーが発生
-                    WebException webE = stbResponse.exception as WebException;
                     if (webE.Status == WebExceptionStatus.ProtocolError)
                     {
                         HttpWebResponse res = ((HttpWebResponse)webE.Response);
