@@ -371,14 +371,15 @@ namespace Obrinix.Data.Agent
                             logger.Info(this.GetType().ToString() + ":" + System.Reflection.MethodBase.GetCurrentMethod().Name + ": cdsObj.Upnp_channelNr = " + cdsObj.Upnp_channelNr);
                         }
 
-                        // Res[0] is indexed only after the same null and count checks used for the
-                        // duration further down. A recording with no resources gets position 0.
-                        title.resumePosition = (cdsObj.Res != null && 0 < cdsObj.Res.Count && cdsObj.Res[0].ResumeMarker != null) ? (long)cdsObj.Res[0].ResumeMarker.Value.TotalMilliseconds : 0;
+                        // Resume position, quality and duration are read from the first resource.
+                        // A recording with no resources gets position 0, BDROLD and a zero duration.
+                        var firstRes = (cdsObj.Res != null && 0 < cdsObj.Res.Count) ? cdsObj.Res[0] : null;
+                        title.resumePosition = (firstRes != null && firstRes.ResumeMarker != null) ? (long)firstRes.ResumeMarker.Value.TotalMilliseconds : 0;
                         title.containerSize = new Record.ContainerSize((ulong)lcc.GetLocalContentSize(cdsObj), 0, 0);
 
                         // quality
                         // PCMoveされたBDRタイトル
-                        title.quality = (cdsObj.Res != null && 0 < cdsObj.Res.Count && cdsObj.Res[0].DlnaMediaFormat == Pixela.DMx.Contents.DlnaMediaFormat.Video_HDM_MPEG4_P10_TS)
+                        title.quality = (firstRes != null && firstRes.DlnaMediaFormat == Pixela.DMx.Contents.DlnaMediaFormat.Video_HDM_MPEG4_P10_TS)
                             ? ItemQuality.BDRIP : ItemQuality.BDROLD;
 
                         // 追加情報
@@ -386,9 +387,9 @@ namespace Obrinix.Data.Agent
                         title.deviceType = Obrinix.Common.DeviceType.Local;
 
                         TimeSpan duration = new TimeSpan(0, 0, 0);
-                        if (cdsObj.Res != null && 0 < cdsObj.Res.Count && cdsObj.Res[0].Duration != null)
+                        if (firstRes != null && firstRes.Duration != null)
                         {
-                            duration = cdsObj.Res[0].Duration.Value;
+                            duration = firstRes.Duration.Value;
                         }
 
                         if (cdsObj.Arib_audioComponentType != null)
