@@ -32,7 +32,6 @@ namespace Obrinix.Presentation.AppSettingPlugin
         /// </summary>
         private AppSetMySearchSearchInfo _currentTabSearchInfo;
         private PlayTime _currentTabTimeLength;
-        private bool _mainDeviceChangedSubscribed;
         /// <summary>
         /// True while the controls are being filled from code; NoticeUIValueChanged does nothing
         /// while it is set.
@@ -171,34 +170,13 @@ namespace Obrinix.Presentation.AppSettingPlugin
             DisplayVideoType();
 
             var deviceManager = ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager;
-            // The audio and video lists are disabled while the main device is of type EDDDMSC1.
-            // They are enabled for any other device or when there is no main device.
-            if (deviceManager != null && deviceManager.MainDevice != null && deviceManager.MainDevice.Properties.DeviceType == Common.DeviceType.EDDDMSC1)
-            {
-                AudioVideoIsEnabled = false;
-            }
-            else
-            {
-                AudioVideoIsEnabled = true;
-            }
+            UpdateAudioVideoIsEnabled(deviceManager);
 
             // This keeps AudioVideoIsEnabled in step with later changes of main device, using the
-            // same rule as above.
-            if (!_mainDeviceChangedSubscribed)
-            {
-                _mainDeviceChangedSubscribed = true;
-                deviceManager.MainDeviceChangedEvent += (s, e) =>
-                {
-                    if (deviceManager != null && deviceManager.MainDevice != null && deviceManager.MainDevice.Properties.DeviceType == Common.DeviceType.EDDDMSC1)
-                    {
-                        AudioVideoIsEnabled = false;
-                    }
-                    else
-                    {
-                        AudioVideoIsEnabled = true;
-                    }
-                };
-            }
+            // same rule as above. The handler is removed before it is added, so a refresh does
+            // not subscribe it twice.
+            deviceManager.MainDeviceChangedEvent -= DeviceManager_MainDeviceChangedEvent;
+            deviceManager.MainDeviceChangedEvent += DeviceManager_MainDeviceChangedEvent;
 
             // updateDayCheckBoxState only ever sets a box to true, so all seven are cleared first.
             // Days absent from the list stay unchecked, and an empty list leaves every day off.
@@ -740,6 +718,27 @@ namespace Obrinix.Presentation.AppSettingPlugin
         }
 
         #endregion
+
+        /// <summary>
+        /// The audio and video lists are disabled while the main device is of type EDDDMSC1.
+        /// They are enabled for any other device or when there is no main device.
+        /// </summary>
+        private void UpdateAudioVideoIsEnabled(IDeviceManager deviceManager)
+        {
+            if (deviceManager != null && deviceManager.MainDevice != null && deviceManager.MainDevice.Properties.DeviceType == Common.DeviceType.EDDDMSC1)
+            {
+                AudioVideoIsEnabled = false;
+            }
+            else
+            {
+                AudioVideoIsEnabled = true;
+            }
+        }
+
+        private void DeviceManager_MainDeviceChangedEvent(object sender, AsyncEventWithDataArgs<Obrinix.Business.DeviceService> e)
+        {
+            UpdateAudioVideoIsEnabled(ObrinixPCommonFactory.GetPCommonFactoryInstance().Devicemanager);
+        }
 
         #region Day of Week
 
