@@ -326,9 +326,8 @@ namespace Obrinix.Presentation.UISharedControl
                     // Example: track 300, step 16, ScrollableHeight 800 gives 6 pixels per item,
                     // so a 20 pixel move gives 3 items. The step keeps its fraction; without a
                     // minimum value no items are counted.
-                    _dragMoveItemsCount = _minVerticalScrollValue == null ? 0 :
-                                         (Int32)Math.Floor(Math.Abs(_currentMousePosition.Y - _dragStartMousePosition.Y) /
-                                         (ActualHeight * _minVerticalScrollValue.Value / ScrollParent.ScrollableHeight));
+                    _dragMoveItemsCount = CountDragItems(_currentMousePosition.Y - _dragStartMousePosition.Y,
+                                                         ActualHeight, _minVerticalScrollValue, ScrollParent.ScrollableHeight);
 
                     if (_minVerticalScrollValue != null && _dragMoveItemsCount > 0)
                     {
@@ -364,9 +363,8 @@ namespace Obrinix.Presentation.UISharedControl
 
                 if (ScrollParent != null && ScrollParent.MinHorizontalScrollLength != null)
                 {
-                    _dragMoveItemsCount = _minHorizontalScrollValue == null ? 0 :
-                                         (Int32)Math.Floor(Math.Abs(_currentMousePosition.X - _dragStartMousePosition.X) /
-                                         (ActualWidth * _minHorizontalScrollValue.Value / ScrollParent.ScrollableWidth));
+                    _dragMoveItemsCount = CountDragItems(_currentMousePosition.X - _dragStartMousePosition.X,
+                                                         ActualWidth, _minHorizontalScrollValue, ScrollParent.ScrollableWidth);
 
                     if (_minHorizontalScrollValue != null && _dragMoveItemsCount > 0)
                     {
@@ -407,9 +405,8 @@ namespace Obrinix.Presentation.UISharedControl
                 {
                     // Same item count as in the mouse-move path, using the fractional pixel step;
                     // without a minimum value no items are counted.
-                    _dragMoveItemsCount = _minVerticalScrollValue == null ? 0 :
-                                         (Int32)Math.Floor(Math.Abs(_currentMousePosition.Y - _dragStartMousePosition.Y) /
-                                         (ActualHeight * _minVerticalScrollValue.Value / ScrollParent.ScrollableHeight));
+                    _dragMoveItemsCount = CountDragItems(_currentMousePosition.Y - _dragStartMousePosition.Y,
+                                                         ActualHeight, _minVerticalScrollValue, ScrollParent.ScrollableHeight);
 
                     if (_minVerticalScrollValue != null && _dragMoveItemsCount > 0)
                     {
@@ -478,6 +475,20 @@ namespace Obrinix.Presentation.UISharedControl
                 }
             }
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Whole items covered by a drag of <paramref name="moved"/> pixels, where one item takes
+        /// length * minValue / scrollable pixels on screen, fraction kept. Without a minimum value
+        /// no items are counted.
+        /// </summary>
+        private static Int32 CountDragItems(Int32 moved, Double length, Double? minValue, Double scrollable)
+        {
+            if (minValue == null)
+            {
+                return 0;
+            }
+            return (Int32)Math.Floor(Math.Abs(moved) / (length * minValue.Value / scrollable));
         }
 
         /// <summary>
