@@ -164,22 +164,16 @@ namespace Obrinix.UITopWindow
 					#endregion
 				}
 			}
-			for (int nCount = 0; nCount < LevelHeader.Items.Count; nCount++)
+			if (0 < LevelHeader.Items.Count)
 			{
 				// Only device entries carry a BraviaDevice header. Choosing the device that is
 				// already selected raises nothing.
 				BraviaDevice selectedMenuItem = (e.OriginalSource as MenuItem).Header as BraviaDevice;
-				if (selectedMenuItem != null)
+				if (selectedMenuItem != null && !selectedMenuItem.IsSelected)
 				{
-					if (!selectedMenuItem.IsSelected)
-					{
-						if (OnMenuItemClickEvent != null)
-							OnMenuItemClickEvent(selectedMenuItem.DeviceId);
-					}
-					return;
+					if (OnMenuItemClickEvent != null)
+						OnMenuItemClickEvent(selectedMenuItem.DeviceId);
 				}
-				else
-					return;
 			}
 		}
 
