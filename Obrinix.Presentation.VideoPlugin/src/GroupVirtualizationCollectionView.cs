@@ -374,7 +374,7 @@ namespace Obrinix.Presentation.VideoPlugin
             switch (args.Action)
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
-                    int index = ConvertFromItemToFlat(args.NewStartingIndex, false);
+                    int index = ConvertFromItemToFlat(args.NewStartingIndex);
                     if (0 > index)
                     {
                         base.OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(
@@ -420,10 +420,9 @@ namespace Obrinix.Presentation.VideoPlugin
         /// Walks the groups and returns a running count when the loop stops. The incoming index is
         /// a source item index in group order, and the count is the flat row it maps to. It is -1
         /// for an item without a row of its own: its group is collapsed, or it is the second item,
-        /// which turns the group's single row into a header. With removed set, the upper bound is
-        /// inclusive.
+        /// which turns the group's single row into a header.
         /// </summary>
-        private int ConvertFromItemToFlat(int index, bool removed)
+        private int ConvertFromItemToFlat(int index)
         {
             ReadOnlyObservableCollection<object> parent = BaseGroups;
             int itemIndex = index;
@@ -438,7 +437,7 @@ namespace Obrinix.Presentation.VideoPlugin
                     {
                         bool isShrunk = _headerStateStorage.ContainsKey(group.Name.ToString()) && !_headerStateStorage[group.Name.ToString()].IsExpaned;
                         int incrementValue = previousIndex + group.ItemCount;
-                        if (itemIndex >= previousIndex && (!removed && itemIndex < incrementValue || removed && itemIndex <= incrementValue))
+                        if (itemIndex >= previousIndex && itemIndex < incrementValue)
                         {
                             if (isShrunk || 2 == group.ItemCount)
                             {
