@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -81,6 +82,31 @@ namespace Obrinix.Tests.Business
                 var schedules = StandInRecorder.Find(server).RecordingScheduleService;
                 Await(set => schedules.Completed += (s, e) => set(), () => UIPosts.OnUIThread(() => schedules.UpdateAsync()), "no reservations");
                 Assert.Contains(schedules.Items, r => r.title == "Mystery Drama");
+            }
+        }
+
+        // At start the program reads each recorder's reservation cache before any search has
+        // listed the recorders: a cached reservation without a channel number, of a recorder no
+        // search lists, is kept, and so are the others.
+        [Fact]
+        public void RecordingScheduleService_KeepsAReservationWithNoChannelNumber_OfAnUnlistedRecorder()
+        {
+            // A recorder of its own, so that the cache it holds is this test's alone.
+            string seed = Path.Combine(TestFolders.Use(), "recorder-data.json");
+            File.WriteAllText(seed, File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(RecorderServer).Assembly.Location), "recorder-data.json")).Replace("7d3b-4c55", "7d3b-4c54"));
+            using (var server = RecorderServer.Start(seed))
+            {
+                var recorder = StandInRecorder.Find(server);
+                string unlisted = "uuid:00000000-0000-0000-0000-000000000000";
+                ((Obrinix.Data.IDevice)recorder.Device).RecordingScheduleAgent.CacheAgent.Save(new List<RecordingSchedule>
+                {
+                    new RecordingSchedule { DeviceId = unlisted, IsActive = true, id = "5001", title = "Mystery Drama", channelNumber = 0, broadcastingType = 2, serviceId = 1024 },
+                    new RecordingSchedule { DeviceId = unlisted, IsActive = true, id = "5002", title = "Football Live", channelNumber = 21, broadcastingType = 2, serviceId = 1032 },
+                });
+                var schedules = recorder.RecordingScheduleService;
+                Await(set => schedules.Loaded += (s, e) => set(), schedules.Initialize, "cache not loaded");
+                Assert.Contains(schedules.Items, r => r.title == "Mystery Drama" && r.channelNumber == 0);
+                Assert.Contains(schedules.Items, r => r.title == "Football Live");
             }
         }
 

@@ -481,9 +481,9 @@ namespace Obrinix.Business.DeviceManagement
 				}
 
 				// A channel number of 0 is filled in from the device's channel list. The device
-				// lookup is done once per call and matches the DeviceId of the first item that
-				// needs it. If no matching device is found, deviceService is null and reading
-				// ChannelService throws.
+				// lookup runs for each item that needs it until one is found in the call, and
+				// matches that item's DeviceId. If none is found, deviceService is null and the
+				// item keeps channel number 0.
 				if( item.channelNumber == 0 )
 				{
 					if( deviceService==null )
@@ -491,7 +491,7 @@ namespace Obrinix.Business.DeviceManagement
 						deviceService = DeviceFinderService.Instance.Items.FindMatched( d => d.Properties != null && d.Properties.Id == item.DeviceId );
 					}
 					Channel channel = null;
-					channel = deviceService.ChannelService.Channels( ( BroadcastingType )item.broadcastingType ).FindMatched( c => c.serviceId == item.serviceId );
+					channel = deviceService?.ChannelService.Channels( ( BroadcastingType )item.broadcastingType ).FindMatched( c => c.serviceId == item.serviceId );
 					if( channel!=null && channel.channelNumber!=0 )
 					{
 						// The channel number and branch are packed into one value, e.g. channel 21
