@@ -122,11 +122,11 @@ namespace Obrinix.Common
             /// </summary>
             [DataMember]
             public string avail_e { get; set; }
-            public uint EndTime
+            public long EndTime
             {
                 get
                 {
-                    return (uint)DateTime.Parse(avail_e).Ticks;
+                    return DateTime.Parse(avail_e).Ticks;
                 }
             }
 
