@@ -66,6 +66,11 @@ namespace Obrinix.Data.Agent
             /// 文字列を保持
             /// </summary>
             public StringBuilder stringBuilder;
+
+            /// <summary>
+            /// Keeps the bytes of a character that one read ends in for the next read
+            /// </summary>
+            public Decoder decoder;
         }
 
         private static NicoNicoAgent instance = null;
@@ -86,6 +91,10 @@ namespace Obrinix.Data.Agent
         /// Receive buffer shared by every posted receive.
         /// </summary>
         private byte[] _buffer = new byte[1024];
+        /// <summary>
+        /// True from posting a receive until its completion has been handled.
+        /// </summary>
+        private bool _receiving;
 
         /// <summary>
         /// コメント受信イベント
@@ -1565,16 +1574,18 @@ namespace Obrinix.Data.Agent
          {
              if(_timer == null)
              {
-                 // The timer is created once and ticks every 100 ms. Each tick builds a fresh
-                 // token, so partial text in one token's builder is never seen by the next tick.
-                 _timer = new System.Threading.Timer((e) =>
-                 {
+                 // The timer is created once and ticks every 100 ms. Every tick hands on the same
+                 // token, so the part of a message that one read ends with waits in its builder
+                 // for the rest.
                  var arg = new Arg_ReceiveUserToken
                  {
                      onReceived = onReceived,
                      onFailed = onFailed,
-                     stringBuilder = new StringBuilder()
+                     stringBuilder = new StringBuilder(),
+                     decoder = Encoding.UTF8.GetDecoder()
                  };
+                 _timer = new System.Threading.Timer((e) =>
+                 {
                      Receive_Loop(arg);
                  }, null, 0, 100);
              }
@@ -1600,7 +1611,9 @@ namespace Obrinix.Data.Agent
                 {
                     try
                     {
-                        if (_socket != null)
+                        // A tick while a receive is pending posts none, so one receive at a time
+                        // uses the buffer and the reads are handled in their order.
+                        if (_socket != null && !_receiving)
                         {
                             var arg = new SocketAsyncEventArgs
                             {
@@ -1613,8 +1626,10 @@ namespace Obrinix.Data.Agent
 
                             // Completed is raised only when ReceiveAsync returns true. On false
                             // this branch runs instead and reports through onFailed.
+                            _receiving = true;
                             if (!_socket.ReceiveAsync(arg))
                             {
+                                _receiving = false;
                                 if (token.onFailed != null) token.onFailed.Invoke(this, EventArgs.Empty);
                             }
                         }
@@ -1633,37 +1648,37 @@ namespace Obrinix.Data.Agent
             using (MethodInOut m = new MethodInOut("[nico][NicoNicoAgent] ReceiveComplete()"))
             {
                 var token = e.UserToken as Arg_ReceiveUserToken;
-                string buff = Encoding.UTF8.GetString(e.Buffer, e.Offset, e.BytesTransferred);
+                char[] chars = new char[token.decoder.GetCharCount(e.Buffer, e.Offset, e.BytesTransferred)];
+                string buff = new string(chars, 0, token.decoder.GetChars(e.Buffer, e.Offset, e.BytesTransferred, chars, 0));
 
                 try
                 {
                     string eString = buff;
-                    string trimmed = eString.Trim('\0');
-                    // After trimming the outer NUL bytes, each NUL-separated piece becomes one
-                    // message. For example, "<a/>\0<b/>\0" trims to "<a/>\0<b/>" and yields two
-                    // pieces. A read of zero bytes yields a single empty piece, which
-                    // ReceiveComplete ignores because it does not start with "<chat".
-                    string[] commentList = trimmed.Split('\0');
+                    // Each NUL ends a message. For example, "<a/>\0<b" yields "<a/>", completed by
+                    // what the builder held, and "<b", which the builder keeps for the next read.
+                    // A read of zero bytes yields a single empty piece, which is kept.
+                    string[] commentList = eString.Split('\0');
                     if (commentList.Length > 0)
                     {
-                        foreach (string actualstr in commentList)
+                        foreach (string actualstr in commentList.Take(commentList.Length - 1))
                         {
                             //BufferにAppendしていく。
                             token.stringBuilder.Append(actualstr);
                             //受け取った文字列を文章に組み上げる。
                             if (token.onReceived != null)
                                 token.onReceived(this, token.stringBuilder.ToString());
-                            // The builder is cleared after every piece, so each onReceived call
-                            // carries exactly one NUL-delimited piece and nothing carries over to
-                            // the next piece.
+                            // The builder is cleared after every message, so each onReceived call
+                            // carries exactly one NUL-delimited message.
                             token.stringBuilder.Clear();
                         }
+                        token.stringBuilder.Append(commentList[commentList.Length - 1]);
                     }
                 }
                 catch (Exception ex)
                 {
                     m.Error(ex);
                 }
+                _receiving = false;
                 m.Result("");
             }
         }

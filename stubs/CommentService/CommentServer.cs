@@ -87,6 +87,12 @@ namespace Obrinix.Stubs.CommentService
             return server;
         }
 
+        /// <summary>Adds a comment to the thread of the channel with the id given (e.g. "jk4").</summary>
+        public void Say(string channelId, int vpos, string userId, string text)
+        {
+            lock (sync) channels.First(c => c.Id == channelId).Say(vpos, userId, text);
+        }
+
         public void Dispose()
         {
             try { http.Stop(); http.Close(); } catch (ObjectDisposedException) { }

@@ -62,5 +62,42 @@ namespace Obrinix.Tests.DataAgent
                 }
             }
         }
+
+        /// <summary>
+        /// A thread longer than one read (1024 bytes): some comments, and some of their characters, are split
+        /// between two reads, and each arrives whole.
+        /// </summary>
+        [Fact]
+        public void Agent_ReceivesCommentsSplitBetweenReads()
+        {
+            using (CommentServer server = CommentServer.Start())
+            {
+                // The first read ends inside the メ of "7番目の実況コメント".
+                string[] said = Enumerable.Range(1, 20).Select(i => i + "番目の実況コメント").ToArray();
+                foreach (string text in said) server.Say("jk4", 1000, "u-many", text);
+                INicoNicoAgent nico = DataFactoryGetter.Instance.NicoNico;
+                var agent = (NicoNicoAgent)nico;
+                var channels = new ObservableCollection<NicoChannel>();
+                nico.NicoChannelCollection = channels;
+                nico.NicoChannelName = "Standin Four";
+                nico.GetNicoChannels();
+                Assert.True(SpinWait.SpinUntil(() => channels.Count == 3 && channels[2].FiltersDictionary.Count == 2, Wait), "channels not loaded");
+
+                var comments = new ConcurrentQueue<string>();
+                NicoNicoAgent.GetCommentEventHandle onComment = chat => comments.Enqueue(chat.comment);
+                agent.GetCommentEvent += onComment;
+                try
+                {
+                    agent.GetCurrentCommentInfo(channels.Single(c => c.ChannelTitle == "Standin Four"));
+                    SpinWait.SpinUntil(() => comments.Count >= 22, TimeSpan.FromSeconds(5));
+                    Assert.Equal(new[] { "weather looks fine", "rain tomorrow" }.Concat(said), comments.ToArray());
+                }
+                finally
+                {
+                    agent.GetCommentEvent -= onComment;
+                    agent.Disconnect();
+                }
+            }
+        }
     }
 }
