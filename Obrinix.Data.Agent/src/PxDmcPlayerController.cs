@@ -570,6 +570,7 @@ namespace Obrinix.Data.Agent
                             try
                             {
                                 dmc.Play("1"); // speed=1 means "Play"
+                                playbackStatus = PlaybackStatus.Playing;
                             }
                             catch (InvalidOperationException ivop_ex)
                             {
@@ -592,8 +593,8 @@ namespace Obrinix.Data.Agent
                                 playbackStatus = PlaybackStatus.FatalErrorDmcError;
                             }
 
-                            // 通信影響は取り敢えず、PlaybackStatus.Playingが戻るだけなのでハードコードしちゃう。
-                            OnPlaybackStatusChangedRaised(PlaybackStatus.Playing);
+                            // Playing when the renderer resumed, otherwise the fatal status set above.
+                            OnPlaybackStatusChangedRaised(playbackStatus);
                             logger.Info(this.GetType().ToString() + ":" + MethodInfo.GetCurrentMethod().Name + ":Device ID = " + dmsDevice.Udn + ", Resume action [OUT]");
                         }
                     ),
