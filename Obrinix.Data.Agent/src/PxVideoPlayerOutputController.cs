@@ -526,13 +526,13 @@ namespace Obrinix.Data.Agent
             try
             {
                 pxDualMono = outputControl.GetDualMono();
-                // An SDK value of Higher reads back as MONO1 and Lower as MONO2. Every other value
-                // reads back as MONO2.
+                // An SDK value of Higher reads back as MONO1, Lower as MONO2 and HigherLower as
+                // MONO1_MONO2, as SetDualMono maps them. Every other value reads back as MONO2.
                 switch (pxDualMono)
                 {
                     case Pixela.DMx.Type.DualMono.Higher: return DualMono.MONO1;
                     case Pixela.DMx.Type.DualMono.Lower: return DualMono.MONO2;
-                    case Pixela.DMx.Type.DualMono.HigherLower:
+                    case Pixela.DMx.Type.DualMono.HigherLower: return DualMono.MONO1_MONO2;
                     default: return DualMono.MONO2;
                 }
             }
