@@ -54,7 +54,7 @@ namespace Obrinix.Data.DeviceManagement
             ushort pts_se_fine = (ushort)(pts & 0x000007FF); //pts[10:0]（0x7FF --→ 0000 0000 0000 0000 0000 0111 1111 1111） eit_se_fine
             // The coarse part is cast to ushort, so only 16 bits of the shifted value survive
             // before comparing with the 14-bit PtsSeCoarse.
-            ushort pts_se_coarse = (ushort)((pts & 0xFFFFFC00) >> 10); //pts[37:11] 先頭2ビットは0埋め eit_se_coarse
+            ushort pts_se_coarse = (ushort)((pts & 0xFFFFF800) >> 11); //pts[37:11] 先頭2ビットは0埋め eit_se_coarse
 
             // Several consecutive coarse entries can share the same coarse value; record the first
             // and the first one after the run.

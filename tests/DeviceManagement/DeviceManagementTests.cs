@@ -162,6 +162,24 @@ namespace Obrinix.Tests.DeviceManagement
             }
         }
 
+        [Fact]
+        public void SeMapDecoder_FindsThePacketOfAPtsInItsCoarseRun()
+        {
+            // A section map as the recorder sends it for the thumbnail map agent: one PID (two
+            // coarse and two fine entries), then coarse PTS 1 and 2, each with one fine entry.
+            var words = new List<uint> { 0, 1, 0x00020000, (1u << 14) | 2, 0x00040000, 0x10, 0x20 };
+            var bytes = new List<byte> { 0, 1, 0x01, 0x00, 0, 0, 0x00, 0x08, 0x00, 0x02, 0, 0, 0, 0, 0, 0 };
+            foreach (var w in words)
+            {
+                bytes.AddRange(new[] { (byte)(w >> 24), (byte)(w >> 16), (byte)(w >> 8), (byte)w });
+            }
+            var decoder = new SeMapDecoder();
+            var map = decoder.Decode(new System.IO.MemoryStream(bytes.ToArray()));
+
+            // PTS 2048 is second 1, fine 0: the first run's packet.
+            Assert.Equal(0x00020010u, decoder.PtsToPkn(map, 2048));
+        }
+
         [System.Runtime.Serialization.DataContract]
         public class ViewSetting
         {
