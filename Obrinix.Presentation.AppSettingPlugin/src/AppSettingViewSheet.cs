@@ -155,17 +155,6 @@ namespace Obrinix.Presentation.AppSettingPlugin {
                         // Each string is cleared before it is set, so PropertyChanged fires even
                         // when the same text is assigned again.
                         AppViewQualityLevel = string.Empty;
-                        AppViewQualityLevel = GetString.GetResourceFromResourceDictionary("D_SET_APP_02_04").ToString();
-                        AppViewQualityStr1 = string.Empty;
-                        AppViewQualityStr1 = _qulityHeightStr1;
-                        AppViewQualityStr2 = string.Empty;
-                        AppViewQualityStr2 = _qulityHeightStr2;
-                        break;
-                    }
-        
-                case 1: 
-                    {
-                        AppViewQualityLevel = string.Empty;
                         AppViewQualityLevel = GetString.GetResourceFromResourceDictionary("D_SET_APP_02_03").ToString();
                         AppViewQualityStr1 = string.Empty;
                         AppViewQualityStr1 = _qulityLowStr1;
@@ -173,7 +162,8 @@ namespace Obrinix.Presentation.AppSettingPlugin {
                         AppViewQualityStr2 = _qulityLowStr2;
                         break;
                     }
-                case 2: 
+        
+                case 1: 
                     {
                         AppViewQualityLevel = string.Empty;
                         AppViewQualityLevel = GetString.GetResourceFromResourceDictionary("D_SET_APP_02_02").ToString();
@@ -181,6 +171,16 @@ namespace Obrinix.Presentation.AppSettingPlugin {
                         AppViewQualityStr1 = _qulityMiddleStr1;
                         AppViewQualityStr2 = string.Empty;
                         AppViewQualityStr2 = _qulityMiddleStr2;
+                        break;
+                    }
+                case 2: 
+                    {
+                        AppViewQualityLevel = string.Empty;
+                        AppViewQualityLevel = GetString.GetResourceFromResourceDictionary("D_SET_APP_02_04").ToString();
+                        AppViewQualityStr1 = string.Empty;
+                        AppViewQualityStr1 = _qulityHeightStr1;
+                        AppViewQualityStr2 = string.Empty;
+                        AppViewQualityStr2 = _qulityHeightStr2;
                         break;
                     }
             
