@@ -289,14 +289,14 @@ namespace Obrinix.UITopWindow
                     break;
                 //ワイド切替
                 case "Wide":
-                    if (contentsCount < 1)
+                    if (contentsCount <= 1)
                     {
                         showFlag = true;
                     }
                     break;
                 //ニコニコ実況
                 case "NicoNicoPlayer":
-                    if (contentsCount < 1)
+                    if (contentsCount <= 1)
                     {
                         showFlag = true;
                     }
