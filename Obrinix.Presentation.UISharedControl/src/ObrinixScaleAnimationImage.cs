@@ -32,13 +32,10 @@ namespace Obrinix.Presentation.UISharedControl
 
             Child = _image;
 
-            // Center values are read once here, so setting CenterX or CenterY after construction
-            // does not move the zoom origin. ScaleTransform centers are in device-independent
-            // pixels, so the default 0.5 means half a pixel from the top-left corner, not the
-            // middle.
+            // The zoom origin is CenterX and CenterY as fractions of the tile (0.5 is the middle),
+            // so it follows the tile's size; setting either later moves it too.
             _scaleTransform = new ScaleTransform();
-            _scaleTransform.CenterX = CenterX;
-            _scaleTransform.CenterY = CenterY;
+            RenderTransformOrigin = new Point(CenterX, CenterY);
             RenderTransform = _scaleTransform;
 
             _doubleAnimationX = new DoubleAnimation();
@@ -71,8 +68,8 @@ namespace Obrinix.Presentation.UISharedControl
 
         public double ScaleX { get { return _scaleX; } set { _scaleX = value; } }
         public double ScaleY { get { return _scaleY; } set { _scaleY = value; } }
-        public double CenterX { get { return _centerX; } set { _centerX = value; } }
-        public double CenterY { get { return _centerY; } set { _centerY = value; } }
+        public double CenterX { get { return _centerX; } set { _centerX = value; RenderTransformOrigin = new Point(_centerX, _centerY); } }
+        public double CenterY { get { return _centerY; } set { _centerY = value; RenderTransformOrigin = new Point(_centerX, _centerY); } }
         public double ShadowDepth { get { return _shadowDepth; } set { _shadowDepth = value; } }
         public SolidColorBrush ShadowColor { get { return _shadowColor; } set { _shadowColor = value; } }
 
