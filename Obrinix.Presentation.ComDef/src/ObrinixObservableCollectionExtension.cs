@@ -182,7 +182,7 @@ namespace Obrinix.Presentation.ComDef
                 {
                     // With a device that has an id, only records from that device are processed.
                     // When ds is null or has no id, every record is processed.
-                    if (ds != null && ds.Properties != null && !string.IsNullOrEmpty(ds.Properties.Id) && !Equals(item.Record.DeviceId, ds.Properties.Id))
+                    if (ds != null && ds.Properties != null && !string.IsNullOrEmpty(ds.Properties.Id) && !Equals(item?.Record?.DeviceId, ds.Properties.Id))
                     {
                         continue;
                     }
