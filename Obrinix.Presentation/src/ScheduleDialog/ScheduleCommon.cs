@@ -404,11 +404,20 @@ namespace Obrinix.Presentation.ScheduleDialog
                 {
                     mio.Info("ds={0}", ds.Properties.Name);
                     var scheduleService = ds.RecordingScheduleService;
-                    // The handler runs when ModifyAsync completes. A dialog is shown only when the
-                    // error parser yields text. The icon is Error when there is no data or an
-                    // error is set, and Warning otherwise.
-                    scheduleService.Modified += (s, e) =>
+                    // The handler runs when this ModifyAsync completes, then removes itself. The
+                    // outcome is known by the handle ModifyAsync returned, or by the request id
+                    // where it carries no handle, so each call handles its own outcome once. A
+                    // dialog is shown only when the error parser yields text. The icon is Error
+                    // when there is no data or an error is set, and Warning otherwise.
+                    object handle = null;
+                    EventHandler<AsyncEventWithDataArgs<ReservedInfoUpdateResponse>> handler = null;
+                    handler = (s, e) =>
                     {
+                        if (e.UserState != null ? e.UserState != handle : e.Data != null && e.Data.id != request.id)
+                        {
+                            return;
+                        }
+                        scheduleService.Modified -= handler;
                         using (MethodInOut mio2 = new MethodInOut("[ScheduleCommon] Modify() - RecordingScheduleService.Modified"))
                         {
                             var errMsg = ObrinixErrorParser.GetErrorWords(ds, e, ERRORSOURCE.RECORDINGSCHEDULESERVICE);
@@ -425,9 +434,10 @@ namespace Obrinix.Presentation.ScheduleDialog
                             mio2.Result("");
                         }
                     };
+                    scheduleService.Modified += handler;
                     // Fire and forget. The method returns before the result is known, and the
                     // outcome appears only through the Modified handler.
-                    ds.RecordingScheduleService.ModifyAsync(request);
+                    handle = ds.RecordingScheduleService.ModifyAsync(request);
                 }
                 mio.Result("");
             }
