@@ -28,11 +28,12 @@ namespace Obrinix.Presentation.ScheduleDialog
         /// <summary>
         /// コンストラクタ
         /// </summary>
+        /// <param name="dlg">予約の結果を受け取るダイアログ</param>
         /// <param name="reserveitem"></param>
         /// <param name="reservetype"></param>
-        public EditScheduleDLGViewMode(ReservedEpgItem reserveitem, RESERVETYPE reservetype)
+        public EditScheduleDLGViewMode(EditScheduleDLG dlg, ReservedEpgItem reserveitem, RESERVETYPE reservetype)
         {
-
+            _RepeatScheduleDlg = dlg;
         }
 
         /// <summary>
@@ -73,8 +74,6 @@ namespace Obrinix.Presentation.ScheduleDialog
             string message = ObrinixErrorParser.GetErrorWords(null, e, ERRORSOURCE.Create);
             if (string.IsNullOrEmpty(message))
             {
-                // _RepeatScheduleDlg is never assigned in this class, so it must be set before a
-                // completion arrives or this call throws.
                 _RepeatScheduleDlg.OrderScheduleComplete(true);
                 return;
             }
