@@ -78,7 +78,8 @@ namespace Obrinix.Presentation.ScheduleDialog
                 return;
             }
             // The Yes/No choice is ignored; the dialog is told of failure whatever the user picks.
-            MessageBox.Show(string.Format("{0}:{1}", e.Data.errorcode, message), "Warning", MessageBoxButton.YesNo);
+            // A transport error comes without data, so only the message is shown.
+            MessageBox.Show(e.Data == null ? message : string.Format("{0}:{1}", e.Data.errorcode, message), "Warning", MessageBoxButton.YesNo);
             
             _RepeatScheduleDlg.OrderScheduleComplete(false);
         }
