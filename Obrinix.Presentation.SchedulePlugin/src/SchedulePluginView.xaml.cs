@@ -317,6 +317,11 @@ namespace Obrinix.Presentation.SchedulePlugin
                                 {
                                     return false;
                                 }
+
+                                if (!_searchHistory.ContainsKey(0))
+                                {
+                                    _searchHistory.Add(0, string.Empty);
+                                }
                                 return this.BeginSearch(record, strBigGenre, strMiddleGenre, channelNumberStr);
                             }
                             else
