@@ -689,11 +689,11 @@ namespace Obrinix.Presentation.VideoPlugin
                     group = BaseGroups[i] as CollectionViewGroup;
                     if (null != group && string.Equals(groupName, group.Name.ToString()))
                     {
-                        break;
+                        return group;
                     }
                 }
             }
-            return group;
+            return null;
         }
 
         /// <summary>
