@@ -37,22 +37,25 @@ namespace Obrinix.Presentation.ComDef
                     IApplicationEnvironment env = BusinessFactoryGetter.Instance.ApplicationEnvironment;
                     EventHandler<ProgressChangedEventArgs> setLocalStorageDirAsyncProgress;
                     // The handlers are stored in locals so the completed handler can unsubscribe
-                    // both itself and the progress handler after one run.
+                    // both itself and the progress handler after one run. Once CancelMove has
+                    // cleared or a new move has replaced this run's handle, they pass nothing on.
+                    object handle = null;
                     env.SetLocalStorageDirAsyncProgress += setLocalStorageDirAsyncProgress = (s, e) =>
                         {
-                            this.FireEvent(this.SetLocalStorageDirAsyncProgress, e);
+                            if (_handleMove == handle) this.FireEvent(this.SetLocalStorageDirAsyncProgress, e);
                         };
                     EventHandler<AsyncEventWithNoDataArgs> setLocalStorageDirAsyncCompletedHandler = null;
                     env.SetLocalStorageDirAsyncCompleted += setLocalStorageDirAsyncCompletedHandler = (s, e) =>
                         {
-                            this.FireEvent(this.SetLocalStorageDirAsyncCompleted, e);
+                            bool current = _handleMove == handle;
+                            if (current) this.FireEvent(this.SetLocalStorageDirAsyncCompleted, e);
                             env.SetLocalStorageDirAsyncCompleted -= setLocalStorageDirAsyncCompletedHandler;
                             env.SetLocalStorageDirAsyncProgress -= setLocalStorageDirAsyncProgress;
-                            _handleMove = null;
+                            if (current) _handleMove = null;
                         };
                     try
                     {
-                        _handleMove = env.SetLocalStorageDirAsync(newDir);
+                        _handleMove = handle = env.SetLocalStorageDirAsync(newDir);
                     }
                     catch (Exception ex)
                     {
