@@ -104,21 +104,23 @@ namespace Obrinix.Presentation.ComDef
             {
                     IApplicationEnvironment env = BusinessFactoryGetter.Instance.ApplicationEnvironment;
                     EventHandler<ProgressChangedEventArgs> mergeLocalStorageDirAsyncProgress;
+                    object handle = null;
                     env.MergeLocalStorageDirAsyncProgress += mergeLocalStorageDirAsyncProgress = (s, e) =>
                         {
-                            this.FireEvent(this.MergeLocalStorageDirAsyncProgress, e);
+                            if (_handleMerge == handle) this.FireEvent(this.MergeLocalStorageDirAsyncProgress, e);
                         };
                     EventHandler<AsyncEventWithNoDataArgs> mergeLocalStorageDirAsyncCompletedHandler = null;
                     env.MergeLocalStorageDirAsyncCompleted += mergeLocalStorageDirAsyncCompletedHandler = (s, e) =>
                         {
-                            this.FireEvent(this.MergeLocalStorageDirAsyncCompleted, e);
+                            bool current = _handleMerge == handle;
+                            if (current) this.FireEvent(this.MergeLocalStorageDirAsyncCompleted, e);
                             env.MergeLocalStorageDirAsyncCompleted -= mergeLocalStorageDirAsyncCompletedHandler;
                             env.MergeLocalStorageDirAsyncProgress -= mergeLocalStorageDirAsyncProgress;
-                            _handleMerge = null;
+                            if (current) _handleMerge = null;
                         };
                     try
                     {
-                        _handleMerge = env.MergeLocalStorageAsync(newDir);
+                        _handleMerge = handle = env.MergeLocalStorageAsync(newDir);
                     }
                     catch (Exception ex)
                     {

@@ -61,6 +61,27 @@ namespace Obrinix.Tests.Moves
             });
         }
 
+        // The same for the merge of another recording folder into it.
+        [Fact]
+        public void FolderMerge_CancelledThenStartedAgain_ReportsTheNewMergeOnce()
+        {
+            InOwnStore(root =>
+            {
+                var dirInterface = new LocalStorageDirChangeInterface();
+                int completed = 0;
+                dirInterface.MergeLocalStorageDirAsyncCompleted += (s, e) => Interlocked.Increment(ref completed);
+                string old = Titles(Path.Combine(root, "Old"));
+
+                Assert.True(dirInterface.MergeSetLocalStorageDirAsync(old));
+                Assert.True(dirInterface.CancelMerge());
+                Assert.True(dirInterface.MergeSetLocalStorageDirAsync(old));
+
+                Assert.True(SpinWait.SpinUntil(() => completed > 0, TimeSpan.FromSeconds(30)), "no completion");
+                Thread.Sleep(500);
+                Assert.Equal(1, completed);
+            });
+        }
+
         /// <summary>
         /// Runs job with the device SDK's data and the PC's recording folder (holding titles) in
         /// this test's own folder, and sets them back after it.
