@@ -231,12 +231,12 @@ namespace Obrinix.Presentation.ComDef
 
                                     this.OnGetFuturePopluarComplete(GetNetDataResult.ERROR_NET);
                                 }
-                                this._isGetFuturePopularScheduleComplete = true;
                             }
                             finally
                             {
-                                // In finally, so that a later GetPop can start a new request even
-                                // if handling the response throws.
+                                // In finally, so that a later GetPopListPX and GetPop can start a
+                                // new request even if handling the response throws.
+                                this._isGetFuturePopularScheduleComplete = true;
                                 this.netdata = null;
                             }
                             getPopResMio.Result("");

@@ -37,5 +37,31 @@ namespace Obrinix.Tests.ComDef
                 Assert.Equal(21, first.ChannelNum);
             }
         }
+
+        // Home and the guide ask the popular-programme manager again after a failed ranking, even
+        // where a listener of the failure threw.
+        [Fact]
+        public void PopList_IsFetchedAgain_AfterAListenerOfTheFailedRankingThrew()
+        {
+            // The layers raise their events on no test's context, so xunit doesn't take the
+            // listener's exception for the test's.
+            SynchronizationContext.SetSynchronizationContext(null);
+            TestFolders.Use();
+            AppSettingMgr.GetInstance().DBAreaID = AreaId.Tokyo;
+            UIPosts.RunAtOnce();
+            var popMgr = PopSchedulesMgr.CreateInstance();
+            int results = 0;
+            EventHandler<AsyncEventWithDataArgs<GetNetDataResult>> listener = (s, e) =>
+            {
+                if (Interlocked.Increment(ref results) == 1) throw new InvalidOperationException("listener failed");
+            };
+            popMgr.GetFuturePopListCompleted += listener;
+
+            // No ranking service runs, so each fetch fails.
+            popMgr.GetPopListPX();
+            bool again = SpinWait.SpinUntil(() => { Thread.Sleep(100); if (results > 1) return true; popMgr.GetPopListPX(); return false; }, TimeSpan.FromSeconds(30));
+            popMgr.GetFuturePopListCompleted -= listener;
+            Assert.True(again, "no second fetch");
+        }
     }
 }
