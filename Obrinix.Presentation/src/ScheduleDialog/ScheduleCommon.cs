@@ -404,16 +404,15 @@ namespace Obrinix.Presentation.ScheduleDialog
                 {
                     mio.Info("ds={0}", ds.Properties.Name);
                     var scheduleService = ds.RecordingScheduleService;
-                    // The handler runs when this ModifyAsync completes, then removes itself. The
-                    // outcome is known by the handle ModifyAsync returned, or by the request id
-                    // where it carries no handle, so each call handles its own outcome once. A
+                    // The handler runs when this ModifyAsync completes, then removes itself. An
+                    // outcome that carries another call's handle is left to that call's handler. A
                     // dialog is shown only when the error parser yields text. The icon is Error
                     // when there is no data or an error is set, and Warning otherwise.
                     object handle = null;
                     EventHandler<AsyncEventWithDataArgs<ReservedInfoUpdateResponse>> handler = null;
                     handler = (s, e) =>
                     {
-                        if (e.UserState != null ? e.UserState != handle : e.Data != null && e.Data.id != request.id)
+                        if (e.UserState != null && e.UserState != handle)
                         {
                             return;
                         }
