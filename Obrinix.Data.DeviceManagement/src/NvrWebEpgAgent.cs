@@ -39,6 +39,7 @@ namespace Obrinix.Data.DeviceManagement
         private bool isNasne; /** NVRの場合はtrueとなります */
         private bool isBDR;   /** BDRの場合はtrueとなります */
         private bool isSTB;   /** STBの場合はtrueとなります */
+        private bool isFailed; /** 今回の取得で要求かDB書き込みが失敗した場合はtrueとなります */
 
 
         /// <summary>
@@ -167,6 +168,7 @@ namespace Obrinix.Data.DeviceManagement
                     else
                     {
                         this.cancellationTokenSource = new CancellationTokenSource();
+                        this.isFailed = false;
                         if (this.isNasne)
                         {
                             this.GetAsyncEpgVersion();
@@ -577,13 +579,14 @@ namespace Obrinix.Data.DeviceManagement
         {
             this.cancellationTokenSource = null;
 
-            if (this.isNasne)
+            // After a failed request or database write the stored versions stay as they were, so
+            // the next run asks again for the data this run missed.
+            if (this.isNasne && !this.isFailed)
             {
                 foreach (EpgVersionSet set in this.epgVersionSets.Values)
                 {
                     // Pending versions become the stored ones only here, once the queue has
-                    // emptied. A type whose version request failed ends up with a null stored
-                    // version.
+                    // emptied.
                     set.EpgVersion = set.GettingEpgVersion;
                     set.GettingEpgVersion = null;
                 }
@@ -618,7 +621,8 @@ namespace Obrinix.Data.DeviceManagement
         private void NotifyCompletedWithException(Exception e)
         {
             // A WebException ends the whole run. The run is cancelled and Completed carries the
-            // error. Any other error, including a null one, only skips to the next queued action.
+            // error. Any other error, including a null one, skips to the next queued action and
+            // marks the run as failed, so its versions are not stored.
             if (e as System.Net.WebException != null)
             {
                 this.CancelGetAsync();
@@ -626,6 +630,7 @@ namespace Obrinix.Data.DeviceManagement
             }
             else
             {
+                this.isFailed = true;
                 this.DoActionList();
             }
         }

@@ -163,6 +163,37 @@ namespace Obrinix.Tests.DeviceManagement
         }
 
         [Fact]
+        public void EpgAgent_AfterARunWhoseBsGuideWasNotStored_FetchesItAgain()
+        {
+            // A recorder of its own (another MAC), so no guide or version of another test is on
+            // file. At first it can't encode its BS event, so it answers the BS guide request with
+            // an error body, which the guide database can't read.
+            string seed = System.IO.Path.Combine(ApplicationInformation.DataDirectoryPath, "recorder-data.json");
+            string data = System.IO.File.ReadAllText(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(RecorderServer).Assembly.Location), "recorder-data.json")).Replace("0b2f6e8d4c01", "0b2f6e8d4c35");
+            System.IO.File.WriteAllText(seed, data.Replace("\"duration\": 3600, \"title\": \"Travel Japan\"", "\"duration\": \"?\", \"title\": \"Travel Japan\""));
+            IEpgAgent agent;
+            var completed = new AutoResetEvent(false);
+            using (var server = RecorderServer.Start(seed))
+            {
+                agent = FindRecorder(server).EpgAgent;
+                agent.Completed += (s, e) => completed.Set();
+                UIPosts.OnUIThread(() => agent.GetAsync());
+                Assert.True(completed.WaitOne(TimeSpan.FromSeconds(30)), "no Completed event");
+            }
+            // The next run, with the recorder's guide versions unchanged, fetches the BS guide.
+            System.IO.File.WriteAllText(seed, data);
+            using (var server = RecorderServer.Start(seed))
+            {
+                UIPosts.OnUIThread(() => agent.GetAsync());
+                Assert.True(completed.WaitOne(TimeSpan.FromSeconds(30)), "no Completed event");
+            }
+            using (var events = agent.ExecuteQuery("SELECT * FROM events WHERE service_id = 101"))
+            {
+                Assert.True(events.MoveNext(), "the BS guide was not fetched again");
+            }
+        }
+
+        [Fact]
         public void SeMapDecoder_FindsThePacketOfAPtsInItsCoarseRun()
         {
             // A section map as the recorder sends it for the thumbnail map agent: one PID (two
