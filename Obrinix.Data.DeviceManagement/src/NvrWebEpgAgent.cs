@@ -522,9 +522,11 @@ namespace Obrinix.Data.DeviceManagement
             }
             catch (Exception ex)
             {
-                // The exception is only logged. DoActionList below still runs, so one bad version
-                // reply does not stall the remaining queue.
+                // The exception is logged and the run marked as failed, so no version is stored.
+                // DoActionList below still runs, so one bad version reply does not stall the
+                // remaining queue.
                 logger.Info(string.Format("CompleteGetAsyncEpgVersion() Exception! {0}", ex));
+                this.isFailed = true;
             }
 
             this.DoActionList();
@@ -648,8 +650,8 @@ namespace Obrinix.Data.DeviceManagement
                     list.Add(set.EpgVersion);
                 }
             }
-            // Only non-null versions are written. After Recover, or a run that found no versions,
-            // the saved list is shorter than three and will be ignored on the next load.
+            // Only non-null versions are written. After Recover, the saved list is shorter than three
+            // and will be ignored on the next load.
             this.cacheAgent.SaveAsync(list);
         }
 

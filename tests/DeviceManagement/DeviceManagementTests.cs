@@ -180,6 +180,13 @@ namespace Obrinix.Tests.DeviceManagement
                 UIPosts.OnUIThread(() => agent.GetAsync());
                 Assert.True(completed.WaitOne(TimeSpan.FromSeconds(30)), "no Completed event");
             }
+            // Then it answers the BS version request with an error body, which can't be read.
+            System.IO.File.WriteAllText(seed, data.Replace("\"broadcastingType\": 3, \"networkId\": 4,", "\"broadcastingType\": 3, \"networkId\": \"?\","));
+            using (var server = RecorderServer.Start(seed))
+            {
+                UIPosts.OnUIThread(() => agent.GetAsync());
+                Assert.True(completed.WaitOne(TimeSpan.FromSeconds(30)), "no Completed event");
+            }
             // The next run, with the recorder's guide versions unchanged, fetches the BS guide.
             System.IO.File.WriteAllText(seed, data);
             using (var server = RecorderServer.Start(seed))
