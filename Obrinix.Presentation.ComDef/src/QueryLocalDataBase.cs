@@ -364,6 +364,7 @@ namespace Obrinix.Presentation.ComDef
         {
             SqlFactory sql = new SqlFactory();
             string sqlstr = sql.GetPFItemSQL(bct, serviceID, now);
+            Object own = null;
 
             EventHandler<AsyncEventWithDataArgs<Object>> handle = null;
 
@@ -380,6 +381,11 @@ namespace Obrinix.Presentation.ComDef
                     //イベントにハンドラが残ってると特に理由もなく
                     //ハンドラが走ったままになり無駄な処理が走ることが今まで以上に増える。
                     //かと思ってね。
+                    if (own != null && own != cancelTokenForPF)
+                    {
+                        targetdevice.EpgService.ExecutedQuery -= handle;
+                        return;
+                    }
                     var of = cancelTokenForPF as CancellationTokenSource;
                     var running = e.UserState as CancellationTokenSource;
 
@@ -387,8 +393,8 @@ namespace Obrinix.Presentation.ComDef
                     {
                         return;
                     }
-                    // Only the most recently issued PF query may deliver. Any older or cancelled
-                    // completion returns here and leaves its handler attached.
+                    // Only the most recently issued PF query may deliver. Any other completion
+                    // returns here and leaves the handler of the latest query attached.
                     if (e.UserState != of || running.IsCancellationRequested)
                     {
                         log.Info(string.Format("GetPFItem is cancel"), this);
@@ -430,6 +436,7 @@ namespace Obrinix.Presentation.ComDef
 
                 return items;
             });
+            own = cancelTokenForPF;
 
             return cancelTokenForPF;
         }

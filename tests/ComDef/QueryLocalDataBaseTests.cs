@@ -50,6 +50,32 @@ namespace Obrinix.Tests.ComDef
         }
 
         /// <summary>
+        /// Asked twice for a channel's present and following programmes before the first reply,
+        /// the query reports the latest reply once.
+        /// </summary>
+        [Fact]
+        public void GetPFItem_AskedAgainBeforeTheReply_ReportsOnce()
+        {
+            using (var server = RecorderServer.Start())
+            {
+                var ds = StandInRecorder.Find(server);
+                var query = new QueryLocalDataBase(ds);
+                var reports = new BlockingCollection<object>();
+                query.GetPFItemComplete += (s, e) => reports.Add(e);
+                UIPosts.OnUIThread(() =>
+                {
+                    query.GetPFItem(BroadcastingType.BS, 101, DateTime.Now);
+                    query.GetPFItem(BroadcastingType.BS, 101, DateTime.Now);
+                });
+
+                object report;
+                Assert.True(reports.TryTake(out report, TimeSpan.FromSeconds(30)), "no reply");
+                UIPosts.OnUIThread(() => { });
+                Assert.Equal(0, reports.Count);
+            }
+        }
+
+        /// <summary>
         /// The guide's two loads, the EPG database at start (QueryLocalDataBaseEx) and the
         /// recorder's guide after an update (QueryLocalDataBase), group the programmes under the
         /// networks the guide and Home look up (the stand-in's network recorder fetches BS and CS
