@@ -707,11 +707,17 @@ namespace Obrinix.Presentation.ComDef
 
             SqlFactory sql = new SqlFactory();
             string sqlstr = sql.GetContentSQL(netitem.Item);
+            Object own = null;
             EventHandler<AsyncEventWithDataArgs<Object>> handle = null;
             handle = delegate(Object s, AsyncEventWithDataArgs<Object> e)
             {
                 if (e != null)
                 {
+                    if (own != null && own != cancelTokenForGetContent)
+                    {
+                        targetdevice.EpgService.ExecutedQuery -= handle;
+                        return;
+                    }
                     var running = e.UserState as CancellationTokenSource;
                     var local = cancelTokenForGetContent as CancellationTokenSource;
                     if (running == null || local == null)
@@ -744,6 +750,7 @@ namespace Obrinix.Presentation.ComDef
                 }
                 return items;
             });
+            own = cancelTokenForGetContent;
             return cancelTokenForGetContent;
         }
         
