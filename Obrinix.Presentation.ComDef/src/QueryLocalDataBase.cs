@@ -821,7 +821,8 @@ namespace Obrinix.Presentation.ComDef
 
         /// <summary>
         /// Attaches a one-shot handler and stores the token for one descriptor table. The handler
-        /// detaches itself only when its own token completes.
+        /// detaches itself when its own token completes, or at a later completion once that token
+        /// has been replaced or cancelled.
         /// </summary>
         private void SelectProperty<T>(EPGItem.Property tableProperty,List<EPGItem> exepglist) where T : EPGItem.IDescriptor, new()
         {
@@ -829,6 +830,7 @@ namespace Obrinix.Presentation.ComDef
 
             // Event for query with sqlfactory
             EventHandler<AsyncEventWithDataArgs<object>> handle = null;
+            Object own = null;
 
             switch (tableProperty)
             {
@@ -840,6 +842,10 @@ namespace Obrinix.Presentation.ComDef
                          // check drops results from superseded sub-queries.
                          if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenContent)
                          {
+                             if (own != cancelSubTokenContent)
+                             {
+                                 targetdevice.EpgService.ExecutedQuery -= handle;
+                             }
                              return;
                          }
                          targetdevice.EpgService.ExecutedQuery -= handle;
@@ -849,7 +855,7 @@ namespace Obrinix.Presentation.ComDef
                     targetdevice.EpgService.ExecutedQuery += handle;
                     // sqlfactory must have been set by ExcutedQueryALLData or by SubQuery with
                     // isSubQuery true before this runs.
-                    cancelSubTokenContent = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
+                    cancelSubTokenContent = own = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
                     break;
 
                 case EPGItem.Property.audio:
@@ -858,6 +864,10 @@ namespace Obrinix.Presentation.ComDef
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenAudio)
                         {
+                            if (own != cancelSubTokenAudio)
+                            {
+                                targetdevice.EpgService.ExecutedQuery -= handle;
+                            }
                             return;
                         }
 
@@ -866,7 +876,7 @@ namespace Obrinix.Presentation.ComDef
                     };
 
                     targetdevice.EpgService.ExecutedQuery += handle;
-                    cancelSubTokenAudio = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
+                    cancelSubTokenAudio = own = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
                     break;
 
                 case EPGItem.Property.series:
@@ -874,6 +884,10 @@ namespace Obrinix.Presentation.ComDef
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenSeries)
                         {
+                            if (own != cancelSubTokenSeries)
+                            {
+                                targetdevice.EpgService.ExecutedQuery -= handle;
+                            }
                             return;
                         }
 
@@ -882,7 +896,7 @@ namespace Obrinix.Presentation.ComDef
                     };
 
                     targetdevice.EpgService.ExecutedQuery += handle;
-                    cancelSubTokenSeries = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
+                    cancelSubTokenSeries = own = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
                     break;
 
                 case EPGItem.Property.extend:
@@ -891,6 +905,10 @@ namespace Obrinix.Presentation.ComDef
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenExtend)
                         {
+                            if (own != cancelSubTokenExtend)
+                            {
+                                targetdevice.EpgService.ExecutedQuery -= handle;
+                            }
                             return;
                         }
 
@@ -899,7 +917,7 @@ namespace Obrinix.Presentation.ComDef
                     };
 
                     targetdevice.EpgService.ExecutedQuery += handle;
-                    cancelSubTokenExtend = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
+                    cancelSubTokenExtend = own = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
                     break;
                 case EPGItem.Property.ldt_extend:
 
@@ -907,6 +925,10 @@ namespace Obrinix.Presentation.ComDef
                     {
                         if (e == null || (e.UserState as CancellationTokenSource).IsCancellationRequested || e.UserState != cancelSubTokenldt_extend)
                         {
+                            if (own != cancelSubTokenldt_extend)
+                            {
+                                targetdevice.EpgService.ExecutedQuery -= handle;
+                            }
                             return;
                         }
 
@@ -915,7 +937,7 @@ namespace Obrinix.Presentation.ComDef
                     };
 
                     targetdevice.EpgService.ExecutedQuery += handle;
-                    cancelSubTokenldt_extend = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
+                    cancelSubTokenldt_extend = own = targetdevice.EpgService.ExecuteQueryAsync(sqlfactory.GetselectTableSQL(tableProperty, ref exepglist), AddList<T>);
                     break;
             }
 
