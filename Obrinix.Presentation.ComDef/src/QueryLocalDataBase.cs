@@ -1223,6 +1223,7 @@ namespace Obrinix.Presentation.ComDef
             // Earlier queries are cancelled before this handler is attached, and the new token is
             // stored only afterwards. A stale completion then fails the token identity check.
             CancelQuery();
+            targetdevice.EpgService.ExecutedQuery -= this.ExecuteQueryAllDataEventHandler;
             targetdevice.EpgService.ExecutedQuery += this.ExecuteQueryAllDataEventHandler;
             cancelToken = targetdevice.EpgService.ExecuteQueryAsync(sql.GetSelectEventsSQL(), ProcessEpgEvents); 
             var cancelSource = cancelToken as CancellationTokenSource;
