@@ -1457,11 +1457,15 @@ namespace Obrinix.Data.Agent
             // The success callback travels in UserToken so the shared completion handler can
             // invoke it.
             arg.UserToken = onConnected;
-            arg.Completed += Arg_ConnectCompleted;
+            arg.Completed += (sender, e) =>
+            {
+                if (e.SocketError == SocketError.Success) Arg_ConnectCompleted(sender, e);
+                else if (onFailed != null) onFailed.Invoke(this, EventArgs.Empty);
+            };
 
             // The static ConnectAsync creates the socket itself; the connected socket arrives
-            // later as e.ConnectSocket in Arg_ConnectCompleted. onFailed is used only when this
-            // call returns false.
+            // later as e.ConnectSocket in Arg_ConnectCompleted. onFailed is used when this call
+            // returns false or the connection fails.
             if (!Socket.ConnectAsync(SocketType.Stream, ProtocolType.Tcp, arg))
             {
                 if (onFailed != null) onFailed.Invoke(this, EventArgs.Empty);

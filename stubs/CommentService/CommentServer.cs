@@ -93,6 +93,12 @@ namespace Obrinix.Stubs.CommentService
             lock (sync) channels.First(c => c.Id == channelId).Say(vpos, userId, text);
         }
 
+        /// <summary>Stops the message server alone: a connection to 127.0.0.1:64241 is then refused.</summary>
+        public void StopMessageServer()
+        {
+            tcp.Stop();
+        }
+
         public void Dispose()
         {
             try { http.Stop(); http.Close(); } catch (ObjectDisposedException) { }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrinix.Common;
+using Obrinix.Common.Utility;
 using Obrinix.Data;
 using Obrinix.Data.Agent;
 using Obrinix.Presentation.ComDef;
@@ -97,6 +99,30 @@ namespace Obrinix.Tests.DataAgent
                     agent.GetCommentEvent -= onComment;
                     agent.Disconnect();
                 }
+            }
+        }
+
+        /// <summary>
+        /// The message server refuses the connection: the agent reports the failure (HEADER_ERROR), as the
+        /// log shows (its Notify event needs a WPF application).
+        /// </summary>
+        [Fact]
+        public void Agent_ReportsAMessageServerThatRefusesTheConnection()
+        {
+            using (CommentServer server = CommentServer.Start())
+            {
+                server.StopMessageServer();
+                INicoNicoAgent nico = DataFactoryGetter.Instance.NicoNico;
+                var channels = new ObservableCollection<NicoChannel>();
+                nico.NicoChannelCollection = channels;
+                nico.GetNicoChannels();
+                Assert.True(SpinWait.SpinUntil(() => channels.Count == 3 && channels[2].FiltersDictionary.Count == 2, Wait), "channels not loaded");
+
+                ((NicoNicoAgent)nico).GetCurrentCommentInfo(channels[0]);
+                string log = Path.Combine(ApplicationInformation.LogDirectory, LoggerManager.LogFileName);
+                // Read with write sharing, so the logger can still append while the test reads.
+                Func<string> read = () => { using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) return reader.ReadToEnd(); };
+                Assert.True(SpinWait.SpinUntil(() => read().Contains("[NicoNicoAgent] NicoNotify("), Wait), "the failure was not reported");
             }
         }
     }
