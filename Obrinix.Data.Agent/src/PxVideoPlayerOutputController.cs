@@ -48,9 +48,11 @@ namespace Obrinix.Data.Agent
                 int vol = 0;
                 try
                 {
-                    // Returns the value exactly as the SDK reports it. If the SDK throws
+                    // The SDK holds the logarithmic value TranslateVol made; it is turned back into
+                    // the 0 to 10000 volume (0 stays 0). If the SDK throws
                     // InvalidOperationException, the result is 0.
                     vol = outputControl.GetAudioOutputParameter().Volume;
+                    vol = (vol == 0) ? 0 : (int)Math.Round(Math.Pow(10000, vol / 10000.0));
                 }
                 catch (InvalidOperationException e)
                 {

@@ -120,5 +120,23 @@ namespace Obrinix.Tests.DataAgent
             Assert.NotNull(result.Error);
             Assert.False(agent.HasKey);
         }
+
+        /// <summary>
+        /// The volume set (0 to 10000) reads back as it was set, not as the SDK's logarithmic value.
+        /// The player makes its output controller from the SDK's preview device, as here (its
+        /// Initialize needs a WPF panel).
+        /// </summary>
+        [Fact]
+        public void PlayerOutput_ReadsBackTheVolumeSet()
+        {
+            uint id;
+            Pixela.DMx.IOutputControl device;
+            Pixela.DMx.IContentPlayControl play;
+            Pixela.DMx.SdkRoot.Initialize(null, new Pixela.DMx.InitParameter()).GetIDeviceControl().CreatePreviewDevice(out id, new Pixela.DMx.OutputParameter(IntPtr.Zero), 1000, out device, out play);
+            IOutputController output = new PxVideoPlayerOutputController(device);
+            output.Volume = 100;
+            Assert.True(SpinWait.SpinUntil(() => device.GetAudioOutputParameter().Volume != 0, TimeSpan.FromSeconds(30)));
+            Assert.Equal(100, output.Volume);
+        }
     }
 }
