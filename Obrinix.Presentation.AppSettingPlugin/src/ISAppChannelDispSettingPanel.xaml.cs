@@ -358,7 +358,6 @@ namespace Obrinix.Presentation.AppSettingPlugin
                             if ((lvi != null) && lvi.IsLoaded)
                             {
                                 lvi.IsEnabled = false;
-                                break; 
                             }
                         }
                     }
