@@ -388,12 +388,13 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
         private CommandBinding MailDeleteBtnCmdBinding { get; set; }
 
         /// <summary>
-        /// Sends one delete request for the selected mail. Any nonzero errorcode shows one fixed
-        /// message that does not include the code.
+        /// Sends one delete request for the first of the given mails, and on success the next.
+        /// Any nonzero errorcode shows one fixed message that does not include the code, and the
+        /// mails after it are not sent.
         /// </summary>
-        private void DeleteMail()
+        private void DeleteMail(List<MailInfoGetResponse.Mail> deleteitems)
         {
-            MailInfoGetResponse.Mail deleteitem = SelectMailItem;
+            MailInfoGetResponse.Mail deleteitem = deleteitems[0];
             EventHandler<AsyncEventWithDataArgs<MailDeleteResponse>> maildeleteHandler = null;
             maildeleteHandler = (s, e) =>
             {
@@ -406,20 +407,23 @@ namespace Obrinix.Presentation.DeviceSettingPlugin.MessageSheet
                 else
                 {
                     _mailCollection.Remove(deleteitem);
+                    deleteitems.Remove(deleteitem);
+                    if (deleteitems.Count > 0) DeleteMail(deleteitems);
                 }
             };
 
             // hook
             _settingViewModel.MailDeleteUpdate += maildeleteHandler;
-            // SelectMailItem must be non-null here. The CanExecute handler keeps the button
-            // disabled while nothing is selected, and only this single bound mail is sent, even
-            // when all rows are selected.
-            _settingViewModel.MailDelete(SelectMailItem.cardId, SelectMailItem.caBroadcasterGroupId, SelectMailItem.messageId);
+            _settingViewModel.MailDelete(deleteitem.cardId, deleteitem.caBroadcasterGroupId, deleteitem.messageId);
         }
 
+        /// <summary>
+        /// Deletes every selected row (all of them after the header check box); the CanExecute
+        /// handler keeps the button disabled while nothing is selected.
+        /// </summary>
         private void MailDeleteBtnExecute(Object sender, ExecutedRoutedEventArgs e)
         {
-            DeleteMail();
+            DeleteMail(((MailUC)this._control).MailListView.SelectedItems.Cast<MailInfoGetResponse.Mail>().ToList());
         }
 
         private void MailDeleteBtnCacnExecute(Object sender, CanExecuteRoutedEventArgs e)
