@@ -186,7 +186,7 @@ namespace Obrinix.UITopWindow
                     }
                     break;
                 //再生コンテンツ選択
-                case "Playlist":
+                case "PlayList":
                     if (contentsCount > 1)
                     {
                         opacity = 1;
