@@ -31,11 +31,7 @@ namespace Obrinix.Presentation.UISharedControl
 
         public static readonly DependencyProperty IsPopupShowProperty = DependencyProperty.Register("IsPopupShow", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata(false, IsPopupShowPropertyChanged));
 
-        /// <summary>
-        /// The registered name differs from the SearchPosition wrapper, so bindings and XAML must
-        /// use the registered spelling to reach this property.
-        /// </summary>
-        public static readonly DependencyProperty SearchPositionProperty = DependencyProperty.Register("SearchPositon", typeof(string), typeof(SearchTextBox), new FrameworkPropertyMetadata(string.Empty));
+        public static readonly DependencyProperty SearchPositionProperty = DependencyProperty.Register("SearchPosition", typeof(string), typeof(SearchTextBox), new FrameworkPropertyMetadata(string.Empty));
 
         public static readonly DependencyProperty IsSearchPositionShowProperty = DependencyProperty.Register("IsSearchPositionShow", typeof(bool), typeof(SearchTextBox), new FrameworkPropertyMetadata(false, IsSearchPositionShowPropertyChanged));
 
