@@ -6,8 +6,8 @@ using System.Windows.Controls;
 namespace Obrinix.Presentation.UISharedControl
 {
     /// <summary>
-    /// Grid view whose headers show sort direction; every instance is added to a static list so the
-    /// attached sort-state callback can find the view that owns a column.
+    /// Grid view whose headers show sort direction; every instance is weakly held in a static list so
+    /// the attached sort-state callback can find the view that owns a column.
     /// </summary>
     public class OBRINIXGridView : System.Windows.Controls.GridView
     {
@@ -18,9 +18,9 @@ namespace Obrinix.Presentation.UISharedControl
         public OBRINIXGridView()
             : base()
         {
-            // Instances are never removed from the list, so the callback also scans views that are
-            // no longer shown.
-            _OBRINIXGridViewInstanceList.Add(this);
+            // Views are held weakly, so a discarded view is collected; its dead entry is dropped here.
+            _OBRINIXGridViewInstanceList.RemoveAll(reference => !reference.IsAlive);
+            _OBRINIXGridViewInstanceList.Add(new WeakReference(this));
         }
 
         public OBRINIXListView Owner
@@ -95,9 +95,10 @@ namespace Obrinix.Presentation.UISharedControl
             var obrinixClumn = d as OBRINIXGridViewColumn;
             if (null != obrinixClumn)
             {
-                foreach (var item in _OBRINIXGridViewInstanceList)
+                foreach (var reference in _OBRINIXGridViewInstanceList)
                 {
-                    if (item.Columns.Contains(obrinixClumn))
+                    var item = reference.Target as OBRINIXGridView;
+                    if (null != item && item.Columns.Contains(obrinixClumn))
                     {
                         var direction = GetColumnHeaderSortState(obrinixClumn);
 
@@ -313,6 +314,6 @@ namespace Obrinix.Presentation.UISharedControl
                 }
             }
         }
-        private static List<OBRINIXGridView> _OBRINIXGridViewInstanceList = new List<OBRINIXGridView>();
+        private static List<WeakReference> _OBRINIXGridViewInstanceList = new List<WeakReference>();
     }
 }
