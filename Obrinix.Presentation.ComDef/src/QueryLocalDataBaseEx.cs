@@ -436,12 +436,19 @@ namespace Obrinix.Presentation.ComDef
             string sql = factory.GetPFItemSQL(bct, serviceID, now);
 
             EventHandler<AsyncEventWithDataArgs<object>> handle = null;
+            object own = null;
             handle = (s, e) =>
             {
                 if (e != null)
                 {
+                    // A superseded query's handler detaches itself at the next reply it sees.
+                    if (own != null && own != cancelTokenForPF)
+                    {
+                        EPGDBWrapper.Instance.ExecutedQuery -= handle;
+                        return;
+                    }
                     // Only the most recent P/F query is accepted. A reply to an earlier token, or
-                    // to a cancelled one, returns early and leaves its handler attached.
+                    // to a cancelled one, returns early and leaves the latest query's handler attached.
                     if ((e.UserState != cancelTokenForPF as CancellationTokenSource) ||
                         (e.UserState as CancellationTokenSource).IsCancellationRequested)
                     {
@@ -488,6 +495,7 @@ namespace Obrinix.Presentation.ComDef
                                           return epglist;
                                    }
                               );
+            own = cancelTokenForPF;
 
             return cancelTokenForPF;
         }

@@ -51,25 +51,31 @@ namespace Obrinix.Tests.ComDef
 
         /// <summary>
         /// Asked twice for a channel's present and following programmes before the first reply,
-        /// the query reports the latest reply once.
+        /// the query, on the recorder's guide or on the main device's at start, reports the latest
+        /// reply once.
         /// </summary>
         [Fact]
         public void GetPFItem_AskedAgainBeforeTheReply_ReportsOnce()
         {
             using (var server = RecorderServer.Start())
             {
-                var ds = StandInRecorder.Find(server);
+                var ds = StandInRecorder.Register(server);
                 var query = new QueryLocalDataBase(ds);
+                var atStart = new QueryLocalDataBaseEx();
                 var reports = new BlockingCollection<object>();
                 query.GetPFItemComplete += (s, e) => reports.Add(e);
+                atStart.GetPFItemComplete += (s, e) => reports.Add(e);
                 UIPosts.OnUIThread(() =>
                 {
                     query.GetPFItem(BroadcastingType.BS, 101, DateTime.Now);
                     query.GetPFItem(BroadcastingType.BS, 101, DateTime.Now);
+                    atStart.GetPFItem(BroadcastingType.BS, 101, DateTime.Now);
+                    atStart.GetPFItem(BroadcastingType.BS, 101, DateTime.Now);
                 });
 
                 object report;
                 Assert.True(reports.TryTake(out report, TimeSpan.FromSeconds(30)), "no reply");
+                Assert.True(reports.TryTake(out report, TimeSpan.FromSeconds(30)), "no second reply");
                 UIPosts.OnUIThread(() => { });
                 Assert.Equal(0, reports.Count);
             }
